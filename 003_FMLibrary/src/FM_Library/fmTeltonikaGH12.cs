@@ -1,0 +1,105 @@
+using System;
+using System.Collections.Generic;
+
+namespace FM_Library
+{
+    [Serializable]
+    public class fmTeltonikaGH12 : fmObject
+    {
+        #region fmObject Members
+
+        /// <summary>
+        /// Model for the Teltonika GH12 tracker; it has the same save flow as the TK102, differing
+        /// only in the type string written.
+        /// </summary>
+        public fmTeltonikaGH12()
+            : base()
+        {
+            ClassType = fmObjectClassEnum.OC_TeltonikaGH12;
+            Commands = new List<fmCommand>();
+            Sensors = new List<fmSensor>();
+        }
+
+        public override bool loadObject(ref MySql.Data.MySqlClient.MySqlConnection conn)
+        {
+            bool res = false;
+            try
+            {
+                res = base.loadObject(ref conn);
+            }
+            catch (Exception e)
+            {
+                fmServer.OnError(e);
+            }
+            return res;
+        }
+
+        /// <summary>
+        /// Saves the base record first and stops on its error text; then adds a listener_table row
+        /// marked Teltonika-GH12 and, if set up, an accounting row. Returns null on success,
+        /// otherwise the error message.
+        /// </summary>
+        public override string saveObject()
+        {
+            string res = null;
+
+            MySql.Data.MySqlClient.MySqlConnection conn = new MySql.Data.MySqlClient.MySqlConnection(fmServer.getConnectionString());
+            {
+                try
+                {
+                    res = base.saveObject();
+                    if (!string.IsNullOrEmpty(res))
+                        return res;
+                    conn.Open();
+
+                    string query = "";
+                    MySql.Data.MySqlClient.MySqlCommand cmd = new MySql.Data.MySqlClient.MySqlCommand(query, conn);
+
+                    //запись в listener_table только для отслеживания терминала, зачем мне их вставлять в fm_terminal
+                    cmd.CommandText = string.Format("insert into listener_table (objectid,imei,obj_type,obj_name) values({0},@imei,'{1}',@obj_name)",
+                                                    Uid, "Teltonika-GH12");
+                    cmd.Parameters.AddWithValue("@imei", IMEI);
+                    cmd.Parameters.AddWithValue("@obj_name", fmTranslitter.getTranslit(Name));
+                    cmd.ExecuteNonQuery();
+
+                    fm1CServerConfiguration srv1cConfig = new fm1CServerConfiguration();
+
+                    if ((srv1cConfig.loadConfig()) && (srv1cConfig.use1C))
+                    {
+                        string old_base = conn.Database;
+                        // The connection is switched to the accounting schema and switched back
+                        // afterwards; an exception skips the switch back, but the connection is
+                        // closed anyway.
+                        conn.ChangeDatabase(srv1cConfig.BaseName);
+
+                        cmd.Parameters.Clear();
+                        cmd.CommandText = string.Format("insert into fm_1c_object (id,imei,obj_type,name) values({1},@imei,'{0}',@name)",
+                                                    "Teltonika-GH12", Uid);
+                        cmd.Parameters.AddWithValue("@imei", IMEI);
+                        cmd.Parameters.AddWithValue("@name", Name);
+                        cmd.ExecuteNonQuery();
+
+                        conn.ChangeDatabase(old_base);
+                    }
+                }
+                catch (Exception e)
+                {
+                    fmServer.OnError(e);
+                    res = e.Message;
+                }
+                finally
+                {
+                    conn.Close();
+                }
+            }
+            return res;
+        }
+        public override string deleteObject()
+        {
+            return base.deleteObject();
+        }
+
+
+        #endregion
+    }
+}

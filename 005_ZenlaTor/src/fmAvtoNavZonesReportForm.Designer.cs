@@ -1,0 +1,339 @@
+namespace ZenlaTor
+{
+    partial class fmAvtoNavZonesReportForm
+    {
+        /// <summary>
+        /// Required designer variable.
+        /// </summary>
+        private System.ComponentModel.IContainer components = null;
+
+        /// <summary>
+        /// Clean up any resources being used.
+        /// </summary>
+        /// <param name="disposing">true if managed resources should be disposed; otherwise, false.</param>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        #region Windows Form Designer generated code
+
+        /// <summary>
+        /// Required method for Designer support - do not modify
+        /// the contents of this method with the code editor.
+        /// </summary>
+        private void InitializeComponent()
+        {
+            this.components = new System.ComponentModel.Container();
+            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(fmAvtoNavZonesReportForm));
+            PerpetuumSoft.Reporting.Export.ExtraParameters extraParameters1 = new PerpetuumSoft.Reporting.Export.ExtraParameters();
+            PerpetuumSoft.Reporting.Export.ExtraParameters extraParameters2 = new PerpetuumSoft.Reporting.Export.ExtraParameters();
+            PerpetuumSoft.Reporting.Export.ExtraParameters extraParameters3 = new PerpetuumSoft.Reporting.Export.ExtraParameters();
+            PerpetuumSoft.Reporting.Export.ExtraParameters extraParameters4 = new PerpetuumSoft.Reporting.Export.ExtraParameters();
+            PerpetuumSoft.Reporting.Export.ExtraParameters extraParameters5 = new PerpetuumSoft.Reporting.Export.ExtraParameters();
+            PerpetuumSoft.Reporting.Export.ExtraParameters extraParameters6 = new PerpetuumSoft.Reporting.Export.ExtraParameters();
+            PerpetuumSoft.Reporting.Export.ExtraParameters extraParameters7 = new PerpetuumSoft.Reporting.Export.ExtraParameters();
+            this.reportViewer1 = new PerpetuumSoft.Reporting.View.ReportViewer();
+            this.inlineReportSlot1 = new PerpetuumSoft.Reporting.Components.InlineReportSlot(this.components);
+            this.tableLayoutPanel1 = new System.Windows.Forms.TableLayoutPanel();
+            this.ObjectsTreeView = new System.Windows.Forms.TreeView();
+            this.tableLayoutPanel2 = new System.Windows.Forms.TableLayoutPanel();
+            this.CreateButton = new System.Windows.Forms.Button();
+            this.reportManager = new PerpetuumSoft.Reporting.Components.ReportManager(this.components);
+            this.dataSet1 = new System.Data.DataSet();
+            this.dataTable = new System.Data.DataTable();
+            this.TimeColumn = new System.Data.DataColumn();
+            this.DistColumn = new System.Data.DataColumn();
+            this.RunColumn = new System.Data.DataColumn();
+            this.StopColumn = new System.Data.DataColumn();
+            this.ZoneNameColumn = new System.Data.DataColumn();
+            this.ZoneTypeColumn = new System.Data.DataColumn();
+            this.objNumberColumn = new System.Data.DataColumn();
+            this.objGroupColumn = new System.Data.DataColumn();
+            this.zonesCountColumn = new System.Data.DataColumn();
+            this.motoHoursColumn = new System.Data.DataColumn();
+            this.dopDeviceTimeColumn = new System.Data.DataColumn();
+            this.captTable = new System.Data.DataTable();
+            this.captNameColumn = new System.Data.DataColumn();
+            this.captLogoColumn = new System.Data.DataColumn();
+            this.captPeriodColumn = new System.Data.DataColumn();
+            this.pdfExportFilter1 = new PerpetuumSoft.Reporting.Export.Pdf.PdfExportFilter(this.components);
+            this.emfExportFilter1 = new PerpetuumSoft.Reporting.Export.Graph.EmfExportFilter(this.components);
+            this.csvExportFilter1 = new PerpetuumSoft.Reporting.Export.Csv.CsvExportFilter(this.components);
+            this.excelExportFilter1 = new PerpetuumSoft.Reporting.Export.Excel.ExcelExportFilter(this.components);
+            this.excelXmlExportFilter1 = new PerpetuumSoft.Reporting.Export.ExcelXml.ExcelXmlExportFilter(this.components);
+            this.rtfExportFilter1 = new PerpetuumSoft.Reporting.Export.Rtf.RtfExportFilter(this.components);
+            this.htmlExportFilter1 = new PerpetuumSoft.Reporting.Export.Html.HtmlExportFilter(this.components);
+            this.tableLayoutPanel1.SuspendLayout();
+            this.tableLayoutPanel2.SuspendLayout();
+            ((System.ComponentModel.ISupportInitialize)(this.dataSet1)).BeginInit();
+            ((System.ComponentModel.ISupportInitialize)(this.dataTable)).BeginInit();
+            ((System.ComponentModel.ISupportInitialize)(this.captTable)).BeginInit();
+            this.SuspendLayout();
+            // 
+            // reportViewer1
+            // 
+            this.reportViewer1.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
+            this.reportViewer1.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.reportViewer1.Location = new System.Drawing.Point(227, 0);
+            this.reportViewer1.Name = "reportViewer1";
+            this.reportViewer1.PageIndex = 0;
+            this.reportViewer1.ShowContent = false;
+            this.reportViewer1.ShowDesigner = false;
+            this.reportViewer1.ShowOpen = false;
+            this.reportViewer1.ShowRefresh = false;
+            this.reportViewer1.ShowSave = false;
+            this.reportViewer1.ShowStatusBar = false;
+            this.reportViewer1.Size = new System.Drawing.Size(499, 572);
+            this.reportViewer1.Source = this.inlineReportSlot1;
+            this.reportViewer1.StringRegKey = "{CDAADGAACZAADHAAC7AADAAADDAADKAAAKAAB4AACKAAB3AAB9AACBAACGAA}";
+            this.reportViewer1.TabIndex = 11;
+            this.reportViewer1.ViewMode = PerpetuumSoft.Reporting.View.ViewMode.Normal;
+            // 
+            // inlineReportSlot1
+            // 
+            this.inlineReportSlot1.DocumentStream = resources.GetString("inlineReportSlot1.DocumentStream");
+            this.inlineReportSlot1.ReportName = "";
+            // 
+            // tableLayoutPanel1
+            // 
+            this.tableLayoutPanel1.ColumnCount = 1;
+            this.tableLayoutPanel1.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Absolute, 227F));
+            this.tableLayoutPanel1.Controls.Add(this.ObjectsTreeView, 0, 1);
+            this.tableLayoutPanel1.Controls.Add(this.tableLayoutPanel2, 0, 0);
+            this.tableLayoutPanel1.Dock = System.Windows.Forms.DockStyle.Left;
+            this.tableLayoutPanel1.Location = new System.Drawing.Point(0, 0);
+            this.tableLayoutPanel1.Name = "tableLayoutPanel1";
+            this.tableLayoutPanel1.RowCount = 2;
+            this.tableLayoutPanel1.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.Absolute, 34F));
+            this.tableLayoutPanel1.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.Percent, 100F));
+            this.tableLayoutPanel1.Size = new System.Drawing.Size(227, 572);
+            this.tableLayoutPanel1.TabIndex = 10;
+            // 
+            // ObjectsTreeView
+            // 
+            this.ObjectsTreeView.CheckBoxes = true;
+            this.ObjectsTreeView.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.ObjectsTreeView.Location = new System.Drawing.Point(3, 37);
+            this.ObjectsTreeView.Name = "ObjectsTreeView";
+            this.ObjectsTreeView.ShowNodeToolTips = true;
+            this.ObjectsTreeView.Size = new System.Drawing.Size(221, 532);
+            this.ObjectsTreeView.TabIndex = 8;
+            this.ObjectsTreeView.AfterCheck += new System.Windows.Forms.TreeViewEventHandler(this.ObjectsTreeView_AfterCheck);
+            // 
+            // tableLayoutPanel2
+            // 
+            this.tableLayoutPanel2.ColumnCount = 2;
+            this.tableLayoutPanel2.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Absolute, 138F));
+            this.tableLayoutPanel2.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Absolute, 83F));
+            this.tableLayoutPanel2.Controls.Add(this.CreateButton, 0, 0);
+            this.tableLayoutPanel2.Dock = System.Windows.Forms.DockStyle.Top;
+            this.tableLayoutPanel2.Location = new System.Drawing.Point(3, 3);
+            this.tableLayoutPanel2.Name = "tableLayoutPanel2";
+            this.tableLayoutPanel2.RowCount = 1;
+            this.tableLayoutPanel2.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.Absolute, 30F));
+            this.tableLayoutPanel2.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.Absolute, 30F));
+            this.tableLayoutPanel2.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.Absolute, 30F));
+            this.tableLayoutPanel2.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.Absolute, 30F));
+            this.tableLayoutPanel2.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.Absolute, 30F));
+            this.tableLayoutPanel2.Size = new System.Drawing.Size(221, 28);
+            this.tableLayoutPanel2.TabIndex = 7;
+            // 
+            // CreateButton
+            // 
+            this.CreateButton.Location = new System.Drawing.Point(3, 3);
+            this.CreateButton.Name = "CreateButton";
+            this.CreateButton.Size = new System.Drawing.Size(75, 22);
+            this.CreateButton.TabIndex = 6;
+            this.CreateButton.Text = "Создать";
+            this.CreateButton.UseVisualStyleBackColor = true;
+            this.CreateButton.Click += new System.EventHandler(this.CreateButton_Click);
+            // 
+            // reportManager
+            // 
+            this.reportManager.DataSources = new PerpetuumSoft.Reporting.Components.ObjectPointerCollection(new string[] {
+            "Base"}, new object[] {
+            this.dataSet1});
+            this.reportManager.Reports.AddRange(new PerpetuumSoft.Reporting.Components.ReportSlot[] {
+            this.inlineReportSlot1});
+            this.reportManager.StringRegKey = "{CDAADGAACZAADHAAC7AADAAADDAADKAAAKAAB4AACKAAB3AAB9AACBAACGAA}";
+            this.reportManager.HyperlinkClick += new PerpetuumSoft.Reporting.Components.HyperlinkEventHandler(this.reportManager_HyperlinkClick);
+            // 
+            // dataSet1
+            // 
+            this.dataSet1.DataSetName = "NewDataSet";
+            this.dataSet1.Tables.AddRange(new System.Data.DataTable[] {
+            this.dataTable,
+            this.captTable});
+            // 
+            // dataTable
+            // 
+            this.dataTable.Columns.AddRange(new System.Data.DataColumn[] {
+            this.TimeColumn,
+            this.DistColumn,
+            this.RunColumn,
+            this.StopColumn,
+            this.ZoneNameColumn,
+            this.ZoneTypeColumn,
+            this.objNumberColumn,
+            this.objGroupColumn,
+            this.zonesCountColumn,
+            this.motoHoursColumn,
+            this.dopDeviceTimeColumn});
+            this.dataTable.TableName = "Data";
+            // 
+            // TimeColumn
+            // 
+            this.TimeColumn.ColumnName = "TimeColumn";
+            // 
+            // DistColumn
+            // 
+            this.DistColumn.ColumnName = "DistColumn";
+            this.DistColumn.DataType = typeof(double);
+            // 
+            // RunColumn
+            // 
+            this.RunColumn.ColumnName = "RunColumn";
+            // 
+            // StopColumn
+            // 
+            this.StopColumn.ColumnName = "StopColumn";
+            // 
+            // ZoneNameColumn
+            // 
+            this.ZoneNameColumn.ColumnName = "ZoneNameColumn";
+            // 
+            // ZoneTypeColumn
+            // 
+            this.ZoneTypeColumn.ColumnName = "ZoneTypeColumn";
+            // 
+            // objNumberColumn
+            // 
+            this.objNumberColumn.ColumnName = "objNumberColumn";
+            // 
+            // objGroupColumn
+            // 
+            this.objGroupColumn.ColumnName = "objGroupColumn";
+            // 
+            // zonesCountColumn
+            // 
+            this.zonesCountColumn.ColumnName = "zonesCountColumn";
+            // 
+            // motoHoursColumn
+            // 
+            this.motoHoursColumn.ColumnName = "motoHoursColumn";
+            // 
+            // dopDeviceTimeColumn
+            // 
+            this.dopDeviceTimeColumn.ColumnName = "dopDeviceTimeColumn";
+            // 
+            // captTable
+            // 
+            this.captTable.Columns.AddRange(new System.Data.DataColumn[] {
+            this.captNameColumn,
+            this.captLogoColumn,
+            this.captPeriodColumn});
+            this.captTable.TableName = "captTable";
+            // 
+            // captNameColumn
+            // 
+            this.captNameColumn.ColumnName = "captNameColumn";
+            // 
+            // captLogoColumn
+            // 
+            this.captLogoColumn.ColumnName = "captLogoColumn";
+            this.captLogoColumn.DataType = typeof(object);
+            // 
+            // captPeriodColumn
+            // 
+            this.captPeriodColumn.ColumnName = "captPeriodColumn";
+            // 
+            // pdfExportFilter1
+            // 
+            this.pdfExportFilter1.Compress = true;
+            this.pdfExportFilter1.ExtraParameters = extraParameters1;
+            // 
+            // emfExportFilter1
+            // 
+            this.emfExportFilter1.ExtraParameters = extraParameters2;
+            // 
+            // csvExportFilter1
+            // 
+            this.csvExportFilter1.ExtraParameters = extraParameters3;
+            // 
+            // excelExportFilter1
+            // 
+            this.excelExportFilter1.ExtraParameters = extraParameters4;
+            // 
+            // excelXmlExportFilter1
+            // 
+            this.excelXmlExportFilter1.ExtraParameters = extraParameters5;
+            // 
+            // rtfExportFilter1
+            // 
+            this.rtfExportFilter1.ExtraParameters = extraParameters6;
+            this.rtfExportFilter1.JpegQuality = 100;
+            // 
+            // htmlExportFilter1
+            // 
+            this.htmlExportFilter1.ExtraParameters = extraParameters7;
+            this.htmlExportFilter1.Formatting = PerpetuumSoft.Reporting.Export.Html.Formatting.External;
+            this.htmlExportFilter1.ImagesFormat = PerpetuumSoft.Reporting.Export.Html.ImagesFormat.None;
+            this.htmlExportFilter1.InsertHyperLinks = false;
+            // 
+            // fmAvtoNavZonesReportForm
+            // 
+            this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            this.ClientSize = new System.Drawing.Size(726, 572);
+            this.Controls.Add(this.reportViewer1);
+            this.Controls.Add(this.tableLayoutPanel1);
+            this.Name = "fmAvtoNavZonesReportForm";
+            this.Text = "Сводный отчет по зонам";
+            this.tableLayoutPanel1.ResumeLayout(false);
+            this.tableLayoutPanel2.ResumeLayout(false);
+            ((System.ComponentModel.ISupportInitialize)(this.dataSet1)).EndInit();
+            ((System.ComponentModel.ISupportInitialize)(this.dataTable)).EndInit();
+            ((System.ComponentModel.ISupportInitialize)(this.captTable)).EndInit();
+            this.ResumeLayout(false);
+
+        }
+
+        #endregion
+        private PerpetuumSoft.Reporting.View.ReportViewer reportViewer1;
+        private System.Windows.Forms.TableLayoutPanel tableLayoutPanel1;
+        private System.Windows.Forms.TreeView ObjectsTreeView;
+        private System.Windows.Forms.TableLayoutPanel tableLayoutPanel2;
+        private System.Windows.Forms.Button CreateButton;
+        private PerpetuumSoft.Reporting.Components.ReportManager reportManager;
+        private System.Data.DataSet dataSet1;
+        private System.Data.DataTable dataTable;
+        private System.Data.DataColumn TimeColumn;
+        private System.Data.DataColumn DistColumn;
+        private System.Data.DataColumn RunColumn;
+        private System.Data.DataColumn StopColumn;
+        private System.Data.DataColumn ZoneNameColumn;
+        private System.Data.DataColumn ZoneTypeColumn;
+        private PerpetuumSoft.Reporting.Components.InlineReportSlot inlineReportSlot1;
+        private PerpetuumSoft.Reporting.Export.Pdf.PdfExportFilter pdfExportFilter1;
+        private PerpetuumSoft.Reporting.Export.Graph.EmfExportFilter emfExportFilter1;
+        private PerpetuumSoft.Reporting.Export.Csv.CsvExportFilter csvExportFilter1;
+        private PerpetuumSoft.Reporting.Export.Excel.ExcelExportFilter excelExportFilter1;
+        private PerpetuumSoft.Reporting.Export.ExcelXml.ExcelXmlExportFilter excelXmlExportFilter1;
+        private PerpetuumSoft.Reporting.Export.Rtf.RtfExportFilter rtfExportFilter1;
+        private PerpetuumSoft.Reporting.Export.Html.HtmlExportFilter htmlExportFilter1;
+        private System.Data.DataColumn objNumberColumn;
+        private System.Data.DataColumn objGroupColumn;
+        private System.Data.DataColumn zonesCountColumn;
+        private System.Data.DataColumn motoHoursColumn;
+        private System.Data.DataColumn dopDeviceTimeColumn;
+        private System.Data.DataTable captTable;
+        private System.Data.DataColumn captNameColumn;
+        private System.Data.DataColumn captLogoColumn;
+        private System.Data.DataColumn captPeriodColumn;
+    }
+}

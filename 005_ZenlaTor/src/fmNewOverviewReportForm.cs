@@ -1,0 +1,1005 @@
+namespace ZenlaTor
+{
+    using FM_Library;
+    using PerpetuumSoft.Reporting.Components;
+    using PerpetuumSoft.Reporting.Export;
+    using PerpetuumSoft.Reporting.Export.Csv;
+    using PerpetuumSoft.Reporting.Export.Excel;
+    using PerpetuumSoft.Reporting.Export.ExcelXml;
+    using PerpetuumSoft.Reporting.Export.Graph;
+    using PerpetuumSoft.Reporting.Export.Html;
+    using PerpetuumSoft.Reporting.Export.Pdf;
+    using PerpetuumSoft.Reporting.Export.Rtf;
+    using PerpetuumSoft.Reporting.View;
+    using System;
+    using System.Collections;
+    using System.Collections.Generic;
+    using System.ComponentModel;
+    using System.Data;
+    using System.Drawing;
+    using System.IO;
+    using System.Text;
+    using System.Threading;
+    using System.Windows.Forms;
+
+    /// <summary>
+    /// Report window: the user ticks vehicles in a two-level tree (groups, then objects), fetches
+    /// overview data for the main window's period, and fills two related tables ("Objects" and
+    /// "Data", joined on the object uid) that the inline report is bound to as data source "Base".
+    /// </summary>
+    public class fmNewOverviewReportForm : Form
+    {
+        private PerpetuumSoft.Reporting.View.ReportViewer reportViewer1;
+        private TableLayoutPanel tableLayoutPanel1;
+        private TreeView ObjectsTreeView;
+        private TableLayoutPanel tableLayoutPanel2;
+        private Button CreateButton;
+        private PerpetuumSoft.Reporting.Components.ReportManager reportManager;
+        private DataSet dataSet1;
+        private DataTable objTable;
+        private DataColumn nObjUidColumn;
+        private DataColumn nObjectNameColumn;
+        private DataColumn nPeriodColumn;
+        private DataColumn nCompanyNameColumn;
+        private DataColumn nCompanyLogoColumn;
+        private DataColumn nTotalDistColumn1;
+        private DataColumn nTotalRunColumn;
+        private DataColumn nTotalStopColumn;
+        private DataColumn nTotalSpeedColumn;
+        private DataColumn nStartRunColumn;
+        private DataColumn nStopRunColumn;
+        private DataColumn nPrintColumn;
+        private DataColumn VisiblePrintColumn;
+        private DataColumn nTotalFuelColumn;
+        private DataTable dataTable;
+        private DataColumn DistColumn;
+        private DataColumn RunColumn;
+        private DataColumn SpeedColumn;
+        private DataColumn ObRelUidColumn;
+        private DataColumn FuelColumn;
+        private PerpetuumSoft.Reporting.Components.InlineReportSlot inlineReportSlot1;
+        private PdfExportFilter pdfExportFilter1;
+        private EmfExportFilter emfExportFilter1;
+        private PerpetuumSoft.Reporting.Export.Csv.CsvExportFilter csvExportFilter1;
+        private PerpetuumSoft.Reporting.Export.Excel.ExcelExportFilter excelExportFilter1;
+        private PerpetuumSoft.Reporting.Export.ExcelXml.ExcelXmlExportFilter excelXmlExportFilter1;
+        private PerpetuumSoft.Reporting.Export.Html.HtmlExportFilter htmlExportFilter1;
+        private PerpetuumSoft.Reporting.Export.Rtf.RtfExportFilter rtfExportFilter1;
+        private int period = 50;
+        private int max_range = 200;
+        private int epsilon = 5;
+        public DateTime PrevSinceDate = new DateTime();
+        public DateTime PrevToDate = new DateTime();
+        private Hashtable data1 = new Hashtable();
+        private List<fmObject> prev_obj = new List<fmObject>();
+        private DataColumn StartFuelColumn;
+        private DataColumn StopFuelColumn;
+        private DataColumn ZaprColumn;
+        private DataColumn SlivColumn;
+        private DataColumn NormFuelColumn;
+        private DataColumn MotoColumn;
+        private DataColumn MotoFuelColumn;
+        private DataColumn nTotalDopDeviceColumn;
+        private DataColumn dopDeviceColumn;
+        private DataColumn maxSpeedColumn;
+        private DataColumn avgSpeedColumn;
+        private DataColumn diagrammColumn;
+        private DataColumn holHodColumn;
+        private DataColumn parkColumn;
+        private DataColumn distFuelColumn;
+        private DataColumn showDiagrammColumn;
+        private System.Windows.Forms.CheckBox showDiagrammCheckBox;
+        private DataColumn showCaptionColumn;
+        private fmObjectGroupsGroup Groups;
+        private fmServer Client;
+        private MainForm mainForm;
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        private IContainer components = null;
+
+        private void InitializeComponent()
+        {
+            this.components = new System.ComponentModel.Container();
+            ComponentResourceManager resources = new ComponentResourceManager(typeof(fmNewOverviewReportForm));
+            ExtraParameters parameters = new ExtraParameters();
+            ExtraParameters parameters2 = new ExtraParameters();
+            ExtraParameters parameters3 = new ExtraParameters();
+            ExtraParameters parameters4 = new ExtraParameters();
+            ExtraParameters parameters5 = new ExtraParameters();
+            ExtraParameters parameters6 = new ExtraParameters();
+            ExtraParameters parameters7 = new ExtraParameters();
+            this.reportViewer1 = new PerpetuumSoft.Reporting.View.ReportViewer();
+            this.inlineReportSlot1 = new PerpetuumSoft.Reporting.Components.InlineReportSlot(this.components);
+            this.tableLayoutPanel1 = new System.Windows.Forms.TableLayoutPanel();
+            this.ObjectsTreeView = new System.Windows.Forms.TreeView();
+            this.tableLayoutPanel2 = new System.Windows.Forms.TableLayoutPanel();
+            this.CreateButton = new System.Windows.Forms.Button();
+            this.showDiagrammCheckBox = new System.Windows.Forms.CheckBox();
+            this.reportManager = new PerpetuumSoft.Reporting.Components.ReportManager(this.components);
+            this.dataSet1 = new System.Data.DataSet();
+            this.objTable = new System.Data.DataTable();
+            this.nObjUidColumn = new System.Data.DataColumn();
+            this.nObjectNameColumn = new System.Data.DataColumn();
+            this.nPeriodColumn = new System.Data.DataColumn();
+            this.nCompanyNameColumn = new System.Data.DataColumn();
+            this.nCompanyLogoColumn = new System.Data.DataColumn();
+            this.nTotalDistColumn1 = new System.Data.DataColumn();
+            this.nTotalRunColumn = new System.Data.DataColumn();
+            this.nTotalStopColumn = new System.Data.DataColumn();
+            this.nTotalSpeedColumn = new System.Data.DataColumn();
+            this.nStartRunColumn = new System.Data.DataColumn();
+            this.nStopRunColumn = new System.Data.DataColumn();
+            this.VisiblePrintColumn = new System.Data.DataColumn();
+            this.nTotalFuelColumn = new System.Data.DataColumn();
+            this.nTotalDopDeviceColumn = new System.Data.DataColumn();
+            this.dataTable = new System.Data.DataTable();
+            this.DistColumn = new System.Data.DataColumn();
+            this.RunColumn = new System.Data.DataColumn();
+            this.SpeedColumn = new System.Data.DataColumn();
+            this.ObRelUidColumn = new System.Data.DataColumn();
+            this.FuelColumn = new System.Data.DataColumn();
+            this.StartFuelColumn = new System.Data.DataColumn();
+            this.StopFuelColumn = new System.Data.DataColumn();
+            this.ZaprColumn = new System.Data.DataColumn();
+            this.SlivColumn = new System.Data.DataColumn();
+            this.NormFuelColumn = new System.Data.DataColumn();
+            this.MotoColumn = new System.Data.DataColumn();
+            this.MotoFuelColumn = new System.Data.DataColumn();
+            this.dopDeviceColumn = new System.Data.DataColumn();
+            this.maxSpeedColumn = new System.Data.DataColumn();
+            this.avgSpeedColumn = new System.Data.DataColumn();
+            this.holHodColumn = new System.Data.DataColumn();
+            this.parkColumn = new System.Data.DataColumn();
+            this.diagrammColumn = new System.Data.DataColumn();
+            this.distFuelColumn = new System.Data.DataColumn();
+            this.showDiagrammColumn = new System.Data.DataColumn();
+            this.pdfExportFilter1 = new PerpetuumSoft.Reporting.Export.Pdf.PdfExportFilter(this.components);
+            this.emfExportFilter1 = new PerpetuumSoft.Reporting.Export.Graph.EmfExportFilter(this.components);
+            this.csvExportFilter1 = new PerpetuumSoft.Reporting.Export.Csv.CsvExportFilter(this.components);
+            this.excelExportFilter1 = new PerpetuumSoft.Reporting.Export.Excel.ExcelExportFilter(this.components);
+            this.excelXmlExportFilter1 = new PerpetuumSoft.Reporting.Export.ExcelXml.ExcelXmlExportFilter(this.components);
+            this.htmlExportFilter1 = new PerpetuumSoft.Reporting.Export.Html.HtmlExportFilter(this.components);
+            this.rtfExportFilter1 = new PerpetuumSoft.Reporting.Export.Rtf.RtfExportFilter(this.components);
+            this.nPrintColumn = new System.Data.DataColumn();
+            this.showCaptionColumn = new System.Data.DataColumn();
+            this.tableLayoutPanel1.SuspendLayout();
+            this.tableLayoutPanel2.SuspendLayout();
+            ((System.ComponentModel.ISupportInitialize)(this.dataSet1)).BeginInit();
+            ((System.ComponentModel.ISupportInitialize)(this.objTable)).BeginInit();
+            ((System.ComponentModel.ISupportInitialize)(this.dataTable)).BeginInit();
+            this.SuspendLayout();
+            // 
+            // reportViewer1
+            // 
+            this.reportViewer1.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
+            this.reportViewer1.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.reportViewer1.Location = new System.Drawing.Point(227, 0);
+            this.reportViewer1.Name = "reportViewer1";
+            this.reportViewer1.PageIndex = 0;
+            this.reportViewer1.ShowContent = false;
+            this.reportViewer1.ShowDesigner = false;
+            this.reportViewer1.ShowOpen = false;
+            this.reportViewer1.ShowRefresh = false;
+            this.reportViewer1.ShowSave = false;
+            this.reportViewer1.ShowStatusBar = false;
+            this.reportViewer1.Size = new System.Drawing.Size(837, 603);
+            this.reportViewer1.Source = this.inlineReportSlot1;
+            this.reportViewer1.StringRegKey = "{CDAADGAACZAADHAAC7AADAAADDAADKAAAKAAB4AACKAAB3AAB9AACBAACGAA}";
+            this.reportViewer1.TabIndex = 10;
+            this.reportViewer1.ViewMode = PerpetuumSoft.Reporting.View.ViewMode.Document;
+            // 
+            // inlineReportSlot1
+            // 
+            this.inlineReportSlot1.DocumentStream = resources.GetString("inlineReportSlot1.DocumentStream");
+            this.inlineReportSlot1.ReportName = "";
+            // 
+            // tableLayoutPanel1
+            // 
+            this.tableLayoutPanel1.ColumnCount = 1;
+            this.tableLayoutPanel1.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Absolute, 227F));
+            this.tableLayoutPanel1.Controls.Add(this.ObjectsTreeView, 0, 1);
+            this.tableLayoutPanel1.Controls.Add(this.tableLayoutPanel2, 0, 0);
+            this.tableLayoutPanel1.Dock = System.Windows.Forms.DockStyle.Left;
+            this.tableLayoutPanel1.Location = new System.Drawing.Point(0, 0);
+            this.tableLayoutPanel1.Name = "tableLayoutPanel1";
+            this.tableLayoutPanel1.RowCount = 2;
+            this.tableLayoutPanel1.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.Absolute, 37F));
+            this.tableLayoutPanel1.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.Percent, 100F));
+            this.tableLayoutPanel1.Size = new System.Drawing.Size(227, 603);
+            this.tableLayoutPanel1.TabIndex = 9;
+            // 
+            // ObjectsTreeView
+            // 
+            this.ObjectsTreeView.CheckBoxes = true;
+            this.ObjectsTreeView.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.ObjectsTreeView.Location = new System.Drawing.Point(3, 40);
+            this.ObjectsTreeView.Name = "ObjectsTreeView";
+            this.ObjectsTreeView.ShowNodeToolTips = true;
+            this.ObjectsTreeView.Size = new System.Drawing.Size(221, 560);
+            this.ObjectsTreeView.TabIndex = 8;
+            this.ObjectsTreeView.AfterCheck += new System.Windows.Forms.TreeViewEventHandler(this.ObjectsTreeView_AfterCheck);
+            // 
+            // tableLayoutPanel2
+            // 
+            this.tableLayoutPanel2.ColumnCount = 2;
+            this.tableLayoutPanel2.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Absolute, 80F));
+            this.tableLayoutPanel2.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Absolute, 141F));
+            this.tableLayoutPanel2.Controls.Add(this.CreateButton, 0, 0);
+            this.tableLayoutPanel2.Controls.Add(this.showDiagrammCheckBox, 1, 0);
+            this.tableLayoutPanel2.Dock = System.Windows.Forms.DockStyle.Top;
+            this.tableLayoutPanel2.Location = new System.Drawing.Point(3, 3);
+            this.tableLayoutPanel2.Name = "tableLayoutPanel2";
+            this.tableLayoutPanel2.RowCount = 1;
+            this.tableLayoutPanel2.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.Absolute, 31F));
+            this.tableLayoutPanel2.Size = new System.Drawing.Size(221, 31);
+            this.tableLayoutPanel2.TabIndex = 7;
+            // 
+            // CreateButton
+            // 
+            this.CreateButton.Location = new System.Drawing.Point(3, 3);
+            this.CreateButton.Name = "CreateButton";
+            this.CreateButton.Size = new System.Drawing.Size(74, 22);
+            this.CreateButton.TabIndex = 6;
+            this.CreateButton.Text = "Создать";
+            this.CreateButton.UseVisualStyleBackColor = true;
+            this.CreateButton.Click += new System.EventHandler(this.CreateButton_Click);
+            // 
+            // showDiagrammCheckBox
+            // 
+            this.showDiagrammCheckBox.AutoSize = true;
+            this.showDiagrammCheckBox.Location = new System.Drawing.Point(83, 3);
+            this.showDiagrammCheckBox.Name = "showDiagrammCheckBox";
+            this.showDiagrammCheckBox.Size = new System.Drawing.Size(134, 17);
+            this.showDiagrammCheckBox.TabIndex = 7;
+            this.showDiagrammCheckBox.Text = "Показать диаграмму";
+            this.showDiagrammCheckBox.UseVisualStyleBackColor = true;
+            // 
+            // reportManager
+            // 
+            this.reportManager.DataSources = new PerpetuumSoft.Reporting.Components.ObjectPointerCollection(new string[] {
+        "Base"}, new object[] {
+        this.dataSet1});
+            this.reportManager.OwnerForm = this;
+            this.reportManager.Reports.AddRange(new PerpetuumSoft.Reporting.Components.ReportSlot[] {
+            this.inlineReportSlot1});
+            this.reportManager.StringRegKey = "{CDAADGAACZAADHAAC7AADAAADDAADKAAAKAAB4AACKAAB3AAB9AACBAACGAA}";
+            // 
+            // dataSet1
+            // 
+            this.dataSet1.DataSetName = "NewDataSet";
+            this.dataSet1.Relations.AddRange(new System.Data.DataRelation[] {
+            new System.Data.DataRelation("Relation1", "Objects", "Data", new string[] {
+                        "nObjUidColumn"}, new string[] {
+                        "ObRelUidColumn"}, false)});
+            this.dataSet1.Tables.AddRange(new System.Data.DataTable[] {
+            this.objTable,
+            this.dataTable});
+            // 
+            // objTable
+            // 
+            this.objTable.Columns.AddRange(new System.Data.DataColumn[] {
+            this.nObjUidColumn,
+            this.nObjectNameColumn,
+            this.nPeriodColumn,
+            this.nCompanyNameColumn,
+            this.nCompanyLogoColumn,
+            this.nTotalDistColumn1,
+            this.nTotalRunColumn,
+            this.nTotalStopColumn,
+            this.nTotalSpeedColumn,
+            this.nStartRunColumn,
+            this.nStopRunColumn,
+            this.VisiblePrintColumn,
+            this.nTotalFuelColumn,
+            this.nTotalDopDeviceColumn});
+            this.objTable.TableName = "Objects";
+            // 
+            // nObjUidColumn
+            // 
+            this.nObjUidColumn.ColumnName = "nObjUidColumn";
+            this.nObjUidColumn.DataType = typeof(long);
+            // 
+            // nObjectNameColumn
+            // 
+            this.nObjectNameColumn.Caption = "nObjectNameColumn";
+            this.nObjectNameColumn.ColumnName = "nObjectNameColumn";
+            // 
+            // nPeriodColumn
+            // 
+            this.nPeriodColumn.ColumnName = "nPeriodColumn";
+            // 
+            // nCompanyNameColumn
+            // 
+            this.nCompanyNameColumn.ColumnName = "nCompanyNameColumn";
+            // 
+            // nCompanyLogoColumn
+            // 
+            this.nCompanyLogoColumn.ColumnName = "nCompanyLogoColumn";
+            this.nCompanyLogoColumn.DataType = typeof(object);
+            // 
+            // nTotalDistColumn1
+            // 
+            this.nTotalDistColumn1.ColumnName = "nTotalDistColumn1";
+            this.nTotalDistColumn1.DataType = typeof(double);
+            // 
+            // nTotalRunColumn
+            // 
+            this.nTotalRunColumn.ColumnName = "nTotalRunColumn";
+            // 
+            // nTotalStopColumn
+            // 
+            this.nTotalStopColumn.ColumnName = "nTotalStopColumn";
+            // 
+            // nTotalSpeedColumn
+            // 
+            this.nTotalSpeedColumn.ColumnName = "nTotalSpeedColumn";
+            this.nTotalSpeedColumn.DataType = typeof(double);
+            // 
+            // nStartRunColumn
+            // 
+            this.nStartRunColumn.ColumnName = "nStartRunColumn";
+            // 
+            // nStopRunColumn
+            // 
+            this.nStopRunColumn.ColumnName = "nStopRunColumn";
+            // 
+            // VisiblePrintColumn
+            // 
+            this.VisiblePrintColumn.ColumnName = "VisiblePrintColumn";
+            this.VisiblePrintColumn.DataType = typeof(int);
+            this.VisiblePrintColumn.DefaultValue = 0;
+            // 
+            // nTotalFuelColumn
+            // 
+            this.nTotalFuelColumn.ColumnName = "nTotalFuelColumn";
+            this.nTotalFuelColumn.DataType = typeof(double);
+            // 
+            // nTotalDopDeviceColumn
+            // 
+            this.nTotalDopDeviceColumn.ColumnName = "nTotalDopDeviceColumn";
+            // 
+            // dataTable
+            // 
+            this.dataTable.Columns.AddRange(new System.Data.DataColumn[] {
+            this.DistColumn,
+            this.RunColumn,
+            this.SpeedColumn,
+            this.ObRelUidColumn,
+            this.FuelColumn,
+            this.StartFuelColumn,
+            this.StopFuelColumn,
+            this.ZaprColumn,
+            this.SlivColumn,
+            this.NormFuelColumn,
+            this.MotoColumn,
+            this.MotoFuelColumn,
+            this.dopDeviceColumn,
+            this.maxSpeedColumn,
+            this.avgSpeedColumn,
+            this.holHodColumn,
+            this.parkColumn,
+            this.diagrammColumn,
+            this.distFuelColumn,
+            this.showDiagrammColumn,
+            this.showCaptionColumn});
+            this.dataTable.TableName = "Data";
+            // 
+            // DistColumn
+            // 
+            this.DistColumn.ColumnName = "DistColumn";
+            this.DistColumn.DataType = typeof(double);
+            // 
+            // RunColumn
+            // 
+            this.RunColumn.ColumnName = "RunColumn";
+            // 
+            // SpeedColumn
+            // 
+            this.SpeedColumn.ColumnName = "SpeedColumn";
+            this.SpeedColumn.DataType = typeof(double);
+            // 
+            // ObRelUidColumn
+            // 
+            this.ObRelUidColumn.ColumnName = "ObRelUidColumn";
+            this.ObRelUidColumn.DataType = typeof(long);
+            // 
+            // FuelColumn
+            // 
+            this.FuelColumn.ColumnName = "FuelColumn";
+            this.FuelColumn.DataType = typeof(double);
+            // 
+            // StartFuelColumn
+            // 
+            this.StartFuelColumn.ColumnName = "StartFuelColumn";
+            this.StartFuelColumn.DataType = typeof(double);
+            // 
+            // StopFuelColumn
+            // 
+            this.StopFuelColumn.ColumnName = "StopFuelColumn";
+            this.StopFuelColumn.DataType = typeof(double);
+            // 
+            // ZaprColumn
+            // 
+            this.ZaprColumn.ColumnName = "ZaprColumn";
+            this.ZaprColumn.DataType = typeof(double);
+            // 
+            // SlivColumn
+            // 
+            this.SlivColumn.ColumnName = "SlivColumn";
+            this.SlivColumn.DataType = typeof(double);
+            // 
+            // NormFuelColumn
+            // 
+            this.NormFuelColumn.ColumnName = "NormFuelColumn";
+            this.NormFuelColumn.DataType = typeof(double);
+            // 
+            // MotoColumn
+            // 
+            this.MotoColumn.ColumnName = "MotoColumn";
+            // 
+            // MotoFuelColumn
+            // 
+            this.MotoFuelColumn.ColumnName = "MotoFuelColumn";
+            this.MotoFuelColumn.DataType = typeof(double);
+            // 
+            // dopDeviceColumn
+            // 
+            this.dopDeviceColumn.ColumnName = "dopDeviceColumn";
+            // 
+            // maxSpeedColumn
+            // 
+            this.maxSpeedColumn.ColumnName = "maxSpeedColumn";
+            // 
+            // avgSpeedColumn
+            // 
+            this.avgSpeedColumn.ColumnName = "avgSpeedColumn";
+            // 
+            // holHodColumn
+            // 
+            this.holHodColumn.ColumnName = "holHodColumn";
+            // 
+            // parkColumn
+            // 
+            this.parkColumn.ColumnName = "parkColumn";
+            // 
+            // diagrammColumn
+            // 
+            this.diagrammColumn.ColumnName = "diagrammColumn";
+            this.diagrammColumn.DataType = typeof(object);
+            // 
+            // distFuelColumn
+            // 
+            this.distFuelColumn.ColumnName = "distFuelColumn";
+            // 
+            // showDiagrammColumn
+            // 
+            this.showDiagrammColumn.ColumnName = "showDiagrammColumn";
+            // 
+            // pdfExportFilter1
+            // 
+            this.pdfExportFilter1.Compress = true;
+            this.pdfExportFilter1.ExtraParameters = parameters;
+            // 
+            // emfExportFilter1
+            // 
+            this.emfExportFilter1.ExtraParameters = parameters2;
+            // 
+            // csvExportFilter1
+            // 
+            this.csvExportFilter1.ExtraParameters = parameters3;
+            // 
+            // excelExportFilter1
+            // 
+            this.excelExportFilter1.ExtraParameters = parameters4;
+            // 
+            // excelXmlExportFilter1
+            // 
+            this.excelXmlExportFilter1.ExtraParameters = parameters5;
+            // 
+            // htmlExportFilter1
+            // 
+            this.htmlExportFilter1.ExtraParameters = parameters6;
+            this.htmlExportFilter1.Formatting = PerpetuumSoft.Reporting.Export.Html.Formatting.Regular;
+            this.htmlExportFilter1.ImagesFormat = PerpetuumSoft.Reporting.Export.Html.ImagesFormat.PNG;
+            this.htmlExportFilter1.InsertHyperLinks = false;
+            // 
+            // rtfExportFilter1
+            // 
+            this.rtfExportFilter1.ExtraParameters = parameters7;
+            this.rtfExportFilter1.JpegQuality = 100;
+            // 
+            // nPrintColumn
+            // 
+            this.nPrintColumn.ColumnName = "nPrintColumn";
+            this.nPrintColumn.DataType = typeof(object);
+            // 
+            // showCaptionColumn
+            // 
+            this.showCaptionColumn.ColumnName = "showCaptionColumn";
+            // 
+            // fmNewOverviewReportForm
+            // 
+            this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            this.ClientSize = new System.Drawing.Size(1064, 603);
+            this.Controls.Add(this.reportViewer1);
+            this.Controls.Add(this.tableLayoutPanel1);
+            this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
+            this.Name = "fmNewOverviewReportForm";
+            this.Text = "Общий отчет";
+            this.tableLayoutPanel1.ResumeLayout(false);
+            this.tableLayoutPanel2.ResumeLayout(false);
+            this.tableLayoutPanel2.PerformLayout();
+            ((System.ComponentModel.ISupportInitialize)(this.dataSet1)).EndInit();
+            ((System.ComponentModel.ISupportInitialize)(this.objTable)).EndInit();
+            ((System.ComponentModel.ISupportInitialize)(this.dataTable)).EndInit();
+            this.ResumeLayout(false);
+
+        }
+
+        /// <summary>
+        /// The client is taken by ref but only its current reference is stored; reassigning the
+        /// caller's variable later does not affect this form.
+        /// </summary>
+        public fmNewOverviewReportForm(fmObjectGroupsGroup groups, ref fmServer client, MainForm main)
+        {
+            this.InitializeComponent();
+            this.Groups = groups;
+            this.Client = client;
+            this.mainForm = main;
+        }
+
+        /// <summary>
+        /// Rebuilds the tree from all non-empty groups; the object selected in the main window
+        /// starts ticked and its group expanded. Any error while reading that selection is ignored,
+        /// so the tree is still filled without a preset.
+        /// </summary>
+        private void FillObjectsTree()
+        {
+            try
+            {
+                this.ObjectsTreeView.Nodes.Clear();
+                int num = 0;
+                TreeNode node = null;
+                fmObject tag = null;
+                try
+                {
+                    if ((this.mainForm.ObjectsTreeView.SelectedNode != null) && (this.mainForm.ObjectsTreeView.SelectedNode.Tag != null))
+                    {
+                        tag = (fmObject)this.mainForm.ObjectsTreeView.SelectedNode.Tag;
+                    }
+                }
+                catch
+                {
+                }
+                foreach (fmObjectGroup group in this.Groups.Groups)
+                {
+                    if (group.fmObjects.Count == 0)
+                    {
+                        continue;
+                    }
+                    node = new TreeNode(group.Name);
+                    node.ToolTipText = string.Format("Группа объектов {0}\nЧисло объектов: {1}", group.Name, group.fmObjects.Count);
+                    node.Tag = group;
+                    node.ImageIndex = -1;
+                    foreach (fmObject obj3 in group.fmObjects)
+                    {
+                        if (obj3 != null)
+                        {
+                            TreeNode node2 = new TreeNode(obj3.Name);
+                            node2.ToolTipText = "Объект " + obj3.Name + "\nId: " + obj3.Uid.ToString() + "\nТелефон: " + obj3.Phone + "\nIMEI: " + obj3.IMEI + "\nОписание: " + obj3.Description + "\nЧисло датчиков: " + obj3.Sensors.Count.ToString();
+                            node2.Tag = obj3;
+                            if ((tag != null) && (obj3.Uid == tag.Uid))
+                            {
+                                node2.Checked = true;
+                            }
+                            node.Nodes.Add(node2);
+                        }
+                    }
+                    this.ObjectsTreeView.Nodes.Add(node);
+                    // Group nodes are matched to the preselected object through its GroupId.
+                    if ((tag != null) && (group.Uid == tag.GroupId))
+                    {
+                        node.Expand();
+                    }
+                    num++;
+                }
+            }
+            catch (Exception exception)
+            {
+                MainForm.OnError(exception, false);
+            }
+            // Sorting runs after the catch so whatever nodes were added before an error are still
+            // ordered.
+            this.ObjectsTreeView.Sort();
+        }
+
+        /// <summary>
+        /// The custom TextBox adapters are registered on the export filter types before the first
+        /// export; registration happens again on every load of this form.
+        /// </summary>
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            base.Icon = MainForm.formIcon;
+            PdfExportFilter.RegisterAdapter(typeof(PerpetuumSoft.Reporting.DOM.TextBox), typeof(fmCustomTextBoxPdfAdapter));
+            ExcelExportFilter.RegisterAdapter(typeof(PerpetuumSoft.Reporting.DOM.TextBox), typeof(fmCustomTextBoxExcelAdapter));
+            HtmlExportFilter.RegisterAdapter(typeof(PerpetuumSoft.Reporting.DOM.TextBox), typeof(fmCustomTextBoxHTMLAdapter));
+            RtfExportFilter.RegisterAdapter(typeof(PerpetuumSoft.Reporting.DOM.TextBox), typeof(fmCustomTextBoxWordAdapter));
+            this.FillObjectsTree();
+        }
+
+        /// <summary>
+        /// True when both lists hold the same uids irrespective of order; counts must match, and
+        /// duplicates are compared as they stand after sorting.
+        /// </summary>
+        private bool equalsObjectsList(List<fmObject> list1, List<fmObject> list2)
+        {
+            List<long> list = new List<long>();
+            List<long> list3 = new List<long>();
+            if (list1.Count != list2.Count)
+            {
+                return false;
+            }
+            int num = 0;
+            while (num < list1.Count)
+            {
+                list.Add(list1[num].Uid);
+                list3.Add(list2[num].Uid);
+                num++;
+            }
+            list.Sort();
+            list3.Sort();
+            bool flag = true;
+            num = 0;
+            while (num < list.Count)
+            {
+                if (list[num] != list3[num])
+                {
+                    flag = false;
+                    break;
+                }
+                num++;
+            }
+            return flag;
+        }
+
+        /// <summary>
+        /// Formats a span truncated to whole seconds with the day separator "." replaced by "д "
+        /// and the trailing ":ss" cut off, e.g. 1.02:03:04 becomes "1д 02:03". On failure the plain
+        /// TimeSpan.ToString text is returned.
+        /// </summary>
+        private string timeSpanToStr(TimeSpan ts)
+        {
+            string str = ts.ToString();
+            try
+            {
+                ts = TimeSpan.FromSeconds((double)((int)ts.TotalSeconds));
+                string str2 = ts.ToString().Replace(".", "д ");
+                str2 = str2.Remove(str2.Length - 3);
+                str = str2;
+            }
+            catch (Exception exception)
+            {
+                MainForm.OnError(exception, false);
+            }
+            return str;
+        }
+
+        private void CreateButton_Click(object sender, EventArgs e)
+        {
+            List<fmObject> obj2 = new List<fmObject>();
+            int num = 0;
+            while (num < this.ObjectsTreeView.Nodes.Count)
+            {
+                for (int i = 0; i < this.ObjectsTreeView.Nodes[num].Nodes.Count; i++)
+                {
+                    if (this.ObjectsTreeView.Nodes[num].Nodes[i].Checked)
+                    {
+                        obj2.Add((fmObject)this.ObjectsTreeView.Nodes[num].Nodes[i].Tag);
+                    }
+                }
+                num++;
+            }
+            if (obj2.Count != 0)
+            {
+                DateTime sinceTime = this.mainForm.getSinceTime();
+                DateTime toTime = this.mainForm.getToTime();
+                // The server is asked again only when the period or the set of ticked objects has
+                // changed; otherwise the cached data1 from the previous request is reused, so
+                // toggling the diagram box alone costs no round trip.
+                if (((this.PrevSinceDate != sinceTime) || (this.PrevToDate != toTime)) || !this.equalsObjectsList(this.prev_obj, obj2))
+                {
+                    // Local offset of the start time, e.g. +3 hours in UTC+3; it is sent as
+                    // TotalHours so the server can present times in local terms while the bounds
+                    // themselves go out in UTC.
+                    TimeSpan span = sinceTime - sinceTime.ToUniversalTime();
+                    WaitForm form = new WaitForm();
+                    form.Show(this);
+                    string str = null;
+                    try
+                    {
+                        if (this.mainForm.IsConnected)
+                        {
+                            // Periodic pings and the refresh thread are halted for the length of
+                            // the request, and the refresh thread is aborted and awaited up to 3 s
+                            // before being dropped; any failure in this shutdown is ignored so the
+                            // report request still runs.
+                            this.mainForm.PingTimer.Enabled = false;
+                            this.mainForm.RefreshInfoTimer.Enabled = false;
+                            try
+                            {
+                                if (this.mainForm.r_Timer != null)
+                                {
+                                    this.mainForm.r_Timer.Stop();
+                                }
+                                if (this.mainForm.r_thread != null)
+                                {
+                                    this.mainForm.r_thread.Abort();
+                                    this.mainForm.r_thread.Join(3000);
+                                    this.mainForm.r_thread = null;
+                                }
+                            }
+                            catch
+                            {
+                            }
+                        }
+                        str = this.Client.getOverviewReport(MainForm.Login, obj2, sinceTime.ToUniversalTime(), toTime.ToUniversalTime(), ref this.data1, span.TotalHours, this.period, this.max_range, this.epsilon);
+                    }
+                    finally
+                    {
+                        // Restarts pinging and starts a fresh background refresh thread even when
+                        // the request threw, so the main window's background work always resumes;
+                        // RefreshInfoTimer is not re-enabled here.
+                        if (this.mainForm.IsConnected)
+                        {
+                            this.mainForm.PingTimer.Enabled = true;
+                            ThreadStart start = new ThreadStart(this.mainForm.StartRefreshInfo);
+                            this.mainForm.r_thread = new Thread(start);
+                            this.mainForm.r_thread.IsBackground = true;
+                            this.mainForm.r_thread.Start();
+                        }
+                        form.Close();
+                    }
+                    // A non-null string from getOverviewReport is the server's error text;
+                    // returning here leaves the previous period and object list in place, so the
+                    // next click asks again.
+                    if (str != null)
+                    {
+                        MessageBox.Show("Ошибка при генерации отчета.\n" + str);
+                        return;
+                    }
+                }
+                // The remembered period and objects are updated only after a successful fetch or a
+                // cache hit, keeping them in step with the contents of data1.
+                this.PrevSinceDate = sinceTime;
+                this.PrevToDate = toTime;
+                this.prev_obj = obj2;
+                // The selection panel is hidden once a report is shown, so each form instance
+                // builds one report.
+                this.tableLayoutPanel1.Visible = false;
+                this.generateReport(this.data1, obj2);
+            }
+        }
+
+        /// <summary>
+        /// Appends one "Objects" row per selected object and one "Data" row for each object that
+        /// has an OverviewReportClass in data; rows are never cleared here, so a second call adds
+        /// to the tables instead of replacing them.
+        /// </summary>
+        public void generateReport(Hashtable data, List<fmObject> obj)
+        {
+            try
+            {
+                int num = 0;
+                TimeSpan span = new TimeSpan();
+                TimeSpan span2 = new TimeSpan();
+                TimeSpan span3 = new TimeSpan();
+                int index = 0;
+                while (index < obj.Count)
+                {
+                    DataRow row = this.objTable.NewRow();
+                    row[this.nObjUidColumn] = obj[index].Uid;
+                    row[this.nObjectNameColumn] = obj[index].Name;
+                    row[this.nPeriodColumn] = $"{this.PrevSinceDate.ToString("dd.MM.yy HH:mm")} - {this.PrevToDate.ToString("dd.MM.yy HH:mm")}";
+                    string searchFileName = MainForm.logoPath;
+                    string path = MainForm.companyPath;
+                    // The first line of the company file supplies the company name; an empty file
+                    // leaves the built-in name. The file and the logo are read again for every
+                    // object.
+                    string[] strArray = File.ReadAllLines(path, Encoding.Default);
+                    string str2 = "ООО \"Ромашка-Сервис\"";
+                    if (strArray.Length > 0)
+                    {
+                        str2 = strArray[0];
+                    }
+                    row[this.nCompanyLogoColumn] = Image.FromFile(searchFileName);
+                    row[this.nCompanyNameColumn] = str2;
+                    this.objTable.Rows.Add(row);
+                    // The data table is keyed by object uid; an object with no entry still gets a
+                    // header row but no figures.
+                    OverviewReportClass class2 = (OverviewReportClass)data[obj[index].Uid];
+                    if (class2 != null)
+                    {
+                        DataRow row2 = this.dataTable.NewRow();
+                        row2[this.ObRelUidColumn] = obj[index].Uid;
+                        row2[this.StartFuelColumn] = class2.startFuel;
+                        row2[this.StopFuelColumn] = class2.stopFuel;
+                        row2[this.ZaprColumn] = class2.Zapravki;
+                        row2[this.SlivColumn] = class2.Sliv;
+                        row2[this.FuelColumn] = class2.Fuel;
+                        row2[this.NormFuelColumn] = class2.NormFuel;
+                        row2[this.DistColumn] = class2.Distance;
+                        row2[this.MotoColumn] = this.timeSpanToStr(class2.MotoHours);
+                        row2[this.RunColumn] = this.timeSpanToStr(class2.RunTime);
+                        // Consumption per 100 units of distance, e.g. 30 of fuel over 250 of
+                        // distance gives 12.00; skipped for objects flagged notCountDistFuel and
+                        // for zero distance.
+                        if (!obj[index].notCountDistFuel && (class2.Distance > 0.0))
+                        {
+                            row2[this.distFuelColumn] = fmUtils.doubleToStr((class2.Fuel / class2.Distance) * 100.0, 2);
+                        }
+                        if (class2.RunTime.TotalHours > 0.0)
+                        {
+                            // Average speed over driving time only, e.g. 180 of distance in 2.5 h
+                            // of running gives 72.0.
+                            row2[this.avgSpeedColumn] = fmUtils.doubleToStr(class2.Distance / class2.RunTime.TotalHours, 1);
+                        }
+                        row2[this.parkColumn] = this.timeSpanToStr(class2.ParkingTime);
+                        // Idle time is engine hours minus running time, clamped at zero when
+                        // running time exceeds engine hours.
+                        TimeSpan span4 = class2.MotoHours - class2.RunTime;
+                        if (span4 < new TimeSpan(0, 0, 0))
+                        {
+                            span4 = new TimeSpan(0, 0, 0);
+                        }
+                        row2[this.holHodColumn] = this.timeSpanToStr(span4);
+                        row2[this.maxSpeedColumn] = class2.maxSpeed;
+                        row2[this.showDiagrammColumn] = this.showDiagrammCheckBox.Checked ? 1 : 0;
+                        row2[this.showCaptionColumn] = 1;
+                        if (this.showDiagrammCheckBox.Checked)
+                        {
+                            // For the diagram, parking time has the idle part removed, clamped at
+                            // zero, so the three pie slices (run, parking, idle) do not overlap.
+                            TimeSpan span5 = class2.ParkingTime - span4;
+                            if (span5 < new TimeSpan(0, 0, 0))
+                            {
+                                span5 = new TimeSpan(0, 0, 0);
+                            }
+                            fmWorkTimeDiagrammForm form = new fmWorkTimeDiagrammForm(class2.RunTime, span5, span4);
+                            row2[this.diagrammColumn] = form.getImage();
+                            // Only objects with data are counted and summed, so the summary
+                            // diagram shows per-object averages over those objects.
+                            num++;
+                            span3 += span4;
+                            span2 += span5;
+                            span += class2.RunTime;
+                        }
+                        row2[this.dopDeviceColumn] = this.timeSpanToStr(TimeSpan.FromHours(class2.dopDeviceTime));
+                        double totalHours = class2.MotoHours.TotalHours;
+                        // Fuel per engine hour; zero engine hours gives 0 in place of a division
+                        // by zero.
+                        if (totalHours != 0.0)
+                        {
+                            row2[this.MotoFuelColumn] = class2.Fuel / totalHours;
+                        }
+                        else
+                        {
+                            row2[this.MotoFuelColumn] = 0;
+                        }
+                        this.dataTable.Rows.Add(row2);
+                    }
+                    index++;
+                }
+                if (this.showDiagrammCheckBox.Checked)
+                {
+                    // The summary block uses uid -1 on both tables so the relation links its
+                    // header to its diagram row; showCaption 0 hides the per-object caption for
+                    // it.
+                    DataRow row3 = this.objTable.NewRow();
+                    row3[this.nObjUidColumn] = -1L;
+                    row3[this.nObjectNameColumn] = "Итоговая диаграмма";
+                    row3[this.nPeriodColumn] = $"{this.PrevSinceDate.ToString("dd.MM.yy HH:mm")} - {this.PrevToDate.ToString("dd.MM.yy HH:mm")}";
+                    string str3 = MainForm.logoPath;
+                    string str4 = MainForm.companyPath;
+                    string[] strArray2 = File.ReadAllLines(str4, Encoding.Default);
+                    string str5 = "ООО \"Ромашка-Сервис\"";
+                    if (strArray2.Length > 0)
+                    {
+                        str5 = strArray2[0];
+                    }
+                    row3[this.nCompanyLogoColumn] = Image.FromFile(str3);
+                    row3[this.nCompanyNameColumn] = str5;
+                    this.objTable.Rows.Add(row3);
+                    DataRow row4 = this.dataTable.NewRow();
+                    row4[this.ObRelUidColumn] = -1L;
+                    // If the diagram box is ticked but no selected object got data back, num stays
+                    // 0 and this division throws DivideByZeroException; the outer catch reports it
+                    // and the report is not refreshed.
+                    span = new TimeSpan(span.Ticks / num);
+                    span2 = new TimeSpan(span2.Ticks / num);
+                    span3 = new TimeSpan(span3.Ticks / num);
+                    fmWorkTimeDiagrammForm form2 = new fmWorkTimeDiagrammForm(span, span2, span3);
+                    row4[this.diagrammColumn] = form2.getImage();
+                    row4[this.showDiagrammColumn] = this.showDiagrammCheckBox.Checked ? 1 : 0;
+                    row4[this.showCaptionColumn] = 0;
+                    this.dataTable.Rows.Add(row4);
+                }
+                this.reportViewer1.RefreshReport();
+            }
+            catch (Exception exception)
+            {
+                MainForm.OnError(exception, true);
+            }
+            base.Activate();
+        }
+
+        /// <summary>
+        /// Ticking a group node ticks or unticks all its children. Setting a child's Checked raises
+        /// AfterCheck again, but at level 1, so there is no recursion.
+        /// </summary>
+        private void ObjectsTreeView_AfterCheck(object sender, TreeViewEventArgs e)
+        {
+            if (e.Node.Level == 0)
+            {
+                foreach (TreeNode node in e.Node.Nodes)
+                {
+                    node.Checked = e.Node.Checked;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Exports the current viewer document by case-insensitive type name: pdf, excel, rtf,
+        /// html, csv or emf; any other name writes nothing. Excel XML is never chosen here.
+        /// </summary>
+        public void exportReport(string filename, string repType)
+        {
+            string str = repType.ToLower();
+            if (str != null)
+            {
+                if (str != "pdf")
+                {
+                    if (str == "excel")
+                    {
+                        this.excelExportFilter1.Export(this.reportViewer1.Document, filename, false);
+                        return;
+                    }
+                    if (str == "rtf")
+                    {
+                        this.rtfExportFilter1.Export(this.reportViewer1.Document, filename, false);
+                        return;
+                    }
+                    if (str == "html")
+                    {
+                        this.htmlExportFilter1.Export(this.reportViewer1.Document, filename, false);
+                        return;
+                    }
+                    if (str == "csv")
+                    {
+                        this.csvExportFilter1.Export(this.reportViewer1.Document, filename, false);
+                        return;
+                    }
+                    if (str != "emf")
+                    {
+                        return;
+                    }
+                }
+                else
+                {
+                    this.pdfExportFilter1.Export(this.reportViewer1.Document, filename, false);
+                    return;
+                }
+                this.emfExportFilter1.Export(this.reportViewer1.Document, filename, false);
+            }
+        }
+    }
+}

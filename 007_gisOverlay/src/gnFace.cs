@@ -1,0 +1,6 @@
+namespace gisOverlay
+{
+    class gnFace
+    {
+    }
+}
