@@ -327,9 +327,9 @@ namespace LanviNo
             retExtend.Extend_Type = ExtendType.ET_Counter;
             ((Extends_Counter)retExtend).CounterId = 1;
             long counter = 0;
-            // The six counter bytes are summed with the shifts shown, and the result is stored as
-            // a long.
-            counter = ((data[start + 1]) << 8) + data[start + 2] + ((data[start + 3]) << 24) + ((data[start + 4]) << 16) + ((data[start + 5]) << 8) + data[start + 6];
+            // The six counter bytes are a 48-bit value, highest byte first, as TranzCodingCounter
+            // writes them.
+            counter = ((long)data[start + 1] << 40) + ((long)data[start + 2] << 32) + ((long)data[start + 3] << 24) + ((long)data[start + 4] << 16) + ((long)data[start + 5] << 8) + data[start + 6];
             ((Extends_Counter)retExtend).Value = counter;            
             break;
           case 0x03:
@@ -339,7 +339,7 @@ namespace LanviNo
             retExtend.Extend_Type = ExtendType.ET_Counter;
             ((Extends_Counter)retExtend).CounterId = 2;
             long counter2 = 0;
-            counter2 = ((data[start + 1]) << 8) + data[start + 2] + ((data[start + 3]) << 24) + ((data[start + 4]) << 16) + ((data[start + 5]) << 8) + data[start + 6];
+            counter2 = ((long)data[start + 1] << 40) + ((long)data[start + 2] << 32) + ((long)data[start + 3] << 24) + ((long)data[start + 4] << 16) + ((long)data[start + 5] << 8) + data[start + 6];
             ((Extends_Counter)retExtend).Value = counter2;            
             break;
           case 0x04: TerminalPaket.TerminalInfo.Restarted = true;

@@ -564,7 +564,7 @@ namespace LanviNo
         // 
         // Details: BCD - is a binary representation of packet byte (8 bits). Each value is stored
         // in two decimal digits - each in 4 bits
-        private static string ConvertBCDtoStr(byte BCD)
+        private string ConvertBCDtoStr(byte BCD)
         {
             string result = "";
             string tmp = "";

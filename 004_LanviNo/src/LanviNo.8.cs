@@ -1,6 +1,4 @@
 using System;
-using TERMINAL_IO_DATA_TABLE;
-using DRIVER;
 
 namespace LanviNo
 {

@@ -113,6 +113,19 @@ namespace LanviNo
                 new List<AnalogUnitsData>();
         public List<DigitUnitsData> Outputs =
                 new List<DigitUnitsData>();
+        public List<AnalogUnitsData> ThermoInputs =
+                new List<AnalogUnitsData>();
+
+        /// <summary>
+        /// The temperature of thermo input Id (1-Wire), or NaN when the packet has none.
+        /// </summary>
+        public double getThermoInputValue(int Id)
+        {
+            foreach (AnalogUnitsData data in ThermoInputs)
+                if (data.UnitId == Id)
+                    return data.UnitData;
+            return double.NaN;
+        }
 
         /// <summary>
         /// This returns false both when the input is off and when no input with this Id exists, so
@@ -227,6 +240,25 @@ namespace LanviNo
         public double MotoHoursCounter = 0;
         public double Probeg = 0;
         public Int32 Temp = -40;
+
+        /// <summary>
+        /// The fuel level (%) of tank BakNumber, or -1 when there is none. The CAN block carries one tank.
+        /// </summary>
+        public double getCANfuel(int BakNumber)
+        {
+            if (BakNumber == 1) return FuelTank;
+            return -1;
+        }
+
+        /// <summary>
+        /// The load on axle OsNumber, or 0 when the block carries no load for that axle.
+        /// </summary>
+        public double getCANnagruzkaOsi(int OsNumber)
+        {
+            if (NagruzkaOsi != null && NagruzkaOsi.AxisNumb == OsNumber) return NagruzkaOsi.Weight;
+            return 0;
+        }
+
         /// <summary>
         /// This builds a fixed-width string of zero-padded decimal fields in this order: speed,
         /// gas, fuel counter, tank, RPM, axle load, motor hours, mileage, then temperature.
@@ -658,8 +690,8 @@ namespace LanviNo
                                 Byte[] IMEI = new Byte[10];
                                 Array.Copy(data, inbi, IMEI, 0, 10);
                                 Int64 inttime = 0;
-                                inttime = (IMEI[1] << 24) + (IMEI[2] << 16) + (IMEI[3] << 8) + IMEI[4] +
-                                  (IMEI[5] << 24) + (IMEI[6] << 16) + (IMEI[7] << 8) + IMEI[8];
+                                inttime = ((Int64)IMEI[1] << 56) + ((Int64)IMEI[2] << 48) + ((Int64)IMEI[3] << 40) + ((Int64)IMEI[4] << 32) +
+                                  ((Int64)IMEI[5] << 24) + ((Int64)IMEI[6] << 16) + ((Int64)IMEI[7] << 8) + IMEI[8];
                                 // The event is raised only when the trailing byte repeats the
                                 // type. Without that confirmation, the ten bytes are skipped
                                 // silently.
@@ -690,8 +722,8 @@ namespace LanviNo
                                 Byte[] DiscIMEI = new Byte[10];
                                 Array.Copy(data, inbi,DiscIMEI,0, 10);
                                 inttime = 0;
-                                inttime = (DiscIMEI[1] << 24) + (DiscIMEI[2] << 16) + (DiscIMEI[3] << 8) + DiscIMEI[4] +
-                                  (DiscIMEI[5] << 24) + (DiscIMEI[6] << 16) + (DiscIMEI[7] << 8) + DiscIMEI[8];
+                                inttime = ((Int64)DiscIMEI[1] << 56) + ((Int64)DiscIMEI[2] << 48) + ((Int64)DiscIMEI[3] << 40) + ((Int64)DiscIMEI[4] << 32) +
+                                  ((Int64)DiscIMEI[5] << 24) + ((Int64)DiscIMEI[6] << 16) + ((Int64)DiscIMEI[7] << 8) + DiscIMEI[8];
                                 if (DiscIMEI[9] == 0x0c)
                                 {
                                     if (listener.Scrutiny != null)
@@ -719,8 +751,8 @@ namespace LanviNo
                                 Byte[] SendedIMEI = new Byte[10];
                                 Array.Copy(data, inbi, SendedIMEI, 0, 10);
                                 Int64 Stime = 0;
-                                Stime = (SendedIMEI[1] << 24) + (SendedIMEI[2] << 16) + (SendedIMEI[3] << 8) + SendedIMEI[4] +
-                                  (SendedIMEI[5] << 24) + (SendedIMEI[6] << 16) + (SendedIMEI[7] << 8) + SendedIMEI[8];
+                                Stime = ((Int64)SendedIMEI[1] << 56) + ((Int64)SendedIMEI[2] << 48) + ((Int64)SendedIMEI[3] << 40) + ((Int64)SendedIMEI[4] << 32) +
+                                  ((Int64)SendedIMEI[5] << 24) + ((Int64)SendedIMEI[6] << 16) + ((Int64)SendedIMEI[7] << 8) + SendedIMEI[8];
                                 if (SendedIMEI[9] == 0x3C)
                                 {
                                     if (listener.Scrutiny != null)
@@ -767,8 +799,8 @@ namespace LanviNo
                                             j++;
                                         }
                                         Int64 SendedTextIMEI = 0;
-                                        SendedTextIMEI = (data[inbi + 1] << 24) + (data[inbi + 2] << 16) + (data[inbi + 3] << 8) + data[inbi + 4] +
-                                          (data[inbi + 5] << 24) + (data[inbi + 6] << 16) + (data[inbi + 7] << 8) + data[inbi + 8];
+                                        SendedTextIMEI = ((Int64)data[inbi + 1] << 56) + ((Int64)data[inbi + 2] << 48) + ((Int64)data[inbi + 3] << 40) + ((Int64)data[inbi + 4] << 32) +
+                                          ((Int64)data[inbi + 5] << 24) + ((Int64)data[inbi + 6] << 16) + ((Int64)data[inbi + 7] << 8) + data[inbi + 8];
                                         if (listener.Scrutiny != null)
                                             listener.Scrutiny.goTerminalSendedText(SendedTextIMEI,Zapros);
                                     }

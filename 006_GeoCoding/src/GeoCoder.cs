@@ -158,16 +158,16 @@ namespace GeoCoding
 
                 GeoCoderInfo gis1 = GetGeoYandex(Address);
                 if (gis1.Accuracy > 4)
-                    return gis1;
+                    return gis = gis1;
 
                 GeoCoderInfo gis2 = GetGeoNominatim(Address);
                 if (gis2.Accuracy > 0)
-                    return gis2;
+                    return gis = gis2;
 
                 // When no service passes its threshold, the better of the Google and Yandex
                 // answers is returned, preferring Google on a tie.
                 if (gis1.Accuracy > gis.Accuracy)
-                    return gis1;
+                    return gis = gis1;
                 else
                     return gis;
 
@@ -180,8 +180,8 @@ namespace GeoCoding
             }
             finally
             {
-                // These counters follow gis, the Google result, not the value returned: when
-                // Yandex or Nominatim wins, Google or empty is counted instead.
+                // gis holds the answer returned, so the counter of the service that gave it is
+                // counted.
                 if (gis.Source == "Google")
                     _CounterGoogle++;
                 if (gis.Source == "Yandex")
@@ -212,14 +212,14 @@ namespace GeoCoding
 
                 GeoCoderInfo gis1 = GetGeoYandex(Address);
                 if (gis1.Accuracy > 4)
-                    return gis1;
+                    return gis = gis1;
 
                 GeoCoderInfo gis2 = GetGeoNominatim(AddressForNominatim);
                 if (gis2.Accuracy > 0)
-                    return gis2;
+                    return gis = gis2;
 
                 if (gis1.Accuracy > gis.Accuracy)
-                    return gis1;
+                    return gis = gis1;
                 else
                     return gis;
             }
@@ -1049,17 +1049,17 @@ namespace GeoCoding
             try
             {
                 // The search starts at 1, not 0, so a tag at position 0 is never found; the loop
-                // ends when IndexOf returns -1 and the +1 makes n zero.
+                // ends through the catch once IndexOf finds no further tag.
                 int n = 1;
                 while (n > 0)
                 {
                     n = xml.IndexOf("<" + node, n);
+                    int n1 = n;
                     n = xml.IndexOf(">", n) + 1;
-                    // The slice runs to the next "/>" plus two, so each entry holds text up to a
-                    // self-closing tag, not the wpt element itself; a missing "/>" gives a
-                    // negative length and ends the list through the catch.
-                    int n2 = xml.IndexOf("/>", n) + 2;
-                    l.Add(xml.Substring(n, n2 - n));
+                    // Each entry is one self-closing element, from "<node" to its "/>"; a missing
+                    // "/>" gives a negative length and ends the list through the catch.
+                    int n2 = xml.IndexOf("/>", n1) + 2;
+                    l.Add(xml.Substring(n1, n2 - n1));
                 }
                 return l;
             }
