@@ -1,92 +1,9 @@
 namespace AxGWXLib
 {
-	public class _IGWControlEvents_MouseActionEvent
-	{
-		public GWXLib.tagGWX_MouseAction action;
-		public int uMsg;
-		public int x;
-		public int y;
-		/// <summary>
-		/// This is an out value for the component and is not set by the constructor, so it starts
-		/// at 0.
-		/// </summary>
-		public int bHandled;
-		public _IGWControlEvents_MouseActionEvent(GWXLib.tagGWX_MouseAction action, int uMsg, int x, int y)
-		{
-			this.action = action;
-			this.uMsg = uMsg;
-			this.x = x;
-			this.y = y;
-		}
-	}
 	public delegate void _IGWControlEvents_MouseActionEventHandler(object sender, _IGWControlEvents_MouseActionEvent e);
-	public class _IGWControlEvents_SelfDrawEvent
-	{
-		/// <summary>
-		/// The device context comes in as an int handle and is only valid while the handlers run.
-		/// This event has no out values.
-		/// </summary>
-		public int hDC;
-		public int left;
-		public int top;
-		public int right;
-		public int bottom;
-		public _IGWControlEvents_SelfDrawEvent(int hDC, int left, int top, int right, int bottom)
-		{
-			this.hDC = hDC;
-			this.left = left;
-			this.top = top;
-			this.right = right;
-			this.bottom = bottom;
-		}
-	}
 	public delegate void _IGWControlEvents_SelfDrawEventHandler(object sender, _IGWControlEvents_SelfDrawEvent e);
-	public class _IGWControlEvents_SelectEvent
-	{
-		/// <summary>
-		/// The selected area arrives as four bounds in south, west, north, east order, matching the
-		/// constructor parameters.
-		/// </summary>
-		public double south;
-		public double west;
-		public double north;
-		public double east;
-		public _IGWControlEvents_SelectEvent(double south, double west, double north, double east)
-		{
-			this.south = south;
-			this.west = west;
-			this.north = north;
-			this.east = east;
-		}
-	}
 	public delegate void _IGWControlEvents_SelectEventHandler(object sender, _IGWControlEvents_SelectEvent e);
-	public class _IGWControlEvents_KeyboardActionEvent
-	{
-		public GWXLib.GWX_KeyboardAction action;
-		public int uMsg;
-		public int keyCode;
-		public int bHandled;
-		public _IGWControlEvents_KeyboardActionEvent(GWXLib.GWX_KeyboardAction action, int uMsg, int keyCode)
-		{
-			this.action = action;
-			this.uMsg = uMsg;
-			this.keyCode = keyCode;
-		}
-	}
 	public delegate void _IGWControlEvents_KeyboardActionEventHandler(object sender, _IGWControlEvents_KeyboardActionEvent e);
-	public class _IGWControlEvents_RouteProgressEvent
-	{
-		public int percentDone;
-		/// <summary>
-		/// Holds the answer given back to the component. It starts at 0 because the constructor
-		/// does not set it.
-		/// </summary>
-		public int canContinue;
-		public _IGWControlEvents_RouteProgressEvent(int percentDone)
-		{
-			this.percentDone = percentDone;
-		}
-	}
 	public delegate void _IGWControlEvents_RouteProgressEventHandler(object sender, _IGWControlEvents_RouteProgressEvent e);
 	public class _IGWControlEvents_DrawCoordGridEvent
 	{

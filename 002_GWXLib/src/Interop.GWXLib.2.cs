@@ -74,16 +74,26 @@ namespace GWXLib
     [Guid("FA7A5EAF-D402-11D2-A719-00C00CB08F5B"), ComImport, TypeLibType(TypeLibTypeFlags.FOleAutomation | TypeLibTypeFlags.FDual)]
     public interface IGWControl
     {
+        [DispId(1)]
+        string MapName { [return: MarshalAs(UnmanagedType.BStr)] get; [param: MarshalAs(UnmanagedType.BStr)] set; }
+        [DispId(2)]
+        double CurScale { get; set; }
         [DispId(3)]
         void SetGeoCenter([In] double Lat, [In] double Lon);
         [DispId(4)]
         void GetGeoCenter(out double Lat, out double Lon);
+        [DispId(5)]
+        int InfoTooltip { get; set; }
+        [DispId(6)]
+        int MapAttached { get; }
         [DispId(7)]
         void Overview();
         [DispId(8)]
         tagGWX_DBF2MapResult DBF2Map([MarshalAs(UnmanagedType.BStr), In] string DBFPathName, [MarshalAs(UnmanagedType.BStr), In] string Style);
         [DispId(9)]
         void DeleteDBF([MarshalAs(UnmanagedType.BStr), In] string DBFName);
+        [DispId(10)]
+        object DBFLoadedList { [return: MarshalAs(UnmanagedType.IUnknown)] get; }
         /// <summary>
         /// Returned as a raw IUnknown; cast to the expected interface before use.
         /// </summary>
@@ -121,6 +131,10 @@ namespace GWXLib
         [DispId(0x16)]
         [return: MarshalAs(UnmanagedType.BStr)]
         string getModulePath();
+        [DispId(0x17)]
+        GWX_MouseType mouseLeftType { get; set; }
+        [DispId(0x18)]
+        GWX_MouseType mouseRightType { get; set; }
         /// <summary>
         /// The two frame parameters come back as VARIANTs and must be unpacked by the caller.
         /// </summary>
@@ -168,6 +182,22 @@ namespace GWXLib
         void Dev2GeoString([In] int x, [In] int y, [MarshalAs(UnmanagedType.BStr)] out string Lat, [MarshalAs(UnmanagedType.BStr)] out string Lon);
         [DispId(0x27)]
         void Dev2Geo([In] int x, [In] int y, out double Lat, out double Lon);
+        [DispId(40)]
+        double CurAngle { get; set; }
+        [DispId(0x29)]
+        int CoordGrid { get; set; }
+        [DispId(0x2a)]
+        int SmoothDrawing { get; set; }
+        [DispId(0x2b)]
+        int ScrollBars { get; set; }
+        [DispId(0x2c)]
+        int ClientEdge { get; set; }
+        [DispId(0x2d)]
+        int QuickRedraw { get; set; }
+        [DispId(0x2e)]
+        GWX_ProjectionType Projection { get; set; }
+        [DispId(0x2f)]
+        object LoadedMaps { [return: MarshalAs(UnmanagedType.IUnknown)] get; }
         /// <summary>
         /// Returns a status code instead of throwing; check for GWX_Ok, because other values such
         /// as GWX_AlreadyLoaded or GWX_MapFileMissing come back as ordinary results.
