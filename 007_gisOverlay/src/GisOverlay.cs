@@ -561,7 +561,7 @@ namespace gisOverlay
 				pol_x = new double[numpoints + 1];
 				pol_y = new double[numpoints + 1];
 				fmAlarmFeature fmFeature = new fmAlarmFeature();
-				fmFeature.FeatureType = fmAlarmFeatureEnum.fmAlarmFeatureZone;
+				fmFeature.FeatureType = fmAlarmFeatureEnum.AF_AllowZone;
 
 				for (i = 1; i <= numpoints; i++)
 				{

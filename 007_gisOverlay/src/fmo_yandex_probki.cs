@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Scrutiny;
 using FM_Library;
 using System.Drawing;
 
@@ -165,7 +164,7 @@ namespace gisOverlay
                 if (currentRegion == null)
                 {
                     FMO.YPbutton.Visible = false;
-                    FMO.YPbutton.Image = Scrutiny3.resImages.YPsmoke;
+                    FMO.YPbutton.Image = resImages.YPsmoke;
                     return;
                 }
 

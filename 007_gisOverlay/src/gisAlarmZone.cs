@@ -87,7 +87,7 @@ namespace gisOverlay
                     SolidBrush aBrush = new SolidBrush(Color.FromArgb(128, Color.Red));
                     // White-list zones are drawn in green, all others in red, both fills at half
                     // alpha.
-                    if (AlarmInfo.FeatureType == FM_Library.fmAlarmFeatureEnum.fmAlarmFeatureWhiteList)
+                    if (AlarmInfo.FeatureType == FM_Library.fmAlarmFeatureEnum.AF_AllowZone)
                     {
                         aPen.Color = Color.Green;
                         aBrush.Color = Color.FromArgb(128, Color.Green);

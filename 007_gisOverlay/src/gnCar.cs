@@ -149,12 +149,12 @@ namespace gisOverlay
                     // centre it on the position.
                     if (canva.MapScale <= 1)
                     {
-                        if (CarInfo.Status == FM_Library.fmPriorityEnum.fmPriorityBlack) canva.Xolst.DrawImageUnscaled(resImages.tochka_gray_10, ObjectBasePoint.X - 5, ObjectBasePoint.Y - 5);
-                        if (CarInfo.Status == FM_Library.fmPriorityEnum.fmPriorityDriving) canva.Xolst.DrawImageUnscaled(resImages.tochka_green_10, ObjectBasePoint.X - 5, ObjectBasePoint.Y - 5);
-                        if (CarInfo.Status == FM_Library.fmPriorityEnum.fmPriorityEmergency) canva.Xolst.DrawImageUnscaled(resImages.tochka_red_10, ObjectBasePoint.X - 5, ObjectBasePoint.Y - 5);
-                        if (CarInfo.Status == FM_Library.fmPriorityEnum.fmPriorityHigh) canva.Xolst.DrawImageUnscaled(resImages.tochka_orange_10, ObjectBasePoint.X - 5, ObjectBasePoint.Y - 5);
-                        if (CarInfo.Status == FM_Library.fmPriorityEnum.fmPriorityMedium) canva.Xolst.DrawImageUnscaled(resImages.tochka_yellow_10, ObjectBasePoint.X - 5, ObjectBasePoint.Y - 5);
-                        if (CarInfo.Status == FM_Library.fmPriorityEnum.fmPriorityLow) canva.Xolst.DrawImageUnscaled(resImages.tochka_blue_10, ObjectBasePoint.X - 5, ObjectBasePoint.Y - 5);
+                        if (CarInfo.Status == FM_Library.fmPriorityEnum.P_NotConnect) canva.Xolst.DrawImageUnscaled(resImages.tochka_gray_10, ObjectBasePoint.X - 5, ObjectBasePoint.Y - 5);
+                        if (CarInfo.Status == FM_Library.fmPriorityEnum.P_Normal) canva.Xolst.DrawImageUnscaled(resImages.tochka_green_10, ObjectBasePoint.X - 5, ObjectBasePoint.Y - 5);
+                        if (CarInfo.Status == FM_Library.fmPriorityEnum.P_Critical) canva.Xolst.DrawImageUnscaled(resImages.tochka_red_10, ObjectBasePoint.X - 5, ObjectBasePoint.Y - 5);
+                        if (CarInfo.Status == FM_Library.fmPriorityEnum.P_Serious) canva.Xolst.DrawImageUnscaled(resImages.tochka_orange_10, ObjectBasePoint.X - 5, ObjectBasePoint.Y - 5);
+                        if (CarInfo.Status == FM_Library.fmPriorityEnum.P_UnSerious) canva.Xolst.DrawImageUnscaled(resImages.tochka_yellow_10, ObjectBasePoint.X - 5, ObjectBasePoint.Y - 5);
+                        if (CarInfo.Status == FM_Library.fmPriorityEnum.P_Information) canva.Xolst.DrawImageUnscaled(resImages.tochka_blue_10, ObjectBasePoint.X - 5, ObjectBasePoint.Y - 5);
                     }
                     else
                     {
@@ -162,7 +162,7 @@ namespace gisOverlay
                         // icons below are drawn centred on (0,0) and point along the direction of
                         // travel.
                         canva.Xolst.TranslateTransform(ObjectBasePoint.X, ObjectBasePoint.Y);
-                        canva.Xolst.RotateTransform(CarInfo.Direction);
+                        canva.Xolst.RotateTransform((float)CarInfo.Direction);
 
                         // This maps MapScale to an icon multiplier: scale 2 gives 2, 3 gives 2, 4
                         // gives 3, and 1 or less gives 1. So scales 2 and 3 draw vehicles at the
@@ -172,69 +172,69 @@ namespace gisOverlay
                         if (scale < 1) scale = 1;
                         Bitmap res = resImages.tochka_gray_10;
                         FM_Library.fmObjectTypeEnum objectType = CarInfo.Type;
-                        // Type values 1 to 6 above fmTruck all draw with the truck icon. This
-                        // relies on the enum order of fmObjectTypeEnum. The value fmTruck itself
+                        // Type values 1 to 6 above OT_BortTruck (the other truck types) all draw with the truck icon. This
+                        // relies on the enum order of fmObjectTypeEnum. The value OT_BortTruck itself
                         // gives an offset of 0 and keeps its own case.
-                        int truckOffset = CarInfo.Type - FM_Library.fmObjectTypeEnum.fmTruck;
-                        if (truckOffset > 0 && truckOffset <= 6) objectType = FM_Library.fmObjectTypeEnum.fmTruck;
+                        int truckOffset = CarInfo.Type - FM_Library.fmObjectTypeEnum.OT_BortTruck;
+                        if (truckOffset > 0 && truckOffset <= 6) objectType = FM_Library.fmObjectTypeEnum.OT_BortTruck;
                         switch (objectType)
                         {
-                            case FM_Library.fmObjectTypeEnum.fmCar:
+                            case FM_Library.fmObjectTypeEnum.OT_Car:
                                 {
                                     // The car bitmap is drawn at half size at scale 2, at two
                                     // thirds at scale 3, and unscaled from scale 4 up. Each is
                                     // centred by offsetting half of the drawn size.
                                     if (canva.MapScale == 2)
                                     {
-                                        if (CarInfo.Status == FM_Library.fmPriorityEnum.fmPriorityBlack) canva.Xolst.DrawImage(resImages.Mazda_car_white, 0 - resImages.Mazda_car_white.Width / 4, 0 - resImages.Mazda_car_white.Height / 4, resImages.Mazda_car_white.Width / 2, resImages.Mazda_car_white.Height / 2);
-                                        if (CarInfo.Status == FM_Library.fmPriorityEnum.fmPriorityDriving) canva.Xolst.DrawImage(resImages.Mazda_car_green, 0 - resImages.Mazda_car_green.Width / 4, 0 - resImages.Mazda_car_green.Height / 4, resImages.Mazda_car_green.Width / 2, resImages.Mazda_car_green.Height / 2);
-                                        if (CarInfo.Status == FM_Library.fmPriorityEnum.fmPriorityEmergency) canva.Xolst.DrawImage(resImages.Mazda_car_red, 0 - resImages.Mazda_car_red.Width / 4, 0 - resImages.Mazda_car_red.Height / 4, resImages.Mazda_car_red.Width / 2, resImages.Mazda_car_red.Height / 2);
-                                        if (CarInfo.Status == FM_Library.fmPriorityEnum.fmPriorityHigh) canva.Xolst.DrawImage(resImages.Mazda_car_orange, 0 - resImages.Mazda_car_orange.Width / 4, 0 - resImages.Mazda_car_orange.Height / 4, resImages.Mazda_car_orange.Width / 2, resImages.Mazda_car_orange.Height / 2);
-                                        if (CarInfo.Status == FM_Library.fmPriorityEnum.fmPriorityMedium) canva.Xolst.DrawImage(resImages.Mazda_car_yellow, 0 - resImages.Mazda_car_yellow.Width / 4, 0 - resImages.Mazda_car_yellow.Height / 4, resImages.Mazda_car_yellow.Width / 2, resImages.Mazda_car_yellow.Height / 2);
-                                        if (CarInfo.Status == FM_Library.fmPriorityEnum.fmPriorityLow) canva.Xolst.DrawImage(resImages.Mazda_car_blue, 0 - resImages.Mazda_car_blue.Width / 4, 0 - resImages.Mazda_car_blue.Height / 4, resImages.Mazda_car_blue.Width / 2, resImages.Mazda_car_blue.Height / 2);
+                                        if (CarInfo.Status == FM_Library.fmPriorityEnum.P_NotConnect) canva.Xolst.DrawImage(resImages.Mazda_car_white, 0 - resImages.Mazda_car_white.Width / 4, 0 - resImages.Mazda_car_white.Height / 4, resImages.Mazda_car_white.Width / 2, resImages.Mazda_car_white.Height / 2);
+                                        if (CarInfo.Status == FM_Library.fmPriorityEnum.P_Normal) canva.Xolst.DrawImage(resImages.Mazda_car_green, 0 - resImages.Mazda_car_green.Width / 4, 0 - resImages.Mazda_car_green.Height / 4, resImages.Mazda_car_green.Width / 2, resImages.Mazda_car_green.Height / 2);
+                                        if (CarInfo.Status == FM_Library.fmPriorityEnum.P_Critical) canva.Xolst.DrawImage(resImages.Mazda_car_red, 0 - resImages.Mazda_car_red.Width / 4, 0 - resImages.Mazda_car_red.Height / 4, resImages.Mazda_car_red.Width / 2, resImages.Mazda_car_red.Height / 2);
+                                        if (CarInfo.Status == FM_Library.fmPriorityEnum.P_Serious) canva.Xolst.DrawImage(resImages.Mazda_car_orange, 0 - resImages.Mazda_car_orange.Width / 4, 0 - resImages.Mazda_car_orange.Height / 4, resImages.Mazda_car_orange.Width / 2, resImages.Mazda_car_orange.Height / 2);
+                                        if (CarInfo.Status == FM_Library.fmPriorityEnum.P_UnSerious) canva.Xolst.DrawImage(resImages.Mazda_car_yellow, 0 - resImages.Mazda_car_yellow.Width / 4, 0 - resImages.Mazda_car_yellow.Height / 4, resImages.Mazda_car_yellow.Width / 2, resImages.Mazda_car_yellow.Height / 2);
+                                        if (CarInfo.Status == FM_Library.fmPriorityEnum.P_Information) canva.Xolst.DrawImage(resImages.Mazda_car_blue, 0 - resImages.Mazda_car_blue.Width / 4, 0 - resImages.Mazda_car_blue.Height / 4, resImages.Mazda_car_blue.Width / 2, resImages.Mazda_car_blue.Height / 2);
                                     }
 
                                     if (canva.MapScale == 3)
                                     {
-                                        if (CarInfo.Status == FM_Library.fmPriorityEnum.fmPriorityBlack) canva.Xolst.DrawImage(resImages.Mazda_car_white, 0 - resImages.Mazda_car_white.Width * 2 / 6, 0 - resImages.Mazda_car_white.Height * 2 / 6, resImages.Mazda_car_white.Width * 2 / 3, resImages.Mazda_car_white.Height * 2 / 3);
-                                        if (CarInfo.Status == FM_Library.fmPriorityEnum.fmPriorityDriving) canva.Xolst.DrawImage(resImages.Mazda_car_green, 0 - resImages.Mazda_car_green.Width * 2 / 6, 0 - resImages.Mazda_car_green.Height * 2 / 6, resImages.Mazda_car_green.Width * 2 / 3, resImages.Mazda_car_green.Height * 2 / 3);
-                                        if (CarInfo.Status == FM_Library.fmPriorityEnum.fmPriorityEmergency) canva.Xolst.DrawImage(resImages.Mazda_car_red, 0 - resImages.Mazda_car_red.Width * 2 / 6, 0 - resImages.Mazda_car_red.Height * 2 / 6, resImages.Mazda_car_red.Width * 2 / 3, resImages.Mazda_car_red.Height * 2 / 3);
-                                        if (CarInfo.Status == FM_Library.fmPriorityEnum.fmPriorityHigh) canva.Xolst.DrawImage(resImages.Mazda_car_orange, 0 - resImages.Mazda_car_orange.Width * 2 / 6, 0 - resImages.Mazda_car_orange.Height * 2 / 6, resImages.Mazda_car_orange.Width * 2 / 3, resImages.Mazda_car_orange.Height * 2 / 3);
-                                        if (CarInfo.Status == FM_Library.fmPriorityEnum.fmPriorityMedium) canva.Xolst.DrawImage(resImages.Mazda_car_yellow, 0 - resImages.Mazda_car_yellow.Width * 2 / 6, 0 - resImages.Mazda_car_yellow.Height * 2 / 6, resImages.Mazda_car_yellow.Width * 2 / 3, resImages.Mazda_car_yellow.Height * 2 / 3);
-                                        if (CarInfo.Status == FM_Library.fmPriorityEnum.fmPriorityLow) canva.Xolst.DrawImage(resImages.Mazda_car_blue, 0 - resImages.Mazda_car_blue.Width * 2 / 6, 0 - resImages.Mazda_car_blue.Height * 2 / 6, resImages.Mazda_car_blue.Width * 2 / 3, resImages.Mazda_car_blue.Height * 2 / 3);
+                                        if (CarInfo.Status == FM_Library.fmPriorityEnum.P_NotConnect) canva.Xolst.DrawImage(resImages.Mazda_car_white, 0 - resImages.Mazda_car_white.Width * 2 / 6, 0 - resImages.Mazda_car_white.Height * 2 / 6, resImages.Mazda_car_white.Width * 2 / 3, resImages.Mazda_car_white.Height * 2 / 3);
+                                        if (CarInfo.Status == FM_Library.fmPriorityEnum.P_Normal) canva.Xolst.DrawImage(resImages.Mazda_car_green, 0 - resImages.Mazda_car_green.Width * 2 / 6, 0 - resImages.Mazda_car_green.Height * 2 / 6, resImages.Mazda_car_green.Width * 2 / 3, resImages.Mazda_car_green.Height * 2 / 3);
+                                        if (CarInfo.Status == FM_Library.fmPriorityEnum.P_Critical) canva.Xolst.DrawImage(resImages.Mazda_car_red, 0 - resImages.Mazda_car_red.Width * 2 / 6, 0 - resImages.Mazda_car_red.Height * 2 / 6, resImages.Mazda_car_red.Width * 2 / 3, resImages.Mazda_car_red.Height * 2 / 3);
+                                        if (CarInfo.Status == FM_Library.fmPriorityEnum.P_Serious) canva.Xolst.DrawImage(resImages.Mazda_car_orange, 0 - resImages.Mazda_car_orange.Width * 2 / 6, 0 - resImages.Mazda_car_orange.Height * 2 / 6, resImages.Mazda_car_orange.Width * 2 / 3, resImages.Mazda_car_orange.Height * 2 / 3);
+                                        if (CarInfo.Status == FM_Library.fmPriorityEnum.P_UnSerious) canva.Xolst.DrawImage(resImages.Mazda_car_yellow, 0 - resImages.Mazda_car_yellow.Width * 2 / 6, 0 - resImages.Mazda_car_yellow.Height * 2 / 6, resImages.Mazda_car_yellow.Width * 2 / 3, resImages.Mazda_car_yellow.Height * 2 / 3);
+                                        if (CarInfo.Status == FM_Library.fmPriorityEnum.P_Information) canva.Xolst.DrawImage(resImages.Mazda_car_blue, 0 - resImages.Mazda_car_blue.Width * 2 / 6, 0 - resImages.Mazda_car_blue.Height * 2 / 6, resImages.Mazda_car_blue.Width * 2 / 3, resImages.Mazda_car_blue.Height * 2 / 3);
                                     }
 
                                     if (canva.MapScale >= 4)
                                     {
-                                        if (CarInfo.Status == FM_Library.fmPriorityEnum.fmPriorityBlack) canva.Xolst.DrawImageUnscaled(resImages.Mazda_car_white, 0 - resImages.Mazda_car_white.Width / 2, 0 - resImages.Mazda_car_white.Height / 2);
-                                        if (CarInfo.Status == FM_Library.fmPriorityEnum.fmPriorityDriving) canva.Xolst.DrawImageUnscaled(resImages.Mazda_car_green, 0 - resImages.Mazda_car_green.Width / 2, 0 - resImages.Mazda_car_green.Height / 2);
-                                        if (CarInfo.Status == FM_Library.fmPriorityEnum.fmPriorityEmergency) canva.Xolst.DrawImageUnscaled(resImages.Mazda_car_red, 0 - resImages.Mazda_car_red.Width / 2, 0 - resImages.Mazda_car_red.Height / 2);
-                                        if (CarInfo.Status == FM_Library.fmPriorityEnum.fmPriorityHigh) canva.Xolst.DrawImageUnscaled(resImages.Mazda_car_orange, 0 - resImages.Mazda_car_orange.Width / 2, 0 - resImages.Mazda_car_orange.Height / 2);
-                                        if (CarInfo.Status == FM_Library.fmPriorityEnum.fmPriorityMedium) canva.Xolst.DrawImageUnscaled(resImages.Mazda_car_yellow, 0 - resImages.Mazda_car_yellow.Width / 2, 0 - resImages.Mazda_car_yellow.Height / 2);
-                                        if (CarInfo.Status == FM_Library.fmPriorityEnum.fmPriorityLow) canva.Xolst.DrawImageUnscaled(resImages.Mazda_car_blue, 0 - resImages.Mazda_car_blue.Width / 2, 0 - resImages.Mazda_car_blue.Height / 2);
+                                        if (CarInfo.Status == FM_Library.fmPriorityEnum.P_NotConnect) canva.Xolst.DrawImageUnscaled(resImages.Mazda_car_white, 0 - resImages.Mazda_car_white.Width / 2, 0 - resImages.Mazda_car_white.Height / 2);
+                                        if (CarInfo.Status == FM_Library.fmPriorityEnum.P_Normal) canva.Xolst.DrawImageUnscaled(resImages.Mazda_car_green, 0 - resImages.Mazda_car_green.Width / 2, 0 - resImages.Mazda_car_green.Height / 2);
+                                        if (CarInfo.Status == FM_Library.fmPriorityEnum.P_Critical) canva.Xolst.DrawImageUnscaled(resImages.Mazda_car_red, 0 - resImages.Mazda_car_red.Width / 2, 0 - resImages.Mazda_car_red.Height / 2);
+                                        if (CarInfo.Status == FM_Library.fmPriorityEnum.P_Serious) canva.Xolst.DrawImageUnscaled(resImages.Mazda_car_orange, 0 - resImages.Mazda_car_orange.Width / 2, 0 - resImages.Mazda_car_orange.Height / 2);
+                                        if (CarInfo.Status == FM_Library.fmPriorityEnum.P_UnSerious) canva.Xolst.DrawImageUnscaled(resImages.Mazda_car_yellow, 0 - resImages.Mazda_car_yellow.Width / 2, 0 - resImages.Mazda_car_yellow.Height / 2);
+                                        if (CarInfo.Status == FM_Library.fmPriorityEnum.P_Information) canva.Xolst.DrawImageUnscaled(resImages.Mazda_car_blue, 0 - resImages.Mazda_car_blue.Width / 2, 0 - resImages.Mazda_car_blue.Height / 2);
                                     }
                                     break;
                                 }
-                            case FM_Library.fmObjectTypeEnum.fmTruck:
+                            case FM_Library.fmObjectTypeEnum.OT_BortTruck:
                                 {
                                     switch (CarInfo.Status)
                                     {
-                                        case FM_Library.fmPriorityEnum.fmPriorityBlack:
+                                        case FM_Library.fmPriorityEnum.P_NotConnect:
                                             res = resImages.truck_white;
                                             break;
-                                        case FM_Library.fmPriorityEnum.fmPriorityDriving:
+                                        case FM_Library.fmPriorityEnum.P_Normal:
                                             res = resImages.truck_green;
                                             break;
-                                        case FM_Library.fmPriorityEnum.fmPriorityEmergency:
+                                        case FM_Library.fmPriorityEnum.P_Critical:
                                             res = resImages.truck_red;
                                             break;
-                                        case FM_Library.fmPriorityEnum.fmPriorityHigh:
+                                        case FM_Library.fmPriorityEnum.P_Serious:
                                             res = resImages.truck_orange;
                                             break;
-                                        case FM_Library.fmPriorityEnum.fmPriorityMedium:
+                                        case FM_Library.fmPriorityEnum.P_UnSerious:
                                             res = resImages.truck_yellow;
                                             break;
-                                        case FM_Library.fmPriorityEnum.fmPriorityLow:
+                                        case FM_Library.fmPriorityEnum.P_Information:
                                             res = resImages.truck_blue;
                                             break;
                                     }
@@ -244,78 +244,78 @@ namespace gisOverlay
                                     canva.Xolst.DrawImage(res, 0 - scale * 5 * 0.75f, 0 - scale * (25.5f) * 0.75f / 2, scale * 10 * 0.75f, scale * (25.5f) * 0.75f);
                                     break;
                                 }
-                            case FM_Library.fmObjectTypeEnum.fmBus:
+                            case FM_Library.fmObjectTypeEnum.OT_Bus:
                                 {
                                     switch (CarInfo.Status)
                                     {
-                                        case FM_Library.fmPriorityEnum.fmPriorityBlack:
+                                        case FM_Library.fmPriorityEnum.P_NotConnect:
                                             res = resImages.bus_white;
                                             break;
-                                        case FM_Library.fmPriorityEnum.fmPriorityDriving:
+                                        case FM_Library.fmPriorityEnum.P_Normal:
                                             res = resImages.bus_green;
                                             break;
-                                        case FM_Library.fmPriorityEnum.fmPriorityEmergency:
+                                        case FM_Library.fmPriorityEnum.P_Critical:
                                             res = resImages.bus_red;
                                             break;
-                                        case FM_Library.fmPriorityEnum.fmPriorityHigh:
+                                        case FM_Library.fmPriorityEnum.P_Serious:
                                             res = resImages.bus_orange;
                                             break;
-                                        case FM_Library.fmPriorityEnum.fmPriorityMedium:
+                                        case FM_Library.fmPriorityEnum.P_UnSerious:
                                             res = resImages.bus_yellow;
                                             break;
-                                        case FM_Library.fmPriorityEnum.fmPriorityLow:
+                                        case FM_Library.fmPriorityEnum.P_Information:
                                             res = resImages.bus_blue;
                                             break;
                                     }
                                     canva.Xolst.DrawImage(res, 0 - scale * 5 * 0.75f, 0 - scale * (25.5f) * 0.75f / 2, scale * 10 * 0.75f, scale * (25.5f) * 0.75f);
                                     break;
                                 }
-                            case FM_Library.fmObjectTypeEnum.fmTruck3:
+                            case FM_Library.fmObjectTypeEnum.OT_Gazel:
                                 {
                                     switch (CarInfo.Status)
                                     {
-                                        case FM_Library.fmPriorityEnum.fmPriorityBlack:
+                                        case FM_Library.fmPriorityEnum.P_NotConnect:
                                             res = resImages.truck3_white;
                                             break;
-                                        case FM_Library.fmPriorityEnum.fmPriorityDriving:
+                                        case FM_Library.fmPriorityEnum.P_Normal:
                                             res = resImages.truck3_green;
                                             break;
-                                        case FM_Library.fmPriorityEnum.fmPriorityEmergency:
+                                        case FM_Library.fmPriorityEnum.P_Critical:
                                             res = resImages.truck3_red;
                                             break;
-                                        case FM_Library.fmPriorityEnum.fmPriorityHigh:
+                                        case FM_Library.fmPriorityEnum.P_Serious:
                                             res = resImages.truck3_orange;
                                             break;
-                                        case FM_Library.fmPriorityEnum.fmPriorityMedium:
+                                        case FM_Library.fmPriorityEnum.P_UnSerious:
                                             res = resImages.truck3_yellow;
                                             break;
-                                        case FM_Library.fmPriorityEnum.fmPriorityLow:
+                                        case FM_Library.fmPriorityEnum.P_Information:
                                             res = resImages.truck3_blue;
                                             break;
                                     }
                                     canva.Xolst.DrawImage(res, 0 - scale * 5 * 0.75f, 0 - scale * (25.5f) * 0.75f / 2, scale * 10 * 0.75f, scale * (25.5f) * 0.75f);
                                     break;
                                 }
-                            case FM_Library.fmObjectTypeEnum.fmPeople:
+                            case FM_Library.fmObjectTypeEnum.OT_Tracker:
                                 {
                                     switch (CarInfo.Status)
                                     {
-                                        case FM_Library.fmPriorityEnum.fmPriorityBlack:
+                                        case FM_Library.fmPriorityEnum.P_NotConnect:
                                             res = resImages.people_white;
                                             break;
-                                        case FM_Library.fmPriorityEnum.fmPriorityDriving:
+                                        case FM_Library.fmPriorityEnum.P_Normal:
                                             res = resImages.people_green;
                                             break;
-                                        case FM_Library.fmPriorityEnum.fmPriorityEmergency:
+                                        case FM_Library.fmPriorityEnum.P_Critical:
                                             res = resImages.people_red;
                                             break;
-                                        case FM_Library.fmPriorityEnum.fmPriorityHigh:
+                                        case FM_Library.fmPriorityEnum.P_Serious:
                                             res = resImages.people_orange;
                                             break;
-                                        case FM_Library.fmPriorityEnum.fmPriorityMedium:
+                                        case FM_Library.fmPriorityEnum.P_UnSerious:
                                             res = resImages.people_yellow;
                                             break;
-                                        case FM_Library.fmPriorityEnum.fmPriorityLow:
+                                        case FM_Library.fmPriorityEnum.P_Information:
                                             res = resImages.people_blue;
                                             break;
                                     }
@@ -326,26 +326,26 @@ namespace gisOverlay
                                     canva.Xolst.DrawImage(res, ObjectBasePoint.X - scale * 2, ObjectBasePoint.Y - scale * 2.7f * 6, scale * 6f, scale * 2.7f * 6);
                                     break;
                                 }
-                            case FM_Library.fmObjectTypeEnum.fmHouse:
+                            case FM_Library.fmObjectTypeEnum.OT_Stationary:
                                 {
                                     switch (CarInfo.Status)
                                     {
-                                        case FM_Library.fmPriorityEnum.fmPriorityBlack:
+                                        case FM_Library.fmPriorityEnum.P_NotConnect:
                                             res = resImages.house_white;
                                             break;
-                                        case FM_Library.fmPriorityEnum.fmPriorityDriving:
+                                        case FM_Library.fmPriorityEnum.P_Normal:
                                             res = resImages.house_green;
                                             break;
-                                        case FM_Library.fmPriorityEnum.fmPriorityEmergency:
+                                        case FM_Library.fmPriorityEnum.P_Critical:
                                             res = resImages.house_red;
                                             break;
-                                        case FM_Library.fmPriorityEnum.fmPriorityHigh:
+                                        case FM_Library.fmPriorityEnum.P_Serious:
                                             res = resImages.house_orange;
                                             break;
-                                        case FM_Library.fmPriorityEnum.fmPriorityMedium:
+                                        case FM_Library.fmPriorityEnum.P_UnSerious:
                                             res = resImages.house_yellow;
                                             break;
-                                        case FM_Library.fmPriorityEnum.fmPriorityLow:
+                                        case FM_Library.fmPriorityEnum.P_Information:
                                             res = resImages.house_blue;
                                             break;
                                     }
@@ -355,26 +355,26 @@ namespace gisOverlay
                                     canva.Xolst.DrawImage(res, ObjectBasePoint.X - scale * 23 * 0.75f / 2, ObjectBasePoint.Y - scale * 20 * 0.75f / 2, scale * 23 * 0.75f, scale * 20 * 0.75f);
                                     break;
                                 }
-                            case FM_Library.fmObjectTypeEnum.fmTrain:
+                            case FM_Library.fmObjectTypeEnum.OT_Train:
                                 {
                                     switch (CarInfo.Status)
                                     {
-                                        case FM_Library.fmPriorityEnum.fmPriorityBlack:
+                                        case FM_Library.fmPriorityEnum.P_NotConnect:
                                             res = resImages.train_white;
                                             break;
-                                        case FM_Library.fmPriorityEnum.fmPriorityDriving:
+                                        case FM_Library.fmPriorityEnum.P_Normal:
                                             res = resImages.train_green;
                                             break;
-                                        case FM_Library.fmPriorityEnum.fmPriorityEmergency:
+                                        case FM_Library.fmPriorityEnum.P_Critical:
                                             res = resImages.train_red;
                                             break;
-                                        case FM_Library.fmPriorityEnum.fmPriorityHigh:
+                                        case FM_Library.fmPriorityEnum.P_Serious:
                                             res = resImages.train_orange;
                                             break;
-                                        case FM_Library.fmPriorityEnum.fmPriorityMedium:
+                                        case FM_Library.fmPriorityEnum.P_UnSerious:
                                             res = resImages.train_yellow;
                                             break;
-                                        case FM_Library.fmPriorityEnum.fmPriorityLow:
+                                        case FM_Library.fmPriorityEnum.P_Information:
                                             res = resImages.train_blue;
                                             break;
                                     }
@@ -383,12 +383,12 @@ namespace gisOverlay
                                 }
                             default:
                                 {
-                                    if (CarInfo.Status == FM_Library.fmPriorityEnum.fmPriorityBlack) canva.Xolst.DrawImageUnscaled(resImages.tochka_gray_10, ObjectBasePoint.X - 5, ObjectBasePoint.Y - 5);
-                                    if (CarInfo.Status == FM_Library.fmPriorityEnum.fmPriorityDriving) canva.Xolst.DrawImageUnscaled(resImages.tochka_green_10, ObjectBasePoint.X - 5, ObjectBasePoint.Y - 5);
-                                    if (CarInfo.Status == FM_Library.fmPriorityEnum.fmPriorityEmergency) canva.Xolst.DrawImageUnscaled(resImages.tochka_red_10, ObjectBasePoint.X - 5, ObjectBasePoint.Y - 5);
-                                    if (CarInfo.Status == FM_Library.fmPriorityEnum.fmPriorityHigh) canva.Xolst.DrawImageUnscaled(resImages.tochka_orange_10, ObjectBasePoint.X - 5, ObjectBasePoint.Y - 5);
-                                    if (CarInfo.Status == FM_Library.fmPriorityEnum.fmPriorityMedium) canva.Xolst.DrawImageUnscaled(resImages.tochka_yellow_10, ObjectBasePoint.X - 5, ObjectBasePoint.Y - 5);
-                                    if (CarInfo.Status == FM_Library.fmPriorityEnum.fmPriorityLow) canva.Xolst.DrawImageUnscaled(resImages.tochka_blue_10, ObjectBasePoint.X - 5, ObjectBasePoint.Y - 5);
+                                    if (CarInfo.Status == FM_Library.fmPriorityEnum.P_NotConnect) canva.Xolst.DrawImageUnscaled(resImages.tochka_gray_10, ObjectBasePoint.X - 5, ObjectBasePoint.Y - 5);
+                                    if (CarInfo.Status == FM_Library.fmPriorityEnum.P_Normal) canva.Xolst.DrawImageUnscaled(resImages.tochka_green_10, ObjectBasePoint.X - 5, ObjectBasePoint.Y - 5);
+                                    if (CarInfo.Status == FM_Library.fmPriorityEnum.P_Critical) canva.Xolst.DrawImageUnscaled(resImages.tochka_red_10, ObjectBasePoint.X - 5, ObjectBasePoint.Y - 5);
+                                    if (CarInfo.Status == FM_Library.fmPriorityEnum.P_Serious) canva.Xolst.DrawImageUnscaled(resImages.tochka_orange_10, ObjectBasePoint.X - 5, ObjectBasePoint.Y - 5);
+                                    if (CarInfo.Status == FM_Library.fmPriorityEnum.P_UnSerious) canva.Xolst.DrawImageUnscaled(resImages.tochka_yellow_10, ObjectBasePoint.X - 5, ObjectBasePoint.Y - 5);
+                                    if (CarInfo.Status == FM_Library.fmPriorityEnum.P_Information) canva.Xolst.DrawImageUnscaled(resImages.tochka_blue_10, ObjectBasePoint.X - 5, ObjectBasePoint.Y - 5);
                                     break;
                                 }
                         }
@@ -472,7 +472,7 @@ namespace gisOverlay
 
                         int x = ObjectBasePoint.X - stringWidth / 2;
                         int y = ObjectBasePoint.Y + (int)(verticalOffset + horizontalOffset) - 10;
-                        if (this.CarInfo.Type == FM_Library.fmObjectTypeEnum.fmPeople)
+                        if (this.CarInfo.Type == FM_Library.fmObjectTypeEnum.OT_Tracker)
                         {
                             // People icons are upright and drawn above the point, so the label
                             // goes at a fixed offset instead of the rotation-based one.
@@ -502,7 +502,7 @@ namespace gisOverlay
 
                         int x = ObjectBasePoint.X - stringWidth / 2;
                         int y = ObjectBasePoint.Y + (int)(verticalOffset + horizontalOffset) + 3;
-                        if (this.CarInfo.Type == FM_Library.fmObjectTypeEnum.fmPeople)
+                        if (this.CarInfo.Type == FM_Library.fmObjectTypeEnum.OT_Tracker)
                         {
                             y = ObjectBasePoint.Y + 2;
                         }
@@ -528,7 +528,7 @@ namespace gisOverlay
 
                         int x = ObjectBasePoint.X - stringWidth / 2;
                         int y = ObjectBasePoint.Y + (int)(verticalOffset + horizontalOffset) + 3;
-                        if (this.CarInfo.Type == FM_Library.fmObjectTypeEnum.fmPeople)
+                        if (this.CarInfo.Type == FM_Library.fmObjectTypeEnum.OT_Tracker)
                         {
                             y = ObjectBasePoint.Y + 2;
                         }

@@ -23,11 +23,11 @@ namespace gisOverlay
                 // A priority outside these five leaves the default red.
                 switch (this.CPF.Priority)
                 {
-                    case fmPriorityEnum.ppTheTop: color = Color.Red; break;
-                    case fmPriorityEnum.ppHigh: color = Color.Orange; break;
-                    case fmPriorityEnum.ppNormal: color = Color.Yellow; break;
-                    case fmPriorityEnum.ppLow: color = Color.DodgerBlue; break;
-                    case fmPriorityEnum.ppTheLow: color = Color.Green; break;
+                    case fmPriorityEnum.P_Critical: color = Color.Red; break;
+                    case fmPriorityEnum.P_Serious: color = Color.Orange; break;
+                    case fmPriorityEnum.P_UnSerious: color = Color.Yellow; break;
+                    case fmPriorityEnum.P_Information: color = Color.DodgerBlue; break;
+                    case fmPriorityEnum.P_Normal: color = Color.Green; break;
                 }
                 // Connecting lines are drawn only for ordered features and only at MapScale above
                 // 1.
@@ -77,11 +77,11 @@ namespace gisOverlay
                         {
                             // Only check-point objects are drawn here; other object types are
                             // skipped.
-                            case FM_Library.UserObjectType.OT_POINT:
-                            case FM_Library.UserObjectType.OT_AREA:
-                            case FM_Library.UserObjectType.OT_TEXT:
+                            case FM_Library.UserObjectType.UO_Unknown:
+                            case FM_Library.UserObjectType.UO_Polygon:
+                            case FM_Library.UserObjectType.UO_Line:
                             break;
-                            case FM_Library.UserObjectType.OT_CHECK_POINT:
+                            case FM_Library.UserObjectType.UO_Point:
                             {
                                 foreach (FM_Library.UserObjectPointClass pc in userobject1.Points)
                                 {

@@ -28,11 +28,11 @@ namespace gisOverlay
                         switch (userobject.Type)
                         {
                             // Line and zone objects draw nothing here.
-                            case UserObjectType.line:
+                            case UserObjectType.UO_Line:
                                 break;
-                            case UserObjectType.zone:
+                            case UserObjectType.UO_Polygon:
                                 break;
-                            case UserObjectType.point:
+                            case UserObjectType.UO_Point:
                                 foreach (UserObjectPointClass pp in userobject.Points)
                                 {
                                     point = canva.goOverlayConvertPoint(pp.MapLon, pp.MapLat);
@@ -45,7 +45,7 @@ namespace gisOverlay
                                     }
                                     else
                                     {
-                                        canva.Xolst.DrawImage(Scrutiny3.resImages.tochka_gray_10, point.X - (canva.MapScale * 5 + 10) / 2, point.Y - (canva.MapScale * 5 + 10) / 2, canva.MapScale * 5 + 10, canva.MapScale * 5 + 10);
+                                        canva.Xolst.DrawImage(resImages.tochka_gray_10, point.X - (canva.MapScale * 5 + 10) / 2, point.Y - (canva.MapScale * 5 + 10) / 2, canva.MapScale * 5 + 10, canva.MapScale * 5 + 10);
                                     }
                                     if (checked(userobject.Name != ""))
                                     {
@@ -91,7 +91,7 @@ namespace gisOverlay
                 if (userobject.ShowOnMap)
                     if (canva.MapScale <= 1)
                         if (canva.userPointsAdv)
-                            if (userobject.Type == UserObjectType.point)
+                            if (userobject.Type == UserObjectType.UO_Point)
                                 foreach (UserObjectPointClass pp in userobject.Points)
                                 {
                                     point = canva.goOverlayConvertPoint(pp.MapLon, pp.MapLat);
@@ -99,7 +99,7 @@ namespace gisOverlay
                                     if (checked(userobject.Icon != null))
                                         canva.Xolst.DrawImage(userobject.Icon.ToBitmap(), point.X - 7, point.Y - 7, 15, 15);
                                     else
-                                        canva.Xolst.DrawImage(Scrutiny3.resImages.tochka_gray_10, point.X - 7, point.Y - 7, 15, 15);
+                                        canva.Xolst.DrawImage(resImages.tochka_gray_10, point.X - 7, point.Y - 7, 15, 15);
                                 }
             }
             catch (Exception Ex)
@@ -120,7 +120,7 @@ namespace gisOverlay
                 // Only the first point of the object is tested, because every branch below
                 // returns.
                 if (userobject.ShowOnMap)
-                    if (userobject.Type == UserObjectType.point)
+                    if (userobject.Type == UserObjectType.UO_Point)
                         foreach (UserObjectPointClass pp in userobject.Points)
                         {
                             // A point outside the visible bounds returns false without changing

@@ -2,8 +2,6 @@ using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 
-using GeoPoint;
-using SubsParser;
 using FM_Library;
 using LanviNo;
 
@@ -104,28 +102,28 @@ namespace gisOverlay
                           // Exactly one icon is drawn per status, chosen by info.Status. A status
                           // outside these five draws nothing. The same holds for every status
                           // chain below.
-                          if (info.Status == fmPriorityEnum.Normal)
+                          if (info.Status == fmPriorityEnum.P_Normal)
                                 canva.Xolst.DrawImageUnscaled(resImages.tochka_green_7, ObjectBasePoint.X - 3, ObjectBasePoint.Y - 3);
-                          if (info.Status == fmPriorityEnum.Alarm)
+                          if (info.Status == fmPriorityEnum.P_Critical)
                               canva.Xolst.DrawImageUnscaled(resImages.tochka_red_7, ObjectBasePoint.X - 3, ObjectBasePoint.Y - 3);
-                          if (info.Status == fmPriorityEnum.Critical)
+                          if (info.Status == fmPriorityEnum.P_Serious)
                               canva.Xolst.DrawImageUnscaled(resImages.tochka_orange_7, ObjectBasePoint.X - 3, ObjectBasePoint.Y - 3);
-                          if (info.Status == fmPriorityEnum.Warning)
+                          if (info.Status == fmPriorityEnum.P_UnSerious)
                               canva.Xolst.DrawImageUnscaled(resImages.tochka_yellow_7, ObjectBasePoint.X - 3, ObjectBasePoint.Y - 3);
-                          if (info.Status == fmPriorityEnum.Info)
+                          if (info.Status == fmPriorityEnum.P_Information)
                               canva.Xolst.DrawImageUnscaled(resImages.tochka_blue_7, ObjectBasePoint.X - 3, ObjectBasePoint.Y - 3);
                         }
                         if (canva.MapScale == 0)
                         {
-                            if (info.Status == fmPriorityEnum.Normal)
+                            if (info.Status == fmPriorityEnum.P_Normal)
                                 canva.Xolst.DrawImageUnscaled(resImages.tochka_green_5, ObjectBasePoint.X - 2, ObjectBasePoint.Y - 2);
-                            if (info.Status == fmPriorityEnum.Alarm)
+                            if (info.Status == fmPriorityEnum.P_Critical)
                                 canva.Xolst.DrawImageUnscaled(resImages.tochka_red_5, ObjectBasePoint.X - 2, ObjectBasePoint.Y - 2);
-                            if (info.Status == fmPriorityEnum.Critical)
+                            if (info.Status == fmPriorityEnum.P_Serious)
                                 canva.Xolst.DrawImageUnscaled(resImages.tochka_orange_5, ObjectBasePoint.X - 2, ObjectBasePoint.Y - 2);
-                            if (info.Status == fmPriorityEnum.Warning)
+                            if (info.Status == fmPriorityEnum.P_UnSerious)
                                 canva.Xolst.DrawImageUnscaled(resImages.tochka_yellow_5, ObjectBasePoint.X - 2, ObjectBasePoint.Y - 2);
-                            if (info.Status == fmPriorityEnum.Info)
+                            if (info.Status == fmPriorityEnum.P_Information)
                                 canva.Xolst.DrawImageUnscaled(resImages.tochka_blue_5, ObjectBasePoint.X - 2, ObjectBasePoint.Y - 2);
                         }
                     }
@@ -137,23 +135,23 @@ namespace gisOverlay
                             // The normal parking sign is offset by 5 and the coloured ones by 6.
                             // These offsets are kept as they stand so each image lands centred on
                             // the point.
-                            if (info.Status == fmPriorityEnum.Normal) canva.Xolst.DrawImageUnscaled(resImages.znakP_10, ObjectBasePoint.X - 5, ObjectBasePoint.Y - 5);
-                            if (info.Status == fmPriorityEnum.Alarm) canva.Xolst.DrawImageUnscaled(resImages.znakP_red_10, ObjectBasePoint.X - 6, ObjectBasePoint.Y - 6);
-                            if (info.Status == fmPriorityEnum.Critical) canva.Xolst.DrawImageUnscaled(resImages.znakP_orange_10, ObjectBasePoint.X - 6, ObjectBasePoint.Y - 6);
-                            if (info.Status == fmPriorityEnum.Warning) canva.Xolst.DrawImageUnscaled(resImages.znakP_yellow_10, ObjectBasePoint.X - 6, ObjectBasePoint.Y - 6);
-                            if (info.Status == fmPriorityEnum.Info) canva.Xolst.DrawImageUnscaled(resImages.znakP_blue_10, ObjectBasePoint.X - 6, ObjectBasePoint.Y - 6);
+                            if (info.Status == fmPriorityEnum.P_Normal) canva.Xolst.DrawImageUnscaled(resImages.znakP_10, ObjectBasePoint.X - 5, ObjectBasePoint.Y - 5);
+                            if (info.Status == fmPriorityEnum.P_Critical) canva.Xolst.DrawImageUnscaled(resImages.znakP_red_10, ObjectBasePoint.X - 6, ObjectBasePoint.Y - 6);
+                            if (info.Status == fmPriorityEnum.P_Serious) canva.Xolst.DrawImageUnscaled(resImages.znakP_orange_10, ObjectBasePoint.X - 6, ObjectBasePoint.Y - 6);
+                            if (info.Status == fmPriorityEnum.P_UnSerious) canva.Xolst.DrawImageUnscaled(resImages.znakP_yellow_10, ObjectBasePoint.X - 6, ObjectBasePoint.Y - 6);
+                            if (info.Status == fmPriorityEnum.P_Information) canva.Xolst.DrawImageUnscaled(resImages.znakP_blue_10, ObjectBasePoint.X - 6, ObjectBasePoint.Y - 6);
                         }
                         else //просто стоянка на остановке
                         {
-                            if (info.Status == fmPriorityEnum.Normal)
+                            if (info.Status == fmPriorityEnum.P_Normal)
                                 canva.Xolst.DrawImageUnscaled(resImages.tochka_green_7, ObjectBasePoint.X - 3, ObjectBasePoint.Y - 3);
-                            if (info.Status == fmPriorityEnum.Alarm)
+                            if (info.Status == fmPriorityEnum.P_Critical)
                                 canva.Xolst.DrawImageUnscaled(resImages.tochka_red_7, ObjectBasePoint.X - 3, ObjectBasePoint.Y - 3);
-                            if (info.Status == fmPriorityEnum.Critical)
+                            if (info.Status == fmPriorityEnum.P_Serious)
                                 canva.Xolst.DrawImageUnscaled(resImages.tochka_orange_7, ObjectBasePoint.X - 3, ObjectBasePoint.Y - 3);
-                            if (info.Status == fmPriorityEnum.Warning)
+                            if (info.Status == fmPriorityEnum.P_UnSerious)
                                 canva.Xolst.DrawImageUnscaled(resImages.tochka_yellow_7, ObjectBasePoint.X - 3, ObjectBasePoint.Y - 3);
-                            if (info.Status == fmPriorityEnum.Info)
+                            if (info.Status == fmPriorityEnum.P_Information)
                                 canva.Xolst.DrawImageUnscaled(resImages.tochka_blue_7, ObjectBasePoint.X - 3, ObjectBasePoint.Y - 3);
                         }
                        
@@ -174,41 +172,41 @@ namespace gisOverlay
                         {
                             if (canva.MapScale == 4)
                             {
-                                if (info.Status == fmPriorityEnum.Normal)
+                                if (info.Status == fmPriorityEnum.P_Normal)
                                     canva.Xolst.DrawImageUnscaled(resImages.znakP_20, ObjectBasePoint.X - 10, ObjectBasePoint.Y - 10);
-                                if (info.Status == fmPriorityEnum.Alarm)
+                                if (info.Status == fmPriorityEnum.P_Critical)
                                     canva.Xolst.DrawImageUnscaled(resImages.znakP_red_20, ObjectBasePoint.X - 11, ObjectBasePoint.Y - 11);
-                                if (info.Status == fmPriorityEnum.Critical)
+                                if (info.Status == fmPriorityEnum.P_Serious)
                                     canva.Xolst.DrawImageUnscaled(resImages.znakP_orange_20, ObjectBasePoint.X - 11, ObjectBasePoint.Y - 11);
-                                if (info.Status == fmPriorityEnum.Warning)
+                                if (info.Status == fmPriorityEnum.P_UnSerious)
                                     canva.Xolst.DrawImageUnscaled(resImages.znakP_yellow_20, ObjectBasePoint.X - 11, ObjectBasePoint.Y - 11);
-                                if (info.Status == fmPriorityEnum.Info)
+                                if (info.Status == fmPriorityEnum.P_Information)
                                     canva.Xolst.DrawImageUnscaled(resImages.znakP_blue_20, ObjectBasePoint.X - 11, ObjectBasePoint.Y - 11);
                             }
                             if (canva.MapScale == 3)
                             {
-                                if (info.Status == fmPriorityEnum.Normal)
+                                if (info.Status == fmPriorityEnum.P_Normal)
                                     canva.Xolst.DrawImageUnscaled(resImages.znakP_15, ObjectBasePoint.X - 7, ObjectBasePoint.Y - 7);
-                                if (info.Status == fmPriorityEnum.Alarm)
+                                if (info.Status == fmPriorityEnum.P_Critical)
                                     canva.Xolst.DrawImageUnscaled(resImages.znakP_red_15, ObjectBasePoint.X - 8, ObjectBasePoint.Y - 8);
-                                if (info.Status == fmPriorityEnum.Critical)
+                                if (info.Status == fmPriorityEnum.P_Serious)
                                     canva.Xolst.DrawImageUnscaled(resImages.znakP_orange_15, ObjectBasePoint.X - 8, ObjectBasePoint.Y - 8);
-                                if (info.Status == fmPriorityEnum.Warning)
+                                if (info.Status == fmPriorityEnum.P_UnSerious)
                                     canva.Xolst.DrawImageUnscaled(resImages.znakP_yellow_15, ObjectBasePoint.X - 8, ObjectBasePoint.Y - 8);
-                                if (info.Status == fmPriorityEnum.Info)
+                                if (info.Status == fmPriorityEnum.P_Information)
                                     canva.Xolst.DrawImageUnscaled(resImages.znakP_blue_15, ObjectBasePoint.X - 8, ObjectBasePoint.Y - 8);
                             }
                             if (canva.MapScale == 2)
                             {
-                                if (info.Status == fmPriorityEnum.Normal)
+                                if (info.Status == fmPriorityEnum.P_Normal)
                                     canva.Xolst.DrawImageUnscaled(resImages.znakP_10, ObjectBasePoint.X - 5, ObjectBasePoint.Y - 5);
-                                if (info.Status == fmPriorityEnum.Alarm)
+                                if (info.Status == fmPriorityEnum.P_Critical)
                                     canva.Xolst.DrawImageUnscaled(resImages.znakP_red_10, ObjectBasePoint.X - 6, ObjectBasePoint.Y - 6);
-                                if (info.Status == fmPriorityEnum.Critical)
+                                if (info.Status == fmPriorityEnum.P_Serious)
                                     canva.Xolst.DrawImageUnscaled(resImages.znakP_orange_10, ObjectBasePoint.X - 6, ObjectBasePoint.Y - 6);
-                                if (info.Status == fmPriorityEnum.Warning)
+                                if (info.Status == fmPriorityEnum.P_UnSerious)
                                     canva.Xolst.DrawImageUnscaled(resImages.znakP_yellow_10, ObjectBasePoint.X - 6, ObjectBasePoint.Y - 6);
-                                if (info.Status == fmPriorityEnum.Info)
+                                if (info.Status == fmPriorityEnum.P_Information)
                                     canva.Xolst.DrawImageUnscaled(resImages.znakP_blue_10, ObjectBasePoint.X - 6, ObjectBasePoint.Y - 6);
                             }
 
@@ -248,15 +246,15 @@ namespace gisOverlay
                         }
                         else if (StopUnit != null && !StopUnit.isParking())//просто остановились
                         {
-                            if (info.Status == fmPriorityEnum.Normal)
+                            if (info.Status == fmPriorityEnum.P_Normal)
                                 canva.Xolst.DrawImageUnscaled(resImages.tochka_green_10, ObjectBasePoint.X - 5, ObjectBasePoint.Y - 5);
-                            if (info.Status == fmPriorityEnum.Alarm)
+                            if (info.Status == fmPriorityEnum.P_Critical)
                                 canva.Xolst.DrawImageUnscaled(resImages.tochka_red_10, ObjectBasePoint.X - 5, ObjectBasePoint.Y - 5);
-                            if (info.Status == fmPriorityEnum.Critical)
+                            if (info.Status == fmPriorityEnum.P_Serious)
                                 canva.Xolst.DrawImageUnscaled(resImages.tochka_orange_10, ObjectBasePoint.X - 5, ObjectBasePoint.Y - 5);
-                            if (info.Status == fmPriorityEnum.Warning)
+                            if (info.Status == fmPriorityEnum.P_UnSerious)
                                 canva.Xolst.DrawImageUnscaled(resImages.tochka_yellow_10, ObjectBasePoint.X - 5, ObjectBasePoint.Y - 5);
-                            if (info.Status == fmPriorityEnum.Info)
+                            if (info.Status == fmPriorityEnum.P_Information)
                                 canva.Xolst.DrawImageUnscaled(resImages.tochka_blue_10, ObjectBasePoint.X - 5, ObjectBasePoint.Y - 5);
                         }                  
                         // Stopped points must return here. Otherwise they would go on into the
@@ -272,86 +270,86 @@ namespace gisOverlay
                     // Direction (degrees) turns the icon about the point itself rather than about
                     // the canvas origin. All offsets below are relative to the point, for example
                     // (-10, -10) for a 20-pixel image.
-                    canva.Xolst.RotateTransform(Paket.GPSData.Direction);
+                    canva.Xolst.RotateTransform((float)Paket.GPSData.Direction);
 
                     //и только потом рисуем
                     if (Paket.GPSData.Speed > 2 && Paket.GPSData.Speed <= 20)//едем не очень быстро
                     {
                         if (canva.MapScale == 4)
                         {
-                            // The ROUTE protocol always gets a round 7-pixel dot at every zoom and
+                            // The old Fort_1x protocol always gets a round 7-pixel dot at every zoom and
                             // speed. Because it is round, the rotation has no visible effect on
                             // it.
-                            if (Paket.ProtocolType == Protocol_Type.ROUTE)//если старый протокол
+                            if (Paket.ProtocolType == Protocol_Type.Fort_1x)//если старый протокол
                             {
-                                if (info.Status == fmPriorityEnum.Normal)
+                                if (info.Status == fmPriorityEnum.P_Normal)
                                     canva.Xolst.DrawImageUnscaled(resImages.tochka_green_7, -3, -3);
-                                if (info.Status == fmPriorityEnum.Alarm)
+                                if (info.Status == fmPriorityEnum.P_Critical)
                                     canva.Xolst.DrawImageUnscaled(resImages.tochka_red_7, -3, -3);
-                                if (info.Status == fmPriorityEnum.Critical)
+                                if (info.Status == fmPriorityEnum.P_Serious)
                                     canva.Xolst.DrawImageUnscaled(resImages.tochka_orange_7, -3, -3);
-                                if (info.Status == fmPriorityEnum.Warning)
+                                if (info.Status == fmPriorityEnum.P_UnSerious)
                                     canva.Xolst.DrawImageUnscaled(resImages.tochka_yellow_7, -3, -3);
-                                if (info.Status == fmPriorityEnum.Info)
+                                if (info.Status == fmPriorityEnum.P_Information)
                                     canva.Xolst.DrawImageUnscaled(resImages.tochka_blue_7, -3, -3);
                             }
                             else
                             {
-                                if (info.Status == fmPriorityEnum.Normal) canva.Xolst.DrawImageUnscaled(resImages.strelka_15_green_20, -10, -10);
-                                if (info.Status == fmPriorityEnum.Alarm) canva.Xolst.DrawImageUnscaled(resImages.strelka_15_red_20, -10, -10);
-                                if (info.Status == fmPriorityEnum.Critical) canva.Xolst.DrawImageUnscaled(resImages.strelka_15_orange_20, -10, -10);
-                                if (info.Status == fmPriorityEnum.Warning) canva.Xolst.DrawImageUnscaled(resImages.strelka_15_yellow_20, -10, -10);
-                                if (info.Status == fmPriorityEnum.Info) canva.Xolst.DrawImageUnscaled(resImages.strelka_15_blue_20, -10, -10);                                   
+                                if (info.Status == fmPriorityEnum.P_Normal) canva.Xolst.DrawImageUnscaled(resImages.strelka_15_green_20, -10, -10);
+                                if (info.Status == fmPriorityEnum.P_Critical) canva.Xolst.DrawImageUnscaled(resImages.strelka_15_red_20, -10, -10);
+                                if (info.Status == fmPriorityEnum.P_Serious) canva.Xolst.DrawImageUnscaled(resImages.strelka_15_orange_20, -10, -10);
+                                if (info.Status == fmPriorityEnum.P_UnSerious) canva.Xolst.DrawImageUnscaled(resImages.strelka_15_yellow_20, -10, -10);
+                                if (info.Status == fmPriorityEnum.P_Information) canva.Xolst.DrawImageUnscaled(resImages.strelka_15_blue_20, -10, -10);                                   
                             }
 
                         }
                         if (canva.MapScale == 3)
                         {
-                            if (Paket.ProtocolType == Protocol_Type.ROUTE)//если старый протокол
+                            if (Paket.ProtocolType == Protocol_Type.Fort_1x)//если старый протокол
                             {
-                                if (info.Status == fmPriorityEnum.Normal)
+                                if (info.Status == fmPriorityEnum.P_Normal)
                                     canva.Xolst.DrawImageUnscaled(resImages.tochka_green_7, -3, -3);
-                                if (info.Status == fmPriorityEnum.Alarm)
+                                if (info.Status == fmPriorityEnum.P_Critical)
                                     canva.Xolst.DrawImageUnscaled(resImages.tochka_red_7, -3, -3);
-                                if (info.Status == fmPriorityEnum.Critical)
+                                if (info.Status == fmPriorityEnum.P_Serious)
                                     canva.Xolst.DrawImageUnscaled(resImages.tochka_orange_7, -3, -3);
-                                if (info.Status == fmPriorityEnum.Warning)
+                                if (info.Status == fmPriorityEnum.P_UnSerious)
                                     canva.Xolst.DrawImageUnscaled(resImages.tochka_yellow_7, -3, -3);
-                                if (info.Status == fmPriorityEnum.Info)
+                                if (info.Status == fmPriorityEnum.P_Information)
                                     canva.Xolst.DrawImageUnscaled(resImages.tochka_blue_7, -3, -3);
                             }
                             else
                             {
-                                if (info.Status == fmPriorityEnum.Normal) canva.Xolst.DrawImageUnscaled(resImages.strelka_15_green_15, -7, -7);
-                                if (info.Status == fmPriorityEnum.Alarm) canva.Xolst.DrawImageUnscaled(resImages.strelka_15_red_15, -7, -7);
-                                if (info.Status == fmPriorityEnum.Critical) canva.Xolst.DrawImageUnscaled(resImages.strelka_15_orange_15, -7, -7);
-                                if (info.Status == fmPriorityEnum.Warning) canva.Xolst.DrawImageUnscaled(resImages.strelka_15_yellow_15, -7, -7);
-                                if (info.Status == fmPriorityEnum.Info) canva.Xolst.DrawImageUnscaled(resImages.strelka_15_blue_15, -7, -7);  
+                                if (info.Status == fmPriorityEnum.P_Normal) canva.Xolst.DrawImageUnscaled(resImages.strelka_15_green_15, -7, -7);
+                                if (info.Status == fmPriorityEnum.P_Critical) canva.Xolst.DrawImageUnscaled(resImages.strelka_15_red_15, -7, -7);
+                                if (info.Status == fmPriorityEnum.P_Serious) canva.Xolst.DrawImageUnscaled(resImages.strelka_15_orange_15, -7, -7);
+                                if (info.Status == fmPriorityEnum.P_UnSerious) canva.Xolst.DrawImageUnscaled(resImages.strelka_15_yellow_15, -7, -7);
+                                if (info.Status == fmPriorityEnum.P_Information) canva.Xolst.DrawImageUnscaled(resImages.strelka_15_blue_15, -7, -7);  
                             }
                 
                         }
                         if (canva.MapScale == 2)
                         {
-                            if (Paket.ProtocolType == Protocol_Type.ROUTE)//если старый протокол
+                            if (Paket.ProtocolType == Protocol_Type.Fort_1x)//если старый протокол
                             {
-                                if (info.Status == fmPriorityEnum.Normal)
+                                if (info.Status == fmPriorityEnum.P_Normal)
                                     canva.Xolst.DrawImageUnscaled(resImages.tochka_green_7, -3, -3);
-                                if (info.Status == fmPriorityEnum.Alarm)
+                                if (info.Status == fmPriorityEnum.P_Critical)
                                     canva.Xolst.DrawImageUnscaled(resImages.tochka_red_7, -3, -3);
-                                if (info.Status == fmPriorityEnum.Critical)
+                                if (info.Status == fmPriorityEnum.P_Serious)
                                     canva.Xolst.DrawImageUnscaled(resImages.tochka_orange_7, -3, -3);
-                                if (info.Status == fmPriorityEnum.Warning)
+                                if (info.Status == fmPriorityEnum.P_UnSerious)
                                     canva.Xolst.DrawImageUnscaled(resImages.tochka_yellow_7, -3, -3);
-                                if (info.Status == fmPriorityEnum.Info)
+                                if (info.Status == fmPriorityEnum.P_Information)
                                     canva.Xolst.DrawImageUnscaled(resImages.tochka_blue_7, -3, -3);
                             }
                             else
                             {
-                                if (info.Status == fmPriorityEnum.Normal) canva.Xolst.DrawImageUnscaled(resImages.strelka_15_green_10, -5, -5);
-                                if (info.Status == fmPriorityEnum.Alarm) canva.Xolst.DrawImageUnscaled(resImages.strelka_15_red_10, -5, -5);
-                                if (info.Status == fmPriorityEnum.Critical) canva.Xolst.DrawImageUnscaled(resImages.strelka_15_orange_10, -5, -5);
-                                if (info.Status == fmPriorityEnum.Warning) canva.Xolst.DrawImageUnscaled(resImages.strelka_15_yellow_10, -5, -5);
-                                if (info.Status == fmPriorityEnum.Info) canva.Xolst.DrawImageUnscaled(resImages.strelka_15_blue_10, -5, -5);
+                                if (info.Status == fmPriorityEnum.P_Normal) canva.Xolst.DrawImageUnscaled(resImages.strelka_15_green_10, -5, -5);
+                                if (info.Status == fmPriorityEnum.P_Critical) canva.Xolst.DrawImageUnscaled(resImages.strelka_15_red_10, -5, -5);
+                                if (info.Status == fmPriorityEnum.P_Serious) canva.Xolst.DrawImageUnscaled(resImages.strelka_15_orange_10, -5, -5);
+                                if (info.Status == fmPriorityEnum.P_UnSerious) canva.Xolst.DrawImageUnscaled(resImages.strelka_15_yellow_10, -5, -5);
+                                if (info.Status == fmPriorityEnum.P_Information) canva.Xolst.DrawImageUnscaled(resImages.strelka_15_blue_10, -5, -5);
                             }                
                         }
                     }
@@ -359,74 +357,74 @@ namespace gisOverlay
                     {
                         if (canva.MapScale == 4)
                         {
-                            if (Paket.ProtocolType == Protocol_Type.ROUTE)//если старый протокол
+                            if (Paket.ProtocolType == Protocol_Type.Fort_1x)//если старый протокол
                             {
-                                if (info.Status == fmPriorityEnum.Normal)
+                                if (info.Status == fmPriorityEnum.P_Normal)
                                     canva.Xolst.DrawImageUnscaled(resImages.tochka_green_7, -3, -3);
-                                if (info.Status == fmPriorityEnum.Alarm)
+                                if (info.Status == fmPriorityEnum.P_Critical)
                                     canva.Xolst.DrawImageUnscaled(resImages.tochka_red_7, -3, -3);
-                                if (info.Status == fmPriorityEnum.Critical)
+                                if (info.Status == fmPriorityEnum.P_Serious)
                                     canva.Xolst.DrawImageUnscaled(resImages.tochka_orange_7, -3, -3);
-                                if (info.Status == fmPriorityEnum.Warning)
+                                if (info.Status == fmPriorityEnum.P_UnSerious)
                                     canva.Xolst.DrawImageUnscaled(resImages.tochka_yellow_7, -3, -3);
-                                if (info.Status == fmPriorityEnum.Info)
+                                if (info.Status == fmPriorityEnum.P_Information)
                                     canva.Xolst.DrawImageUnscaled(resImages.tochka_blue_7, -3, -3);
                             }
                             else
                             {
-                                if (info.Status == fmPriorityEnum.Normal) canva.Xolst.DrawImageUnscaled(resImages.strelka_60_green_20, -10, -10);
-                                if (info.Status == fmPriorityEnum.Alarm) canva.Xolst.DrawImageUnscaled(resImages.strelka_60_red_20, -10, -10);
-                                if (info.Status == fmPriorityEnum.Critical) canva.Xolst.DrawImageUnscaled(resImages.strelka_60_orange_20, -10, -10);
-                                if (info.Status == fmPriorityEnum.Warning) canva.Xolst.DrawImageUnscaled(resImages.strelka_60_yellow_20, -10, -10);
-                                if (info.Status == fmPriorityEnum.Info) canva.Xolst.DrawImageUnscaled(resImages.strelka_60_blue_20, -10, -10);
+                                if (info.Status == fmPriorityEnum.P_Normal) canva.Xolst.DrawImageUnscaled(resImages.strelka_60_green_20, -10, -10);
+                                if (info.Status == fmPriorityEnum.P_Critical) canva.Xolst.DrawImageUnscaled(resImages.strelka_60_red_20, -10, -10);
+                                if (info.Status == fmPriorityEnum.P_Serious) canva.Xolst.DrawImageUnscaled(resImages.strelka_60_orange_20, -10, -10);
+                                if (info.Status == fmPriorityEnum.P_UnSerious) canva.Xolst.DrawImageUnscaled(resImages.strelka_60_yellow_20, -10, -10);
+                                if (info.Status == fmPriorityEnum.P_Information) canva.Xolst.DrawImageUnscaled(resImages.strelka_60_blue_20, -10, -10);
                             }       
                         }
                         if (canva.MapScale == 3)
                         {
-                            if (Paket.ProtocolType == Protocol_Type.ROUTE)//если старый протокол
+                            if (Paket.ProtocolType == Protocol_Type.Fort_1x)//если старый протокол
                             {
-                                if (info.Status == fmPriorityEnum.Normal)
+                                if (info.Status == fmPriorityEnum.P_Normal)
                                     canva.Xolst.DrawImageUnscaled(resImages.tochka_green_7, -3, -3);
-                                if (info.Status == fmPriorityEnum.Alarm)
+                                if (info.Status == fmPriorityEnum.P_Critical)
                                     canva.Xolst.DrawImageUnscaled(resImages.tochka_red_7, -3, -3);
-                                if (info.Status == fmPriorityEnum.Critical)
+                                if (info.Status == fmPriorityEnum.P_Serious)
                                     canva.Xolst.DrawImageUnscaled(resImages.tochka_orange_7, -3, -3);
-                                if (info.Status == fmPriorityEnum.Warning)
+                                if (info.Status == fmPriorityEnum.P_UnSerious)
                                     canva.Xolst.DrawImageUnscaled(resImages.tochka_yellow_7, -3, -3);
-                                if (info.Status == fmPriorityEnum.Info)
+                                if (info.Status == fmPriorityEnum.P_Information)
                                     canva.Xolst.DrawImageUnscaled(resImages.tochka_blue_7, -3, -3);
                             }
                             else
                             {
-                                if (info.Status == fmPriorityEnum.Normal) canva.Xolst.DrawImageUnscaled(resImages.strelka_60_green_15, -7, -7);
-                                if (info.Status == fmPriorityEnum.Alarm) canva.Xolst.DrawImageUnscaled(resImages.strelka_60_red_15, -7, -7);
-                                if (info.Status == fmPriorityEnum.Critical) canva.Xolst.DrawImageUnscaled(resImages.strelka_60_orange_15, -7, -7);
-                                if (info.Status == fmPriorityEnum.Warning) canva.Xolst.DrawImageUnscaled(resImages.strelka_60_yellow_15, -7, -7);
-                                if (info.Status == fmPriorityEnum.Info) canva.Xolst.DrawImageUnscaled(resImages.strelka_60_blue_15, -7, -7);
+                                if (info.Status == fmPriorityEnum.P_Normal) canva.Xolst.DrawImageUnscaled(resImages.strelka_60_green_15, -7, -7);
+                                if (info.Status == fmPriorityEnum.P_Critical) canva.Xolst.DrawImageUnscaled(resImages.strelka_60_red_15, -7, -7);
+                                if (info.Status == fmPriorityEnum.P_Serious) canva.Xolst.DrawImageUnscaled(resImages.strelka_60_orange_15, -7, -7);
+                                if (info.Status == fmPriorityEnum.P_UnSerious) canva.Xolst.DrawImageUnscaled(resImages.strelka_60_yellow_15, -7, -7);
+                                if (info.Status == fmPriorityEnum.P_Information) canva.Xolst.DrawImageUnscaled(resImages.strelka_60_blue_15, -7, -7);
                             }         
                         }
                         if (canva.MapScale == 2)
                         {
-                            if (Paket.ProtocolType == Protocol_Type.ROUTE)//если старый протокол
+                            if (Paket.ProtocolType == Protocol_Type.Fort_1x)//если старый протокол
                             {
-                                if (info.Status == fmPriorityEnum.Normal)
+                                if (info.Status == fmPriorityEnum.P_Normal)
                                     canva.Xolst.DrawImageUnscaled(resImages.tochka_green_7, -3, -3);
-                                if (info.Status == fmPriorityEnum.Alarm)
+                                if (info.Status == fmPriorityEnum.P_Critical)
                                     canva.Xolst.DrawImageUnscaled(resImages.tochka_red_7, -3, -3);
-                                if (info.Status == fmPriorityEnum.Critical)
+                                if (info.Status == fmPriorityEnum.P_Serious)
                                     canva.Xolst.DrawImageUnscaled(resImages.tochka_orange_7, -3, -3);
-                                if (info.Status == fmPriorityEnum.Warning)
+                                if (info.Status == fmPriorityEnum.P_UnSerious)
                                     canva.Xolst.DrawImageUnscaled(resImages.tochka_yellow_7, -3, -3);
-                                if (info.Status == fmPriorityEnum.Info)
+                                if (info.Status == fmPriorityEnum.P_Information)
                                     canva.Xolst.DrawImageUnscaled(resImages.tochka_blue_7, -3, -3);
                             }
                             else
                             {
-                                if (info.Status == fmPriorityEnum.Normal) canva.Xolst.DrawImageUnscaled(resImages.strelka_60_green_10, -5, -5);
-                                if (info.Status == fmPriorityEnum.Alarm) canva.Xolst.DrawImageUnscaled(resImages.strelka_60_red_10, -5, -5);
-                                if (info.Status == fmPriorityEnum.Critical) canva.Xolst.DrawImageUnscaled(resImages.strelka_60_orange_10, -5, -5);
-                                if (info.Status == fmPriorityEnum.Warning) canva.Xolst.DrawImageUnscaled(resImages.strelka_60_yellow_10, -5, -5);
-                                if (info.Status == fmPriorityEnum.Info) canva.Xolst.DrawImageUnscaled(resImages.strelka_60_blue_10, -5, -5);
+                                if (info.Status == fmPriorityEnum.P_Normal) canva.Xolst.DrawImageUnscaled(resImages.strelka_60_green_10, -5, -5);
+                                if (info.Status == fmPriorityEnum.P_Critical) canva.Xolst.DrawImageUnscaled(resImages.strelka_60_red_10, -5, -5);
+                                if (info.Status == fmPriorityEnum.P_Serious) canva.Xolst.DrawImageUnscaled(resImages.strelka_60_orange_10, -5, -5);
+                                if (info.Status == fmPriorityEnum.P_UnSerious) canva.Xolst.DrawImageUnscaled(resImages.strelka_60_yellow_10, -5, -5);
+                                if (info.Status == fmPriorityEnum.P_Information) canva.Xolst.DrawImageUnscaled(resImages.strelka_60_blue_10, -5, -5);
                             }
               
                         }
@@ -435,76 +433,76 @@ namespace gisOverlay
                     {
                         if (canva.MapScale == 4)
                         {
-                            if (Paket.ProtocolType == Protocol_Type.ROUTE)//если старый протокол
+                            if (Paket.ProtocolType == Protocol_Type.Fort_1x)//если старый протокол
                             {
-                                if (info.Status == fmPriorityEnum.Normal)
+                                if (info.Status == fmPriorityEnum.P_Normal)
                                     canva.Xolst.DrawImageUnscaled(resImages.tochka_green_7, -3, -3);
-                                if (info.Status == fmPriorityEnum.Alarm)
+                                if (info.Status == fmPriorityEnum.P_Critical)
                                     canva.Xolst.DrawImageUnscaled(resImages.tochka_red_7, -3, -3);
-                                if (info.Status == fmPriorityEnum.Critical)
+                                if (info.Status == fmPriorityEnum.P_Serious)
                                     canva.Xolst.DrawImageUnscaled(resImages.tochka_orange_7, -3, -3);
-                                if (info.Status == fmPriorityEnum.Warning)
+                                if (info.Status == fmPriorityEnum.P_UnSerious)
                                     canva.Xolst.DrawImageUnscaled(resImages.tochka_yellow_7, -3, -3);
-                                if (info.Status == fmPriorityEnum.Info)
+                                if (info.Status == fmPriorityEnum.P_Information)
                                     canva.Xolst.DrawImageUnscaled(resImages.tochka_blue_7, -3, -3);
                             }
                             else
                             {
-                                if (info.Status == fmPriorityEnum.Normal) canva.Xolst.DrawImageUnscaled(resImages.strelka_90_green_20, -10, -10);
-                                if (info.Status == fmPriorityEnum.Alarm) canva.Xolst.DrawImageUnscaled(resImages.strelka_90_red_20, -10, -10);
-                                if (info.Status == fmPriorityEnum.Critical) canva.Xolst.DrawImageUnscaled(resImages.strelka_90_orange_20, -10, -10);
-                                if (info.Status == fmPriorityEnum.Warning) canva.Xolst.DrawImageUnscaled(resImages.strelka_90_yellow_20, -10, -10);
-                                if (info.Status == fmPriorityEnum.Info) canva.Xolst.DrawImageUnscaled(resImages.strelka_90_blue_20, -10, -10);
+                                if (info.Status == fmPriorityEnum.P_Normal) canva.Xolst.DrawImageUnscaled(resImages.strelka_90_green_20, -10, -10);
+                                if (info.Status == fmPriorityEnum.P_Critical) canva.Xolst.DrawImageUnscaled(resImages.strelka_90_red_20, -10, -10);
+                                if (info.Status == fmPriorityEnum.P_Serious) canva.Xolst.DrawImageUnscaled(resImages.strelka_90_orange_20, -10, -10);
+                                if (info.Status == fmPriorityEnum.P_UnSerious) canva.Xolst.DrawImageUnscaled(resImages.strelka_90_yellow_20, -10, -10);
+                                if (info.Status == fmPriorityEnum.P_Information) canva.Xolst.DrawImageUnscaled(resImages.strelka_90_blue_20, -10, -10);
                             }  
                         }
                         if (canva.MapScale == 3)
                         {
-                            if (Paket.ProtocolType == Protocol_Type.ROUTE)//если старый протокол
+                            if (Paket.ProtocolType == Protocol_Type.Fort_1x)//если старый протокол
                             {
-                                if (info.Status == fmPriorityEnum.Normal)
+                                if (info.Status == fmPriorityEnum.P_Normal)
                                     canva.Xolst.DrawImageUnscaled(resImages.tochka_green_7, -3, -3);
-                                if (info.Status == fmPriorityEnum.Alarm)
+                                if (info.Status == fmPriorityEnum.P_Critical)
                                     canva.Xolst.DrawImageUnscaled(resImages.tochka_red_7, -3, -3);
-                                if (info.Status == fmPriorityEnum.Critical)
+                                if (info.Status == fmPriorityEnum.P_Serious)
                                     canva.Xolst.DrawImageUnscaled(resImages.tochka_orange_7, -3, -3);
-                                if (info.Status == fmPriorityEnum.Warning)
+                                if (info.Status == fmPriorityEnum.P_UnSerious)
                                     canva.Xolst.DrawImageUnscaled(resImages.tochka_yellow_7, -3, -3);
-                                if (info.Status == fmPriorityEnum.Info)
+                                if (info.Status == fmPriorityEnum.P_Information)
                                     canva.Xolst.DrawImageUnscaled(resImages.tochka_blue_7, -3, -3);
                             }
                             else
                             {
-                                if (info.Status == fmPriorityEnum.Normal) canva.Xolst.DrawImageUnscaled(resImages.strelka_90_green_15, -7, -7);
-                                if (info.Status == fmPriorityEnum.Alarm) canva.Xolst.DrawImageUnscaled(resImages.strelka_90_red_15, -7, -7);
-                                if (info.Status == fmPriorityEnum.Critical) canva.Xolst.DrawImageUnscaled(resImages.strelka_90_orange_15, -7, -7);
-                                if (info.Status == fmPriorityEnum.Warning) canva.Xolst.DrawImageUnscaled(resImages.strelka_90_yellow_15, -7, -7);
-                                if (info.Status == fmPriorityEnum.Info) canva.Xolst.DrawImageUnscaled(resImages.strelka_90_blue_15, -7, -7);
+                                if (info.Status == fmPriorityEnum.P_Normal) canva.Xolst.DrawImageUnscaled(resImages.strelka_90_green_15, -7, -7);
+                                if (info.Status == fmPriorityEnum.P_Critical) canva.Xolst.DrawImageUnscaled(resImages.strelka_90_red_15, -7, -7);
+                                if (info.Status == fmPriorityEnum.P_Serious) canva.Xolst.DrawImageUnscaled(resImages.strelka_90_orange_15, -7, -7);
+                                if (info.Status == fmPriorityEnum.P_UnSerious) canva.Xolst.DrawImageUnscaled(resImages.strelka_90_yellow_15, -7, -7);
+                                if (info.Status == fmPriorityEnum.P_Information) canva.Xolst.DrawImageUnscaled(resImages.strelka_90_blue_15, -7, -7);
                             }    
                         }
                         if (canva.MapScale == 2)
                         {
-                            if (Paket.ProtocolType == Protocol_Type.ROUTE)//если старый протокол
+                            if (Paket.ProtocolType == Protocol_Type.Fort_1x)//если старый протокол
                             {
-                                if (info.Status == fmPriorityEnum.Normal)
+                                if (info.Status == fmPriorityEnum.P_Normal)
                                     canva.Xolst.DrawImageUnscaled(resImages.tochka_green_7, -3, -3);
-                                if (info.Status == fmPriorityEnum.Alarm)
+                                if (info.Status == fmPriorityEnum.P_Critical)
                                     canva.Xolst.DrawImageUnscaled(resImages.tochka_red_7, -3, -3);
-                                if (info.Status == fmPriorityEnum.Critical)
+                                if (info.Status == fmPriorityEnum.P_Serious)
                                     canva.Xolst.DrawImageUnscaled(resImages.tochka_orange_7, -3, -3);
-                                if (info.Status == fmPriorityEnum.Warning)
+                                if (info.Status == fmPriorityEnum.P_UnSerious)
                                     canva.Xolst.DrawImageUnscaled(resImages.tochka_yellow_7, -3, -3);
-                                if (info.Status == fmPriorityEnum.Info)
+                                if (info.Status == fmPriorityEnum.P_Information)
                                     canva.Xolst.DrawImageUnscaled(resImages.tochka_blue_7, -3, -3);
                             }
                             else
                             {
                                 // This 10-pixel arrow uses an x offset of -4, unlike the -5 of the
                                 // other 10-pixel arrows. The image is placed accordingly.
-                                if (info.Status == fmPriorityEnum.Normal) canva.Xolst.DrawImageUnscaled(resImages.strelka_90_green_10, -4, -5);
-                                if (info.Status == fmPriorityEnum.Alarm) canva.Xolst.DrawImageUnscaled(resImages.strelka_90_red_10, -4, -5);
-                                if (info.Status == fmPriorityEnum.Critical) canva.Xolst.DrawImageUnscaled(resImages.strelka_90_orange_10, -4, -5);
-                                if (info.Status == fmPriorityEnum.Warning) canva.Xolst.DrawImageUnscaled(resImages.strelka_90_yellow_10, -4, -5);
-                                if (info.Status == fmPriorityEnum.Info) canva.Xolst.DrawImageUnscaled(resImages.strelka_90_blue_10, -4, -5);
+                                if (info.Status == fmPriorityEnum.P_Normal) canva.Xolst.DrawImageUnscaled(resImages.strelka_90_green_10, -4, -5);
+                                if (info.Status == fmPriorityEnum.P_Critical) canva.Xolst.DrawImageUnscaled(resImages.strelka_90_red_10, -4, -5);
+                                if (info.Status == fmPriorityEnum.P_Serious) canva.Xolst.DrawImageUnscaled(resImages.strelka_90_orange_10, -4, -5);
+                                if (info.Status == fmPriorityEnum.P_UnSerious) canva.Xolst.DrawImageUnscaled(resImages.strelka_90_yellow_10, -4, -5);
+                                if (info.Status == fmPriorityEnum.P_Information) canva.Xolst.DrawImageUnscaled(resImages.strelka_90_blue_10, -4, -5);
                             }
                       
                         }

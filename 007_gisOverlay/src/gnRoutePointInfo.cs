@@ -47,7 +47,7 @@ namespace gisOverlay
 
                 if (rp.car.VisInfo.isBWB)
                 {
-                    if (rp.Paket.PakType == PaketType.OnlinePaket)
+                    if (rp.Paket.PakType == PaketType.PT_current)
                     {
                         _tipText += "On-line пакет" + '\n';
 

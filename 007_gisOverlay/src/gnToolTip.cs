@@ -173,12 +173,12 @@ namespace gisOverlay
                     foreach (gnAlarmZone az in TTAZs)
                     {
                         name = "";
-                        if (az.AlarmInfo.FeatureType == fmAlarmFeatureEnum.Security_Area)
+                        if (az.AlarmInfo.FeatureType == fmAlarmFeatureEnum.AF_AllowZone)
                         {
                             name = "Охранная ";
                         }
 
-                        if (az.AlarmInfo.FeatureType == fmAlarmFeatureEnum.Forbidden_Area)
+                        if (az.AlarmInfo.FeatureType == fmAlarmFeatureEnum.AF_ForbiddenZone)
                         {
                             name = "Запретная ";
                         }

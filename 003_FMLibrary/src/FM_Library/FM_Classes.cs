@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using System.IO.Ports;
 using MySql.Data;
 using System.Security.Cryptography;
-using GeoCoder;
 
 namespace FM_Library
 {

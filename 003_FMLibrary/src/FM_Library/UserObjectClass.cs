@@ -5,8 +5,6 @@ using System.Data;
 using System.Drawing;
 using System.IO;
 
-using GeoCode;
-using GeoNamesLibrary;
 using System.Resources;
 
 using LanviNo;
@@ -468,7 +466,7 @@ namespace FM_Library
                 for (int i = 0; i < pakets.Count; i++)
                 {
                     if (pakets[i].GPSData == null) continue;
-                    if (pakets[i].GPSData.State != GPSstate.Located) continue;
+                    if (pakets[i].GPSData.State != GPSstate.GPS_valid) continue;
 
                     //нужно определить были ли координаты в области действия ПО
                     if(pointInUserObject(pakets[i].GPSData.Latitude, pakets[i].GPSData.Longitude))

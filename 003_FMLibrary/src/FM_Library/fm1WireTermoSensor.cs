@@ -6,7 +6,6 @@ using MySql.Data.MySqlClient;
 using System.Data;
 using System.IO.Ports;
 using System.Globalization;
-using GWXLib;
 using LanviNo;
 
 namespace FM_Library
@@ -118,7 +117,7 @@ namespace FM_Library
                
                 if (pr != fmPriorityEnum.P_Normal)
                 {
-                    if (pak_type != PaketType.PT_Online)
+                    if (pak_type != PaketType.PT_current)
                     {
                         checkBlackBoxAlarm(ref conn, val, CoordId, EvTime, pr);
                         LastPriority = pr;

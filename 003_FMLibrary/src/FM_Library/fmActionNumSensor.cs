@@ -50,12 +50,12 @@ namespace FM_Library
         }
 
 		/// <summary>
-		/// A Coordinate packet never changes alarm state; it only repeats the last priority.
+		/// A PT_unknown packet never changes alarm state; it only repeats the last priority.
 		/// Database errors are reported and swallowed, so callers always get a priority.
 		/// </summary>
 		public fmPriorityEnum checkAlarm(ref MySqlConnection conn, double Value, long CoordId, DateTime EvTime, Terminal_Paket paket, bool power_on, fmObjectClassEnum obj_class)
         {
-            if (paket.PakType == PaketType.Coordinate)
+            if (paket.PakType == PaketType.PT_unknown)
                 return this.LastPriority;
 
 			// Uses the priority table's own lookup, not getPriority above; an empty message falls
@@ -375,7 +375,7 @@ namespace FM_Library
             string q_alarms = "insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid,zend) values ({0},{1},@alarmtext,{3},{4},{5},{6})";
             string q = "insert into fm_a{0} (alarmid,coordid,eventtime,sensorid) values({1},{2},'{3}',{4})";
 
-            string q_a = String.Format(q_alarms, fmObjectId, CoordId, message, (int)pr, (int)fmAlarmTypeEnum.AT_General, SensorId, CoordId);
+            string q_a = String.Format(q_alarms, fmObjectId, CoordId, message, (int)pr, (int)fmAlarmTypeEnum.AT_Sensor, SensorId, CoordId);
 
             MySqlCommand com_a = new MySqlCommand(q_a, conn);
             com_a.Parameters.AddWithValue("@alarmtext", message);
@@ -406,12 +406,12 @@ namespace FM_Library
             if (ZCoordId != null && ZCoordId != DBNull.Value)
             {
                 q_alarms = "insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid,zend) values ({0},{1},@alarmtext,{3},{4},{5},{6})";
-                q_alarms = String.Format(q_alarms, fmObjectId, ACoordId, alarmText, (int)pr, (int)fmAlarmTypeEnum.AT_General, SensorId, ZCoordId);
+                q_alarms = String.Format(q_alarms, fmObjectId, ACoordId, alarmText, (int)pr, (int)fmAlarmTypeEnum.AT_Sensor, SensorId, ZCoordId);
             }
             else
             {
                 q_alarms = "insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid) values ({0},{1},@alarmtext,{3},{4},{5})";
-                q_alarms = String.Format(q_alarms, fmObjectId, ACoordId, alarmText, (int)pr, (int)fmAlarmTypeEnum.AT_General, SensorId);
+                q_alarms = String.Format(q_alarms, fmObjectId, ACoordId, alarmText, (int)pr, (int)fmAlarmTypeEnum.AT_Sensor, SensorId);
             }
 
 

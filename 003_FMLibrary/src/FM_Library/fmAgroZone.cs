@@ -5,7 +5,6 @@ using MySql.Data.MySqlClient;
 using LanviNo;
 using System.Data;
 using MapWinGeoProc;
-using PerpetuumSoft.Reporting.Export.Rtf;
 using System.Windows.Forms;
 
 namespace FM_Library
@@ -470,7 +469,7 @@ namespace FM_Library
                     bool isCurrPktGood = true;
                     // A packet with no GPS data or a non-Valid state cannot be located, so it
                     // neither opens nor closes a visit. It only joins an open one.
-                    if (pakets[i].GPSData == null || pakets[i].GPSData.State != GPSstate.Valid) isCurrPktGood = false;
+                    if (pakets[i].GPSData == null || pakets[i].GPSData.State != GPSstate.GPS_valid) isCurrPktGood = false;
                     bool needAdd = false;
 
                     if (isCurrPktGood)

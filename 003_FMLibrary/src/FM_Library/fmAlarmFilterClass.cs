@@ -841,7 +841,7 @@ namespace FM_Library
                 {
                     if (pakets[i].GPSData == null)
                         continue;
-                    if (pakets[i].GPSData.State != GPSstate.Valid)
+                    if (pakets[i].GPSData.State != GPSstate.GPS_valid)
                         continue;
                     if (pakets[i].Time.Month <= obj.BeginSummer && pakets[i].Time.Month >= obj.EndSummer)
                     {
@@ -1199,7 +1199,7 @@ namespace FM_Library
             for (int i = 0; i < pakets.Count; i++)
             {
                 // Fixes that are missing or not valid are ignored for start, stop, min and max.
-                if (pakets[i].GPSData == null || pakets[i].GPSData.State != GPSstate.Valid)
+                if (pakets[i].GPSData == null || pakets[i].GPSData.State != GPSstate.GPS_valid)
                     continue;
                 if (i <= s)
                 {
@@ -1232,7 +1232,7 @@ namespace FM_Library
             List<Terminal_Paket> tmp = new List<Terminal_Paket>();
             
             for (int i = 0; i < pakets.Count-1; i++)
-                if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.Valid)
+                if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.GPS_valid)
                         tmp.Add(pakets[i]);
             
             for (int i = 0; i < tmp.Count - 1; i++)
@@ -1360,7 +1360,7 @@ namespace FM_Library
             CountDistanceClass countCl = new CountDistanceClass();
             List<Terminal_Paket> filtr = new List<Terminal_Paket>();
             for (int i = 0; i < pakets.Count - 1; i++)
-                if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.Valid)
+                if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.GPS_valid)
                     filtr.Add(pakets[i]);
 
             for (int i = 0; i < filtr.Count; i++)
@@ -1398,7 +1398,7 @@ namespace FM_Library
                 return;
             List<Terminal_Paket> filtr = new List<Terminal_Paket>();
             for (int i = 0; i < pakets.Count - 1; i++)
-                if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.Valid)
+                if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.GPS_valid)
                     filtr.Add(pakets[i]);
 
             for (int i = 0; i < filtr.Count; i++)
@@ -1630,7 +1630,7 @@ namespace FM_Library
             try
             {
                 for (int i = 0; i < pakets.Count; i++)
-                    if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.Valid)
+                    if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.GPS_valid)
                         valid.Add(pakets[i]);
 
                 parking.Parking = new List<fmParkingInfoClass>();

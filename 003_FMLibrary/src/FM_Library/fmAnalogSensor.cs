@@ -113,7 +113,7 @@ namespace FM_Library
                 if (ret != fmPriorityEnum.P_Normal)
                 {
                     //если при этом тип протокола не BlackBox, то игнорируем флаг BeginOnly и отправляем все интервалы
-                    if (pak_type != PaketType.BlackBox)
+                    if (pak_type != PaketType.PT_BlackBox)
                     {                        
                         // The alarm level is stored here too, because the early return skips the
                         // assignment at the end of the try block.
@@ -578,7 +578,7 @@ namespace FM_Library
         {
             string str_cmd =
                    String.Format("insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid,zend) values ({0},{1},@alarmtext,{2},{3},{4},{5})",
-                   fmObjectId, CoordId, (int)pr, (int)fmAlarmEventType.AET_ALL, this.SensorId,CoordId);
+                   fmObjectId, CoordId, (int)pr, (int)fmAlarmTypeEnum.AT_Sensor, this.SensorId,CoordId);
 
             MySqlCommand cmd = new MySqlCommand(str_cmd, conn);
             cmd.Parameters.AddWithValue("@alarmtext", this.message ?? "");
@@ -610,13 +610,13 @@ namespace FM_Library
             {
                 str_cmd =
                        String.Format("insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid,zend) values ({0},{1},@alarmtext,{2},{3},{4},{5})",
-                       fmObjectId, ACoordId, (int)pr, (int)fmAlarmEventType.AET_ALL, this.SensorId, ZCoordId);
+                       fmObjectId, ACoordId, (int)pr, (int)fmAlarmTypeEnum.AT_Sensor, this.SensorId, ZCoordId);
             }
             else
             {
                 str_cmd =
                        String.Format("insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid) values ({0},{1},@alarmtext,{2},{3},{4})",
-                       fmObjectId, ACoordId, (int)pr, (int)fmAlarmEventType.AET_ALL, this.SensorId);                
+                       fmObjectId, ACoordId, (int)pr, (int)fmAlarmTypeEnum.AT_Sensor, this.SensorId);                
             }
 
             MySqlCommand cmd = new MySqlCommand(str_cmd, conn);

@@ -163,7 +163,7 @@ namespace FM_Library
                 {
                     // Log packets return early without touching WasSend or LastCoordId, so they do
                     // not disturb the live alarm sequence.
-                    if (tp.PakType != LanviNo.PaketType.OnlinePaket)
+                    if (tp.PakType != LanviNo.PaketType.PT_current)
                     {
                         checkBlackBoxAlarm(ref conn, value, CoordId, tp.Time, pr);
                         LastPriority = pr;

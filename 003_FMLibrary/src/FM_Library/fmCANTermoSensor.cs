@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
-using AASharpKeyboard;
 using MySql.Data.MySqlClient;
 using System.Data;
 

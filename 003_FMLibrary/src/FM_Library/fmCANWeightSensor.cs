@@ -5,7 +5,6 @@ using MySql.Data.MySqlClient;
 using System.Data;
 using System.Windows.Forms;
 using System.Globalization;
-using FM_Filters;
 
 
 namespace FM_Library

@@ -424,7 +424,7 @@ namespace FM_Library
                 ret = LastPriority[obj.Uid];
 
             // Packets without valid GPS return the previous result and leave all state untouched.
-            if (tp.GPSData == null || tp.GPSData.State != GPSstate.Valid) return ret;//если нет гпс
+            if (tp.GPSData == null || tp.GPSData.State != GPSstate.GPS_valid) return ret;//если нет гпс
 
             double lat = tp.GPSData.Latitude;
             double lon = tp.GPSData.Longitude;
@@ -433,9 +433,9 @@ namespace FM_Library
             {
                 CurrObj = obj;
                 string al_text = "";
-                // Info packets return before any state changes, and because they return early they
+                // PT_unknown packets return before any state changes, and because they return early they
                 // also skip the LastPriority update below.
-                if (pk_type == PaketType.info) return ret;
+                if (pk_type == PaketType.PT_unknown) return ret;
                 if (checkFeature(ref conn, lat, lon, EvTime, obj, CoordId, out al_text))
                 {
                     //incident
@@ -864,7 +864,7 @@ namespace FM_Library
             {
                 string query = "insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid) " +
                     "values ({0},{1},@alarmtext,{3},{4},{5})";
-                query = string.Format(query, CurrObj.Uid, CoordId, al_text, (int)fmPriorityEnum.P_Warning,
+                query = string.Format(query, CurrObj.Uid, CoordId, al_text, (int)fmPriorityEnum.P_UnSerious,
                     (int)fmAlarmTypeEnum.AT_CheckPoint, this.Uid);
                 using (MySql.Data.MySqlClient.MySqlCommand cmd = new MySql.Data.MySqlClient.MySqlCommand(query, conn))
                 {
@@ -936,7 +936,7 @@ namespace FM_Library
             {
                 string query = "insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid) " +
                     "values ({0},{1},@alarmtext,{3},{4},{5})";
-                query = string.Format(query, CurrObj.Uid, CoordId, al_text, (int)fmPriorityEnum.P_Warning,
+                query = string.Format(query, CurrObj.Uid, CoordId, al_text, (int)fmPriorityEnum.P_UnSerious,
                     (int)fmAlarmTypeEnum.AT_CheckPoint, this.Uid);
                 using (MySql.Data.MySqlClient.MySqlCommand cmd = new MySql.Data.MySqlClient.MySqlCommand(query, conn))
                 {

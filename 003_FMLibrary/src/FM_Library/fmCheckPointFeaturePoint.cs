@@ -1,7 +1,5 @@
 using System;
 using System.IO.Ports;
-using GeoProvider;
-using PerpetuumSoft.Framework.Licensing;
 using MySql.Data.MySqlClient;
 using System.Data.Common;
 

@@ -103,8 +103,6 @@ order by s1.name";
             return fmRouteClass.load(uid);
         }
 
-        public delegate void onNeedUpdateCheckPointDelegate(fmObject o, fmStopClass stop);
-
         public string updateRoute(fmRouteClass route)
         {
             string str = null;
@@ -114,7 +112,7 @@ order by s1.name";
                 con.Open();
                 str = route.update();
                 if (str == null)
-                    if (ad != null)
+                    if (OnNeedUpdateRouteEvent != null)
                     {
                         MySqlDataAdapter adapter = new MySqlDataAdapter(
                             string.Format("select t2.id_object,t1.start_time,t1.stop_time from fm_transportations as t1, fm_transpobjects as t2 where t1.id_route={0} and t1.uid=t2.id_transp", route.uid), con);
@@ -127,7 +125,7 @@ order by s1.name";
                                 continue;
                             route.endTime = Convert.ToDateTime(t.Rows[j]["stop_time"].ToString());
                             route.startTime = Convert.ToDateTime(t.Rows[j]["start_time"].ToString());
-                            ad(o, route, false);
+                            OnNeedUpdateRouteEvent(o, route, false);
                         }
                     }
             }
@@ -168,14 +166,14 @@ order by s1.name";
                 answer = fmRouteClass.delete(uid);
                 if (answer == null)
                 {
-                    if (ad != null)
+                    if (OnNeedUpdateRouteEvent != null)
                     {
                         for (int j = 0; j < t1.Rows.Count; j++)
                         {
                             fmObject o = AllGroups.getObject(Convert.ToInt64(t1.Rows[j]["id_object"]));
                             if (o == null)
                                 continue;
-                            ad(o, route, true);
+                            OnNeedUpdateRouteEvent(o, route, true);
                         }
                     }
                 }
@@ -517,9 +515,6 @@ group by uid) as t1,
         }
         #endregion
         #region Маршруты и объекты
-        public delegate void onNeedAddRouteDelegate(fmObject o, fmRouteClass route);
-        public delegate void onNeedUpdateRouteDelegate(fmObject o, fmRouteClass route, bool isDelete);
-        public delegate void onNeedUpdateDelegate(fmObject o, fmStopClass stop);
         #region Транспортировки
         public string saveTransp(fmTransportationsClass transp)
         {
@@ -533,7 +528,7 @@ group by uid) as t1,
                         return "Маршрут не найден";
                     for (int i = 0; i < transp.objectsId.Count; i++)
                     {
-                        if (ac != null)
+                        if (OnNeedAddRouteEvent != null)
                         {
                             fmObject o = AllGroups.getObject(transp.objectsId[i]);
                             if (o == null)
@@ -541,7 +536,7 @@ group by uid) as t1,
                             route.startTime = Convert.ToDateTime(transp.start_time);
                             route.endTime = Convert.ToDateTime(transp.stop_time);
                             route.start_times = transp.flights;
-                            ac(o, route);
+                            OnNeedAddRouteEvent(o, route);
                         }
                     }
                 }
@@ -571,7 +566,7 @@ group by uid) as t1,
                     {
                         if (before.objectsId.Contains(transp.objectsId[i]))
                         {
-                            if (ad != null)
+                            if (OnNeedUpdateRouteEvent != null)
                             {
                                 fmObject o = AllGroups.getObject(transp.objectsId[i]);
                                 if (o == null)
@@ -579,12 +574,12 @@ group by uid) as t1,
                                 route.startTime = Convert.ToDateTime(transp.start_time);
                                 route.endTime = Convert.ToDateTime(transp.stop_time);
                                 route.start_times = transp.flights;
-                                ad(o, route, false);
+                                OnNeedUpdateRouteEvent(o, route, false);
                             }
                         }
                         else
                         {
-                            if (ac != null)
+                            if (OnNeedAddRouteEvent != null)
                             {
                                 fmObject o = AllGroups.getObject(transp.objectsId[i]);
                                 if (o == null)
@@ -592,7 +587,7 @@ group by uid) as t1,
                                 route.startTime = Convert.ToDateTime(transp.start_time);
                                 route.endTime = Convert.ToDateTime(transp.stop_time);
                                 route.start_times = transp.flights;
-                                ac(o, route);
+                                OnNeedAddRouteEvent(o, route);
                             }
                         }
                     }
@@ -600,11 +595,11 @@ group by uid) as t1,
                     {
                         if (!transp.objectsId.Contains(before.objectsId[i]))
                         {
-                            if (ad != null)
+                            if (OnNeedUpdateRouteEvent != null)
                             {
                                 fmObject o = AllGroups.getObject(before.objectsId[i]);
                                 if (o != null)
-                                    ad(o, route, true);
+                                    OnNeedUpdateRouteEvent(o, route, true);
                             }
                         }
                     }
@@ -629,12 +624,12 @@ group by uid) as t1,
                     {
                         for (int i = 0; i < transp.objectsId.Count; i++)
                         {
-                            if (ad != null)
+                            if (OnNeedUpdateRouteEvent != null)
                             {
                                 fmObject o = AllGroups.getObject(transp.objectsId[i]);
                                 if (o == null)
                                     continue;
-                                ad(o, route, true);
+                                OnNeedUpdateRouteEvent(o, route, true);
                             }
                         }
                     }

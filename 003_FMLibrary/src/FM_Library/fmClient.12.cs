@@ -7,7 +7,6 @@ using System.Drawing.Imaging;
 using MySql.Data.MySqlClient;
 using System.Security.Cryptography;
 using LanviNo;
-using Excel;
 
 namespace FM_Library
 {
@@ -842,8 +841,8 @@ namespace FM_Library
                     else feats[i].deleteFeature(ref connection);
                     // Listeners get the delete flag set exactly when no objects remain on the
                     // feature.
-                    if (needUpdateCheckPointDelegate != null)
-                        needUpdateCheckPointDelegate(feats[i].Uid, old_IMEIs, IMEIs, feats[i].ObjectsId.Count == 0);
+                    if (OnNeedUpdateCheckPointEvent != null)
+                        OnNeedUpdateCheckPointEvent(feats[i].Uid, old_IMEIs, IMEIs, feats[i].ObjectsId.Count == 0);
                 }
 
                 connection.Close();

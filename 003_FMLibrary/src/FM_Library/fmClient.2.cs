@@ -171,8 +171,8 @@ namespace FM_Library
                         }
                     default: result = "Неизвестный тип объекта!"; break;
                 }
-                if (ae != null)
-                    ae();
+                if (OnNeedReloadListenerEvent != null)
+                    OnNeedReloadListenerEvent();
 
                 onAction(fmClientActionName);
                 DateTime eTime = DateTime.Now;
@@ -414,11 +414,11 @@ namespace FM_Library
 
                 result = objInfo.deleteObject();
 
-                if (o != null)
-                    o(objInfo.IMEI);
+                if (OnNeedUpdateEvent != null)
+                    OnNeedUpdateEvent(objInfo.IMEI);
 
-                if (ae != null)
-                    ae();
+                if (OnNeedReloadListenerEvent != null)
+                    OnNeedReloadListenerEvent();
 
                 // The object is removed from the cache and logged even if deleteObject returned an
                 // error.
@@ -505,11 +505,11 @@ namespace FM_Library
                     default: result = "Неизвестный тип объекта!"; break;
                 }
 
-                if (ae != null)
-                    ae();
+                if (OnNeedReloadListenerEvent != null)
+                    OnNeedReloadListenerEvent();
 
-                if (o != null)
-                    o(objInfo.IMEI);
+                if (OnNeedUpdateEvent != null)
+                    OnNeedUpdateEvent(objInfo.IMEI);
 
                 // The local cache is updated only when the database update succeeded. The
                 // notifications before this fire either way.

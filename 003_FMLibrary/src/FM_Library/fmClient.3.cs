@@ -150,7 +150,7 @@ namespace FM_Library
           // SensorId lists at least one of the operator's objects. If no feature matches, the
           // alarm is dropped. If several features share that Uid, the same alarm is added once per
           // matching feature.
-          if ( newAlarm.Flag == fmAlarmTypeEnum.AT_AlertZone || newAlarm.Flag == fmAlarmTypeEnum.AT_ForbiddenZone ||
+          if ( newAlarm.Flag == fmAlarmTypeEnum.AT_AlarmZone || newAlarm.Flag == fmAlarmTypeEnum.AT_ForbiddenZone ||
             newAlarm.Flag == fmAlarmTypeEnum.AT_Graphic || newAlarm.Flag == fmAlarmTypeEnum.AT_Trace )
           {
             for ( int j = 0; j < afs.Count; j++ )
@@ -797,7 +797,7 @@ namespace FM_Library
             continue;
           }
 
-          if ( tempAlarm.Flag == fmAlarmTypeEnum.AT_AlertZone || tempAlarm.Flag == fmAlarmTypeEnum.AT_ForbiddenZone ||
+          if ( tempAlarm.Flag == fmAlarmTypeEnum.AT_AlarmZone || tempAlarm.Flag == fmAlarmTypeEnum.AT_ForbiddenZone ||
             tempAlarm.Flag == fmAlarmTypeEnum.AT_Graphic || tempAlarm.Flag == fmAlarmTypeEnum.AT_Trace )
           {
             for ( int j = 0; j < afs.Count; j++ )

@@ -4,11 +4,8 @@ using System.Data;
 using MySql.Data.MySqlClient;
 using LanviNo;
 using ICSharpCode.SharpZipLib.Zip;
-using ICSharpCode.SharpZipLib.Checksums;
-using BenjaminSchroeter.GeoNames;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
-using EasySMPP.SmsClient;
 using System.Threading;
 
 namespace FM_Library
@@ -671,7 +668,7 @@ namespace FM_Library
                 }
 
                 onAction("Удаление охранного объекта " + Feature.Name);
-                if (p != null) p(Feature.Uid, tmpIMEIs, null, true);
+                if (OnNeedUpdateFeatureEvent != null) OnNeedUpdateFeatureEvent(Feature.Uid, tmpIMEIs, null, true);
                 ActionLog.addToLog(Feature.Uid, fmUserActionObjectTypeEnum.OT_AlarmFeature, fmUserActionTypeEnum.UA_Delete, "Удаление охранного объекта " + Feature.Name, ref Connection);
                 
                 //----Cerber delete
@@ -720,7 +717,7 @@ namespace FM_Library
                 }
 
                 onAction("Удаление охранного объекта " + Feature.name);
-                if (q != null) q(Feature.Uid, tmpIMEIs, null, true);
+                if (OnNeedUpdateMultFeatureEvent != null) OnNeedUpdateMultFeatureEvent(Feature.Uid, tmpIMEIs, null, true);
                 ActionLog.addToLog(Feature.Uid, fmUserActionObjectTypeEnum.OT_AlarmFeature, fmUserActionTypeEnum.UA_Delete, "Удаление охранного объекта " + Feature.name, ref Connection);
                 
             }
@@ -765,7 +762,7 @@ namespace FM_Library
             }
 
             onAction("Удаление контрольной точки " + Feature.Name);
-            if (r != null) r(Feature.Uid, tmpIMEIs, null, true);
+            if (OnNeedUpdateCheckPointEvent != null) OnNeedUpdateCheckPointEvent(Feature.Uid, tmpIMEIs, null, true);
             ActionLog.addToLog(Feature.Uid, fmUserActionObjectTypeEnum.OT_CheckPoint, fmUserActionTypeEnum.UA_Delete, "Удаление контрольной точки " + Feature.Name, ref Connection);
 
             return result;
@@ -805,7 +802,7 @@ namespace FM_Library
                 tmpIMEIs.Add(AllGroups.getObject(Feature.ObjectsId[objCounter]).IMEI);
             }
 
-            if (v != null) v(tmpIMEIs, Feature);
+            if (OnNeedAddFeatureEvent != null) OnNeedAddFeatureEvent(tmpIMEIs, Feature);
             ActionLog.addToLog(Feature.Uid, fmUserActionObjectTypeEnum.OT_AlarmFeature, fmUserActionTypeEnum.UA_Create,
                                "Создание охранного объекта", ref Connection);
             return result;
@@ -845,7 +842,7 @@ namespace FM_Library
             }
 
 
-            if (w != null) w(tmpIMEIs, Feature);
+            if (OnNeedAddMultFeatureEvent != null) OnNeedAddMultFeatureEvent(tmpIMEIs, Feature);
             ActionLog.addToLog(Feature.Uid, fmUserActionObjectTypeEnum.OT_AlarmFeature, fmUserActionTypeEnum.UA_Create,
                                "Создание охранного объекта", ref Connection);
             return result;
@@ -893,7 +890,7 @@ namespace FM_Library
             tmp.Uid = Feature.Uid;
             tmp.loadFeature(ref Connection);
 
-            if (aa != null) aa(tmpIMEIs, tmp);
+            if (OnNeedAddCheckPointEvent != null) OnNeedAddCheckPointEvent(tmpIMEIs, tmp);
             ActionLog.addToLog(Feature.Uid, fmUserActionObjectTypeEnum.OT_CheckPoint, fmUserActionTypeEnum.UA_Create,
                                "Создание контрольной точки", ref Connection);
             return result;
@@ -955,7 +952,7 @@ namespace FM_Library
                 }
 
                 onAction("Редактирование охранного объекта " + Feature.Name);
-                if (p != null) p(Feature.Uid, tmpIMEIs2, tmpIMEIs, false);
+                if (OnNeedUpdateFeatureEvent != null) OnNeedUpdateFeatureEvent(Feature.Uid, tmpIMEIs2, tmpIMEIs, false);
                 ActionLog.addToLog(Feature.Uid, fmUserActionObjectTypeEnum.OT_AlarmFeature, fmUserActionTypeEnum.UA_Edit,
                                    "Редактирование охранного объекта", ref cConn);
             }

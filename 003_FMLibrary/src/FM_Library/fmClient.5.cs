@@ -6,21 +6,9 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.Threading;
 using FM_Library;
-using GWX;
-using ZedGraph;
 using System.Windows.Forms;
-using GeoCoder;
 using LanviNo;
 using System.Net.Mail;
-using PerpetuumSoft.Framework;
-using PerpetuumSoft.Reporting;
-using PerpetuumSoft.Reporting.DOM;
-using PerpetuumSoft.Framework.Drawing;
-using BenjaminSchroeter.GeoNames;
-using SocialExplorer.FastDBF;
-using Excel;
-using PerpetuumSoft.Reporting.Export.Pdf;
-using PerpetuumSoft.Reporting.Document;
 
 namespace FM_Library
 {   
@@ -99,7 +87,7 @@ namespace FM_Library
                 onAction("Редактирование охранного объекта " + Feature.name);
 
                 // производим оповещение
-                if (q != null) q(Feature.Uid, BornObjects, KilledObjects, false);
+                if (OnNeedUpdateMultFeatureEvent != null) OnNeedUpdateMultFeatureEvent(Feature.Uid, BornObjects, KilledObjects, false);
 
                 ActionLog.addToLog(Feature.Uid, fmUserActionObjectTypeEnum.OT_AlarmFeature, fmUserActionTypeEnum.UA_Edit, "Редактирование охранного объекта", ref NewConnection);
 
@@ -190,7 +178,7 @@ namespace FM_Library
                 onAction("Редактирование контрольной точки " + Feature.Name);
 
                 // производим оповещение
-                if (r != null) r(Feature.Uid, BornObjects, KilledObjects, false);
+                if (OnNeedUpdateCheckPointEvent != null) OnNeedUpdateCheckPointEvent(Feature.Uid, BornObjects, KilledObjects, false);
 
                 ActionLog.addToLog(Feature.Uid, fmUserActionObjectTypeEnum.OT_CheckPoint, fmUserActionTypeEnum.UA_Edit, "Редактирование контрольной точки", ref NewConnection);
 
@@ -223,7 +211,7 @@ namespace FM_Library
 
             try
             {
-                if (ag != null) ag(obj, command);
+                if (OnSendCommandEvent != null) OnSendCommandEvent(obj, command);
             }
             catch (System.Exception ex)
             {
@@ -253,7 +241,7 @@ namespace FM_Library
             string result = null;
 
                       
-            if (ah != null) ah(ObjUid);
+            if (OnCancelCommandEvent != null) OnCancelCommandEvent(ObjUid);
 
             return result;
             #endregion

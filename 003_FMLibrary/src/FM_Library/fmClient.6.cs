@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using ExcelApp = Microsoft.Office.Interop.Excel;
 using System.Data;
 using System.Collections;
 namespace FM_Library
@@ -793,8 +792,8 @@ namespace FM_Library
             before = DateTime.Now;
             // The task-added callback and the action log run even when save returned an error
             // message or threw.
-            if (this.ab != null)
-                this.ab(task);
+            if (this.OnNeedAddTaskWayEvent != null)
+                this.OnNeedAddTaskWayEvent(task);
             
             this.ActionLog.addToLog(task.uid, fmUserActionObjectTypeEnum.OT_TaskWay, fmUserActionTypeEnum.UA_Create, "Создание путевого задания", ref this.Connection);
             return message;
@@ -862,8 +861,8 @@ namespace FM_Library
             {
                 // The update callback gets false as its status flag. Like the log entry, it runs
                 // only after a successful update.
-                if (this.u != null)
-                this.u(task.uid, false);
+                if (this.OnNeedUpdateTaskWayEvent != null)
+                this.OnNeedUpdateTaskWayEvent(task.uid, false);
                 this.ActionLog.addToLog(task.uid, fmUserActionObjectTypeEnum.OT_TaskWay, fmUserActionTypeEnum.UA_Edit, "Редактирование путевого задания", ref this.Connection);
             }
             return message;
@@ -909,14 +908,5 @@ namespace FM_Library
         }
         #endregion
 
-        /// <summary>
-        /// Signature of the task-update callback invoked through "u": the task uid and a status
-        /// flag.
-        /// </summary>
-        delegate void onNeedUpdateTaskWayDelegate(Int64 taskUid, bool status); // Делегат события обновить статус или весь путевой лист ТС   
-        /// <summary>
-        /// Signature of the task-added callback invoked through "ab" after a task is created.
-        /// </summary>
-        delegate void onNeedAddTaskWayDelegate(fmTaskWay task); // Делегат события добавить путевой лист ТС           
     }
 }

@@ -8,17 +8,12 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Threading;
 using System.Runtime.Serialization.Formatters.Binary;
-using FM_Library.Import;
 using MySql.Data;
 using MySql.Data.MySqlClient;
 using Bitmap = System.Drawing.Bitmap;
 using System.Drawing;
 
 
-using FM_Library.Export;
-using FM_Library.Import;
-using SocialExplorer.FastDBF;
-using BenjaminSchroeter.GeoNames;
 
 namespace FM_Library
 {
@@ -52,7 +47,7 @@ namespace FM_Library
             {
                 // u is invoked only when a handler is attached; the true argument goes with a
                 // delete of this uid.
-                if (u != null) u(task.uid, true);
+                if (OnNeedUpdateTaskWayEvent != null) OnNeedUpdateTaskWayEvent(task.uid, true);
                 ActionLog.addToLog(task.uid, fmUserActionObjectTypeEnum.OT_TaskWay, fmUserActionTypeEnum.UA_Delete, "Удаление путевого задания", ref Connection);
             }
             return res;

@@ -4,11 +4,7 @@ using System.Windows.Forms;
 using System.Net.Sockets;
 using LanviNo;
 using System.Xml.Serialization;
-using BenjaminSchroeter.GeoNames;
 using MySql.Data.MySqlClient;
-using getAddressByCoord;
-using SocialExplorer.FastDBF;
-using EasySMPP.SmsClient;
 using System.Management;
 using System.Xml.XPath;
 

@@ -10,29 +10,6 @@ namespace FM_Library
     [Serializable]
     public partial class fmClient
     {
-        public delegate void onPingDelegate(string Login);
-        public delegate void onActionDelegate(string Login, string action);
-        public delegate void onDisconnectDelegate(string login);
-
-        public delegate void onNeedUpdateDelegate(string login, List<fmUpdatedObjectsInfoClass> ObjectPakets, fmObject ActiveObject);
-        public delegate void onNeedUpdateFeatureDelegate(string login, fmAlarmFeature Feature);
-        public delegate void onNeedUpdateMultFeatureDelegate(string login, fmMultipleZone Feature);
-        public delegate void onNeedUpdateCheckPointDelegate(string login, fmCheckPointFeature Feature);
-        public delegate void onNeedUpdateTaskWayDelegate(string login, fmTaskWay Feature);
-
-        public delegate void onNeedAddFeatureDelegate(string login, fmAlarmFeature Feature);
-        public delegate void onNeedAddMultFeatureDelegate(string login, fmMultipleZone Feature);
-        public delegate void onNeedAddCheckPointDelegate(string login, fmCheckPointFeature Feature);
-        public delegate void onNeedAddTaskWayDelegate(string login, fmTaskWay Feature);
-        public delegate void onNeedAddRouteDelegate(string login, fmRoute Feature);
-
-        public delegate void onNeedUpdateRouteDelegate(string login, fmRoute Feature);
-
-        public delegate void onNeedReloadListenerDelegate();
-
-        public delegate void onSendCommandDelegate(object sender, fmCommand command);
-        public delegate void onCancelCommandDelegate(object sender, fmCommand command);
-
         public event onPingDelegate pingEvent;
         public event onActionDelegate actionEvent;
         public event onDisconnectDelegate onDisconnectEvent;

@@ -350,7 +350,7 @@ namespace FM_Library
                     // loop only on the next pass.
                     if (!isAl) break;
 
-                    if (Items[i].ItemType == fmAlarmTypeEnum.AT_Geofence || Items[i].ItemType == fmAlarmTypeEnum.AT_ForbiddenZone)
+                    if (Items[i].ItemType == fmAlarmTypeEnum.AT_AlarmZone || Items[i].ItemType == fmAlarmTypeEnum.AT_ForbiddenZone)
                     {
                         // Without GPS data the zone items are skipped and do not block the alarm.
                         if (paket.GPSData != null)
@@ -395,7 +395,7 @@ namespace FM_Library
                     // Non-online packets may be older than the current state. Their priority is
                     // still stored in LastPriority, but WasSend and LastCoordId are left
                     // unchanged.
-                    if (paket.PakType != PaketType.Online)
+                    if (paket.PakType != PaketType.PT_current)
                     {
                         checkBlackBoxAlarm(ref conn, 1, CoordId, EvTime, pr);
                         this.LastPriority = pr;
@@ -776,7 +776,7 @@ namespace FM_Library
                     case fmSensorTypeEnum.ST_GSM:
                         if (tp.GSMData != null)
                         {
-                            if (tp.GSMData.State == GSMstate.GSM_NOTHING || tp.GSMData.State == GSMstate.GSM_SEARCH)
+                            if (tp.GSMData.State == GSMstate.GSM_none || tp.GSMData.State == GSMstate.GSM_unknown)
                                 retVal = true;
                             if (retVal)
                             {
@@ -799,7 +799,7 @@ namespace FM_Library
                     case fmSensorTypeEnum.ST_GPS:
                         if (tp.GPSData != null)
                         {
-                            if (tp.GPSData.State != GPSstate.GPS_OK)
+                            if (tp.GPSData.State != GPSstate.GPS_valid)
                                 retVal = true;
                             if (retVal)
                             {

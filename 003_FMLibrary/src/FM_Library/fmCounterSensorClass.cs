@@ -145,7 +145,7 @@ namespace FM_Library
                     // Late readings from the stored log must not disturb the live alarm state.
                     // They return here without updating LastCoordId, and WasSend is left as it
                     // was.
-                    if (pak_type != PaketType.Standard)
+                    if (pak_type != PaketType.PT_current)
                     {
                         checkBlackBoxAlarm(ref conn, Speed, CoordId, EvTime, pr);
                         LastPriority = pr;

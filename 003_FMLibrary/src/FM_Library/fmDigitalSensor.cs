@@ -30,7 +30,7 @@ namespace FM_Library
 				if (pr != fmPriorityEnum.P_Normal)
 				{
 					//проверка во время тревоги "Врезка в БЧ"
-					if (paket.PakType != PaketType.telematic)
+					if (paket.PakType != PaketType.PT_current)
 					{
 						//начинаем и закрываем тревоги, т.к. не допускаются разрывы во времени тревоги от врезки в БЧ
 						checkBlackBoxAlarm(ref conn, Value, CoordId, EvTime, pr);
@@ -365,7 +365,7 @@ namespace FM_Library
 				fmObjectId,
 									   CoordId,
 				(int)pr,
-				(int)AlarmTypeEnum.AT_AlarmWithUnknownEnd,
+				(int)fmAlarmTypeEnum.AT_Sensor,
 				SensorId,
 									   CoordId
 				);
@@ -414,7 +414,7 @@ namespace FM_Library
                         fmObjectId,
                         ACoordId,
                         (int)pr,
-                        (int)AlarmTypeEnum.AT_AlarmWithUnknownEnd,
+                        (int)fmAlarmTypeEnum.AT_Sensor,
                         SensorId,
                         z_id
                         );
@@ -449,7 +449,7 @@ namespace FM_Library
                         fmObjectId,
                         ACoordId,
                         (int)pr,
-                        (int)AlarmTypeEnum.AT_AlarmWithUnknownEnd,
+                        (int)fmAlarmTypeEnum.AT_Sensor,
                         SensorId
                         );
 

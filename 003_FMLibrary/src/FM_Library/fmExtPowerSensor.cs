@@ -48,7 +48,7 @@ namespace FM_Library
                 {
                     // Any packet other than an on-event packet is treated as black-box data and is
                     // merged into the stored history by time, not by the live WasSend state.
-                    if (pak_type != LanviNo.PaketType.Pak_On_Event)
+                    if (pak_type != LanviNo.PaketType.PT_current)
                     {
                         checkBlackBoxAlarm(ref conn, Value, CoordId, EvTime, pr);
                         return pr;

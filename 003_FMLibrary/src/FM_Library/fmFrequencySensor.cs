@@ -102,7 +102,7 @@ namespace FM_Library
                     // Delayed black-box packets can arrive out of order, so they are merged into
                     // existing alarms by time instead of using the live WasSend/LastPriority
                     // state, which is left untouched.
-                    if (pak_type == LanviNo.PaketType.BlackBox)
+                    if (pak_type == LanviNo.PaketType.PT_BlackBox)
                     {
                         checkBlackBoxAlarm(ref conn, val, CoordId, EvTime, p);
                         LastPriority = p;

@@ -113,7 +113,7 @@ namespace FM_Library
                     // Online packets drive the live alarm state (WasSend, LastPriority). Archived
                     // packets go to checkBlackBoxAlarm, which places the event among stored
                     // neighbours by time.
-                    if (pak_type == PaketType.Online)
+                    if (pak_type == PaketType.PT_current)
                     {
                         if (!WasSend)
                         {

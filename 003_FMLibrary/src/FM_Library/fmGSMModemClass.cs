@@ -793,8 +793,8 @@ namespace FM_Library
                     if (tp.GSMData._GSMStrength == 99)
                         tp.GSMData._GSMStrength = 0;
 
-                    tp.PakType = PaketType.ptActual;
-                    tp.GPSData.State = GPSstate.NAVIGATION;
+                    tp.PakType = PaketType.PT_current;
+                    tp.GPSData.State = GPSstate.GPS_valid;
                 }
                 if (Block32Info)
                     pos+=2;

@@ -53,7 +53,7 @@ namespace FM_Library
                 {
                     // Stored black-box packets are merged into alarms around their own event time
                     // rather than the live alarm. The early return leaves LastCoordId unchanged.
-                    if (pak_type != LanviNo.PaketType.online)
+                    if (pak_type != LanviNo.PaketType.PT_current)
                     {
                         checkBlackBoxAlarm(ref conn, Value, CoordId, EvTime, result);
                         LastPriority = result;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using MySql.Data;
 using MySql.Data.Common;
 using MySql.Data.MySqlClient;
-using GeoCoder;
 
 namespace FM_Library
 {

@@ -105,7 +105,7 @@ namespace FM_Library
                 {
                     fmServer.AddToLog(_maps[i].Trim());
                     GWXLib.GWX_Errors result = axGWControl1.AddMap(_maps[i].Trim(), "");
-                    if (result != GWXLib.GWX_Errors.GWXERR_NONE) fmServer.OnError(new Exception(string.Format("Открытие карты ИНГИТ ({0}). Ошибка: {1}", _maps[i].Trim(), result)));
+                    if (result != GWXLib.GWX_Errors.GWX_Ok) fmServer.OnError(new Exception(string.Format("Открытие карты ИНГИТ ({0}). Ошибка: {1}", _maps[i].Trim(), result)));
                 }
                 axGWControl1.Refresh();
             }

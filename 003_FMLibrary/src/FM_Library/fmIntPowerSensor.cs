@@ -47,7 +47,7 @@ namespace FM_Library
                 if (pr != fmPriorityEnum.P_Normal)
                 {
                     //Create events
-                    if (pak_type != PaketType.Online)
+                    if (pak_type != PaketType.PT_current)
                     {
                         // Archived (non-online) readings arrive out of order, so they are merged
                         // into stored alarm intervals instead of driving the live

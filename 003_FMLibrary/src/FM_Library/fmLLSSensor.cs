@@ -5,7 +5,6 @@ using System.Data;
 using System.Globalization;
 using MySql.Data.Common;
 using MySql.Data.MySqlClient;
-using GeoCoder;
 using LanviNo;
 
 namespace FM_Library
@@ -99,7 +98,7 @@ namespace FM_Library
                     // Buffered packets arrive late. They are placed among the stored alarms by
                     // event time instead of using the live state, so WasSend and LastCoordId stay
                     // untouched.
-                    if (pak_type == PaketType.BlackBox)
+                    if (pak_type == PaketType.PT_BlackBox)
                     {
                         checkBlackBoxAlarm(ref conn, lastValue, CoordId, EvTime, nextPriority);
                         LastPriority = nextPriority;

@@ -385,7 +385,7 @@ namespace FM_Library
             if (LastPriority.ContainsKey(obj.Uid) == true) //Проверка на наличие.
                 res = LastPriority[obj.Uid];
             //Если нет валидных координат - выдаем последний приоритет.
-            if ((tp.GPSData == null) || (tp.GPSData.State != GPSstate.GPS_Normal))
+            if ((tp.GPSData == null) || (tp.GPSData.State != GPSstate.GPS_valid))
             {
                 return res;
             }
@@ -403,7 +403,7 @@ namespace FM_Library
                 // throw.
                 if (obj == null) return res;
 
-                if (tp.PakType != PaketType.Standart)
+                if (tp.PakType != PaketType.PT_current)
                     return res;
 
                 if (checkFeature(lat, lon, EvTime, obj))
@@ -591,7 +591,7 @@ namespace FM_Library
                     if (tp.GPSData == null)
                         continue;
    
-                    if (tp.GPSData.State != GPSstate.GPS_Normal)
+                    if (tp.GPSData.State != GPSstate.GPS_valid)
                         continue;
 
                     double lat = tp.GPSData.Latitude;

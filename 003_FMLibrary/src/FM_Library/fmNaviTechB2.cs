@@ -104,7 +104,7 @@ namespace FM_Library
                 // если необходимо сформировать "оповещение" тревоги
                 if (p != fmPriorityEnum.P_Normal)
                 {
-                    if (pak_type != LanviNo.PaketType.d)
+                    if (pak_type != LanviNo.PaketType.PT_current)
                     {
                         //передача данный из "чёрного ящика" - оповещения отдельно обрабатываем
                         checkBlackBoxAlarm(ref conn, Value, CoordId, EvTime, p);
@@ -425,7 +425,7 @@ namespace FM_Library
                                 fmObjectId,
                                 CoordId,
                                 (int)pr,
-                                (int)fmAlarmFlagEnum.AM_Alarm,
+                                (int)fmAlarmTypeEnum.AT_Sensor,
                                 SensorId,
                                 CoordId);
 
@@ -469,7 +469,7 @@ namespace FM_Library
                                     fmObjectId,
                                     ACoordId,
                                     (int)pr,
-                                    (int)fmAlarmFlagEnum.AM_Alarm,
+                                    (int)fmAlarmTypeEnum.AT_Sensor,
                                     SensorId,
                                     ZCoordId);
             }
@@ -480,7 +480,7 @@ namespace FM_Library
                                    fmObjectId,
                                    ACoordId,
                                    (int)pr,
-                                   (int)fmAlarmFlagEnum.AM_Alarm,
+                                   (int)fmAlarmTypeEnum.AT_Sensor,
                                    SensorId);
             }
 

@@ -40,7 +40,7 @@ namespace FM_Library
                     // Only online packets drive the live begin, continue and close state machine;
                     // stored packets may arrive out of order and are reconciled against history
                     // instead.
-                    if (paket.PakType == PaketType.Online)
+                    if (paket.PakType == PaketType.PT_current)
                     {
                         if (!WasSend)
                         {

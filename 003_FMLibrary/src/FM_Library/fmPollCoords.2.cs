@@ -223,7 +223,7 @@ namespace FM_Library
                                         // CAN-protocol packets are not handled for these terminal
                                         // classes and are skipped, though they are still deleted
                                         // with the batch.
-                                        if ((OP.ProtocolType == Protocol_Type.CAN_PROT)
+                                        if ((OP.ProtocolType == Protocol_Type.Unknown)
                                             && ((gr.ClassType == fmObjectClassEnum.OC_AT200) || (gr.ClassType == fmObjectClassEnum.OC_AT300)
                                                || (gr.ClassType == fmObjectClassEnum.OC_Fort100) || (gr.ClassType == fmObjectClassEnum.OC_Fort200)
                                                || (gr.ClassType == fmObjectClassEnum.OC_Fort300)))
@@ -236,9 +236,9 @@ namespace FM_Library
                                         // Speeds above the object's configured maximum mark the
                                         // fix as an error rather than dropping the packet.
                                         if (gr.useCorrectMaxSpeed && OP.GPSData != null
-                                            && OP.GPSData.State == GPSstate.VALID
+                                            && OP.GPSData.State == GPSstate.GPS_valid
                                             && OP.GPSData.Speed > gr.correctMaxSpeed)
-                                            OP.GPSData.State = GPSstate.ERROR;
+                                            OP.GPSData.State = GPSstate.GPS_invalid;
                                         #endregion
 
                                         switch (gr.ClassType)
@@ -329,8 +329,8 @@ namespace FM_Library
                     // ms instead of waiting another period.
                     pollTimer.Interval = 50;
                 }
-                // The al callback, when set, is told the time each cycle finished.
-                if (al != null) al(DateTime.Now);
+                // The lastCycleTime event, when set, is told the time each cycle finished.
+                if (lastCycleTime != null) lastCycleTime(DateTime.Now);
                 if (fmServer.extendedLog) fmServer.AddToLog("out online. period next: " + pollTimer.Interval.ToString());                
                 // The flag is cleared before the timer is restarted, so the next tick is not
                 // rejected by the guard.
@@ -494,7 +494,7 @@ namespace FM_Library
                                         }
                                         #endregion
                                         string time1 = OP.Time.ToString(fmServer.DateTimeFormat);
-                                        if ((OP.ProtocolType == Protocol_Type.CAN_PROT)
+                                        if ((OP.ProtocolType == Protocol_Type.Unknown)
                                             && ((gr.ClassType == fmObjectClassEnum.OC_AT200) || (gr.ClassType == fmObjectClassEnum.OC_AT300)
                                                 || (gr.ClassType == fmObjectClassEnum.OC_Fort100) || (gr.ClassType == fmObjectClassEnum.OC_Fort200)
                                                 || (gr.ClassType == fmObjectClassEnum.OC_Fort300)))
@@ -581,7 +581,7 @@ namespace FM_Library
                     // Same rescheduling as the online pass, but an overrun restarts after 10 ms.
                     pollTimerBB.Interval = 10;
                 }
-                if (al != null) al(DateTime.Now);
+                if (lastCycleTime != null) lastCycleTime(DateTime.Now);
                 // пошли в след. цикл
                 if (pollStarted) pollTimerBB.Enabled = true;
             }
@@ -802,9 +802,9 @@ namespace FM_Library
                                 if (tp.GSMData != null)
                                 {
                                     double val2 = 100;
-                                    // The GSM value is 0 for the DESCONNECT or CONNECT states and
+                                    // The GSM value is 0 for the GSM_none or GSM_unknown states and
                                     // 100 for every other state.
-                                    if (tp.GSMData.State == GSMstate.DESCONNECT || tp.GSMData.State == GSMstate.CONNECT) val2 = 0;
+                                    if (tp.GSMData.State == GSMstate.GSM_none || tp.GSMData.State == GSMstate.GSM_unknown) val2 = 0;
                                     priority = ((fmGSMSensor)obj.Sensors[i]).checkAlarm
                                         (ref conn, val2, coordid, tp.Time, tp.PakType, onPower);
                                 }
@@ -817,7 +817,7 @@ namespace FM_Library
                                 {
                                     double val2 = 0;
                                     // GPS is reported as 1 only for a valid fix, otherwise 0.
-                                    if (tp.GPSData.State == GPSstate.VALID) val2 = 1;
+                                    if (tp.GPSData.State == GPSstate.GPS_valid) val2 = 1;
                                     priority = ((fmGPSSensor)obj.Sensors[i]).checkAlarm
                                         (ref conn, val2, coordid, tp.Time, tp.PakType, onPower);
                                 }
@@ -865,10 +865,10 @@ namespace FM_Library
                     }
                     // An SMS is sent only when a composite sensor reports a combined alarm with an
                     // action and a sender callback is set.
-                    if (isComp && action != null && ak != null)
+                    if (isComp && action != null && sendSMSEvent != null)
                     {
                         string text = getSMSVals(action.ActionText, tp, obj, ref conn);
-                        ak(action.SMSnumber, text);
+                        sendSMSEvent(action.SMSnumber, text);
                     }
                 }
                 catch (Exception gg)

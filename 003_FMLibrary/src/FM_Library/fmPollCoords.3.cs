@@ -5,7 +5,6 @@ using System.Data.SqlClient;
 using LanviNo;
 using MySql.Data.MySqlClient;
 using System.Windows;
-using GeoCoder;
 
 namespace FM_Library
 {
@@ -95,7 +94,7 @@ namespace FM_Library
                 FM_Address GetAddr = new FM_Address();
                 // Without a valid GPS fix, the placeholder becomes "Не определен" and no lookup is
                 // made.
-                if (tp.GPSData != null && tp.GPSData.State == GPSstate.VALID)
+                if (tp.GPSData != null && tp.GPSData.State == GPSstate.GPS_valid)
                 {
                     addr = GetAddr.GetAddress(ref conn, tp.GPSData.Longitude, tp.GPSData.Latitude, obj.GroupId, true, obj.GroupId);
                 }
@@ -108,7 +107,7 @@ namespace FM_Library
             {
                 // Without a valid fix the speed is reported as 0, never as a stale value.
                 double speed = 0;
-                if (tp.GPSData != null && tp.GPSData.State == GPSstate.VALID)
+                if (tp.GPSData != null && tp.GPSData.State == GPSstate.GPS_valid)
                 {
                     speed = tp.GPSData.Speed;
                 }
@@ -183,15 +182,15 @@ namespace FM_Library
             {
                 fmFort300 obj = (fmFort300)PollingInfo.getObject(IMEI);
                 int satFix = 0;				// -------1-Если координаты с признаком "с координатами"-----
-                if (tp.GPSData != null && tp.GPSData.State == GPSstate.VALID)
+                if (tp.GPSData != null && tp.GPSData.State == GPSstate.GPS_valid)
                 {
                     satFix = 1;
                 }
                 else
                     satFix = 0;
                 int dataIsOld = 0;			// -------2-Если координаты с признаком "перепосланные"-------
-                if (tp.PakType == PaketType.STANDARD) dataIsOld = 0;
-                if (tp.PakType == PaketType.RESEND) dataIsOld = 1;
+                if (tp.PakType == PaketType.PT_current) dataIsOld = 0;
+                if (tp.PakType == PaketType.PT_BlackBox) dataIsOld = 1;
 
                 // coordBinding takes tp by ref and may change it. Everything after this call uses
                 // the packet as it was bound to the object.
@@ -283,7 +282,7 @@ namespace FM_Library
                 if (fmServer.extendedLog)
                     fmServer.AddToLog("start check feats");
                 // Zone and feature checks need a valid fix. Otherwise status2 keeps P_NotConnect.
-                if (tp.GPSData != null && tp.GPSData.State == GPSstate.VALID)
+                if (tp.GPSData != null && tp.GPSData.State == GPSstate.GPS_valid)
                 {
                     status2 = this.checkAllFeatures(ref conn, obj, tp, dataID, tp.Time, tp.PakType);
                 }
@@ -317,15 +316,15 @@ namespace FM_Library
             {
                 fmASC6Class obj = (fmASC6Class)PollingInfo.getObject(IMEI);
                 int satFix = 0;				// -------1-Если координаты с признаком "с координатами"-----
-                if (tp.GPSData != null && tp.GPSData.State == GPSstate.VALID)
+                if (tp.GPSData != null && tp.GPSData.State == GPSstate.GPS_valid)
                 {
                     satFix = 1;
                 }
                 else
                     satFix = 0;
                 int dataIsOld = 0;			// -------2-Если координаты с признаком "перепосланные"-------
-                if (tp.PakType == PaketType.STANDARD) dataIsOld = 0;
-                if (tp.PakType == PaketType.RESEND) dataIsOld = 1;
+                if (tp.PakType == PaketType.PT_current) dataIsOld = 0;
+                if (tp.PakType == PaketType.PT_BlackBox) dataIsOld = 1;
 
                 // tp may be changed by coordBinding, and later steps use the changed packet.
                 int bindReason = (int)this.coordBinding(ref tp, IMEI, obj); // 3- координаты были парисваны объекту по усл
@@ -395,7 +394,7 @@ namespace FM_Library
                 status1 = this.getSensorsPriority(tp, dataID, ref o, IMEI, ref conn);
                 obj = (fmASC6Class)o;
                 fmPriorityEnum status2 = fmPriorityEnum.P_NotConnect;
-                if (tp.GPSData != null && tp.GPSData.State == GPSstate.VALID)
+                if (tp.GPSData != null && tp.GPSData.State == GPSstate.GPS_valid)
                 {
                     status2 = this.checkAllFeatures(ref conn, obj, tp, dataID, tp.Time, tp.PakType);
                 }
@@ -421,15 +420,15 @@ namespace FM_Library
             {
                 fmFort111 obj = (fmFort111)PollingInfo.getObject(IMEI);
                 int satFix = 0;				// -------1-Если координаты с признаком "с координатами"-----
-                if (tp.GPSData != null && tp.GPSData.State == GPSstate.VALID)
+                if (tp.GPSData != null && tp.GPSData.State == GPSstate.GPS_valid)
                 {
                     satFix = 1;
                 }
                 else
                     satFix = 0;
                 int dataIsOld = 0;			// -------2-Если координаты с признаком "перепосланные"-------
-                if (tp.PakType == PaketType.STANDARD) dataIsOld = 0;
-                if (tp.PakType == PaketType.RESEND) dataIsOld = 1;
+                if (tp.PakType == PaketType.PT_current) dataIsOld = 0;
+                if (tp.PakType == PaketType.PT_BlackBox) dataIsOld = 1;
 
                 // The bound packet in tp is what gets stored and evaluated below.
                 int bindReason = (int)this.coordBinding(ref tp, IMEI, obj); // 3- координаты были парисваны объекту по усл
@@ -492,7 +491,7 @@ namespace FM_Library
                 status1 = this.getSensorsPriority(tp, dataID, ref o, IMEI, ref conn);
                 obj = (fmFort111)o;
                 fmPriorityEnum status2 = fmPriorityEnum.P_NotConnect;
-                if (tp.GPSData != null && tp.GPSData.State == GPSstate.VALID)
+                if (tp.GPSData != null && tp.GPSData.State == GPSstate.GPS_valid)
                 {
                     status2 = this.checkAllFeatures(ref conn, obj, tp, dataID, tp.Time, tp.PakType);
                 }
@@ -519,15 +518,15 @@ namespace FM_Library
             {
                 fmGalileoSky obj = (fmGalileoSky)PollingInfo.getObject(IMEI);
                 int satFix = 0;				// -------1-Если координаты с признаком "с координатами"-----
-                if (tp.GPSData != null && tp.GPSData.State == GPSstate.VALID)
+                if (tp.GPSData != null && tp.GPSData.State == GPSstate.GPS_valid)
                 {
                     satFix = 1;
                 }
                 else
                     satFix = 0;
                 int dataIsOld = 0;			// -------2-Если координаты с признаком "перепосланные"-------
-                if (tp.PakType == PaketType.STANDARD) dataIsOld = 0;
-                if (tp.PakType == PaketType.RESEND) dataIsOld = 1;
+                if (tp.PakType == PaketType.PT_current) dataIsOld = 0;
+                if (tp.PakType == PaketType.PT_BlackBox) dataIsOld = 1;
 
                 int bindReason = (int)this.coordBinding(ref tp, IMEI, obj); // 3- координаты были парисваны объекту по усл
                 fmObject o = obj;
@@ -591,7 +590,7 @@ namespace FM_Library
                 status1 = this.getSensorsPriority(tp, dataID, ref o, IMEI, ref conn);
                 obj = (fmGalileoSky)o;
                 fmPriorityEnum status2 = fmPriorityEnum.P_NotConnect;
-                if (tp.GPSData != null && tp.GPSData.State == GPSstate.VALID)
+                if (tp.GPSData != null && tp.GPSData.State == GPSstate.GPS_valid)
                 {
                     status2 = this.checkAllFeatures(ref conn, obj, tp, dataID, tp.Time, tp.PakType);
                 }
@@ -617,15 +616,15 @@ namespace FM_Library
             {
                 fmSTATTClass obj = (fmSTATTClass)PollingInfo.getObject(IMEI);
                 int satFix = 0;				// -------1-Если координаты с признаком "с координатами"-----
-                if (tp.GPSData != null && tp.GPSData.State == GPSstate.VALID)
+                if (tp.GPSData != null && tp.GPSData.State == GPSstate.GPS_valid)
                 {
                     satFix = 1;
                 }
                 else
                     satFix = 0;
                 int dataIsOld = 0;			// -------2-Если координаты с признаком "перепосланные"-------
-                if (tp.PakType == PaketType.STANDARD) dataIsOld = 0;
-                if (tp.PakType == PaketType.RESEND) dataIsOld = 1;
+                if (tp.PakType == PaketType.PT_current) dataIsOld = 0;
+                if (tp.PakType == PaketType.PT_BlackBox) dataIsOld = 1;
 
                 int bindReason = (int)this.coordBinding(ref tp, IMEI, obj); // 3- координаты были парисваны объекту по усл
                 fmObject o = obj;
@@ -687,7 +686,7 @@ namespace FM_Library
                 status1 = this.getSensorsPriority(tp, dataID, ref o, IMEI, ref conn);
                 obj = (fmSTATTClass)o;
                 fmPriorityEnum status2 = fmPriorityEnum.P_NotConnect;
-                if (tp.GPSData != null && tp.GPSData.State == GPSstate.VALID)
+                if (tp.GPSData != null && tp.GPSData.State == GPSstate.GPS_valid)
                 {
                     status2 = this.checkAllFeatures(ref conn, obj, tp, dataID, tp.Time, tp.PakType);
                 }
@@ -714,15 +713,15 @@ namespace FM_Library
             {
                 fmWebTerminal obj = (fmWebTerminal)PollingInfo.getObject(IMEI);
                 int satFix = 0;				// -------1-Если координаты с признаком "с координатами"-----
-                if (tp.GPSData != null && tp.GPSData.State == GPSstate.VALID)
+                if (tp.GPSData != null && tp.GPSData.State == GPSstate.GPS_valid)
                 {
                     satFix = 1;
                 }
                 else
                     satFix = 0;
                 int dataIsOld = 0;			// -------2-Если координаты с признаком "перепосланные"-------
-                if (tp.PakType == PaketType.STANDARD) dataIsOld = 0;
-                if (tp.PakType == PaketType.RESEND) dataIsOld = 1;
+                if (tp.PakType == PaketType.PT_current) dataIsOld = 0;
+                if (tp.PakType == PaketType.PT_BlackBox) dataIsOld = 1;
 
                 int bindReason = (int)this.coordBinding(ref tp, IMEI, obj); // 3- координаты были парисваны объекту по усл
                 fmObject o = obj;
@@ -788,7 +787,7 @@ namespace FM_Library
                 status1 = this.getSensorsPriority(tp, dataID, ref o, IMEI, ref conn);
                 obj = (fmWebTerminal)o;
                 fmPriorityEnum status2 = fmPriorityEnum.P_NotConnect;
-                if (tp.GPSData != null && tp.GPSData.State == GPSstate.VALID)
+                if (tp.GPSData != null && tp.GPSData.State == GPSstate.GPS_valid)
                     status2 = this.checkAllFeatures(ref conn, obj, tp, dataID, tp.Time, tp.PakType);
                 // The lower numeric value of sensor and zone priority is stored.
                 status1 = (fmPriorityEnum)Math.Min((int)status2, (int)status1);

@@ -72,7 +72,7 @@ namespace FM_Library
 
                 // GPS columns are written only for a valid fix. Otherwise just gps=0 is stored,
                 // and the existing coordinates in the current-state row are left as they were.
-                if (tp.GPSData != null && tp.GPSData.State == GPSstate.Valid)
+                if (tp.GPSData != null && tp.GPSData.State == GPSstate.GPS_valid)
                 {
                     //gps;
                     string Lat = tp.GPSData.Latitude.ToString("##0.########", new CultureInfo("en-US"));
@@ -336,7 +336,7 @@ namespace FM_Library
                 string eventtime_srv = now.ToString(fmServer.DateTimeFormat);
                 string coord = "1";
                 // current_coord is 0 for offline packets and 1 for everything else.
-                if (tp.PakType == PaketType.OfflineCoord) coord = "0";
+                if (tp.PakType == PaketType.PT_BlackBox) coord = "0";
                 // obj_name and obj_type are passed as parameters, not formatted into the text.
                 // Every other value here is a number or a formatted time.
                 string gensql2 = string.Format("{0},{1},'{2}','{3}',{4},{5},{6},@obj_name,@obj_type", intpwr, extpwr, eventtime, eventtime_srv, coord, tp.TerminalInfo.ActionNumber, obj_id);
@@ -420,8 +420,8 @@ namespace FM_Library
 
                 int num = 1;
                 int num2 = 0;
-                if (tp.PakType == PaketType.OnlineCoord) num2 = 0;
-                if (tp.PakType == PaketType.OfflineCoord) num2 = 1;
+                if (tp.PakType == PaketType.PT_current) num2 = 0;
+                if (tp.PakType == PaketType.PT_BlackBox) num2 = 1;
                 int num3 = 3;
                 byte[] array = null;
 
@@ -498,15 +498,15 @@ namespace FM_Library
 
                 int num2 = 0;
                 // The first digit of coordtype is 1 only when the GPS fix is valid.
-                if (((tp.GPSData != null) && (tp.GPSData.State == GPSstate.Valid)))
+                if (((tp.GPSData != null) && (tp.GPSData.State == GPSstate.GPS_valid)))
                 {
                     num2 = 1;
                 }
                 else num2 = 0;
 
                 int num = 0;
-                if (tp.PakType == PaketType.OnlineCoord) num = 0;
-                if (tp.PakType == PaketType.OfflineCoord) num = 1;
+                if (tp.PakType == PaketType.PT_current) num = 0;
+                if (tp.PakType == PaketType.PT_BlackBox) num = 1;
                 // coordBinding may change tp through ref before the coordinates are read. Its
                 // result is both the third coordtype digit and the bind reason.
                 int num3 = (int)coordBinding(ref tp, IMEI, obj);
@@ -579,8 +579,8 @@ namespace FM_Library
                 fmMorionAT200 obj = (fmMorionAT200)PollingInfo.getObject(IMEI);
                 int num = 1;
                 int num2 = 0;
-                if (tp.PakType == PaketType.OnlineCoord) num2 = 0;
-                if (tp.PakType == PaketType.OfflineCoord) num2 = 1;
+                if (tp.PakType == PaketType.PT_current) num2 = 0;
+                if (tp.PakType == PaketType.PT_BlackBox) num2 = 1;
                 int num3 = 3;
                 // For AT200, coordinates come from the object's stored Lat and Lon, not from the
                 // packet.

@@ -32,18 +32,18 @@ namespace FM_Library
 				fmGlobalSatTR102 fmObject = (fmGlobalSatTR102)PollingInfo.getObject(IMEI);
 
 				int has_gps = 0;
-				if (tp.GPSData != null && tp.GPSData.State == GPSstate.VALID)
+				if (tp.GPSData != null && tp.GPSData.State == GPSstate.GPS_valid)
 				{
 					has_gps = 1;
 				}
 				else
 					has_gps = 0;
 
-				// Packet types other than ANSWER and EVENT also stay 0, so they are stored the
-				// same way as ANSWER.
+				// Packet types other than PT_current and PT_BlackBox also stay 0, so they are stored the
+				// same way as PT_current.
 				int paktype = 0;
-				if (tp.PakType == PaketType.ANSWER) paktype = 0;
-				if (tp.PakType == PaketType.EVENT) paktype = 1;
+				if (tp.PakType == PaketType.PT_current) paktype = 0;
+				if (tp.PakType == PaketType.PT_BlackBox) paktype = 1;
 
                 // coordBinding receives the packet by ref and may change it. It runs before the
                 // coordinates are formatted and the packet is serialized, so both of those see its
@@ -71,7 +71,7 @@ namespace FM_Library
 				param.Value = bpak;
 
 				// This is a three-part code of fix flag, packet type and binding reason. A valid
-				// fix on an EVENT with reason 2 gives "112". A reason of 10 or more makes the
+				// fix on a PT_BlackBox packet with reason 2 gives "112". A reason of 10 or more makes the
 				// string four characters long.
 				string ch_type = string.Format("{0}{1}{2}", has_gps, paktype, binding_reason);
 
@@ -130,7 +130,7 @@ namespace FM_Library
                 fmPriorityEnum dpr_coord = fmPriorityEnum.P_NotConnect;
                 // Location checks run only with a valid fix. Otherwise dpr_coord stays
                 // P_NotConnect.
-                if (tp.GPSData != null && tp.GPSData.State == GPSstate.VALID)
+                if (tp.GPSData != null && tp.GPSData.State == GPSstate.GPS_valid)
                     dpr_coord = checkAllFeatures(ref conn, fmObject, tp, query_id, tp.Time, tp.PakType);
 
 				// The smaller numeric enum value wins. For example, sensor value 3 and location
@@ -158,7 +158,7 @@ namespace FM_Library
                 fmTeltonikaGH12 fmObject = (fmTeltonikaGH12)PollingInfo.getObject(IMEI);
 
                 int has_gps = 0;
-                if (tp.GPSData != null && tp.GPSData.State == GPSstate.VALID)
+                if (tp.GPSData != null && tp.GPSData.State == GPSstate.GPS_valid)
                 {
                     has_gps = 1;
                 }
@@ -166,8 +166,8 @@ namespace FM_Library
                     has_gps = 0;
 
                 int paktype = 0;
-                if (tp.PakType == PaketType.ANSWER) paktype = 0;
-                if (tp.PakType == PaketType.EVENT) paktype = 1;
+                if (tp.PakType == PaketType.PT_current) paktype = 0;
+                if (tp.PakType == PaketType.PT_BlackBox) paktype = 1;
 
                 int binding_reason = (int)coordBinding(ref tp, IMEI, fmObject);
 
@@ -231,7 +231,7 @@ namespace FM_Library
                 dpr = getSensorsPriority(tp, query_id, ref mbfm, IMEI, ref conn);
                 fmObject = (fmTeltonikaGH12)mbfm;
                 fmPriorityEnum dpr_coord = fmPriorityEnum.P_NotConnect;
-                if (tp.GPSData != null && tp.GPSData.State == GPSstate.VALID)
+                if (tp.GPSData != null && tp.GPSData.State == GPSstate.GPS_valid)
                     dpr_coord = checkAllFeatures(ref conn, fmObject, tp, query_id, tp.Time, tp.PakType);
 
                 // The lower numeric value of the sensor status and the location status becomes the
@@ -263,7 +263,7 @@ namespace FM_Library
                 fmTK102 fmObject = (fmTK102)PollingInfo.getObject(IMEI);
 
                 int has_gps = 0;
-                if (tp.GPSData != null && tp.GPSData.State == GPSstate.VALID)
+                if (tp.GPSData != null && tp.GPSData.State == GPSstate.GPS_valid)
                 {
                     has_gps = 1;
                 }
@@ -271,8 +271,8 @@ namespace FM_Library
                     has_gps = 0;
 
                 int paktype = 0;
-                if (tp.PakType == PaketType.ANSWER) paktype = 0;
-                if (tp.PakType == PaketType.EVENT) paktype = 1;
+                if (tp.PakType == PaketType.PT_current) paktype = 0;
+                if (tp.PakType == PaketType.PT_BlackBox) paktype = 1;
 
                 int binding_reason = (int)coordBinding(ref tp, IMEI, fmObject);
 
@@ -336,7 +336,7 @@ namespace FM_Library
                 dpr = getSensorsPriority(tp, query_id, ref mbfm, IMEI, ref conn);
                 fmObject = (fmTK102)mbfm;
                 fmPriorityEnum dpr_coord = fmPriorityEnum.P_NotConnect;
-                if (tp.GPSData != null && tp.GPSData.State == GPSstate.VALID)
+                if (tp.GPSData != null && tp.GPSData.State == GPSstate.GPS_valid)
                     dpr_coord = checkAllFeatures(ref conn, fmObject, tp, query_id, tp.Time, tp.PakType);
 
                 // The smaller enum value of the two statuses is kept.
@@ -367,7 +367,7 @@ namespace FM_Library
                 fmGlobalSatTR203 fmObject = (fmGlobalSatTR203)PollingInfo.getObject(IMEI);
 
                 int has_gps = 0;
-                if (tp.GPSData != null && tp.GPSData.State == GPSstate.VALID)
+                if (tp.GPSData != null && tp.GPSData.State == GPSstate.GPS_valid)
                 {
                     has_gps = 1;
                 }
@@ -375,8 +375,8 @@ namespace FM_Library
                     has_gps = 0;
 
                 int paktype = 0;
-                if (tp.PakType == PaketType.ANSWER) paktype = 0;
-                if (tp.PakType == PaketType.EVENT) paktype = 1;
+                if (tp.PakType == PaketType.PT_current) paktype = 0;
+                if (tp.PakType == PaketType.PT_BlackBox) paktype = 1;
 
                 int binding_reason = (int)coordBinding(ref tp, IMEI, fmObject);
 
@@ -449,7 +449,7 @@ namespace FM_Library
                 dpr = getSensorsPriority(tp, query_id, ref mbfm, IMEI, ref conn);
                 fmObject = (fmGlobalSatTR203)mbfm;
                 fmPriorityEnum dpr_coord = fmPriorityEnum.P_NotConnect;
-                if (tp.GPSData != null && tp.GPSData.State == GPSstate.VALID)
+                if (tp.GPSData != null && tp.GPSData.State == GPSstate.GPS_valid)
                     dpr_coord = checkAllFeatures(ref conn, fmObject, tp, query_id, tp.Time, tp.PakType);
 
                 // The smaller enum value wins, and P_NotConnect applies from the location side
@@ -484,7 +484,7 @@ namespace FM_Library
                 fmRosNavi fmObject = (fmRosNavi)PollingInfo.getObject(IMEI);
 
                 int has_gps = 0;
-                if (tp.GPSData != null && tp.GPSData.State == GPSstate.VALID)
+                if (tp.GPSData != null && tp.GPSData.State == GPSstate.GPS_valid)
                 {
                     has_gps = 1;
                 }
@@ -492,8 +492,8 @@ namespace FM_Library
                     has_gps = 0;
 
                 int paktype = 0;
-                if (tp.PakType == PaketType.ANSWER) paktype = 0;
-                if (tp.PakType == PaketType.EVENT) paktype = 1;
+                if (tp.PakType == PaketType.PT_current) paktype = 0;
+                if (tp.PakType == PaketType.PT_BlackBox) paktype = 1;
 
                 int binding_reason = (int)coordBinding(ref tp, IMEI, fmObject);
 
@@ -558,7 +558,7 @@ namespace FM_Library
                 dpr = getSensorsPriority(tp, query_id, ref mbfm, IMEI, ref conn);
                 fmObject = (fmRosNavi)mbfm;
                 fmPriorityEnum dpr_coord = fmPriorityEnum.P_NotConnect;
-                if (tp.GPSData != null && tp.GPSData.State == GPSstate.VALID)
+                if (tp.GPSData != null && tp.GPSData.State == GPSstate.GPS_valid)
                     dpr_coord = checkAllFeatures(ref conn, fmObject, tp, query_id, tp.Time, tp.PakType);
 
                 // The status is the smaller of the two enum values.
@@ -589,7 +589,7 @@ namespace FM_Library
                 fmGlobalSatTR151 fmObject = (fmGlobalSatTR151)PollingInfo.getObject(IMEI);
 
                 int has_gps = 0;
-                if (tp.GPSData != null && tp.GPSData.State == GPSstate.VALID)
+                if (tp.GPSData != null && tp.GPSData.State == GPSstate.GPS_valid)
                 {
                     has_gps = 1;
                 }
@@ -597,8 +597,8 @@ namespace FM_Library
                     has_gps = 0;
 
                 int paktype = 0;
-                if (tp.PakType == PaketType.ANSWER) paktype = 0;
-                if (tp.PakType == PaketType.EVENT) paktype = 1;
+                if (tp.PakType == PaketType.PT_current) paktype = 0;
+                if (tp.PakType == PaketType.PT_BlackBox) paktype = 1;
 
                 int binding_reason = (int)coordBinding(ref tp, IMEI, fmObject);
 
@@ -661,7 +661,7 @@ namespace FM_Library
                 dpr = getSensorsPriority(tp, query_id, ref mbfm, IMEI, ref conn);
                 fmObject = (fmGlobalSatTR151)mbfm;
                 fmPriorityEnum dpr_coord = fmPriorityEnum.P_NotConnect;
-                if (tp.GPSData != null && tp.GPSData.State == GPSstate.VALID)
+                if (tp.GPSData != null && tp.GPSData.State == GPSstate.GPS_valid)
                     dpr_coord = checkAllFeatures(ref conn, fmObject, tp, query_id, tp.Time, tp.PakType);
 
                 dpr = (fmPriorityEnum)Math.Min((int)dpr_coord, (int)dpr);
@@ -703,7 +703,7 @@ namespace FM_Library
                 // fix. A packet with an invalid fix gives has_gps 0 and has_gps_data 1.
                 if (tp.GPSData != null)
                 {
-                    if (tp.GPSData.State == GPSstate.VALID)
+                    if (tp.GPSData.State == GPSstate.GPS_valid)
                     {
                         has_gps = 1;
                     }
@@ -722,8 +722,8 @@ namespace FM_Library
                 if (tp.IOData != null)
                     has_io = 1;
 
-                if (tp.PakType == PaketType.ANSWER) paktype = 0;
-                if (tp.PakType == PaketType.EVENT) paktype = 1;
+                if (tp.PakType == PaketType.PT_current) paktype = 0;
+                if (tp.PakType == PaketType.PT_BlackBox) paktype = 1;
 
 
                 // The binding reason is computed after the presence flags and before
@@ -796,7 +796,7 @@ namespace FM_Library
                 fmObject = (AcademyMBF)mbfm;
                 fmPriorityEnum dpr_coord = fmPriorityEnum.P_NotConnect;
                 // Location checks run only with a valid fix.
-                if (tp.GPSData != null && tp.GPSData.State == GPSstate.VALID)
+                if (tp.GPSData != null && tp.GPSData.State == GPSstate.GPS_valid)
                     dpr_coord = checkAllFeatures(ref conn, fmObject, tp, query_id, tp.Time, tp.PakType);
 
                 // The smaller enum value of the sensor status and the location status is kept.

@@ -37,7 +37,7 @@ namespace FM_Library
                 // is still inserted.
                 if (tp.GPSData != null)
                 {
-                    if (tp.GPSData.State == GPSstate.AutonomousMode)
+                    if (tp.GPSData.State == GPSstate.GPS_valid)
                     {
                         havegps = 1;
                     }
@@ -59,10 +59,10 @@ namespace FM_Library
                     haveio = 1;
 
                 int ReportMode = 0;//Тип точки
-                // Any packet type other than Standart or Backup is stored with report mode 0.
-                if (tp.PakType == PaketType.Standart)
+                // Any packet type other than PT_current or PT_BlackBox is stored with report mode 0.
+                if (tp.PakType == PaketType.PT_current)
                     ReportMode = 0;
-                if (tp.PakType == PaketType.Backup)
+                if (tp.PakType == PaketType.PT_BlackBox)
                     ReportMode = 1;
                 // coordBinding takes tp by ref and may change it. It runs before TranZcoding so
                 // that the stored blob holds the changed packet.
@@ -131,7 +131,7 @@ namespace FM_Library
 
                 fmPriorityEnum minres = fmPriorityEnum.P_NotConnect;
                 if (tp.GPSData != null)
-                    if (tp.GPSData.State == GPSstate.AutonomousMode)
+                    if (tp.GPSData.State == GPSstate.GPS_valid)
                         minres = checkAllFeatures(ref conn, inf, tp, PackID, tp.Time, tp.PakType);
                 // The smaller numeric value of the sensor result and the geo-rule result wins. If
                 // there is no autonomous fix, minres stays P_NotConnect, so the sensor result
@@ -168,7 +168,7 @@ namespace FM_Library
                 string lon = "0";
                 if (tp.GPSData != null)
                 {
-                    if (tp.GPSData.State == GPSstate.AutonomousMode)
+                    if (tp.GPSData.State == GPSstate.GPS_valid)
                     {
                         havegps = 1;
                     }
@@ -185,9 +185,9 @@ namespace FM_Library
                 if (tp.IOData != null)
                     haveio = 1;
                 int ReportMode = 0;//Тип точки
-                if (tp.PakType == PaketType.Standart)
+                if (tp.PakType == PaketType.PT_current)
                     ReportMode = 0;
-                if (tp.PakType == PaketType.Backup)
+                if (tp.PakType == PaketType.PT_BlackBox)
                     ReportMode = 1;
                 int reason = (int)coordBinding(ref tp, IMEI, inf);
                 byte[] pak;
@@ -238,7 +238,7 @@ namespace FM_Library
 
                 fmPriorityEnum minres = fmPriorityEnum.P_NotConnect;
                 if (tp.GPSData != null)
-                    if (tp.GPSData.State == GPSstate.AutonomousMode)
+                    if (tp.GPSData.State == GPSstate.GPS_valid)
                         minres = checkAllFeatures(ref conn, inf, tp, PackID, tp.Time, tp.PakType);
                 // The smaller numeric value wins, and P_NotConnect is the default when there is no
                 // autonomous fix.
@@ -274,7 +274,7 @@ namespace FM_Library
                 string lon = "0";
                 if (tp.GPSData != null)
                 {
-                    if (tp.GPSData.State == GPSstate.AutonomousMode)
+                    if (tp.GPSData.State == GPSstate.GPS_valid)
                     {
                         havegps = 1;
                     }
@@ -291,9 +291,9 @@ namespace FM_Library
                 if (tp.IOData != null)
                     haveio = 1;
                 int ReportMode = 0;//Тип точки
-                if (tp.PakType == PaketType.Standart)
+                if (tp.PakType == PaketType.PT_current)
                     ReportMode = 0;
-                if (tp.PakType == PaketType.Backup)
+                if (tp.PakType == PaketType.PT_BlackBox)
                     ReportMode = 1;
                 int reason = (int)coordBinding(ref tp, IMEI, inf);
                 byte[] pak;
@@ -374,7 +374,7 @@ namespace FM_Library
 
                 fmPriorityEnum minres = fmPriorityEnum.P_NotConnect;
                 if (tp.GPSData != null)
-                    if (tp.GPSData.State == GPSstate.AutonomousMode)
+                    if (tp.GPSData.State == GPSstate.GPS_valid)
                         minres = checkAllFeatures(ref conn, inf, tp, PackID, tp.Time, tp.PakType);
                 // The smaller numeric value wins, and P_NotConnect is the default when there is no
                 // autonomous fix.
@@ -410,7 +410,7 @@ namespace FM_Library
                 string lon = "0";
                 if (tp.GPSData != null)
                 {
-                    if (tp.GPSData.State == GPSstate.AutonomousMode)
+                    if (tp.GPSData.State == GPSstate.GPS_valid)
                     {
                         havegps = 1;
                     }
@@ -461,7 +461,7 @@ namespace FM_Library
 
                     // With an autonomous fix and IO data, the state of digital input 6 is carried
                     // across packets through the accel column.
-                    if (tp.GPSData != null && tp.GPSData.State == GPSstate.AutonomousMode && tp.IOData != null)//Если определены координаты
+                    if (tp.GPSData != null && tp.GPSData.State == GPSstate.GPS_valid && tp.IOData != null)//Если определены координаты
                     {
                         int accelstate = 0;
                         // When input 6 is set, 1 is stored. When it is clear and the speed is
@@ -496,9 +496,9 @@ namespace FM_Library
 
 
                 int ReportMode = 0;//Тип точки
-                if (tp.PakType == PaketType.Standart)
+                if (tp.PakType == PaketType.PT_current)
                     ReportMode = 0;
-                if (tp.PakType == PaketType.Backup)
+                if (tp.PakType == PaketType.PT_BlackBox)
                     ReportMode = 1;
                 int reason = (int)coordBinding(ref tp, IMEI, inf);
                 byte[] pak;
@@ -550,7 +550,7 @@ namespace FM_Library
                 fmPriorityEnum minres = fmPriorityEnum.P_NotConnect;
                 if (tp.GPSData != null)
                 {
-                    if (tp.GPSData.State == GPSstate.AutonomousMode)
+                    if (tp.GPSData.State == GPSstate.GPS_valid)
                     {
                         minres = checkAllFeatures(ref conn, inf, tp, PackID, tp.Time, tp.PakType);
                     }
@@ -589,7 +589,7 @@ namespace FM_Library
                 string lon = "0";
                 if (tp.GPSData != null)
                 {
-                    if (tp.GPSData.State == GPSstate.AutonomousMode)
+                    if (tp.GPSData.State == GPSstate.GPS_valid)
                     {
                         havegps = 1;
                     }
@@ -607,9 +607,9 @@ namespace FM_Library
                     haveio = 1;
 
                 int ReportMode = 0;//Тип точки
-                if (tp.PakType == PaketType.Standart)
+                if (tp.PakType == PaketType.PT_current)
                     ReportMode = 0;
-                if (tp.PakType == PaketType.Backup)
+                if (tp.PakType == PaketType.PT_BlackBox)
                     ReportMode = 1;
                 int reason = (int)coordBinding(ref tp, IMEI, inf);
                 byte[] pak;
@@ -660,7 +660,7 @@ namespace FM_Library
 
                 fmPriorityEnum minres = fmPriorityEnum.P_NotConnect;
                 if (tp.GPSData != null)
-                    if (tp.GPSData.State == GPSstate.AutonomousMode)
+                    if (tp.GPSData.State == GPSstate.GPS_valid)
                         minres = checkAllFeatures(ref conn, inf, tp, PackID, tp.Time, tp.PakType);
                 // The smaller numeric value wins, and P_NotConnect is the default when there is no
                 // autonomous fix.

@@ -143,7 +143,7 @@ namespace FM_Library
                 // and lon stay "0".
                 if (tp.GPSData != null)
                 {
-                    if (tp.GPSData.State == GPSstate.gpsCurrentPosition)
+                    if (tp.GPSData.State == GPSstate.GPS_valid)
                     {
                         has_gps = 1;
                     }
@@ -167,10 +167,10 @@ namespace FM_Library
                     has_io = 1;
 
                 int devicePacketType = 0;
-                // Any packet type other than Online or Blackbox also yields 0.
-                if (tp.PakType == PaketType.Online)
+                // Any packet type other than PT_current or PT_BlackBox also yields 0.
+                if (tp.PakType == PaketType.PT_current)
                     devicePacketType = 0;
-                if (tp.PakType == PaketType.Blackbox)
+                if (tp.PakType == PaketType.PT_BlackBox)
                     devicePacketType = 1;
 
                 /// Определяем тип координаты, разбираем светофоры и сохраняем её
@@ -259,7 +259,7 @@ namespace FM_Library
                 fmPriorityEnum newPriority = fmPriorityEnum.P_NotConnect;
 
                 // Обработка функционального статуса (гугл/неозис => движение => парковка => остановка ... )
-                if (tp.GPSData != null && tp.GPSData.State == GPSstate.gpsCurrentPosition)
+                if (tp.GPSData != null && tp.GPSData.State == GPSstate.GPS_valid)
                     newPriority = checkAllFeatures(ref conn, FM_device, tp, newCoordID, tp.Time, tp.PakType);
 
                 // Of the sensor priority and the functional status priority, the one with the
@@ -296,7 +296,7 @@ namespace FM_Library
 
                 if (tp.GPSData != null)
                 {
-                    if (tp.GPSData.State == GPSstate.gpsCurrentPosition)
+                    if (tp.GPSData.State == GPSstate.GPS_valid)
                     {
                         has_gps = 1;
                     }
@@ -317,9 +317,9 @@ namespace FM_Library
                     has_io = 1;
 
                 int devicePacketType = 0;
-                if (tp.PakType == PaketType.Online)
+                if (tp.PakType == PaketType.PT_current)
                     devicePacketType = 0;
-                if (tp.PakType == PaketType.Blackbox)
+                if (tp.PakType == PaketType.PT_BlackBox)
                     devicePacketType = 1;
 
                 /// Определяем тип координаты, разбираем светофоры и сохраняем её
@@ -395,7 +395,7 @@ namespace FM_Library
                 fmPriorityEnum newPriority = fmPriorityEnum.P_NotConnect;
 
                 // Обработка функционального статуса (гугл/неозис => движение => парковка => остановка ... )
-                if (tp.GPSData != null && tp.GPSData.State == GPSstate.gpsCurrentPosition)
+                if (tp.GPSData != null && tp.GPSData.State == GPSstate.GPS_valid)
                     newPriority = checkAllFeatures(ref conn, FM_device, tp, newCoordID, tp.Time, tp.PakType);
 
                 // The lower numeric enum value wins.
@@ -428,7 +428,7 @@ namespace FM_Library
 
                 if (tp.GPSData != null)
                 {
-                    if (tp.GPSData.State == GPSstate.gpsCurrentPosition)
+                    if (tp.GPSData.State == GPSstate.GPS_valid)
                     {
                         has_gps = 1;
                     }
@@ -449,9 +449,9 @@ namespace FM_Library
                     has_io = 1;
 
                 int devicePacketType = 0;
-                if (tp.PakType == PaketType.Online)
+                if (tp.PakType == PaketType.PT_current)
                     devicePacketType = 0;
-                if (tp.PakType == PaketType.Blackbox)
+                if (tp.PakType == PaketType.PT_BlackBox)
                     devicePacketType = 1;
 
                 /// Определяем тип координаты, разбираем светофоры и сохраняем её
@@ -523,7 +523,7 @@ namespace FM_Library
                 fmPriorityEnum newPriority = fmPriorityEnum.P_NotConnect;
 
                 // Обработка функционального статуса (гугл/неозис => движение => парковка => остановка ... )
-                if (tp.GPSData != null && tp.GPSData.State == GPSstate.gpsCurrentPosition)
+                if (tp.GPSData != null && tp.GPSData.State == GPSstate.GPS_valid)
                     newPriority = checkAllFeatures(ref conn, FM_device, tp, newCoordID, tp.Time, tp.PakType);
 
                 // The lower numeric enum value wins.
@@ -555,7 +555,7 @@ namespace FM_Library
 
                 if (tp.GPSData != null)
                 {
-                    if (tp.GPSData.State == GPSstate.gpsCurrentPosition)
+                    if (tp.GPSData.State == GPSstate.GPS_valid)
                     {
                         has_gps = 1;
                     }
@@ -576,9 +576,9 @@ namespace FM_Library
                     has_io = 1;
 
                 int devicePacketType = 0;
-                if (tp.PakType == PaketType.Online)
+                if (tp.PakType == PaketType.PT_current)
                     devicePacketType = 0;
-                if (tp.PakType == PaketType.Blackbox)
+                if (tp.PakType == PaketType.PT_BlackBox)
                     devicePacketType = 1;
 
                 /// Определяем тип координаты, разбираем светофоры и сохраняем её
@@ -650,7 +650,7 @@ namespace FM_Library
                 fmPriorityEnum newPriority = fmPriorityEnum.P_NotConnect;
 
                 // Обработка функционального статуса (гугл/неозис => движение => парковка => остановка ... )
-                if (tp.GPSData != null && tp.GPSData.State == GPSstate.gpsCurrentPosition)
+                if (tp.GPSData != null && tp.GPSData.State == GPSstate.GPS_valid)
                     newPriority = checkAllFeatures(ref conn, FM_device, tp, newCoordID, tp.Time, tp.PakType);
 
                 // The lower numeric enum value wins.
@@ -682,7 +682,7 @@ namespace FM_Library
 
                 if (tp.GPSData != null)
                 {
-                    if (tp.GPSData.State == GPSstate.gpsCurrentPosition)
+                    if (tp.GPSData.State == GPSstate.GPS_valid)
                     {
                         has_gps = 1;
                     }
@@ -703,9 +703,9 @@ namespace FM_Library
                     has_io = 1;
 
                 int devicePacketType = 0;
-                if (tp.PakType == PaketType.Online)
+                if (tp.PakType == PaketType.PT_current)
                     devicePacketType = 0;
-                if (tp.PakType == PaketType.Blackbox)
+                if (tp.PakType == PaketType.PT_BlackBox)
                     devicePacketType = 1;
 
                 /// Определяем тип координаты, разбираем светофоры и сохраняем её
@@ -777,7 +777,7 @@ namespace FM_Library
                 fmPriorityEnum newPriority = fmPriorityEnum.P_NotConnect;
 
                 // Обработка функционального статуса (гугл/неозис => движение => парковка => остановка ... )
-                if (tp.GPSData != null && tp.GPSData.State == GPSstate.gpsCurrentPosition)
+                if (tp.GPSData != null && tp.GPSData.State == GPSstate.GPS_valid)
                     newPriority = checkAllFeatures(ref conn, FM_device, tp, newCoordID, tp.Time, tp.PakType);
 
                 // The lower numeric enum value wins.
@@ -809,7 +809,7 @@ namespace FM_Library
 
                 if (tp.GPSData != null)
                 {
-                    if (tp.GPSData.State == GPSstate.gpsCurrentPosition)
+                    if (tp.GPSData.State == GPSstate.GPS_valid)
                     {
                         has_gps = 1;
                     }
@@ -830,9 +830,9 @@ namespace FM_Library
                     has_io = 1;
 
                 int devicePacketType = 0;
-                if (tp.PakType == PaketType.Online)
+                if (tp.PakType == PaketType.PT_current)
                     devicePacketType = 0;
-                if (tp.PakType == PaketType.Blackbox)
+                if (tp.PakType == PaketType.PT_BlackBox)
                     devicePacketType = 1;
 
                 /// Определяем тип координаты, разбираем светофоры и сохраняем её
@@ -904,7 +904,7 @@ namespace FM_Library
                 fmPriorityEnum newPriority = fmPriorityEnum.P_NotConnect;
 
                 // Обработка функционального статуса (гугл/неозис => движение => парковка => остановка ... )
-                if (tp.GPSData != null && tp.GPSData.State == GPSstate.gpsCurrentPosition)
+                if (tp.GPSData != null && tp.GPSData.State == GPSstate.GPS_valid)
                     newPriority = checkAllFeatures(ref conn, FM_device, tp, newCoordID, tp.Time, tp.PakType);
 
                 // The lower numeric enum value wins.

@@ -35,7 +35,7 @@ namespace FM_Library
 				string longitude = "0";
 				if (tp.GPSData != null)
 				{
-					if (tp.GPSData.State == GPSstate.Valid)
+					if (tp.GPSData.State == GPSstate.GPS_valid)
 						GPS_state = 1;
 					else
 						GPS_state = 0;
@@ -52,11 +52,11 @@ namespace FM_Library
 				}
 				if (tp.IOData != null)
 					io_paket = 1;
-				// Packet types other than GPRS and SMS are also recorded as 0.
+				// Packet types other than PT_current and PT_BlackBox are also recorded as 0.
 				int paket_type = 0;
-				if (tp.PakType == PaketType.GPRS)
+				if (tp.PakType == PaketType.PT_current)
 					paket_type = 0;
-				if (tp.PakType == PaketType.SMS)
+				if (tp.PakType == PaketType.PT_BlackBox)
 					paket_type = 1;
 				int bind_type = (int)coordBinding(ref tp, IMEI,curr_Teltonika_FM4);
 
@@ -126,7 +126,7 @@ namespace FM_Library
 
 				fmPriorityEnum gps_state = fmPriorityEnum.P_NotConnect;
 
-				if (tp.GPSData != null && tp.GPSData.State == GPSstate.Valid)
+				if (tp.GPSData != null && tp.GPSData.State == GPSstate.GPS_valid)
 					gps_state = checkAllFeatures(ref conn, curr_Teltonika_FM4, tp, currentCoordId, tp.Time, tp.PakType);
 
 				// The lower numeric enum value wins. Without a valid GPS fix, gps_state stays
@@ -152,7 +152,7 @@ namespace FM_Library
 				string longitude = "0";
 				if (tp.GPSData != null)
 				{
-					if (tp.GPSData.State == GPSstate.Valid)
+					if (tp.GPSData.State == GPSstate.GPS_valid)
 						GPS_state = 1;
 					else
 						GPS_state = 0;
@@ -167,9 +167,9 @@ namespace FM_Library
 				if (tp.IOData != null)
 					io_paket = 1;
 				int paket_type = 0;
-				if (tp.PakType == PaketType.GPRS)
+				if (tp.PakType == PaketType.PT_current)
 					paket_type = 0;
-				if (tp.PakType == PaketType.SMS)
+				if (tp.PakType == PaketType.PT_BlackBox)
 					paket_type = 1;
 				int bind_type = (int)coordBinding(ref tp, IMEI,curr_Treker);
 
@@ -228,7 +228,7 @@ namespace FM_Library
 
 				fmPriorityEnum gps_state = fmPriorityEnum.P_NotConnect;
 
-				if (tp.GPSData != null && tp.GPSData.State == GPSstate.Valid)
+				if (tp.GPSData != null && tp.GPSData.State == GPSstate.GPS_valid)
 					gps_state = checkAllFeatures(ref conn, curr_Treker, tp, currentCoordId, tp.Time, tp.PakType);
 
 				curr_state = (fmPriorityEnum)Math.Min((int)gps_state, (int)curr_state);
@@ -255,7 +255,7 @@ namespace FM_Library
 				string longitude = "0";
 				if (tp.GPSData != null)
 				{
-					if (tp.GPSData.State == GPSstate.Valid)
+					if (tp.GPSData.State == GPSstate.GPS_valid)
 						GPS_state = 1;
 					else
 						GPS_state = 0;
@@ -270,9 +270,9 @@ namespace FM_Library
 				if (tp.IOData != null)
 					io_paket = 1;
 				int paket_type = 0;
-				if (tp.PakType == PaketType.GPRS)
+				if (tp.PakType == PaketType.PT_current)
 					paket_type = 0;
-				if (tp.PakType == PaketType.SMS)
+				if (tp.PakType == PaketType.PT_BlackBox)
 					paket_type = 1;
 				int bind_type = (int)coordBinding(ref tp, IMEI,curr_Teltonika_FM4);
 
@@ -361,7 +361,7 @@ namespace FM_Library
 
 				fmPriorityEnum gps_state = fmPriorityEnum.P_NotConnect;
 
-				if (tp.GPSData != null && tp.GPSData.State == GPSstate.Valid)
+				if (tp.GPSData != null && tp.GPSData.State == GPSstate.GPS_valid)
 					gps_state = checkAllFeatures(ref conn, curr_Teltonika_FM4, tp, currentCoordId, tp.Time, tp.PakType);
 
 				curr_state = (fmPriorityEnum)Math.Min((int)gps_state, (int)curr_state);
@@ -388,7 +388,7 @@ namespace FM_Library
 				string longitude = "0";
 				if (tp.GPSData != null)
 				{
-					if (tp.GPSData.State == GPSstate.Valid)
+					if (tp.GPSData.State == GPSstate.GPS_valid)
 						GPS_state = 1;
 					else
 						GPS_state = 0;
@@ -403,9 +403,9 @@ namespace FM_Library
 				if (tp.IOData != null)
 					io_paket = 1;
 				int paket_type = 0;
-				if (tp.PakType == PaketType.GPRS)
+				if (tp.PakType == PaketType.PT_current)
 					paket_type = 0;
-				if (tp.PakType == PaketType.SMS)
+				if (tp.PakType == PaketType.PT_BlackBox)
 					paket_type = 1;
 				int bind_type = (int)coordBinding(ref tp, IMEI,curr_Teltonika_FM4);
 
@@ -464,7 +464,7 @@ namespace FM_Library
 
 				fmPriorityEnum gps_state = fmPriorityEnum.P_NotConnect;
 
-				if (tp.GPSData != null && tp.GPSData.State == GPSstate.Valid)
+				if (tp.GPSData != null && tp.GPSData.State == GPSstate.GPS_valid)
 					gps_state = checkAllFeatures(ref conn, curr_Teltonika_FM4, tp, currentCoordId, tp.Time, tp.PakType);
 
 				curr_state = (fmPriorityEnum)Math.Min((int)gps_state, (int)curr_state);
@@ -659,7 +659,7 @@ namespace FM_Library
 			}
 			try
 			{
-				bool isSMSPacket = curr_tp.PakType == PaketType.SMS;
+				bool isSMSPacket = curr_tp.PakType == PaketType.PT_BlackBox;
 				GPS_Data gps_prev_Last_info = new GPS_Data();
 				DateTime prev_Time;
 
@@ -700,7 +700,7 @@ namespace FM_Library
 					coord.Speed = 0;
 				CountDistanceClass dCalc = new CountDistanceClass();
 				double diff = 0.0;
-				if (coord.State == GPSstate.Valid && gps_prev_Last_info.State == GPSstate.Valid)
+				if (coord.State == GPSstate.GPS_valid && gps_prev_Last_info.State == GPSstate.GPS_valid)
 				{
 					diff = dCalc.Distance((coord.Latitude), (coord.Longitude), (gps_prev_Last_info.Latitude), gps_prev_Last_info.Longitude, coord.Altitude, gps_prev_Last_info.Altitude);
 					//при условии, что координаты отличаются незначительно
@@ -729,7 +729,7 @@ namespace FM_Library
 		private fmBindReasonsEnum coordBinding(ref Terminal_Paket term_pak, string IMEI, fmObject obj)
 		{
 			fmBindReasonsEnum retVal = fmBindReasonsEnum.BR_NoBind;
-			if (term_pak.GPSData == null || term_pak.GPSData.State == GPSstate.NoValid)
+			if (term_pak.GPSData == null || term_pak.GPSData.State == GPSstate.GPS_invalid)
 				retVal = fmBindReasonsEnum.BR_InvalidGPS;
 			return retVal;
 		}

@@ -713,7 +713,7 @@ namespace FM_Library
                         {
                             // lastGPSPaket is set only when the fix is current, so subscribers can
                             // tell a real position from a stale one.
-                            if (p2.GPSData.State == LanviNo.GPSstate.GPSOKAndCurrent)
+                            if (p2.GPSData.State == LanviNo.GPSstate.GPS_valid)
                                 info.lastGPSPaket = p2;
                         }
                         info.objectImei = t.Rows[i]["imei"].ToString();
@@ -739,10 +739,10 @@ namespace FM_Library
             AllFeaturesForComposit.Clear();
             try
             {
-                // Only COMPOSIT and EXTERNAL zones are loaded. Ordinary zones reach this list only
+                // Allowed and forbidden zones (the composite items' zone types) are loaded. Other zones reach this list only
                 // through addZone or updates.
                 string q10 = string.Format("select uid from fm_alarmfeature where feat_type={0} or feat_type={1}",
-                (int)LanviNo.AlarmZoneType.COMPOSIT, (int)LanviNo.AlarmZoneType.EXTERNAL);
+                (int)fmAlarmFeatureEnum.AF_AllowZone, (int)fmAlarmFeatureEnum.AF_ForbiddenZone);
                 System.Data.DataTable z = new System.Data.DataTable();
                 using (MySqlDataAdapter cd = new MySqlDataAdapter(q10, cn))
                 {

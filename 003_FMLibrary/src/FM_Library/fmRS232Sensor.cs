@@ -88,7 +88,7 @@ namespace FM_Library
 
                 if (result != fmPriorityEnum.P_Normal)
                 {
-                    if (pak_type == LanviNo.PaketType.ONLINE)
+                    if (pak_type == LanviNo.PaketType.PT_current)
                     {
                         // The WasSend=false path never sets WasSend here, so continuation relies
                         // on beginAlarm setting it.
@@ -552,7 +552,7 @@ namespace FM_Library
         void beginAndCloseAlarm(ref MySqlConnection conn, double Speed, long CoordId, DateTime EvTime, fmPriorityEnum pr)
         {
             string s = "insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid,zend) values ({0},{1},@alarmtext,{2},{3},{4},{5})";
-            string str = string.Format(s, fmObjectId, CoordId, (int)pr, (int)fmAlarmFlag.HardJerk, SensorId,CoordId);
+            string str = string.Format(s, fmObjectId, CoordId, (int)pr, (int)fmAlarmTypeEnum.AT_Sensor, SensorId,CoordId);
             MySqlCommand cmd = new MySqlCommand(str, conn);
             cmd.Parameters.AddWithValue("@alarmtext", message ?? "");
             if (conn.State == ConnectionState.Closed)
@@ -577,12 +577,12 @@ namespace FM_Library
             if (ZCoordId != null && ZCoordId != DBNull.Value)
             {
                 string s = "insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid,zend) values ({0},{1},@alarmtext,{2},{3},{4},{5})";
-                str = string.Format(s, fmObjectId, ACoordId, (int)pr, (int)fmAlarmFlag.HardJerk, SensorId, ZCoordId);
+                str = string.Format(s, fmObjectId, ACoordId, (int)pr, (int)fmAlarmTypeEnum.AT_Sensor, SensorId, ZCoordId);
             }
             else
             {
                 string s = "insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid) values ({0},{1},@alarmtext,{2},{3},{4})";
-                str = string.Format(s, fmObjectId, ACoordId, (int)pr, (int)fmAlarmFlag.HardJerk, SensorId);
+                str = string.Format(s, fmObjectId, ACoordId, (int)pr, (int)fmAlarmTypeEnum.AT_Sensor, SensorId);
             }
             MySqlCommand cmd = new MySqlCommand(str, conn);
             cmd.Parameters.AddWithValue("@alarmtext", alarmText ?? "");

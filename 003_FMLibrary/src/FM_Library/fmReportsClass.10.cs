@@ -2,23 +2,10 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using PerpetuumSoft.Reporting.Components;
-using PerpetuumSoft.Reporting.Components.PivotTable;
-using PerpetuumSoft.Reporting.Export.Pdf;
-using PerpetuumSoft.Reporting.Export.Xml;
-using PerpetuumSoft.Reporting.Export.Excel;
-using PerpetuumSoft.Reporting.Export.ExcelXml;
-using PerpetuumSoft.Reporting.Export.Csv;
-using PerpetuumSoft.Reporting.Export.Html;
-using PerpetuumSoft.Reporting.Export.Rtf;
-using PerpetuumSoft.Reporting.SampleData;
 using System.Drawing.Printing;
-using BenjaminSchroeter.GeoNames;
-using SocialExplorer.FastDBF;
 using MapWinGeoProc;
 using MySql.Data.MySqlClient;
 using LanviNo;
-using ZedGraph;
 
 namespace FM_Library
 {
@@ -124,7 +111,7 @@ namespace FM_Library
                                 // Only packets with valid coordinates go into coordList, which is
                                 // keyed by packet time. A later packet with the same time
                                 // overwrites the earlier one.
-                                if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.VALID_COORDINATES)
+                                if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.GPS_valid)
                                 {
                                     coordList[pakets[i].Time] = pakets[i];
                                     if (startPaket == null)
@@ -181,7 +168,7 @@ namespace FM_Library
                                 rawList.Add(currFuel);
                                 timeList.Add(pakets[i].Time);
 
-                                if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.VALID_COORDINATES)
+                                if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.GPS_valid)
                                 {
                                     coordList[pakets[i].Time] = pakets[i];
                                     if (startPaket == null)
@@ -261,7 +248,7 @@ namespace FM_Library
                                 rawList.Add(currFuel);
                                 timeList.Add(pakets[i].Time);
 
-                                if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.VALID_COORDINATES)
+                                if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.GPS_valid)
                                 {
                                     coordList[pakets[i].Time] = pakets[i];
                                     if (startPaket == null)
@@ -316,7 +303,7 @@ namespace FM_Library
                         else currFuel = 0;
                         normList2.Add(currFuel);
 
-                        if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.VALID_COORDINATES)
+                        if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.GPS_valid)
                         {
                             coordList[pakets[i].Time] = pakets[i];
                             if (startPaket == null)
@@ -360,7 +347,7 @@ namespace FM_Library
                                     rawList.Add(currFuel);
                                     timeList.Add(pakets[i].Time);
 
-                                    if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.VALID_COORDINATES)
+                                    if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.GPS_valid)
                                     {
                                         coordList[pakets[i].Time] = pakets[i];
                                         if (startPaket == null)
@@ -408,7 +395,7 @@ namespace FM_Library
                                     rawList.Add(currFuel);
                                     timeList.Add(pakets[i].Time);
 
-                                    if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.VALID_COORDINATES)
+                                    if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.GPS_valid)
                                     {
                                         coordList[pakets[i].Time] = pakets[i];
                                         if (startPaket == null)

@@ -2,15 +2,10 @@ using System;
 using System.Collections.Generic;
 using MySql.Data.MySqlClient;
 using LanviNo;
-using BenjaminSchroeter.GeoNames.Services;
 using System.Data;
 using System.Timers;
 using System.Collections;
 using System.Net.Mail;
-using PerpetuumSoft.Reporting.Export;
-using PerpetuumSoft.Reporting.Export.Excel;
-using PerpetuumSoft.Reporting;
-using PerpetuumSoft.Reporting.DOM;
 using System.Windows.Forms;
 using SocialExplorer.IO.FastDBF;
 
@@ -711,7 +706,7 @@ namespace FM_Library
                   // packet.
                   for (int i = 0; i < pakets.Count; i++)
                   {
-                      if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.VALID)
+                      if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.GPS_valid)
                       {
                           tp1 = new Terminal_Paket();
                           tp1.Time = start_time.ToLocalTime().AddHours(tz);
@@ -736,7 +731,7 @@ namespace FM_Library
                   // fix.
                   for (int i = pakets.Count - 1; i >= 0; i--)
                   {
-                      if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.VALID)
+                      if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.GPS_valid)
                       {
                           tp2 = new Terminal_Paket();
                           tp2.Time = stop_time.ToLocalTime().AddHours(tz);

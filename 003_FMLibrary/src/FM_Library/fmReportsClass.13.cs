@@ -5,17 +5,7 @@ using System.Net.Mail;
 using MySql.Data.MySqlClient;
 using System.Windows.Forms;
 using System.Data;
-using FM_Server;
 using System.Drawing.Imaging;
-using PerpetuumSoft.Reporting;
-using PerpetuumSoft.Reporting.Export;
-using PerpetuumSoft.Reporting.Export.Excel;
-using PerpetuumSoft.Reporting.Export.ExcelXml;
-using PerpetuumSoft.Reporting.Export.Rtf;
-using PerpetuumSoft.Reporting.Export.Html;
-using PerpetuumSoft.Reporting.Data;
-using PerpetuumSoft.Reporting.Export.Pdf;
-using PerpetuumSoft.Reporting.Export.Csv;
 using LanviNo;
 using FM_Library;
 namespace FM_Library

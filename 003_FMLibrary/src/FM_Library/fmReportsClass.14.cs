@@ -6,7 +6,6 @@ using MySql.Data;
 using System.Runtime.CompilerServices;
 using System.Data;
 using LanviNo;
-using ZedGraph;
 using FM_Library;
 using System.Windows.Forms;
 namespace FM_Library

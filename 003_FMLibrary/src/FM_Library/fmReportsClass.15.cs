@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using MySql.Data.MySqlClient;
 using LanviNo;
-using ZedGraph;
 using System.Collections;
 
 namespace FM_Library
@@ -654,7 +653,7 @@ namespace FM_Library
 
                                 all_pakets.Add(tp);
                                 if (tp.GPSData != null)
-                                    if (tp.GPSData.State == LanviNo.GPSstate.GPS_OK) all_gps_pakets.Add(tp);
+                                    if (tp.GPSData.State == LanviNo.GPSstate.GPS_valid) all_gps_pakets.Add(tp);
                             }
                             catch
                             {
@@ -694,7 +693,7 @@ namespace FM_Library
                     for (int j = 0; j < all_pakets.Count; j++)
                     {
                         if (all_pakets[j].GPSData != null)
-                            if (all_pakets[j].GPSData.State == LanviNo.GPSstate.GPS_OK)
+                            if (all_pakets[j].GPSData.State == LanviNo.GPSstate.GPS_valid)
                             {
                                 current_good_pkt = new LanviNo.Terminal_Paket();
                                 current_good_pkt.Time = current_start.ToLocalTime().AddHours(hfriToUtc);
@@ -726,7 +725,7 @@ namespace FM_Library
                     for (int j = all_pakets.Count - 1; j >= 0; j--)
                     {
                         if (all_pakets[j].GPSData != null)
-                            if (all_pakets[j].GPSData.State == LanviNo.GPSstate.GPS_OK)
+                            if (all_pakets[j].GPSData.State == LanviNo.GPSstate.GPS_valid)
                             {
                                 current_good_pkt = new LanviNo.Terminal_Paket();
                                 current_good_pkt.Time = current_end.ToLocalTime().AddHours(hfriToUtc);
@@ -1061,7 +1060,7 @@ namespace FM_Library
                         }
                     if (all_pakets[i].GPSData != null)
                     {
-                        if (all_pakets[i].GPSData.State == LanviNo.GPSstate.GPS_OK)
+                        if (all_pakets[i].GPSData.State == LanviNo.GPSstate.GPS_valid)
                         {
                             info.lat = all_pakets[i].GPSData.Latitude;
                             info.lon = all_pakets[i].GPSData.Longitude;

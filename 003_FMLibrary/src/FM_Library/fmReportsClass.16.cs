@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using MySql.Data.MySqlClient;
 using LanviNo;
-using ZedGraph;
 using System.Windows.Forms;
 
 namespace FM_Library
@@ -79,7 +78,7 @@ namespace FM_Library
 
                 // A packet with no GPS data counts the same as one whose state is not gSValid;
                 // gpsStart holds the time of the first such packet in a run.
-                if (all[i - 1].GPSData == null || all[i - 1].GPSData.State != GPSstate.gSValid)
+                if (all[i - 1].GPSData == null || all[i - 1].GPSData.State != GPSstate.GPS_valid)
                 {
                     if (gpsStart == DateTime.MinValue)
                         gpsStart = all[i - 1].Time;

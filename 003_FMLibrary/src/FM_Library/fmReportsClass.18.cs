@@ -37,7 +37,7 @@ namespace FM_Library
                     #region GPS signal connect/disconnect
                     // A packet with no GPS data counts as a loss, the same as an invalid fix. The
                     // closing branch below needs both a fix and a valid state.
-                    if (null == res[i].GPSData || res[i].GPSData.State != GPSstate.GPS_DATA_VALID)
+                    if (null == res[i].GPSData || res[i].GPSData.State != GPSstate.GPS_valid)
                     {
                         if (!gpsconnect)
                         {
@@ -50,7 +50,7 @@ namespace FM_Library
                             gpsconnect = true;
                         }
                     }
-                    if (null != res[i].GPSData && res[i].GPSData.State == GPSstate.GPS_DATA_VALID)
+                    if (null != res[i].GPSData && res[i].GPSData.State == GPSstate.GPS_valid)
                     {
                         if (gpsconnect)
                         {
@@ -332,7 +332,7 @@ namespace FM_Library
                     // copied GPSData object is shared with that packet.
                     for (int i = 0; i < packs.Count; i++)
                     {
-                        if (null == packs[i].GPSData || packs[i].GPSData.State != GPSstate.GPS_DATA_VALID) continue;
+                        if (null == packs[i].GPSData || packs[i].GPSData.State != GPSstate.GPS_valid) continue;
                         tp1 = new Terminal_Paket();
                         tp1.Time = start_time.ToLocalTime().AddHours(timeZoneDifference);
                         tp1.GPSData = packs[i].GPSData;
@@ -363,7 +363,7 @@ namespace FM_Library
                     // last valid fix, with the same shared-object behaviour.
                     for (int i = packs.Count - 1; i >= 0; i--)
                     {
-                        if (null == packs[i].GPSData || packs[i].GPSData.State != GPSstate.GPS_DATA_VALID) continue;
+                        if (null == packs[i].GPSData || packs[i].GPSData.State != GPSstate.GPS_valid) continue;
                             tp3 = new Terminal_Paket();
                         tp3.Time = end_time.ToLocalTime().AddHours(timeZoneDifference);
                         tp3.GPSData = packs[i].GPSData;

@@ -4,12 +4,8 @@ using System.Data;
 using MySql.Data.MySqlClient;
 using System.Windows.Forms;
 using LanviNo;
-using PerpetuumSoft.Reporting.Export.Rtf;
 using System.Data.OleDb;
-using PerpetuumSoft.Reporting.Export.Html;
-using PerpetuumSoft.Reporting.Export.Excel;
 using System.Security.Cryptography;
-using PerpetuumSoft.Reporting.Export.Pdf;
 
 namespace FM_Library
 {
@@ -165,7 +161,7 @@ namespace FM_Library
                             // Distance is added only when both ends have valid fixes, so gaps in
                             // GPS add nothing to the expected consumption.
                             if (fuel_pakets[i].GPSData != null && fuel_pakets[i - 1].GPSData != null
-                                && fuel_pakets[i].GPSData.State == GPSstate.Valid && fuel_pakets[i - 1].GPSData.State == GPSstate.Valid)
+                                && fuel_pakets[i].GPSData.State == GPSstate.GPS_valid && fuel_pakets[i - 1].GPSData.State == GPSstate.GPS_valid)
                                 curDist = distOperation.Distance(fuel_pakets[i].GPSData.Latitude, fuel_pakets[i].GPSData.Longitude
                                     , fuel_pakets[i - 1].GPSData.Latitude, fuel_pakets[i - 1].GPSData.Longitude
                                     , fuel_pakets[i].GPSData.Altitude, fuel_pakets[i - 1].GPSData.Altitude);
@@ -253,7 +249,7 @@ namespace FM_Library
                                 if (fuel_pakets[z].Time > time[ind2]) break;
                                 if (fuel_pakets[z].GPSData != null)
                                 {
-                                    if (fuel_pakets[z].GPSData.State == GPSstate.Valid && fuel_pakets[z].GPSData.Speed <= obj.correctSpeed)
+                                    if (fuel_pakets[z].GPSData.State == GPSstate.GPS_valid && fuel_pakets[z].GPSData.Speed <= obj.correctSpeed)
                                         speedChecker++;
                                     gotLocationChecker++;
                                 }

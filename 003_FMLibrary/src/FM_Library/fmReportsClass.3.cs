@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using GIS;
 
 using LanviNo;
 using MySql.Data.MySqlClient;
@@ -377,7 +376,7 @@ namespace FM_Library
                                             for (int j = 0; j < fuel_pakets.Count - 1; j++)
                                             {
                                                 if (fuel_pakets[j].GPSData == null) { continue; }
-                                                if (fuel_pakets[j].GPSData.State != GPSstate.Valid) { continue; }
+                                                if (fuel_pakets[j].GPSData.State != GPSstate.GPS_valid) { continue; }
                                                 if (fuel_pakets[j].Time < f.StartTime) { continue; }
                                                 if (fuel_pakets[j].Time > f.StopTime) { continue; }
                                                 TimeSpan f1 = fuel_pakets[j].Time - f.Time;
@@ -687,7 +686,7 @@ namespace FM_Library
                                     if (ds[j].GPSData != null)
                                     {
                                         allPoints++;
-                                        if (ds[j].GPSData.State == GPSstate.Valid && ds[j].GPSData.Speed <= obj.correctSpeed)
+                                        if (ds[j].GPSData.State == GPSstate.GPS_valid && ds[j].GPSData.Speed <= obj.correctSpeed)
                                         {
                                             parkingPoints++;
                                         }

@@ -5,13 +5,6 @@ using MySql.Data;
 using MySql.Data.MySqlClient;
 using LanviNo;
 using System.Data;
-using PerpetuumSoft.Reporting.Components;
-using PointCommon;
-using PointPropertyHelper;
-using fmPPNamespace;
-using PerpetuumSoft.Reporting.Export;
-using PerpetuumSoft.Framework.ODF;
-using PerpetuumSoft.Reporting.Export.Pdf;
 
 namespace FM_Library
 {
@@ -19,7 +12,7 @@ namespace FM_Library
     {
         /// <summary>
         /// Returns true when the sensor counts as in alarm for this packet. For most types that
-        /// means the priority from the sensor's own table is below P_AllOk. Any exception is logged
+        /// means the priority from the sensor's own table is below P_Normal. Any exception is logged
         /// under the sensor type name, and the value of alarm at that moment is returned.
         /// </summary>
         private bool getSensorsAlarm(Terminal_Paket tp, ref fmObject obj, fmSensor sens)
@@ -43,9 +36,9 @@ namespace FM_Library
                             if (tp.GPSData != null)
                             {
                                 pr = ((fmVelocitySensor)sens).Priority.getPriority(tp.GPSData.Speed, out comment);
-                                if (pr < fmPriorityEnum.P_AllOk) alarm = true;
+                                if (pr < fmPriorityEnum.P_Normal) alarm = true;
                             }
-                            if (pr < fmPriorityEnum.P_AllOk) alarm = true;
+                            if (pr < fmPriorityEnum.P_Normal) alarm = true;
                         }
                         break;
 
@@ -58,7 +51,7 @@ namespace FM_Library
                                 value = ((fmFuelSensor)sens).getCalibrValue(value);
                                 pr = ((fmFuelSensor)sens).Priority.getPriority(value, out comment);
                             }
-                            if (pr < fmPriorityEnum.P_AllOk) alarm = true;
+                            if (pr < fmPriorityEnum.P_Normal) alarm = true;
                             // This power check runs after the priority check, so a sensor that
                             // depends on external power never reports an alarm while that power is
                             // off. Moving it above the priority line would let the alarm come
@@ -76,7 +69,7 @@ namespace FM_Library
                                 value = ((fmWeightSensor)sens).getCalibrValue(value);
                                 pr = ((fmWeightSensor)sens).Priority.getPriority(value, out comment);
                             }
-                            if (pr < fmPriorityEnum.P_AllOk) alarm = true;
+                            if (pr < fmPriorityEnum.P_Normal) alarm = true;
                             if (((fmWeightSensor)sens).ExtPwrDepend && !extPwr_on) alarm = false;
                         }
                         break;
@@ -90,7 +83,7 @@ namespace FM_Library
                                 value = ((fmTankFuelSensor)sens).getCalibrValue(value);
                                 pr = ((fmTankFuelSensor)sens).Priority.getPriority(value, out comment);
                             }
-                            if (pr < fmPriorityEnum.P_AllOk) alarm = true;
+                            if (pr < fmPriorityEnum.P_Normal) alarm = true;
                             if (((fmTankFuelSensor)sens).ExtPwrDepend && !extPwr_on) alarm = false;
 
                         }
@@ -117,7 +110,7 @@ namespace FM_Library
                             }
                             else
                                 pr = ((fmRS232Sensor)sens).LastPriority;
-                            if (pr < fmPriorityEnum.P_AllOk) alarm = true;
+                            if (pr < fmPriorityEnum.P_Normal) alarm = true;
                             if (((fmRS232Sensor)sens).ExtPwrDepend && !extPwr_on) alarm = false;
                         }
                         break;
@@ -142,7 +135,7 @@ namespace FM_Library
                             }
                             else
                                 pr = ((fmLLSSensor)sens).LastPriority;
-                            if (pr < fmPriorityEnum.P_AllOk) alarm = true;
+                            if (pr < fmPriorityEnum.P_Normal) alarm = true;
                             if (((fmLLSSensor)sens).ExtPwrDepend && !extPwr_on) alarm = false;
                         }
                         break;
@@ -159,7 +152,7 @@ namespace FM_Library
                             else
                                 pr = ((fmAnalogSensor)sens).LastPriority;
 
-                            if (pr < fmPriorityEnum.P_AllOk) alarm = true;
+                            if (pr < fmPriorityEnum.P_Normal) alarm = true;
                             if (((fmAnalogSensor)sens).ExtPwrDepend && !extPwr_on) alarm = false;
                         }
                         break;
@@ -176,7 +169,7 @@ namespace FM_Library
                             else
                                 pr = ((fmTermoSensor)sens).LastPriority;
 
-                            if (pr < fmPriorityEnum.P_AllOk) alarm = true;
+                            if (pr < fmPriorityEnum.P_Normal) alarm = true;
                             if (((fmTermoSensor)sens).ExtPwrDepend && !extPwr_on) alarm = false;
                         }
                         break;
@@ -200,7 +193,7 @@ namespace FM_Library
                             else
                                 pr = ((fm1WireTermoSensor)sens).LastPriority;
 
-                            if (pr < fmPriorityEnum.P_AllOk) alarm = true;
+                            if (pr < fmPriorityEnum.P_Normal) alarm = true;
                             if (((fm1WireTermoSensor)sens).ExtPwrDepend && !extPwr_on) alarm = false;
                         }
                         break;
@@ -219,7 +212,7 @@ namespace FM_Library
                             else
                                 pr = ((fmFrequencySensor)sens).LastPriority;
 
-                            if (pr < fmPriorityEnum.P_AllOk) alarm = true;
+                            if (pr < fmPriorityEnum.P_Normal) alarm = true;
                             if (((fmFrequencySensor)sens).ExtPwrDepend && !extPwr_on) alarm = false;
                         }
                         break;
@@ -238,7 +231,7 @@ namespace FM_Library
 
                             // Unlike the analog types, counter alarms are not suppressed when
                             // external power is off.
-                            if (pr < fmPriorityEnum.P_AllOk) alarm = true;
+                            if (pr < fmPriorityEnum.P_Normal) alarm = true;
                         }
                         break;
 
@@ -255,7 +248,7 @@ namespace FM_Library
                             else
                             {
                                 pr = ((fmDigitalSensor)sens).LastPriority;
-                                if (pr < fmPriorityEnum.P_AllOk) alarm = true;
+                                if (pr < fmPriorityEnum.P_Normal) alarm = true;
                             }
                         }
                         break;
@@ -272,7 +265,7 @@ namespace FM_Library
                             else
                             {
                                 pr = ((fmOutputSensor)sens).LastPriority;
-                                if (pr < fmPriorityEnum.P_AllOk) alarm = true;
+                                if (pr < fmPriorityEnum.P_Normal) alarm = true;
                             }
                         }
                         break;
@@ -282,14 +275,14 @@ namespace FM_Library
                             // TerminalInfo is read without a null check. If it is null, the
                             // exception is caught below and the method returns false.
                             pr = ((fmExtPowerSensor)sens).Priority.getPriority(tp.TerminalInfo.ExtPower, out comment);
-                            if (pr < fmPriorityEnum.P_AllOk) alarm = true;
+                            if (pr < fmPriorityEnum.P_Normal) alarm = true;
                         }
                         break;
 
                     case fmSensorTypeEnum.ST_IntPower:
                         {
                             pr = ((fmIntPowerSensor)sens).Priority.getPriority(tp.TerminalInfo.IntPower, out comment);
-                            if (pr < fmPriorityEnum.P_AllOk) alarm = true;
+                            if (pr < fmPriorityEnum.P_Normal) alarm = true;
                         }
                         break;
 
@@ -298,12 +291,12 @@ namespace FM_Library
                             if (tp.GSMData != null)
                             {
                                 // Any GSM state ordered below Ok counts as an alarm.
-                                if (tp.GSMData.State < GSMstate.Ok) alarm = true;
+                                if (tp.GSMData.State < GSMstate.GSM_voice) alarm = true;
                             }
                             else
                             {
                                 pr = ((fmGSMSensor)sens).LastPriority;
-                                if (pr < fmPriorityEnum.P_AllOk) alarm = true;
+                                if (pr < fmPriorityEnum.P_Normal) alarm = true;
                             }
                         }
                         break;
@@ -313,12 +306,12 @@ namespace FM_Library
                             if (tp.GPSData != null)
                             {
                                 // Every GPS state other than ConnectValid counts as an alarm.
-                                if (tp.GPSData.State != GPSstate.ConnectValid) alarm = true;
+                                if (tp.GPSData.State != GPSstate.GPS_valid) alarm = true;
                             }
                             else
                             {
                                 pr = ((fmGPSSensor)sens).LastPriority;
-                                if (pr < fmPriorityEnum.P_AllOk) alarm = true;
+                                if (pr < fmPriorityEnum.P_Normal) alarm = true;
                             }
                         }
                         break;
@@ -326,7 +319,7 @@ namespace FM_Library
                     case fmSensorTypeEnum.ST_ActionNum:
                         {
                             pr = ((fmActionNumSensor)sens).Priority.getPriority(tp.TerminalInfo.ActionNumber, out comment);
-                            if (pr < fmPriorityEnum.P_AllOk) alarm = true;
+                            if (pr < fmPriorityEnum.P_Normal) alarm = true;
                         }
                         break;
 
@@ -340,7 +333,7 @@ namespace FM_Library
                             else
                             {
                                 pr = ((fmMotoSensorClass)sens).LastPriority;
-                                if (pr < fmPriorityEnum.P_AllOk) alarm = true;
+                                if (pr < fmPriorityEnum.P_Normal) alarm = true;
                             }
                         }
                         break;
@@ -383,7 +376,7 @@ namespace FM_Library
                 {
                     try
                     {
-                        string query = String.Format("select uid from fm_alarmfeature where feat_type={0} or feat_type={1}", (int)fmAlarmFeature.fmFeatType.ftComplex, (int)fmAlarmFeature.fmFeatType.ftSensor);
+                        string query = String.Format("select uid from fm_alarmfeature where feat_type={0} or feat_type={1}", (int)fmAlarmFeatureEnum.AF_AllowZone, (int)fmAlarmFeatureEnum.AF_ForbiddenZone);
                         MySqlDataAdapter da = new MySqlDataAdapter(query, cn);
 
                         DataTable dt = new DataTable();
@@ -557,7 +550,7 @@ namespace FM_Library
                 {
                     try
                     {
-                        string query = String.Format("select uid from fm_alarmfeature where feat_type={0} or feat_type={1}", (int)fmAlarmFeature.fmFeatType.ftComplex, (int)fmAlarmFeature.fmFeatType.ftSensor);
+                        string query = String.Format("select uid from fm_alarmfeature where feat_type={0} or feat_type={1}", (int)fmAlarmFeatureEnum.AF_AllowZone, (int)fmAlarmFeatureEnum.AF_ForbiddenZone);
                         MySqlDataAdapter da = new MySqlDataAdapter(query, cn);
 
                         DataTable dt = new DataTable();
@@ -834,7 +827,7 @@ namespace FM_Library
                             break;
                         }
 
-                        if (pakets[j].GPSData != null && pakets[j].GPSData.State == GPSstate.ConnectValid)
+                        if (pakets[j].GPSData != null && pakets[j].GPSData.State == GPSstate.GPS_valid)
                         {
                             // Only packets with a valid GPS fix add to the top speed and the speed
                             // sum.

@@ -632,7 +632,7 @@ namespace FM_Library
                 // Only packets in the Record GPS state are kept. Moving packets, those faster than
                 // correctSpeed, set startP on the first one and update stopP on each later one.
                 for (int i = 0; i < pakets.Count; i++)
-                    if (pakets[i].GPSData != null && pakets[i].GPSData.State == LanviNo.GPSstate.Record)
+                    if (pakets[i].GPSData != null && pakets[i].GPSData.State == LanviNo.GPSstate.GPS_valid)
                     {
                         newPList.Add(pakets[i]);
 
@@ -751,7 +751,7 @@ namespace FM_Library
             // Record point is last returns empty.
             for (int i = 0; i < oldCoords.Count - 1; i++)
             {
-                if (oldCoords[i].GPSData != null && oldCoords[i].GPSData.State == LanviNo.GPSstate.Record)
+                if (oldCoords[i].GPSData != null && oldCoords[i].GPSData.State == LanviNo.GPSstate.GPS_valid)
                 {
                     kk = i;
                     newCoords.Add(oldCoords[kk]);
@@ -763,7 +763,7 @@ namespace FM_Library
 
             for (int i = kk + 1; i < oldCoords.Count - 1; i++)
             {
-                if (oldCoords[i].GPSData != null && oldCoords[i].GPSData.State == LanviNo.GPSstate.Record)
+                if (oldCoords[i].GPSData != null && oldCoords[i].GPSData.State == LanviNo.GPSstate.GPS_valid)
                 {
                     kk = i;
                     pktN = oldCoords[kk];
@@ -779,7 +779,7 @@ namespace FM_Library
                     continue;
                 }
 
-                if (oldCoords[i].GPSData.State == LanviNo.GPSstate.Record)
+                if (oldCoords[i].GPSData.State == LanviNo.GPSstate.GPS_valid)
                 {
                     pktN_2 = oldCoords[i];
 
@@ -940,7 +940,7 @@ namespace FM_Library
                     continue;
                 }
 
-                if (pkts[i].GPSData.State == LanviNo.GPSstate.Record)
+                if (pkts[i].GPSData.State == LanviNo.GPSstate.GPS_valid)
                 {
                     bool isSpeed = pkts[i].GPSData.Speed > speedFilter;
                     if (isSpeed)
@@ -970,7 +970,7 @@ namespace FM_Library
                 {
                     for (int i = pkts.Count - 1; i >= 0; i--)
                     {
-                        if (pkts[i].GPSData != null && pkts[i].GPSData.State == LanviNo.GPSstate.Record)
+                        if (pkts[i].GPSData != null && pkts[i].GPSData.State == LanviNo.GPSstate.GPS_valid)
                         {
                             if ((pkts[i].Time - timeStart).TotalMinutes > 0) trueTimeOnMove += (pkts[i].Time - timeStart);
                             break;

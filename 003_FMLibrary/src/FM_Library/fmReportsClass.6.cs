@@ -4,19 +4,7 @@ using System.Linq;
 using System.Collections.Generic; //список
 using System.Windows.Forms;
 using MySql.Data.MySqlClient;
-using ZedGraph;
-using PerpetuumSoft.Reporting;
-using PerpetuumSoft.Reporting.Export.Csv;
-using PerpetuumSoft.Reporting.Export.Pdf;
-using PerpetuumSoft.Reporting.Export.Html;
-using PerpetuumSoft.Reporting.Export.Excel;
-using PerpetuumSoft.Reporting.Export.ExcelXml;
-using PerpetuumSoft.Reporting.Export.Rtf;
-using PerpetuumSoft.Framework;
-using PerpetuumSoft.Writers.Excel;
-using PerpetuumSoft.Writers.Pdf;
 using LanviNo;
-using ZedGraph;
 using Microsoft.Win32;
 using System.Xml.Serialization;
 
@@ -100,7 +88,7 @@ namespace FM_Library
 
                     if (data[i].GPSData != null)
                     {
-                        if (data[i].GPSData.State == GPSstate.GPS_DETERMINED_NAVIGATION)
+                        if (data[i].GPSData.State == GPSstate.GPS_valid)
                         {
                             // A packet at the report start time is built from the first fixed
                             // position, so the first day is counted from the requested start, not
@@ -140,7 +128,7 @@ namespace FM_Library
 
                     if (data[i].GPSData != null)
                     {
-                        if (data[i].GPSData.State == GPSstate.GPS_DETERMINED_NAVIGATION)
+                        if (data[i].GPSData.State == GPSstate.GPS_valid)
                         {
                             stop = new Terminal_Paket();
                             // Mirrors the start: a packet at the report end time with the last
@@ -178,7 +166,7 @@ namespace FM_Library
                         {
                             if (data[i].GPSData != null)
                             {
-                                if (data[i].GPSData.State == GPSstate.GPS_DETERMINED_NAVIGATION)
+                                if (data[i].GPSData.State == GPSstate.GPS_valid)
                                 {
                                     summ_speed += data[i].GPSData.Speed;
                                 }
@@ -355,13 +343,13 @@ namespace FM_Library
                     if (now == next || next < now)
                     {
                         fmRFIDReportInfo addClass = new fmRFIDReportInfo();
-                        if (pak_with_time[last_pak].GPSData != null && pak_with_time[last_pak].GPSData.State == GPSstate.GPS_DETERMINED_NAVIGATION)
+                        if (pak_with_time[last_pak].GPSData != null && pak_with_time[last_pak].GPSData.State == GPSstate.GPS_valid)
                         {
                             addClass.lat = pak_with_time[last_pak].GPSData.Latitude;
                             addClass.lon = pak_with_time[last_pak].GPSData.Longitude;
                         }
                         else
-                            if (pak_with_time[i].GPSData != null && pak_with_time[i].GPSData.State == GPSstate.GPS_DETERMINED_NAVIGATION)
+                            if (pak_with_time[i].GPSData != null && pak_with_time[i].GPSData.State == GPSstate.GPS_valid)
                             {
                                 addClass.lat = pak_with_time[i].GPSData.Latitude;
                                 addClass.lon = pak_with_time[i].GPSData.Longitude;
@@ -564,7 +552,7 @@ namespace FM_Library
 
                             if (data[i].GPSData != null)
                             {
-                                if (data[i].GPSData.State == GPSstate.GPS_DETERMINED_NAVIGATION)
+                                if (data[i].GPSData.State == GPSstate.GPS_valid)
                                 {
                                     // Slow packets and packets without a fix collect in sepPak;
                                     // each stretch between fast runs is passed to
@@ -589,11 +577,11 @@ namespace FM_Library
                                                 {
                                                     // data[i + 1] is checked twice; the check still
                                                     // covers i + 1 to i + 4.
-                                                    if (data[i + 1].GPSData.State == GPSstate.GPS_DETERMINED_NAVIGATION
-                                                        && data[i + 1].GPSData.State == GPSstate.GPS_DETERMINED_NAVIGATION
-                                                        && data[i + 2].GPSData.State == GPSstate.GPS_DETERMINED_NAVIGATION
-                                                        && data[i + 3].GPSData.State == GPSstate.GPS_DETERMINED_NAVIGATION
-                                                        && data[i + 4].GPSData.State == GPSstate.GPS_DETERMINED_NAVIGATION)
+                                                    if (data[i + 1].GPSData.State == GPSstate.GPS_valid
+                                                        && data[i + 1].GPSData.State == GPSstate.GPS_valid
+                                                        && data[i + 2].GPSData.State == GPSstate.GPS_valid
+                                                        && data[i + 3].GPSData.State == GPSstate.GPS_valid
+                                                        && data[i + 4].GPSData.State == GPSstate.GPS_valid)
                                                     {
                                                         if (data[i + 1].GPSData.Speed > obj.correctSpeed
                                                             && data[i + 2].GPSData.Speed > obj.correctSpeed

@@ -240,7 +240,7 @@ namespace FM_Library
 
                     for (int i = 0; i < pakets.Count; i++)
                     {
-                        if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.GPS_VALID_FIX)
+                        if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.GPS_valid)
                         {
                             speedMax = Math.Max(speedMax, pakets[i].GPSData.Speed);
                         }
@@ -271,7 +271,7 @@ namespace FM_Library
                     Terminal_Paket start_tp = null;
                     for (int i = 0; i < pakets.Count; i++)
                     {
-                        if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.GPS_VALID_FIX)
+                        if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.GPS_valid)
                         {
                             // A synthetic packet at the window start copies the first valid fix,
                             // so parking and run time cover the time from the day's beginning.
@@ -304,7 +304,7 @@ namespace FM_Library
                     Terminal_Paket stop_tp = null;
                     for (int i = pakets.Count - 1; i >= 0; i--)
                     {
-                        if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.GPS_VALID_FIX)
+                        if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.GPS_valid)
                         {
                             // The mirror step at the window end copies the last valid fix to
                             // real_end_dt, with the same shared-object behaviour.
@@ -495,7 +495,7 @@ namespace FM_Library
                         rep.MotoHours = getMotoHours(obj, pakets);
                     }
 
-                    if (repType == fmReportTypeEnum.RT_Normal || repType == fmReportTypeEnum.RT_Distance)
+                    if (repType == fmReportTypeEnum.RT_Fuel || repType == fmReportTypeEnum.RT_Distance)
                     {
                         tic = DateTime.Now;
                         // MotoHours is set only for RT_Moto, so for these types the idle span

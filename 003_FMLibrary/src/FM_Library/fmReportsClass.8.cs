@@ -23,11 +23,11 @@ namespace FM_Library
                 List<Terminal_Paket> list2 = new List<Terminal_Paket>();
                 for (int i = 0; i < pakets1.Count; i++)
                 {
-                    // Packets with no GPS data or a state other than VALID are dropped before any
+                    // Packets with no GPS data or a state other than GPS_valid are dropped before any
                     // grouping, so the index i in the next loop refers to list2, not pakets1.
                     if (pakets1[i].GPSData == null) { }
                     else
-                        if (pakets1[i].GPSData.State == GPSstate.VALID) {
+                        if (pakets1[i].GPSData.State == GPSstate.GPS_valid) {
                         list2.Add(pakets1[i]);
                     }
                 }
@@ -112,7 +112,7 @@ namespace FM_Library
                 {
                     if (pakets[i].GPSData == null) { }
                     else
-                        if (pakets[i].GPSData.State == GPSstate.VALID)
+                        if (pakets[i].GPSData.State == GPSstate.GPS_valid)
                     {
                         // A month counts for list only when it is both below BeginSummer and above
                         // EndSummer. For example, with BeginSummer 4 and EndSummer 10, no month is
@@ -257,7 +257,7 @@ namespace FM_Library
                                 list.Add(num3);
                                 list4.Add(pakets[i].Time);
                                 list5.Add(pakets[i]);
-                                if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.VALID)
+                                if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.GPS_valid)
                                 {
                                     // Keyed by time, so two valid packets with the same timestamp
                                     // keep only the later one.
@@ -285,7 +285,7 @@ namespace FM_Library
                                 list.Add(num3);
                                 list4.Add(pakets[i].Time);
                                 list5.Add(pakets[i]);
-                                if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.VALID)
+                                if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.GPS_valid)
                                 {
                                     hashtable[pakets[i].Time] = pakets[i];
                                 }
@@ -338,7 +338,7 @@ namespace FM_Library
                                 list.Add(num3);
                                 list4.Add(pakets[i].Time);
                                 list5.Add(pakets[i]);
-                                if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.VALID)
+                                if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.GPS_valid)
                                 {
                                     hashtable[pakets[i].Time] = pakets[i];
                                 }
@@ -360,7 +360,7 @@ namespace FM_Library
                         if (counter2 != null)
                             item = counter2.getCalibrValue(pakets[i].ExtendedData.getCounter(counter2.getCounterNum()));
                         list3.Add(item);
-                        if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.VALID)
+                        if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.GPS_valid)
                         {
                             hashtable[pakets[i].Time] = pakets[i];
                         }
@@ -377,7 +377,7 @@ namespace FM_Library
                                 list.Add(num3);
                                 list4.Add(pakets[i].Time);
                                 list5.Add(pakets[i]);
-                                if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.VALID)
+                                if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.GPS_valid)
                                 {
                                     hashtable[pakets[i].Time] = pakets[i];
                                 }
@@ -398,7 +398,7 @@ namespace FM_Library
                                     list.Add(num3);
                                     list4.Add(pakets[i].Time);
                                     list5.Add(pakets[i]);
-                                    if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.VALID)
+                                    if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.GPS_valid)
                                     {
                                         hashtable[pakets[i].Time] = pakets[i];
                                     }

@@ -4,8 +4,6 @@ using LanviNo;
 using MySql.Data.MySqlClient;
 using System.Collections;
 using System.Windows.Forms;
-using PerpetuumSoft.Reporting.Data;
-using PerpetuumSoft.Reporting;
 
 namespace FM_Library
 {
@@ -117,7 +115,7 @@ namespace FM_Library
                             gpsPakets.Add(pakets[i]);
 
                             /// заполним хештаблицу диапазонами
-                            if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.VALID)
+                            if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.GPS_valid)
                             {
                                 registeredRenge[pakets[i].Time] = pakets[i];
                             }
@@ -153,7 +151,7 @@ namespace FM_Library
                             fuelTimes.Add(pakets[i].Time);
                             gpsPakets.Add(pakets[i]);
 
-                            if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.VALID)
+                            if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.GPS_valid)
                             {
                                 registeredRenge[pakets[i].Time] = pakets[i];
                             }
@@ -220,7 +218,7 @@ namespace FM_Library
                             fuelTimes.Add(pakets[i].Time);
                             gpsPakets.Add(pakets[i]);
 
-                            if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.VALID)
+                            if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.GPS_valid)
                             {
                                 registeredRenge[pakets[i].Time] = pakets[i];
                             }
@@ -238,7 +236,7 @@ namespace FM_Library
                         fuelTimes.Add(pakets[i].Time);
                         gpsPakets.Add(pakets[i]);
 
-                        if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.VALID)
+                        if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.GPS_valid)
                         {
                             registeredRenge[pakets[i].Time] = pakets[i];
                         }
@@ -266,7 +264,7 @@ namespace FM_Library
                                 fuelTimes.Add(pakets[i].Time);
                                 gpsPakets.Add(pakets[i]);
 
-                                if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.VALID)
+                                if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.GPS_valid)
                                 {
                                     registeredRenge[pakets[i].Time] = pakets[i];
                                 }
@@ -293,7 +291,7 @@ namespace FM_Library
                                     fuelTimes.Add(pakets[i].Time);
                                     gpsPakets.Add(pakets[i]);
 
-                                    if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.VALID)
+                                    if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.GPS_valid)
                                     {
                                         registeredRenge[pakets[i].Time] = pakets[i];
                                     }
@@ -325,7 +323,7 @@ namespace FM_Library
                     if (sens.SensorType == fmSensorTypeEnum.ST_Fuel && ((fmFuelSensor)sens).UseAntiAliasing)
                     {
                         fmAntiAliasingClass antialias = new fmAntiAliasingClass();
-                        antialias.getSimpleMovingAverageValue(fuelLevels, fuelTimes, out fuelLevels, sens.AliasWindow);
+                        antialias.getSimpleMovingAverageValue(fuelLevels, fuelTimes, out fuelLevels, sens.AliasWindow, true);
                     }
 
                     // ST_TankFuel never collects points in the loop above, so this branch only
@@ -333,25 +331,25 @@ namespace FM_Library
                     if (sens.SensorType == fmSensorTypeEnum.ST_TankFuel && ((fmTankFuelSensor)sens).UseAntiAliasing)
                     {
                         fmAntiAliasingClass antialias = new fmAntiAliasingClass();
-                        antialias.getSimpleMovingAverageValue(fuelLevels, fuelTimes, out fuelLevels, sens.AliasWindow);
+                        antialias.getSimpleMovingAverageValue(fuelLevels, fuelTimes, out fuelLevels, sens.AliasWindow, true);
                     }
 
                     if (sens.SensorType == fmSensorTypeEnum.ST_StrelaD232 && ((fmRS232Sensor)sens).UseAntiAliasing)
                     {
                         fmAntiAliasingClass antialias = new fmAntiAliasingClass();
-                        antialias.getSimpleMovingAverageValue(fuelLevels, fuelTimes, out fuelLevels, sens.AliasWindow);
+                        antialias.getSimpleMovingAverageValue(fuelLevels, fuelTimes, out fuelLevels, sens.AliasWindow, true);
                     }
 
                     if (sens.SensorType == fmSensorTypeEnum.ST_LLS && ((fmLLSSensor)sens).UseAntiAliasing)
                     {
                         fmAntiAliasingClass antialias = new fmAntiAliasingClass();
-                        antialias.getSimpleMovingAverageValue(fuelLevels, fuelTimes, out fuelLevels, sens.AliasWindow);
+                        antialias.getSimpleMovingAverageValue(fuelLevels, fuelTimes, out fuelLevels, sens.AliasWindow, true);
                     }
 
                     if (sens.SensorType == fmSensorTypeEnum.ST_CANFuelTank && ((fmCANFuelTankSensor)sens).UseAntiAliasing)
                     {
                         fmAntiAliasingClass antialias = new fmAntiAliasingClass();
-                        antialias.getSimpleMovingAverageValue(fuelLevels, fuelTimes, out fuelLevels, sens.AliasWindow);
+                        antialias.getSimpleMovingAverageValue(fuelLevels, fuelTimes, out fuelLevels, sens.AliasWindow, true);
                     }
                 }
                 catch { }
@@ -693,28 +691,28 @@ namespace FM_Library
                 if (sens.SensorType == fmSensorTypeEnum.ST_Fuel && ((fmFuelSensor)sens).UseAntiAliasing)
                 {
                     fmAntiAliasingClass antialias = new fmAntiAliasingClass();
-                    antialias.getSimpleMovingAverageValueWithSpeed(fuelLevels, fuelTimes, out countFuel, sens.AliasWindow, range_max, epsilon);
+                    antialias.getSimpleMovingAverageValueWithSpeed(fuelLevels, fuelTimes, out countFuel, sens.AliasWindow, range_max, epsilon, false);
                     antialias.getSimpleMovingAverageValue(countFuel, fuelTimes, out countFuel, sens.AliasWindow, true);
                 }
                 else
                     if (sens.SensorType == fmSensorTypeEnum.ST_StrelaD232 && ((fmRS232Sensor)sens).UseAntiAliasing)
                 {
                     fmAntiAliasingClass antialias = new fmAntiAliasingClass();
-                    antialias.getSimpleMovingAverageValueWithSpeed(fuelLevels, fuelTimes, out countFuel, sens.AliasWindow, range_max, epsilon);
+                    antialias.getSimpleMovingAverageValueWithSpeed(fuelLevels, fuelTimes, out countFuel, sens.AliasWindow, range_max, epsilon, false);
                     antialias.getSimpleMovingAverageValue(countFuel, fuelTimes, out countFuel, sens.AliasWindow, true);
                 }
                 else
                         if (sens.SensorType == fmSensorTypeEnum.ST_LLS && ((fmLLSSensor)sens).UseAntiAliasing)
                 {
                     fmAntiAliasingClass antialias = new fmAntiAliasingClass();
-                    antialias.getSimpleMovingAverageValueWithSpeed(fuelLevels, fuelTimes, out countFuel, sens.AliasWindow, range_max, epsilon);
+                    antialias.getSimpleMovingAverageValueWithSpeed(fuelLevels, fuelTimes, out countFuel, sens.AliasWindow, range_max, epsilon, false);
                     antialias.getSimpleMovingAverageValue(countFuel, fuelTimes, out countFuel, sens.AliasWindow, true);
                 }
                 else
                             if (sens.SensorType == fmSensorTypeEnum.ST_CANFuelTank && ((fmCANFuelTankSensor)sens).UseAntiAliasing)
                 {
                     fmAntiAliasingClass antialias = new fmAntiAliasingClass();
-                    antialias.getSimpleMovingAverageValueWithSpeed(fuelLevels, fuelTimes, out countFuel, sens.AliasWindow, range_max, epsilon);
+                    antialias.getSimpleMovingAverageValueWithSpeed(fuelLevels, fuelTimes, out countFuel, sens.AliasWindow, range_max, epsilon, false);
                     antialias.getSimpleMovingAverageValue(countFuel, fuelTimes, out countFuel, sens.AliasWindow, true);
                 }
                 else
@@ -730,7 +728,7 @@ namespace FM_Library
                 // speed. The three lists are filtered together so their indexes still match.
                 for (int i = 0; i < gpsPakets.Count; i++)
                 {
-                    if (gpsPakets[i].GPSData != null && gpsPakets[i].GPSData.State == GPSstate.VALID)
+                    if (gpsPakets[i].GPSData != null && gpsPakets[i].GPSData.State == GPSstate.GPS_valid)
                     {
                         countFuel1.Add(countFuel[i]);
                         gpsPakets1.Add(gpsPakets[i]);
@@ -888,7 +886,7 @@ namespace FM_Library
                 {
                     // Only packets with a valid fix and IO data take part, since classing uses
                     // speed.
-                    if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.VALID && pakets[i].IOData != null)
+                    if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.GPS_valid && pakets[i].IOData != null)
                     {
                         pakets1.Add(pakets[i]);
                     }

@@ -5,17 +5,8 @@ using System.Collections;
 using System.Data;
 using System.Collections.Generic;
 using MySql.Data.MySqlClient;
-using PerpetuumSoft.Reporting.Components;
-using PerpetuumSoft.Reporting.Export.Rtf;
-using PerpetuumSoft.Reporting.Export.Html;
-using PerpetuumSoft.Reporting.Export.Excel;
-using PerpetuumSoft.Reporting.Export.Pdf;
-using PerpetuumSoft.Reporting.Export.Csv;
-using PerpetuumSoft.Reporting.Export.ExcelXml;
 using System.Windows.Forms;
 using LanviNo;
-using ZedGraph;
-using GeoCoder;
 using System.IO;
 namespace FM_Library
 {
@@ -358,7 +349,7 @@ namespace FM_Library
 
                         for (int i = 0; i < parking.Count;i++ )
                         {
-                            if(parking[i].GPSData!=null && parking[i].GPSData.State == GPSstate.DPOS)
+                            if(parking[i].GPSData!=null && parking[i].GPSData.State == GPSstate.GPS_valid)
                             {
                                 // A synthetic packet stamped at the day start and carrying the
                                 // first valid fix is put at the front. It makes engine and run
@@ -390,7 +381,7 @@ namespace FM_Library
                         Terminal_Paket end_prk = null;
                         for (int i = parking.Count - 1; i >=0 ; i--)
                         {
-                            if (parking[i].GPSData != null && parking[i].GPSData.State == GPSstate.DPOS)
+                            if (parking[i].GPSData != null && parking[i].GPSData.State == GPSstate.GPS_valid)
                             {
                                 // This mirrors the day start at the end: a synthetic packet at the
                                 // day stop keeps the last fix, so time is counted up to 23:59:59.
@@ -807,7 +798,7 @@ namespace FM_Library
                     bool parse_ok = parsePaket((byte[])dtPack1.Rows[i]["paket"], obj, scrut1, out pak);
                     if (!parse_ok) continue;
                     
-                    if (pak.GPSData != null && pak.GPSData.State == GPSstate.DPOS)
+                    if (pak.GPSData != null && pak.GPSData.State == GPSstate.GPS_valid)
                     {
                         pak.GPSData.Latitude = (double)dtPack1.Rows[i]["lat"];
                         pak.GPSData.Longitude = (double)dtPack1.Rows[i]["lon"];

@@ -386,7 +386,7 @@ namespace FM_Library
             {
                 return ret;
             }
-            if (tp.GPSData.State != LanviNo.GPSstate.Good)
+            if (tp.GPSData.State != LanviNo.GPSstate.GPS_valid)
             {
                 return ret;
             }
@@ -1168,7 +1168,7 @@ namespace FM_Library
                 LanviNo.Terminal_Paket pkt = pkts2[i];
 
                 if (pkt.GPSData == null) continue;
-                if (pkt.GPSData.State != LanviNo.GPSstate.Good) continue;
+                if (pkt.GPSData.State != LanviNo.GPSstate.GPS_valid) continue;
                 if (pkt.Time < startTime) continue;
 
                 bool mustClose = false;

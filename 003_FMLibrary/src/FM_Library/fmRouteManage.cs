@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using LanviNo;
 using MySql.Data.MySqlClient;
-using GeoCoder;
 using System.Timers;
 using System.Windows.Forms;
 
@@ -122,11 +121,11 @@ namespace FM_Library
             }
             // Only GPS packets carrying navigation data are checked. The probe above still runs
             // for every packet.
-            if (tp.PakType != PaketType.GPSData)
+            if (tp.PakType != PaketType.PT_current)
                 return;
             if (tp.GPSData == null)
                 return;
-            if (tp.GPSData.State != GPSstate.NavigationData)
+            if (tp.GPSData.State != GPSstate.GPS_valid)
                 return;
             List<fmRouteClass> cur = new List<fmRouteClass>();
             try

@@ -6,10 +6,6 @@ using System.Data;
 using System.Xml.Serialization;
 
 using MySql.Data.MySqlClient;
-using PerpetuumSoft.Reporting.Chart;
-using PerpetuumSoft.Reporting.Data;
-using PerpetuumSoft.Reporting.Document;
-using PerpetuumSoft.Reporting.Rendering;
 
 using System.Globalization;
 

@@ -379,15 +379,15 @@ namespace FM_Library
                     if ((GSMServer != null) && GSMServer.Started)
                     {
                         if (!GSMServer.SendSMS(phone, text))
-                            this.AddToLogGSM("Ошибка посылки SMS");
+                            AddToLogGSM("Ошибка посылки SMS");
                         else ok = true;
                     }
                     else
                     {
-                        this.AddToLogGSM("GSM-сервер не запущен!");
+                        AddToLogGSM("GSM-сервер не запущен!");
                     }
                 }
-                if (ok) this.AddToLogGSM("Сообщение успешно отправлено");
+                if (ok) AddToLogGSM("Сообщение успешно отправлено");
             }
             catch (Exception ex)
             {
@@ -547,7 +547,7 @@ namespace FM_Library
                     (string.IsNullOrEmpty(Config.MailConfig.smtpPass)) ||
                     (string.IsNullOrEmpty(Config.MailConfig.smtpServer)))
                 {
-                    this.AddToLog("Внимание! Не заданы настройки для отправки отчетов по e-mail");
+                    AddToLog("Внимание! Не заданы настройки для отправки отчетов по e-mail");
                     return;
                 }
                 conn = new MySqlConnection(getConnectionString());
@@ -799,7 +799,7 @@ namespace FM_Library
                 #region Очистка БД от устаревших записей
                 dataBaseClearTimer.Stop();
                 MySqlConnection newConnection = new MySqlConnection(getConnectionString());
-                this.AddToLog("Очистка устаревших данных по объектам");
+                AddToLog("Очистка устаревших данных по объектам");
                 DateTime st = DateTime.Now;
                 try
                 {
@@ -837,7 +837,7 @@ namespace FM_Library
                     string res = og.loadAllGroups(ref newConnection);
                     // This return skips the purge, but the finally block still logs, collects
                     // statistics and restarts the timer.
-                    if (res != null) { this.AddToLog("Ошибка очистки базы данных"); return; }
+                    if (res != null) { AddToLog("Ошибка очистки базы данных"); return; }
                     MySqlDataAdapter da = new MySqlDataAdapter("", newConnection);
                     DataTable dt2 = new DataTable();
                     for (int i = 0; i < og.Groups.Count; i++)
@@ -939,7 +939,7 @@ namespace FM_Library
         }
         private void PollCoord_lastCycleTime(DateTime time)
         {
-            if (at != null) at(time);
+            if (lastCycleTime != null) lastCycleTime(time);
         }
 
         public void stopServer()
@@ -952,13 +952,13 @@ namespace FM_Library
                 PollCoord.stopPoll();
                 pingTimer.Stop();
                 commandCheckTimer.Stop();
-                // Worker threads are aborted before their timers stop; null threads are skipped.
+                // Worker threads are aborted before their timers stop; null threads and never-started benzo/yandex timers are skipped.
                 if (mailThread != null) mailThread.Abort();
                 mailTimer.Stop();
                 if (benzoThread != null) benzoThread.Abort();
-                benzoTimer.Stop();
+                benzoTimer?.Stop();
                 if (yandexThread != null) yandexThread.Abort();
-                yandexTimer.Stop();
+                yandexTimer?.Stop();
                 if (clearDBThread != null) clearDBThread.Abort();
                 dataBaseClearTimer.Stop();
                 Connection.Close();

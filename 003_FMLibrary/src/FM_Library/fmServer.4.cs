@@ -452,7 +452,7 @@ namespace FM_Library
 		{
 			try
 			{
-                if (am != null) am(Err);
+                if (onErrorEvent != null) onErrorEvent(Err);
 			}
 			catch  {}
 		}
@@ -461,19 +461,19 @@ namespace FM_Library
         {
             try
             {
-                if (ao != null) ao(Err);
+                if (onGSMErrorEvent != null) onGSMErrorEvent(Err);
             }
             catch { }
         }
 
 		private void onErrorDeleg(Exception Err)
 		{
-            if (am != null) am(Err);
+            if (onErrorEvent != null) onErrorEvent(Err);
 		}
 
 		public  static void AddToLog(string msg)
 		{
-            if (ap != null) ap(msg);
+            if (addToLogEvent != null) addToLogEvent(msg);
 		}
 
         public static void debugLog(string msg)
@@ -483,7 +483,7 @@ namespace FM_Library
 
         public static void AddToLogGSM(string msg)
         {
-            if (aq != null) aq(msg);
+            if (addToLogGSMEvent != null) addToLogGSMEvent(msg);
         }
 
         private void addLog(string msg)

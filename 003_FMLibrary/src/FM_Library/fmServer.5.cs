@@ -10,8 +10,6 @@ using System.Net;
 using MySql.Data.MySqlClient;
 using System.Windows.Forms;
 using System.Globalization;
-using FM_Lib;
-using GeoCoder;
 using System.Timers;
 using ICSharpCode.SharpZipLib.Zip;
 using LanviNo;

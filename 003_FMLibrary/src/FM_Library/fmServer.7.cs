@@ -4,7 +4,6 @@ using System.Data;
 using MySql.Data.MySqlClient;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using GeoCoder;
 using System.Runtime.Remoting.Channels.Tcp;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
@@ -719,7 +718,7 @@ namespace FM_Library
                 MySqlConnection tmpConn = new MySqlConnection(getConnectionString());
                 tmpConn.Open();
                 fmKUSPtype type = new fmKUSPtype();
-                GeoCoder.GeoPoint pt = type.GetLatLon(ref tmpConn, oblast, "", city, street, house, korpus);
+                GeoPoint pt = type.GetLatLon(ref tmpConn, oblast, "", city, street, house, korpus);
                 lat = pt.lat;
                 lon = pt.lon;
                 if ((lat == 0) && (lon == 0))

@@ -9,16 +9,10 @@ using LanviNo;
 using MySql.Data.MySqlClient;
 using System.Security.Cryptography;
 using System.Xml;
-using PerpetuumSoft.Reporting.Export.Html;
-using PerpetuumSoft.Reporting.Export.Excel;
-using PerpetuumSoft.Reporting.Export.Pdf;
-using PerpetuumSoft.Reporting.Export.Rtf;
-using PerpetuumSoft.Reporting;
 using System.Windows.Forms;
 using System.Diagnostics;
 using System.Drawing;
 using Microsoft.Win32;
-using PerpetuumSoft.Reporting.Compatibility.System.Drawing;
 using GeoCoding;
 using System.Net.NetworkInformation;
 
@@ -238,7 +232,7 @@ namespace FM_Library
                         obj.ClassType == fmObjectClassEnum.OC_AT300 ||
                         obj.ClassType == fmObjectClassEnum.OC_Fort100 ||
                         obj.ClassType == fmObjectClassEnum.OC_Fort200 ||
-                        obj.ClassType == fmObjectClassEnum.OC_AT120 ||
+                        obj.ClassType == fmObjectClassEnum.OC_Fort300 ||
                         obj.ClassType == fmObjectClassEnum.OC_Fort111)
                         return "Невозможно сменить IMEI-код: не разрешен лицензией!";
                 }

@@ -72,17 +72,11 @@ namespace FM_Library
         #endregion  параметры сервера
         #region события
 
-        public delegate void OnErrorDelegate(Exception err);
         public static event OnErrorDelegate onErrorEvent;
-        public delegate void OnNeedStopDelegate();
         public event OnNeedStopDelegate onNeedStopEvent;
-        public delegate void OnGSMErrorDelegate(fmGSMModemClass Modem);
         public static event OnGSMErrorDelegate onGSMErrorEvent;
-        public delegate void AddToLogDelegate(string msg);
         public static event AddToLogDelegate addToLogEvent;
-        public delegate void AddToLogGSMDelegate(string msg);
         public static event AddToLogGSMDelegate addToLogGSMEvent;
-        public delegate void lastCycleTimeDelegate(string msg);
         public event lastCycleTimeDelegate lastCycleTime;
         #endregion события
         #region tempos

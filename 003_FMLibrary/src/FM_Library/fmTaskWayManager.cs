@@ -254,7 +254,7 @@ namespace FM_Library
                 if (!alarmId.ContainsKey(obj.IMEI))
                     alarmId.Add(obj.IMEI, -1);
                 // Packets with no valid fix never open, extend or close the no-task alarm.
-                if ((tp.GPSData == null) || (tp.GPSData.State != LanviNo.GPSstate.Normal))
+                if ((tp.GPSData == null) || (tp.GPSData.State != LanviNo.GPSstate.GPS_valid))
                 return res;
                 if (obj.generateTaskAlarm)
                 {

@@ -5,7 +5,6 @@ using MySql.Data.MySqlClient;
 using System.Data;
 using LanviNo;
 using System.Globalization;
-using spline;
 
 namespace FM_Library
 {
@@ -114,7 +113,7 @@ namespace FM_Library
                 // here, leaving WasSend and LastCoordId untouched.
                 if (pr != fmPriorityEnum.P_Normal)
                 {
-                    if (pak_type != PaketType.BlackBox)
+                    if (pak_type != PaketType.PT_BlackBox)
                     {
                         checkBlackBoxAlarm(ref conn, ClbrValue, CoordId, EvTime, pr);
                         LastPriority = pr;
@@ -614,7 +613,7 @@ namespace FM_Library
         {
             // aend and zend both get CoordId, so the alarm opens and closes at one point.
             String query = @"insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid,zend) values ({0},{1},@alarmtext,{2},{3},{4},{5})";
-            String q = String.Format(query, fmObjectId, CoordId, (int)pr, (int)AlarmClass.AY_Sensor, SensorId, CoordId);
+            String q = String.Format(query, fmObjectId, CoordId, (int)pr, (int)fmAlarmTypeEnum.AT_Sensor, SensorId, CoordId);
 
             MySqlCommand comm = new MySqlCommand(q, conn);
             comm.Parameters.AddWithValue("@alarmtext", message);
@@ -642,12 +641,12 @@ namespace FM_Library
             if (ZCoordId != null && ZCoordId != DBNull.Value)
             {
                 string query = @"insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid,zend) values ({0},{1},@alarmtext,{2},{3},{4},{5})";
-                q = string.Format(query, fmObjectId, ACoordId, (int)pr, (int)AlarmClass.AY_Sensor, SensorId, ZCoordId);
+                q = string.Format(query, fmObjectId, ACoordId, (int)pr, (int)fmAlarmTypeEnum.AT_Sensor, SensorId, ZCoordId);
             }
             else
             {
                 string query = @"insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid) values ({0},{1},@alarmtext,{2},{3},{4})";
-                q = string.Format(query, fmObjectId, ACoordId, (int)pr, (int)AlarmClass.AY_Sensor, SensorId);
+                q = string.Format(query, fmObjectId, ACoordId, (int)pr, (int)fmAlarmTypeEnum.AT_Sensor, SensorId);
             }
 
             MySqlCommand comm = new MySqlCommand(q, conn);

@@ -267,7 +267,7 @@ namespace FM_Library
 
                     iTextSharp.text.Phrase content = new iTextSharp.text.Phrase(gridView.Columns[i].HeaderText.ToString(), font);
                     iTextSharp.text.pdf.PdfPCell cell = new iTextSharp.text.pdf.PdfPCell(content);
-                    cell.BackgroundColor = new iTextSharp.text.Color(224, 224, 224);
+                    cell.BackgroundColor = new iTextSharp.text.BaseColor(224, 224, 224);
                     cell.HorizontalAlignment = iTextSharp.text.Element.ALIGN_CENTER;
                     cell.VerticalAlignment = iTextSharp.text.Element.ALIGN_MIDDLE;
                     table.AddCell(cell);
@@ -285,7 +285,7 @@ namespace FM_Library
                         if (gridView.Rows[j].Cells[i].Value != null) val = gridView.Rows[j].Cells[i].Value.ToString(); else val = "";
                         iTextSharp.text.Phrase content = new iTextSharp.text.Phrase(val, font);
                         iTextSharp.text.pdf.PdfPCell cell = new iTextSharp.text.pdf.PdfPCell(content);
-                        cell.BackgroundColor = new iTextSharp.text.Color(255, 255, 255);
+                        cell.BackgroundColor = new iTextSharp.text.BaseColor(255, 255, 255);
                         cell.HorizontalAlignment = iTextSharp.text.Element.ALIGN_RIGHT;
                         cell.VerticalAlignment = iTextSharp.text.Element.ALIGN_MIDDLE;
                         if (gridView.Columns[i].ValueType == typeof(string)) cell.HorizontalAlignment = iTextSharp.text.Element.ALIGN_LEFT;

@@ -33,7 +33,7 @@ namespace FM_Library
         }
 
         /// <summary>
-        /// Only POSITION packets drive the live alarm state (WasSend, LastCoordId) and parking;
+        /// Only PT_current packets drive the live alarm state (WasSend, LastCoordId) and parking;
         /// other packet types are late black-box data merged into existing history. Errors are
         /// reported and the computed priority is still returned.
         /// </summary>
@@ -48,13 +48,13 @@ namespace FM_Library
             {
                 // Parking is checked before the speed alarm and regardless of priority, so a stop
                 // is tracked even when speed is normal.
-                if (pak_type == PaketType.POSITION)
+                if (pak_type == PaketType.PT_current)
                     checkPark(ref conn, Speed, CoordId, EvTime);
 
                 if (pr != fmPriorityEnum.P_Normal)
                 {
                     //только если это основной пакет 
-                    if (pak_type != PaketType.POSITION)
+                    if (pak_type != PaketType.PT_current)
                     {
                         // A late packet must not touch the open live alarm, so it goes to the
                         // history merge; LastPriority is still updated.
@@ -591,7 +591,7 @@ namespace FM_Library
             {
                 if (packets[i].GPSData == null) continue;
 
-                if (packets[i].GPSData.State == GPSstate.SMS)
+                if (packets[i].GPSData.State == GPSstate.GPS_valid)
                 {
 
                     string msg = "";

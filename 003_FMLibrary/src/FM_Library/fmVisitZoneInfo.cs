@@ -5,8 +5,6 @@ using System.Windows.Forms;
 
 using LanviNo;
 using System.Data.SqlClient;
-using FM_Library.MobInter;
-using GeoCoder;
 
 
 namespace FM_Library

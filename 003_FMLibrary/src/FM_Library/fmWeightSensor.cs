@@ -90,7 +90,7 @@ namespace FM_Library
                 {
                     // Archived packets are reconciled against history and leave WasSend and
                     // LastCoordId alone. Only LastPriority follows them.
-                    if (pak_type != PaketType.Online)
+                    if (pak_type != PaketType.PT_current)
                     {
                         this.checkBlackBoxAlarm(ref conn, result, CoordId, EvTime, p_Normal);
                         base.LastPriority = p_Normal;

@@ -19,7 +19,7 @@ using System.Xml.Serialization;
 using GeoCoding;
 using System.Diagnostics;
 using System.Data;
-namespace WelveRo
+namespace FM_Library
 {
     public partial class fmServer : MarshalByRefObject
     {  
@@ -419,8 +419,8 @@ namespace WelveRo
                         AddToLog("Файл активации не обнаружен".ToUpper());
                         AddToLog("Обратитесь в организацию поставщика системы мониторинга".ToUpper());
                         if (stop)
-                            if (an != null)
-                                an();
+                            if (onNeedStopEvent != null)
+                                onNeedStopEvent();
                         return false;
                     }
                 }
@@ -437,8 +437,8 @@ namespace WelveRo
                     AddToLog("Некорректный файл активации".ToUpper());
                     AddToLog("Обратитесь в организацию поставщика системы мониторинга".ToUpper());
                     if (stop)
-                        if (an != null)
-                            an();
+                        if (onNeedStopEvent != null)
+                            onNeedStopEvent();
                     return false;
                 }
 
@@ -485,8 +485,8 @@ namespace WelveRo
                     AddToLog("Некорректное время сервера".ToUpper());
                     AddToLog("Обратитесь в организацию поставщика системы мониторинга".ToUpper());
                     if (stop)
-                        if (an != null)
-                            an();
+                        if (onNeedStopEvent != null)
+                            onNeedStopEvent();
                     return false;
                 }
 
@@ -497,8 +497,8 @@ namespace WelveRo
                     AddToLog("Сервер неактивирован. (Предыдущий период активации истек)".ToUpper());
                     AddToLog("Обратитесь в организацию поставщика системы мониторинга".ToUpper());
                     if (stop)
-                        if (an != null)
-                            an();
+                        if (onNeedStopEvent != null)
+                            onNeedStopEvent();
                     return false;
                 }
 
@@ -511,8 +511,8 @@ namespace WelveRo
                     AddToLog("Несовпадение информации о сервере".ToUpper());
                     AddToLog("Обратитесь в организацию поставщика системы мониторинга".ToUpper());
                     if (stop)
-                        if (an != null)
-                            an();
+                        if (onNeedStopEvent != null)
+                            onNeedStopEvent();
                     return false;
                 }
 
@@ -529,8 +529,8 @@ namespace WelveRo
                     AddToLog(("Ошибка при обновлении активации: " + resWrite).ToUpper());
                     AddToLog("Обратитесь в организацию поставщика системы мониторинга".ToUpper());
                     if (stop)
-                        if (an != null)
-                            an();
+                        if (onNeedStopEvent != null)
+                            onNeedStopEvent();
                     return false;
                 }
 

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace WelveRo {
+namespace FM_Library {
     /// <summary>
     /// Holds an address split into region, city, street, building and POI text, each with its
     /// candidate id lists. Every list starts empty, never null.

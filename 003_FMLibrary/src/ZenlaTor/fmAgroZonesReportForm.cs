@@ -4,7 +4,7 @@ using System.Data;
 using System.Drawing;
 using System.Text;
 using System.Windows.Forms;
-using WelveRo;
+using FM_Library;
 using PerpetuumSoft.Reporting;
 using PerpetuumSoft.Reporting.Components;
 using PerpetuumSoft.Reporting.DOM;

@@ -5,7 +5,7 @@ using System.Drawing;
 using System.IO;
 using System.Text;
 using System.Windows.Forms;
-using WelveRo;
+using FM_Library;
 using PerpetuumSoft.Reporting.Components;
 using PerpetuumSoft.Reporting.Export.Pdf;
 using PerpetuumSoft.Reporting.Export.Excel;

@@ -5,7 +5,7 @@ using System.Drawing;
 using System.Text;
 using System.Windows.Forms;
 using System.IO;
-using WelveRo;
+using FM_Library;
 using System.Data;
 using System.Data.OleDb;
 using System.Net.Mail;

@@ -18,7 +18,7 @@ namespace ZenlaTor
         public DateTime PrevToDate = new DateTime();
 
         System.Collections.Hashtable data1 = new System.Collections.Hashtable();
-        List<WelveRo.fmObject> prev_obj = new List<WelveRo.fmObject>();
+        List<FM_Library.fmObject> prev_obj = new List<FM_Library.fmObject>();
         public fmNewCounterReportForm()
         {
             InitializeComponent();
@@ -44,7 +44,7 @@ namespace ZenlaTor
         /// Compares two object lists as multisets of Uid, ignoring order. The lists must be the
         /// same length. Duplicate Uids count by multiplicity.
         /// </summary>
-        private bool equalsObjectsList(List<WelveRo.fmObject> list1, List<WelveRo.fmObject> list2)
+        private bool equalsObjectsList(List<FM_Library.fmObject> list1, List<FM_Library.fmObject> list2)
         {
             List<long> l1 = new List<long>();
             List<long> l2 = new List<long>();
@@ -80,7 +80,7 @@ namespace ZenlaTor
         /// bands are hidden in the report template before filling. Any exception stops the whole
         /// run, and it goes to OnError.
         /// </summary>
-        public void generateReport(System.Collections.Hashtable data, List<WelveRo.fmObject> obj)
+        public void generateReport(System.Collections.Hashtable data, List<FM_Library.fmObject> obj)
         {
             try
             {
@@ -110,7 +110,7 @@ namespace ZenlaTor
                 {
                     // The value for each Uid is expected to be a List of CounterDayReportClass. A
                     // missing key gives null and the object is skipped.
-                    List<WelveRo.CounterDayReportClass> dr = (List<WelveRo.CounterDayReportClass>)data[obj[i].Uid];
+                    List<FM_Library.CounterDayReportClass> dr = (List<FM_Library.CounterDayReportClass>)data[obj[i].Uid];
                     if (dr == null) continue;
 
                     System.Data.DataRow newRow = objTable.NewRow();
@@ -119,8 +119,8 @@ namespace ZenlaTor
                     newRow[nObjectNameColumn] = obj[i].Name;
                     newRow[nPeriodColumn] = string.Format("{0} - {1}", PrevSinceDate.ToString("dd.MM.yy HH:mm"), 
                         PrevToDate.ToString("dd.MM.yy HH:mm"));
-                    string logoFile = WelveRo.fmServer.logoPath;
-                    string compFile = WelveRo.fmServer.companyPath;
+                    string logoFile = FM_Library.fmServer.logoPath;
+                    string compFile = FM_Library.fmServer.companyPath;
                     // The company file and logo are read again for every object. If either file is
                     // missing, the exception ends the report. Only the first line of the company
                     // file is used. An empty file keeps the built-in name.
@@ -141,27 +141,27 @@ namespace ZenlaTor
                     else //dr.Count > 0
                     {
                         int counter = 0;
-                        WelveRo.fmCounterSensorClass counterSensor1 = null;
-                        WelveRo.fmCounterSensorClass counterSensor2 = null;
-                        WelveRo.fmCounterSensorClass counterSensor3 = null;
-                        WelveRo.fmCounterSensorClass counterSensor4 = null;
+                        FM_Library.fmCounterSensorClass counterSensor1 = null;
+                        FM_Library.fmCounterSensorClass counterSensor2 = null;
+                        FM_Library.fmCounterSensorClass counterSensor3 = null;
+                        FM_Library.fmCounterSensorClass counterSensor4 = null;
 
                         //Составление заголовка отчета
                         for (int j = 0; j < obj[i].Sensors.Count; j++)
                         {
                             // The cast to fmCounterSensorClass relies on ST_Counter sensors being
                             // that class.
-                            if (obj[i].Sensors[j].SensorType == WelveRo.fmSensorTypeEnum.ST_Counter)
+                            if (obj[i].Sensors[j].SensorType == FM_Library.fmSensorTypeEnum.ST_Counter)
                             {
                                 counter++;
                                 if (dr[0].Counter1Id == obj[i].Sensors[j].SensorId)
-                                    counterSensor1 = (WelveRo.fmCounterSensorClass)obj[i].Sensors[j];
+                                    counterSensor1 = (FM_Library.fmCounterSensorClass)obj[i].Sensors[j];
                                 if (dr[0].Counter2Id == obj[i].Sensors[j].SensorId)
-                                    counterSensor2 = (WelveRo.fmCounterSensorClass)obj[i].Sensors[j];
+                                    counterSensor2 = (FM_Library.fmCounterSensorClass)obj[i].Sensors[j];
                                 if (dr[0].Counter3Id == obj[i].Sensors[j].SensorId)
-                                    counterSensor3 = (WelveRo.fmCounterSensorClass)obj[i].Sensors[j];
+                                    counterSensor3 = (FM_Library.fmCounterSensorClass)obj[i].Sensors[j];
                                 if (dr[0].Counter4Id == obj[i].Sensors[j].SensorId)
-                                    counterSensor4 = (WelveRo.fmCounterSensorClass)obj[i].Sensors[j];
+                                    counterSensor4 = (FM_Library.fmCounterSensorClass)obj[i].Sensors[j];
                             }
                         }
                         if (!UseSubcheckBox.Checked)
@@ -208,7 +208,7 @@ namespace ZenlaTor
                         double start_c1 = dr[0].StartCounter1Value;
                         double start_c2 = dr[0].StartCounter2Value;
 
-                        List<WelveRo.CounterDayReportClass> monthLine = new List<WelveRo.CounterDayReportClass>();
+                        List<FM_Library.CounterDayReportClass> monthLine = new List<FM_Library.CounterDayReportClass>();
 
                         //Составление строк отчета
                         for (int j = 0; j < dr.Count; j++)
@@ -335,7 +335,7 @@ namespace ZenlaTor
             }
             catch (Exception exc)
             {
-                WelveRo.fmServer.OnError(exc);
+                FM_Library.fmServer.OnError(exc);
             }
 
         }
@@ -344,7 +344,7 @@ namespace ZenlaTor
         /// shape of the rows depends on the GraphcomboBox index. Any exception, including an empty
         /// point list reaching a split method, is passed to OnError, and processing continues.
         /// </summary>
-        private void fillGraph(long SensUid, WelveRo.fmGraphInfoClass graph, WelveRo.fmCounterSensorClass cr1)
+        private void fillGraph(long SensUid, FM_Library.fmGraphInfoClass graph, FM_Library.fmCounterSensorClass cr1)
         {
             try
             {
@@ -407,7 +407,7 @@ namespace ZenlaTor
             }
             catch (Exception exc)
             {
-                WelveRo.fmServer.OnError(exc);
+                FM_Library.fmServer.OnError(exc);
             }
         }
         /// <summary>
@@ -415,7 +415,7 @@ namespace ZenlaTor
         /// hoursSplit, only the unit is seconds. See hoursSplit for a worked example. If x_data is
         /// empty, x_data[0] throws, and the try in fillGraph catches it.
         /// </summary>
-        private void minutesSplit(long SensUid, WelveRo.fmCounterSensorClass cr1, 
+        private void minutesSplit(long SensUid, FM_Library.fmCounterSensorClass cr1, 
             List<DateTime> x_data, List<double> y1, List<double> y2)
         {
             // The bucket key is the first reading's time truncated to the minute. A reading joins
@@ -548,7 +548,7 @@ namespace ZenlaTor
         /// hour. Of that gap, 1/6 h ×12 = 2 goes to 10:00, giving a row of 5. The other 2 is
         /// carried to the 11:00 row.
         /// </summary>
-        private void hoursSplit(long SensUid, WelveRo.fmCounterSensorClass cr1,
+        private void hoursSplit(long SensUid, FM_Library.fmCounterSensorClass cr1,
             List<DateTime> x_data, List<double> y1, List<double> y2)
         {
             DateTime currentValue = new DateTime(x_data[0].Year, x_data[0].Month, x_data[0].Day, x_data[0].Hour, 0, 0);
@@ -683,7 +683,7 @@ namespace ZenlaTor
         /// The per-day version of hoursSplit. It uses midnight as the bucket key and TotalDays for
         /// the rate and carry. A single-row result gets a copy one day later.
         /// </summary>
-        private void daySplit(long SensUid, WelveRo.fmCounterSensorClass cr1,
+        private void daySplit(long SensUid, FM_Library.fmCounterSensorClass cr1,
             List<DateTime> x_data, List<double> y1, List<double> y2)
         {
             DateTime currentValue = new DateTime(x_data[0].Year, x_data[0].Month, x_data[0].Day, 0, 0, 0);
@@ -868,12 +868,12 @@ namespace ZenlaTor
         {
             try
             {
-                WelveRo.fmServer.debugLog(filename);
+                FM_Library.fmServer.debugLog(filename);
                 PerpetuumSoft.Reporting.DOM.Document doc = inlineReportSlot1.RenderDocument();
                 // A null render is logged and returns without touching filename.
                 if (doc == null)
                 {
-                    WelveRo.fmServer.debugLog("null document!!!");
+                    FM_Library.fmServer.debugLog("null document!!!");
                     return;
                 }
                 switch (repType.ToLower())
@@ -906,7 +906,7 @@ namespace ZenlaTor
             }
             catch(Exception e)
             {
-                WelveRo.fmServer.OnError(e);
+                FM_Library.fmServer.OnError(e);
             }
         }
         

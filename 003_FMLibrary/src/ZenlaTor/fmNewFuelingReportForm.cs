@@ -1,6 +1,6 @@
 namespace ZenlaTor
 {
-    using WelveRo;
+    using FM_Library;
     using PerpetuumSoft.Reporting.Components;
     using PerpetuumSoft.Reporting.DOM;
     using PerpetuumSoft.Reporting.Export;

@@ -9,7 +9,7 @@ using PerpetuumSoft.Reporting.Export.Pdf;
 using PerpetuumSoft.Reporting.Export.Excel;
 using PerpetuumSoft.Reporting.Export.Csv;
 
-using WelveRo;
+using FM_Library;
 
 using System.IO;
 using System.Text;

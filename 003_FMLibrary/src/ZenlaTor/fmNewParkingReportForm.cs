@@ -5,7 +5,7 @@ using System.Data;
 using System.Drawing;
 using System.Text;
 using System.Windows.Forms;
-using WelveRo;
+using FM_Library;
 using PerpetuumSoft.Reporting;
 using System.IO;
 using System.Runtime.Remoting.Messaging;

@@ -6,7 +6,7 @@ using System.Data;
 using System.Drawing;
 using System.IO;
 using PerpetuumSoft.Reporting.Components;
-using WelveRo;
+using FM_Library;
 using PerpetuumSoft.Reporting.DOM;
 
 namespace ZenlaTor

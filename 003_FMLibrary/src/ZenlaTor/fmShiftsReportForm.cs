@@ -36,7 +36,7 @@ namespace ZenlaTor
         private void InitializeComponent()
         {
             this.components = new System.ComponentModel.Container();
-            System.Resources.ComponentResourceManager resources = new System.Resources.ComponentResourceManager(typeof(fmShiftsReportForm));
+            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(fmShiftsReportForm));
             PerpetuumSoft.Reporting.Export.ExtraParameters extraParameters1 = new PerpetuumSoft.Reporting.Export.ExtraParameters();
             PerpetuumSoft.Reporting.Export.ExtraParameters extraParameters2 = new PerpetuumSoft.Reporting.Export.ExtraParameters();
             PerpetuumSoft.Reporting.Export.ExtraParameters extraParameters3 = new PerpetuumSoft.Reporting.Export.ExtraParameters();

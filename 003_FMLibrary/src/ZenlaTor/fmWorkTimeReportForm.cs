@@ -5,7 +5,7 @@ using System.Drawing;
 using System.IO;
 using System.Text;
 using System.Windows.Forms;
-using WelveRo;
+using FM_Library;
 using MySql.Data.MySqlClient;
 using PerpetuumSoft.Reporting.Export;
 using PerpetuumSoft.Reporting.Export.Excel;

@@ -16,7 +16,8 @@ namespace GM_engine{
 		private System.Net.WebProxy myProxy;
 		
 		private string MapPath;
-		private string GisServUrl;
+		// Path and query of the GIS server's tile page; the host comes from settings.GisServerIP.
+		private string GisServUrl = "/MapServer/default.aspx?";
 		
 		private bool RefreshForMe=false;
 		private bool updateList=false;

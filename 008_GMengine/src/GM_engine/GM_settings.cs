@@ -281,12 +281,14 @@ namespace GM_engine
                 try
                 {
                     FileName = System.Windows.Forms.Application.StartupPath + "\\appl.cfg";
-                    ZenlaTor.OptionsClass sett = new ZenlaTor.OptionsClass();
+                    // appl.cfg holds the client's ZenlaTor.OptionsClass, which this library cannot
+                    // reference; its fields are read late-bound.
+                    dynamic sett = null;
                     if (File.Exists(FileName))
                     {
                         FileStream f1 = new FileStream(FileName, FileMode.Open);
                         System.Runtime.Serialization.Formatters.Binary.BinaryFormatter b1 = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
-                        sett = (ZenlaTor.OptionsClass)b1.Deserialize(f1);
+                        sett = b1.Deserialize(f1);
                         f1.Close();
                     }
                     if (sett != null)

@@ -1,0 +1,52 @@
+using System;
+using System.Globalization;
+using System.Threading;
+using System.Windows.Forms;
+using FM_Library;
+using MySql.Data.MySqlClient;
+
+namespace ZenlaTorServer
+{
+    /// <summary>
+    /// Console host of the server library: loads server.cfg, starts fmServer and runs until stopped.
+    /// The schema is created when the database holds no fm_object table yet.
+    /// </summary>
+    static class Program
+    {
+        static int Main()
+        {
+            CultureInfo ru = new CultureInfo("ru-RU");
+            Thread.CurrentThread.CurrentCulture = ru;
+            CultureInfo.DefaultThreadCurrentCulture = ru;
+            fmServer.addToLogEvent += delegate(string message) { Console.WriteLine(DateTime.Now + " " + message); };
+            fmServer.onErrorEvent += delegate(Exception err) { Console.WriteLine(DateTime.Now + " ERROR " + err); };
+
+            fmServer server = new fmServer();
+            server.Config.loadConfig(Application.StartupPath + "\\server.cfg");
+            string res = server.startServer(!schemeExists());
+            if (res != null)
+            {
+                Console.WriteLine(res);
+                return 1;
+            }
+            Console.WriteLine("Server started");
+
+            ManualResetEvent stop = new ManualResetEvent(false);
+            Console.CancelKeyPress += delegate(object s, ConsoleCancelEventArgs e) { e.Cancel = true; stop.Set(); };
+            stop.WaitOne();
+            server.stopServer();
+            Console.WriteLine("Server stopped");
+            return 0;
+        }
+
+        static bool schemeExists()
+        {
+            using (MySqlConnection conn = new MySqlConnection(fmServer.getConnectionString()))
+            {
+                conn.Open();
+                MySqlCommand cmd = new MySqlCommand("SHOW TABLES LIKE 'fm_object'", conn);
+                return cmd.ExecuteScalar() != null;
+            }
+        }
+    }
+}
