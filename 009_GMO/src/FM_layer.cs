@@ -456,12 +456,12 @@ namespace GMO
                         // an icon and a label.
                         switch (point2.obj.Type)
                         {
-                            case UserObjectType.Building:
-                            case UserObjectType.Trafic:
-                            case UserObjectType.Line:
+                            case UserObjectType.UO_Polygon:
+                            case UserObjectType.UO_Unknown:
+                            case UserObjectType.UO_Line:
                                 break;
 
-                            case UserObjectType.Point:
+                            case UserObjectType.UO_Point:
                                 if (point2.obj.Icon != null)
                                 {
                                     float width = point2.obj.Icon.Width * currentZoom;
@@ -605,23 +605,23 @@ namespace GMO
                                 {
                                     if (point10.StopUnit.isParking())
                                     {
-                                        if (point10.obj.Status == fmPriorityEnum.Success)
+                                        if (point10.obj.Status == fmPriorityEnum.P_Normal)
                                         {
                                             Gr.DrawImage(GMOres.parking_green, point10.Location.X - (width2 / 2f), point10.Location.Y - (width2 / 2f), width2, width2);
                                         }
-                                        if (point10.obj.Status == fmPriorityEnum.Alert)
+                                        if (point10.obj.Status == fmPriorityEnum.P_Critical)
                                         {
                                             Gr.DrawImage(GMOres.parking_red, point10.Location.X - (width2 / 2f), point10.Location.Y - (width2 / 2f), width2, width2);
                                         }
-                                        if (point10.obj.Status == fmPriorityEnum.Warning)
+                                        if (point10.obj.Status == fmPriorityEnum.P_Serious)
                                         {
                                             Gr.DrawImage(GMOres.parking_orange, point10.Location.X - (width2 / 2f), point10.Location.Y - (width2 / 2f), width2, width2);
                                         }
-                                        if (point10.obj.Status == fmPriorityEnum.Notify)
+                                        if (point10.obj.Status == fmPriorityEnum.P_UnSerious)
                                         {
                                             Gr.DrawImage(GMOres.parking_yellow, point10.Location.X - (width2 / 2f), point10.Location.Y - (width2 / 2f), width2, width2);
                                         }
-                                        if (point10.obj.Status == fmPriorityEnum.Report)
+                                        if (point10.obj.Status == fmPriorityEnum.P_Information)
                                         {
                                             Gr.DrawImage(GMOres.parking_blue, point10.Location.X - (width2 / 2f), point10.Location.Y - (width2 / 2f), width2, width2);
                                         }
@@ -643,23 +643,23 @@ namespace GMO
                                 {
                                     if (point10.StopUnit.isParking())
                                     {
-                                        if (point10.obj.Status == fmPriorityEnum.Success)
+                                        if (point10.obj.Status == fmPriorityEnum.P_Normal)
                                         {
                                             Gr.DrawImage(GMOres.parking_green, point10.Location.X - (width2 / 2f), point10.Location.Y - (width2 / 2f), width2, width2);
                                         }
-                                        if (point10.obj.Status == fmPriorityEnum.Alert)
+                                        if (point10.obj.Status == fmPriorityEnum.P_Critical)
                                         {
                                             Gr.DrawImage(GMOres.parking_red, point10.Location.X - (width2 / 2f), point10.Location.Y - (width2 / 2f), width2, width2);
                                         }
-                                        if (point10.obj.Status == fmPriorityEnum.Warning)
+                                        if (point10.obj.Status == fmPriorityEnum.P_Serious)
                                         {
                                             Gr.DrawImage(GMOres.parking_orange, point10.Location.X - (width2 / 2f), point10.Location.Y - (width2 / 2f), width2, width2);
                                         }
-                                        if (point10.obj.Status == fmPriorityEnum.Notify)
+                                        if (point10.obj.Status == fmPriorityEnum.P_UnSerious)
                                         {
                                             Gr.DrawImage(GMOres.parking_yellow, point10.Location.X - (width2 / 2f), point10.Location.Y - (width2 / 2f), width2, width2);
                                         }
-                                        if (point10.obj.Status == fmPriorityEnum.Report)
+                                        if (point10.obj.Status == fmPriorityEnum.P_Information)
                                         {
                                             Gr.DrawImage(GMOres.parking_blue, point10.Location.X - (width2 / 2f), point10.Location.Y - (width2 / 2f), width2, width2);
                                         }
@@ -669,24 +669,24 @@ namespace GMO
                                         this.DrawStopLitle(Gr, point10.obj.Status, point10.Location, currentZoom);
                                     }
                                 }
-                                else if (!(point10.obj.Status == fmPriorityEnum.Success))
+                                else if (!(point10.obj.Status == fmPriorityEnum.P_Normal))
                                 {
                                     Color routeColor = car2.RouteColor;
-                                    if (!(point10.obj.Status == fmPriorityEnum.Success))
+                                    if (!(point10.obj.Status == fmPriorityEnum.P_Normal))
                                     {
-                                        if (point10.obj.Status == fmPriorityEnum.Alert)
+                                        if (point10.obj.Status == fmPriorityEnum.P_Critical)
                                         {
                                             routeColor = Color.Red;
                                         }
-                                        if (point10.obj.Status == fmPriorityEnum.Warning)
+                                        if (point10.obj.Status == fmPriorityEnum.P_Serious)
                                         {
                                             routeColor = Color.Orange;
                                         }
-                                        if (point10.obj.Status == fmPriorityEnum.Notify)
+                                        if (point10.obj.Status == fmPriorityEnum.P_UnSerious)
                                         {
                                             routeColor = Color.Yellow;
                                         }
-                                        if (point10.obj.Status == fmPriorityEnum.Report)
+                                        if (point10.obj.Status == fmPriorityEnum.P_Information)
                                         {
                                             routeColor = Color.Blue;
                                         }
@@ -708,23 +708,23 @@ namespace GMO
                             // arrow image rotated to its heading.
                             if (point10.tp.GPSData.Speed < car2.obj.correctSpeed)
                             {
-                                if (point10.obj.Status == fmPriorityEnum.Success)
+                                if (point10.obj.Status == fmPriorityEnum.P_Normal)
                                 {
                                     Gr.DrawImage(GMOres.parking_green, point10.Location.X - (width2 / 2f), point10.Location.Y - (width2 / 2f), width2, width2);
                                 }
-                                if (point10.obj.Status == fmPriorityEnum.Alert)
+                                if (point10.obj.Status == fmPriorityEnum.P_Critical)
                                 {
                                     Gr.DrawImage(GMOres.parking_red, point10.Location.X - (width2 / 2f), point10.Location.Y - (width2 / 2f), width2, width2);
                                 }
-                                if (point10.obj.Status == fmPriorityEnum.Warning)
+                                if (point10.obj.Status == fmPriorityEnum.P_Serious)
                                 {
                                     Gr.DrawImage(GMOres.parking_orange, point10.Location.X - (width2 / 2f), point10.Location.Y - (width2 / 2f), width2, width2);
                                 }
-                                if (point10.obj.Status == fmPriorityEnum.Notify)
+                                if (point10.obj.Status == fmPriorityEnum.P_UnSerious)
                                 {
                                     Gr.DrawImage(GMOres.parking_yellow, point10.Location.X - (width2 / 2f), point10.Location.Y - (width2 / 2f), width2, width2);
                                 }
-                                if (point10.obj.Status == fmPriorityEnum.Report)
+                                if (point10.obj.Status == fmPriorityEnum.P_Information)
                                 {
                                     Gr.DrawImage(GMOres.parking_blue, point10.Location.X - (width2 / 2f), point10.Location.Y - (width2 / 2f), width2, width2);
                                 }
@@ -736,23 +736,23 @@ namespace GMO
                                 // affecting later drawing.
                                 Gr.TranslateTransform((float)point10.Location.X, (float)point10.Location.Y);
                                 Gr.RotateTransform((float)point10.tp.GPSData.Direction);
-                                if (point10.obj.Status == fmPriorityEnum.Success)
+                                if (point10.obj.Status == fmPriorityEnum.P_Normal)
                                 {
                                     Gr.DrawImage(GMOres.arrow_green, (float)(-height2 / 2f), (float)(-width2 / 2f), height2, width2);
                                 }
-                                if (point10.obj.Status == fmPriorityEnum.Alert)
+                                if (point10.obj.Status == fmPriorityEnum.P_Critical)
                                 {
                                     Gr.DrawImage(GMOres.arrow_red, (float)(-height2 / 2f), (float)(-width2 / 2f), height2, width2);
                                 }
-                                if (point10.obj.Status == fmPriorityEnum.Warning)
+                                if (point10.obj.Status == fmPriorityEnum.P_Serious)
                                 {
                                     Gr.DrawImage(GMOres.arrow_orange, (float)(-height2 / 2f), (float)(-width2 / 2f), height2, width2);
                                 }
-                                if (point10.obj.Status == fmPriorityEnum.Notify)
+                                if (point10.obj.Status == fmPriorityEnum.P_UnSerious)
                                 {
                                     Gr.DrawImage(GMOres.arrow_yellow, (float)(-height2 / 2f), (float)(-width2 / 2f), height2, width2);
                                 }
-                                if (point10.obj.Status == fmPriorityEnum.Report)
+                                if (point10.obj.Status == fmPriorityEnum.P_Information)
                                 {
                                     Gr.DrawImage(GMOres.arrow_blue, (float)(-height2 / 2f), (float)(-width2 / 2f), height2, width2);
                                 }
@@ -786,21 +786,21 @@ namespace GMO
                             else
                             {
                                 Color firebrick = Color.Firebrick;
-                                if (!(point12.obj.Status == fmPriorityEnum.Success))
+                                if (!(point12.obj.Status == fmPriorityEnum.P_Normal))
                                 {
-                                    if (point12.obj.Status == fmPriorityEnum.Alert)
+                                    if (point12.obj.Status == fmPriorityEnum.P_Critical)
                                     {
                                         firebrick = Color.Red;
                                     }
-                                    if (point12.obj.Status == fmPriorityEnum.Warning)
+                                    if (point12.obj.Status == fmPriorityEnum.P_Serious)
                                     {
                                         firebrick = Color.Orange;
                                     }
-                                    if (point12.obj.Status == fmPriorityEnum.Notify)
+                                    if (point12.obj.Status == fmPriorityEnum.P_UnSerious)
                                     {
                                         firebrick = Color.Yellow;
                                     }
-                                    if (point12.obj.Status == fmPriorityEnum.Report)
+                                    if (point12.obj.Status == fmPriorityEnum.P_Information)
                                     {
                                         firebrick = Color.Blue;
                                     }
@@ -831,61 +831,61 @@ namespace GMO
                     {
                         Car car3 = (Car)obj5;
                         // Icons are drawn in a frame translated to the car position. Most types
-                        // are also rotated by the heading plus the map's own rotation. Mine and
-                        // House are not rotated.
+                        // are also rotated by the heading plus the map's own rotation. OT_General and
+                        // OT_Stationary are not rotated.
                         Gr.TranslateTransform((float)obj5.Location.X, (float)obj5.Location.Y);
                         switch (car3.obj.Type)
                         {
-                            case fmObjectTypeEnum.Car:
+                            case fmObjectTypeEnum.OT_Car:
                                 Gr.RotateTransform((float)(car3.obj.Direction + this.gemoov.GMEL.getRotate()));
                                 num14 = GMOres.car.Width * currentZoom;
                                 num15 = GMOres.car.Height * currentZoom;
                                 Gr.DrawImage(GMOres.car, (float)(-num14 / 2f), (float)(-num15 / 2f), num14, num15);
                                 break;
 
-                            case fmObjectTypeEnum.Tank:
-                            case fmObjectTypeEnum.Agricultural:
-                            case fmObjectTypeEnum.FireTruck:
-                            case fmObjectTypeEnum.Combat:
-                            case fmObjectTypeEnum.Truck:
-                            case fmObjectTypeEnum.Excavator:
-                            case fmObjectTypeEnum.DriverHuman:
+                            case fmObjectTypeEnum.OT_AutoTruck:
+                            case fmObjectTypeEnum.OT_Combain:
+                            case fmObjectTypeEnum.OT_SpecTruck:
+                            case fmObjectTypeEnum.OT_FurgonTruck:
+                            case fmObjectTypeEnum.OT_BortTruck:
+                            case fmObjectTypeEnum.OT_TraktorTruck:
+                            case fmObjectTypeEnum.OT_EvacuatTruck:
                                 Gr.RotateTransform((float)(car3.obj.Direction + this.gemoov.GMEL.getRotate()));
                                 num14 = GMOres.truck2.Width * currentZoom;
                                 num15 = GMOres.truck2.Height * currentZoom;
                                 Gr.DrawImage(GMOres.truck2, (float)(-num14 / 2f), (float)(-num15 / 2f), num14, num15);
                                 break;
 
-                            case fmObjectTypeEnum.Moto:
+                            case fmObjectTypeEnum.OT_Gazel:
                                 Gr.RotateTransform((float)(car3.obj.Direction + this.gemoov.GMEL.getRotate()));
                                 num14 = GMOres.my_pxl3.Width * currentZoom;
                                 num15 = GMOres.my_pxl3.Height * currentZoom;
                                 Gr.DrawImage(GMOres.my_pxl3, (float)(-num14 / 2f), (float)(-num15 / 2f), num14, num15);
                                 break;
 
-                            case fmObjectTypeEnum.TrackerBlue:
+                            case fmObjectTypeEnum.OT_Tracker:
                                 Gr.RotateTransform((float)(car3.obj.Direction + this.gemoov.GMEL.getRotate()));
                                 num14 = GMOres.truck3_blue.Width * currentZoom;
                                 num15 = GMOres.truck3_blue.Height * currentZoom;
                                 Gr.DrawImage(GMOres.truck3_blue, (float)(-num14 / 2f), (float)(-num15 / 2f), num14, num15);
                                 break;
 
-                            case fmObjectTypeEnum.Mine:
+                            case fmObjectTypeEnum.OT_General:
                                 num14 = GMOres.my_pxl7.Width * currentZoom;
                                 num15 = GMOres.my_pxl7.Height * currentZoom;
-                                // Mine and the default icon are anchored at their bottom centre,
+                                // OT_General and the default icon are anchored at their bottom centre,
                                 // so the image sits above the point like a pin. The other types
                                 // are centred.
                                 Gr.DrawImage(GMOres.my_pxl7, (float)(-num14 / 2f), (float)-num15, num14, num15);
                                 break;
 
-                            case fmObjectTypeEnum.House:
+                            case fmObjectTypeEnum.OT_Stationary:
                                 num14 = GMOres.house_blue.Width * currentZoom;
                                 num15 = GMOres.house_blue.Height * currentZoom;
                                 Gr.DrawImage(GMOres.house_blue, (float)(-num14 / 2f), (float)(-num15 / 2f), num14, num15);
                                 break;
 
-                            case fmObjectTypeEnum.Zirka:
+                            case fmObjectTypeEnum.OT_Unknown:
                                 Gr.RotateTransform((float)(car3.obj.Direction + this.gemoov.GMEL.getRotate()));
                                 num14 = GMOres.my_pxl6.Width * currentZoom;
                                 num15 = GMOres.my_pxl6.Height * currentZoom;
@@ -941,35 +941,35 @@ namespace GMO
                                     s = s + "N/A с: " + car3.obj.LastActionTime.ToLocalTime().ToString("dd.MM.yyyy");
                                 }
                             }
-                            // The label brushes are shared fields. Warning and Notify change only
+                            // The label brushes are shared fields. P_Serious and P_UnSerious change only
                             // the background, so the text colour carries over from whichever car
                             // was labelled before.
                             switch (car3.obj.Status)
                             {
-                                case fmPriorityEnum.Security:
+                                case fmPriorityEnum.P_NotConnect:
                                     this.BrushBlackForCar.Color = Color.FromArgb(200, Color.LightGray);
                                     this.BrushWhiteForCar.Color = Color.FromArgb(220, Color.Black);
                                     break;
 
-                                case fmPriorityEnum.Success:
+                                case fmPriorityEnum.P_Normal:
                                     this.BrushBlackForCar.Color = Color.FromArgb(200, Color.Green);
                                     this.BrushWhiteForCar.Color = Color.FromArgb(220, Color.White);
                                     break;
 
-                                case fmPriorityEnum.Alert:
+                                case fmPriorityEnum.P_Critical:
                                     this.BrushBlackForCar.Color = Color.FromArgb(200, Color.Red);
                                     this.BrushWhiteForCar.Color = Color.FromArgb(220, Color.White);
                                     break;
 
-                                case fmPriorityEnum.Warning:
+                                case fmPriorityEnum.P_Serious:
                                     this.BrushBlackForCar.Color = Color.FromArgb(200, Color.Orange);
                                     break;
 
-                                case fmPriorityEnum.Notify:
+                                case fmPriorityEnum.P_UnSerious:
                                     this.BrushBlackForCar.Color = Color.FromArgb(200, Color.Yellow);
                                     break;
 
-                                case fmPriorityEnum.Report:
+                                case fmPriorityEnum.P_Information:
                                     this.BrushBlackForCar.Color = Color.FromArgb(200, Color.Blue);
                                     this.BrushWhiteForCar.Color = Color.FromArgb(220, Color.White);
                                     break;
@@ -978,9 +978,9 @@ namespace GMO
                             num17 = Gr.MeasureString(str2, font2).Height;
                             num18 = obj5.Location.X - (num16 / 2f);
                             num19 = obj5.Location.Y + (obj5.size.Height / 2f);
-                            // Mine icons are drawn above the point, so their label starts just
+                            // OT_General icons are drawn above the point, so their label starts just
                             // below the point instead of below half the icon height.
-                            if (car3.obj.Type == fmObjectTypeEnum.Mine)
+                            if (car3.obj.Type == fmObjectTypeEnum.OT_General)
                             {
                                 num19 = obj5.Location.Y + 2f;
                             }
@@ -995,7 +995,7 @@ namespace GMO
                                 num16 = Gr.MeasureString(s, font).Width;
                                 num17 = Gr.MeasureString(s, font).Height;
                                 num18 = obj5.Location.X - (num16 / 2f);
-                                if (car3.obj.Type == fmObjectTypeEnum.Mine)
+                                if (car3.obj.Type == fmObjectTypeEnum.OT_General)
                                 {
                                     num19 = obj5.Location.Y - 12f;
                                 }
@@ -1170,31 +1170,31 @@ namespace GMO
         /// </summary>
         private void DrawArrow(Graphics Gr, fmPriorityEnum prior, Point point, double direction, float z)
         {
-            // Green/DarkGreen stays for Success and for any priority not listed below, such as
-            // Security.
+            // Green/DarkGreen stays for P_Normal and for any priority not listed below, such as
+            // P_NotConnect.
             Color green = Color.Green;
             Color darkGreen = Color.DarkGreen;
-            if (prior == fmPriorityEnum.Success)
+            if (prior == fmPriorityEnum.P_Normal)
             {
                 green = Color.Green;
                 darkGreen = Color.DarkGreen;
             }
-            if (prior == fmPriorityEnum.Alert)
+            if (prior == fmPriorityEnum.P_Critical)
             {
                 green = Color.Red;
                 darkGreen = Color.DarkRed;
             }
-            if (prior == fmPriorityEnum.Warning)
+            if (prior == fmPriorityEnum.P_Serious)
             {
                 green = Color.Orange;
                 darkGreen = Color.DarkOrange;
             }
-            if (prior == fmPriorityEnum.Notify)
+            if (prior == fmPriorityEnum.P_UnSerious)
             {
                 green = Color.Yellow;
                 darkGreen = Color.Orange;
             }
-            if (prior == fmPriorityEnum.Report)
+            if (prior == fmPriorityEnum.P_Information)
             {
                 green = Color.Blue;
                 darkGreen = Color.DarkBlue;
@@ -1233,27 +1233,27 @@ namespace GMO
         {
             Color green = Color.Green;
             Color darkGreen = Color.DarkGreen;
-            if (prior == fmPriorityEnum.Success)
+            if (prior == fmPriorityEnum.P_Normal)
             {
                 green = Color.Green;
                 darkGreen = Color.DarkGreen;
             }
-            if (prior == fmPriorityEnum.Alert)
+            if (prior == fmPriorityEnum.P_Critical)
             {
                 green = Color.Red;
                 darkGreen = Color.DarkRed;
             }
-            if (prior == fmPriorityEnum.Warning)
+            if (prior == fmPriorityEnum.P_Serious)
             {
                 green = Color.Orange;
                 darkGreen = Color.DarkOrange;
             }
-            if (prior == fmPriorityEnum.Notify)
+            if (prior == fmPriorityEnum.P_UnSerious)
             {
                 green = Color.Yellow;
                 darkGreen = Color.Orange;
             }
-            if (prior == fmPriorityEnum.Report)
+            if (prior == fmPriorityEnum.P_Information)
             {
                 green = Color.Blue;
                 darkGreen = Color.DarkBlue;
@@ -1292,7 +1292,7 @@ namespace GMO
                 // Metres covered by one pixel along longitude, averaged over a 100-pixel step so
                 // that rounding in Distance matters less. Dividing the radius in metres by this
                 // gives the half-width in pixels.
-                double num = Math.Abs((double)(CountDistanceClass.Distance(lat, lon, lat, lon + (this.gemoov.ResXY.Lon * 100.0)) / 100.0));
+                double num = Math.Abs((double)(new CountDistanceClass().Distance(lat, lon, lat, lon + (this.gemoov.ResXY.Lon * 100.0), 0, 0) / 100.0));
                 // A zero metres-per-pixel value would make the division infinite, so the radius
                 // collapses to 0 instead.
                 if (num == 0.0)
@@ -1306,7 +1306,7 @@ namespace GMO
                 // The same measurement along latitude. X and Y can differ because a degree of
                 // longitude shrinks away from the equator, so the hover circle is drawn as an
                 // ellipse.
-                double num2 = Math.Abs((double)(CountDistanceClass.Distance(lat, lon, lat + (this.gemoov.ResXY.Lat * 100.0), lon) / 100.0));
+                double num2 = Math.Abs((double)(new CountDistanceClass().Distance(lat, lon, lat + (this.gemoov.ResXY.Lat * 100.0), lon, 0, 0) / 100.0));
                 if (num2 == 0.0)
                 {
                     numArray[1] = 0;

@@ -5,7 +5,7 @@ using System.Drawing;
 
 namespace GMO
 {
-	internal class GME_layer : GMO.Layer_base
+	internal class GME_layer : Layer_base
 	{
 		//==============================================================================
 		internal event GMELrefreshDelegate reDraw;
@@ -43,7 +43,7 @@ namespace GMO
 
 		//==========================================================================
 		GM_math gm_math = new GM_math(); // Математика
-		internal GMO.Maps.GMO_downloader downloader = new Maps.GMO_downloader();
+		internal Maps.GMO_downloader downloader = new Maps.GMO_downloader();
 
 		internal void FillCache(List<Point> list)
 		{
@@ -234,7 +234,7 @@ namespace GMO
 			else if (lon < -180) lon = -180;
 			if (lat > 90) lat = 90;
 			else if (lat < -90) lat = -90;
-			GeoPoint gp = new GMO.GeoPoint(lon, lat);
+			GeoPoint gp = new GeoPoint(lon, lat);
 			return gp;
 		}
 
@@ -266,6 +266,15 @@ namespace GMO
 			fromPoint.X = -this.ScreenBaseMapPoint.X + this.BaseMapPoint.X * 256;
 			fromPoint.Y = -this.ScreenBaseMapPoint.Y + this.BaseMapPoint.Y * 256;
 		}
+		/// <summary>
+		/// Rotation of the map in degrees, added to the icon headings. The tiles are never
+		/// rotated, so it is 0.
+		/// </summary>
+		internal double getRotate()
+		{
+			return 0;
+		}
+
 		/// <summary>
 		/// Из Гео в пиксель.
 		/// </summary>

@@ -40,6 +40,16 @@ namespace GMO
         /// </summary>
         internal GeoPoint ResXY = new GeoPoint(0.0, 0.0);
         public bool NowDownloading = false;
+        /// <summary>
+        /// Route-only mode draws just the selected route; off by default.
+        /// </summary>
+        internal bool bOnlyRout = false;
+        /// <summary>
+        /// Time window of the tracks drawn: a car's track is drawn when its TimeStart..TimeEnd
+        /// overlaps this window. The default window is open on both ends.
+        /// </summary>
+        internal DateTime Next_Start = DateTime.MinValue;
+        internal DateTime Next_End = DateTime.MaxValue;
 
 
         /// <summary>
@@ -281,7 +291,7 @@ namespace GMO
             }
             catch (Exception e)
             {
-                Loggah.logg.errorr("ChangeZoom", e);
+                logg.errorr("ChangeZoom", e);
             }
 
             try

@@ -116,7 +116,7 @@ namespace GMO
                         s = "";
                         // No receiver or no state shows as absent rather than as a strength
                         // percentage.
-                        if (tp.tp.GSMData.State == LanviNo.GSMstate.RxDisable || tp.tp.GSMData.State == LanviNo.GSMstate.None)
+                        if (tp.tp.GSMData.State == LanviNo.GSMstate.GSM_unknown || tp.tp.GSMData.State == LanviNo.GSMstate.GSM_none)
                             s = "отсутствует";
                         else
                             s = tp.tp.GSMData.GSMStrength.ToString() + " %";

@@ -9,7 +9,7 @@ namespace GMO
     /// that opens the provider menu, a settings button and a ruler toggle. It has no child
     /// controls; the map view forwards mouse events and paint calls to the handler methods here.
     /// </summary>
-    class GMO_UI : FM.Layer_base
+    class GMO_UI : Layer_base
     {
         /// <summary>
         /// Side length in pixels of the plus and minus squares at the ends of the slider. It is
@@ -309,7 +309,7 @@ namespace GMO
         {
             if (gemoov.ruller == null)
             {
-                gemoov.ruller = new gmeL.gmo_ruller();
+                gemoov.ruller = new gmo_ruller();
                 rullerF = new RullerForm();
                 rullerF.StartPosition = FormStartPosition.CenterParent;
                 rullerF.Show();

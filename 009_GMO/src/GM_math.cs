@@ -1,5 +1,4 @@
 using System;
-using FC_GMO;
 
 using System.Xml.Serialization;
 using System.Windows.Forms;

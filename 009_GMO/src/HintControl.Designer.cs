@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Drawing;
-using GMO.Routes;
-using GMO.Cars;
 using PopupControl;
 
 namespace GMO

@@ -97,7 +97,7 @@ namespace GMO
                 }
                 catch (Exception e)
                 {
-                    Loggah.logg.errorr("SetSettings", e);
+                    logg.errorr("SetSettings", e);
                 }
             }
 

@@ -178,7 +178,7 @@ namespace GMO
 
                     // AlarmInfo is read without a null check; when it is null the exception is
                     // swallowed and no lines or fill are drawn.
-                    if (AlarmInfo.FeatureType == fmAlarmFeatureEnum.fmFeatureGuardian)
+                    if (AlarmInfo.FeatureType == fmAlarmFeatureEnum.AF_AllowZone)
                     {
                         pen1.Color = Color.Green;
                         br1.Color = Color.FromArgb(50, Color.Green);
@@ -357,9 +357,9 @@ namespace GMO
                 {
                     // Feature types other than guardian and forbidden give only "зона: " plus the
                     // name.
-                    if (AlarmInfo.FeatureType == fmAlarmFeatureEnum.fmFeatureGuardian)
+                    if (AlarmInfo.FeatureType == fmAlarmFeatureEnum.AF_AllowZone)
                         Hint = "Охранная ";
-                    if (AlarmInfo.FeatureType == fmAlarmFeatureEnum.fmFeatureForbidden)
+                    if (AlarmInfo.FeatureType == fmAlarmFeatureEnum.AF_ForbiddenZone)
                         Hint = "Запретная ";
                     Hint += "зона: ";
                     Hint += AlarmInfo.Name;
@@ -383,13 +383,13 @@ namespace GMO
             try
             {
                 string Hint = "";
-                if (AlarmInfo.FeatureType == fmAlarmFeatureEnum.fmFeatureGuardian)
+                if (AlarmInfo.FeatureType == fmAlarmFeatureEnum.AF_AllowZone)
                 {
                     Hint = "Охр. зона: ";
                     TN.ImageKey = "zone.png";
                     TN.SelectedImageKey = "zone.png";
                 }
-                if (AlarmInfo.FeatureType == fmAlarmFeatureEnum.fmFeatureForbidden)
+                if (AlarmInfo.FeatureType == fmAlarmFeatureEnum.AF_ForbiddenZone)
                 {
                     Hint = "Запр. зона: ";
                     TN.ImageKey = "zone_no.png";

@@ -99,6 +99,8 @@ namespace FM_Library
         public double Speed = 0;
         public double Direction = 0;
         public bool ShowOnMap = true;
+        public DateTime TimeStart;
+        public DateTime TimeEnd;
         public bool hasNewCoord = false;
         public List<string> alarmsTexts = new List<string>();
         public Terminal_Paket lastGPSpaket = null;
