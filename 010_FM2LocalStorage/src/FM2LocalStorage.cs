@@ -215,7 +215,7 @@ namespace FM2LocalStorage
                                     }
 
                                     string val = "";
-                                    if (sens.getSensorValue(Bag, ref val, Obj, false))
+                                    if (sens.getSensorValue(Bag, out val, Obj, false))
                                     {
                                         // A sensor with numPointAfterIgnition > 0 gets a value
                                         // only after more than that many consecutive powered
@@ -226,7 +226,7 @@ namespace FM2LocalStorage
                                         else { SubColumnsNames += "[" + sens.Uid.ToString() + "],"; ColumnsValues += "@v" + Values.Count.ToString() + ","; Values.Add(val); }
 
                                         val = "";
-                                        if (sens.hasCalibrValue() && sens.getSensorValue(Bag, ref val, Obj, true))
+                                        if (sens.hasCalibrValue() && sens.getSensorValue(Bag, out val, Obj, true))
                                         {
                                             // Calibrated values go to a column named by the sensor
                                             // Uid plus "_", matching the columns CheckObj creates
@@ -303,7 +303,7 @@ namespace FM2LocalStorage
             TimeSpan tmspan=From.ToLocalTime()-From;
 
             Hashtable Fueling = new Hashtable();
-            Client.getFuelingReport(Login, new List<fmObject>() { Obj }, From, To, ref Fueling, tmspan.TotalHours,50,200,5);
+            Client.getFuelingReport(Login, new List<fmObject>() { Obj }, From, To, out Fueling, tmspan.TotalHours,50,200,5);
             fmFuelingDayReportClass tRep = (fmFuelingDayReportClass)Fueling[Obj.Uid];
             if (tRep != null)
             {
@@ -478,10 +478,10 @@ namespace FM2LocalStorage
                             Command.CommandType = CommandType.Text;
                             Command.ExecuteNonQuery();
 
-                            Command.CommandText = "CREATE INDEX FK_uid ON fm_d" + Obj.IMEI + " (uid);";
+                            Command.CommandText = "CREATE INDEX FK_uid_" + Obj.IMEI + " ON fm_d" + Obj.IMEI + " (uid);";
                             Command.ExecuteNonQuery();
 
-                            Command.CommandText = "CREATE INDEX FK_time ON fm_d" + Obj.IMEI + " (time);";
+                            Command.CommandText = "CREATE INDEX FK_time_" + Obj.IMEI + " ON fm_d" + Obj.IMEI + " (time);";
                             Command.ExecuteNonQuery();
                         }
 
