@@ -54,9 +54,10 @@ public class GmoTests : IDisposable
             foreach (Point p in GMO_Form.visibleTiles(l.BaseMapPoint, l.fromPoint, form.ClientSize, l.currentZoom))
             {
                 string f = l.CurrentMap.getFileString(p, l.currentZoom);
-                string d = Path.GetDirectoryName(f);
-                if (!string.IsNullOrEmpty(d)) Directory.CreateDirectory(d);
-                b.Save(f, ImageFormat.Png);
+                // The map names its cache files with backslashes; managed file calls map them
+                // (MONO_IOMAP=all), so the tile is written through them too.
+                Directory.CreateDirectory(f.Substring(0, f.LastIndexOfAny(new[] { '\\', '/' })));
+                using (FileStream fs = File.Create(f)) b.Save(fs, ImageFormat.Png);
             }
         }
     }
