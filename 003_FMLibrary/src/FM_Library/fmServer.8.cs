@@ -28,7 +28,7 @@ namespace FM_Library
         /// <summary>
         /// Путь к логотипу компании для всех отчетов
         /// </summary>
-        public static string logoPath = Application.StartupPath + "\\logo.jpg";
+        public static string logoPath = Path.Combine(Application.StartupPath, "logo.jpg");
         /// <summary>
         /// Путь к файлу, содержащему название компании
         /// </summary>

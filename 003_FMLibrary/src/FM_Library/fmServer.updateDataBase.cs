@@ -42,6 +42,8 @@ namespace FM_Library
                     "create table if not exists fm_kuspcoords (rayon varchar(255), city varchar(255), street varchar(255), house varchar(50), korpus varchar(50), lat double default 0, lon double default 0) CHARACTER SET=utf8",
                     "create table if not exists fm_kuspcard_group (uid bigint AUTO_INCREMENT, name varchar(255), ico_num int default 0, PRIMARY KEY (uid)) CHARACTER SET=utf8",
                     "create table if not exists fm_kuspcard_group_types (uid bigint, tp_uid int, index uid_idx(uid)) CHARACTER SET=utf8",
+                    // адресный справочник, по которому fmKUSPtype.GetLatLon ищет координаты (заполняется извне)
+                    "create table if not exists ar_gc (region varchar(255), rayon varchar(255), city varchar(255), street varchar(255), house varchar(50), korpus varchar(50), lat double default 0, lon double default 0, index city_idx(city)) CHARACTER SET=utf8",
                     // смены, прошивки, агро, группы пользовательских объектов, неизвестные пакеты
                     "create table if not exists fm_shift (uid bigint AUTO_INCREMENT, name varchar(255), fm_objectid bigint, shift_BT datetime, shift_ET datetime, time_change datetime, PRIMARY KEY (uid), index obj_idx(fm_objectid)) CHARACTER SET=utf8",
                     "create table if not exists fm_firmware_cmd (uid bigint AUTO_INCREMENT, obj_uid bigint, cmd_text text, imei varchar(50), pass varchar(50), create_time datetime, send_time datetime, sended tinyint(1) default 0, finish_time datetime, load_status varchar(255), info text, PRIMARY KEY (uid), index obj_idx(obj_uid)) CHARACTER SET=utf8",
@@ -50,6 +52,8 @@ namespace FM_Library
                     "create table if not exists fm_objtails (objid bigint, tileid bigint, regtime datetime, index obj_idx(objid), index tile_idx(tileid)) CHARACTER SET=utf8",
                     "create table if not exists fm_userobjectgroup (uid bigint AUTO_INCREMENT, name varchar(255), user_id bigint, visible_to_all tinyint(1) default 0, PRIMARY KEY (uid)) CHARACTER SET=utf8",
                     "create table if not exists fm_punknown (uid bigint AUTO_INCREMENT, objectid varchar(50), paket blob, eventtime datetime, PRIMARY KEY (uid)) CHARACTER SET=utf8",
+                    "create table if not exists fm_emailreportobj(repid bigint,objid bigint,index repid_idx(repid)) CHARACTER SET=utf8",
+                    "create table if not exists fm_emailreporttypes(repid bigint,reptype int,index repid_idx(repid)) CHARACTER SET=utf8",
                     "create table if not exists fm_itxa1_info (imei varchar(30) not null, extpwr double default 0, intpwr double default 0) CHARACTER SET=utf8",
                     "create table if not exists fm_tankfuelsensor (uid bigint, calibration text, calibrunit varchar(50), useantialias tinyint(1) default '0', index uid_idx(uid)) CHARACTER SET=utf8",
                 };
@@ -96,6 +100,10 @@ namespace FM_Library
                     new string[] { "fm_object", "no_dist_fuel", "tinyint(1) default 0" },
                     new string[] { "fm_object", "start_work", "time default '08:00:00'" },
                     new string[] { "fm_object", "stop_work", "time default '17:00:00'" },
+                    // подразделение объекта (fmObjectDivision.delete проверяет, что оно не занято)
+                    new string[] { "fm_object", "division", "bigint default 0" },
+                    // контрольные точки: признак базовой точки (fmCheckPointFeature)
+                    new string[] { "fm_checkpointfeature", "base_feat", "tinyint(1) default 0" },
                 };
                 foreach (string[] c in columns)
                     addColumn(conn, c[0], c[1], c[2]);

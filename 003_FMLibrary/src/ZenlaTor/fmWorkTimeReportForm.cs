@@ -190,9 +190,9 @@ namespace ZenlaTor
                     drnObjects[objWorkMotoColumn] = timeSpanToStr(data[i].workMoto);
                     drnObjects[objWorkParkColumn] = timeSpanToStr(data[i].workPark);
                     drnObjects[objWorkRunColumn] = timeSpanToStr(data[i].workRun);
-                    // nObjUidColumn has a unique constraint, so passing the same objId twice in
-                    // data throws here and the catch stops filling the report.
-                    drnObjects[nObjUidColumn] = data[i].objId;
+                    // nObjUidColumn has a unique constraint, and data holds one entry per day plus
+                    // a total (day = MaxValue) for each object, so the key is the object and day.
+                    drnObjects[nObjUidColumn] = data[i].objId.ToString() + data[i].day.ToString();
                     // The object name carries its workTime value in parentheses, so the report
                     // groups rows by this label.
                     drnObjects[nObjectNameColumn] = data[i].objName+"("+data[i].workTime+")";
@@ -211,7 +211,7 @@ namespace ZenlaTor
                         // Zone rows are tied to their object through ObRelUidColumn and Relation1;
                         // the foreign key requires the object row to be added first, which is why
                         // objTable.Rows.Add comes before this loop.
-                        row[ObRelUidColumn] = data[i].objId;
+                        row[ObRelUidColumn] = data[i].objId.ToString() + data[i].day.ToString();
                         row[zoneRestDistColumn] = fmUtils.doubleToStr(data[i].zonesInfo[j].restDist);
                         row[zoneRestFuelColumn] = fmUtils.doubleToStr(data[i].zonesInfo[j].restFuel);
                         row[zoneRestTimeColumn] = timeSpanToStr(data[i].zonesInfo[j].restTime);
@@ -236,7 +236,7 @@ namespace ZenlaTor
                         //ИТОГОВАЯ строка
                         DataRow row = dataTable.NewRow();
                         row[ZoneNameColumn] = "Итого";
-                        row[ObRelUidColumn] = data[i].objId;
+                        row[ObRelUidColumn] = data[i].objId.ToString() + data[i].day.ToString();
                         row[zoneRestDistColumn] = fmUtils.doubleToStr(objRestDistTotal);
                         row[zoneRestFuelColumn] = fmUtils.doubleToStr(objRestFuelTotal);
                         row[zoneRestTimeColumn] = timeSpanToStr(objRestTimeTotal);
@@ -528,7 +528,6 @@ namespace ZenlaTor
             // nObjUidColumn
             // 
             this.nObjUidColumn.ColumnName = "nObjUidColumn";
-            this.nObjUidColumn.DataType = typeof(long);
             // 
             // nObjectNameColumn
             // 
@@ -607,7 +606,6 @@ namespace ZenlaTor
             // ObRelUidColumn
             // 
             this.ObRelUidColumn.ColumnName = "ObRelUidColumn";
-            this.ObRelUidColumn.DataType = typeof(long);
             // 
             // zoneWorkDistColumn
             // 
