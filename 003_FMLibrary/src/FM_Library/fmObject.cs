@@ -175,6 +175,8 @@ namespace FM_Library
         public int hasFuelTankCAN() { return firstSensorId(s => s.SensorType == fmSensorTypeEnum.ST_CANFuelTank); }
         public int hasFuelRS232() { return firstSensorId(s => s.SensorType == fmSensorTypeEnum.ST_StrelaD232 || s.SensorType == fmSensorTypeEnum.ST_LLS); }
         public int hasFuelTankRFID() { return firstSensorId(s => s.SensorType == fmSensorTypeEnum.ST_TankFuel); }
+        public int hasWeightSensor() { return firstSensorId(s => s.SensorType == fmSensorTypeEnum.ST_Weight || s.SensorType == fmSensorTypeEnum.ST_CANWeight); }
+        public bool hasTermoSensor() { return Sensors.Exists(s => s.SensorType == fmSensorTypeEnum.ST_Term || s.SensorType == fmSensorTypeEnum.ST_1WireTerm || s.SensorType == fmSensorTypeEnum.ST_CANTermo); }
         public int hasGSMSensor() { return firstSensorId(s => s.SensorType == fmSensorTypeEnum.ST_GSM); }
         public bool hasMotoHoursSensor() { return firstSensorId(s => s.SensorType == fmSensorTypeEnum.ST_MotorWatch || s.SensorType == fmSensorTypeEnum.ST_CANMoto) > 0; }
         public bool hasCompositSensor() { return Sensors.Exists(s => s.SensorType == fmSensorTypeEnum.ST_Composit); }
