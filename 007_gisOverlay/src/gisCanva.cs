@@ -24,6 +24,8 @@ namespace gisOverlay
         public delegate void OverlayMapMoveDelegate(double Longitude, double Latitude);
         public delegate string fillCoordInfoTipDelegate(long ObjUid, fmTrackPoint point);
         public delegate string fillObjectInfoTipDelegate(fmObject obj);
+        public delegate void OverlayCamPointDelegate(int x, int y, List<fmCam> cams);
+        public delegate void OverlayTelriNixEventDelegate(int x, int y, List<fmKUSPCard> cards);
 
         public event OverlayConvertPointDelegate OverlayConvertPoint;
         public event OverlayMapScaleDelegate OverlayMapScale;
@@ -33,6 +35,8 @@ namespace gisOverlay
         public event OverlayMapMoveDelegate OverlayMapMove;
         public event fillCoordInfoTipDelegate fillCoordInfoTip;
         public event fillObjectInfoTipDelegate fillObjectInfoTip;
+        public event OverlayCamPointDelegate OverlayCamPoint;
+        public event OverlayTelriNixEventDelegate OverlayTelriNixEvent;
 
         Control _main;
         /// <summary>
@@ -105,6 +109,7 @@ namespace gisOverlay
                 TipBox = new gnTipBox(this);
                 main.MouseMove += new MouseEventHandler(UI.FMO_UI_MouseMove);
                 main.MouseUp += new MouseEventHandler(UI.FMO_UI_MouseUp);
+                main.MouseUp += new MouseEventHandler(CamsMouseUp);
             }
         }
 
@@ -678,6 +683,23 @@ namespace gisOverlay
         {
             cams = groups;
             reDraw();
+        }
+
+        /// <summary>
+        /// A click on drawn cameras hands the cameras under the cursor to the host.
+        /// </summary>
+        void CamsMouseUp(object sender, MouseEventArgs e)
+        {
+            if (OverlayCamPoint == null || e.Button != MouseButtons.Left) return;
+            List<fmCam> hit = new List<fmCam>();
+            foreach (fmCamGroup group in cams)
+                foreach (fmCam cam in group.cams)
+                {
+                    if (!cam.showOnMap || !isInScreen(cam.lon, cam.lat)) continue;
+                    Point p = goOverlayConvertPoint(cam.lon, cam.lat);
+                    if (Math.Abs(p.X - e.X) <= 6 && Math.Abs(p.Y - e.Y) <= 6) hit.Add(cam);
+                }
+            if (hit.Count > 0) OverlayCamPoint(e.X, e.Y, hit);
         }
 
         public void RemoveAllCamsObjects()

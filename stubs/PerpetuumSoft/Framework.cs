@@ -67,3 +67,35 @@ namespace PerpetuumSoft.Framework.Text
         public TextFormatStyle FormatStyle;
     }
 }
+
+namespace PerpetuumSoft.Framework.Localization
+{
+    using System.Collections.Generic;
+    using System.Xml;
+
+    /// <summary>
+    /// A localisation file: the texts of the viewer's captions by name, read from an XML file whose
+    /// elements carry a name attribute and the text as their content.
+    /// </summary>
+    public class LocalizationFile
+    {
+        public readonly Dictionary<string, string> Strings = new Dictionary<string, string>();
+
+        public void Read(string fileName)
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.Load(fileName);
+            foreach (XmlElement e in doc.GetElementsByTagName("*"))
+                if (e.HasAttribute("name")) Strings[e.GetAttribute("name")] = e.InnerText;
+        }
+    }
+
+    /// <summary>The language of the viewer's captions: the localisation files added to it.</summary>
+    public class Language
+    {
+        public static Language CurrentLanguage;
+        readonly List<LocalizationFile> files = new List<LocalizationFile>();
+
+        public void AddLocalizationFile(LocalizationFile file) { files.Add(file); }
+    }
+}

@@ -33,7 +33,7 @@ namespace PerpetuumSoft.Reporting.Compatibility.System.Drawing { internal static
 namespace PerpetuumSoft.Framework { internal static class NamespaceMarker { } }
 namespace PerpetuumSoft.Framework.Scripting { internal static class NamespaceMarker { } }
 namespace PerpetuumSoft.Framework.ODF { internal static class NamespaceMarker { } }
-namespace PerpetuumSoft.Framework.Localization { internal static class NamespaceMarker { } }
+
 namespace PerpetuumSoft.Framework.Licensing { internal static class NamespaceMarker { } }
 namespace PerpetuumSoft.Writers.Rtf { internal static class NamespaceMarker { } }
 namespace PerpetuumSoft.Writers.Core { internal static class NamespaceMarker { } }

@@ -11,5 +11,6 @@ namespace FM_Library
     {
         public long zoneUid;
         public List<fmAgroZonePoint> zonePoints = new List<fmAgroZonePoint>();
+        public DateTime lastZoneUpdateTime;
     }
 }

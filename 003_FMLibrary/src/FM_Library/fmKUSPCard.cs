@@ -34,6 +34,10 @@ namespace FM_Library
         public string startTime = "";
         public double lat = 0;
         public double lon = 0;
+        /// <summary>
+        /// Номер значка группы карточки (для карты клиента)
+        /// </summary>
+        public int icon_num = 1;
 
         private void addParameters(MySqlCommand cmd)
         {
