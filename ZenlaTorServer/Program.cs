@@ -23,7 +23,10 @@ namespace ZenlaTorServer
 
             fmServer server = new fmServer();
             server.Config.loadConfig(Application.StartupPath + "\\server.cfg");
-            string res = server.startServer(!schemeExists());
+            bool newScheme = !schemeExists();
+            string res = server.startServer(newScheme);
+            if (res == null && newScheme && (res = createAdmin(server.Config)) != null)
+                server.stopServer();
             if (res != null)
             {
                 Console.WriteLine(res);
@@ -37,6 +40,23 @@ namespace ZenlaTorServer
             server.stopServer();
             Console.WriteLine("Server stopped");
             return 0;
+        }
+
+        /// <summary>
+        /// A new schema has no users: the admin group (all rights, no terminal limit) and the admin_login/admin_pass user.
+        /// </summary>
+        static string createAdmin(fmServerConfiguration config)
+        {
+            fmUserGroup admins = new fmUserGroup("Администраторы", "");
+            admins.isAdmin = true;
+            admins.Permissions.parsePermission(0x0F0F0F);
+            admins.MaxUsersCount = int.MaxValue;
+            string res = admins.saveGroup();
+            if (res == null)
+                res = admins.addUser(new fmUser(config.AdminLogin, config.AdminPass, "", admins.Uid));
+            if (res == null)
+                Console.WriteLine("Administrator created: " + config.AdminLogin);
+            return res;
         }
 
         static bool schemeExists()

@@ -190,9 +190,8 @@ namespace FM_Library
                 if (dt == null || dt.Rows.Count == 0) return "Пользовательский объект не найден (" + this.Uid.ToString()+")";
                 this.ShowOnMap = Convert.ToBoolean(dt.Rows[0]["showonmap"]);
                 this.Radius = (int)dt.Rows[0]["radius"];
-                // The cast throws if icon is NULL in the database; the catch below turns that into
-                // the error message.
-                this.IconBytes = (Byte[])dt.Rows[0]["icon"];
+                // icon is NULL for places with a numbered icon (saved after a load cleared it).
+                this.IconBytes = dt.Rows[0]["icon"] as Byte[];
                 this.Type = (UserObjectType)int.Parse(dt.Rows[0]["type"].ToString());
                 this.Uid = (Int64)dt.Rows[0]["uid"];
                 this.Name =dt.Rows[0]["name"].ToString();
@@ -392,7 +391,7 @@ namespace FM_Library
 
                     obj.ShowOnMap = Convert.ToBoolean(data.Rows[i]["showonmap"]);
                     obj.Radius = (int)data.Rows[i]["radius"];
-                    obj.IconBytes = (Byte[])data.Rows[i]["icon"];
+                    obj.IconBytes = data.Rows[i]["icon"] as Byte[];
                     obj.Type = (UserObjectType)int.Parse(data.Rows[i]["type"].ToString());
                     obj.Uid = (Int64)data.Rows[i]["uid"];
                     obj.Name = data.Rows[i]["name"].ToString();

@@ -132,7 +132,9 @@ namespace FM_Library
                 zoneGroupUid = long.Parse(data.Rows[0]["zonegroupid"].ToString());
                 culture = new fmAgroCulture();
                 long cultUid = Convert.ToInt64(data.Rows[0]["cultureid"]);
-                lastUpdateTime = Convert.ToDateTime(data.Rows[0]["updtime"]);
+                // updtime is written by update() only: a zone never edited has none yet
+                if (data.Rows[0]["updtime"] != DBNull.Value)
+                    lastUpdateTime = Convert.ToDateTime(data.Rows[0]["updtime"]);
                 culture.uid = cultUid;
                 culture.load(ref conn);
                 if (loadPoints)

@@ -169,7 +169,21 @@ namespace FM_Library
                                 AllGroups.getGroup(((fmMorionAT200)Object).GroupId).fmObjects.Add((fmMorionAT200)Object);
                             break;
                         }
-                    default: result = "Неизвестный тип объекта!"; break;
+                    default:
+                        {
+                            // The other terminal classes save through their own saveObject (it registers them in listener_table);
+                            // a type with no class of its own stays unknown.
+                            if (Object.GetType() == typeof(fmObject) || Object.GetType() != fmObject.createObject(ObjClassType).GetType())
+                            {
+                                result = "Неизвестный тип объекта!";
+                                break;
+                            }
+                            result = ((fmObject)Object).saveObject();
+                            uid = ((fmObject)Object).Uid;
+                            if (result == null)
+                                AllGroups.getGroup(((fmObject)Object).GroupId).fmObjects.Add((fmObject)Object);
+                            break;
+                        }
                 }
                 if (OnNeedReloadListenerEvent != null)
                     OnNeedReloadListenerEvent();
@@ -502,7 +516,13 @@ namespace FM_Library
                             result = AT200Info.updateObject(ref conn);
                             break;
                         }
-                    default: result = "Неизвестный тип объекта!"; break;
+                    default:
+                        // The other terminal classes update through their own updateObject, as in createObject.
+                        if (obj.GetType() == typeof(fmObject) || obj.GetType() != fmObject.createObject(objInfo.ClassType).GetType())
+                            result = "Неизвестный тип объекта!";
+                        else
+                            result = objInfo.updateObject(ref conn);
+                        break;
                 }
 
                 if (OnNeedReloadListenerEvent != null)

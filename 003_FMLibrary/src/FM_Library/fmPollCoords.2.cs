@@ -274,9 +274,14 @@ namespace FM_Library
                                                     break;
                                                 }
                                             // OC_Fort100 is accepted but nothing is stored for it;
-                                            // classes not listed fall through without handling.
+                                            // the other classes go to their own handlers.
                                             case fmObjectClassEnum.OC_Fort100:
                                                 {
+                                                    break;
+                                                }
+                                            default:
+                                                {
+                                                    parseOtherCoord(gr.ClassType, OP, time1, gr.IMEI, ref onlineConnection);
                                                     break;
                                                 }
                                         }                                        
@@ -339,6 +344,41 @@ namespace FM_Library
                 if (pollStarted) pollTimer.Start();
             }
         }
+        /// <summary>
+        /// Packet of a terminal class other than Fort/AT/web terminal: passed to that class's handler.
+        /// </summary>
+        private void parseOtherCoord(fmObjectClassEnum classType, Terminal_Paket OP, string time1, string IMEI, ref MySqlConnection conn)
+        {
+            switch (classType)
+            {
+                case fmObjectClassEnum.OC_TR102: parseTR102Coord(OP, time1, IMEI, ref conn); break;
+                case fmObjectClassEnum.OC_BM: parseBFCoord(OP, time1, IMEI, ref conn); break;
+                case fmObjectClassEnum.OC_Hiton: parseHitonCoord(OP, time1, IMEI, ref conn); break;
+                case fmObjectClassEnum.OC_TR151: parseTR151Coord(OP, time1, IMEI, ref conn); break;
+                case fmObjectClassEnum.OC_NUC051: parseNUCCoord(OP, time1, IMEI, ref conn); break;
+                case fmObjectClassEnum.OC_Granit: parseGranitCoord(OP, time1, IMEI, ref conn); break;
+                case fmObjectClassEnum.OC_Locarus: parseLocarusCoord(OP, time1, IMEI, ref conn); break;
+                case fmObjectClassEnum.OC_TeltonikaFM4: parseTeltonikaFM4Coord(OP, time1, IMEI, ref conn); break;
+                case fmObjectClassEnum.OC_IntelliTracX8: parseIntelliTracX8Coord(OP, time1, IMEI, ref conn); break;
+                case fmObjectClassEnum.OC_AVL: parseAVLCoord(OP, time1, IMEI, ref conn); break;
+                case fmObjectClassEnum.OC_TR203: parseTR203Coord(OP, time1, IMEI, ref conn); break;
+                case fmObjectClassEnum.OC_NaviTechB2: parseNaviTech2BCoord(OP, time1, IMEI, ref conn); break;
+                case fmObjectClassEnum.OC_TK102: parseTK102Coord(OP, time1, IMEI, ref conn); break;
+                case fmObjectClassEnum.OC_TeltonikaGH12: parseTeltonikaGH12Coord(OP, time1, IMEI, ref conn); break;
+                case fmObjectClassEnum.OC_VT310: parseVT310Coord(OP, time1, IMEI, ref conn); break;
+                case fmObjectClassEnum.OC_AutografV7: parseAutoGrafV7Coord(OP, time1, IMEI, ref conn); break;
+                case fmObjectClassEnum.OC_SkyAndroid: parseSkyAndroidCoord(OP, time1, IMEI, ref conn); break;
+                case fmObjectClassEnum.OC_ASC6: parseASC6Coord(OP, time1, IMEI, ref conn); break;
+                case fmObjectClassEnum.OC_RosNavi: parseRosNaviCoord(OP, time1, IMEI, ref conn); break;
+                case fmObjectClassEnum.OC_PriteZoV7: parsePriteZoV7Coord(OP, time1, IMEI, ref conn); break;
+                case fmObjectClassEnum.OC_Autopeleng: parseAutopelengCoord(OP, time1, IMEI, ref conn); break;
+                case fmObjectClassEnum.OC_IntelliTracA1: parseIntelliTracA1Coord(OP, time1, IMEI, ref conn); break;
+                case fmObjectClassEnum.OC_GalileoSky: parseGalileoSkyCoord(OP, time1, IMEI, ref conn); break;
+                case fmObjectClassEnum.OC_STATT: parseSTATTCoord(OP, time1, IMEI, ref conn); break;
+                case fmObjectClassEnum.OC_MelviNorNeo: parseMelviNorNeoCoord(OP, time1, IMEI, ref conn); break;
+            }
+        }
+
         /// <summary>
         /// Событие таймера для обработки данных из Blackbox (если есть)
         /// </summary>
@@ -537,6 +577,11 @@ namespace FM_Library
                                                 }
                                             case fmObjectClassEnum.OC_Fort100:
                                                 {
+                                                    break;
+                                                }
+                                            default:
+                                                {
+                                                    parseOtherCoord(gr.ClassType, OP, time1, gr.IMEI, ref blackConnection);
                                                     break;
                                                 }
                                         }

@@ -220,9 +220,7 @@ namespace FM_Library
                     }
                     else
                     {
-                        // This path uses Virt_IMEI for the table name, while the cached lookup
-                        // above uses IMEI.
-                        command.CommandText = string.Format("select uid from fm_t{0} order by eventtime desc limit 1", sci.obj.Virt_IMEI);
+                        command.CommandText = string.Format("select uid from fm_t{0} order by eventtime desc limit 1", sci.obj.IMEI);
                         object cId = command.ExecuteScalar();
                         if (cId != null)
                             LastCoordId = (long)cId;
@@ -236,7 +234,7 @@ namespace FM_Library
                     }
                     DateTime dtLastCoord = DateTime.Now.ToUniversalTime();
                     command.CommandText = string.Format("insert into fm_a{0} (alarmid,coordid,eventtime) values({1},{2},'{3}')",
-                        sci.obj.Virt_IMEI,
+                        sci.obj.IMEI,
                         sci.alarmID,
                         LastCoordId,
                         dtLastCoord.ToString(DateTimeFormat));

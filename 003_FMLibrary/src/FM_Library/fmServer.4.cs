@@ -385,7 +385,7 @@ namespace FM_Library
                 }
                 else
                 {
-                    cmd1.CommandText = string.Format("select uid from fm_t{0} order by eventtime desc limit 1", Obj.Virt_IMEI);
+                    cmd1.CommandText = string.Format("select uid from fm_t{0} order by eventtime desc limit 1", Obj.IMEI);
                     object id = cmd1.ExecuteScalar();
                     lastCoordId = (long)id;
                 }
@@ -407,7 +407,7 @@ namespace FM_Library
 				long AlarmId = lastAl;
 
 				DateTime T = DateTime.Now.ToUniversalTime();
-                cmd1.CommandText = string.Format("insert into fm_a{0} (alarmid,coordid,eventtime) values({1},{2},'{3}')", Obj.Virt_IMEI, AlarmId, lastCoordId,
+                cmd1.CommandText = string.Format("insert into fm_a{0} (alarmid,coordid,eventtime) values({1},{2},'{3}')", Obj.IMEI, AlarmId, lastCoordId,
 					T.ToString(fmServer.DateTimeFormat));
 				cmd1.ExecuteNonQuery();
 				

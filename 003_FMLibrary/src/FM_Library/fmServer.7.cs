@@ -170,7 +170,8 @@ namespace FM_Library
             {
                 MySqlCommand comm = new MySqlCommand("select max(taskuid) from fm_taskway", Connection);
                 object o = comm.ExecuteScalar();
-                if (o != null)
+                // max() of an empty table is NULL: the first task then gets 1
+                if (o != null && o != DBNull.Value)
                 {
                     long max_uid = Convert.ToInt64(o);
                     uid = max_uid + 1;

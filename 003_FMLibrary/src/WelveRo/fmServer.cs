@@ -613,7 +613,7 @@ namespace FM_Library
                     }
                     else
                     {
-		                cmd.CommandText = String.Format("select uid from fm_t{0} order by eventtime desc limit 1", sci.obj.Virt_IMEI);
+		                cmd.CommandText = String.Format("select uid from fm_t{0} order by eventtime desc limit 1", sci.obj.IMEI);
 		                object objres = cmd.ExecuteScalar();
 		                if (objres!=null)
 		                    coordid = (Int64)objres;
@@ -626,7 +626,7 @@ namespace FM_Library
 
                     // запись команды от сервера
                     DateTime startTime = System.DateTime.Now.ToUniversalTime();
-                    cmd.CommandText = String.Format("insert into fm_a{0} (alarmid,coordid,eventtime) values({1},{2},'{3}')", sci.obj.Virt_IMEI,
+                    cmd.CommandText = String.Format("insert into fm_a{0} (alarmid,coordid,eventtime) values({1},{2},'{3}')", sci.obj.IMEI,
                         sci.alarmID, coordid, startTime.ToString(DateTimeFormat));
                     cmd.ExecuteNonQuery();
 		
@@ -936,7 +936,7 @@ namespace FM_Library
             return ret;
         }
 
-        public bool getCoordByAddress(string addr, string nominatim_address, out double lat, out double lon)
+        public bool getCoordByAddress(string addr, string nominatim_address, ref double lat, ref double lon)
         {
             bool ret = false;
             lat = 0;
