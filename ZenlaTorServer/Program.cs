@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.IO;
 using System.Threading;
 using System.Windows.Forms;
 using FM_Library;
@@ -21,6 +22,7 @@ namespace ZenlaTorServer
             fmServer.addToLogEvent += delegate(string message) { Console.WriteLine(DateTime.Now + " " + message); };
             fmServer.onErrorEvent += delegate(Exception err) { Console.WriteLine(DateTime.Now + " ERROR " + err); };
 
+            Directory.CreateDirectory(Application.StartupPath + "\\Logs");
             fmServer server = new fmServer();
             server.Config.loadConfig(Application.StartupPath + "\\server.cfg");
             bool newScheme = !schemeExists();

@@ -185,7 +185,7 @@ public class ServerTests : IClassFixture<ServerHostFixture>
         return login;
     }
 
-    static object Scalar(string db, string sql)
+    internal static object Scalar(string db, string sql)
     {
         using (MySqlConnection c = ServerHost.Open(db)) return new MySqlCommand(sql, c).ExecuteScalar();
     }
@@ -196,7 +196,7 @@ public class ServerTests : IClassFixture<ServerHostFixture>
         return string.Format("text:imei:{0},tracker,{1:yyMMddHHmm},13554900601,F,{1:HHmmss}.000,A,{2},N,{3},E,{4},;", imei, utc, lat, lon, knots);
     }
 
-    void Terminal(params string[] packets)
+    internal static void Terminal(ServerHost host, params string[] packets)
     {
         string file = Path.Combine(host.Dir, Guid.NewGuid().ToString("N") + ".hex");
         File.WriteAllLines(file, packets);
@@ -264,7 +264,7 @@ public class ServerTests : IClassFixture<ServerHostFixture>
             for (int i = 0; i < 50 && host.Lines("terminals:") == reloads; i++) Thread.Sleep(200);
 
             DateTime t0 = DateTime.UtcNow.AddMinutes(-3);
-            Terminal(Tk102(imei, t0, "5545.4669", "03736.3287", "10.0"),
+            Terminal(host, Tk102(imei, t0, "5545.4669", "03736.3287", "10.0"),
                      Tk102(imei, t0.AddMinutes(1), "5545.5669", "03736.4287", "20.0"),
                      Tk102(imei, t0.AddMinutes(2), "5545.6669", "03736.5287", "30.0"),
                      Tk102(unknown, t0.AddMinutes(2), "5545.6669", "03736.5287", "0.0"));

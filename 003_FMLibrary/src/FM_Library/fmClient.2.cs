@@ -76,6 +76,9 @@ namespace FM_Library
 
                 {
                     fmObject obj = (fmObject)Object;
+                    // The object is stored under its class's IMEI prefix (fmObject.saveObject), so it is looked up under it.
+                    string pfx = fmObject.getImeiPrefix(obj.ClassType);
+                    if (obj.IMEI != null && !obj.IMEI.StartsWith(pfx)) obj.IMEI = pfx + obj.IMEI;
 
                     string cmdText = "select * from fm_object where name=@name or imei=@imei";
                     MySql.Data.MySqlClient.MySqlDataAdapter da = new MySql.Data.MySqlClient.MySqlDataAdapter(cmdText, Connection);

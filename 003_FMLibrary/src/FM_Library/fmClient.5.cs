@@ -593,8 +593,10 @@ namespace FM_Library
                 NewConnection.Open();
                 for (int i = 0; i < objects.Count; i++)
                 {
+                    // Its callers (the distance and engine-hours forms) show run time, parking and engine hours
+                    // beside distance and fuel: RT_Moto computes them all (RT_Fuel left them at zero).
                     dist[objects[i].Uid] = reporter.getObjectDistanceReport(objects[i], first, second, timeZone, period,
-                        range_max, epsilon, ref NewConnection, false, fmReportTypeEnum.RT_Fuel, CurrentUser.GroupId);
+                        range_max, epsilon, ref NewConnection, false, fmReportTypeEnum.RT_Moto, CurrentUser.GroupId);
                 }
             }
             catch (System.Exception ex)

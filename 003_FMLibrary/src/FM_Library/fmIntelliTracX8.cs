@@ -36,7 +36,7 @@ namespace FM_Library
                 conn.Open();
                 MySqlCommand cmd = new MySqlCommand("insert into listener_table (objectid,imei,password,obj_type,obj_name) values(@objectid,@imei,'','IntelliTrac-X8',@obj_name)", conn);
                 cmd.Parameters.AddWithValue("@objectid", Uid);
-                cmd.Parameters.AddWithValue("@imei", IMEI ?? "");
+                cmd.Parameters.AddWithValue("@imei", (IMEI ?? "").Replace("itx8", ""));
                 cmd.Parameters.AddWithValue("@obj_name", fmTranslitter.getTranslit(Name) ?? "");
                 cmd.ExecuteNonQuery();
             }

@@ -666,7 +666,29 @@ namespace FM_Library
         }
 
         /// <summary>
-        /// Записывает новый объект (Uid получает значение из базы), его датчики и команды, и создает его таблицы
+        /// Приставка типа терминала к IMEI (как в fmServer.chacngeObjectIMEI): под IMEI с приставкой объект
+        /// хранится в fm_object и его таблицах, их читает опрос; listener_table держит IMEI без приставки
+        /// </summary>
+        public static string getImeiPrefix(fmObjectClassEnum classType)
+        {
+            switch (classType)
+            {
+                case fmObjectClassEnum.OC_Hiton: return "hiton";
+                case fmObjectClassEnum.OC_NUC051: return "nuc";
+                case fmObjectClassEnum.OC_Autopeleng: return "ap";
+                case fmObjectClassEnum.OC_AutografV7: return "agv7";
+                case fmObjectClassEnum.OC_VT310: return "gtvt";
+                case fmObjectClassEnum.OC_Granit: return "granit";
+                case fmObjectClassEnum.OC_Locarus: return "loc";
+                case fmObjectClassEnum.OC_STATT: return "statt";
+                case fmObjectClassEnum.OC_IntelliTracX8: return "itx8";
+            }
+            return "";
+        }
+
+        /// <summary>
+        /// Записывает новый объект (Uid получает значение из базы), его датчики и команды, и создает его таблицы;
+        /// IMEI терминалов с приставкой типа получает эту приставку
         /// </summary>
         /// <returns>NULL, если успешно, иначе - сообщение об ошибке</returns>
         public virtual string saveObject()
@@ -675,6 +697,9 @@ namespace FM_Library
             MySqlConnection conn = new MySqlConnection(fmServer.getConnectionString());
             try
             {
+                string prefix = getImeiPrefix(ClassType);
+                if (IMEI != null && !IMEI.StartsWith(prefix))
+                    IMEI = prefix + IMEI;
                 conn.Open();
                 MySqlCommand cmd = new MySqlCommand(string.Format("insert into fm_object ({0}) values (@{1})", objectColumns, objectColumns.Replace(",", ",@")), conn);
                 addParameters(cmd);

@@ -273,11 +273,12 @@ namespace FM_Library
                     for (int j = 0; j < obj[i].Sensors.Count; j++)
                         if (obj[i].Sensors[j].cerberAlarm)
                             sensorid += obj[i].Sensors[j].SensorId.ToString() + ",";
-                    // Trims the trailing comma from the id list. With no cerberAlarm sensors the
-                    // list stays empty, and the error that the query then raises is caught by the
-                    // outer handler, which ends the whole report.
+                    // Trims the trailing comma from the id list. An object with no cerberAlarm
+                    // sensors has no alarms for this report and is skipped.
                     if (sensorid.Length > 0)
                         sensorid = sensorid.Remove(sensorid.Length - 1, 1);
+                    else
+                        continue;
                     dataAdapter.SelectCommand.CommandText =
                         string.Format("select distinct alarmid from fm_a{0} where eventtime between '{1}' and '{2}' and sensorid in ({3})",
                         obj[i].IMEI,first.ToString(fmServer.DateTimeFormat),second.ToString(fmServer.DateTimeFormat),sensorid);

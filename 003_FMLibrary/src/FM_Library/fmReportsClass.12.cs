@@ -634,7 +634,7 @@ namespace FM_Library
               // stop_time falls on.
               if (iter == 1)
               {
-                  DateTime day_start = new DateTime(stop_time.Year, stop_time.Month, stop_time.Day, 0, 0, 0);
+                  DateTime day_start = stop_time.ToLocalTime().AddHours(tz).Date;
                   day_start = day_start.ToUniversalTime();
                   start_time = day_start.AddHours(-(tz));
               }
@@ -768,9 +768,9 @@ namespace FM_Library
 
 
                   #region
-                  // The day is keyed by stop_time, which lies in the day being reported.
+                  // The day is keyed by the report-zone date of stop_time, which lies in the day being reported.
                   fmShiftDaysReportInfo oneShift = new fmShiftDaysReportInfo();
-                  oneShift.day = stop_time.Date;
+                  oneShift.day = stop_time.ToLocalTime().AddHours(tz).Date;
                   oneShift.objUid = obj.Uid;
                   oneShift.startRunTime = first_run;
                   oneShift.stopRunTime = second_run;

@@ -259,7 +259,7 @@ namespace FM_Library
                     if (i == 1)
                     {
                         //убираем часы, минуты и секунды
-                        DateTime current_day = new DateTime(current_end.Year, current_end.Month, current_end.Day, 0, 0, 0);
+                        DateTime current_day = current_end.ToLocalTime().AddHours(hfriToUtc).Date;
 
                         //переводим времена в UTC
                         current_day = current_day.ToUniversalTime();
@@ -591,7 +591,7 @@ namespace FM_Library
                     //сбрасываем текущее начало на 00:00:00 для дней, отличных от начального
                     if (i == 1)
                     {
-                        DateTime current_day = new DateTime(current_end.Year, current_end.Month, current_end.Day, 0, 0, 0);
+                        DateTime current_day = current_end.ToLocalTime().AddHours(hfriToUtc).Date;
                         current_day = current_day.ToUniversalTime();
                         current_start = current_day.AddHours(-hfriToUtc);
                     }

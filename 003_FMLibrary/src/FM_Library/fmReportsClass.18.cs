@@ -263,7 +263,7 @@ namespace FM_Library
                     // zone difference.
                     if (deep == 1)
                     {
-                        DateTime dayStart = new DateTime(end_time.Year, end_time.Month, end_time.Day, 0, 0, 0).ToUniversalTime();
+                        DateTime dayStart = end_time.ToLocalTime().AddHours(timeZoneDifference).Date.ToUniversalTime();
                         start_time = dayStart.AddHours(-timeZoneDifference);
                     }
                     // The last window is clipped to stop, and the loop ends after this pass.

@@ -64,7 +64,7 @@ namespace FM_Library
                 // one client calendar day.
                 if (loopCounter == 1)
                 {
-                    xTime = new DateTime(qTimeEnd.Year, qTimeEnd.Month, qTimeEnd.Day, 0, 0, 0);
+                    xTime = qTimeEnd.ToLocalTime().AddHours(timeZone).Date;
                     xTime = xTime.ToUniversalTime();
                     qTimeStart = xTime.AddHours(-timeZone);
                 }
@@ -571,7 +571,7 @@ namespace FM_Library
                 {
                     if (loopCounter == 1)
                     {
-                        xTime = new DateTime(qTimeEnd.Year, qTimeEnd.Month, qTimeEnd.Day, 0, 0, 0);
+                        xTime = qTimeEnd.ToLocalTime().AddHours(timeZone).Date;
                         xTime = xTime.ToUniversalTime();
                         qTimeStart = xTime.AddHours(-timeZone); 
                     }

@@ -158,7 +158,8 @@ namespace FM_Library
                     // be partial.
                     if (run_count == 1)
                     {
-                        real_dt = new DateTime(real_end_dt.Year, real_end_dt.Month, real_end_dt.Day, 0, 0, 0).ToUniversalTime().AddHours(-dif);
+                        // Midnight of the report-zone day that real_end_dt (in UTC) ends.
+                        real_dt = real_end_dt.ToLocalTime().AddHours(dif).Date.ToUniversalTime().AddHours(-dif);
                         cur_dt = real_dt;
                     }
 
@@ -329,7 +330,7 @@ namespace FM_Library
                     if (stop_tp != null)
                         pakets.Add(stop_tp);
 
-                    DistanceDayReportClass rep = new DistanceDayReportClass(real_end_dt.Date, distAll, distOne);
+                    DistanceDayReportClass rep = new DistanceDayReportClass(real_end_dt.ToLocalTime().AddHours(dif).Date, distAll, distOne);
                     rep.StartRunTime = dtstart;
                     rep.StopRunTime = dtstop;
                     rep.maxSpeed = speedMax;

@@ -227,7 +227,8 @@ namespace FM_Library
                     // through AddDays(1).
                     if (days_count == 1)
                     {
-                        start = new DateTime(stop.Year, stop.Month, stop.Day, 0, 0, 0);
+                        // Midnight of the report-zone day that stop ends (stop itself is in UTC).
+                        start = stop.ToLocalTime().AddHours(tmz).Date;
                         start = start.ToUniversalTime();
                         start = start.AddHours(-tmz);
                     }
