@@ -21,9 +21,11 @@ namespace ZenlaTor
             // вначале вызываем тот же метод в базовом классе
             base.InitializeEditingControl(rowIndex, initialFormattedValue, dataGridViewCellStyle);
  
-            // The cast yields null if the grid's editing control is some other type, and the next
-            // line would then throw.
+            // The cast yields null if the grid's editing control is some other type: under Mono the
+            // text-box cell's base call installs its own text editor, and the date is then edited
+            // as text.
             CalendarEditingControl ctl = DataGridView.EditingControl as CalendarEditingControl;
+            if (ctl == null) return;
             // The unboxing cast throws if Value is null or DBNull, for example on a cell that has
             // never been set.
             ctl.Value = (DateTime)Value;

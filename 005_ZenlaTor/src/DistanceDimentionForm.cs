@@ -40,7 +40,7 @@ namespace ZenlaTor
             if (map.GetType() == typeof(IngitForm))
             {
                 ((IngitForm)map).MainMap.MouseAction += new _IGWControlEvents_MouseActionEventHandler(OnMouseUp);
-                ((IngitForm)map).MainMap.mouseLeftType = GWX_MouseType.GWX_MAP_NONE;
+                ((IngitForm)map).MainMap.mouseLeftType = GWXLib.GWX_MouseType.GWX_MouseTypeNull;
             }
             if (map.GetType() == typeof(GMForm))
             {
@@ -100,10 +100,10 @@ namespace ZenlaTor
             try
             {
                 // Only a left-button release with Ctrl and no other modifier adds a point.
-                if (e.action != GWXLib.tagGWX_MouseAction.GWX_LEFTUP || Control.ModifierKeys != Keys.Control) return;
+                if (e.action != GWXLib.tagGWX_MouseAction.GWX_LButtonUp || Control.ModifierKeys != Keys.Control) return;
                 double x = 0;
                 double y = 0;
-                ((IngitForm)map).MainMap.Dev2Geo(e.x, e.y, ref x, ref y);
+                ((IngitForm)map).MainMap.Dev2Geo(e.x, e.y, out x, out y);
                 double[] p = new double[2];
                 // The Dev2Geo outputs are stored swapped: y goes first into p and into xs, and x
                 // goes into ys. The canvas point and the lists use the same order.

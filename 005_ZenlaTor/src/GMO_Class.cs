@@ -92,7 +92,7 @@ namespace ZenlaTor
         static double GeogrToMetric(double Lat1, double Lon1, double Lat2, double Lon2, double alt1, double alt2)
         {
             
-            CountDistanceClass countClass = new CountDistanceClass();
+            FM_Library.CountDistanceClass countClass = new FM_Library.CountDistanceClass();
             return countClass.Distance(Lat1, Lon1, Lat2, Lon2, alt1, alt2);
         }
 

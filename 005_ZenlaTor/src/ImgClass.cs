@@ -295,7 +295,7 @@ namespace ZenlaTor
         /// </summary>
         private static double GeogrToMetric(double Lat1, double Lon1, double Lat2, double Lon2, double alt1, double alt2)
         {
-            CountDistanceClass dist = new CountDistanceClass();
+            FM_Library.CountDistanceClass dist = new FM_Library.CountDistanceClass();
             return dist.Distance(Lat1, Lon1, Lat2, Lon2, alt1, alt2);
         }
 

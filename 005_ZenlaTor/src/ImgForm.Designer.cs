@@ -4,18 +4,10 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using GMO;
-using GMO.Services.DataService;
 using MapWinGIS;
-using FM.Library.Interfaces;
-using FM.Library.Structures;
 using FM_Library;
-using GMap.NET.Pdf;
-using FM.Library.Static.UIObjectStyling;
-using FM.Library.Static.CoordHelpers;
-using FM.Library.Class.UIObjectStyling;
 using GM_engine;
 using gisOverlay;
-using FM.Library.Repository;
 namespace ZenlaTor
 {
     partial class ImgForm

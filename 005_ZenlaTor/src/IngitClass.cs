@@ -20,7 +20,7 @@ namespace ZenlaTor
         public static void LoadMap(IngitForm form, string path)
         {
             GWX_Errors Error = form.MainMap.AddMap(path, "");
-            if (Error != GWX_Errors.gwxNoError)
+            if (Error != GWX_Errors.GWX_Ok)
             {
                 MessageBox.Show(Error.ToString());
             }
@@ -62,7 +62,7 @@ namespace ZenlaTor
         /// <param name="form"></param>
         public static void ZoomInRect(IngitForm form)
         {
-            form.MainMap.mouseLeftType = GWX_MouseType.gwxMouseZoomIn;
+            form.MainMap.mouseLeftType = GWX_MouseType.GWX_MouseTypeUp;
             form.CurrentMapAction = "ZoomIn";
         }
 
@@ -72,13 +72,13 @@ namespace ZenlaTor
         /// <param name="form"></param>
         public static void Pan(IngitForm form)
         {
-            form.MainMap.mouseLeftType = GWX_MouseType.gwxMousePan;
+            form.MainMap.mouseLeftType = GWX_MouseType.GWX_MouseTypeMove;
             form.CurrentMapAction = "Pan";
         }
 
         public static void Select(IngitForm form)
         {
-            form.MainMap.mouseLeftType = GWX_MouseType.gwxMouseSelect;
+            form.MainMap.mouseLeftType = GWX_MouseType.GWX_MouseTypeLocate;
             form.CurrentMapAction = "Select";
         }
 
@@ -177,7 +177,7 @@ namespace ZenlaTor
         {
             // This returns the distance that CountDistanceClass computes for the two points.
             // PaintTrace passes 0 for both altitudes.
-            CountDistanceClass cd = new CountDistanceClass();
+            FM_Library.CountDistanceClass cd = new FM_Library.CountDistanceClass();
             return cd.Distance(Lat1, Lon1, Lat2, Lon2, alt1, alt2);
         }
 
@@ -714,9 +714,9 @@ namespace ZenlaTor
         /// <param name="feat"></param>
         public static void ShowCheckFeature(IngitForm form, fmCheckPointFeature feat)
         {
-            // This only copies Lat and Lon into MapLat and MapLon of each first point, with no
-            // drawing and no refresh. There is no try, so a UserPoint without points throws to the
-            // caller.
+            // Lat and Lon are copied into MapLat and MapLon of each first point, then the points
+            // go to the canvas (ClearCheckFeature takes them off). There is no try, so a UserPoint
+            // without points throws to the caller.
             for (int i = 0; i < feat.Points.Count; i++)
             {
                 double lon = feat.Points[i].UserPoint.Points[0].Lon;
@@ -724,6 +724,8 @@ namespace ZenlaTor
                 feat.Points[i].UserPoint.Points[0].MapLat = lat;
                 feat.Points[i].UserPoint.Points[0].MapLon = lon;
             }
+            form.canva.ShowCheckPoints(feat);
+            form.MainMap.Refresh();
         }
 
         /// <summary>
@@ -742,8 +744,8 @@ namespace ZenlaTor
                 // The control's top-left pixel and its (Width, Height) corner become geographic
                 // bounds. The saved image therefore covers the visible area at the control's pixel
                 // size.
-                form.MainMap.Dev2Geo(0, 0, ref lonStart, ref latStart);
-                form.MainMap.Dev2Geo(form.MainMap.Width, form.MainMap.Height, ref lonEnd, ref latEnd);
+                form.MainMap.Dev2Geo(0, 0, out lonStart, out latStart);
+                form.MainMap.Dev2Geo(form.MainMap.Width, form.MainMap.Height, out lonEnd, out latEnd);
                 form.MainMap.getBitmap(fileName, lonStart, latStart, lonEnd, latEnd, form.MainMap.Width, form.MainMap.Height, 10);
                 return true;
             }

@@ -81,14 +81,14 @@ namespace ZenlaTor
                 // alarms resolve to a name only if their uid also appears in one of these lists.
                 AllFeatures.Clear();
                 List<fmAlarmFeature> tempFeatureList = new List<FM_Library.fmAlarmFeature>();
-                tempFeatureList = client.getAllAlarmFeatures(Login, fmAlarmFeatureEnum.ALLOW_POINT_ZONE);
+                tempFeatureList = client.getAllAlarmFeatures(Login, fmAlarmFeatureEnum.AF_AllowZone);
                 File.AppendAllText(Application.StartupPath + "\\conn.log", string.Format("[{0}] allow zones count: {1}\n", DateTime.Now, tempFeatureList.Count));
                 if (tempFeatureList != null && tempFeatureList.Count > 0)
                     AllFeatures.AddRange(tempFeatureList);
                 // Clear runs on the returned list before it is replaced; the items were already
                 // copied into AllFeatures by AddRange, so the next call starts from a fresh list.
                 tempFeatureList.Clear();
-                tempFeatureList = client.getAllAlarmFeatures(Login, fmAlarmFeatureEnum.FORBID_POINT_ZONE);
+                tempFeatureList = client.getAllAlarmFeatures(Login, fmAlarmFeatureEnum.AF_ForbiddenZone);
                 File.AppendAllText(Application.StartupPath + "\\conn.log", string.Format("[{0}] forbid zones count: {1}\n", DateTime.Now, tempFeatureList.Count));
                 if (tempFeatureList != null && tempFeatureList.Count > 0)
                     AllFeatures.AddRange(tempFeatureList);
@@ -271,7 +271,7 @@ namespace ZenlaTor
                     bool showInCerberForm = false;
                     switch (alarms[i].Flag)
                     {
-                        case fmAlarmTypeEnum.SENSOR:
+                        case fmAlarmTypeEnum.AT_Sensor:
                             // A sensor id of 0 leaves the sensor cell empty and no sound, pop-up
                             // or Cerber row is produced.
                             if (alarms[i].SensorId != 0)
@@ -335,39 +335,37 @@ namespace ZenlaTor
                                     }
                             }
                             break;
-                        case fmAlarmTypeEnum.ALLOW_POINT_ZONE:
-                        case fmAlarmTypeEnum.ALLOW_POLYGON_ZONE:
-                        case fmAlarmTypeEnum.FORBID_POINT_ZONE:
-                        case fmAlarmTypeEnum.FORBID_POLYGON_ZONE:
+                        case fmAlarmTypeEnum.AT_AlarmZone:
+                        case fmAlarmTypeEnum.AT_ForbiddenZone:
                             // For these alarm types SensorId holds the zone, checkpoint, task,
                             // multi-zone or route uid rather than a sensor id.
                             string featureName = getAlarmFeatuteName(alarms[i].SensorId);
                             tmpRow.Cells[SensorColumn.Index].Value = featureName;
                             tmpFloatRow.Cells[SensorColumn.Index].Value = featureName;
                             break;
-                        case fmAlarmTypeEnum.CHECKPOINT_ONTIME:
-                        case fmAlarmTypeEnum.CHECKPOINT_ARRIVAL:
+                        case fmAlarmTypeEnum.AT_CheckPoint:
+                        case fmAlarmTypeEnum.AT_AlarmCheckPoint:
                             string CPname = getAlarmCheckPointName(alarms[i].SensorId);
                             tmpRow.Cells[SensorColumn.Index].Value = CPname;
                             tmpFloatRow.Cells[SensorColumn.Index].Value = CPname;
                             break;
-                        case fmAlarmTypeEnum.TASKWAY_TIMEARRIVAL:
-                        case fmAlarmTypeEnum.TASKWAY_TIMEOUT:
-                        case fmAlarmTypeEnum.TASKWAY_TIMEARRIVALEXIT:
+                        case fmAlarmTypeEnum.AT_WayTask:
+                        case fmAlarmTypeEnum.AT_WayTaskAlarm:
+                        case fmAlarmTypeEnum.AT_WayTaskPointInfo:
                             string TaskName = getTaskName(alarms[i].SensorId);
                             tmpRow.Cells[SensorColumn.Index].Value = TaskName;
                             tmpFloatRow.Cells[SensorColumn.Index].Value = TaskName;
                             break;
-                        case fmAlarmTypeEnum.MULTIPLE_ZONE:
+                        case fmAlarmTypeEnum.AT_MultAlarmZone:
                             string MultName = getMultAlarmName(alarms[i].SensorId);
                             tmpRow.Cells[SensorColumn.Index].Value = MultName;
                             tmpFloatRow.Cells[SensorColumn.Index].Value = MultName;
                             break;
-                        case fmAlarmTypeEnum.COURSE_DISPERSION:
-                        case fmAlarmTypeEnum.COURSE_UNPREDICTED:
-                        case fmAlarmTypeEnum.ROUTE_DENIAL:
-                        case fmAlarmTypeEnum.ROUTE_DELAY:
-                        case fmAlarmTypeEnum.ROUTE_LAG:
+                        case fmAlarmTypeEnum.AT_RouteTask:
+                        case fmAlarmTypeEnum.AT_RouteOrderAlarm:
+                        case fmAlarmTypeEnum.AT_RouteVisitPoint:
+                        case fmAlarmTypeEnum.AT_RouteTrackAlarm:
+                        case fmAlarmTypeEnum.AT_RouteTimeAlarm:
                             string _del = "";
                             // Unknown routes give an empty name instead of a lookup exception.
                             if (routesInfo.ContainsKey(alarms[i].SensorId))
@@ -436,23 +434,23 @@ namespace ZenlaTor
             {
                 switch (prior)
                 {
-                    case fmPriorityEnum.CRITICAL:
+                    case fmPriorityEnum.P_Critical:
                         text = "Критичное";
                         color = Color.Red;
                         break;
-                    case fmPriorityEnum.IMAPORTANT:
+                    case fmPriorityEnum.P_Serious:
                         text = "Серьезное";
                         color = Color.Orange;
                         break;
-                    case fmPriorityEnum.UNIMAPORTANT:
+                    case fmPriorityEnum.P_UnSerious:
                         text = "Несущественное";
                         color = Color.Yellow;
                         break;
-                    case fmPriorityEnum.INFORM:
+                    case fmPriorityEnum.P_Information:
                         text = "Информационное";
                         color = Color.DodgerBlue;
                         break;
-                    case fmPriorityEnum.NORMAL:
+                    case fmPriorityEnum.P_Normal:
                         text = "Нормальное";
                         color = Color.Green;
                         break;
@@ -700,10 +698,10 @@ namespace ZenlaTor
             foreach (Process proc in allProcesses)
             {
                 // Only processes with the same name and the same executable path count; processes
-                // whose module cannot be read are skipped.
-                if (proc.ProcessName != me.ProcessName) continue;
+                // that have exited meanwhile or whose module cannot be read are skipped.
                 try
                 {
+                    if (proc.ProcessName != me.ProcessName) continue;
                     if (proc.MainModule.FileName == me.MainModule.FileName) count++;
                 }
                 catch { }

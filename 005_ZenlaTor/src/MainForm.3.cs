@@ -588,101 +588,101 @@ namespace ZenlaTor
             string res = "";
             switch (type)
             {
-                case FM_Library.fmObjectClassEnum.FORT_300:
+                case FM_Library.fmObjectClassEnum.OC_Fort300:
                     res = "ФОРТ-300";
                     if (isPriteZo) res = "PriteZo";
                     break;
-                case FM_Library.fmObjectClassEnum.FORT_111:
+                case FM_Library.fmObjectClassEnum.OC_Fort111:
                     res = "ФОРТ-111";
                     break;
-                case FM_Library.fmObjectClassEnum.FORT_200:
+                case FM_Library.fmObjectClassEnum.OC_Fort200:
                     res = "ФОРТ-200";
                     break;
-                case FM_Library.fmObjectClassEnum.FORT_100:
+                case FM_Library.fmObjectClassEnum.OC_Fort100:
                     res = "ФОРТ-100";
                     break;
-                case FM_Library.fmObjectClassEnum.AT_300:
+                case FM_Library.fmObjectClassEnum.OC_AT300:
                     res = "АТ-300";
                     break;
-                case FM_Library.fmObjectClassEnum.AT_200:
+                case FM_Library.fmObjectClassEnum.OC_AT200:
                     res = "АТ-200";
                     break;
-                case FM_Library.fmObjectClassEnum.WEBTERMINAL:
+                case FM_Library.fmObjectClassEnum.OC_WebTerminal:
                     res = "WebTerminal";
                     break;
-                case FM_Library.fmObjectClassEnum.ASC:
+                case FM_Library.fmObjectClassEnum.OC_ASC6:
                     res = "ASC";
                     break;
-                case FM_Library.fmObjectClassEnum.TR102:
+                case FM_Library.fmObjectClassEnum.OC_TR102:
                     res = "TR-102";
                     break;
-                case FM_Library.fmObjectClassEnum.TELTONIKA_GH12:
+                case FM_Library.fmObjectClassEnum.OC_TeltonikaGH12:
                     res = "Teltonika-GH12";
                     break;
-                case FM_Library.fmObjectClassEnum.TK102:
+                case FM_Library.fmObjectClassEnum.OC_TK102:
                     res = "TK-102";
                     if (isPriteZo) res = "Melvinor TR1";
                     break;
-                case FM_Library.fmObjectClassEnum.TR203:
+                case FM_Library.fmObjectClassEnum.OC_TR203:
                     res = "TR-203";
                     if (isPriteZo) res = "Melvinor TR3";
                     break;
-                case FM_Library.fmObjectClassEnum.ROSNAVI:
+                case FM_Library.fmObjectClassEnum.OC_RosNavi:
                     res = "РОСНАВИ";
                     break;
-                case FM_Library.fmObjectClassEnum.TR151:
+                case FM_Library.fmObjectClassEnum.OC_TR151:
                     res = "TR-151";
                     if (isPriteZo) res = "Melvinor TR2";
                     break;
-                case FM_Library.fmObjectClassEnum.BM:
+                case FM_Library.fmObjectClassEnum.OC_BM:
                     res = "БМ";
                     break;
-                case FM_Library.fmObjectClassEnum.HITON:
+                case FM_Library.fmObjectClassEnum.OC_Hiton:
                     res = "Хитон";
                     break;
-                case FM_Library.fmObjectClassEnum.NUC:
+                case FM_Library.fmObjectClassEnum.OC_NUC051:
                     res = "NUC-51";
                     break;
-                case FM_Library.fmObjectClassEnum.AUTOPELENG:
+                case FM_Library.fmObjectClassEnum.OC_Autopeleng:
                     res = "Автопеленг";
                     break;
-                case FM_Library.fmObjectClassEnum.sKYAndroid:
+                case FM_Library.fmObjectClassEnum.OC_SkyAndroid:
                     res = "SkyAndroid";
                     break;
-                case FM_Library.fmObjectClassEnum.AUTOGRAPH7:
+                case FM_Library.fmObjectClassEnum.OC_AutografV7:
                     res = "АвтоГРАФ v.7";
                     if (isPriteZo) res = "Melvinor V-0.7";
                     break;
-                case FM_Library.fmObjectClassEnum.VT310:
+                case FM_Library.fmObjectClassEnum.OC_VT310:
                     res = "VT310";
                     break;
-                case FM_Library.fmObjectClassEnum.NaviTech2B:
+                case FM_Library.fmObjectClassEnum.OC_NaviTechB2:
                     res = "NaviTech2B";
                     break;
-                case FM_Library.fmObjectClassEnum.GRANIT:
+                case FM_Library.fmObjectClassEnum.OC_Granit:
                     res = "Гранит";
                     break;
-                case FM_Library.fmObjectClassEnum.LOCARUS:
+                case FM_Library.fmObjectClassEnum.OC_Locarus:
                     res = "Locarus";
                     break;
-                case FM_Library.fmObjectClassEnum.INTELLITRAC:
+                case FM_Library.fmObjectClassEnum.OC_IntelliTracX8:
                     res = "IntelliTrac-X8";
                     if (isPriteZo) res = "Melvinor V-0.8";
                     break;
-                case FM_Library.fmObjectClassEnum.INTELLITRAC_A1:
+                case FM_Library.fmObjectClassEnum.OC_IntelliTracA1:
                     res = "IntelliTrac-A1";
                     break;
-                case FM_Library.fmObjectClassEnum.TELTONIKA_FM4:
+                case FM_Library.fmObjectClassEnum.OC_TeltonikaFM4:
                     res = "Teltonika-FM4";
                     if (isPriteZo) res = "Melvinor FM";
                     break;
-                case FM_Library.fmObjectClassEnum.ES112:
+                case FM_Library.fmObjectClassEnum.OC_PriteZoV7:
                     res = "Melvinor V7";
                     break;
-                case FM_Library.fmObjectClassEnum.TR_NEO:
+                case FM_Library.fmObjectClassEnum.OC_MelviNorNeo:
                     res = "MelviNor Neo";
                     break;
-                case FM_Library.fmObjectClassEnum.AVL:
+                case FM_Library.fmObjectClassEnum.OC_AVL:
                     res = "AVL";
                     break;
                    
@@ -744,7 +744,7 @@ namespace ZenlaTor
                             // OVERDUE in the model, not just in the tree.
                             if (CheckObjectsTimeOut(obj.PollTimeout, obj.LastActionTime))
                             {
-                                obj.Status = FM_Library.fmPriorityEnum.OVERDUE;
+                                obj.Status = FM_Library.fmPriorityEnum.P_NotConnect;
                             }
                             // Status values are used directly as image indexes, so the image list
                             // must follow the order of fmPriorityEnum.

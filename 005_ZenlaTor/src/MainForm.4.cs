@@ -12,7 +12,6 @@ using GMO;
 using ZedGraph;
 using PerpetuumSoft.Reporting.Dom;
 using PerpetuumSoft.Framework.Drawing;
-using AxLVCTRLLib;
 
 namespace ZenlaTor
 {
@@ -44,21 +43,21 @@ namespace ZenlaTor
 
                 switch (obj.Type)
                 {
-                    case fmObjectTypeEnum.Car: objType = "Легковой автомобиль"; break;
-                    case fmObjectTypeEnum.Truck: objType = "Грузовой автомобиль"; break;
-                    case fmObjectTypeEnum.Dumper: objType = "Самосвал"; break;
-                    case fmObjectTypeEnum.Bus: objType = "Автобус"; break;
-                    case fmObjectTypeEnum.Tram: objType = "Авто-эвакуатор"; break;
-                    case fmObjectTypeEnum.Van: objType = "Фургон"; break;
-                    case fmObjectTypeEnum.MST: objType = "Мед. автомобиль"; break;
-                    case fmObjectTypeEnum.SpecialCar: objType = "Спец. автомобиль"; break;
-                    case fmObjectTypeEnum.Towtruck: objType = "Тягач"; break;
-                    case fmObjectTypeEnum.Ship: objType = "Судно"; break;
-                    case fmObjectTypeEnum.Fixed: objType = "Стационарный объект"; break;
-                    case fmObjectTypeEnum.Tracker: objType = "Трекер"; break;
-                    case fmObjectTypeEnum.Locomotive: objType = "Локомотив"; break;
-                    case fmObjectTypeEnum.Gazelle: objType = "ГАЗель"; break;
-                    case fmObjectTypeEnum.UnknownObject: objType = "Неизвестный объект"; break;
+                    case fmObjectTypeEnum.OT_Car: objType = "Легковой автомобиль"; break;
+                    case fmObjectTypeEnum.OT_BortTruck: objType = "Грузовой автомобиль"; break;
+                    case fmObjectTypeEnum.OT_AutoTruck: objType = "Самосвал"; break;
+                    case fmObjectTypeEnum.OT_Bus: objType = "Автобус"; break;
+                    case fmObjectTypeEnum.OT_EvacuatTruck: objType = "Авто-эвакуатор"; break;
+                    case fmObjectTypeEnum.OT_FurgonTruck: objType = "Фургон"; break;
+                    case fmObjectTypeEnum.OT_MedicalTruck: objType = "Мед. автомобиль"; break;
+                    case fmObjectTypeEnum.OT_SpecTruck: objType = "Спец. автомобиль"; break;
+                    case fmObjectTypeEnum.OT_TraktorTruck: objType = "Тягач"; break;
+                    case fmObjectTypeEnum.OT_Ship: objType = "Судно"; break;
+                    case fmObjectTypeEnum.OT_Stationary: objType = "Стационарный объект"; break;
+                    case fmObjectTypeEnum.OT_Tracker: objType = "Трекер"; break;
+                    case fmObjectTypeEnum.OT_Train: objType = "Локомотив"; break;
+                    case fmObjectTypeEnum.OT_Gazel: objType = "ГАЗель"; break;
+                    case fmObjectTypeEnum.OT_Unknown: objType = "Неизвестный объект"; break;
                 }
 
                 fmObjectGroup objGroup = AllGroups.getGroup(obj.GroupId);
@@ -213,8 +212,8 @@ namespace ZenlaTor
                     // последовательно, для каждого датчика, получаем значение
                     for (int si = 0; si < obj.Sensors.Count; si++)
                     {
-                        // Power sensors are left out for these GLONASS classes.
-                        if (obj.Sensors[si].SensorType == fmSensorTypeEnum.Pwr && (obj.ClassType == fmObjectClassEnum.GLONASS || obj.ClassType == fmObjectClassEnum.GLONASSGSMCANRS232LLSTemperatEvro || obj.ClassType == fmObjectClassEnum.GPSGLONASSGSMCANRS232LLSTemperatEvro || obj.ClassType == fmObjectClassEnum.GLONASSGSMCAN || obj.ClassType == fmObjectClassEnum.GLONASSGPSGSMCANRS232LLSTemperatEvro || obj.ClassType == fmObjectClassEnum.GPSGLONASS)) continue;
+                        // Power sensors are left out for the GLONASS terminal class.
+                        if (obj.Sensors[si].SensorType == fmSensorTypeEnum.ST_ExtPower && obj.ClassType == fmObjectClassEnum.OC_GalileoSky) continue;
 
                         string tmpStr = "";
 
@@ -307,11 +306,8 @@ namespace ZenlaTor
                                                 // For these classes, internal power comes as a
                                                 // fraction and is shown as a percentage. For
                                                 // example, 0.87 becomes 87 %.
-                                                if (obj.ClassType == fmObjectClassEnum.GPSGLONASSGSMCANRS232LLSTemperatEvro ||
-                                                    obj.ClassType == fmObjectClassEnum.GLONASSGSMCAN ||
-                                                    obj.ClassType == fmObjectClassEnum.track ||
-                                                    obj.ClassType == fmObjectClassEnum.BeaconWialon ||
-                                                    obj.ClassType == fmObjectClassEnum.GLONASSGSMCANRS232LLSTemperatEvro)
+                                                if (obj.ClassType == fmObjectClassEnum.OC_GalileoSky ||
+                                                    obj.ClassType == fmObjectClassEnum.OC_SkyAndroid)
                                                 {
                                                     tmpStr = " %";
                                                     sensValue = sensValue * 100;
@@ -322,10 +318,10 @@ namespace ZenlaTor
                                             case 23: if (paket.GSMData != null)
                                                 {
                                                     sensValue = paket.GSMData.GSMStrength;
-                                                    // When the GSM state is LEAVE or NOT_EXIST, the
+                                                    // When the GSM state is GSM_none or GSM_unknown, the
                                                     // signal is forced to 0. The signal handling further
                                                     // down then shows "Нет сигнала".
-                                                    if (paket.GSMData.State == GSMstate.LEAVE || paket.GSMData.State == GSMstate.NOT_EXIST)
+                                                    if (paket.GSMData.State == GSMstate.GSM_none || paket.GSMData.State == GSMstate.GSM_unknown)
                                                         sensValue = 0;
                                                 }
                                                 else continue;
@@ -341,7 +337,7 @@ namespace ZenlaTor
                                             // Stores only 0 or 1 for "has a valid fix". The
                                             // satellite count is rendered later for signal rows,
                                             // so sensValue itself is not the count.
-                                            case 25: if (paket.GPSData == null || paket.GPSData.State != GPSstate.VALID_RECIEVED) sensValue = 0;
+                                            case 25: if (paket.GPSData == null || paket.GPSData.State != GPSstate.GPS_valid) sensValue = 0;
                                                 else sensValue = 1;
                                                 tmpStr = " ";
                                                 if (sensValue == 0) strValue = "Нет сигнала";
@@ -555,11 +551,11 @@ namespace ZenlaTor
                                 fmSensorTypeEnum tpSens = obj.Sensors[si].SensorType;
                                 // An LLS sensor whose real type is a tank is calibrated and summed
                                 // like a tank sensor.
-                                if (obj.Sensors[si].SensorType == fmSensorTypeEnum.FuelLevelGisLLS && ((fmLLSSensor)obj.Sensors[si]).realSensorType == fmSensorTypeEnum.FuelLevelGisTank) tpSens = fmSensorTypeEnum.FuelLevelGisTank;
+                                if (obj.Sensors[si].SensorType == fmSensorTypeEnum.ST_LLS && ((fmLLSSensor)obj.Sensors[si]).realSensorType == fmSensorTypeEnum.ST_TankFuel) tpSens = fmSensorTypeEnum.ST_TankFuel;
 
                                 switch (tpSens)
                                 {
-                                    case fmSensorTypeEnum.FuelLevel: try
+                                    case fmSensorTypeEnum.ST_Analog: try
                                         {
 
                                             sensValue = ((fmAnalogSensor)obj.Sensors[si]).getCalibrValue(sensValue);
@@ -569,7 +565,7 @@ namespace ZenlaTor
                                         }
                                         catch { }
                                         break;
-                                    case fmSensorTypeEnum.TemperatureHart: try
+                                    case fmSensorTypeEnum.ST_Term: try
                                         {
                                             sensValue = ((fmTermoSensor)obj.Sensors[si]).getCalibrValue(sensValue);
                                             strValue = fmUtils.doubleToStr(sensValue);
@@ -579,7 +575,7 @@ namespace ZenlaTor
                                         }
                                         catch { }
                                         break;
-                                    case fmSensorTypeEnum.Frequency: try
+                                    case fmSensorTypeEnum.ST_Frequency: try
                                         {
 
 
@@ -592,7 +588,7 @@ namespace ZenlaTor
                                         }
                                         catch { }
                                         break;
-                                    case fmSensorTypeEnum.Counter: try
+                                    case fmSensorTypeEnum.ST_Counter: try
                                         {
 
 
@@ -604,7 +600,7 @@ namespace ZenlaTor
                                         }
                                         catch { }
                                         break;
-                                    case fmSensorTypeEnum.FuelLevelGis: try
+                                    case fmSensorTypeEnum.ST_Fuel: try
                                         {
 
                                             // When summing is on, the first FuelLevelGis sensor
@@ -618,7 +614,7 @@ namespace ZenlaTor
                                             {
                                                 for (int d = 0; d < obj.Sensors.Count; d++)
                                                 {
-                                                    if (obj.Sensors[d].SensorType != fmSensorTypeEnum.FuelLevelGis) continue;
+                                                    if (obj.Sensors[d].SensorType != fmSensorTypeEnum.ST_Fuel) continue;
                                                     // Matching is by SensorId, so a second sensor with
                                                     // the same id is left out of the sum.
                                                     if (obj.Sensors[d].SensorId == obj.Sensors[si].SensorId) continue;
@@ -645,7 +641,7 @@ namespace ZenlaTor
                                         }
                                         catch { }
                                         break;
-                                    case fmSensorTypeEnum.WeightGis: try
+                                    case fmSensorTypeEnum.ST_Weight: try
                                         {
                                             // This follows the same one-row total rule as fuel
                                             // summing, applied to weight sensors.
@@ -655,7 +651,7 @@ namespace ZenlaTor
                                             {
                                                 for (int d = 0; d < obj.Sensors.Count; d++)
                                                 {
-                                                    if (obj.Sensors[d].SensorType != fmSensorTypeEnum.WeightGis) continue;
+                                                    if (obj.Sensors[d].SensorType != fmSensorTypeEnum.ST_Weight) continue;
                                                     if (obj.Sensors[d].SensorId == obj.Sensors[si].SensorId) continue;
                                                     string tmpDoubleStr = "";
                                                     if (obj.Sensors[d].getSensorValue(paket, out tmpDoubleStr, obj, false))
@@ -678,7 +674,7 @@ namespace ZenlaTor
                                         catch { }
                                         break;
 
-                                    case fmSensorTypeEnum.FuelLevelGisTank:
+                                    case fmSensorTypeEnum.ST_TankFuel:
                                         try
                                         {
                                             // This follows the same one-row total rule for tank
@@ -686,10 +682,10 @@ namespace ZenlaTor
                                             // is a tank.
                                             if (is_tank_summ) continue;
 
-                                            if (obj.Sensors[si].SensorType == fmSensorTypeEnum.FuelLevelGisTank)
+                                            if (obj.Sensors[si].SensorType == fmSensorTypeEnum.ST_TankFuel)
                                                 sensValue = ((fmTankFuelSensor)obj.Sensors[si]).getCalibrValue(sensValue);
                                             else
-                                                if (obj.Sensors[si].SensorType == fmSensorTypeEnum.FuelLevelGisLLS)
+                                                if (obj.Sensors[si].SensorType == fmSensorTypeEnum.ST_LLS)
                                                     sensValue = ((fmLLSSensor)obj.Sensors[si]).getCalibrValue(sensValue);
 
 
@@ -697,9 +693,9 @@ namespace ZenlaTor
                                             {
                                                 for (int d = 0; d < obj.Sensors.Count; d++)
                                                 {
-                                                    if (obj.Sensors[d].SensorType != fmSensorTypeEnum.FuelLevelGisTank &&
-                                                        (obj.Sensors[d].SensorType != fmSensorTypeEnum.FuelLevelGisLLS
-                                                        || ((fmLLSSensor)obj.Sensors[d]).realSensorType != fmSensorTypeEnum.FuelLevelGisTank)) continue;
+                                                    if (obj.Sensors[d].SensorType != fmSensorTypeEnum.ST_TankFuel &&
+                                                        (obj.Sensors[d].SensorType != fmSensorTypeEnum.ST_LLS
+                                                        || ((fmLLSSensor)obj.Sensors[d]).realSensorType != fmSensorTypeEnum.ST_TankFuel)) continue;
                                                     if (obj.Sensors[d].SensorId == obj.Sensors[si].SensorId) continue;
                                                     string tmpDoubleStr = "";
                                                     if (obj.Sensors[d].getSensorValue(paket, out tmpDoubleStr, obj, false))
@@ -727,7 +723,7 @@ namespace ZenlaTor
                                         catch { }
                                         break;
 
-                                    case fmSensorTypeEnum.RS232: try
+                                    case fmSensorTypeEnum.ST_StrelaD232: try
                                         {
                                             sensValue = ((fmRS232Sensor)obj.Sensors[si]).getCalibrValue(sensValue);
                                             strValue = fmUtils.doubleToStr(sensValue);
@@ -737,7 +733,7 @@ namespace ZenlaTor
                                         }
                                         catch { }
                                         break;
-                                    case fmSensorTypeEnum.FuelLevelGisLLS: try
+                                    case fmSensorTypeEnum.ST_LLS: try
                                         {
 
                                             if (is_lls_summ) continue;
@@ -746,9 +742,9 @@ namespace ZenlaTor
                                             {
                                                 for (int d = 0; d < obj.Sensors.Count; d++)
                                                 {
-                                                    if (obj.Sensors[d].SensorType != fmSensorTypeEnum.FuelLevelGisLLS &&
-                                                        (obj.Sensors[d].SensorType != fmSensorTypeEnum.FuelLevelGisLLS
-                                                        || ((fmLLSSensor)obj.Sensors[d]).realSensorType != fmSensorTypeEnum.FuelLevelGisLLS)) continue;
+                                                    if (obj.Sensors[d].SensorType != fmSensorTypeEnum.ST_LLS &&
+                                                        (obj.Sensors[d].SensorType != fmSensorTypeEnum.ST_LLS
+                                                        || ((fmLLSSensor)obj.Sensors[d]).realSensorType != fmSensorTypeEnum.ST_LLS)) continue;
                                                     if (obj.Sensors[d].SensorId == obj.Sensors[si].SensorId) continue;
                                                     string tmpDoubleStr = "";
                                                     if (obj.Sensors[d].getSensorValue(paket, out tmpDoubleStr, obj, false))
@@ -771,7 +767,7 @@ namespace ZenlaTor
                                         }
                                         catch { }
                                         break;
-                                    case fmSensorTypeEnum.TemperatureOneWire: try
+                                    case fmSensorTypeEnum.ST_1WireTerm: try
                                         {
                                             sensValue = ((fm1WireTermoSensor)obj.Sensors[si]).getCalibrValue(sensValue);
                                             strValue = fmUtils.doubleToStr(sensValue);
@@ -779,7 +775,7 @@ namespace ZenlaTor
                                         }
                                         catch { }
                                         break;
-                                    case fmSensorTypeEnum.std_lls:
+                                    case fmSensorTypeEnum.ST_CANFuelTank:
                                         try
                                         {
                                             sensValue = ((fmCANFuelTankSensor)obj.Sensors[si]).getCalibrValue(sensValue);
@@ -790,7 +786,7 @@ namespace ZenlaTor
                                         }
                                         catch { }
                                         break;
-                                    case fmSensorTypeEnum.std_weight:
+                                    case fmSensorTypeEnum.ST_CANWeight:
                                         try
                                         {
                                             // A negative raw weight falls back to the sensor's
@@ -807,7 +803,7 @@ namespace ZenlaTor
                                         }
                                         catch { }
                                         break;
-                                    case fmSensorTypeEnum.InDiscrete:
+                                    case fmSensorTypeEnum.ST_Digital:
                                         // These read IO_final without a null check. A null is
                                         // caught by the per-sensor catch.
                                         if (IO_final.getDigitInputValue(obj.Sensors[si].SensorId - deltaInput))
@@ -822,7 +818,7 @@ namespace ZenlaTor
                                         }
                                         isDigital = true;
                                         break;
-                                    case fmSensorTypeEnum.std_bool:
+                                    case fmSensorTypeEnum.ST_CANDigital:
                                         {
                                             string openClose = "";
                                             // Here the sensor computes its own value from the
@@ -844,7 +840,7 @@ namespace ZenlaTor
                                             isDigital = true;
                                             break;
                                         }
-                                    case fmSensorTypeEnum.OutDiscrete:
+                                    case fmSensorTypeEnum.ST_Output:
                                         if (IO_final.getDigitOutputValue(obj.Sensors[si].SensorId - 35))
                                         {
                                             sensValue = 1;
@@ -857,20 +853,9 @@ namespace ZenlaTor
                                         }
                                         isDigital = true;
                                         break;
-                                    case fmSensorTypeEnum.Doors:
-                                        if (IO_final.getDigitInputValue(obj.Sensors[si].SensorId - deltaInput))
-                                        {
-                                            sensValue = 1;
-                                            strValue = "Активен";
-                                        }
-                                        else
-                                        {
-                                            sensValue = 0;
-                                            strValue = "Неактивен";
-                                        }
-                                        isDigital = true;
-                                        break;
-                                    case fmSensorTypeEnum.CompositSensor:
+                                    // A door sensor is a digital input (ST_Digital) and is read by that case;
+                                    // fmSensorTypeEnum has no separate door type.
+                                    case fmSensorTypeEnum.ST_Composit:
                                         // The alarm state becomes 1 or 0 and is shown as active or
                                         // inactive.
                                         sensValue = Convert.ToInt32(((fmCompositSensor)obj.Sensors[si]).isAlarm(obj, paket, AllFeatures));
@@ -892,7 +877,7 @@ namespace ZenlaTor
                                     // priority, and any other value is Normal. Without a
                                     // configured priority, zero is also Normal.
                                     if (sensValue == 0 && obj.Sensors[si].Priority.Priorities.Count > 0) priorityCode = obj.Sensors[si].Priority.Priorities[0].Priority;
-                                    else priorityCode = fmPriorityEnum.Normal;
+                                    else priorityCode = fmPriorityEnum.P_Normal;
                                     ;
                                 }
 
@@ -933,10 +918,10 @@ namespace ZenlaTor
                                 if (isCode)
                                 {
                                     tmpStr = " (" + text + ")";
-                                    // On track-class devices, code 4 shows only the priority
+                                    // On phone trackers (OC_SkyAndroid), code 4 shows only the priority
                                     // label, and any other code shows "Неактивна". The numeric
                                     // value is hidden.
-                                    if (obj.ClassType == fmObjectClassEnum.track)
+                                    if (obj.ClassType == fmObjectClassEnum.OC_SkyAndroid)
                                     {
                                         if (sensValue == 4)
                                             tmpStr = text;
@@ -949,7 +934,7 @@ namespace ZenlaTor
                                 curRow.Cells[1].Value = "  " + runValue + " " + tmpStr;
                                 // Normal always renders green and overrides the colour from
                                 // getPriority.
-                                if (priorityCode == fmPriorityEnum.Normal) color = Color.Green;
+                                if (priorityCode == fmPriorityEnum.P_Normal) color = Color.Green;
 
                                 // Silver marks a sensor that checkSensorOnPower rejects. This
                                 // check comes last, so it overrides any priority colour.
@@ -972,9 +957,9 @@ namespace ZenlaTor
 
                     } // конец цикла по датчикам
 
-                    if (obj.ClassType == fmObjectClassEnum.track)
+                    if (obj.ClassType == fmObjectClassEnum.OC_SkyAndroid)
                     {
-                        // Action numbers 0 and 1 on track devices report the charger as not
+                        // Action numbers 0 and 1 on phone trackers report the charger as not
                         // connected or connected.
                         if (paket.TerminalInfo.ActionNumber <= 1)
                         {

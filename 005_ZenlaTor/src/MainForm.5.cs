@@ -35,7 +35,8 @@ namespace ZenlaTor
         bool setMapPosition(fmObject obj)
         {
             // Objects that are not terminals have no map position, so they are saved directly.
-            if (obj.ClassType != fmObjectClassEnum.Terminal && obj.ClassType != fmObjectClassEnum.TerminalSAT) return true;
+            // The web terminal is the only terminal class fmObjectClassEnum defines.
+            if (obj.ClassType != fmObjectClassEnum.OC_WebTerminal) return true;
             bool isMdiParent = false;
             Form mapForm = new Form();
             if (ActiveMdiChild != null)
@@ -133,8 +134,8 @@ namespace ZenlaTor
                 // features followed by multimedia features.
                 if (AllFeatures == null || AllFeatures.Count == 0)
                 {
-                    AllFeatures = client.getAllAlarmFeatures(Login, fmAlarmFeatureEnum.DriverCard);
-                    AllFeatures.AddRange(client.getAllAlarmFeatures(Login, fmAlarmFeatureEnum.Multimedia));
+                    AllFeatures = client.getAllAlarmFeatures(Login, fmAlarmFeatureEnum.AF_AllowZone);
+                    AllFeatures.AddRange(client.getAllAlarmFeatures(Login, fmAlarmFeatureEnum.AF_ForbiddenZone));
                 }
                 
                 List<fmDriverCardShort> driverCards = new List<fmDriverCardShort>();
@@ -195,8 +196,8 @@ namespace ZenlaTor
                 if (ObjectsTreeView.SelectedNode.Level != 1) return;
                 if (AllFeatures == null || AllFeatures.Count == 0)
                 {
-                    AllFeatures = client.getAllAlarmFeatures(Login, fmAlarmFeatureEnum.DriverCard);
-                    AllFeatures.AddRange(client.getAllAlarmFeatures(Login, fmAlarmFeatureEnum.Multimedia));
+                    AllFeatures = client.getAllAlarmFeatures(Login, fmAlarmFeatureEnum.AF_AllowZone);
+                    AllFeatures.AddRange(client.getAllAlarmFeatures(Login, fmAlarmFeatureEnum.AF_ForbiddenZone));
                 }
 
                 List<fmDriverCardShort> driverCards = new List<fmDriverCardShort>();
@@ -216,7 +217,7 @@ namespace ZenlaTor
                     obj = screen.EditedObject;
                     // For terminals with an open map, saving is left to PlaceObjOnMapForm in edit
                     // mode. Without a map window, the object is updated here without placement.
-                    if (obj.ClassType == fmObjectClassEnum.TerminalSAT || obj.ClassType == fmObjectClassEnum.Terminal)
+                    if (obj.ClassType == fmObjectClassEnum.OC_WebTerminal)
                     {
                         Form mapForm = null;
 
@@ -675,9 +676,9 @@ namespace ZenlaTor
                 {
                     for (int i = 0; i < UpdateInfo.updateInfo.Count; i++)
                     {
-                        if (UpdateInfo.updateInfo[i].ObjectType == fmUserActionObjectTypeEnum.Object)
+                        if (UpdateInfo.updateInfo[i].ObjectType == fmUserActionObjectTypeEnum.OT_Terminal)
                         {
-                            if (UpdateInfo.updateInfo[i].ActionType == fmUserActionTypeEnum.Create)
+                            if (UpdateInfo.updateInfo[i].ActionType == fmUserActionTypeEnum.UA_Create)
                             {
                                 for (int g = 0; g < AllGroups.Groups.Count; g++)
                                 {
@@ -713,7 +714,7 @@ namespace ZenlaTor
                                     {
                                         if (((fmObject)ObjectsTreeView.Nodes[g].Nodes[o].Tag).Uid == ((fmObject)UpdateInfo.updateInfo[i].Object).Uid)
                                         {
-                                            if (UpdateInfo.updateInfo[i].ActionType == fmUserActionTypeEnum.Edit)
+                                            if (UpdateInfo.updateInfo[i].ActionType == fmUserActionTypeEnum.UA_Edit)
                                             {
                                                 ObjectsTreeView.Nodes[g].Nodes[o].Tag = (fmObject)UpdateInfo.updateInfo[i].Object;
                                                 AllGroups.updateObject((fmObject)UpdateInfo.updateInfo[i].Object);
@@ -721,7 +722,7 @@ namespace ZenlaTor
                                                 break;
                                             }
                                                 
-                                            else if (UpdateInfo.updateInfo[i].ActionType == fmUserActionTypeEnum.Delete)
+                                            else if (UpdateInfo.updateInfo[i].ActionType == fmUserActionTypeEnum.UA_Delete)
                                             {
                                                 AllGroups.deleteObject(((fmObject)UpdateInfo.updateInfo[i].Object).Uid);
                                                 FillObjectsTree(false);
@@ -835,7 +836,7 @@ namespace ZenlaTor
                         // the object as its last GPS, IO, extended or CAN packet.
                         termpaket.TerminalInfo.IMEI = obj.IMEI;
 
-                        if(termpaket.GPSData!=null && termpaket.GPSData.State == LanviNo.GPSstate.GPS)
+                        if(termpaket.GPSData!=null && termpaket.GPSData.State == LanviNo.GPSstate.GPS_valid)
                             obj.lastGPSpaket = termpaket;
                         if (termpaket.IOData!=null)
                             obj.lastIOpaket = termpaket;
@@ -848,7 +849,7 @@ namespace ZenlaTor
                          
                         LastInfo[obj.IMEI] = UpdateInfo[i];
 
-                        if (obj.hasGPS() && termpaket.GPSData != null && termpaket.GPSData.State == LanviNo.GPSstate.GPS)
+                        if (obj.hasGPS() && termpaket.GPSData != null && termpaket.GPSData.State == LanviNo.GPSstate.GPS_valid)
                         {
                             CountDistanceClass dist = new CountDistanceClass();
                             // Distance is measured from the stored position to the position
@@ -883,7 +884,7 @@ namespace ZenlaTor
 
                         for (int s = 0; s < obj.Sensors.Count; s++)
                         {
-                            if (obj.Sensors[s].SensorType == fmSensorTypeEnum.CANWeight)
+                            if (obj.Sensors[s].SensorType == fmSensorTypeEnum.ST_CANWeight)
                             {
                                 if (termpaket.ExtendedData == null) continue;
                                 LanviNo.Extends_CAN can = termpaket.ExtendedData.getCAN();
@@ -903,7 +904,7 @@ namespace ZenlaTor
 
                         // Observable-object checks run only for valid GPS fixes, and only after
                         // the object is back in its group.
-                        if (obj.hasGPS() && termpaket.GPSData != null && termpaket.GPSData.State == LanviNo.GPSstate.GPS)
+                        if (obj.hasGPS() && termpaket.GPSData != null && termpaket.GPSData.State == LanviNo.GPSstate.GPS_valid)
                         {
                             fmTrackPoint tp = new fmTrackPoint();
                             tp.Reason = UpdateInfo[i].Bind;

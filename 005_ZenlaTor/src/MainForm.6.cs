@@ -61,8 +61,8 @@ namespace ZenlaTor
             // lookup leaves it unchanged the text box shows -1000 instead of a plausible
             // coordinate.
             double lat =-1000, lon = 0;
-            client.getCoordByAddress(textBox1.Text, null, ref lat,
-                ref lon);
+            client.getCoordByAddress(Login, textBox1.Text, null, out lat,
+                out lon);
             // The coordinates are formatted with the current culture, so the decimal separator
             // follows the user's locale.
             textBox2.Text = lat.ToString();
@@ -135,9 +135,9 @@ namespace ZenlaTor
 
             // Only the three task-related alarm kinds offer the task item. For them SensorId
             // carries the task uid that the click handler passes to showTaskWay.
-            if (alarm.Flag != fmAlarmTypeEnum.TaskStarted && 
-                alarm.Flag != fmAlarmTypeEnum.TaskFinished &&
-                alarm.Flag != fmAlarmTypeEnum.TaskWayFin)
+            if (alarm.Flag != fmAlarmTypeEnum.AT_WayTask && 
+                alarm.Flag != fmAlarmTypeEnum.AT_WayTaskAlarm &&
+                alarm.Flag != fmAlarmTypeEnum.AT_WayTaskPointInfo)
                 return;
 
             showTaskToolStripMenuItem.Visible = true;
@@ -200,9 +200,9 @@ namespace ZenlaTor
             if (alarm == null)
                 return;
 
-            if (alarm.Flag != fmAlarmTypeEnum.TaskStarted &&
-                alarm.Flag != fmAlarmTypeEnum.TaskFinished &&
-                alarm.Flag != fmAlarmTypeEnum.TaskWayFin)
+            if (alarm.Flag != fmAlarmTypeEnum.AT_WayTask &&
+                alarm.Flag != fmAlarmTypeEnum.AT_WayTaskAlarm &&
+                alarm.Flag != fmAlarmTypeEnum.AT_WayTaskPointInfo)
                 return;
             showTaskWay((Int64)alarm.SensorId);
         }
@@ -235,8 +235,8 @@ namespace ZenlaTor
             }
             if (alarm == null)
                 return;
-            if (alarm.Flag != fmAlarmTypeEnum.TaskStarted && alarm.Flag != fmAlarmTypeEnum.TaskFinished &&
-                alarm.Flag != fmAlarmTypeEnum.TaskWayFin)
+            if (alarm.Flag != fmAlarmTypeEnum.AT_WayTask && alarm.Flag != fmAlarmTypeEnum.AT_WayTaskAlarm &&
+                alarm.Flag != fmAlarmTypeEnum.AT_WayTaskPointInfo)
                 return;
             showTaskFiltToolStripMenuItem.Visible = true;
             if (formCaption == "СМТС")
@@ -264,8 +264,8 @@ namespace ZenlaTor
             }
             if (alarm == null)
                 return;
-            if (alarm.Flag != fmAlarmTypeEnum.TaskStarted && alarm.Flag != fmAlarmTypeEnum.TaskFinished &&
-                alarm.Flag != fmAlarmTypeEnum.TaskWayFin)
+            if (alarm.Flag != fmAlarmTypeEnum.AT_WayTask && alarm.Flag != fmAlarmTypeEnum.AT_WayTaskAlarm &&
+                alarm.Flag != fmAlarmTypeEnum.AT_WayTaskPointInfo)
                 return;
             showTaskWay((Int64)alarm.SensorId);
         }

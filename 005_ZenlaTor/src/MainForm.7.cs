@@ -481,7 +481,7 @@ namespace ZenlaTor
             for (int j = 0; j < allCamsGroup.Count; j++)
             {
                 for (int k = 0; k < allCamsGroup[j].cams.Count; k++)
-                    if (allCamsGroup[j].cams[k].camTp != fmCamType.policeman)
+                    if (allCamsGroup[j].cams[k].camTp != fmCamType.G)
                         camsCheckedList.Items.Add(allCamsGroup[j].cams[k], allCamsGroup[j].cams[k].showOnMap);
             }
 
@@ -538,7 +538,7 @@ namespace ZenlaTor
                     // Policeman cams are left out of the camera list and of this toggle;
                     // telriNixAllPolicButton controls them.
                     for (int k = 0; k < allCamsGroup[j].cams.Count; k++)
-                        if (allCamsGroup[j].cams[k].camTp != fmCamType.policeman)
+                        if (allCamsGroup[j].cams[k].camTp != fmCamType.G)
                             allCamsGroup[j].cams[k].showOnMap = e.NewValue == CheckState.Checked ? true : false;
                 }
                 for (int j = 0; j < camsCheckedList.Items.Count; j++)
@@ -580,7 +580,7 @@ namespace ZenlaTor
                     for (int j = 0; j < allCamsGroup.Count; j++)
                     {
                         for (int k = 0; k < allCamsGroup[j].cams.Count; k++)
-                            if (allCamsGroup[j].cams[k].camTp != fmCamType.policeman)
+                            if (allCamsGroup[j].cams[k].camTp != fmCamType.G)
                                 allCamsGroup[j].cams[k].showOnMap = button.Checked;
                     }
                     checkAllCams(button.Checked);
@@ -715,7 +715,7 @@ namespace ZenlaTor
             for (int j = 0; j < allCamsGroup.Count; j++)
             {
                 for (int k = 0; k < allCamsGroup[j].cams.Count; k++)
-                    if (allCamsGroup[j].cams[k].camTp == fmCamType.policeman)
+                    if (allCamsGroup[j].cams[k].camTp == fmCamType.G)
                         allCamsGroup[j].cams[k].showOnMap = telriNixAllPolicButton.Checked;
             }
             MapsPattern.RemoveAllCamsObjects(this.ActiveMdiChild);

@@ -308,7 +308,7 @@ namespace ZenlaTor
                     // The first packet with valid coordinates lends its position to a synthetic
                     // packet stamped at the period start, so the first day is measured from the
                     // period start.
-                    if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.coordinatesOK)
+                    if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.GPS_valid)
                     {
                         firstS = new Terminal_Paket();
                         firstS.Time = first.ToLocalTime().AddHours(dif);
@@ -337,7 +337,7 @@ namespace ZenlaTor
                 {
                     // Same as the start: the last packet with valid coordinates supplies a
                     // synthetic packet stamped at the period end.
-                    if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.coordinatesOK)
+                    if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.GPS_valid)
                     {
                         lastS = new Terminal_Paket();
                         lastS.Time = second.ToLocalTime().AddHours(dif);
@@ -370,7 +370,7 @@ namespace ZenlaTor
                         // date. A day's final packet is not added in this branch.
                         if (pakets[i].Time.Date == pakets[i + 1].Time.Date)
                         {
-                            if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.coordinatesOK)
+                            if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.GPS_valid)
                             {
                                 avSpeed += pakets[i].GPSData.Speed;
                             }
@@ -488,7 +488,7 @@ namespace ZenlaTor
                 {
                     // Only the first sensor of the engine-hours type is used. Others of that type
                     // are ignored.
-                    if (obj.Sensors[i].SensorType == fmSensorTypeEnum.Moto)
+                    if (obj.Sensors[i].SensorType == fmSensorTypeEnum.ST_MotorWatch)
                     {
                         moto = (fmMotoSensorClass)obj.Sensors[i];
                         break;

@@ -51,7 +51,6 @@ namespace ZenlaTor
 
         public static bool visicomOk = false;
         //параметры доступа
-        public static string Login = "";
         public static string Password = "";
 
         public class MyNodeSorter : IComparer, IComparer<TreeNode>
@@ -94,7 +93,7 @@ namespace ZenlaTor
         {
             private System.Media.SoundPlayer Player;
             private bool PlayNow = false;
-            private fmPriorityEnum Prior = fmPriorityEnum.lowPriority;
+            private fmPriorityEnum Prior = fmPriorityEnum.P_NotConnect;
 
             public SoundInfoClass()
             {
@@ -346,13 +345,9 @@ namespace ZenlaTor
         /// </summary>
         public delegate fmUpdateInfoToClientClass UpdateObjectInfoAsyncDelegate(List<string> imeis);
 
-        private delegate void UpdateDateObjectTreeIndirCollback();
 
         private delegate void RefreshCurrentAlarmsIndirCollback();
         private delegate void StartRefreshInfoIndirCollback();
-        private delegate void RefreshObjectsInfoIndirCollback();
-        private delegate void RefreshObjectsInfoIndirCollback2(fmUpdateInfoToClientClass UpdateInfo);
-        private delegate void fillObjectTreeIndirCollback (bool needSort);
 
         public enum searchFieldEnum
         {

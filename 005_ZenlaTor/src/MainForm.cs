@@ -27,8 +27,6 @@ using MapWinGIS;
 using System.Diagnostics;
 using System.Data.SQLite;
 using FM2LocalStorage;
-using ExpandableGridView;
-using AxLiveVideoActiveXLib;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Lifetime;
 using LanviNo;
@@ -37,11 +35,8 @@ using PerpetuumSoft.Writers.Pdf;
 using PerpetuumSoft.Writers.Rtf;
 using PerpetuumSoft.Writers.Core;
 using PerpetuumSoft.Framework.Drawing;
-using Excel = Microsoft.Office.Interop.Excel;
 using System.ServiceProcess;
 using Microsoft.Win32;
-using iTextSharp.text.pdf;
-using AxGITROLib;
 using GMO;
 namespace ZenlaTor
 {
@@ -174,7 +169,7 @@ namespace ZenlaTor
                     waitForm.Text = "Подключение к серверу";
                     waitForm.Show();
                     getConnectStatus();
-                    if (ConnectStatus == fmConnectionStatusEnum.ServerUnavailable)
+                    if (ConnectStatus == fmConnectionStatusEnum.CS_CanNotConnect)
                     {
                         if (NeedLogin)
                             OnError(new Exception("Не удалось подключиться к серверу"), true);
@@ -197,7 +192,7 @@ namespace ZenlaTor
 
                     switch (status)
                     {
-                        case fmConnectionStatusEnum.Connected:
+                        case fmConnectionStatusEnum.CS_AllOk:
                             try
                             {
                                 LocalizationFile localizationFile = new LocalizationFile();
@@ -263,6 +258,7 @@ namespace ZenlaTor
                                 OnError(new Exception("Ошибка загрузки объектов", new Exception(loadError)), NeedLogin);
                                 client = null;
                                 Disconnect(true);
+                                return;
                             }
 
                             try
@@ -521,39 +517,39 @@ namespace ZenlaTor
                             ConnectToolStripMenuItem.Text = "Отключиться от сервера";
                             connLog("end case ok");
                             break;
-                        case fmConnectionStatusEnum.WrongPassword:
-                        case fmConnectionStatusEnum.UserNotFound:
+                        case fmConnectionStatusEnum.CS_BadPassword:
+                        case fmConnectionStatusEnum.CS_BadLogin:
                             OnError(new Exception("Пароль неверен или пользователь не найден"), true);
                             client = null;
                             Disconnect(true);
                             break;
-                        case fmConnectionStatusEnum.ServerUnavailable:
+                        case fmConnectionStatusEnum.CS_CanNotConnect:
                             if (NeedLogin)
                                 OnError(new Exception("Не удалось подключиться к серверу"), true);
                             client = null;
                             Disconnect(true);
                             break;
-                        case fmConnectionStatusEnum.UserBlocked:
+                        case fmConnectionStatusEnum.CS_UserBlocked:
                             OnError(new Exception("Ошибка авторизации на сервере: Пользователь заблокирован"), true);
                             client = null;
                             Disconnect(true);
                             break;
-                        case fmConnectionStatusEnum.AlreadyConnected:
+                        case fmConnectionStatusEnum.CS_AlreadyConnected:
                             OnError(new Exception("Пользователь уже подключен к системе"), true);
                             client = null;
                             Disconnect(true);
                             break;
-                        case fmConnectionStatusEnum.MaxConnectionsReached:
+                        case fmConnectionStatusEnum.CS_HaspProtectClients:
                             OnError(new Exception("Достигнуто максимальное число возможных подключений"), true);
                             client = null;
                             Disconnect(true);
                             break;
-                        case fmConnectionStatusEnum.OldClientVersion:
+                        case fmConnectionStatusEnum.CS_OldVersion:
                             OnError(new Exception("Устаревшая версия клиента. Пожалуйста, обновите."), true);
                             client = null;
                             Disconnect(true);
                             break;
-                        case fmConnectionStatusEnum.VendorRequired:
+                        case fmConnectionStatusEnum.CS_NotVendor:
                             OnError(new Exception("Версия клиента должна быть Vendor."), true);
                             client = null;
                             Disconnect(true);
@@ -707,10 +703,10 @@ namespace ZenlaTor
             string result = size.ToString() + "Bytes";
             try
             {
-                FileSizeEnum fs = FileSizeEnum.b;
+                FileSizeEnum fs = FileSizeEnum.Bytes;
                 while (size > 1024)
                 {
-                    if (fs == FileSizeEnum.GB)
+                    if (fs == FileSizeEnum.GBytes)
                         break;
                     size /= 1024;
                     fs = fs + 1;

@@ -125,7 +125,7 @@ namespace ZenlaTor
       if (map.GetType() == typeof(IngitForm))
       {
         ((IngitForm)map).MainMap.MouseAction += new AxGWXLib._IGWControlEvents_MouseActionEventHandler(OnMouseUp);
-        ((IngitForm)map).MainMap.mouseLeftType = GWXLib.GWX_MouseType.GWX_NONE;
+        ((IngitForm)map).MainMap.mouseLeftType = GWXLib.GWX_MouseType.GWX_MouseTypeNull;
       }
 
       if (map.GetType() == typeof(GMForm))
@@ -168,10 +168,10 @@ namespace ZenlaTor
     {
       try
       {
-        if (e.action == GWXLib.tagGWX_MouseAction.GXM_MOUSE_LEFT_UP && ModifierKeys == Keys.Control)
+        if (e.action == GWXLib.tagGWX_MouseAction.GWX_LButtonUp && ModifierKeys == Keys.Control)
         {
           double x = 0, y = 0;
-          ((IngitForm)map).MainMap.Dev2Geo(e.x, e.y, ref y, ref x);
+          ((IngitForm)map).MainMap.Dev2Geo(e.x, e.y, out y, out x);
 
           Longitude = x;
           Latitude = y;

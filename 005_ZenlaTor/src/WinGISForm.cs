@@ -128,7 +128,7 @@ namespace ZenlaTor
                 
         public double GeogrToMetric(double Lat1, double Lon1, double Lat2, double Lon2,double alt1,double alt2)
         {
-            CountDistanceClass c = new CountDistanceClass();
+            FM_Library.CountDistanceClass c = new FM_Library.CountDistanceClass();
             return c.Distance(Lat1, Lon1, Lat2, Lon2, alt1, alt2);          
         }
 
@@ -348,6 +348,7 @@ namespace ZenlaTor
             canva.fillCoordInfoTip += ((MainForm)ParentForm).fillCoordInfoTip;
             canva.fillObjectInfoTip += ((MainForm)ParentForm).fillObjectInfoTip;
             canva.OverlayReDraw += new gisCanva.OverlayReDrawDelegate(canva_OverlayReDraw);
+            ((MainForm)ParentForm).setCanvaEvents(canva);
         }
 
         private void canva_OverlayReDraw()

@@ -181,7 +181,7 @@ namespace ZenlaTor
                     // ToLocalTime when the rows are built. data1 is filled by ref, so on a failed
                     // call it may still hold earlier results, but the method returns before they
                     // are shown.
-                    mess = Client.getCerberGroupActionsReport(MainForm.Login, objects, sinceDate.ToUniversalTime(), toDate.ToUniversalTime(), ref data1);
+                    mess = Client.getCerberGroupActionsReport(MainForm.Login, objects, sinceDate.ToUniversalTime(), toDate.ToUniversalTime(), out data1);
                 }
                 finally
                 {

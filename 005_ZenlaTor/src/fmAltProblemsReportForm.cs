@@ -303,7 +303,7 @@ namespace ZenlaTor
                     continue;
                 if (pkts[i].Time > end)
                     break;
-                if (pkts[i].GPSData == null || pkts[i].GPSData.State != GPSstate.Normal)
+                if (pkts[i].GPSData == null || pkts[i].GPSData.State != GPSstate.GPS_valid)
                     tr++;
             }
             return tr;
@@ -326,7 +326,7 @@ namespace ZenlaTor
                         if (ObjectsTreeView.Nodes[i].Nodes[j].Checked)
                         {
                             // Objects whose class is not Locator are skipped.
-                            if (((fmObject)ObjectsTreeView.Nodes[i].Nodes[j].Tag).ClassType != fmObjectClassEnum.Locator)
+                            if (((fmObject)ObjectsTreeView.Nodes[i].Nodes[j].Tag).ClassType != fmObjectClassEnum.OC_Autopeleng)
                             {
                                 continue;
                             }
@@ -342,7 +342,7 @@ namespace ZenlaTor
                     fmObject obj = Groups.getObject(imeisTichTextBox.Lines[i]);
                     if (obj == null)
                         continue;
-                    if (obj.ClassType != fmObjectClassEnum.Locator)
+                    if (obj.ClassType != fmObjectClassEnum.OC_Autopeleng)
                     {
                         continue;
                     }
@@ -479,7 +479,7 @@ namespace ZenlaTor
                                     // Packets without a valid fix stay in readedPaks, which the
                                     // no-GPS count between distance leaps uses. They are excluded
                                     // from paks and from all averages.
-                                    if (pk.GPSData == null || pk.GPSData.State != GPSstate.Normal)
+                                    if (pk.GPSData == null || pk.GPSData.State != GPSstate.GPS_valid)
                                     {
                                         if (useNoGPScheckBox.Checked)
                                         {
@@ -508,7 +508,7 @@ namespace ZenlaTor
                                     }
 
                                     paks.Add(pk);
-                                    if (pk.PakType == PaketType.Blackbox)
+                                    if (pk.PakType == PaketType.PT_BlackBox)
                                         cBoxBlock++;
 
                                     sum_sats += pk.GPSData.TrackedSatellites;
@@ -826,14 +826,13 @@ namespace ZenlaTor
             List<List<double>> angleY = null;
             List<double> angleZ = null;
 
-            fr.isY2Axis = true;
+            // fmReportGraphForm keeps the curves of earlier calls on its pane and has one Y axis:
+            // the satellites curve is added unsaved, the altitude call adds its curve and saves both.
             fr.getGraph(imgPath, true, x,
-            y1, "Спутники", "Спутники", "Дата приема", angleX, angleY, angleZ);
-
-            fr.isY2Axis = false;
+            y1, "Спутники", "Спутники", "Дата приема", angleX, angleY, angleZ, false);
 
             return fr.getGraph(imgPath, true, x,
-            y2, "Высота", "Высота", "Дата приема", angleX, angleY, angleZ);
+            y2, "Высота", "Высота", "Дата приема", angleX, angleY, angleZ, true);
         }
 
         /// <summary>

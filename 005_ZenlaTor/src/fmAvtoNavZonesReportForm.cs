@@ -383,16 +383,16 @@ namespace ZenlaTor
             string str = "";
             switch (type)
             {
-                case fmAlarmFeatureEnum.Monitoring:
+                case fmAlarmFeatureEnum.AF_AllowZone:
                     str = "Охр. зона";
                     break;
-                case fmAlarmFeatureEnum.ControlPointIn:
+                case fmAlarmFeatureEnum.AF_CheckPoint:
                     str = "Контр. точка";
                     break;
-                case fmAlarmFeatureEnum.ProhibitedAreaIn:
+                case fmAlarmFeatureEnum.AF_ForbiddenZone:
                     str = "Запр. зона";
                     break;
-                case fmAlarmFeatureEnum.ConditionalZone:
+                case fmAlarmFeatureEnum.AF_MultZone:
                     str = "Сост. зона";
                     break;
 

@@ -57,7 +57,7 @@ namespace ZenlaTor
         {
             UnitsListBox.Items.Clear();
             for (int i = 0; i < obj.Sensors.Count; i++)
-                if (obj.Sensors[i].SensorType == (FM_Library.fmSensorTypeEnum.CounterSensor))
+                if (obj.Sensors[i].SensorType == (FM_Library.fmSensorTypeEnum.ST_Counter))
                 {
                     UnitsListBox.Items.Add(obj.Sensors[i].Name);
                     // Sensor ids 26 and 27 mark the first and second counter; any other counter
@@ -704,6 +704,15 @@ namespace ZenlaTor
         /// <param name="control"></param>
         /// <param name="oldState"></param>
         /// <param name="newState"></param>
+        /// <summary>
+        /// Tooltip of the point under the cursor: curve name, value and time (the X axis is a date).
+        /// </summary>
+        private string MyPointValueHandler(ZedGraphControl control, GraphPane pane, CurveItem curve, int iPt)
+        {
+            PointPair pt = curve[iPt];
+            return curve.Label.Text + ": " + FM_Library.fmUtils.doubleToStr(pt.Y) + " (" + new XDate(pt.X).DateTime.ToString() + ")";
+        }
+
         private void MyZoomEvent(ZedGraphControl control, ZoomState oldState,
                         ZoomState newState)
         {

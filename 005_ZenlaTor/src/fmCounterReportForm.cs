@@ -9,7 +9,6 @@ using System.Runtime.Remoting;
 using System.Windows.Forms;
 using System.Xml.Serialization;
 using FM_Library;
-using ExpandableGridView;
 using PerpetuumSoft.Reporting.Components;
 using PerpetuumSoft.Reporting.Parsing;
 using PerpetuumSoft.Reporting.DOM;
@@ -96,7 +95,7 @@ namespace ZenlaTor
                             bool exists = false;
                             foreach (fmSensor sensor in obj.Sensors)
                             {
-                                if (sensor.SensorType == fmSensorTypeEnum.SENS_COUNTER)
+                                if (sensor.SensorType == fmSensorTypeEnum.ST_Counter)
                                 {
                                     exists = true;
                                     break;
@@ -214,7 +213,7 @@ namespace ZenlaTor
                         {
                         }
                     }
-                    res = Client.getCounterReport(MainForm.Login,m_object, SinceDate.ToUniversalTime(), ToDate.ToUniversalTime(), ref data, timeSpan.TotalHours);
+                    res = Client.getCounterReport(MainForm.Login,m_object, SinceDate.ToUniversalTime(), ToDate.ToUniversalTime(), out data, timeSpan.TotalHours);
                 }
                 finally
                 {
@@ -263,7 +262,7 @@ namespace ZenlaTor
                 // record. Counter_num counts every counter sensor of the object, matched or not.
                 for (int j = 0; j < m_object[i].Sensors.Count; j++)
                 {
-                    if (m_object[i].Sensors[j].SensorType == fmSensorTypeEnum.SENS_COUNTER)
+                    if (m_object[i].Sensors[j].SensorType == fmSensorTypeEnum.ST_Counter)
                     {
                         Counter_num++;
                         if (sensor_data[0].Counter1Id == m_object[i].Sensors[j].SensorId)

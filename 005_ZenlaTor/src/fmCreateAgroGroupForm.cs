@@ -39,10 +39,10 @@ namespace ZenlaTor
                     {
                         group = new fmAgroZoneGroupClass();
                         group.Name = this.nameTextBox.Text;
-                        // The group passed to the parent is the one returned through the out
+                        // The group passed to the parent is the one returned through the ref
                         // parameter. A non-null result is the server's error text, and the form
                         // then stays open so the user can retry.
-                        res = _client.saveAgroGroup(MainForm.Login, out group);
+                        res = _client.saveAgroGroup(MainForm.Login, ref group);
                         if (res != null)
                         {
                             MessageBox.Show("Ошибка создания группы:\r\n" + res);

@@ -40,7 +40,7 @@ namespace ZenlaTor
 
         public bool isEdit = false;
         public fmTelriNixEvent ev = new fmTelriNixEvent();
-        public fmTelriNixEventEnum evtype = fmTelriNixEventEnum.OTHER;
+        public fmTelriNixEventEnum evtype = fmTelriNixEventEnum.SE_Fire;
 
         public double camLat = 0;
         public double camLon = 0;
@@ -85,12 +85,12 @@ namespace ZenlaTor
             {
                 // This view reacts to the left button press rather than the release. Like the
                 // other views it requires Ctrl alone.
-                if (e.action == GWXLib.tagGWX_MouseAction.GWX_MOUSE_LBTN_PRESSED && Control.ModifierKeys == Keys.Control)
+                if (e.action == GWXLib.tagGWX_MouseAction.GWX_LButtonDown && Control.ModifierKeys == Keys.Control)
                 {
                     // Get the click coordinates
                     double x = 0;
                     double y = 0;
-                    ((IngitForm)frm).MainMap.Dev2Geo(e.x, e.y, ref x, ref y);
+                    ((IngitForm)frm).MainMap.Dev2Geo(e.x, e.y, out x, out y);
                     // Save the new values to the cache
                     camLat = x;
                     camLon = y;

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Drawing;
 using System.Windows.Forms;
 using zed21=ZedGraph;
-using FM = FM_Library;
 using LanviNo;
 using System.Threading;
 using System.Runtime.Remoting;
@@ -17,9 +16,9 @@ namespace ZenlaTor
     public partial class fmFuelGraphForm : Form
     {
         private MainForm frm;
-        private FM.fmServer client;
+        private FM_Library.fmServer client;
 
-        public fmFuelGraphForm(FM.fmObject _obj, MainForm main, ref FM.fmServer Client)
+        public fmFuelGraphForm(FM_Library.fmObject _obj, MainForm main, ref FM_Library.fmServer Client)
         {
             InitializeComponent();
             obj = _obj;
@@ -27,9 +26,9 @@ namespace ZenlaTor
             client = Client;
         }
 
-        FM.fmObject obj = null;
+        FM_Library.fmObject obj = null;
         List<Terminal_Paket> term_packets = new List<Terminal_Paket>();
-        FM.fmFuelingDayReportClass reps = new FM.fmFuelingDayReportClass();
+        FM_Library.fmFuelingDayReportClass reps = new FM_Library.fmFuelingDayReportClass();
 
         class graphInfo
         {
@@ -60,7 +59,7 @@ namespace ZenlaTor
 
         private void ShowButton_Click(object sender, EventArgs e)
         {
-            List<FM.fmTrackPoint> info = null;
+            List<FM_Library.fmTrackPoint> info = null;
             try
             {
                 DateTime SinceDateTime = frm.getSinceTime();
@@ -99,7 +98,7 @@ namespace ZenlaTor
                         info = client.getObjectInfo(MainForm.Login, this.obj.IMEI, SinceDateTime.ToUniversalTime(), ToDateTime.ToUniversalTime(), false);
 
                         //заправки:
-                        List<FM.fmObject> objs = new List<FM.fmObject>();
+                        List<FM_Library.fmObject> objs = new List<FM_Library.fmObject>();
                         objs.Add(this.obj);
                         // Local offset from UTC in hours, handed to the server so it can group the
                         // fueling report by local days.
@@ -110,8 +109,8 @@ namespace ZenlaTor
                         // The report table is keyed by the object's Uid. A missing entry is
                         // swapped for an empty report, so the fueling loops below just find
                         // nothing.
-                        reps = (FM.fmFuelingDayReportClass)repss[this.obj.Uid];
-                        if (reps == null) this.reps = new FM.fmFuelingDayReportClass();
+                        reps = (FM_Library.fmFuelingDayReportClass)repss[this.obj.Uid];
+                        if (reps == null) this.reps = new FM_Library.fmFuelingDayReportClass();
 
                     }
                     finally
@@ -168,23 +167,23 @@ namespace ZenlaTor
                 bool useLLS=false;
                 for (int i = 0; i < obj.Sensors.Count; i++)
                 {
-                    if (obj.Sensors[i].SensorType != FM.fmSensorTypeEnum.AnalogFuelSensor &&
-                        obj.Sensors[i].SensorType != FM.fmSensorTypeEnum.CANFuelTank &&
-                        obj.Sensors[i].SensorType != FM.fmSensorTypeEnum.RS232Sensor &&
-                         obj.Sensors[i].SensorType != FM.fmSensorTypeEnum.LLS &&
-                        obj.Sensors[i].SensorType != FM.fmSensorTypeEnum.TeletrakTank &&
-                        obj.Sensors[i].SensorType != FM.fmSensorTypeEnum.GPSWialonSpeed) continue;
-                    if (!this.showSpeedcheckBox.Checked && this.obj.Sensors[i].SensorType == FM.fmSensorTypeEnum.GPSWialonSpeed) continue;
-                    FM.fmSensor sens = this.obj.Sensors[i];
-                    FM.fmCounterSensorClass counter2 = null;
+                    if (obj.Sensors[i].SensorType != FM_Library.fmSensorTypeEnum.ST_Fuel &&
+                        obj.Sensors[i].SensorType != FM_Library.fmSensorTypeEnum.ST_CANFuelTank &&
+                        obj.Sensors[i].SensorType != FM_Library.fmSensorTypeEnum.ST_StrelaD232 &&
+                         obj.Sensors[i].SensorType != FM_Library.fmSensorTypeEnum.ST_LLS &&
+                        obj.Sensors[i].SensorType != FM_Library.fmSensorTypeEnum.ST_Counter &&
+                        obj.Sensors[i].SensorType != FM_Library.fmSensorTypeEnum.ST_Velocity) continue;
+                    if (!this.showSpeedcheckBox.Checked && this.obj.Sensors[i].SensorType == FM_Library.fmSensorTypeEnum.ST_Velocity) continue;
+                    FM_Library.fmSensor sens = this.obj.Sensors[i];
+                    FM_Library.fmCounterSensorClass counter2 = null;
                     // Counter sensors are paired by ids 26 and 27. Whichever one comes first
                     // becomes the base (26) with 27 as the subtrahend. useSub then stops the
                     // partner from being drawn as a second curve.
-                    if (this.obj.Sensors[i].SensorType == FM.fmSensorTypeEnum.TeletrakTank)
+                    if (this.obj.Sensors[i].SensorType == FM_Library.fmSensorTypeEnum.ST_Counter)
                     {
-                        if (((FM.fmCounterSensorClass)this.obj.Sensors[i]).realSensorType == FM.fmSensorTypeEnum.TeletrakTank) continue;
+                        if (((FM_Library.fmCounterSensorClass)this.obj.Sensors[i]).realSensorType == FM_Library.fmSensorTypeEnum.ST_Counter) continue;
                         if (useSub) continue;
-                        if (((FM.fmCounterSensorClass)this.obj.Sensors[i]).useSub)
+                        if (((FM_Library.fmCounterSensorClass)this.obj.Sensors[i]).useSub)
                         {
                             if (sens.SensorId == 26)
                             {
@@ -192,7 +191,7 @@ namespace ZenlaTor
                                 {
                                     if (this.obj.Sensors[j].SensorId == 27)
                                     {
-                                        counter2 = (FM.fmCounterSensorClass)this.obj.Sensors[j];
+                                        counter2 = (FM_Library.fmCounterSensorClass)this.obj.Sensors[j];
                                         useSub = true;
                                         break;
                                     }
@@ -204,7 +203,7 @@ namespace ZenlaTor
                                 {
                                     if (this.obj.Sensors[j].SensorId == 26)
                                     {
-                                        counter2 = (FM.fmCounterSensorClass)sens;
+                                        counter2 = (FM_Library.fmCounterSensorClass)sens;
                                         sens = this.obj.Sensors[j];
                                         useSub = true;
                                         break;
@@ -216,11 +215,11 @@ namespace ZenlaTor
                     }
                     // When summing is enabled, only the first analog or LLS sensor is drawn, since
                     // its curve already holds the sum of all of them.
-                    if (sens.SensorType == FM.fmSensorTypeEnum.AnalogFuelSensor && useAnalog && obj.summAnalogFuel) continue;
-                    if (sens.SensorType == FM.fmSensorTypeEnum.LLS && useLLS && obj.summLLS) continue;
+                    if (sens.SensorType == FM_Library.fmSensorTypeEnum.ST_Fuel && useAnalog && obj.summAnalogFuel) continue;
+                    if (sens.SensorType == FM_Library.fmSensorTypeEnum.ST_LLS && useLLS && obj.summLLS) continue;
                     this.fillSensorGraphInfo(sens,counter2);
-                    if (sens.SensorType == FM.fmSensorTypeEnum.AnalogFuelSensor) useAnalog = true;
-                    if (sens.SensorType == FM.fmSensorTypeEnum.LLS) useLLS = true;
+                    if (sens.SensorType == FM_Library.fmSensorTypeEnum.ST_Fuel) useAnalog = true;
+                    if (sens.SensorType == FM_Library.fmSensorTypeEnum.ST_LLS) useLLS = true;
 
                 }
                 string unitGraphic = this.CreateUnitGraphic(ref pane);
@@ -270,7 +269,7 @@ namespace ZenlaTor
         }
 
 
-        private List<Terminal_Paket> parsePakets(List<FM.fmTrackPoint> info)
+        private List<Terminal_Paket> parsePakets(List<FM_Library.fmTrackPoint> info)
         {
 
             List<Terminal_Paket> ret = new List<Terminal_Paket>();
@@ -289,7 +288,7 @@ namespace ZenlaTor
                     // comparisons with fueling StopTime and the axis dates use these local values.
                     tp.Time = tp.Time.ToLocalTime();
 
-                    FM.fmUtils.editTPExtPowerDepence(ref tp, this.obj);
+                    FM_Library.fmUtils.editTPExtPowerDepence(ref tp, this.obj);
                     if (obj.summTeltCount) //суммируем показания тельтоника. Здесь сделаем так-же,
                     //как при показе в режиме треккинга, в ZenlaTor.TreckingForm.ShowTrackOnMap
                     {
@@ -406,7 +405,7 @@ namespace ZenlaTor
             return val;
         }
 
-        private void fillSensorGraphInfo(FM.fmSensor sens, FM.fmCounterSensorClass counter2)
+        private void fillSensorGraphInfo(FM_Library.fmSensor sens, FM_Library.fmCounterSensorClass counter2)
         {
 
             List<DateTime> dt = new List<DateTime>();
@@ -417,51 +416,51 @@ namespace ZenlaTor
             int numLLS = 0;
             for (int i = 0; i < obj.Sensors.Count; i++)
             {
-                if (obj.Sensors[i].SensorType == FM.fmSensorTypeEnum.LLS) numLLS++;
+                if (obj.Sensors[i].SensorType == FM_Library.fmSensorTypeEnum.ST_LLS) numLLS++;
             }
 
             for (int i = 0; i < term_packets.Count; i++)
             {
-                if (!FM.fmUtils.checkSensorOnPower(this.obj, sens.SensorId, term_packets[i])) continue;
-                if (sens.SensorType == FM.fmSensorTypeEnum.AnalogFuelSensor)
+                if (!FM_Library.fmUtils.checkSensorOnPower(this.obj, sens.SensorId, term_packets[i])) continue;
+                if (sens.SensorType == FM_Library.fmSensorTypeEnum.ST_Fuel)
                 {
                     if (term_packets[i].IOData == null) continue;
-                    double BaseVAl = ((FM.fmFuelSensor)sens).getCalibrValue(term_packets[i].IOData.getAnalogInputValue(sens.SensorId));
+                    double BaseVAl = ((FM_Library.fmFuelSensor)sens).getCalibrValue(term_packets[i].IOData.getAnalogInputValue(sens.SensorId));
                     if (CountNum > 1 && this.obj.summAnalogFuel)
                     {
                         for (int ii = 0; ii < this.obj.Sensors.Count; ii++)
                         {
-                            if (this.obj.Sensors[ii].SensorId != sens.SensorId && this.obj.Sensors[ii].SensorType == FM.fmSensorTypeEnum.AnalogFuelSensor)
+                            if (this.obj.Sensors[ii].SensorId != sens.SensorId && this.obj.Sensors[ii].SensorType == FM_Library.fmSensorTypeEnum.ST_Fuel)
                             {
-                                BaseVAl += ((FM.fmFuelSensor)this.obj.Sensors[ii]).getCalibrValue(term_packets[i].IOData.getAnalogInputValue(this.obj.Sensors[ii].SensorId));
+                                BaseVAl += ((FM_Library.fmFuelSensor)this.obj.Sensors[ii]).getCalibrValue(term_packets[i].IOData.getAnalogInputValue(this.obj.Sensors[ii].SensorId));
                             }
                         }
                     }
                     dt.Add(term_packets[i].Time);
                     vals.Add(BaseVAl);
                 }
-                if (sens.SensorType == FM.fmSensorTypeEnum.LLS)
+                if (sens.SensorType == FM_Library.fmSensorTypeEnum.ST_LLS)
                 {
                     if (term_packets[i].ExtendedData == null) continue;
 
                     string resString = "";
                     if (!sens.getSensorValue(term_packets[i], out resString, obj, false)) continue;
 
-                    double BaseVAl = ((FM.fmLLSSensor)sens).getCalibrValue(term_packets[i].ExtendedData.getDUTstrelaD232(((FM.fmLLSSensor)sens).lls_number));
+                    double BaseVAl = ((FM_Library.fmLLSSensor)sens).getCalibrValue(term_packets[i].ExtendedData.getDUTstrelaD232(((FM_Library.fmLLSSensor)sens).lls_number));
                     if (numLLS > 1 && this.obj.summLLS)
                     {
                         for (int ii = 0; ii < this.obj.Sensors.Count; ii++)
                         {
-                            if (this.obj.Sensors[ii].SensorId != sens.SensorId && this.obj.Sensors[ii].SensorType == FM.fmSensorTypeEnum.LLS)
+                            if (this.obj.Sensors[ii].SensorId != sens.SensorId && this.obj.Sensors[ii].SensorType == FM_Library.fmSensorTypeEnum.ST_LLS)
                             {
-                                BaseVAl += ((FM.fmLLSSensor)this.obj.Sensors[ii]).getCalibrValue(term_packets[i].ExtendedData.getDUTstrelaD232(((FM.fmLLSSensor)this.obj.Sensors[ii]).lls_number));
+                                BaseVAl += ((FM_Library.fmLLSSensor)this.obj.Sensors[ii]).getCalibrValue(term_packets[i].ExtendedData.getDUTstrelaD232(((FM_Library.fmLLSSensor)this.obj.Sensors[ii]).lls_number));
                             }
                         }
                     }
                     dt.Add(term_packets[i].Time);
                     vals.Add(BaseVAl);
                 }
-                if (sens.SensorType == FM.fmSensorTypeEnum.CANFuelTank)
+                if (sens.SensorType == FM_Library.fmSensorTypeEnum.ST_CANFuelTank)
                 {
                     if (term_packets[i].ExtendedData == null) continue;
 
@@ -473,73 +472,73 @@ namespace ZenlaTor
                     // skipped.
                     if (baseVal == -1) continue;
                     dt.Add(term_packets[i].Time);
-                    vals.Add(((FM.fmCANFuelTankSensor)sens).getCalibrValue(baseVal));
+                    vals.Add(((FM_Library.fmCANFuelTankSensor)sens).getCalibrValue(baseVal));
                 }
-                if (sens.SensorType == FM.fmSensorTypeEnum.RS232Sensor)
+                if (sens.SensorType == FM_Library.fmSensorTypeEnum.ST_StrelaD232)
                 {
                     if (term_packets[i].ExtendedData == null) continue;
                     dt.Add(term_packets[i].Time);
-                    vals.Add(((FM.fmRS232Sensor)sens).getCalibrValue(term_packets[i].ExtendedData.getDUTstrelaD232()));
+                    vals.Add(((FM_Library.fmRS232Sensor)sens).getCalibrValue(term_packets[i].ExtendedData.getDUTstrelaD232()));
                 }
-                if (sens.SensorType == FM.fmSensorTypeEnum.TeletrakTank)
+                if (sens.SensorType == FM_Library.fmSensorTypeEnum.ST_Counter)
                 {
                     if (term_packets[i].ExtendedData == null) continue;
                     dt.Add(term_packets[i].Time);
-                    double baseVal = ((FM.fmCounterSensorClass)sens).getCalibrValue(term_packets[i].ExtendedData.getCounter(sens.getCounterNum()));
+                    double baseVal = ((FM_Library.fmCounterSensorClass)sens).getCalibrValue(term_packets[i].ExtendedData.getCounter(sens.getCounterNum()));
                     double resVal = baseVal;
-                    if (((FM.fmCounterSensorClass)sens).useSub && counter2!=null)
+                    if (((FM_Library.fmCounterSensorClass)sens).useSub && counter2!=null)
                     {
                         double val2 = counter2.getCalibrValue(term_packets[i].ExtendedData.getCounter(counter2.getCounterNum()));
                         // subCounter picks the order of the difference: 1 gives base minus second,
                         // 2 gives second minus base, and any other value keeps the base reading.
-                        if (((FM.fmCounterSensorClass)sens).subCounter == 1)
+                        if (((FM_Library.fmCounterSensorClass)sens).subCounter == 1)
                         {
                             resVal = baseVal - val2;
                         }
-                        if (((FM.fmCounterSensorClass)sens).subCounter == 2)
+                        if (((FM_Library.fmCounterSensorClass)sens).subCounter == 2)
                         {
                             resVal = val2 - baseVal;
                         }
                     }
                     vals.Add(resVal);
                 }
-                if (sens.SensorType == FM.fmSensorTypeEnum.GPSWialonSpeed)
+                if (sens.SensorType == FM_Library.fmSensorTypeEnum.ST_Velocity)
                 {
                     if (term_packets[i].GPSData == null) continue;
-                    if (term_packets[i].GPSData.State!=GPSstate.GPRMC) continue;
+                    if (term_packets[i].GPSData.State!=GPSstate.GPS_valid) continue;
                     dt.Add(term_packets[i].Time);
                     vals.Add(term_packets[i].GPSData.Speed);
                 }
 
             }
             if (vals.Count == 0) return;
-            if (sens.SensorType == FM.fmSensorTypeEnum.AnalogFuelSensor && ((FM.fmFuelSensor)sens).UseAntiAliasing)
+            if (sens.SensorType == FM_Library.fmSensorTypeEnum.ST_Fuel && ((FM_Library.fmFuelSensor)sens).UseAntiAliasing)
             {
-                FM.fmAntiAliasingClass sm = new FM.fmAntiAliasingClass();
+                FM_Library.fmAntiAliasingClass sm = new FM_Library.fmAntiAliasingClass();
                 sm.getSimpleMovingAverageValueWithSpeed(vals, dt, out vals, sens.AliasWindow, 200, 5, false);
             }
-            if (sens.SensorType == FM.fmSensorTypeEnum.CANFuelTank && ((FM.fmCANFuelTankSensor)sens).UseAntiAliasing)
+            if (sens.SensorType == FM_Library.fmSensorTypeEnum.ST_CANFuelTank && ((FM_Library.fmCANFuelTankSensor)sens).UseAntiAliasing)
             {
-                FM.fmAntiAliasingClass sm = new FM.fmAntiAliasingClass();
+                FM_Library.fmAntiAliasingClass sm = new FM_Library.fmAntiAliasingClass();
                 sm.getSimpleMovingAverageValueWithSpeed(vals, dt, out vals, sens.AliasWindow, 200, 5, false);
             }
-            if (sens.SensorType == FM.fmSensorTypeEnum.RS232Sensor && ((FM.fmRS232Sensor)sens).UseAntiAliasing)
+            if (sens.SensorType == FM_Library.fmSensorTypeEnum.ST_StrelaD232 && ((FM_Library.fmRS232Sensor)sens).UseAntiAliasing)
             {
-                FM.fmAntiAliasingClass sm = new FM.fmAntiAliasingClass();
+                FM_Library.fmAntiAliasingClass sm = new FM_Library.fmAntiAliasingClass();
                 sm.getSimpleMovingAverageValueWithSpeed(vals, dt, out vals, sens.AliasWindow, 200, 5, false);
             }
-            if (sens.SensorType == FM.fmSensorTypeEnum.LLS && ((FM.fmLLSSensor)sens).UseAntiAliasing)
+            if (sens.SensorType == FM_Library.fmSensorTypeEnum.ST_LLS && ((FM_Library.fmLLSSensor)sens).UseAntiAliasing)
             {
-                FM.fmAntiAliasingClass sm = new FM.fmAntiAliasingClass();
+                FM_Library.fmAntiAliasingClass sm = new FM_Library.fmAntiAliasingClass();
                 sm.getSimpleMovingAverageValueWithSpeed(vals, dt, out vals, sens.AliasWindow, 200, 5, false);
             }
 
             graphInfo gi = new graphInfo();
-            gi.isCounter = sens.SensorType == FM.fmSensorTypeEnum.TeletrakTank;
-            gi.isSpeed = sens.SensorType == FM.fmSensorTypeEnum.GPSWialonSpeed;
+            gi.isCounter = sens.SensorType == FM_Library.fmSensorTypeEnum.ST_Counter;
+            gi.isSpeed = sens.SensorType == FM_Library.fmSensorTypeEnum.ST_Velocity;
             gi.name = sens.Name;
             
-            if (sens.SensorType == FM.fmSensorTypeEnum.TeletrakTank)
+            if (sens.SensorType == FM_Library.fmSensorTypeEnum.ST_Counter)
             {
                 List<DateTime> ToSubtract = new List<DateTime>();
                 List<double> ToSummVal=new List<double>();
@@ -731,6 +730,15 @@ namespace ZenlaTor
             return "Л";
         }
 
+        /// <summary>
+        /// Tooltip of the point under the cursor: curve name, value and time (the X axis is a date).
+        /// </summary>
+        string MyPointValueHandler(ZedGraph.ZedGraphControl control, ZedGraph.GraphPane pane, ZedGraph.CurveItem curve, int iPt)
+        {
+            ZedGraph.PointPair pt = curve[iPt];
+            return curve.Label.Text + ": " + FM_Library.fmUtils.doubleToStr(pt.Y) + " (" + new ZedGraph.XDate(pt.X).DateTime.ToString() + ")";
+        }
+
         void MyZoomEvent(ZedGraph.ZedGraphControl control, ZedGraph.ZoomState oldState, ZedGraph.ZoomState newState)
         {
 
@@ -751,7 +759,7 @@ namespace ZenlaTor
         }
         private bool checkSensorOnPower(int SensorId, Terminal_Paket tp, int num_analogs)
         {
-            return FM.fmUtils.checkSensorOnPower(this.obj, SensorId, tp);
+            return FM_Library.fmUtils.checkSensorOnPower(this.obj, SensorId, tp);
 
         }
 

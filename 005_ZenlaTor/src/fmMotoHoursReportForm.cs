@@ -7,9 +7,7 @@ using System.Runtime.Remoting;
 using System.Security.Cryptography;
 using System.Windows.Forms;
 using FM_Library;
-using ExpandableGridView;
 using MapWinGIS;
-using Excel = Microsoft.Office.Interop.Excel;
 using System.Threading;
 
 namespace ZenlaTor
@@ -179,8 +177,8 @@ namespace ZenlaTor
             {
                 for (int j = 0; j < SelectedObjects[i].Sensors.Count; j++)
                 {
-                    if (SelectedObjects[i].Sensors[j].SensorType == fmSensorTypeEnum.CounterSensor)
-                        if (((fmCounterSensorClass)SelectedObjects[i].Sensors[j]).realSensorType == fmSensorTypeEnum.FuelAcSensor)
+                    if (SelectedObjects[i].Sensors[j].SensorType == fmSensorTypeEnum.ST_Counter)
+                        if (((fmCounterSensorClass)SelectedObjects[i].Sensors[j]).realSensorType == fmSensorTypeEnum.ST_Fuel)
                             IsCounterSensor = true;
                 }
             }

@@ -539,7 +539,7 @@ namespace ZenlaTor
                         {
                         }
                     }
-                    error = Client.getCheckPointsReport(MainForm.Login, objectIDList, sinceTime.ToUniversalTime(), toTime.ToUniversalTime(), ref data1);
+                    error = Client.getCheckPointsReport(MainForm.Login, objectIDList, sinceTime.ToUniversalTime(), toTime.ToUniversalTime(), out data1);
                 }
                 finally
                 { 
@@ -711,13 +711,13 @@ namespace ZenlaTor
             string result = "";
             switch(type)
             {
-                case FM_Library.fmAlarmFeatureEnum.Wialon_SafeZone:
+                case FM_Library.fmAlarmFeatureEnum.AF_AllowZone:
                     result = "Охр. зона";
                     break;
-                case FM_Library.fmAlarmFeatureEnum.Wialon_Chekpoint:
+                case FM_Library.fmAlarmFeatureEnum.AF_CheckPoint:
                     result = "Контр. точка";
                     break;
-                case FM_Library.fmAlarmFeatureEnum.Wialon_UnsafeZone:
+                case FM_Library.fmAlarmFeatureEnum.AF_ForbiddenZone:
                     result = "Запр. зона";
                     break;
             }

@@ -142,7 +142,7 @@ namespace ZenlaTor
                         bool flag_counter = false;
                         foreach (fmSensor sens in obj.Sensors)
                         {
-                            if (sens.SensorType == fmSensorTypeEnum.ST_COUNTERSENSOR)
+                            if (sens.SensorType == fmSensorTypeEnum.ST_Counter)
                             {
                                 flag_counter = true;
                                 break;
@@ -283,7 +283,7 @@ namespace ZenlaTor
                         catch { }
                     }
                     ret = Client.getCounterReport(MainForm.Login, list, SinceDate.ToUniversalTime(), ToDate.ToUniversalTime(),
-                    ref data1, tt.TotalHours, GraphcheckBox.Checked);
+                    out data1, tt.TotalHours, GraphcheckBox.Checked);
                 }
                 finally
                 {
@@ -397,7 +397,7 @@ namespace ZenlaTor
                     // first day only.
                     for (int ind = 0; ind < obj[i].Sensors.Count; ind++)
                     {
-                        if (obj[i].Sensors[ind].SensorType == fmSensorTypeEnum.ST_COUNTERSENSOR)
+                        if (obj[i].Sensors[ind].SensorType == fmSensorTypeEnum.ST_Counter)
                         {
                             cr_num++;
                             if (values[0].Counter1Id == obj[i].Sensors[ind].SensorId)

@@ -249,7 +249,7 @@ namespace ZenlaTor
                     }
 
                     int repId = 0;
-                    error = Client.getDistanceReport(MainForm.Login, list, givenTime.ToUniversalTime(), givenToTime.ToUniversalTime(), out data1, tsLocal.TotalHours, period, max_range, epsilon, out repId, false, fmReportTypeEnum.rtExcel);
+                    error = Client.getDistanceReport(MainForm.Login, list, givenTime.ToUniversalTime(), givenToTime.ToUniversalTime(), out data1, tsLocal.TotalHours, period, max_range, epsilon, ref repId, false, fmReportTypeEnum.RT_Distance);
                 }
                 catch (Exception ex)
                 {

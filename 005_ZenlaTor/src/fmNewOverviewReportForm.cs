@@ -752,7 +752,7 @@ namespace ZenlaTor
                             {
                             }
                         }
-                        str = this.Client.getOverviewReport(MainForm.Login, obj2, sinceTime.ToUniversalTime(), toTime.ToUniversalTime(), ref this.data1, span.TotalHours, this.period, this.max_range, this.epsilon);
+                        str = this.Client.getOverviewReport(MainForm.Login, obj2, sinceTime.ToUniversalTime(), toTime.ToUniversalTime(), out this.data1, span.TotalHours, this.period, this.max_range, this.epsilon);
                     }
                     finally
                     {

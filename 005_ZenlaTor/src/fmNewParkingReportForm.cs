@@ -855,7 +855,7 @@ namespace ZenlaTor
 
                 string userMessage = obj.Name + "\n" + text;
 
-                MapsPattern.ShowUserPoint(f, userMessage, ovUserPointType.upExclamationMark, false, lat, lon);
+                MapsPattern.ShowUserPoint(f, userMessage, ovUserPointType.UP_AutoPark, false, lat, lon);
                 MapsPattern.SetMapCenter(f, lat, lon);
             }
             catch (Exception ex)

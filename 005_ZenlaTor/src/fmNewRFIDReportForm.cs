@@ -614,7 +614,7 @@ namespace ZenlaTor
                     }
 
                     data_new = Client.getRFIDReport(MainForm.Login, sel_objs, sinceDate.ToUniversalTime(), 
-                        toDate.ToUniversalTime(),ref data1, tz.TotalHours);
+                        toDate.ToUniversalTime(),out data1, tz.TotalHours);
                 }
                 catch (Exception err)
                 {
@@ -859,7 +859,7 @@ namespace ZenlaTor
 
                 string pnt_string = obj.Name + "\n" + msg;
                 MapsPattern.ShowUserPoint(f, pnt_string,
-                    gisOverlay.ovUserPointType.uptInformation, false, lat, lon);
+                    gisOverlay.ovUserPointType.UP_Unknown, false, lat, lon);
                 MapsPattern.SetMapCenter(f, lat,
                     lon);
             }

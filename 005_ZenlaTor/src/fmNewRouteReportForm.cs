@@ -380,7 +380,7 @@ namespace ZenlaTor
                                 alarmRow[alarmTextColumn] = objData[k].alarms[j].AlarmText;
                                 // The planned time is appended only for time violations that have
                                 // a planned time set.
-                                if (objData[k].alarms[j].Flag == fmAlarmTypeEnum.RouteObjectTimeViolation)
+                                if (objData[k].alarms[j].Flag == fmAlarmTypeEnum.AT_RouteTimeAlarm)
                                     if (objData[k].alarms[j].planATime != DateTime.MinValue)
                                         alarmRow[alarmTextColumn] = objData[k].alarms[j].AlarmText + "(План: " + objData[k].alarms[j].planATime.ToLocalTime().ToString("HH:mm") + ")";
                                 alarmRow[alarmDirectionColumn] = objData[k].direction;

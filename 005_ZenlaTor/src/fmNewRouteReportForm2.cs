@@ -338,8 +338,8 @@ namespace ZenlaTor
                          routeRow[objToRouteRelUidColumn] = obj[i].Uid;
                          routeRow[routeDirColumn] = objData[j].direction;
                          
-                         routeRow[routeDistColumn] = objData[j].dist.doubleToStr(2);
-                         routeRow[routeFuelColumn]=objData[j].fuel.doubleToStr(2);
+                         routeRow[routeDistColumn] = FM_Library.fmUtils.doubleToStr(objData[j].dist, 2);
+                         routeRow[routeFuelColumn]=FM_Library.fmUtils.doubleToStr(objData[j].fuel, 2);
                          routeRow[routeNameColumn] = objData[j].routeName;
                          routeRow[routeNumColumn] = j + 1;
                          // A planned time of DateTime.MinValue means there is no plan, and the
@@ -411,7 +411,7 @@ namespace ZenlaTor
                              alarmRow[alarmTextColumn] = objData[j].alarms[k].AlarmText;
                              // Only on-time alarms that have a planned time get the planned time
                              // appended to their text, for example " (План: 14:30)".
-                             if ((objData[j].alarms[k].Flag == fmAlarmTypeEnum.FM_ALARM_TYPE_ON_TIME) &&
+                             if ((objData[j].alarms[k].Flag == fmAlarmTypeEnum.AT_RouteTimeAlarm) &&
                                  (objData[j].alarms[k].planATime != DateTime.MinValue))
                                  alarmRow[alarmTextColumn] = objData[j].alarms[k].AlarmText + " (План: " + objData[j].alarms[k].planATime.ToLocalTime().ToString("HH:mm") + ")";
                              alarmRow[alarmToObjRelUidColumn] = obj[i].Uid;
@@ -426,8 +426,8 @@ namespace ZenlaTor
                      // and distance and fuel summed as doubles. Distance and fuel are formatted
                      // only after summing, so rounding is applied once.
                      totalRow[totalAlarmColumnColumn] = totalAlarms;
-                     totalRow[totalDistColumn] = totalDist.doubleToStr(2);
-                     totalRow[totalFuelColumn] = totalFuel.doubleToStr(2);
+                     totalRow[totalDistColumn] = FM_Library.fmUtils.doubleToStr(totalDist, 2);
+                     totalRow[totalFuelColumn] = FM_Library.fmUtils.doubleToStr(totalFuel, 2);
                      totalRow[totalNumColumn] = objData.Count;
                      totalRow[totalToObjRelUidColumn] = obj[i].Uid;
                      totalDataTable.Rows.Add(totalRow);

@@ -319,7 +319,7 @@ namespace ZenlaTor
                             // kept in the object's alarm list, so the group violation counts below
                             // are taken from these alarms only. numAlarms, by contrast, is summed
                             // from the server count for every task.
-                            if (objReps[j].alarms[k].Flag == fmAlarmTypeEnum.OutRoute)
+                            if (objReps[j].alarms[k].Flag == fmAlarmTypeEnum.AT_WayTaskAlarm)
                             {
                                 DataRow eventRow = taskEventsTable.NewRow();
                                 eventRow[relatEvToTaskUidColumn] = objReps[j].taskUid;

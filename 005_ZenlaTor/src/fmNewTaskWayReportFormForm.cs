@@ -918,7 +918,7 @@ namespace ZenlaTor
                         // The period is sent to the server in UTC; returned times are turned back
                         // to local time when rows are filled.
                         string res = Client.getTaskWayReport(MainForm.Login, obj1, sd.ToUniversalTime(), td.ToUniversalTime(),
-                        ref data1, dopDevCheckBox.Checked);
+                        out data1, dopDevCheckBox.Checked);
 
                         // A non-null result is the server's error text; the previous period and
                         // object list are then kept, so the next click retries.
@@ -1053,7 +1053,7 @@ namespace ZenlaTor
                                 {
                                     // Only task alarms are listed as events and collected for the
                                     // group violation counts.
-                                    if (objReps[j].alarms[l].Flag == fmAlarmTypeEnum.TASK_ALARM)
+                                    if (objReps[j].alarms[l].Flag == fmAlarmTypeEnum.AT_WayTaskAlarm)
                                     {
                                         DataRow er = taskEventsTable.NewRow();
                                         er[relatEvToTaskUidColumn] = objReps[j].taskUid;

@@ -464,7 +464,7 @@ namespace ZenlaTor
                 Application.DoEvents();
 
                 string str = obj.Name + "\n" + weightStr;
-                MapsPattern.ShowUserPoint(mapForm, str, gisOverlay.ovUserPointType.ovDefaultUserPoint, false, lat, lon);
+                MapsPattern.ShowUserPoint(mapForm, str, gisOverlay.ovUserPointType.UP_Unknown, false, lat, lon);
                 MapsPattern.SetMapCenter(mapForm, lat, lon);
             }
             catch (Exception ex)
@@ -705,7 +705,7 @@ namespace ZenlaTor
             // 
             this.pdfExportFilter1.Compress = true;
             this.pdfExportFilter1.ExtraParameters = extraParameters1;
-            this.pdfExportFilter1.ImageQuality = ((uint)(100u));
+            this.pdfExportFilter1.ImageQuality = 100;
             // 
             // emfExportFilter1
             // 
@@ -733,7 +733,7 @@ namespace ZenlaTor
             // rtfExportFilter1
             // 
             this.rtfExportFilter1.ExtraParameters = extraParameters7;
-            this.rtfExportFilter1.JpegQuality = ((uint)(100u));
+            this.rtfExportFilter1.JpegQuality = 100;
             // 
             // tableLayoutPanel1
             // 

@@ -232,7 +232,7 @@ namespace ZenlaTor
                     #endregion
 
                     mes = Client.getZonesAndCPReport(MainForm.Login, obj,
-                        beg.ToUniversalTime(), end.ToUniversalTime(), ref data1);
+                        beg.ToUniversalTime(), end.ToUniversalTime(), out data1);
                 }
                 #region запустить мониторинг
                 finally
@@ -399,10 +399,10 @@ namespace ZenlaTor
             string res = "";
             switch (type)
             {
-                case FM_Library.fmAlarmFeatureEnum.Fence: res = "Охр. зона"; break;
-                case FM_Library.fmAlarmFeatureEnum.CP: res = "Контр. точка"; break;
-                case FM_Library.fmAlarmFeatureEnum.GeoFence: res = "Запр. зона"; break;
-                case FM_Library.fmAlarmFeatureEnum.Area: res = "Сост. зона"; break;
+                case FM_Library.fmAlarmFeatureEnum.AF_AllowZone: res = "Охр. зона"; break;
+                case FM_Library.fmAlarmFeatureEnum.AF_CheckPoint: res = "Контр. точка"; break;
+                case FM_Library.fmAlarmFeatureEnum.AF_ForbiddenZone: res = "Запр. зона"; break;
+                case FM_Library.fmAlarmFeatureEnum.AF_MultZone: res = "Сост. зона"; break;
             }
 
             return res;

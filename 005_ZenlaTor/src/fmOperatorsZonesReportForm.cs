@@ -305,7 +305,7 @@ namespace ZenlaTor
                         }
                     }
                     //запрашиваем данные
-                    error = Client.getObjectsOperatorZonesReport(MainForm.Login, ref obj, sinceTime.ToUniversalTime(), toTime.ToUniversalTime(), ref data1, z);
+                    error = Client.getObjectsOperatorZonesReport(MainForm.Login, ref obj, sinceTime.ToUniversalTime(), toTime.ToUniversalTime(), out data1, z);
                     
                 }
                 catch (Exception ex)

@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using FM_Library;
 using System.Threading;
 
-using Excel = Microsoft.Office.Interop.Excel;
 
 namespace ZenlaTor
 {

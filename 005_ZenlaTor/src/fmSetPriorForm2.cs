@@ -51,7 +51,7 @@ namespace ZenlaTor
                 val = 5;
                 // The event code is passed as val. Any custom alert text comes back through str,
                 // and an empty result falls back to the event description.
-                prior = Prior.getPriority(val, true, false, ref str);
+                prior = Prior.getPriority(val, true, false, out str);
                 row.Cells[this.PriorityColumn.Index].Value = getComboBoxValue(prior);
                 row.Cells[this.DescrColumn.Index].Value = "Тревожная кнопка";
                 row.Cells[this.ValColumn.Index].Value = val;
@@ -62,7 +62,7 @@ namespace ZenlaTor
                 row = new DataGridViewRow();
                 row.CreateCells(this.dataGridView1);
                 val = 11;
-                prior = Prior.getPriority(val, true, false, ref str);
+                prior = Prior.getPriority(val, true, false, out str);
                 row.Cells[this.PriorityColumn.Index].Value = getComboBoxValue(prior);
                 row.Cells[this.DescrColumn.Index].Value = "Геозона";
                 row.Cells[this.ValColumn.Index].Value = val;
@@ -73,7 +73,7 @@ namespace ZenlaTor
                 row = new DataGridViewRow();
                 row.CreateCells(this.dataGridView1);
                 val = 14;
-                prior = Prior.getPriority(val, true, false, ref str);
+                prior = Prior.getPriority(val, true, false, out str);
                 row.Cells[this.PriorityColumn.Index].Value = getComboBoxValue(prior);
                 row.Cells[this.DescrColumn.Index].Value = "Низкий заряд батареи";
                 row.Cells[this.ValColumn.Index].Value = val;
@@ -98,7 +98,7 @@ namespace ZenlaTor
                 row.CreateCells(this.dataGridView1);
                 replaceMessage = false;
                 val = 0;
-                prior = Prior.getPriority(val, true, false, ref str);
+                prior = Prior.getPriority(val, true, false, out str);
                 row.Cells[this.PriorityColumn.Index].Value = getComboBoxValue(prior);
                 row.Cells[this.DescrColumn.Index].Value = "Любая тревога";
                 row.Cells[this.ValColumn.Index].Value = val;
@@ -109,7 +109,7 @@ namespace ZenlaTor
                 row = new DataGridViewRow();
                 row.CreateCells(this.dataGridView1);
                 val = 1;
-                prior = Prior.getPriority(val, true, false, ref str);
+                prior = Prior.getPriority(val, true, false, out str);
                 row.Cells[this.PriorityColumn.Index].Value = getComboBoxValue(prior);
                 row.Cells[this.DescrColumn.Index].Value = "Ожидание";
                 row.Cells[this.ValColumn.Index].Value = val;
@@ -120,7 +120,7 @@ namespace ZenlaTor
                 row = new DataGridViewRow();
                 row.CreateCells(this.dataGridView1);
                 val = 2;
-                prior = Prior.getPriority(val, true, false, ref str);
+                prior = Prior.getPriority(val, true, false, out str);
                 row.Cells[this.PriorityColumn.Index].Value = getComboBoxValue(prior);
                 row.Cells[this.DescrColumn.Index].Value = "Охрана";
                 row.Cells[this.ValColumn.Index].Value = val;
@@ -131,7 +131,7 @@ namespace ZenlaTor
                 row = new DataGridViewRow();
                 row.CreateCells(this.dataGridView1);
                 val = 3;
-                prior = Prior.getPriority(val, true, false, ref str);
+                prior = Prior.getPriority(val, true, false, out str);
                 row.Cells[this.PriorityColumn.Index].Value = getComboBoxValue(prior);
                 row.Cells[this.DescrColumn.Index].Value = "Защита от захвата";
                 row.Cells[this.ValColumn.Index].Value = val;
@@ -142,7 +142,7 @@ namespace ZenlaTor
                 row = new DataGridViewRow();
                 row.CreateCells(this.dataGridView1);
                 val = 4;
-                prior = Prior.getPriority(val, true, false, ref str);
+                prior = Prior.getPriority(val, true, false, out str);
                 row.Cells[this.PriorityColumn.Index].Value = getComboBoxValue(prior);
                 row.Cells[this.DescrColumn.Index].Value = "Блокировка двигателя";
                 row.Cells[this.ValColumn.Index].Value = val;
@@ -153,7 +153,7 @@ namespace ZenlaTor
                 row = new DataGridViewRow();
                 row.CreateCells(this.dataGridView1);
                 val = 5;
-                prior = Prior.getPriority(val, true, false, ref str);
+                prior = Prior.getPriority(val, true, false, out str);
                 row.Cells[this.PriorityColumn.Index].Value = getComboBoxValue(prior);
                 row.Cells[this.DescrColumn.Index].Value = "Ремонт";
                 row.Cells[this.ValColumn.Index].Value = val;
@@ -164,7 +164,7 @@ namespace ZenlaTor
                 row = new DataGridViewRow();
                 row.CreateCells(this.dataGridView1);
                 val = 6;
-                prior = Prior.getPriority(val, true, false, ref str);
+                prior = Prior.getPriority(val, true, false, out str);
                 row.Cells[this.PriorityColumn.Index].Value = getComboBoxValue(prior);
                 row.Cells[this.DescrColumn.Index].Value = "Постановка на охрану";
                 row.Cells[this.ValColumn.Index].Value = val;
@@ -189,19 +189,19 @@ namespace ZenlaTor
 
             switch (prior)
             {
-                case fmPriorityEnum.Critical:
+                case fmPriorityEnum.P_Critical:
                     ret = "Критичное";
                     break;
-                case fmPriorityEnum.Serious:
+                case fmPriorityEnum.P_Serious:
                     ret = "Серьезное";
                     break;
-                case fmPriorityEnum.Marginal:
+                case fmPriorityEnum.P_UnSerious:
                     ret = "Несущественное";
                     break;
-                case fmPriorityEnum.Informational:
+                case fmPriorityEnum.P_Information:
                     ret = "Информационное";
                     break;
-                case fmPriorityEnum.Normal:
+                case fmPriorityEnum.P_Normal:
                     ret = "Норма";
                     break;
             }
@@ -214,23 +214,23 @@ namespace ZenlaTor
         /// </summary>
         private fmPriorityEnum getPriority(string value)
         {
-            fmPriorityEnum ret = fmPriorityEnum.Normal;
+            fmPriorityEnum ret = fmPriorityEnum.P_Normal;
             switch (value)
             {
                 case "Критичное":
-                    ret = fmPriorityEnum.Critical;
+                    ret = fmPriorityEnum.P_Critical;
                     break;
                 case "Серьезное":
-                    ret = fmPriorityEnum.Serious;
+                    ret = fmPriorityEnum.P_Serious;
                     break;
                 case "Несущественное":
-                    ret = fmPriorityEnum.Marginal;
+                    ret = fmPriorityEnum.P_UnSerious;
                     break;
                 case "Информационное":
-                    ret = fmPriorityEnum.Informational;
+                    ret = fmPriorityEnum.P_Information;
                     break;
                 case "Норма":
-                    ret = fmPriorityEnum.Normal;
+                    ret = fmPriorityEnum.P_Normal;
                     break;
             }
             return ret;

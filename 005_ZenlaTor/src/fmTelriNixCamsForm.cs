@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using FM_Library;
-using ExpandableGridView;
 
 namespace ZenlaTor
 {
@@ -696,11 +695,11 @@ namespace ZenlaTor
                 return;
             nametextBox.Text = current_cam.name;
 
-            if (current_cam.camTp == fmCamType.Basler)
+            if (current_cam.camTp == fmCamType.D)
                 DradioButton.Checked = true;
-            if (current_cam.camTp == fmCamType.PelcoD)
+            if (current_cam.camTp == fmCamType.P)
                 PradioButton.Checked = true;
-            if (current_cam.camTp == fmCamType.GenericMoniker)
+            if (current_cam.camTp == fmCamType.G)
                 GradioButton.Checked = true;
             
             IPtextBox.Text = current_cam.host;
@@ -791,11 +790,11 @@ namespace ZenlaTor
 
                 current_cam.name = nametextBox.Text;
                 if (DradioButton.Checked)
-                    current_cam.camTp = fmCamType.Basler;
+                    current_cam.camTp = fmCamType.D;
                 if (PradioButton.Checked)
-                    current_cam.camTp = fmCamType.PelcoD;
+                    current_cam.camTp = fmCamType.P;
                 if (GradioButton.Checked)
-                    current_cam.camTp = fmCamType.GenericMoniker;
+                    current_cam.camTp = fmCamType.G;
 
                 current_cam.host = IPtextBox.Text;
                 current_cam.login = logintextBox.Text;

@@ -134,12 +134,12 @@ namespace ZenlaTor {
                 System.IO.File.WriteAllLines(this.path, contents);
                 // The spinner has no decimal places set, so the cast keeps the whole value, e.g.
                 // 48 hours stays 48.
-                this.main.telriNixHours = (int)this.cardTimenumericUpDown.Value;
-                this.main.telriNixUseCams = this.useCamscheckBox.Checked;
-                this.main.telriNixUseCards = this.useCardscheckBox.Checked;
-                this.main.telriNixUseObjects = this.useObjscheckBox.Checked;
-                this.main.showCardWindow = this.showCardWindowcheckBox.Checked;
-                this.main.showCardText = this.showCardTextcheckBox.Checked;
+                MainForm.telriNixHours = (int)this.cardTimenumericUpDown.Value;
+                MainForm.telriNixUseCams = this.useCamscheckBox.Checked;
+                MainForm.telriNixUseCards = this.useCardscheckBox.Checked;
+                MainForm.telriNixUseObjects = this.useObjscheckBox.Checked;
+                MainForm.showCardWindow = this.showCardWindowcheckBox.Checked;
+                MainForm.showCardText = this.showCardTextcheckBox.Checked;
                 try {
                     // Only the four map form types get zoom limits, angle visibility and label
                     // visibility applied; any exception in this loop is swallowed and the

@@ -175,7 +175,7 @@ namespace ZenlaTor
             {
                 for (int i = 0; i < obj.Sensors.Count; i++)
                 {
-                    if (obj.Sensors[i].SensorType == fmSensorTypeEnum.MotoSensor)
+                    if (obj.Sensors[i].SensorType == fmSensorTypeEnum.ST_MotorWatch)
                     {
                         motoSens = obj.Sensors[i];
                         if (!sens_uids.Contains(obj.Sensors[i].Uid))
@@ -208,12 +208,12 @@ namespace ZenlaTor
                 {
                     for (int i = 0; i < sens.Count; i++)
                     {
-                        if (sens[i].SensorType == fmSensorTypeEnum.AnalogFuel)
+                        if (sens[i].SensorType == fmSensorTypeEnum.ST_Fuel)
                         {
                             List<fmSensor> summ_sens = new List<fmSensor>();
                             for (int j = 0; j < obj.Sensors.Count; j++)
                             {
-                                if (obj.Sensors[j].SensorType == fmSensorTypeEnum.AnalogFuel) summ_sens.Add(obj.Sensors[j]);
+                                if (obj.Sensors[j].SensorType == fmSensorTypeEnum.ST_Fuel) summ_sens.Add(obj.Sensors[j]);
                             }
                             if (summ_sens.Count > 1)
                             {
@@ -258,12 +258,12 @@ namespace ZenlaTor
                 {
                     for (int i = 0; i < sens.Count; i++)
                     {
-                        if (sens[i].SensorType == fmSensorTypeEnum.WeightAnalog)
+                        if (sens[i].SensorType == fmSensorTypeEnum.ST_Weight)
                         {
                             List<fmSensor> summ_sens = new List<fmSensor>();
                             for (int j = 0; j < obj.Sensors.Count; j++)
                             {
-                                if (obj.Sensors[j].SensorType == fmSensorTypeEnum.WeightAnalog) summ_sens.Add(obj.Sensors[j]);
+                                if (obj.Sensors[j].SensorType == fmSensorTypeEnum.ST_Weight) summ_sens.Add(obj.Sensors[j]);
                             }
                             if (summ_sens.Count > 1)
                             {
@@ -299,12 +299,12 @@ namespace ZenlaTor
                 {
                     for (int i = 0; i < sens.Count; i++)
                     {
-                        if (sens[i].SensorType == fmSensorTypeEnum.TankFuel)
+                        if (sens[i].SensorType == fmSensorTypeEnum.ST_TankFuel)
                         {
                             List<fmSensor> summ_sens = new List<fmSensor>();
                             for (int j = 0; j < obj.Sensors.Count; j++)
                             {
-                                if (obj.Sensors[j].SensorType == fmSensorTypeEnum.TankFuel) summ_sens.Add(obj.Sensors[j]);
+                                if (obj.Sensors[j].SensorType == fmSensorTypeEnum.ST_TankFuel) summ_sens.Add(obj.Sensors[j]);
                             }
                             if (summ_sens.Count > 1)
                             {
@@ -339,12 +339,12 @@ namespace ZenlaTor
                 {
                     for (int i = 0; i < sens.Count; i++)
                     {
-                        if (sens[i].SensorType == fmSensorTypeEnum.LLS && (sens[i] as fmLLSSensor).realSensorType == fmSensorTypeEnum.LLS)
+                        if (sens[i].SensorType == fmSensorTypeEnum.ST_LLS && (sens[i] as fmLLSSensor).realSensorType == fmSensorTypeEnum.ST_LLS)
                         {
                             List<fmSensor> summ_sens = new List<fmSensor>();
                             for (int j = 0; j < obj.Sensors.Count; j++)
                             {
-                                if (obj.Sensors[j].SensorType == fmSensorTypeEnum.LLS && (obj.Sensors[j] as fmLLSSensor).realSensorType == fmSensorTypeEnum.LLS) summ_sens.Add(obj.Sensors[j]);
+                                if (obj.Sensors[j].SensorType == fmSensorTypeEnum.ST_LLS && (obj.Sensors[j] as fmLLSSensor).realSensorType == fmSensorTypeEnum.ST_LLS) summ_sens.Add(obj.Sensors[j]);
                             }
                             if (summ_sens.Count > 1)
                             {
@@ -380,12 +380,12 @@ namespace ZenlaTor
                 {
                     for (int i = 0; i < sens.Count; i++)
                     {
-                        if (sens[i].SensorType == fmSensorTypeEnum.TankFuel || (sens[i].SensorType == fmSensorTypeEnum.LLS && (sens[i] as fmLLSSensor).realSensorType == fmSensorTypeEnum.TankFuel))
+                        if (sens[i].SensorType == fmSensorTypeEnum.ST_TankFuel || (sens[i].SensorType == fmSensorTypeEnum.ST_LLS && (sens[i] as fmLLSSensor).realSensorType == fmSensorTypeEnum.ST_TankFuel))
                         {
                             List<fmSensor> summ_sens = new List<fmSensor>();
                             for (int j = 0; j < obj.Sensors.Count; j++)
                             {
-                                if (obj.Sensors[j].SensorType == fmSensorTypeEnum.TankFuel|| (obj.Sensors[j].SensorType == fmSensorTypeEnum.LLS && (obj.Sensors[j] as fmLLSSensor).realSensorType == fmSensorTypeEnum.TankFuel)) summ_sens.Add(obj.Sensors[j]);
+                                if (obj.Sensors[j].SensorType == fmSensorTypeEnum.ST_TankFuel|| (obj.Sensors[j].SensorType == fmSensorTypeEnum.ST_LLS && (obj.Sensors[j] as fmLLSSensor).realSensorType == fmSensorTypeEnum.ST_TankFuel)) summ_sens.Add(obj.Sensors[j]);
                             }
                             if (summ_sens.Count > 1)
                             {
@@ -423,7 +423,7 @@ namespace ZenlaTor
                     Int64 teltUid = 0;
                     for (int i = 0; i < sens.Count; i++)
                     {
-                        if (sens[i].SensorType == fmSensorTypeEnum.DigitalCounter) teltUid = sens[i].Uid;
+                        if (sens[i].SensorType == fmSensorTypeEnum.ST_Counter) teltUid = sens[i].Uid;
                     }
 
                     if (dt.Columns.Contains(teltUid.ToString()))
@@ -574,7 +574,7 @@ namespace ZenlaTor
                     // 800 m give 0, 1.2 and 2.0.
                     dt.Rows[0]["dist"] = 0;
 
-                    CountDistanceClass cdc = new CountDistanceClass();
+                    FM_Library.CountDistanceClass cdc = new FM_Library.CountDistanceClass();
                     for (int i = 1; i < dt.Rows.Count; i++)
                     {
                         double dist = cdc.Distance(Convert.ToDouble(dt.Rows[i]["lat"]),
@@ -681,30 +681,30 @@ namespace ZenlaTor
             bool haveLLS = false;
             for (int i = 0; i < obj.Sensors.Count; i++)
             {
-                if (obj.Sensors[i].SensorType == fmSensorTypeEnum.Privyazka)
+                if (obj.Sensors[i].SensorType == fmSensorTypeEnum.ST_GPS)
                 {
                     continue;
                 }
 
                 bool isAddSens = true;
-                if (obj.Sensors[i].SensorType == fmSensorTypeEnum.AnalogFuel)
+                if (obj.Sensors[i].SensorType == fmSensorTypeEnum.ST_Fuel)
                 {
                     if (haveAnalogFuel && obj.summAnalogFuel) isAddSens = false;
                     haveAnalogFuel = true;
                 }
-                if (obj.Sensors[i].SensorType == fmSensorTypeEnum.WeightAnalog)
+                if (obj.Sensors[i].SensorType == fmSensorTypeEnum.ST_Weight)
                 {
                     if (haveWeightAnalog && obj.summAnalogWeight) isAddSens = false;
                     haveWeightAnalog = true;
                 }
                 // LLS sensors with realSensorType TankFuel are counted in the tank group, the same
                 // as in the second TankFuel summing pass.
-                if (obj.Sensors[i].SensorType == fmSensorTypeEnum.TankFuel || (obj.Sensors[i].SensorType == fmSensorTypeEnum.LLS && (obj.Sensors[i] as fmLLSSensor).realSensorType == fmSensorTypeEnum.TankFuel))
+                if (obj.Sensors[i].SensorType == fmSensorTypeEnum.ST_TankFuel || (obj.Sensors[i].SensorType == fmSensorTypeEnum.ST_LLS && (obj.Sensors[i] as fmLLSSensor).realSensorType == fmSensorTypeEnum.ST_TankFuel))
                 {
                     if (haveTankFuel && obj.summTankFuel) isAddSens = false;
                     haveTankFuel = true;
                 }
-                if (obj.Sensors[i].SensorType == fmSensorTypeEnum.LLS && (obj.Sensors[i] as fmLLSSensor).realSensorType == fmSensorTypeEnum.LLS)
+                if (obj.Sensors[i].SensorType == fmSensorTypeEnum.ST_LLS && (obj.Sensors[i] as fmLLSSensor).realSensorType == fmSensorTypeEnum.ST_LLS)
                 {
                     if (haveLLS && obj.summLLS) isAddSens = false;
                     haveLLS = true;
@@ -871,30 +871,28 @@ namespace ZenlaTor
                 string units = "В";
                 switch (sens.SensorType)
                 {
-                    case fmSensorTypeEnum.Analog: units = (sens as fmAnalogSensor).CalibrationUnits; if (units == "") units = "B"; needSpline = (sens as fmAnalogSensor).createSpline(); break;
-                    case fmSensorTypeEnum.Termo: units = (sens as fmTermoSensor).CalibrationUnits; if (units == "") units = "°C"; needSpline = (sens as fmTermoSensor).createSpline(); break;
-                    case fmSensorTypeEnum.Frequency: units = (sens as fmFrequencySensor).CalibrationUnits; needSpline = (sens as fmFrequencySensor).createSpline(); if (units == "") units = " "; break;
-                    case fmSensorTypeEnum.DigitalCounter: units = (sens as fmCounterSensorClass).CalibrationUnits; if (units == "") units = " "; needSpline = (sens as fmCounterSensorClass).createSpline(); break;
-                    case fmSensorTypeEnum.AnalogFuel: units = (sens as fmFuelSensor).CalibrationUnits; needSpline = (sens as fmFuelSensor).createSpline(); break;
-                    case fmSensorTypeEnum.TankFuel: units = (sens as fmTankFuelSensor).CalibrationUnits; needSpline = (sens as fmTankFuelSensor).createSpline(); break;
-                    case fmSensorTypeEnum.RS232: units = (sens as fmRS232Sensor).CalibrationUnits; needSpline = (sens as fmRS232Sensor).createSpline(); break;
-                    case fmSensorTypeEnum.LLS: units = (sens as fmLLSSensor).CalibrationUnits; needSpline = (sens as fmLLSSensor).createSpline(); break;
-                    case fmSensorTypeEnum.Termo1Wire: units = (sens as fm1WireTermoSensor).CalibrationUnits; needSpline = (sens as fm1WireTermoSensor).createSpline(); break;
-                    case fmSensorTypeEnum.GPS_CalcSpeed: units = "Км/ч"; break;
-                    case fmSensorTypeEnum.Voltage: units = " "; break;
-                    case fmSensorTypeEnum.Discret: units = " "; break;
-                    case fmSensorTypeEnum.Impulse: units = "%"; break;
-                    case fmSensorTypeEnum.CANAnalog:
-                        if (obj.ClassType == fmObjectClassEnum.PipeLine
-                            || obj.ClassType == fmObjectClassEnum.OilPipe
-                            || obj.ClassType == fmObjectClassEnum.ImmobilizerSpeedSensorDUT
-                            || obj.ClassType == fmObjectClassEnum.ImmobilizerSpeedSensor)
-                            units = "%"; break;
-                    case fmSensorTypeEnum.FuelFlow: units = "Л"; break;
-                    case fmSensorTypeEnum.CANFuelTank: units = (sens as fmCANFuelTankSensor).CalibrationUnits; if (string.IsNullOrEmpty(units)) units = "%"; needSpline = (sens as fmCANFuelTankSensor).createSpline(); break;
-                    case fmSensorTypeEnum.ImpulseFrequency: units = "Об/мин"; break;
-                    case fmSensorTypeEnum.DigitalTemperature: units = "С"; break;
-                    case fmSensorTypeEnum.WeightDigital: units = "кг"; break;
+                    case fmSensorTypeEnum.ST_Analog: units = (sens as fmAnalogSensor).CalibrationUnits; if (units == "") units = "B"; needSpline = (sens as fmAnalogSensor).createSpline(); break;
+                    case fmSensorTypeEnum.ST_Term: units = (sens as fmTermoSensor).CalibrationUnits; if (units == "") units = "°C"; needSpline = (sens as fmTermoSensor).createSpline(); break;
+                    case fmSensorTypeEnum.ST_Frequency: units = (sens as fmFrequencySensor).CalibrationUnits; needSpline = (sens as fmFrequencySensor).createSpline(); if (units == "") units = " "; break;
+                    case fmSensorTypeEnum.ST_Counter: units = (sens as fmCounterSensorClass).CalibrationUnits; if (units == "") units = " "; needSpline = (sens as fmCounterSensorClass).createSpline(); break;
+                    case fmSensorTypeEnum.ST_Fuel: units = (sens as fmFuelSensor).CalibrationUnits; needSpline = (sens as fmFuelSensor).createSpline(); break;
+                    case fmSensorTypeEnum.ST_TankFuel: units = (sens as fmTankFuelSensor).CalibrationUnits; needSpline = (sens as fmTankFuelSensor).createSpline(); break;
+                    case fmSensorTypeEnum.ST_StrelaD232: units = (sens as fmRS232Sensor).CalibrationUnits; needSpline = (sens as fmRS232Sensor).createSpline(); break;
+                    case fmSensorTypeEnum.ST_LLS: units = (sens as fmLLSSensor).CalibrationUnits; needSpline = (sens as fmLLSSensor).createSpline(); break;
+                    case fmSensorTypeEnum.ST_1WireTerm: units = (sens as fm1WireTermoSensor).CalibrationUnits; needSpline = (sens as fm1WireTermoSensor).createSpline(); break;
+                    case fmSensorTypeEnum.ST_Velocity: units = "Км/ч"; break;
+                    case fmSensorTypeEnum.ST_ExtPower: units = " "; break;
+                    case fmSensorTypeEnum.ST_Digital: units = " "; break;
+                    case fmSensorTypeEnum.ST_GSM: units = "%"; break;
+                    case fmSensorTypeEnum.ST_CANAnalog:
+                        // "%" was for pipeline and immobilizer object classes, which fmObjectClassEnum
+                        // does not define; CAN analog inputs keep the default units.
+                        break;
+                    case fmSensorTypeEnum.ST_CANFuel: units = "Л"; break;
+                    case fmSensorTypeEnum.ST_CANFuelTank: units = (sens as fmCANFuelTankSensor).CalibrationUnits; if (string.IsNullOrEmpty(units)) units = "%"; needSpline = (sens as fmCANFuelTankSensor).createSpline(); break;
+                    case fmSensorTypeEnum.ST_CANRPM: units = "Об/мин"; break;
+                    case fmSensorTypeEnum.ST_CANTermo: units = "С"; break;
+                    case fmSensorTypeEnum.ST_CANWeight: units = "кг"; break;
                     default: units = "В"; break;
                 }
                 if (string.IsNullOrEmpty(units)) units = "В";
@@ -909,7 +907,7 @@ namespace ZenlaTor
                 progr.ProgressBar.Maximum = dataGridView1.Rows.Count;
 
                 #region stop
-                if (sens.SensorType == fmSensorTypeEnum.CANFuelTank || sens.SensorType == fmSensorTypeEnum.AnalogFuel || (sens.SensorType == fmSensorTypeEnum.LLS && (sens as fmLLSSensor).realSensorType == fmSensorTypeEnum.LLS) || sens.SensorType == fmSensorTypeEnum.RS232)
+                if (sens.SensorType == fmSensorTypeEnum.ST_CANFuelTank || sens.SensorType == fmSensorTypeEnum.ST_Fuel || (sens.SensorType == fmSensorTypeEnum.ST_LLS && (sens as fmLLSSensor).realSensorType == fmSensorTypeEnum.ST_LLS) || sens.SensorType == fmSensorTypeEnum.ST_StrelaD232)
                 {
                     // Fueling intervals are fetched for the period last saved; that is why
                     // ShowButton_Click must set PrevSinceDate and PrevToDate before painting.
@@ -1093,29 +1091,28 @@ namespace ZenlaTor
                 {
                     switch (this.obj.Sensors[i].SensorType)
                     {
-                        case fmSensorTypeEnum.Analog: curveUnits = (this.obj.Sensors[i] as fmAnalogSensor).CalibrationUnits; if (curveUnits == "") curveUnits = "B"; break;
-                        case fmSensorTypeEnum.Termo: curveUnits = (this.obj.Sensors[i] as fmTermoSensor).CalibrationUnits; if (curveUnits == "") curveUnits = "°C"; break;
-                        case fmSensorTypeEnum.Frequency: curveUnits = (this.obj.Sensors[i] as fmFrequencySensor).CalibrationUnits; if (curveUnits == "") curveUnits = " "; break;
-                        case fmSensorTypeEnum.DigitalCounter: curveUnits = (this.obj.Sensors[i] as fmCounterSensorClass).CalibrationUnits; if (curveUnits == "") curveUnits = " "; break;
-                        case fmSensorTypeEnum.AnalogFuel: curveUnits = (this.obj.Sensors[i] as fmFuelSensor).CalibrationUnits; break;
-                        case fmSensorTypeEnum.TankFuel: curveUnits = (this.obj.Sensors[i] as fmTankFuelSensor).CalibrationUnits; break;
-                        case fmSensorTypeEnum.RS232: curveUnits = (this.obj.Sensors[i] as fmRS232Sensor).CalibrationUnits; break;
-                        case fmSensorTypeEnum.LLS: curveUnits = (this.obj.Sensors[i] as fmLLSSensor).CalibrationUnits; break;
-                        case fmSensorTypeEnum.Termo1Wire: curveUnits = (this.obj.Sensors[i] as fm1WireTermoSensor).CalibrationUnits; break;
-                        case fmSensorTypeEnum.GPS_CalcSpeed: curveUnits = "Км/ч"; break;
-                        case fmSensorTypeEnum.Voltage: curveUnits = " "; break;
-                        case fmSensorTypeEnum.Discret: curveUnits = " "; break;
-                        case fmSensorTypeEnum.Impulse: curveUnits = "%"; break;
-                        case fmSensorTypeEnum.FuelFlow: curveUnits = "Л"; break;
-                        case fmSensorTypeEnum.CANFuelTank: curveUnits = (this.obj.Sensors[i] as fmCANFuelTankSensor).CalibrationUnits; if (curveUnits == "") curveUnits = " "; break;
-                        case fmSensorTypeEnum.ImpulseFrequency: curveUnits = "Об/мин"; break;
-                        case fmSensorTypeEnum.DigitalTemperature: curveUnits = "С"; break;
-                        case fmSensorTypeEnum.CANAnalog: if (this.obj.ClassType == fmObjectClassEnum.OilPipe) curveUnits = "%"; break;
+                        case fmSensorTypeEnum.ST_Analog: curveUnits = (this.obj.Sensors[i] as fmAnalogSensor).CalibrationUnits; if (curveUnits == "") curveUnits = "B"; break;
+                        case fmSensorTypeEnum.ST_Term: curveUnits = (this.obj.Sensors[i] as fmTermoSensor).CalibrationUnits; if (curveUnits == "") curveUnits = "°C"; break;
+                        case fmSensorTypeEnum.ST_Frequency: curveUnits = (this.obj.Sensors[i] as fmFrequencySensor).CalibrationUnits; if (curveUnits == "") curveUnits = " "; break;
+                        case fmSensorTypeEnum.ST_Counter: curveUnits = (this.obj.Sensors[i] as fmCounterSensorClass).CalibrationUnits; if (curveUnits == "") curveUnits = " "; break;
+                        case fmSensorTypeEnum.ST_Fuel: curveUnits = (this.obj.Sensors[i] as fmFuelSensor).CalibrationUnits; break;
+                        case fmSensorTypeEnum.ST_TankFuel: curveUnits = (this.obj.Sensors[i] as fmTankFuelSensor).CalibrationUnits; break;
+                        case fmSensorTypeEnum.ST_StrelaD232: curveUnits = (this.obj.Sensors[i] as fmRS232Sensor).CalibrationUnits; break;
+                        case fmSensorTypeEnum.ST_LLS: curveUnits = (this.obj.Sensors[i] as fmLLSSensor).CalibrationUnits; break;
+                        case fmSensorTypeEnum.ST_1WireTerm: curveUnits = (this.obj.Sensors[i] as fm1WireTermoSensor).CalibrationUnits; break;
+                        case fmSensorTypeEnum.ST_Velocity: curveUnits = "Км/ч"; break;
+                        case fmSensorTypeEnum.ST_ExtPower: curveUnits = " "; break;
+                        case fmSensorTypeEnum.ST_Digital: curveUnits = " "; break;
+                        case fmSensorTypeEnum.ST_GSM: curveUnits = "%"; break;
+                        case fmSensorTypeEnum.ST_CANFuel: curveUnits = "Л"; break;
+                        case fmSensorTypeEnum.ST_CANFuelTank: curveUnits = (this.obj.Sensors[i] as fmCANFuelTankSensor).CalibrationUnits; if (curveUnits == "") curveUnits = " "; break;
+                        case fmSensorTypeEnum.ST_CANRPM: curveUnits = "Об/мин"; break;
+                        case fmSensorTypeEnum.ST_CANTermo: curveUnits = "С"; break;
+                        case fmSensorTypeEnum.ST_CANAnalog: break; // "%" only for a pipeline class, which fmObjectClassEnum does not define
                         default: curveUnits = "В"; break;
                     }
                 }
             }
-            if (this.obj.ClassType == fmObjectClassEnum.ImmobilizerSpeedSensor || this.obj.ClassType == fmObjectClassEnum.ImmobilizerSpeedSensorDUT) curveUnits = " ";
             if (curveUnits == "") curveUnits = curve.GetYAxis(pane).Title.Text;
             if (this.xAxisType == xAxisTypeEnum.Time)
             {
@@ -1223,7 +1220,7 @@ namespace ZenlaTor
                 // shown on the map.
                 if (lat == 0 || lon == 0) return;
                 Form f = frm.getCurrentMap();
-                MapsPattern.ShowUserPoint(f, "Точка графика", ovUserPointType.work, false, lat, lon);
+                MapsPattern.ShowUserPoint(f, "Точка графика", ovUserPointType.UP_Unknown, false, lat, lon);
                 MapsPattern.SetMapCenter(f, lat, lon);
                 f.Activate();
             }

@@ -434,7 +434,7 @@ namespace ZenlaTor
                         catch { }
                     }
                     res = Client.getOverviewReport(MainForm.Login, objects, sinceTime.ToUniversalTime(), toTime.ToUniversalTime(),
-                        ref data, time_diff.TotalHours, period, max_range, epsilon);
+                        out data, time_diff.TotalHours, period, max_range, epsilon);
                 }
                 finally
                 {

@@ -823,17 +823,17 @@ namespace gisOverlay
         #region distance measure
 
         /// <summary>
-        /// p holds longitude and latitude of the new point, pScreen its map coordinates; label
-        /// is the host's distance text.
+        /// p holds longitude and latitude of the new point, pScreen its map coordinates; dist is
+        /// the path length up to it in metres, which gnMeasure prints from the packet's altitude.
         /// </summary>
-        public void addDistancePoint(double[] p, double[] pScreen, string label)
+        public void addDistancePoint(double[] p, double[] pScreen, double dist)
         {
             gnBaseObject bo = vertex(p[0], p[1]);
             bo.inMapCoord_X = pScreen[0];
             bo.inMapCoord_Y = pScreen[1];
-            bo.name = label;
             bo.Paket = new Terminal_Paket();
             bo.Paket.GPSData = new GPS_Data();
+            bo.Paket.GPSData.Altitude = dist;
             measure.points.Add(bo);
             reDraw();
         }

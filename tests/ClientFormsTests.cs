@@ -1,0 +1,151 @@
+extern alias client;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Xml;
+using FM_Library;
+using Xunit;
+using client::ZenlaTor;
+
+/// <summary>
+/// Rules of the client's dialog forms (005) that run without a window or a server.
+/// </summary>
+public class ClientFormsTests
+{
+    [Fact]
+    public void ExcelExportWritesHeaderAndRowsAsSpreadsheet()
+    {
+        string path = Path.Combine(Path.GetTempPath(), "cf_export_" + Guid.NewGuid().ToString("N") + ".xls");
+        try
+        {
+            ReportExport.writeSpreadsheet(new List<string[]> { new[] { "Объект", "Пробег" }, new[] { "Камаз", "12,5" } }, path);
+            XmlDocument doc = new XmlDocument();
+            doc.Load(path);
+            XmlNamespaceManager ns = new XmlNamespaceManager(doc.NameTable);
+            ns.AddNamespace("ss", "urn:schemas-microsoft-com:office:spreadsheet");
+            XmlNodeList rows = doc.SelectNodes("//ss:Row", ns);
+            Assert.Equal(2, rows.Count);
+            Assert.Equal("Пробег", rows[0].SelectNodes("ss:Cell/ss:Data", ns)[1].InnerText);
+            Assert.Equal("12,5", rows[1].SelectNodes("ss:Cell/ss:Data", ns)[1].InnerText);
+        }
+        finally { File.Delete(path); }
+    }
+
+    [Fact]
+    public void ExportTakesVisibleColumnsAndShownValues()
+    {
+        using (System.Windows.Forms.DataGridView g = new System.Windows.Forms.DataGridView())
+        {
+            g.AllowUserToAddRows = false;
+            g.Columns.Add("a", "Объект");
+            g.Columns.Add("b", "Скрыт");
+            g.Columns.Add("c", "Пробег");
+            g.Columns[1].Visible = false;
+            g.Columns[2].DefaultCellStyle.Format = "0.0";
+            g.Rows.Add("Камаз", "x", 12.345);
+            List<string[]> rows = ReportExport.getGridText(g);
+            Assert.Equal(new[] { "Объект", "Пробег" }, rows[0]);
+            Assert.Equal(12.3.ToString("0.0"), rows[1][1]);
+        }
+    }
+
+    [Fact]
+    public void PdfExportWritesADocument()
+    {
+        string path = Path.Combine(Path.GetTempPath(), "cf_export_" + Guid.NewGuid().ToString("N") + ".pdf");
+        try
+        {
+            ReportExport.writePdf(new List<string[]> { new[] { "Объект" }, new[] { "Камаз" } }, "Отчет", path);
+            byte[] head = new byte[5];
+            using (FileStream fs = File.OpenRead(path)) fs.Read(head, 0, 5);
+            Assert.Equal("%PDF-", System.Text.Encoding.ASCII.GetString(head));
+        }
+        finally { File.Delete(path); }
+    }
+
+    [Fact]
+    public void FlightTimesAreReadAndABadTimeRefusesAll()
+    {
+        List<DateTime> f = fmTransportationsForm.parseFlights("7:05, 18:30;21:00");
+        Assert.Equal(3, f.Count);
+        Assert.Equal(new TimeSpan(18, 30, 0), f[1].TimeOfDay);
+        Assert.Null(fmTransportationsForm.parseFlights("7:05, 25:00"));
+    }
+
+    [Fact]
+    public void CoordinatesTakePointOrCommaAndRefuseText()
+    {
+        double v;
+        Assert.True(fmAddrByCoordForm.parseCoord(" 55,7512 ", out v));
+        Assert.Equal(55.7512, v, 6);
+        Assert.False(fmAddrByCoordForm.parseCoord("север", out v));
+    }
+
+    [Fact]
+    public void ObjectSearchMatchesStateNumberIgnoringCaseAndEmptyTextFindsNothing()
+    {
+        fmObjectGroupsGroup groups = new fmObjectGroupsGroup();
+        fmObjectGroup g = new fmObjectGroup("Г", "");
+        fmObject a = new fmObject { Name = "Камаз", StateNumber = "А123ВС" };
+        fmObject b = new fmObject { Name = "ГАЗель", StateNumber = "Е777КХ" };
+        g.fmObjects.Add(a);
+        g.fmObjects.Add(b);
+        groups.Groups.Add(g);
+        List<fmObject> found = fmSearchObjectForm.findObjects(groups, "а123");
+        Assert.Single(found);
+        Assert.Same(a, found[0]);
+        Assert.Empty(fmSearchObjectForm.findObjects(groups, "  "));
+    }
+
+    [Fact]
+    public void CardStatisticsCountPerTypeMostFirst()
+    {
+        Hashtable types = new Hashtable { { 1, "Кража" }, { 2, "ДТП" } };
+        List<fmKUSPCard> cards = new List<fmKUSPCard>
+        {
+            new fmKUSPCard { cardType = 2 }, new fmKUSPCard { cardType = 1 }, new fmKUSPCard { cardType = 2 },
+            new fmKUSPCard { cardType = 9, cardTypeText = "Прочее" }
+        };
+        List<KeyValuePair<string, int>> r = fmKUSPReportForm.countByType(cards, types);
+        Assert.Equal("ДТП", r[0].Key);
+        Assert.Equal(2, r[0].Value);
+        Assert.Contains(new KeyValuePair<string, int>("Прочее", 1), r);
+    }
+
+    [Fact]
+    public void CultureUsedByAZoneIsFound()
+    {
+        fmAgroCulture wheat = new fmAgroCulture { uid = 5, name = "Пшеница" };
+        fmAgroZoneGroupClass g = new fmAgroZoneGroupClass();
+        g.Zones.Add(new fmAgroZone { Name = "Поле 1", culture = wheat });
+        List<fmAgroZoneGroupClass> groups = new List<fmAgroZoneGroupClass> { g };
+        Assert.Equal("Поле 1", fmAllCulturesForm.zoneUsingCulture(groups, wheat));
+        Assert.Null(fmAllCulturesForm.zoneUsingCulture(groups, new fmAgroCulture { uid = 6 }));
+    }
+
+    [Fact]
+    public void VoiceStopsAreTheRouteStopsWithAPosition()
+    {
+        UserObjectClass s1 = new UserObjectClass { Name = "Вокзал" };
+        s1.Points.Add(new UserObjectPointClass { Lat = 55.1, Lon = 37.2 });
+        UserObjectClass s2 = new UserObjectClass { Name = "Без точки" };
+        UserObjectClass s3 = new UserObjectClass { Name = "Рынок" };
+        s3.Points.Add(new UserObjectPointClass { Lat = 55.3, Lon = 37.4 });
+        fmRouteClass r = new fmRouteClass();
+        r.stopList.Add(new UserObjAndDriving { uoc = s1 });
+        r.stopList.Add(new UserObjAndDriving { uoc = s2 });
+        r.backStopList.Add(new UserObjAndDriving { uoc = s3 });
+        List<client::FM_Library.fmStopVoiceInfoClass> stops = fmAllVoiceStopsForm.getStops(r);
+        Assert.Equal(2, stops.Count);
+        Assert.Equal("Вокзал", stops[0].Name);
+        Assert.Equal(37.4, stops[1].Lon);
+    }
+
+    [Fact]
+    public void CameraVideoAddressIsTheUrlOrTheCameraNumberOnItsServer()
+    {
+        Assert.Equal("http://10.0.0.5/snap.jpg", fmTelriNixActiveXForm.videoUrl(new fmCam { moniker = "http://10.0.0.5/snap.jpg" }));
+        Assert.Equal("http://127.0.0.1:3107/4", fmTelriNixActiveXForm.videoUrl(new fmCam { host = "127.0.0.1:3107", moniker = "4" }));
+    }
+}
