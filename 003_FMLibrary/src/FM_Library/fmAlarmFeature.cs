@@ -157,7 +157,7 @@ namespace FM_Library
                         res.Add(cur);
                     }
                     else if (prev != null)
-                        cur.dist += cdc.Distance(prev.GPSData.Latitude, prev.GPSData.Longitude, tp.GPSData.Latitude, tp.GPSData.Longitude, 0, 0);
+                        cur.dist += cdc.Distance(prev.GPSData.Latitude, prev.GPSData.Longitude, tp.GPSData.Latitude, tp.GPSData.Longitude, 0, 0) / 1000.0;
                     cur.endVisit = tp.Time;
                     cur.pkts.Add(tp);
                 }

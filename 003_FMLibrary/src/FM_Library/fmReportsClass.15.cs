@@ -459,6 +459,11 @@ namespace FM_Library
                     inf_zone.zoneId = feats[i].Uid;
                     inf_zone.zoneName = feats[i].Name;
 
+                    //суммарная информация по зоне копится вместе с суточной
+                    fmObjWorkZonesInfo inf_total_zone = inf_total.getZoneInfo(feats[i].Uid);
+                    inf_total_zone.zoneId = feats[i].Uid;
+                    inf_total_zone.zoneName = feats[i].Name;
+
                     //для всех визитов в зону
                     for (int j = 0; j < zone_visits.Count; j++)
                     {
@@ -468,12 +473,18 @@ namespace FM_Library
                             inf_zone.workDist += zone_visits[j].dist;
                             inf_zone.workFuel += zone_visits[j].fuel;
                             inf_zone.workTime += zone_visits[j].endVisit - zone_visits[j].startVisit;
+                            inf_total_zone.workDist += zone_visits[j].dist;
+                            inf_total_zone.workFuel += zone_visits[j].fuel;
+                            inf_total_zone.workTime += zone_visits[j].endVisit - zone_visits[j].startVisit;
                         }
                         else
                         {
                             inf_zone.restDist += zone_visits[j].dist;
                             inf_zone.restFuel += zone_visits[j].fuel;
                             inf_zone.restTime += zone_visits[j].endVisit - zone_visits[j].startVisit;
+                            inf_total_zone.restDist += zone_visits[j].dist;
+                            inf_total_zone.restFuel += zone_visits[j].fuel;
+                            inf_total_zone.restTime += zone_visits[j].endVisit - zone_visits[j].startVisit;
                         }
                     }
 
@@ -481,7 +492,6 @@ namespace FM_Library
                     inf.addZoneInfo(inf_zone);
 
                     //теперь суммарная информация по зоне
-                    fmObjWorkZonesInfo inf_total_zone = inf_total.getZoneInfo(feats[i].Uid);
                     inf_total.addZoneInfo(inf_total_zone);
                 }
 
