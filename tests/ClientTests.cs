@@ -34,7 +34,7 @@ public class ClientTests
             Sql("SERVER=127.0.0.1;UID=fm;PASSWORD=fm;Port=3306;CharSet=utf8", "drop database if exists " + Db + "; create database " + Db + " character set utf8");
             string cfg = Path.Combine(dir, "server.cfg");
             File.WriteAllText(cfg, "db_server=127.0.0.1\ndb_port=3306\ndata_base=" + Db + "\ndb_user=fm\ndb_pass=fm\n" +
-                "tcp_clients_port=" + Port + "\nhttp_clients_port=" + (Port + 1) + "\nfort_port=" + (Port + 2) + "\nmorion_port=" + (Port + 3) + "\n");
+                "tcp_clients_port=" + Port + "\nhttp_clients_port=" + (Port + 1) + "\nfort_port=" + (Port + 2) + "\nmorion_port=" + (Port + 3) + "\npoll_timeout=1\n");
             server = new fmServer();
             server.Config.loadConfig(cfg);
             string res = server.startServer(true);
@@ -44,8 +44,15 @@ public class ClientTests
             Sql(fmServer.getConnectionString(), "insert into fm_usergroup (name, description, permission, maxusercount, company) values (@p0, '', @p1, 10, '')", "Диспетчеры", 0x0F0F0F);
             Sql(fmServer.getConnectionString(), "insert into fm_usergroup_permiss (objgroupid, usergroupid) values (1, 1)");
             Sql(fmServer.getConnectionString(), "insert into fm_user (login, password, description, groupid, blocked, create_time) values (@p0, @p1, '', 1, 0, now())", "op", "pw");
-            fmObject truck = new fmObject { Name = "КАМАЗ 101", IMEI = "355689010158431", GroupId = 1 };
+            fmObject truck = new fmIntelliTracX8 { Name = "КАМАЗ 101", IMEI = "1000000701", GroupId = 1 };
             res = truck.saveObject();
+            if (res != null) return res;
+            // A forbidden zone around 55.760 N 37.600 E for it.
+            fmAlarmFeature zone = new fmAlarmFeature { Name = "Запретная зона", FeatureType = fmAlarmFeatureEnum.AF_ForbiddenZone, Priority = fmPriorityEnum.P_Critical, Active = true };
+            foreach (double[] p in new[] { new[] { -1.0, -1.0 }, new[] { -1.0, 1.0 }, new[] { 1.0, 1.0 }, new[] { 1.0, -1.0 } })
+                zone.Points.Add(new fmAlarmFeaturePoint { Lat = 55.760 + p[0] * 0.002, Lon = 37.600 + p[1] * 0.002 });
+            zone.ObjectsId.Add(truck.Uid);
+            res = zone.saveFeature();
             if (res != null) return res;
             // The server caches groups and objects when it starts: the test starts it again, in a
             // fresh domain (the service name stays registered in this one), to take them in.
@@ -78,9 +85,32 @@ public class ClientTests
         }
     }
 
-    static void Call(MainForm form, string method, params object[] args)
+    static object Call(MainForm form, string method, params object[] args)
     {
-        typeof(MainForm).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, args);
+        return typeof(MainForm).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, args);
+    }
+
+    /// <summary>
+    /// Makes the schema and the test's data in one domain, then starts the server in a fresh one
+    /// (returned in domain, to be unloaded by the caller).
+    /// </summary>
+    static ServerHost StartServer(string dir, out AppDomain domain)
+    {
+        domain = AppDomain.CreateDomain("schema", null, AppDomain.CurrentDomain.SetupInformation);
+        ServerHost host = (ServerHost)domain.CreateInstanceAndUnwrap(typeof(ServerHost).Assembly.FullName, typeof(ServerHost).FullName);
+        string res = host.Start(dir);
+        AppDomain.Unload(domain);
+        Assert.Null(res);
+        domain = AppDomain.CreateDomain("server", null, AppDomain.CurrentDomain.SetupInformation);
+        host = (ServerHost)domain.CreateInstanceAndUnwrap(typeof(ServerHost).Assembly.FullName, typeof(ServerHost).FullName);
+        res = host.Restart(dir);
+        if (res != null)
+        {
+            host.Stop();
+            AppDomain.Unload(domain);
+        }
+        Assert.Null(res);
+        return host;
     }
 
     static T Field<T>(MainForm form, string name)
@@ -93,16 +123,11 @@ public class ClientTests
     {
         string dir = Path.Combine(Path.GetTempPath(), "cl_" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dir);
-        AppDomain domain = AppDomain.CreateDomain("schema", null, AppDomain.CurrentDomain.SetupInformation);
-        ServerHost host = (ServerHost)domain.CreateInstanceAndUnwrap(typeof(ServerHost).Assembly.FullName, typeof(ServerHost).FullName);
+        AppDomain domain;
+        ServerHost host = StartServer(dir, out domain);
         MainForm form = null;
         try
         {
-            Assert.Null(host.Start(dir));
-            AppDomain.Unload(domain);
-            domain = AppDomain.CreateDomain("server", null, AppDomain.CurrentDomain.SetupInformation);
-            host = (ServerHost)domain.CreateInstanceAndUnwrap(typeof(ServerHost).Assembly.FullName, typeof(ServerHost).FullName);
-            Assert.Null(host.Restart(dir));
 
             // autorun: no login dialog; the user comes from the command line.
             form = new MainForm(new[] { "autorun", "login=op", "password=pw" });
@@ -124,6 +149,79 @@ public class ClientTests
         finally
         {
             if (form != null) form.Dispose();
+            host.Stop();
+            AppDomain.Unload(domain);
+            try { Directory.Delete(dir, true); } catch { }
+        }
+    }
+
+    /// <summary>
+    /// C2: packets of the object are stored as the listener stores them; MainForm's refresh (the
+    /// work of its refresh timer: TestMethod, then RefreshObjectsInfo2) moves the object to its
+    /// last position, fills the info grid of the selected object and lists the zone alarm, with
+    /// its end once the object has left the zone.
+    /// </summary>
+    [Fact]
+    public void RefreshShowsLastPositionAndZoneAlarm()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "cl_" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        AppDomain domain;
+        ServerHost host = StartServer(dir, out domain);
+        MainForm form = null;
+        try
+        {
+            form = new MainForm(new[] { "autorun", "login=op", "password=pw" });
+            form.MainConfig = new OptionsClass();
+            form.MainConfig.TCP.Port = Port;
+            form.MainConfig.TCP.CheckUpdate = false;
+            Call(form, "ConnectToServer", false);
+            Assert.True(form.IsConnected);
+            TreeNode node = form.ObjectsTreeView.Nodes[0].Nodes[0];
+            form.ObjectsTreeView.SelectedNode = node;
+
+            // Five fixes a minute apart going north along 37.6 E; the third is inside the zone.
+            DateTime t0 = DateTime.UtcNow.AddMinutes(-5);
+            t0 = t0.AddTicks(-(t0.Ticks % TimeSpan.TicksPerSecond));
+            double[] lats = { 55.750, 55.755, 55.760, 55.765, 55.770 };
+            string cs = "SERVER=127.0.0.1;UID=fm;PASSWORD=fm;Port=3306;CharSet=utf8;DATABASE=" + Db;
+            for (int i = 0; i < lats.Length; i++)
+                Sql(cs, "insert into fm_pitx81000000701 (paket, eventtime, online) values (@p0, now(), 1)",
+                    System.Text.Encoding.ASCII.GetBytes(string.Format(CultureInfo.InvariantCulture, "1000000701,{0:yyyyMMddHHmmss},37.600000,{1:0.000000},40,0,150,8,0,0,0,2.00,2.00", t0.AddMinutes(i), lats[i])));
+
+            DataGridView events = Field<DataGridView>(form, "EventDataGridView");
+            Func<DataGridViewRow> alarmRow = () => events.Rows.Cast<DataGridViewRow>().FirstOrDefault(r => (string)r.Cells["MessageColumn"].Value == "Запретная зона");
+            fmObject truck = (fmObject)node.Tag;
+            for (int i = 0; i < 40 && (alarmRow() == null || alarmRow().Cells["ZEndColumn"].Value == null || Math.Round(truck.Lat, 3) != 55.770); i++)
+            {
+                Thread.Sleep(500);
+                object info = Call(form, "TestMethod", new System.Collections.Generic.List<string> { truck.IMEI });
+                Call(form, "RefreshObjectsInfo2", info);
+                truck = (fmObject)form.ObjectsTreeView.Nodes[0].Nodes[0].Tag;
+            }
+
+            Assert.Equal(55.770, Math.Round(truck.Lat, 3));
+            Assert.Equal(37.600, Math.Round(truck.Lon, 3));
+            DataGridView infoGrid = Field<DataGridView>(form, "ObjectsInfoGridView");
+            Func<string, object> value = name => infoGrid.Rows.Cast<DataGridViewRow>().Where(r => (string)r.Cells[0].Value == name).Select(r => r.Cells[1].Value).FirstOrDefault();
+            Assert.Equal("КАМАЗ 101", value("Имя"));
+            Assert.Equal(t0.AddMinutes(4), ((DateTime)value("Последнее событие")).ToUniversalTime());
+            DataGridViewRow alarm = alarmRow();
+            Assert.NotNull(alarm);
+            Assert.Equal("КАМАЗ 101", alarm.Cells["ObjectColumn"].Value);
+            Assert.Equal("Критичное", alarm.Cells["PriorityColumn"].Value);
+            Assert.Equal(t0.AddMinutes(2), ((DateTime)alarm.Cells["AEndColumn"].Value).ToUniversalTime());
+            Assert.Equal(t0.AddMinutes(3), ((DateTime)alarm.Cells["ZEndColumn"].Value).ToUniversalTime());
+        }
+        finally
+        {
+            // Disconnect stops the form's ping and refresh timers: left running they would clear the
+            // shared password while the next test logs in.
+            if (form != null)
+            {
+                Call(form, "Disconnect", true);
+                form.Dispose();
+            }
             host.Stop();
             AppDomain.Unload(domain);
             try { Directory.Delete(dir, true); } catch { }

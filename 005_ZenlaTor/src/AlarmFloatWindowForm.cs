@@ -21,8 +21,15 @@ namespace ZenlaTor
         {
             InitializeComponent();
             this.Icon = MainForm.formIcon;
+            // Each copy gets its own header cell: mono's Clone shares the original's, and closing
+            // the board then breaks the painting of the main list.
             foreach (DataGridViewColumn column in mainForm.EventDataGridView.Columns)
-                EventDataGridView.Columns.Add((DataGridViewColumn)column.Clone());
+            {
+                DataGridViewColumn copy = (DataGridViewColumn)column.Clone();
+                copy.HeaderCell = new DataGridViewColumnHeaderCell();
+                copy.HeaderText = column.HeaderText;
+                EventDataGridView.Columns.Add(copy);
+            }
         }
 
         public void startFlashing()

@@ -528,5 +528,54 @@ namespace ZenlaTor
             }
             return images;
         }
+
+        /// <summary>
+        /// Client sink of the HTTP channel, after the formatter: reads each reply to its end into
+        /// memory and closes it, so the connection goes back to the pool (mono frees it only then).
+        /// </summary>
+        private class ReplyReadSinkProvider : System.Runtime.Remoting.Channels.IClientChannelSinkProvider
+        {
+            public System.Runtime.Remoting.Channels.IClientChannelSinkProvider Next { get; set; }
+
+            public System.Runtime.Remoting.Channels.IClientChannelSink CreateSink(System.Runtime.Remoting.Channels.IChannelSender channel, string url, object remoteChannelData)
+            {
+                return new ReplyReadSink(Next.CreateSink(channel, url, remoteChannelData));
+            }
+        }
+
+        private class ReplyReadSink : System.Runtime.Remoting.Channels.BaseChannelSinkWithProperties, System.Runtime.Remoting.Channels.IClientChannelSink
+        {
+            private readonly System.Runtime.Remoting.Channels.IClientChannelSink next;
+
+            public ReplyReadSink(System.Runtime.Remoting.Channels.IClientChannelSink next) { this.next = next; }
+
+            public System.Runtime.Remoting.Channels.IClientChannelSink NextChannelSink { get { return next; } }
+
+            public void ProcessMessage(System.Runtime.Remoting.Messaging.IMessage msg, System.Runtime.Remoting.Channels.ITransportHeaders requestHeaders, Stream requestStream,
+                out System.Runtime.Remoting.Channels.ITransportHeaders responseHeaders, out Stream responseStream)
+            {
+                next.ProcessMessage(msg, requestHeaders, requestStream, out responseHeaders, out responseStream);
+                MemoryStream reply = new MemoryStream();
+                responseStream.CopyTo(reply);
+                responseStream.Close();
+                reply.Position = 0;
+                responseStream = reply;
+            }
+
+            public void AsyncProcessRequest(System.Runtime.Remoting.Channels.IClientChannelSinkStack sinkStack, System.Runtime.Remoting.Messaging.IMessage msg, System.Runtime.Remoting.Channels.ITransportHeaders headers, Stream stream)
+            {
+                next.AsyncProcessRequest(sinkStack, msg, headers, stream);
+            }
+
+            public void AsyncProcessResponse(System.Runtime.Remoting.Channels.IClientResponseChannelSinkStack sinkStack, object state, System.Runtime.Remoting.Channels.ITransportHeaders headers, Stream stream)
+            {
+                sinkStack.AsyncProcessResponse(headers, stream);
+            }
+
+            public Stream GetRequestStream(System.Runtime.Remoting.Messaging.IMessage msg, System.Runtime.Remoting.Channels.ITransportHeaders headers)
+            {
+                return next.GetRequestStream(msg, headers);
+            }
+        }
     }
 }

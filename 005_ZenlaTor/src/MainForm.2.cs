@@ -560,7 +560,9 @@ namespace ZenlaTor
                                     break;
                                 }
                             }
+                            // closeTab removes the tab from Tabs: the next one moves to index i.
                             FilterTabs.closeTab(FilterTabs.Tabs[i].TabName);
+                            i--;
                         }
                     }
                 }

@@ -507,7 +507,8 @@ namespace ZenlaTor
                         {
                             ConnectionStatusLabel.Text = "Нет соединения с сервером.";
                             ConnectionStatusLabel.BackColor = Color.Red;
-                            ConnectToServer(false);
+                            // The reconnect builds windows and grids: it runs on the UI thread.
+                            Invoke(new Action<bool>(ConnectToServer), false);
                             fault_ping = 0;
                         }
                     }
@@ -525,7 +526,7 @@ namespace ZenlaTor
                 {
                     ConnectionStatusLabel.Text = "Нет соединения с сервером.";
                     ConnectionStatusLabel.BackColor = Color.Red;
-                    ConnectToServer(false);
+                    Invoke(new Action<bool>(ConnectToServer), false);
                     fault_ping = 0;
                 }
             }

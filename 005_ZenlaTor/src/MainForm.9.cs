@@ -33,9 +33,9 @@ namespace ZenlaTor
         public static bool isGARBEDEX = false;
         /// <summary>
         /// Paths are fixed relative to the program folder, so branding files must sit next to the
-        /// executable.
+        /// executable. The logo path is joined natively: Image.FromFile hands it to GDI+ as it is.
         /// </summary>
-        public static string logoPath = Application.StartupPath + "\\logo.jpg";
+        public static string logoPath = System.IO.Path.Combine(Application.StartupPath, "logo.jpg");
         public static string companyPath = Application.StartupPath + "\\company.name";
 
         public static bool isView = false;

@@ -137,6 +137,9 @@ namespace ZenlaTor
                             break;
                         case "HTTP":
                             ServicePointManager.Expect100Continue = false;
+                            // Under mono each call's reply holds its connection until read to
+                            // the end: without this the third call waits for a free one forever.
+                            httpProvider.Next = new ReplyReadSinkProvider();
                             if (MainConfig.TCP.UseProxy)
                             {
                                 NetworkCredential proxyCredential = new NetworkCredential();

@@ -247,6 +247,9 @@ namespace FM_Library
                     res = fmPriorityEnum.P_Normal;
                     if (aid != 0)
                     {
+                        // The end point gets its history row too: readers take ZTime from the
+                        // fm_a row at zend.
+                        insertAlarmPoint(conn, obj.IMEI, aid, CoordId, EvTime);
                         MySqlCommand cmd = new MySqlCommand("update fm_alarms set zend=@zend where uid=@uid", conn);
                         cmd.Parameters.AddWithValue("@zend", CoordId);
                         cmd.Parameters.AddWithValue("@uid", aid);
