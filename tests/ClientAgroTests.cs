@@ -20,7 +20,7 @@ using client::ZenlaTor;
 [Collection("Database")]
 public class ClientAgroTests
 {
-    const string Db = "fm_hc7_agro";
+    const string Db = "fm_client_agro_test";
 
     static T Open<T>(ClientSession s, string item) where T : Form
     {
@@ -69,7 +69,6 @@ public class ClientAgroTests
     [Fact]
     public void C7_CulturesZoneObjectsTileAndJournal()
     {
-        CultureInfo culture = Thread.CurrentThread.CurrentCulture, threads = CultureInfo.DefaultThreadCurrentCulture;
         using (ClientSession s = new ClientSession(Db, (srv, login) =>
         {
             fmObjectGroup g = new fmObjectGroup("Техника", "");
@@ -80,14 +79,7 @@ public class ClientAgroTests
                 Assert.Null(srv.createObject(login, ref tk, fmObjectClassEnum.OC_TK102));
             }
         }))
-        try
         {
-            // The session's main window is not shown, so its MDI children and their buttons would stay hidden:
-            // it is shown here without its Load handler, which would connect it once more; the numbers with a
-            // decimal comma it reads are set up as that handler does.
-            s.Form.Load -= (EventHandler)Delegate.CreateDelegate(typeof(EventHandler), s.Form, "MainForm_Load");
-            s.Form.Show();
-            s.Call("checkCurrentLocalization");
             string tractor = Sql("select uid from fm_object where name='Трактор 7'");
 
             // Two cultures, green as a new one is.
@@ -168,11 +160,6 @@ public class ClientAgroTests
                 Sql("select group_concat(concat_ws(';', objid, tileid, date_format(regtime, '%Y-%m-%d %T'))) from fm_objtails"));
             Press(journal, "refreshButton");
             Assert.Equal(DateTime.Today.ToShortDateString() + ",Трактор 7,Сеялка", Rows(Get<DataGridView>(journal, "regDataGridView").Rows.Cast<DataGridViewRow>().ToArray()));
-        }
-        finally
-        {
-            Thread.CurrentThread.CurrentCulture = culture;
-            CultureInfo.DefaultThreadCurrentCulture = threads;
         }
     }
 }

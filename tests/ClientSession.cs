@@ -1,6 +1,7 @@
 extern alias client;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -25,6 +26,7 @@ public class ClientSession : IDisposable
     public readonly List<string> Messages = new List<string>();
     public DialogResult MessageAnswer = DialogResult.OK;
     readonly System.Windows.Forms.Timer boxes = new System.Windows.Forms.Timer { Interval = 100 };
+    readonly CultureInfo culture = Thread.CurrentThread.CurrentCulture, threadsCulture = CultureInfo.DefaultThreadCurrentCulture;
 
     /// <summary>seed runs with the server's proxy while the administrator is logged in, before the client logs in.</summary>
     public ClientSession(string db, Action<fmServer, string> seed = null, params string[] startFlags)
@@ -46,8 +48,14 @@ public class ClientSession : IDisposable
             Form.MainConfig = new OptionsClass();
             Form.MainConfig.TCP.Port = Host.TcpPort;
             Form.MainConfig.TCP.CheckUpdate = false;
+            // Shown as the program shows it, so that its MDI children and their buttons are shown too, but without
+            // its Load handler, which would read appl.cfg and connect once more: the decimal comma that handler
+            // sets up is set here.
+            Form.Load -= (EventHandler)Delegate.CreateDelegate(typeof(EventHandler), Form, "MainForm_Load");
+            Call("checkCurrentLocalization");
             Call("ConnectToServer", false);
             Assert.True(Form.IsConnected, string.Join("\n", Messages));
+            Form.Show();
         }
         catch
         {
@@ -144,5 +152,7 @@ public class ClientSession : IDisposable
         }
         boxes.Dispose();
         Host.Dispose();
+        Thread.CurrentThread.CurrentCulture = culture;
+        CultureInfo.DefaultThreadCurrentCulture = threadsCulture;
     }
 }

@@ -11,7 +11,7 @@ using client::ZenlaTor;
 // own buttons. Needs MariaDB, python3 and a display (xvfb-run).
 public class ClientWaybillsTests
 {
-    const string Db = "fm_hc6_client";
+    const string Db = "fm_client_waybills_test";
 
     /// <summary>A bus in its group, two stops, an allowed zone and two drivers.</summary>
     static void Seed(fmServer srv, string login)
@@ -64,11 +64,6 @@ public class ClientWaybillsTests
     {
         using (ClientSession s = new ClientSession(Db, Seed))
         {
-            // The session's main window is not shown, so its MDI children and their buttons stay hidden:
-            // it is shown here without its Load handler, which would connect it once more.
-            s.Form.Load -= (EventHandler)Delegate.CreateDelegate(typeof(EventHandler), s.Form, "MainForm_Load");
-            s.Form.Show();
-
             // A route with two stops, 12 minutes between them.
             s.Click("маршрутыToolStripMenuItem1");
             fmRoutesForm routes = s.Child<fmRoutesForm>();
