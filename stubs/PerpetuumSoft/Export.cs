@@ -41,6 +41,9 @@ namespace PerpetuumSoft.Reporting.Export
 
         public ExtraParameters ExtraParameters { get; set; }
 
+        /// <summary>The file type the filter writes, as a file dialog's filter ("PDF (*.pdf)|*.pdf").</summary>
+        internal abstract string FileFilter { get; }
+
         /// <summary>Writes the document to fileName (created or overwritten).</summary>
         public void Export(Document document, string fileName, bool showDialog)
         {
@@ -99,6 +102,7 @@ namespace PerpetuumSoft.Reporting.Export.Csv
     {
         public CsvExportFilter() { }
         public CsvExportFilter(IContainer container) : base(container) { }
+        internal override string FileFilter { get { return "CSV (*.csv)|*.csv"; } }
 
         protected override void Write(Document document, string fileName)
         {
@@ -129,6 +133,7 @@ namespace PerpetuumSoft.Reporting.Export.Graph
     {
         public EmfExportFilter() { }
         public EmfExportFilter(IContainer container) : base(container) { }
+        internal override string FileFilter { get { return "EMF (*.emf)|*.emf"; } }
 
         protected override void Write(Document document, string fileName)
         {
@@ -176,6 +181,7 @@ namespace PerpetuumSoft.Reporting.Export.ExcelXml
     {
         public ExcelXmlExportFilter() { }
         public ExcelXmlExportFilter(IContainer container) : base(container) { }
+        internal override string FileFilter { get { return "Excel XML (*.xml)|*.xml"; } }
 
         protected override void Write(Document document, string fileName)
         {

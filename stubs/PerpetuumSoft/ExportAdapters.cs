@@ -40,6 +40,7 @@ namespace PerpetuumSoft.Reporting.Export.Excel
 
         public ExcelExportFilter() { }
         public ExcelExportFilter(IContainer container) : base(container) { }
+        internal override string FileFilter { get { return "Excel (*.xls)|*.xls"; } }
 
         public static void RegisterAdapter(Type controlType, Type adapterType)
         {
@@ -123,6 +124,7 @@ namespace PerpetuumSoft.Reporting.Export.Html
 
         public HtmlExportFilter() { }
         public HtmlExportFilter(IContainer container) : base(container) { }
+        internal override string FileFilter { get { return "HTML (*.html)|*.html"; } }
 
         public Formatting Formatting { get; set; }
         public ImagesFormat ImagesFormat { get; set; }
@@ -270,6 +272,7 @@ namespace PerpetuumSoft.Reporting.Export.Rtf
 
         public RtfExportFilter() { }
         public RtfExportFilter(IContainer container) : base(container) { }
+        internal override string FileFilter { get { return "RTF (*.rtf)|*.rtf"; } }
 
         public int JpegQuality { get; set; }
 
@@ -362,6 +365,7 @@ namespace PerpetuumSoft.Reporting.Export.Pdf
 
         public PdfExportFilter() { }
         public PdfExportFilter(IContainer container) : base(container) { }
+        internal override string FileFilter { get { return "PDF (*.pdf)|*.pdf"; } }
 
         public bool Compress { get; set; } = true;
         public int ImageQuality { get; set; }

@@ -1,13 +1,18 @@
 // Stand-in for PerpetuumSoft.Reporting.View.ReportViewer (the PerpetuumSoft reporting library's
 // preview control). RefreshReport renders the Source slot and shows the document read-only in a
 // grid: one grid row per band line, header lines in bold. A click on a cell that carries a
-// hyperlink raises the ReportManager's HyperlinkClick. ViewMode, PageIndex and the Show* switches
-// are kept as set; the grid has no pages, toolbar or designer.
+// hyperlink raises the ReportManager's HyperlinkClick. The toolbar's Export button asks for a file
+// name and type and writes the shown document through the export filter of that type held in the
+// Source slot's container (the form's components). ViewMode, PageIndex and the Show* switches are
+// kept as set; the grid has no pages or designer.
 using System;
+using System.Collections.Generic;
+using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using PerpetuumSoft.Reporting.Components;
 using PerpetuumSoft.Reporting.DOM;
+using PerpetuumSoft.Reporting.Export;
 using TextBox = PerpetuumSoft.Reporting.DOM.TextBox;
 
 namespace PerpetuumSoft.Reporting.View
@@ -40,6 +45,7 @@ namespace PerpetuumSoft.Reporting.View
     public class ReportViewer : UserControl
     {
         private readonly DataGridView grid = new DataGridView();
+        private readonly ToolStrip toolStrip = new ToolStrip();
         private Document document;
 
         public ReportViewer()
@@ -55,6 +61,12 @@ namespace PerpetuumSoft.Reporting.View
             grid.AutoSizeRowsMode = DataGridViewAutoSizeRowsMode.AllCells;
             grid.CellClick += Grid_CellClick;
             Controls.Add(grid);
+            ToolStripButton exportButton = new ToolStripButton("Export");
+            exportButton.Name = "exportButton";
+            exportButton.Click += ExportButton_Click;
+            toolStrip.Items.Add(exportButton);
+            toolStrip.Dock = DockStyle.Top;
+            Controls.Add(toolStrip);
         }
 
         public ReportSlot Source { get; set; }
@@ -124,6 +136,21 @@ namespace PerpetuumSoft.Reporting.View
                         row.Cells[i].Style.ForeColor = Color.Blue;
                     }
                 }
+            }
+        }
+
+        private void ExportButton_Click(object sender, EventArgs e)
+        {
+            List<ExportFilter> filters = new List<ExportFilter>();
+            if (Source != null && Source.Container != null)
+                foreach (IComponent c in Source.Container.Components)
+                    if (c is ExportFilter) filters.Add((ExportFilter)c);
+            if (filters.Count == 0) return;
+            using (SaveFileDialog dialog = new SaveFileDialog())
+            {
+                dialog.Filter = string.Join("|", filters.ConvertAll(f => f.FileFilter).ToArray());
+                if (dialog.ShowDialog(FindForm()) != DialogResult.OK) return;
+                filters[dialog.FilterIndex - 1].Export(Document, dialog.FileName, false);
             }
         }
 
