@@ -56,7 +56,7 @@ public class ClientReportsTests
     {
         string dir = Path.Combine(Path.GetTempPath(), "fm_h15_reports_" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dir);
-        using (ClientSession s = new ClientSession("fm_h15_reports", (srv, login) =>
+        using (ClientSession s = new ClientSession("fm_client_reports_test", (srv, login) =>
         {
             fmObjectGroup g = new fmObjectGroup("Колонна", "");
             Assert.Null(srv.createObjectGroup(login, ref g));
@@ -80,10 +80,6 @@ public class ClientReportsTests
                 Assert.True(ClientSession.Pump(() => Convert.ToInt32(ServerTests.Scalar(s.Host.Db, "select count(*) from fm_titx8" + Truck)) == 31));
                 ClientSession.Pump(() => false, 2); // the poller finishes the batch's sensors
 
-                // The main window on screen (the report windows are its MDI children); the session has
-                // already done what its Load does (settings, connect).
-                s.Form.Load -= (EventHandler)Delegate.CreateDelegate(typeof(EventHandler), s.Form, "MainForm_Load");
-                s.Form.Show();
                 // The company line and logo the reports print, shipped beside the client (the test host is the startup folder here).
                 MainForm.companyPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "company.name");
                 MainForm.logoPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "logo.jpg");
