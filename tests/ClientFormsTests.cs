@@ -92,10 +92,10 @@ public class ClientFormsTests
         g.fmObjects.Add(a);
         g.fmObjects.Add(b);
         groups.Groups.Add(g);
-        List<fmObject> found = fmSearchObjectForm.findObjects(groups, "а123");
+        List<fmObject> found = fmSearchObjectForm.findObjects(groups, MainForm.searchFieldEnum.SF_StateNumber, "а123");
         Assert.Single(found);
         Assert.Same(a, found[0]);
-        Assert.Empty(fmSearchObjectForm.findObjects(groups, "  "));
+        Assert.Empty(fmSearchObjectForm.findObjects(groups, MainForm.searchFieldEnum.SF_StateNumber, "  "));
     }
 
     [Fact]

@@ -61,7 +61,7 @@ namespace ZenlaTor
         private AlarmFloatWindowForm FloatForm;
         private fmServerMessageForm messageForm;
         private SoundInfoClass Sounds;
-        private searchFieldEnum searchField = searchFieldEnum.SF_ObjectName;
+        internal searchFieldEnum searchField = searchFieldEnum.SF_ObjectName;
 
         // --- refresh and ping (report forms stop and restart r_Timer/r_thread around their queries)
         public System.Timers.Timer r_Timer;

@@ -804,6 +804,27 @@ namespace ZenlaTor
             }
         }
 
+        /// <summary>
+        /// The check box decides whether the object is drawn on the maps, as in FillObjectsTree;
+        /// ticking a group ticks its objects.
+        /// </summary>
+        private void ObjectsTreeView_AfterCheck(object sender, TreeViewEventArgs e)
+        {
+            if (ContinueEvent) return;
+            ContinueEvent = true;
+            if (e.Node.Level == 0)
+            {
+                foreach (TreeNode node in e.Node.Nodes)
+                {
+                    node.Checked = e.Node.Checked;
+                    ((FM_Library.fmObject)node.Tag).ShowOnMap = node.Checked;
+                }
+            }
+            else ((FM_Library.fmObject)e.Node.Tag).ShowOnMap = e.Node.Checked;
+            ContinueEvent = false;
+            PaintObjectsOnMap();
+        }
+
         private void ShowGroupInfo(FM_Library.fmObjectGroup Group)
         {
             ObjectsInfoGridView.Rows.Clear();

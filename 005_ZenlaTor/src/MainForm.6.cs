@@ -278,6 +278,41 @@ namespace ZenlaTor
             sfrm.Show();
         }
 
+        private void rfidreportToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            if (!CheckServerConnection()) return;
+            fmNewRFIDReportForm frm = new fmNewRFIDReportForm(AllGroups, ref client, this);
+            frm.MdiParent = this;
+            frm.Show();
+        }
+
+        private void motorepToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            if (!CheckServerConnection()) return;
+            fmMotoHoursReportForm frm = new fmMotoHoursReportForm(AllGroups, ref client, this);
+            frm.MdiParent = this;
+            frm.Show();
+        }
+
+        private void cerberGroupActRepToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            if (!CheckServerConnection()) return;
+            fmAlarmGroupActionReportForm frm = new fmAlarmGroupActionReportForm(AllGroups, ref client, this);
+            frm.MdiParent = this;
+            frm.Show();
+        }
+
+        /// <summary>
+        /// The report lists the operator zones (alarm features marked for operators) to choose from.
+        /// </summary>
+        private void operZoneReportToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            if (!CheckServerConnection()) return;
+            fmOperatorsZonesReportForm frm = new fmOperatorsZonesReportForm(AllGroups, ref client, this, client.getAllOperatorZones(Login));
+            frm.MdiParent = this;
+            frm.Show();
+        }
+
         private void MainForm_MdiChildActivate(object sender, EventArgs e)
         {
             // When the last child closes, ActiveMdiChild is null and the tool buttons keep their
@@ -971,10 +1006,23 @@ namespace ZenlaTor
             SearchSplitButton.Image = SearchFieldsImageList.Images[(int)searchField];
         }
 
+        private void stateNumberToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            searchField = searchFieldEnum.SF_StateNumber;
+            SearchSplitButton.Image = SearchFieldsImageList.Images[(int)searchField];
+        }
+
         private void descriptionToolStripMenuItem_Click(object sender, EventArgs e)
         {
             searchField = searchFieldEnum.SF_Description;
             SearchSplitButton.Image = SearchFieldsImageList.Images[(int)searchField];
+        }
+
+        private void SearchSplitButton_ButtonClick(object sender, EventArgs e)
+        {
+            fmSearchObjectForm fso = new fmSearchObjectForm(AllGroups, this);
+            fso.SetDesktopLocation(Cursor.Position.X, Cursor.Position.Y);
+            fso.Show();
         }
 
         private void fmDriverCardsToolStripMenuItem_Click(object sender, EventArgs e)

@@ -601,11 +601,13 @@ namespace ZenlaTor
             // 
             this.rfidreportToolStripMenuItem.Name = "rfidreportToolStripMenuItem";
             this.rfidreportToolStripMenuItem.Text = "Отчет RFID";
+            this.rfidreportToolStripMenuItem.Click += new System.EventHandler(this.rfidreportToolStripMenuItem_Click);
             // 
             // motorepToolStripMenuItem
             // 
             this.motorepToolStripMenuItem.Name = "motorepToolStripMenuItem";
             this.motorepToolStripMenuItem.Text = "Отчет по моточасам";
+            this.motorepToolStripMenuItem.Click += new System.EventHandler(this.motorepToolStripMenuItem_Click);
             // 
             // fmWeightReportToolStripMenuItem
             // 
@@ -750,11 +752,13 @@ namespace ZenlaTor
             // 
             this.operZoneReportToolStripMenuItem.Name = "operZoneReportToolStripMenuItem";
             this.operZoneReportToolStripMenuItem.Text = "Зоны операторов";
+            this.operZoneReportToolStripMenuItem.Click += new System.EventHandler(this.operZoneReportToolStripMenuItem_Click);
             // 
             // cerberGroupActRepToolStripMenuItem
             // 
             this.cerberGroupActRepToolStripMenuItem.Name = "cerberGroupActRepToolStripMenuItem";
             this.cerberGroupActRepToolStripMenuItem.Text = "Действия групп";
+            this.cerberGroupActRepToolStripMenuItem.Click += new System.EventHandler(this.cerberGroupActRepToolStripMenuItem_Click);
             // 
             // instrumentsToolStripMenuItem
             // 
@@ -1099,12 +1103,14 @@ namespace ZenlaTor
             this.SearchSplitButton.Text = "";
             this.SearchSplitButton.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
             this.SearchSplitButton.ToolTipText = "Поле поиска";
+            this.SearchSplitButton.ButtonClick += new System.EventHandler(this.SearchSplitButton_ButtonClick);
             // 
             // stateNumberToolStripMenuItem
             // 
             this.stateNumberToolStripMenuItem.Name = "stateNumberToolStripMenuItem";
             this.stateNumberToolStripMenuItem.Text = "Гос. номер";
             this.stateNumberToolStripMenuItem.Image = global::ZenlaTor.Properties.Resources._1_1;
+            this.stateNumberToolStripMenuItem.Click += new System.EventHandler(this.stateNumberToolStripMenuItem_Click);
             // 
             // vINcodeToolStripMenuItem
             // 
@@ -1489,6 +1495,7 @@ namespace ZenlaTor
             this.ObjectsTreeView.TabIndex = 0;
             this.ObjectsTreeView.TreeViewNodeSorter = new MyNodeSorter();
             this.ObjectsTreeView.AfterSelect += new System.Windows.Forms.TreeViewEventHandler(this.ObjectsTreeView_AfterSelect);
+            this.ObjectsTreeView.AfterCheck += new System.Windows.Forms.TreeViewEventHandler(this.ObjectsTreeView_AfterCheck);
             // 
             // ObjectsImageList: one image per fmPriorityEnum value (0..6); 6 is also a group or an object without data
             // 

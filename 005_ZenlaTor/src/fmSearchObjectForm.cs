@@ -6,8 +6,9 @@ using FM_Library;
 namespace ZenlaTor
 {
     /// <summary>
-    /// Finds objects whose name, state number, VIN or description contains the entered text; the
-    /// chosen object is centred on the open map at its last known position.
+    /// Finds objects whose field chosen by the main window's search button (name, state number, VIN,
+    /// description...) contains the entered text; the chosen object is centred on the open map at its
+    /// last known position.
     /// </summary>
     public partial class fmSearchObjectForm : Form
     {
@@ -27,26 +28,38 @@ namespace ZenlaTor
         }
 
         /// <summary>
-        /// Objects of all groups matching text (case-insensitive) in name, state number, VIN or
-        /// description.
+        /// Objects of all groups matching text (case-insensitive) in the given field.
         /// </summary>
-        public static List<fmObject> findObjects(fmObjectGroupsGroup groups, string text)
+        public static List<fmObject> findObjects(fmObjectGroupsGroup groups, MainForm.searchFieldEnum field, string text)
         {
             List<fmObject> found = new List<fmObject>();
             string t = (text ?? "").Trim().ToLower();
             if (t == "" || groups == null) return found;
             foreach (fmObjectGroup g in groups.Groups)
                 foreach (fmObject o in g.fmObjects)
-                    if ((o.Name ?? "").ToLower().Contains(t) || (o.StateNumber ?? "").ToLower().Contains(t) ||
-                        (o.VIN ?? "").ToLower().Contains(t) || (o.Description ?? "").ToLower().Contains(t))
+                    if ((fieldText(o, field) ?? "").ToLower().Contains(t))
                         found.Add(o);
             return found;
+        }
+
+        private static string fieldText(fmObject o, MainForm.searchFieldEnum field)
+        {
+            switch (field)
+            {
+                case MainForm.searchFieldEnum.SF_FIO: return o.FIO;
+                case MainForm.searchFieldEnum.SF_StateNumber: return o.StateNumber;
+                case MainForm.searchFieldEnum.SF_Phone: return o.Phone;
+                case MainForm.searchFieldEnum.SF_IMEI: return o.IMEI;
+                case MainForm.searchFieldEnum.SF_VIN: return o.VIN;
+                case MainForm.searchFieldEnum.SF_Description: return o.Description;
+                default: return o.Name;
+            }
         }
 
         private void searchButton_Click(object sender, EventArgs e)
         {
             resultListBox.Items.Clear();
-            foreach (fmObject o in findObjects(allGroups, searchTextBox.Text))
+            foreach (fmObject o in findObjects(allGroups, main.searchField, searchTextBox.Text))
                 resultListBox.Items.Add(o);
             if (resultListBox.Items.Count == 0) resultListBox.Items.Add("Ничего не найдено");
         }
