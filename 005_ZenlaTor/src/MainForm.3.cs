@@ -48,10 +48,10 @@ namespace ZenlaTor
                     foreach (string s1 in l)
                     {
                         if (s1.ToLower().Contains("card_hours=")) telriNixHours = Convert.ToInt32(s1.ToLower().Replace("card_hours=", ""));
-                        if (s1.ToLower().Contains("use_cams")) telriNixUseCams = Convert.ToBoolean(s1[1]);
-                        if (s1.ToLower().Contains("use_objs")) telriNixUseObjects = Convert.ToBoolean(s1[1]);
-                        if (s1.ToLower().Contains("use_cards"))telriNixUseCards = Convert.ToBoolean(s1[1]);
-                        if (s1.ToLower().Contains("show_window")) showCardWindow = Convert.ToBoolean(s1[1]);
+                        if (s1.ToLower().Contains("use_cams")) telriNixUseCams = Convert.ToBoolean(s1.Split('=')[1]);
+                        if (s1.ToLower().Contains("use_objs")) telriNixUseObjects = Convert.ToBoolean(s1.Split('=')[1]);
+                        if (s1.ToLower().Contains("use_cards"))telriNixUseCards = Convert.ToBoolean(s1.Split('=')[1]);
+                        if (s1.ToLower().Contains("show_window")) showCardWindow = Convert.ToBoolean(s1.Split('=')[1]);
                     }
                 }
                 catch

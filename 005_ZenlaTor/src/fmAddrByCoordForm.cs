@@ -7,7 +7,7 @@ namespace ZenlaTor
 {
     /// <summary>
     /// Address and coordinates lookup through the server: coordinates of an address
-    /// (getCoordByAddress) and the address at coordinates (getAddress). A found point can be
+    /// (getCoordByAddress) and the address at coordinates (getAddressWithServices). A found point can be
     /// centred on the open map.
     /// </summary>
     public partial class fmAddrByCoordForm : Form
@@ -71,7 +71,7 @@ namespace ZenlaTor
             }
             try
             {
-                addressTextBox.Text = Client.getAddress(MainForm.Login, lat, lon);
+                addressTextBox.Text = Client.getAddressWithServices(MainForm.Login, lat, lon);
             }
             catch (Exception ex)
             {
