@@ -44,7 +44,12 @@ public class ClientTests
             Sql(fmServer.getConnectionString(), "insert into fm_usergroup (name, description, permission, maxusercount, company) values (@p0, '', @p1, 10, '')", "Диспетчеры", 0x0F0F0F);
             Sql(fmServer.getConnectionString(), "insert into fm_usergroup_permiss (objgroupid, usergroupid) values (1, 1)");
             Sql(fmServer.getConnectionString(), "insert into fm_user (login, password, description, groupid, blocked, create_time) values (@p0, @p1, '', 1, 0, now())", "op", "pw");
-            fmObject truck = new fmIntelliTracX8 { Name = "КАМАЗ 101", IMEI = "1000000701", GroupId = 1 };
+            // A fuel level on analog 1 (volts -> litres) that alarms between 20 and 30 litres.
+            fmFuelSensor fuel = new fmFuelSensor { Name = "Бак", SensorId = 1 };
+            foreach (double[] p in new[] { new[] { 0.0, 0.0 }, new[] { 1.0, 10 }, new[] { 2.0, 25 }, new[] { 3.0, 45 }, new[] { 4.0, 70 }, new[] { 5.0, 100 } })
+                fuel.Calibration.Add(p[0], p[1]);
+            fuel.Priority.addPriority(fmPriorityEnum.P_Serious, 30, 20, "Мало топлива");
+            fmObject truck = new fmIntelliTracX8 { Name = "КАМАЗ 101", IMEI = "1000000701", GroupId = 1, Sensors = new System.Collections.Generic.List<fmSensor> { fuel } };
             res = truck.saveObject();
             if (res != null) return res;
             // A forbidden zone around 55.760 N 37.600 E for it.
@@ -158,8 +163,8 @@ public class ClientTests
     /// <summary>
     /// C2: packets of the object are stored as the listener stores them; MainForm's refresh (the
     /// work of its refresh timer: TestMethod, then RefreshObjectsInfo2) moves the object to its
-    /// last position, fills the info grid of the selected object and lists the zone alarm, with
-    /// its end once the object has left the zone.
+    /// last position, fills the info grid of the selected object and lists the zone alarm and the
+    /// fuel sensor alarm, each with its end once it is over.
     /// </summary>
     [Fact]
     public void RefreshShowsLastPositionAndZoneAlarm()
@@ -180,19 +185,21 @@ public class ClientTests
             TreeNode node = form.ObjectsTreeView.Nodes[0].Nodes[0];
             form.ObjectsTreeView.SelectedNode = node;
 
-            // Five fixes a minute apart going north along 37.6 E; the third is inside the zone.
+            // Five fixes a minute apart going north along 37.6 E; the third is inside the zone, the
+            // second and third are low on fuel.
             DateTime t0 = DateTime.UtcNow.AddMinutes(-5);
             t0 = t0.AddTicks(-(t0.Ticks % TimeSpan.TicksPerSecond));
-            double[] lats = { 55.750, 55.755, 55.760, 55.765, 55.770 };
+            double[] lats = { 55.750, 55.755, 55.760, 55.765, 55.770 }, volts = { 4, 2, 2, 4, 4 };
             string cs = "SERVER=127.0.0.1;UID=fm;PASSWORD=fm;Port=3306;CharSet=utf8;DATABASE=" + Db;
             for (int i = 0; i < lats.Length; i++)
                 Sql(cs, "insert into fm_pitx81000000701 (paket, eventtime, online) values (@p0, now(), 1)",
-                    System.Text.Encoding.ASCII.GetBytes(string.Format(CultureInfo.InvariantCulture, "1000000701,{0:yyyyMMddHHmmss},37.600000,{1:0.000000},40,0,150,8,0,0,0,2.00,2.00", t0.AddMinutes(i), lats[i])));
+                    System.Text.Encoding.ASCII.GetBytes(string.Format(CultureInfo.InvariantCulture, "1000000701,{0:yyyyMMddHHmmss},37.600000,{1:0.000000},40,0,150,8,0,0,0,{2:0.00},2.00", t0.AddMinutes(i), lats[i], volts[i])));
 
             DataGridView events = Field<DataGridView>(form, "EventDataGridView");
-            Func<DataGridViewRow> alarmRow = () => events.Rows.Cast<DataGridViewRow>().FirstOrDefault(r => (string)r.Cells["MessageColumn"].Value == "Запретная зона");
+            Func<string, DataGridViewRow> row = text => events.Rows.Cast<DataGridViewRow>().FirstOrDefault(r => (string)r.Cells["MessageColumn"].Value == text);
+            Func<DataGridViewRow> alarmRow = () => row("Запретная зона"), fuelRow = () => row("Мало топлива");
             fmObject truck = (fmObject)node.Tag;
-            for (int i = 0; i < 40 && (alarmRow() == null || alarmRow().Cells["ZEndColumn"].Value == null || Math.Round(truck.Lat, 3) != 55.770); i++)
+            for (int i = 0; i < 40 && (alarmRow() == null || alarmRow().Cells["ZEndColumn"].Value == null || fuelRow() == null || fuelRow().Cells["ZEndColumn"].Value == null || Math.Round(truck.Lat, 3) != 55.770); i++)
             {
                 Thread.Sleep(500);
                 object info = Call(form, "TestMethod", new System.Collections.Generic.List<string> { truck.IMEI });
@@ -212,6 +219,10 @@ public class ClientTests
             Assert.Equal("Критичное", alarm.Cells["PriorityColumn"].Value);
             Assert.Equal(t0.AddMinutes(2), ((DateTime)alarm.Cells["AEndColumn"].Value).ToUniversalTime());
             Assert.Equal(t0.AddMinutes(3), ((DateTime)alarm.Cells["ZEndColumn"].Value).ToUniversalTime());
+            DataGridViewRow fuelAlarm = fuelRow();
+            Assert.NotNull(fuelAlarm);
+            Assert.Equal(t0.AddMinutes(1), ((DateTime)fuelAlarm.Cells["AEndColumn"].Value).ToUniversalTime());
+            Assert.Equal(t0.AddMinutes(3), (fuelAlarm.Cells["ZEndColumn"].Value as DateTime?)?.ToUniversalTime());
         }
         finally
         {

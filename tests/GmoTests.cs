@@ -151,6 +151,22 @@ public class GmoTests : IDisposable
         // The service and the cache count zoom from 0, the map from 1.
         Assert.Equal("http://127.0.0.1:8088/MapServer/default.aspx?x=5&y=6&z=13", m.getTilePathString(new Point(5, 6), 14));
         Assert.Equal("C\\GIS_Server\\13\\5\\6.png", m.getFileString(new Point(5, 6), 14));
+
+        // The source chosen (GisServer, in the constructor) and the overlay come back when the
+        // map window is opened again: closing writes gmo.cfg beside the program.
+        form.gemoov.ChangeGMOLMap(new GMO.Maps.Google_Ovl());
+        string cfg = Path.Combine(System.Windows.Forms.Application.StartupPath, "gmo.cfg");
+        try
+        {
+            form.Close();
+            using (GMO_Form again = new GMO_Form())
+            {
+                Assert.IsType<GMO.Maps.GisServer_map>(again.gemoov.GMEL.CurrentMap);
+                Assert.Equal("127.0.0.1:9", again.gemoov.GMEL.CurrentMap.servIP);
+                Assert.IsType<GMO.Maps.Google_Ovl>(again.gemoov.GMOL.CurrentMap);
+            }
+        }
+        finally { File.Delete(cfg); }
     }
 
     [Fact]

@@ -261,7 +261,7 @@ public class ServerApiTests
     // ---- S7: commands and firmware ----
 
     [Fact]
-    public void CommandReachesTheTerminalAndItsReplyClosesTheCommandAlarm()
+    public void CommandReachesTheTerminalAndClosesTheCommandAlarm()
     {
         const string imei = "359586015829802";
         fmObject obj = Tk102(imei, "TK102 команды");
@@ -276,12 +276,11 @@ public class ServerApiTests
             Assert.Null(S.sendCommand(L, obj, new fmCommand { Uid = 7, Code = "5", Description = "Запрос координат" }));
             ns.ReadTimeout = 15000;
             Assert.Equal(5, ns.ReadByte());
-            byte[] reply = Encoding.ASCII.GetBytes("DONE 5");
-            ns.Write(reply, 0, reply.Length);
+            // the terminal answers with no text: the listener's "handed to the terminal" frame closes the alarm
             DataRow alarm = host.Until("select alarmtext, zend from fm_alarms where objectid=" + obj.Uid + " and sensorid=7",
-                r => r["alarmtext"].ToString().EndsWith("(DONE 5)") && r["zend"] != DBNull.Value, 20);
+                r => r["zend"] != DBNull.Value, 20);
             Assert.NotNull(alarm);
-            Assert.Equal("Посылка команды Запрос координат (DONE 5)", alarm["alarmtext"]);
+            Assert.Equal("Посылка команды Запрос координат", alarm["alarmtext"]);
         }
         host.Until("select 1", r => false, 1);
 

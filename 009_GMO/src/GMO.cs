@@ -343,6 +343,7 @@ namespace GMO
             else GMEL.downloader.myProxy = getProxy(false);
 
             GMEL.CurrentMap = map;
+            settings.currentMap = map.GetType().FullName;
             GMEL.GM_ScreenCache.Clear();
 
             GMEL.downloader.map = GMEL.CurrentMap;
@@ -369,6 +370,7 @@ namespace GMO
         internal void ChangeGMOLMap(Maps.map_base map)
         {
             GMOL.CurrentMap = map;
+            settings.currentMapOvl = map == null ? "" : map.GetType().FullName;
             GMOL.GM_ScreenCache.Clear();
             
             GMOL.downloader.myProxy = getProxy(false);

@@ -54,6 +54,11 @@ namespace FM_Library
         {
         }
 
+        public override string ToString()
+        {
+            return Name;
+        }
+
         #region Номера счетчиков
         /// <summary>
         /// Номер счетчика терминала для датчика-счетчика: 26, 27, 47, 48 -> 1..4; иначе 0
@@ -309,6 +314,7 @@ namespace FM_Library
             if (conn.State == ConnectionState.Closed) conn.Open();
             if (AlarmId > 0)
             {
+                insertAlarmPoint(ref conn, CoordId, EvTime);
                 MySqlCommand comm = new MySqlCommand("update fm_alarms set zend=@zend where uid=@uid", conn);
                 comm.Parameters.AddWithValue("@zend", CoordId);
                 comm.Parameters.AddWithValue("@uid", AlarmId);

@@ -286,15 +286,6 @@ namespace FM_Library
 			try
 			{
 				bool ok = true;
-                if (Cmd.ChannelType == fmCommandChannelEnum.CC_GPRS)
-                {
-                    if (Obj.ClassType == fmObjectClassEnum.OC_IntelliTracX8 || Obj.ClassType == fmObjectClassEnum.OC_Fort111)
-                    {
-                        this.PacketParser.SendKom(Obj.Uid, Cmd.Code);
-                    }
-                    else
-                        this.PacketParser.SendKom(Obj.Uid, byte.Parse(Cmd.Code));
-                }
 				if (Cmd.ChannelType==fmCommandChannelEnum.CC_SMS)
 				{
                     bool sendBySMPP = false;                       
@@ -415,6 +406,12 @@ namespace FM_Library
 				{
 					SendCommandInfoClass SInfo = new SendCommandInfoClass(Obj, Cmd, AlarmId);
 					CommandCollection[Obj.Uid] = SInfo;
+                    if (Obj.ClassType == fmObjectClassEnum.OC_IntelliTracX8 || Obj.ClassType == fmObjectClassEnum.OC_Fort111)
+                    {
+                        this.PacketParser.SendKom(Obj.Uid, Cmd.Code);
+                    }
+                    else
+                        this.PacketParser.SendKom(Obj.Uid, byte.Parse(Cmd.Code));
 				}
 			}
 			catch (Exception err)
