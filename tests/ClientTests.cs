@@ -11,72 +11,32 @@ using MySql.Data.MySqlClient;
 using Xunit;
 using client::ZenlaTor;
 
-// 005_ZenlaTor: the client's own start path (MainForm.ConnectToServer) against a server started as
-// ZenlaTorServer starts it. The server runs in its own application domain, because the client
-// unregisters every remoting channel of its domain when it disconnects. Needs MariaDB
-// (.ci/mariadb-setup) and a display (xvfb-run).
+// 005_ZenlaTor: the client's own start path (MainForm.ConnectToServer) against ZenlaTorServer.exe in its own
+// process (ClientSession). Needs MariaDB (.ci/mariadb-setup), python3 and a display (xvfb-run).
 [Collection("Database")]
 public class ClientTests
 {
     const string Db = "fm_client_test";
-    const int Port = 15190;
 
     /// <summary>
-    /// Starts fmServer in the domain it is created in; the test talks to it only to start and stop it.
+    /// A group with an ITx8 truck whose fuel level on analog 1 (volts -> litres) alarms between 20 and 30
+    /// litres, and a forbidden zone around 55.760 N 37.600 E for it.
     /// </summary>
-    public class ServerHost : MarshalByRefObject
+    static void Seed(fmServer srv, string login)
     {
-        fmServer server;
-
-        public string Start(string dir)
-        {
-            Thread.CurrentThread.CurrentCulture = new CultureInfo("ru-RU");
-            Sql("SERVER=127.0.0.1;UID=fm;PASSWORD=fm;Port=3306;CharSet=utf8", "drop database if exists " + Db + "; create database " + Db + " character set utf8");
-            string cfg = Path.Combine(dir, "server.cfg");
-            File.WriteAllText(cfg, "db_server=127.0.0.1\ndb_port=3306\ndata_base=" + Db + "\ndb_user=fm\ndb_pass=fm\n" +
-                "tcp_clients_port=" + Port + "\nhttp_clients_port=" + (Port + 1) + "\nfort_port=" + (Port + 2) + "\nmorion_port=" + (Port + 3) + "\npoll_timeout=1\n");
-            server = new fmServer();
-            server.Config.loadConfig(cfg);
-            string res = server.startServer(true);
-            if (res != null) return res;
-            // An operator whose group may read object group 1, and one object in that group.
-            Sql(fmServer.getConnectionString(), "insert into fm_objectgroup (name, description) values (@p0, '')", "Грузовики");
-            Sql(fmServer.getConnectionString(), "insert into fm_usergroup (name, description, permission, maxusercount, company) values (@p0, '', @p1, 10, '')", "Диспетчеры", 0x0F0F0F);
-            Sql(fmServer.getConnectionString(), "insert into fm_usergroup_permiss (objgroupid, usergroupid) values (1, 1)");
-            Sql(fmServer.getConnectionString(), "insert into fm_user (login, password, description, groupid, blocked, create_time) values (@p0, @p1, '', 1, 0, now())", "op", "pw");
-            // A fuel level on analog 1 (volts -> litres) that alarms between 20 and 30 litres.
-            fmFuelSensor fuel = new fmFuelSensor { Name = "Бак", SensorId = 1 };
-            foreach (double[] p in new[] { new[] { 0.0, 0.0 }, new[] { 1.0, 10 }, new[] { 2.0, 25 }, new[] { 3.0, 45 }, new[] { 4.0, 70 }, new[] { 5.0, 100 } })
-                fuel.Calibration.Add(p[0], p[1]);
-            fuel.Priority.addPriority(fmPriorityEnum.P_Serious, 30, 20, "Мало топлива");
-            fmObject truck = new fmIntelliTracX8 { Name = "КАМАЗ 101", IMEI = "1000000701", GroupId = 1, Sensors = new System.Collections.Generic.List<fmSensor> { fuel } };
-            res = truck.saveObject();
-            if (res != null) return res;
-            // A forbidden zone around 55.760 N 37.600 E for it.
-            fmAlarmFeature zone = new fmAlarmFeature { Name = "Запретная зона", FeatureType = fmAlarmFeatureEnum.AF_ForbiddenZone, Priority = fmPriorityEnum.P_Critical, Active = true };
-            foreach (double[] p in new[] { new[] { -1.0, -1.0 }, new[] { -1.0, 1.0 }, new[] { 1.0, 1.0 }, new[] { 1.0, -1.0 } })
-                zone.Points.Add(new fmAlarmFeaturePoint { Lat = 55.760 + p[0] * 0.002, Lon = 37.600 + p[1] * 0.002 });
-            zone.ObjectsId.Add(truck.Uid);
-            res = zone.saveFeature();
-            if (res != null) return res;
-            // The server caches groups and objects when it starts: the test starts it again, in a
-            // fresh domain (the service name stays registered in this one), to take them in.
-            server.stopServer();
-            return null;
-        }
-
-        public string Restart(string dir)
-        {
-            Thread.CurrentThread.CurrentCulture = new CultureInfo("ru-RU");
-            server = new fmServer();
-            server.Config.loadConfig(Path.Combine(dir, "server.cfg"));
-            return server.startServer(false);
-        }
-
-        public void Stop()
-        {
-            try { server.stopServer(); } catch { }
-        }
+        fmObjectGroup g = new fmObjectGroup("Грузовики", "");
+        Assert.Null(srv.createObjectGroup(login, ref g));
+        fmFuelSensor fuel = new fmFuelSensor { Name = "Бак", SensorId = 1 };
+        foreach (double[] p in new[] { new[] { 0.0, 0.0 }, new[] { 1.0, 10 }, new[] { 2.0, 25 }, new[] { 3.0, 45 }, new[] { 4.0, 70 }, new[] { 5.0, 100 } })
+            fuel.Calibration.Add(p[0], p[1]);
+        fuel.Priority.addPriority(fmPriorityEnum.P_Serious, 30, 20, "Мало топлива");
+        object truck = new fmIntelliTracX8 { Name = "КАМАЗ 101", IMEI = "1000000701", GroupId = g.Uid, Sensors = new System.Collections.Generic.List<fmSensor> { fuel } };
+        Assert.Null(srv.createObject(login, ref truck, fmObjectClassEnum.OC_IntelliTracX8));
+        fmAlarmFeature zone = new fmAlarmFeature { Name = "Запретная зона", FeatureType = fmAlarmFeatureEnum.AF_ForbiddenZone, Priority = fmPriorityEnum.P_Critical, Active = true };
+        foreach (double[] p in new[] { new[] { -1.0, -1.0 }, new[] { -1.0, 1.0 }, new[] { 1.0, 1.0 }, new[] { 1.0, -1.0 } })
+            zone.Points.Add(new fmAlarmFeaturePoint { Lat = 55.760 + p[0] * 0.002, Lon = 37.600 + p[1] * 0.002 });
+        zone.ObjectsId.Add(((fmObject)truck).Uid);
+        Assert.Null(srv.createAlarmFeature(login, ref zone));
     }
 
     static void Sql(string connString, string text, params object[] args)
@@ -95,29 +55,6 @@ public class ClientTests
         return typeof(MainForm).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, args);
     }
 
-    /// <summary>
-    /// Makes the schema and the test's data in one domain, then starts the server in a fresh one
-    /// (returned in domain, to be unloaded by the caller).
-    /// </summary>
-    static ServerHost StartServer(string dir, out AppDomain domain)
-    {
-        domain = AppDomain.CreateDomain("schema", null, AppDomain.CurrentDomain.SetupInformation);
-        ServerHost host = (ServerHost)domain.CreateInstanceAndUnwrap(typeof(ServerHost).Assembly.FullName, typeof(ServerHost).FullName);
-        string res = host.Start(dir);
-        AppDomain.Unload(domain);
-        Assert.Null(res);
-        domain = AppDomain.CreateDomain("server", null, AppDomain.CurrentDomain.SetupInformation);
-        host = (ServerHost)domain.CreateInstanceAndUnwrap(typeof(ServerHost).Assembly.FullName, typeof(ServerHost).FullName);
-        res = host.Restart(dir);
-        if (res != null)
-        {
-            host.Stop();
-            AppDomain.Unload(domain);
-        }
-        Assert.Null(res);
-        return host;
-    }
-
     static T Field<T>(MainForm form, string name)
     {
         return (T)typeof(MainForm).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(form);
@@ -126,21 +63,10 @@ public class ClientTests
     [Fact]
     public void ConnectsFillsTreeAndDisconnects()
     {
-        string dir = Path.Combine(Path.GetTempPath(), "cl_" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        AppDomain domain;
-        ServerHost host = StartServer(dir, out domain);
-        MainForm form = null;
-        try
+        // autorun: no login dialog; the user comes from the command line.
+        using (ClientSession s = new ClientSession(Db, Seed))
         {
-
-            // autorun: no login dialog; the user comes from the command line.
-            form = new MainForm(new[] { "autorun", "login=op", "password=pw" });
-            form.MainConfig = new OptionsClass();
-            form.MainConfig.TCP.Port = Port;
-            form.MainConfig.TCP.CheckUpdate = false;
-            Call(form, "ConnectToServer", false);
-
+            MainForm form = s.Form;
             Assert.True(form.IsConnected);
             Assert.Equal("Соединено с сервером.", Field<ToolStripStatusLabel>(form, "ConnectionStatusLabel").Text);
             TreeNode group = Assert.Single(form.ObjectsTreeView.Nodes.Cast<TreeNode>());
@@ -150,13 +76,6 @@ public class ClientTests
             Assert.False(form.IsConnected);
             Assert.Equal("Нет соединения с сервером.", Field<ToolStripStatusLabel>(form, "ConnectionStatusLabel").Text);
             Assert.Empty(form.ObjectsTreeView.Nodes);
-        }
-        finally
-        {
-            if (form != null) form.Dispose();
-            host.Stop();
-            AppDomain.Unload(domain);
-            try { Directory.Delete(dir, true); } catch { }
         }
     }
 
@@ -169,19 +88,9 @@ public class ClientTests
     [Fact]
     public void RefreshShowsLastPositionAndZoneAlarm()
     {
-        string dir = Path.Combine(Path.GetTempPath(), "cl_" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        AppDomain domain;
-        ServerHost host = StartServer(dir, out domain);
-        MainForm form = null;
-        try
+        using (ClientSession s = new ClientSession(Db, Seed))
         {
-            form = new MainForm(new[] { "autorun", "login=op", "password=pw" });
-            form.MainConfig = new OptionsClass();
-            form.MainConfig.TCP.Port = Port;
-            form.MainConfig.TCP.CheckUpdate = false;
-            Call(form, "ConnectToServer", false);
-            Assert.True(form.IsConnected);
+            MainForm form = s.Form;
             TreeNode node = form.ObjectsTreeView.Nodes[0].Nodes[0];
             form.ObjectsTreeView.SelectedNode = node;
 
@@ -224,19 +133,6 @@ public class ClientTests
             Assert.Equal(t0.AddMinutes(1), ((DateTime)fuelAlarm.Cells["AEndColumn"].Value).ToUniversalTime());
             Assert.Equal(t0.AddMinutes(3), (fuelAlarm.Cells["ZEndColumn"].Value as DateTime?)?.ToUniversalTime());
         }
-        finally
-        {
-            // Disconnect stops the form's ping and refresh timers: left running they would clear the
-            // shared password while the next test logs in.
-            if (form != null)
-            {
-                Call(form, "Disconnect", true);
-                form.Dispose();
-            }
-            host.Stop();
-            AppDomain.Unload(domain);
-            try { Directory.Delete(dir, true); } catch { }
-        }
     }
 
     [Fact]
@@ -246,7 +142,7 @@ public class ClientTests
         try
         {
             form.MainConfig = new OptionsClass();
-            form.MainConfig.TCP.Port = Port + 9;   // nothing listens there
+            form.MainConfig.TCP.Port = 15199;   // nothing listens there
             Call(form, "ConnectToServer", false);
 
             Assert.False(form.IsConnected);
