@@ -62,7 +62,7 @@ public class ClientAgroTests
             BindingFlags own = BindingFlags.Instance | BindingFlags.NonPublic;
             object dialog = d.GetType().GetField("owner", own).GetValue(d);
             ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", own).GetValue(dialog)).Text = path;
-            ((Button)typeof(FileDialog).GetField("openSaveButton", own).GetValue(dialog)).PerformClick();
+            ClientSession.PressToClose(d, (Button)typeof(FileDialog).GetField("openSaveButton", own).GetValue(dialog));
         });
     }
 

@@ -38,7 +38,7 @@ public class ClientReportsTests
             ComboBox type = boxes.Single(b => b.GetType() == typeof(ComboBox) && b.DropDownStyle == ComboBoxStyle.DropDownList);
             type.SelectedIndex = type.Items.Cast<object>().ToList().FindIndex(i => i.ToString().EndsWith("(*" + Path.GetExtension(file) + ")"));
             boxes.Single(b => b.DropDownStyle == ComboBoxStyle.DropDown).Text = file;
-            ((Button)dialog.AcceptButton).PerformClick();
+            ClientSession.PressToClose(dialog, (Button)dialog.AcceptButton);
         });
     }
 
@@ -65,6 +65,18 @@ public class ClientReportsTests
     {
         foreach (TreeNode n in ClientSession.Get<TreeView>(report, "ObjectsTreeView").Nodes.Cast<TreeNode>().SelectMany(g => g.Nodes.Cast<TreeNode>()))
             n.Checked = names.Contains(n.Text);
+    }
+
+    /// <summary>
+    /// The company line and logo the reports print, shipped beside the client (the test host is the startup
+    /// folder here), and the period in the main window's pickers: from before the track (t0, UTC) until now.
+    /// </summary>
+    static void SetUpReports(ClientSession s, DateTime t0)
+    {
+        MainForm.companyPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "company.name");
+        MainForm.logoPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "logo.jpg");
+        foreach (string picker in new[] { "SinceDate", "SinceTime" }) s.Field<DateTimePicker>(picker).Value = t0.AddMinutes(-5).ToLocalTime();
+        foreach (string picker in new[] { "ToDate", "ToTime" }) s.Field<DateTimePicker>(picker).Value = DateTime.Now;
     }
 
     [Fact]
@@ -112,12 +124,7 @@ public class ClientReportsTests
                 Assert.True(ClientSession.Pump(() => Convert.ToInt32(ServerTests.Scalar(s.Host.Db, "select count(*) from fm_t" + Tanker)) == 31));
                 ClientSession.Pump(() => false, 2); // the poller finishes the batch's sensors
 
-                // The company line and logo the reports print, shipped beside the client (the test host is the startup folder here).
-                MainForm.companyPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "company.name");
-                MainForm.logoPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "logo.jpg");
-                // The period in the main window's pickers: from before the track until now.
-                foreach (string picker in new[] { "SinceDate", "SinceTime" }) s.Field<DateTimePicker>(picker).Value = t0.AddMinutes(-5).ToLocalTime();
-                foreach (string picker in new[] { "ToDate", "ToTime" }) s.Field<DateTimePicker>(picker).Value = DateTime.Now;
+                SetUpReports(s, t0);
                 TreeView objects = s.Field<TreeView>("ObjectsTreeView");
                 objects.SelectedNode = objects.Nodes.Cast<TreeNode>().SelectMany(n => n.Nodes.Cast<TreeNode>()).Single(n => n.Text == "КАМАЗ 101");
 
@@ -191,10 +198,7 @@ public class ClientReportsTests
             Assert.True(ClientSession.Pump(() => Convert.ToInt32(ServerTests.Scalar(s.Host.Db, "select count(*) from fm_titx8" + Guard)) == 10));
             Assert.True(ClientSession.Pump(() => Convert.ToInt32(ServerTests.Scalar(s.Host.Db, "select count(*) from fm_aitx8" + Guard)) > 0));
 
-            MainForm.companyPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "company.name");
-            MainForm.logoPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "logo.jpg");
-            foreach (string picker in new[] { "SinceDate", "SinceTime" }) s.Field<DateTimePicker>(picker).Value = t0.AddMinutes(-5).ToLocalTime();
-            foreach (string picker in new[] { "ToDate", "ToTime" }) s.Field<DateTimePicker>(picker).Value = DateTime.Now;
+            SetUpReports(s, t0);
 
             // Operators' zones: the zones ticked, each object's visits to them.
             s.Click("operZoneReportToolStripMenuItem");

@@ -2,6 +2,7 @@ extern alias client;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -31,6 +32,9 @@ public class ClientSession : IDisposable
     /// <summary>seed runs with the server's proxy while the administrator is logged in, before the client logs in.</summary>
     public ClientSession(string db, Action<fmServer, string> seed = null, params string[] startFlags)
     {
+        // mono's file dialogs show the user's desktop folder (or the last folder used, if it still exists) and refuse to
+        // open or save while the folder they show does not exist: a desktop folder a user's machine has.
+        Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory));
         Host = new ServerHost(db);
         try
         {
@@ -119,6 +123,14 @@ public class ClientSession : IDisposable
         }
         if (error != null) throw new Exception(typeof(T).Name + ": " + error.Message, error);
         Assert.True(seen, "no modal " + typeof(T).Name);
+    }
+
+    /// <summary>Presses the button of a modal dialog that closes it (a file dialog's Open or Save); fails, rather than
+    /// leaving the dialog open, when the dialog refuses it.</summary>
+    public static void PressToClose(Form dialog, Button button)
+    {
+        button.PerformClick();
+        Assert.True(dialog.DialogResult != DialogResult.None, dialog.Text + " did not take " + button.Text);
     }
 
     /// <summary>Runs the window messages until done is true or seconds pass; returns done().</summary>
