@@ -258,6 +258,10 @@ public class OverlayTests
         var car = new FM_Library.fmObject { Uid = 7, Name = "A1", Lon = 30.3, Lat = 59.7, Type = FM_Library.fmObjectTypeEnum.OT_Car,
             Status = FM_Library.fmPriorityEnum.P_Normal, ShowOnMap = true };
         c.ShowCar(car, car.Lon, car.Lat);
+        // a default-type object is its status dot, drawn around its point as the other types are
+        var other = new FM_Library.fmObject { Uid = 8, Name = "A2", Lon = 30.05, Lat = 59.7, Type = FM_Library.fmObjectTypeEnum.OT_Reserved,
+            Status = FM_Library.fmPriorityEnum.P_Normal, ShowOnMap = true };
+        c.ShowCar(other, other.Lon, other.Lat);
         using (Bitmap bmp = Paint(c))
         {
             // Closed forbidden zone: filled half-transparent red at (150, 150).
@@ -268,6 +272,8 @@ public class OverlayTests
             Assert.Equal(Color.White.ToArgb(), bmp.GetPixel(200, 70).ToArgb());
             // Car icon (16 px placeholder, grey frame) centred on (300, 300).
             Assert.Equal(Color.FromArgb(128, 128, 128).ToArgb(), bmp.GetPixel(292, 300).ToArgb());
+            // Dot placeholder (16 px, grey frame) from (-5, -5) around (50, 300).
+            Assert.Equal(Color.FromArgb(128, 128, 128).ToArgb(), bmp.GetPixel(45, 300).ToArgb());
         }
         c.DeleteAlarmZone(1);
         using (Bitmap bmp = Paint(c))

@@ -383,12 +383,12 @@ namespace gisOverlay
                                 }
                             default:
                                 {
-                                    if (CarInfo.Status == FM_Library.fmPriorityEnum.P_NotConnect) canva.Xolst.DrawImageUnscaled(resImages.tochka_gray_10, ObjectBasePoint.X - 5, ObjectBasePoint.Y - 5);
-                                    if (CarInfo.Status == FM_Library.fmPriorityEnum.P_Normal) canva.Xolst.DrawImageUnscaled(resImages.tochka_green_10, ObjectBasePoint.X - 5, ObjectBasePoint.Y - 5);
-                                    if (CarInfo.Status == FM_Library.fmPriorityEnum.P_Critical) canva.Xolst.DrawImageUnscaled(resImages.tochka_red_10, ObjectBasePoint.X - 5, ObjectBasePoint.Y - 5);
-                                    if (CarInfo.Status == FM_Library.fmPriorityEnum.P_Serious) canva.Xolst.DrawImageUnscaled(resImages.tochka_orange_10, ObjectBasePoint.X - 5, ObjectBasePoint.Y - 5);
-                                    if (CarInfo.Status == FM_Library.fmPriorityEnum.P_UnSerious) canva.Xolst.DrawImageUnscaled(resImages.tochka_yellow_10, ObjectBasePoint.X - 5, ObjectBasePoint.Y - 5);
-                                    if (CarInfo.Status == FM_Library.fmPriorityEnum.P_Information) canva.Xolst.DrawImageUnscaled(resImages.tochka_blue_10, ObjectBasePoint.X - 5, ObjectBasePoint.Y - 5);
+                                    if (CarInfo.Status == FM_Library.fmPriorityEnum.P_NotConnect) canva.Xolst.DrawImageUnscaled(resImages.tochka_gray_10, -5, -5);
+                                    if (CarInfo.Status == FM_Library.fmPriorityEnum.P_Normal) canva.Xolst.DrawImageUnscaled(resImages.tochka_green_10, -5, -5);
+                                    if (CarInfo.Status == FM_Library.fmPriorityEnum.P_Critical) canva.Xolst.DrawImageUnscaled(resImages.tochka_red_10, -5, -5);
+                                    if (CarInfo.Status == FM_Library.fmPriorityEnum.P_Serious) canva.Xolst.DrawImageUnscaled(resImages.tochka_orange_10, -5, -5);
+                                    if (CarInfo.Status == FM_Library.fmPriorityEnum.P_UnSerious) canva.Xolst.DrawImageUnscaled(resImages.tochka_yellow_10, -5, -5);
+                                    if (CarInfo.Status == FM_Library.fmPriorityEnum.P_Information) canva.Xolst.DrawImageUnscaled(resImages.tochka_blue_10, -5, -5);
                                     break;
                                 }
                         }
