@@ -282,6 +282,28 @@ public class ServerApiTests
             Assert.NotNull(alarm);
             Assert.Equal("Посылка команды Запрос координат", alarm["alarmtext"]);
         }
+        // an ITx8 gets its command as text; the terminal's text reply closes the alarm and is added to it
+        object itx8 = new fmIntelliTracX8 { Name = "ITx8 команды", IMEI = "1000000811", GroupId = Group(), PollTimeout = 1 };
+        Assert.Null(S.createObject(L, ref itx8, fmObjectClassEnum.OC_IntelliTracX8));
+        string known = "terminals: " + ServerApiHost.Sql("select count(*) from listener_table", ServerApiHost.Db);
+        ServerApiHost.Wait(host.ListenerOut, l => l.Contains(known), 15);
+        using (TcpClient term = new TcpClient("127.0.0.1", host.FortPort))
+        {
+            NetworkStream ns = term.GetStream();
+            byte[] pkt = Encoding.ASCII.GetBytes("1000000811," + DateTime.UtcNow.ToString("yyyyMMddHHmmss") + ",37.600000,55.750000,40,0,150,8,0,0,0,4.00,2.00");
+            ns.Write(pkt, 0, pkt.Length);
+            Assert.NotNull(host.Until("select count(*) from fm_titx81000000811", r => Convert.ToInt32(r[0]) > 0, 30));
+
+            Assert.Null(S.sendCommand(L, Obj("itx81000000811"), new fmCommand { Uid = 9, Code = "STOPENG", Description = "Stop engine" }));
+            byte[] got = new byte[7];
+            ns.ReadTimeout = 15000;
+            for (int n = 0; n < got.Length; ) n += ns.Read(got, n, got.Length - n);
+            Assert.Equal("STOPENG", Encoding.ASCII.GetString(got));
+            byte[] reply = Encoding.ASCII.GetBytes("ENGINE STOPPED");
+            ns.Write(reply, 0, reply.Length);
+            Assert.NotNull(host.Until("select alarmtext, zend from fm_alarms where objectid=" + ((fmObject)itx8).Uid + " and sensorid=9",
+                r => r["zend"] != DBNull.Value && r["alarmtext"].ToString() == "Посылка команды Stop engine (ENGINE STOPPED)", 20));
+        }
         host.Until("select 1", r => false, 1);
 
         // with the terminal gone the listener keeps the command; cancelling drops it there and marks the alarm

@@ -25,7 +25,8 @@ What it does, as the server's code expects it:
       3D num(8) 3D 3D       cancel the commands still queued for num
     to the server, at 127.0.0.1:server port (udp_server, 65500):
       0C num 0C             terminal connected        0D num 0C   terminal disconnected
-      3C num 3C             command handed to the terminal
+      3C num 3C             byte command handed to the terminal (a text command gets no such frame:
+                            the terminal's text reply below answers it)
       24 00 num 24 len(2) 24 text    text the terminal sent back (len = 12 + text length)
       24 + 15 chars         a terminal not in listener_table (new IMEI)
   Commands for a terminal that is not connected wait until it connects.
@@ -186,7 +187,7 @@ class Listener:
         self.terminals = {}
         self.lock = threading.RLock()
         self.conns = {}          # objectid -> send function
-        self.queue = {}          # objectid -> [bytes] waiting for the terminal
+        self.queue = {}          # objectid -> [(bytes, handed)] waiting for the terminal
         self.server_connected = False
         self.ctl = socket.socket(socket.AF_INET, socket.SOCK_DGRAM)
         self.ctl.bind((HOST, a.ctl_port))
@@ -259,8 +260,8 @@ class Listener:
             waiting = self.queue.pop(num, [])
         log("terminal", imei, "connected as object", num)
         self.to_server(self.num_frame(0x0C, num, b"\x0C"))
-        for cmd in waiting:
-            self.deliver(num, cmd)
+        for cmd, handed in waiting:
+            self.deliver(num, cmd, handed)
 
     def gone(self, state, send):
         num = state.get("objectid")
@@ -273,11 +274,11 @@ class Listener:
         log("object", num, "disconnected")
         self.to_server(self.num_frame(0x0D, num, b"\x0C"))
 
-    def deliver(self, num, cmd):
+    def deliver(self, num, cmd, handed=True):
         with self.lock:
             send = self.conns.get(num)
             if send is None:
-                self.queue.setdefault(num, []).append(cmd)
+                self.queue.setdefault(num, []).append((cmd, handed))
                 log("command for object", num, "queued")
                 return
         try:
@@ -286,7 +287,8 @@ class Listener:
             log("command not sent:", e)
             return
         log("command to object", num, cmd.hex().upper())
-        self.to_server(self.num_frame(0x3C, num, b"\x3C"))
+        if handed:
+            self.to_server(self.num_frame(0x3C, num, b"\x3C"))
 
     # ---- control channel ----
     def control(self):
@@ -305,7 +307,7 @@ class Listener:
             elif len(d) == 11 and d[0] == 0x0D and d[10] == 0x1C:
                 self.deliver(int.from_bytes(d[1:9], "big"), d[9:10])
             elif len(d) >= 10 and d[0] == 0x24 and d[9] == 0x24:
-                self.deliver(int.from_bytes(d[1:9], "big"), d[10:])
+                self.deliver(int.from_bytes(d[1:9], "big"), d[10:], False)
             elif len(d) == 11 and d[0] == 0x3D and d[9:11] == b"\x3D\x3D":
                 num = int.from_bytes(d[1:9], "big")
                 with self.lock:
