@@ -3,15 +3,14 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Windows.Forms;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Threading;
 using Xunit;
 using client::ZenlaTor;
 
-// C1, the client's self-update: the server host with a changed file in its ClientUpdate/ folder, the client's
-// own update check (MainForm.ConnectToServer with CheckUpdate) answering its prompts with their first button,
-// then AutoUpdate.exe started as the client starts it, in a copy of the client's folder. Needs MariaDB and a
-// display (xvfb-run).
+// C1, the client's self-update: the server host with a changed file in its ClientUpdate/ folder and ZenlaTor.exe run
+// as users run it, in a copy of the client's folder (the test's output holds the client and AutoUpdate.exe). Its
+// windows are worked with xdotool. Needs MariaDB and a display (xvfb-run).
 [Collection("Database")]
 public class AutoUpdateTests
 {
@@ -24,79 +23,94 @@ public class AutoUpdateTests
             .Where(l => l.Contains(Path.Combine(dir, "ZenlaTor.exe"))).Select(l => int.Parse(l.Trim().Split(' ')[0])).ToArray();
     }
 
+    static string xdotool(string args)
+    {
+        ProcessStartInfo psi = new ProcessStartInfo("xdotool", args);
+        psi.UseShellExecute = false;
+        psi.RedirectStandardOutput = true;
+        psi.RedirectStandardError = true;
+        Process p = Process.Start(psi);
+        string output = p.StandardOutput.ReadToEnd();
+        p.WaitForExit();
+        return output;
+    }
+
+    /// <summary>The shown window whose title matches, within 30 s (xdotool's own search does not match Cyrillic titles).</summary>
+    static string window(Func<string, bool> title)
+    {
+        for (int i = 0; i < 100; i++, Thread.Sleep(300))
+            foreach (string w in xdotool("search --onlyvisible --name .").Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries))
+                if (title(xdotool("getwindowname " + w).Trim()))
+                    return w;
+        throw new TimeoutException("no window");
+    }
+
+    static void click(string button)
+    {
+        xdotool("mousemove --window " + window(t => t == button) + " 10 10 click 1");
+    }
+
     [Fact]
-    public void ChangedFileReachesTheClientFolderAndTheClientStartsAgain()
+    public void UpdateOfferedOnAReconnectIsAppliedAndTheClientStartsAgain()
     {
         string copy = Path.Combine(Path.GetTempPath(), "au_" + Guid.NewGuid().ToString("N"));
-        // where the client in this test host keeps its downloads (its folder is the test host's)
-        string tmp_zip = Application.StartupPath + "\\tmp_zip";
-        MainForm form = null;
-        Process running = null;
-        Timer answer = new Timer { Interval = 200 };
-        answer.Tick += delegate
-        {
-            foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
-                box.Controls.OfType<Button>().First().PerformClick();
-        };
+        Process client = null;
         using (ServerHost host = new ServerHost("fm_update_test"))
             try
             {
                 string update = "ООО \"Линия " + Guid.NewGuid().ToString("N") + "\"";
                 Directory.CreateDirectory(Path.Combine(host.Dir, "ClientUpdate"));
                 File.WriteAllText(Path.Combine(host.Dir, "ClientUpdate", "company.name"), update);
-
-                // "Доступны файлы для обновления. Загрузить?" Yes, then OK. The folder of this client is the test
-                // host's, which holds no AutoUpdate.exe: that start fails (its error box is closed too) and the
-                // client logs in; AutoUpdate.exe is started below from a copy of the client's folder.
-                form = new MainForm(new[] { "autorun", "login=Admin", "password=Password" });
-                form.MainConfig = new OptionsClass();
-                form.MainConfig.TCP.Port = host.TcpPort;
-                answer.Start();
-                typeof(MainForm).GetMethod("ConnectToServer", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { false });
-                answer.Stop();
-                Assert.Equal(new[] { "company.name.zip" }, Directory.GetFiles(tmp_zip).Select(Path.GetFileName).ToArray());
-
-                // The client's folder: the test's output holds the client, AutoUpdate.exe and the downloads.
-                Directory.CreateDirectory(Path.Combine(copy, "tmp_zip"));
+                Directory.CreateDirectory(copy);
                 foreach (string f in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory))
                     File.Copy(f, Path.Combine(copy, Path.GetFileName(f)));
-                foreach (string f in Directory.GetFiles(tmp_zip))
-                    File.Copy(f, Path.Combine(copy, "tmp_zip", Path.GetFileName(f)));
                 string applied = Path.Combine(copy, "company.name");
-                string old = File.ReadAllText(applied);
+                // the client's copy is older by days, so the server's file is offered
+                File.SetLastWriteTime(applied, DateTime.Now.AddDays(-3));
+                // the login dialog's server, port and last login, saved as the client saves them
+                OptionsClass config = new OptionsClass();
+                config.TCP.Port = host.TcpPort;
+                config.lastLogin = "Admin";
+                using (FileStream fs = File.Create(Path.Combine(copy, "appl.cfg")))
+                    new BinaryFormatter().Serialize(fs, config);
 
-                // AutoUpdate waits while the client runs
                 ProcessStartInfo psi = new ProcessStartInfo("mono", "ZenlaTor.exe");
                 psi.WorkingDirectory = copy;
                 psi.UseShellExecute = false;
-                running = Process.Start(psi);
-                System.Threading.Thread.Sleep(3000);
-                Process update_exe = Process.Start(copy + "\\AutoUpdate.exe");
-                Assert.False(update_exe.WaitForExit(3000));
-                Assert.Equal(old, File.ReadAllText(applied));
-                Assert.False(running.HasExited);
-                running.Kill();
+                psi.EnvironmentVariables["MONO_IOMAP"] = "all";
+                client = Process.Start(psi);
+                // the login at start is cancelled; "Сервер" / "Подключиться к серверу" logs in again
+                click("Отмена");
+                string main = window(t => t.StartsWith("ZenlaTor"));
+                Thread.Sleep(1000);
+                xdotool("mousemove --window " + main + " 44 14 click 1");
+                Thread.Sleep(1000);
+                xdotool("mousemove --window " + main + " 144 38 click 1");
+                window(t => t == "Вход в систему");
+                Thread.Sleep(1000);
+                xdotool("type --delay 30 Password");
+                click("Вход");
+                // "Доступны файлы для обновления. Загрузить?" Yes, "Файлы успешно загружены..." OK
+                click("Yes");
+                click("OK");
 
-                Assert.True(update_exe.WaitForExit(30000));
-                Assert.Equal(update, File.ReadAllText(applied));
-                Assert.False(Directory.Exists(Path.Combine(copy, "tmp_zip")));
+                // the client ends with no error box; AutoUpdate.exe applies the file and starts the client again
+                for (int i = 0; i < 100 && !client.HasExited; i++, Thread.Sleep(300))
+                    Assert.DoesNotContain("Ошибка", xdotool("search --onlyvisible --name .").Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries)
+                        .Select(w => xdotool("getwindowname " + w).Trim()));
+                Assert.True(client.HasExited);
                 int[] started = new int[0];
-                for (int i = 0; i < 50 && started.Length == 0; i++, System.Threading.Thread.Sleep(200))
+                for (int i = 0; i < 100 && started.Length == 0; i++, Thread.Sleep(300))
                     started = clientsIn(copy);
                 Assert.Single(started);
+                Assert.Equal(update, File.ReadAllText(applied));
+                Assert.False(Directory.Exists(Path.Combine(copy, "tmp_zip")));
             }
             finally
             {
-                answer.Dispose();
-                if (form != null)
-                {
-                    typeof(MainForm).GetMethod("Disconnect", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { true });
-                    form.Dispose();
-                }
-                try { if (running != null && !running.HasExited) running.Kill(); } catch { }
+                try { if (client != null && !client.HasExited) client.Kill(); } catch { }
                 foreach (int pid in clientsIn(copy))
                     try { Process.GetProcessById(pid).Kill(); } catch { }
-                try { Directory.Delete(tmp_zip, true); } catch { }
                 try { Directory.Delete(copy, true); } catch { }
             }
     }

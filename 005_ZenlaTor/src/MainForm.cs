@@ -184,6 +184,9 @@ namespace ZenlaTor
 
                     if (MainConfig.TCP.CheckUpdate)
                         checkUpdateFiles();
+                    // the update has been started and the window closed: AutoUpdate.exe waits for the program to end
+                    if (IsDisposed)
+                        Environment.Exit(0);
 
                     string clientVersion = Application.ProductVersion + ";vendor";
                     string tcpInfo = getTCPInfo();
