@@ -385,13 +385,18 @@ public class LanviNoTests
             Assert.True(connected.TryTake(out num, 15000), "TerminalConnected");
             Assert.Equal(objectId, num);
 
-            lv.SendKom(objectId, "info");
-            Assert.Contains("'info'", WaitLine(terminalOut, "command received", seen));
+            // a byte command is reported handed to the terminal; a text command is answered by the terminal's text
+            lv.SendKom(objectId, (byte)5);
+            Assert.Contains("command received: 05 ", WaitLine(terminalOut, "command received", seen));
             Assert.True(sent.TryTake(out num, 10000), "TerminalSendedKom");
             Assert.Equal(objectId, num);
             string text;
             Assert.True(texts.TryTake(out text, 10000), "TerminalSendedText");
+            lv.SendKom(objectId, "info");
+            Assert.Contains("'info'", WaitLine(terminalOut, "command received", seen));
+            Assert.True(texts.TryTake(out text, 10000), "TerminalSendedText");
             Assert.Equal(objectId + ":OK", text);
+            Assert.Equal(0, sent.Count);
 
             Assert.True(terminal.WaitForExit(20000));
             Assert.True(disconnected.TryTake(out num, 10000), "TerminalDisconnected");
