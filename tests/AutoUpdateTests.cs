@@ -1,5 +1,6 @@
 extern alias client;
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -35,13 +36,20 @@ public class AutoUpdateTests
         return output;
     }
 
-    /// <summary>The shown window whose title matches, within 30 s (xdotool's own search does not match Cyrillic titles).</summary>
+    /// <summary>The shown windows and their titles (xdotool's own search does not match Cyrillic titles).</summary>
+    static Dictionary<string, string> shown()
+    {
+        return xdotool("search --onlyvisible --name .").Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries).Distinct()
+            .ToDictionary(w => w, w => xdotool("getwindowname " + w).Trim());
+    }
+
+    /// <summary>The shown window whose title matches, within 30 s.</summary>
     static string window(Func<string, bool> title)
     {
         for (int i = 0; i < 100; i++, Thread.Sleep(300))
-            foreach (string w in xdotool("search --onlyvisible --name .").Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries))
-                if (title(xdotool("getwindowname " + w).Trim()))
-                    return w;
+            foreach (KeyValuePair<string, string> w in shown())
+                if (title(w.Value))
+                    return w.Key;
         throw new TimeoutException("no window");
     }
 
@@ -96,8 +104,7 @@ public class AutoUpdateTests
 
                 // the client ends with no error box; AutoUpdate.exe applies the file and starts the client again
                 for (int i = 0; i < 100 && !client.HasExited; i++, Thread.Sleep(300))
-                    Assert.DoesNotContain("Ошибка", xdotool("search --onlyvisible --name .").Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries)
-                        .Select(w => xdotool("getwindowname " + w).Trim()));
+                    Assert.DoesNotContain("Ошибка", shown().Values);
                 Assert.True(client.HasExited);
                 int[] started = new int[0];
                 for (int i = 0; i < 100 && started.Length == 0; i++, Thread.Sleep(300))
