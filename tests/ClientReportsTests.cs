@@ -110,6 +110,8 @@ public class ClientReportsTests
                 // down 0.02 V a fix (300 l -> 240 l).
                 Assert.True(ClientSession.Pump(() => s.Host.Lines("terminals: 3") > 0));
                 DateTime t0 = DateTime.UtcNow.AddMinutes(-45);
+                // The fuel report measures each local day on its own: the track stays before midnight if it would cross it.
+                if (t0.ToLocalTime().Date != t0.AddMinutes(30).ToLocalTime().Date) t0 = t0.AddMinutes(-30);
                 ServerTests.Terminal(s.Host, Enumerable.Range(0, 31).Select(i => string.Format(CultureInfo.InvariantCulture,
                     "text:{0},{1:yyyyMMddHHmmss},37.600000,{2:0.000000},40,0,150,8,0,0,0,{3:0.00},0.00", Truck, t0.AddMinutes(i), 55.750 + 0.005 * i, 3.00 - 0.02 * i)).ToArray());
                 Assert.True(ClientSession.Pump(() => Convert.ToInt32(ServerTests.Scalar(s.Host.Db, "select count(*) from fm_titx8" + Truck)) == 31));
@@ -215,7 +217,7 @@ public class ClientReportsTests
             fmAlarmGroupActionReportForm actionsForm = s.Child<fmAlarmGroupActionReportForm>();
             Tick(actionsForm, "ГАЗ 302");
             ClientSession.Get<Button>(actionsForm, "CreateButton").PerformClick();
-            Assert.Equal(new[] { "ГАЗ 302", "Район 1", t0.AddMinutes(10).ToLocalTime().ToString("dd.MM.yyyy HH:mm:ss") },
+            Assert.Equal(new[] { "ГАЗ 302", "Район 1", t0.AddMinutes(10).ToLocalTime().ToString() },
                 Shown(actionsForm).Where(r => r[0] == "ГАЗ 302").Select(r => new[] { r[0], r[4], r[7] }).Single());
             Assert.Empty(s.Messages);
         }

@@ -82,6 +82,7 @@ public class LocalStorageTests
             track.Columns.Add("coordtype");
             DateTime t0 = DateTime.UtcNow.AddHours(-1);
             t0 = new DateTime(t0.Year, t0.Month, t0.Day, t0.Hour, t0.Minute, 0, DateTimeKind.Utc);
+            if (t0.AddMinutes(-1).Date != t0.AddMinutes(50).Date) t0 = t0.Date.AddMinutes(-51); // the store reads one UTC day at a time
             for (int i = 0; i < 24; i++)
             {
                 Terminal_Paket p;

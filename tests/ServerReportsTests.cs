@@ -284,6 +284,8 @@ public class ServerReportsTests : IDisposable
             track.Columns.Add("eventtime", typeof(DateTime));
             track.Columns.Add("coordtype");
             DateTime t0 = DateTime.UtcNow.AddHours(-3);
+            // The fuel report measures each day on its own: the track stays before midnight if it would cross it.
+            if (t0.Date != t0.AddMinutes(35).Date) t0 = t0.AddMinutes(-35);
             for (int i = 0; i < 8; i++)
             {
                 Terminal_Paket p;
