@@ -110,7 +110,7 @@ public class ClientReportsTests
                 // down 0.02 V a fix (300 l -> 240 l).
                 Assert.True(ClientSession.Pump(() => s.Host.Lines("terminals: 3") > 0));
                 DateTime t0 = DateTime.UtcNow.AddMinutes(-45);
-                // The fuel report measures each local day on its own: the track stays before midnight if it would cross it.
+                // The fuel and moto-hours reports measure each local day on its own: the tracks stay before midnight if they would cross it.
                 if (t0.ToLocalTime().Date != t0.AddMinutes(30).ToLocalTime().Date) t0 = t0.AddMinutes(-30);
                 ServerTests.Terminal(s.Host, Enumerable.Range(0, 31).Select(i => string.Format(CultureInfo.InvariantCulture,
                     "text:{0},{1:yyyyMMddHHmmss},37.600000,{2:0.000000},40,0,150,8,0,0,0,{3:0.00},0.00", Truck, t0.AddMinutes(i), 55.750 + 0.005 * i, 3.00 - 0.02 * i)).ToArray());
