@@ -252,10 +252,10 @@ namespace GWXLib
     }
 
     /// <summary>
-    /// Declared as IUnknown-based even though the type library marks it dual, so members are called
-    /// through the vtable and their declaration order must follow the native interface exactly.
+    /// Declared as dual, matching the type library, so members are called through the vtable after
+    /// the IDispatch slots and their declaration order must follow the native interface exactly.
     /// </summary>
-    [Guid("84BB8F21-FB50-11D2-A754-00C00CB08F5B"), ComImport, TypeLibType(TypeLibTypeFlags.FDual), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+    [Guid("84BB8F21-FB50-11D2-A754-00C00CB08F5B"), ComImport, TypeLibType(TypeLibTypeFlags.FDual), InterfaceType(ComInterfaceType.InterfaceIsDual)]
     public interface IGWObject
     {
         [DispId(1)]
