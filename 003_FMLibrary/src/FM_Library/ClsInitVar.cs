@@ -265,6 +265,7 @@ namespace FM_Library
                 sw.WriteLine("http_clients_port={0}", HTTPClientPort);
                 sw.WriteLine("fort_port={0}", FortPort);
                 sw.WriteLine("morion_port={0}", MorionPort);
+                sw.WriteLine("admin_login={0}", AdminLogin);
                 sw.WriteLine("admin_pass={0}", AdminPass);
                 sw.WriteLine("db_user={0}", BaseLogin);
                 sw.WriteLine("db_pass={0}", BasePass);
@@ -813,18 +814,24 @@ namespace FM_Library
                 // The 1C export happens only if the 1C config file loaded and use1C is set.
                 if (cfg.loadConfig() && cfg.use1C)
                 {
-                    // The shared connection is switched to the 1C database and then restored, so
-                    // later commands hit the main database again.
-                    string prevBase = conn.Database;
-                    conn.ChangeDatabase(cfg.BaseName);
-                    mysqlcmd.Parameters.Clear();
-                    mysqlcmd.CommandText = String.Format("insert into fm_1c_object (id,imei,obj_type,name) values({0},@imei,@obj_type,@name)",
-                    Uid);
-                    mysqlcmd.Parameters.AddWithValue("@imei", IMEI);
-                    mysqlcmd.Parameters.AddWithValue("@obj_type", "WebTerminal");
-                    mysqlcmd.Parameters.AddWithValue("@name", Name);
-                    mysqlcmd.ExecuteNonQuery();
-                    conn.ChangeDatabase(prevBase);
+                    // The export uses a separate connection built from the 1C settings.
+                    MySqlConnection conn1C = new MySqlConnection(cfg.getConnString());
+                    try
+                    {
+                        conn1C.Open();
+                        mysqlcmd.Connection = conn1C;
+                        mysqlcmd.Parameters.Clear();
+                        mysqlcmd.CommandText = String.Format("insert into fm_1c_object (id,imei,obj_type,name) values({0},@imei,@obj_type,@name)",
+                        Uid);
+                        mysqlcmd.Parameters.AddWithValue("@imei", IMEI);
+                        mysqlcmd.Parameters.AddWithValue("@obj_type", "WebTerminal");
+                        mysqlcmd.Parameters.AddWithValue("@name", Name);
+                        mysqlcmd.ExecuteNonQuery();
+                    }
+                    finally
+                    {
+                        conn1C.Close();
+                    }
                 }
             }
             catch (Exception ex)
@@ -862,6 +869,7 @@ namespace FM_Library
             {
                 conn = new MySqlConnection(fmServer.getConnectionString());
                 conn.Open();
+                cmd.Connection = conn;
             }
 
 
