@@ -71,8 +71,8 @@ namespace FM_Library
         /// <summary>
         /// Sets the alarm state from one reading. Online packets use the in-memory
         /// WasSend/LastPriority state; stored packets go through checkBlackBoxAlarm and leave
-        /// WasSend untouched. While external power is required and off, the reading is ignored and
-        /// the previous priority is returned.
+        /// WasSend and LastPriority untouched. While external power is required and off, the
+        /// reading is ignored and the previous priority is returned.
         /// </summary>
         public fmPriorityEnum checkAlarm(ref MySqlConnection conn, double Value, Int64 CoordId, DateTime EvTime, PaketType pak_type, bool power_on)
         {
@@ -120,7 +120,6 @@ namespace FM_Library
                     if (pak_type != PaketType.PT_current)
                     {
                         checkBlackBoxAlarm(ref conn, val, CoordId, EvTime, pr);
-                        LastPriority = pr;
                         return pr;
                     }
                     else
@@ -152,11 +151,12 @@ namespace FM_Library
                 }
                 else
                 {
-                    if (WasSend == true)
+                    if (WasSend == true && pak_type == PaketType.PT_current)
                         base.closeAlarm(ref conn, val, CoordId, EvTime, pr);
 
                 }
-                LastPriority = pr;
+                if (pak_type == PaketType.PT_current)
+                    LastPriority = pr;
 
 
 
@@ -395,7 +395,7 @@ namespace FM_Library
         /// <summary>
         /// Fits a stored reading into alarms already written for other times. Both neighbours
         /// found: continue or split the shared alarm, or link to either side. One neighbour: extend
-        /// it. Neither: write a one-point alarm. Every failure is swallowed silently.
+        /// it. Neither: write a one-point alarm. Every failure is reported through fmServer.OnError.
         /// </summary>
         private void checkBlackBoxAlarm(ref MySqlConnection conn, double Speed, long CoordId, DateTime EvTime, fmPriorityEnum pr)
         {
@@ -438,11 +438,11 @@ namespace FM_Library
                         {
                             // Priority changed inside an existing alarm: the old alarm is cut at
                             // the preceding point, a one-point alarm is written for this reading,
-                            // and the remainder is copied into a new alarm that takes over all
-                            // rows of the old one.
+                            // and the remainder is copied into a new alarm that takes over the
+                            // rows of the old one after this reading.
                             closeAlarm(ref conn, long.Parse(start.Rows[0]["coordid"].ToString()), uSID);
                             beginAndCloseAlarm(ref conn, Speed, CoordId, EvTime, pr);
-                            reopenAlarm(ref conn, Speed, CoordId, check_dt.Rows[0]["zend"], EvTime, pr, check_dt.Rows[0]["alarmtext"].ToString(), uEID);
+                            reopenAlarm(ref conn, Speed, long.Parse(end.Rows[0]["coordid"].ToString()), check_dt.Rows[0]["zend"], EvTime, (fmPriorityEnum)int.Parse(check_dt.Rows[0]["priority"].ToString()), check_dt.Rows[0]["alarmtext"].ToString(), uEID);
                         }
                     }
                     else
@@ -596,9 +596,9 @@ namespace FM_Library
 
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                fmServer.OnError(ex);
 
             }
             finally
@@ -686,13 +686,13 @@ namespace FM_Library
         }
 
         /// <summary>
-        /// Copies an alarm under a new uid starting at ACoordId and moves every fm_a row of old_uid
-        /// onto it. With a null ZCoordId the new alarm is left open.
+        /// Copies an alarm under a new uid starting at ACoordId and moves the fm_a rows of old_uid
+        /// after EvTime onto it. With a null ZCoordId the new alarm is left open.
         /// </summary>
         private void reopenAlarm(ref MySqlConnection conn, double Speed, long ACoordId, object ZCoordId, DateTime EvTime, fmPriorityEnum pr, string alarmText, long old_uid)
         {
             string query = "";
-            if (ZCoordId != null)
+            if (ZCoordId != null && ZCoordId != DBNull.Value)
             {
                 string setstr = @"insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid,zend) values ({0},{1},@alarmtext,{2},{3},{4},{5})";
                 query = string.Format(setstr, this.fmObjectId, ACoordId, (int)pr, 4, SensorId, ZCoordId);
@@ -723,7 +723,8 @@ namespace FM_Library
             long new_uid = ui;
 
 
-            command.CommandText = string.Format(@"update fm_a{0} set alarmid={1} where alarmid={2}", this.ObjectIMEI, new_uid, old_uid);
+            command.CommandText = string.Format(@"update fm_a{0} set alarmid={1} where alarmid={2} and eventtime>@evtime", this.ObjectIMEI, new_uid, old_uid);
+            command.Parameters.AddWithValue("@evtime", EvTime);
             command.ExecuteNonQuery();
 
 
