@@ -58,18 +58,17 @@ namespace FM_Library
                     fm1CServerConfiguration cfg = new fm1CServerConfiguration();
                     if (cfg.loadConfig() && cfg.use1C)
                     {
-                        /// Сохраняем текущую базу данных
-                        string CurrDb = conn.Database;
-                        // The same connection is switched to the accounting database and restored
-                        // afterwards. If the insert throws, the restore is skipped, but finally
-                        // still closes the connection.
-                        conn.ChangeDatabase(cfg.BaseName);
-                        cmd.CommandText = String.Format("insert into fm_1c_object (id,imei,obj_type,name) values({3},@imei,'{1}',@name)", IMEI, "ASC", Name, Uid);
-                        cmd.Parameters.Clear();
-                        cmd.Parameters.AddWithValue("@imei", IMEI ?? "");
-                        cmd.Parameters.AddWithValue("@name", Name ?? "");
-                        cmd.ExecuteNonQuery();
-                        conn.ChangeDatabase(CurrDb);
+                        // The 1C row is written over its own connection, made from the 1C settings.
+                        using (MySqlConnection conn1C = new MySqlConnection(cfg.getConnString()))
+                        {
+                            conn1C.Open();
+                            cmd.Connection = conn1C;
+                            cmd.CommandText = String.Format("insert into fm_1c_object (id,imei,obj_type,name) values({3},@imei,'{1}',@name)", IMEI, "ASC", Name, Uid);
+                            cmd.Parameters.Clear();
+                            cmd.Parameters.AddWithValue("@imei", IMEI ?? "");
+                            cmd.Parameters.AddWithValue("@name", Name ?? "");
+                            cmd.ExecuteNonQuery();
+                        }
                     }
                 }
             }
@@ -105,6 +104,7 @@ namespace FM_Library
             {
                 conn = new MySqlConnection(fmServer.getConnectionString());
                 conn.Open();
+                cmd.Connection = conn;
             }
             try
             {
