@@ -58,18 +58,18 @@ namespace FM_Library
                 // loads and enables it, using the same id as Uid.
                 if (fm1CConfig.loadConfig() && fm1CConfig.use1C)
                 {
-                    string currentBase = conn.Database;
-                    // Switches the database on the shared connection and switches back so later
-                    // commands run against the original schema. If the insert throws, the switch
-                    // back is skipped, but the finally block closes the connection anyway.
-                    conn.ChangeDatabase(fm1CConfig.BaseName);
-                    commandObj.CommandText = string.Format("insert into fm_1c_object (id,imei,obj_type,name) values({3},@imei,'{1}',@name)",
-                        IMEI, "AVL", Name, Uid);
-                    commandObj.Parameters.Clear();
-                    commandObj.Parameters.AddWithValue("@imei", IMEI);
-                    commandObj.Parameters.AddWithValue("@name", Name);
-                    commandObj.ExecuteNonQuery();
-                    conn.ChangeDatabase(currentBase);
+                    // The 1C row is written over its own connection, made from the 1C settings.
+                    using (MySqlConnection conn1C = new MySqlConnection(fm1CConfig.getConnString()))
+                    {
+                        conn1C.Open();
+                        commandObj.Connection = conn1C;
+                        commandObj.CommandText = string.Format("insert into fm_1c_object (id,imei,obj_type,name) values({3},@imei,'{1}',@name)",
+                            IMEI, "AVL", Name, Uid);
+                        commandObj.Parameters.Clear();
+                        commandObj.Parameters.AddWithValue("@imei", IMEI);
+                        commandObj.Parameters.AddWithValue("@name", Name);
+                        commandObj.ExecuteNonQuery();
+                    }
                 }
             }
             catch (Exception ex)
@@ -99,7 +99,7 @@ namespace FM_Library
             try
             {
                 // Probes the connection; on any failure it opens a fresh one and replaces the
-                // caller's reference through ref. commandObj is still bound to the old connection.
+                // caller's reference through ref. commandObj is rebound to it before the update.
                 cmdObj = new MySqlCommand("select version()", conn);
                 cmdObj.ExecuteNonQuery();
             }
@@ -112,6 +112,7 @@ namespace FM_Library
             {
                 // Resets the listener password to empty and refreshes the transliterated name for
                 // this object id.
+                commandObj.Connection = conn;
                 commandObj.CommandText = string.Format("update listener_table set password='{1}',obj_name=@obj_name where objectid={0}", Uid, "", fmTranslitter.getTranslit(Name));
                 commandObj.Parameters.AddWithValue("@obj_name", fmTranslitter.getTranslit(Name));
                 commandObj.ExecuteNonQuery();
