@@ -126,7 +126,7 @@ namespace FM_Library
         /// Fits a reading that arrives out of order into the stored alarm points. It looks at the
         /// nearest point of this sensor after EvTime and the nearest before it, within 14 days. It
         /// joins with a neighbour of the same priority only when no track point lies in the gap.
-        /// All errors are ignored.
+        /// Errors are reported through fmServer.OnError.
         /// </summary>
         void checkBlackBoxAlarm(ref MySqlConnection conn, double Speed, long CoordId, DateTime EvTime, fmPriorityEnum pr)
         {
@@ -168,7 +168,7 @@ namespace FM_Library
                         {
                             closeAlarm(ref conn, long.Parse(dtBefore.Rows[0]["coordid"].ToString()), alarm_id_before);
                             beginAndCloseAlarm(ref conn, Speed, CoordId, EvTime, pr);
-                            reopenAlarm(ref conn, Speed, CoordId, dtAlarm.Rows[0]["zend"], EvTime, pr, dtAlarm.Rows[0]["alarmtext"].ToString(), alarm_id_after);
+                            reopenAlarm(ref conn, Speed, long.Parse(dtAfter.Rows[0]["coordid"].ToString()), dtAlarm.Rows[0]["zend"], EvTime, (fmPriorityEnum)int.Parse(dtAlarm.Rows[0]["priority"].ToString()), dtAlarm.Rows[0]["alarmtext"].ToString(), alarm_id_after);
                         }
                     }
                     else
@@ -330,7 +330,7 @@ namespace FM_Library
             }
             catch (Exception ex)
             {
-                
+                fmServer.OnError(ex);
             }
         }
 
@@ -398,7 +398,7 @@ namespace FM_Library
 
         /// <summary>
         /// Creates a new alarm beginning at ACoordId, with the old end if it had one. It then moves
-        /// every point of the old alarm, including earlier ones, to the new id.
+        /// the points of the old alarm later than EvTime to the new id.
         /// </summary>
         void reopenAlarm(ref MySqlConnection conn, double Speed, long ACoordId, object ZCoordId, DateTime EvTime, fmPriorityEnum pr, string alarmText, long old_uid)
         {
@@ -428,7 +428,8 @@ namespace FM_Library
 
             long query_alarm_id = alarm_id;
 
-            com_a.CommandText = String.Format("update fm_a{0} set alarmid={1} where alarmid={2}", ObjectIMEI, query_alarm_id, old_uid);
+            com_a.CommandText = String.Format("update fm_a{0} set alarmid={1} where alarmid={2} and eventtime>@evtime", ObjectIMEI, query_alarm_id, old_uid);
+            com_a.Parameters.AddWithValue("@evtime", EvTime);
 
             com_a.ExecuteNonQuery();
         }
