@@ -513,12 +513,11 @@ namespace FM_Library
                             info.endVisit = currentList[currentList.Count - 1].Time;
                             info.fuel = rpt.getFuel(currentList, obj, ref conn);
                             info.startVisit = currentList[0].Time;
-                            // The list is handed to info and then cleared and reused on the next
-                            // line. So every visit shares one list object, and all their pkts end
-                            // up pointing at the final contents.
+                            // The list is handed to info and a new list is started for the next
+                            // visit, so each visit keeps its own packets.
                             info.pkts = currentList;
                             retList.Add(info);
-                            currentList.Clear();
+                            currentList = new List<Terminal_Paket>();
                         }
                 }
             }
