@@ -85,7 +85,7 @@ namespace FM_Library
         if (dt1.Rows[0]["objectid"] != null) ObjectId = (long)dt1.Rows[0]["objectid"];
       
         if (dt1.Rows[0]["cerbergrpid"] != null) long.TryParse(dt1.Rows[0]["cerbergrpid"].ToString(), out this.cerberGroupId); 
-        if (dt1.Rows[0]["cerberoprid"] != null) this.cerberOperatorId = Convert.ToInt64(dt1.Rows[0]["cerberoprid"]);
+        if (dt1.Rows[0]["cerberoprid"] != null && dt1.Rows[0]["cerberoprid"] != DBNull.Value) this.cerberOperatorId = Convert.ToInt64(dt1.Rows[0]["cerberoprid"]);
 
         // The object is needed for its IMEI, which names the per-object table fm_a<imei> queried
         // below.
