@@ -400,7 +400,7 @@ namespace FM_Library
                         {
                             this.closeAlarm(ref conn, long.Parse(tmpb.Rows[0]["coordid"].ToString()), b_id);
                             this.beginAndCloseAlarm(ref conn, Speed, CoordId, EvTime, pr);
-                            this.reopenAlarm(ref conn, Speed, CoordId, tmpda.Rows[0]["zend"], EvTime, pr, tmpda.Rows[0]["alarmtext"].ToString(), a_id);
+                            this.reopenAlarm(ref conn, Speed, long.Parse(tmpa.Rows[0]["coordid"].ToString()), tmpda.Rows[0]["zend"], EvTime, (fmPriorityEnum)int.Parse(tmpda.Rows[0]["priority"].ToString()), tmpda.Rows[0]["alarmtext"].ToString(), a_id);
                         }
                     }
                     else
@@ -533,8 +533,9 @@ namespace FM_Library
                     this.beginAndCloseAlarm(ref conn, Speed, CoordId, EvTime, pr);
                 }
             }
-            catch (Exception)
-            {                
+            catch (Exception ex)
+            {
+                fmServer.OnError(ex);
             }
             finally
             {
@@ -601,7 +602,7 @@ namespace FM_Library
 
         /// <summary>
         /// Copies the end coordinate of the split alarm (zend is left out when it is null) and
-        /// moves every history row of old_uid to the new alarm.
+        /// moves the history rows of old_uid later than EvTime to the new alarm.
         /// </summary>
         private void reopenAlarm(ref MySqlConnection conn, double Speed, long ACoordId, object ZCoordId, DateTime EvTime, fmPriorityEnum pr, string alarmText, long old_uid)
         {
@@ -629,7 +630,8 @@ namespace FM_Library
             long uid = System.Convert.ToInt64(cmd.ExecuteScalar());
             long alarmuid = uid;
 
-            cmd.CommandText = String.Format("update fm_a{0} set alarmid={1} where alarmid={2}", this.ObjectIMEI,alarmuid, old_uid);
+            cmd.CommandText = String.Format("update fm_a{0} set alarmid={1} where alarmid={2} and eventtime>@evtime", this.ObjectIMEI,alarmuid, old_uid);
+            cmd.Parameters.AddWithValue("@evtime", EvTime);
             cmd.ExecuteNonQuery();
         }
 
