@@ -127,16 +127,17 @@ namespace FM_Library
               }
             }
 
-            output.Add(all_value / tmp3);
+            output.Add(tmp3 > 0 ? all_value / tmp3 : midle_value);
           }
         }
+        resul = true;
       }
       catch (Exception ex)
       {
         fmServer.OnError(ex);
         resul = false;
       }
-      // resul is never set to true, so this method returns false even after it fills the output.
+      // resul is set to true once the output has been filled without an exception.
       return resul;
     }
 
@@ -241,12 +242,13 @@ namespace FM_Library
       Int32 countIterate = epsilon0;
       Int32 skipIterate = 0;
       // For example, start_range 50 gives divideIterate 5 and rangeIterate 15. A start_range below
-      // 10 gives 0, and the averages below divide by zero.
-      Int32 divideIterate = start_range / 10;
+      // 10 gives 1, so each average covers a single point.
+      Int32 divideIterate = Math.Max(1, start_range / 10);
       Int32 rangeIterate = divideIterate + 10;
       int tmp_iter = 0;
       while (tmp_iter < output.Count)
       {
+        countIterate = epsilon0;
         for (int i = 0; i < epsilon0; i++)
         {
           if (i + tmp_iter > output.Count - 2)
