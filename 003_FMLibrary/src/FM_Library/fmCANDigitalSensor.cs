@@ -161,12 +161,11 @@ namespace FM_Library
             {
                 if (pr != fmPriorityEnum.P_Normal)
                 {
-                    // Log packets return early without touching WasSend or LastCoordId, so they do
-                    // not disturb the live alarm sequence.
+                    // Log packets return early without touching WasSend, LastPriority or
+                    // LastCoordId, so they do not disturb the live alarm sequence.
                     if (tp.PakType != LanviNo.PaketType.PT_current)
                     {
                         checkBlackBoxAlarm(ref conn, value, CoordId, tp.Time, pr);
-                        LastPriority = pr;
                         return  pr ;
                     }
 
@@ -198,15 +197,16 @@ namespace FM_Library
                 }
                 else // если приоритет нормальный
                 {
-                    // A normal reading ends an open alarm. WasSend is not reset here.
-                    if (WasSend) // если была тревога
+                    // A normal live reading ends an open alarm. WasSend is not reset here.
+                    if (WasSend && tp.PakType == LanviNo.PaketType.PT_current) // если была тревога
                     {
                         base.closeAlarm(ref conn, value, CoordId, tp.Time, pr);
                     }
                 }
-                // Runs on every path except the early return, so the next reading compares against
-                // this one.
-                LastPriority = pr;
+                // Runs for live packets on every path except the early return, so the next reading
+                // compares against this one.
+                if (tp.PakType == LanviNo.PaketType.PT_current)
+                    LastPriority = pr;
             }
             catch (Exception e)
             {
@@ -221,7 +221,7 @@ namespace FM_Library
         /// Fits a late reading with priority pr, at time EvTime, into the alarm history. It finds
         /// the nearest event after EvTime and the nearest event before it within 14 days, then
         /// decides whether to extend one of those alarms or write a separate one-point alarm. Every
-        /// exception is swallowed.
+        /// exception is reported through fmServer.OnError.
         /// </summary>
         private void checkBlackBoxAlarm(ref MySqlConnection conn, double Speed, 
             long CoordId, DateTime EvTime, fmPriorityEnum pr)
@@ -275,7 +275,8 @@ namespace FM_Library
                             // откроем и сразу закроем новую тревогу
                             beginAndCloseAlarm(ref conn, Speed, CoordId, EvTime, pr);
                             // продолжим старую тревогу
-                            reopenAlarm(ref conn, Speed, CoordId, alarmDt.Rows[0]["zend"], EvTime, pr,
+                            reopenAlarm(ref conn, Speed, Int64.Parse(dtBegin.Rows[0]["coordid"].ToString()), alarmDt.Rows[0]["zend"], EvTime,
+                                (fmPriorityEnum)Int32.Parse(alarmDt.Rows[0]["priority"].ToString()),
                                 alarmDt.Rows[0]["alarmtext"].ToString(), nextAlarm_uid);
                         }
                     }
@@ -422,8 +423,9 @@ namespace FM_Library
                     beginAndCloseAlarm(ref conn, Speed, CoordId, EvTime, pr);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                fmServer.OnError(ex);
             }
             finally
             {
@@ -507,8 +509,7 @@ namespace FM_Library
 
         /// <summary>
         /// Inserts a new alarm with the given text and end (left open if ZCoordId is not numeric).
-        /// All events of old_uid are then moved to it, including ones already attached before this
-        /// call.
+        /// Events of old_uid later than EvTime are then moved to it.
         /// </summary>
         private void reopenAlarm(ref MySqlConnection conn, double Speed, long ACoordId, object ZCoordId, DateTime EvTime, fmPriorityEnum pr, string alarmText, long old_uid)
         {
@@ -557,8 +558,9 @@ namespace FM_Library
                 long alarm_id = Convert.ToInt64(command.ExecuteScalar());
                 long new_uid = alarm_id;
 
-                command.CommandText = String.Format("update fm_a{0} set alarmid={1} where alarmid={2}",
+                command.CommandText = String.Format("update fm_a{0} set alarmid={1} where alarmid={2} and eventtime>@evtime",
                     ObjectIMEI, new_uid, old_uid);
+                command.Parameters.AddWithValue("@evtime", EvTime);
                 debStr = command.CommandText;
                 command.ExecuteNonQuery();
             }
