@@ -278,10 +278,19 @@ namespace FM_Library
 
         private bool createInvertSpline()
         {
-            // Only the first calibration point is used: it is scaled ×1..×5 into five points, e.g.
+            // With 5 or more points all of them are used with the axes swapped. With fewer, the
+            // first point with a non-zero value is scaled ×1..×5 into five points, e.g.
             // (10, 40) gives (10,40),(20,80)…(50,200), and the axes are swapped to build the
             // inverse.
             if (Calibration == null || Calibration.Count < 1) return false;
+
+            if (Calibration.Count >= 5)
+            {
+                double[] xa = Calibration.Keys.ToArray();
+                double[] ya = Calibration.Values.ToArray();
+                spline3.buildakimaspline(ya, xa, xa.Length, ref invertedSpline);
+                return true;
+            }
 
             double[] x = new double[5];
             double[] y = new double[5];
@@ -290,6 +299,7 @@ namespace FM_Library
 
             foreach (KeyValuePair<double, double> kvp in Calibration)
             {
+                if (kvp.Value == 0) continue;
                 kvpF = kvp;
                 break;
             }
