@@ -560,11 +560,11 @@ namespace FM_Library
                                         startEndAlarm(ref conn, CoordId, CoordId, EvTime, al_text);
                                     }
                                 }
-                                //закрыть аларм задержки если поехали дальше
-                                if (lateAlarmId.ContainsKey(obj.Uid) && lateAlarmId[obj.Uid] > 0)
-                                {
-                                    endLateAlarm(EvTime, CoordId, ref conn, obj);
-                                }
+                            }
+                            //закрыть аларм задержки если поехали дальше
+                            if (lateAlarmId.ContainsKey(obj.Uid) && lateAlarmId[obj.Uid] > 0)
+                            {
+                                endLateAlarm(EvTime, CoordId, ref conn, obj);
                             }
                             //продолжить задание
                             #region continueTask
@@ -1448,6 +1448,7 @@ namespace FM_Library
                             }
                             if (fl)
                             {
+                                if (pointTime == DateTime.MinValue) pointTime = pakets[i].Time;
                                 if (currpoint.MaxTimeInto.TotalSeconds > 0)
                                 {
                                     // Stay time is measured from pointTime, the first fix of the
@@ -1506,6 +1507,7 @@ namespace FM_Library
                         }
                         if (fl)
                         {
+                            if (!showPointsVisitInfo) pointTime = DateTime.MinValue;
                             if (showPointsVisitInfo && !wasStartPoint)
                             {
                                 string al_text = "Посещение точки " + pointTimeStr;
