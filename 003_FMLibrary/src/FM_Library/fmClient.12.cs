@@ -834,7 +834,9 @@ namespace FM_Library
                     {
                         for (int j = 0; j < feats[i].ObjectsId.Count; j++)
                         {
-                            old_IMEIs.Add(AllGroups.getObject(feats[i].ObjectsId[j]).IMEI);
+                            fmObject featObj = AllGroups.getObject(feats[i].ObjectsId[j]);
+                            if (featObj != null)
+                                old_IMEIs.Add(featObj.IMEI);
                         }
                         feats[i].updateFeature(ref connection);
                     }
