@@ -252,7 +252,7 @@ namespace FM_Library
             finally
             {
                 // If checkConnect throws before conn is created, conn is still null here.
-                conn.Close();
+                if (conn != null) conn.Close();
                 conn = null;
             }
             return tcount;
@@ -286,6 +286,7 @@ namespace FM_Library
             if (!CurrentUser.ParentGroup.Permissions.GroupObject.CanView)
             {
                 Groups = null;
+                CanDisconnect = true;
                 return "Отсутствуют права для загрузки групп объектов";
             }
 
