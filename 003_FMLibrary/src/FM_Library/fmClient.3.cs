@@ -119,6 +119,7 @@ namespace FM_Library
             using ( MySqlCommand cmd = new MySqlCommand("", odbcConn) )
             {
               cmd.CommandText = "select uid from fm_alarms order by uid desc limit 1";
+              odbcConn.Open();
               object objectUid = cmd.ExecuteScalar();
 
               // ExecuteScalar yields null on an empty fm_alarms, and the mark is then left as it
