@@ -137,7 +137,7 @@ namespace FM_Library
                                         NeedCorrect = tmpObj.isBaseSensorActive(LastValidIOPaket);
                             }
 
-                            if (lpNow.IOData != null) LastValidIOPaket = lpNow;
+                            if (lpNow != null && lpNow.IOData != null) LastValidIOPaket = lpNow;
                             
                         }
                         else //первая выборка всегда должна быть минимизированной по скорости
@@ -399,6 +399,7 @@ namespace FM_Library
 
             if (!CurrentUser.ParentGroup.Permissions.AlarmsObject.CanView)
             {
+                CanDisconnect = true;
                 return result;
             }
 
@@ -495,6 +496,7 @@ namespace FM_Library
 
             if (!CurrentUser.ParentGroup.Permissions.AlarmsObject.CanView)
             {
+                CanDisconnect = true;
                 return result;
             }
 
@@ -574,6 +576,7 @@ namespace FM_Library
 
             if (!CurrentUser.ParentGroup.Permissions.AlarmsObject.CanView)
             {
+                CanDisconnect = true;
                 return result;
             }
 
@@ -799,7 +802,8 @@ namespace FM_Library
 
             for (int objCounter = 0; objCounter < Feature.ObjectsId.Count; objCounter++)
             {
-                tmpIMEIs.Add(AllGroups.getObject(Feature.ObjectsId[objCounter]).IMEI);
+                fmObject obj = AllGroups.getObject(Feature.ObjectsId[objCounter]);
+                if (obj != null) tmpIMEIs.Add(obj.IMEI);
             }
 
             if (OnNeedAddFeatureEvent != null) OnNeedAddFeatureEvent(tmpIMEIs, Feature);
@@ -883,7 +887,8 @@ namespace FM_Library
 
             for (int objCounter = 0; objCounter < Feature.ObjectsId.Count; objCounter++)
             {
-                tmpIMEIs.Add(AllGroups.getObject(Feature.ObjectsId[objCounter]).IMEI);
+                fmObject obj = AllGroups.getObject(Feature.ObjectsId[objCounter]);
+                if (obj != null) tmpIMEIs.Add(obj.IMEI);
             }
 
             fmCheckPointFeature tmp = new fmCheckPointFeature();
