@@ -746,10 +746,10 @@ namespace FM_Library
                 // Overlap test against this object's other tasks. A task whose start falls inside
                 // [starttime, stoptime) or whose stop falls inside (starttime, stoptime] is
                 // rejected, so tasks that only touch at their edges are allowed. A new task that
-                // completely encloses an existing one is not caught by these two conditions.
+                // completely encloses an existing one is rejected by the third condition.
                 MySql.Data.MySqlClient.MySqlCommand cmnd = new MySql.Data.MySqlClient.MySqlCommand(
                     string.Format(
-                    "select count(uid) from fm_taskway where objuid={0} and (('{1}'>=starttime and '{1}'<stoptime) or ('{2}'>starttime and '{2}'<=stoptime))",
+                    "select count(uid) from fm_taskway where objuid={0} and (('{1}'>=starttime and '{1}'<stoptime) or ('{2}'>starttime and '{2}'<=stoptime) or ('{1}'<=starttime and '{2}'>=stoptime))",
                     task.taskObject.Uid, task.startTime.ToString(fmServer.DateTimeFormat), 
                     task.stopTime.ToString(fmServer.DateTimeFormat)), conn);
                 object obj = cmnd.ExecuteScalar();
