@@ -198,7 +198,7 @@ namespace FM_Library
             {
                 // conn is assigned on the first line of the try, so it is non-null here unless
                 // checkConnect threw first.
-                conn.Close();
+                if (conn != null) conn.Close();
             }
             onAction("Удаление пользовательского объекта " + Feature.Name);
             // Unlike create and edit, this audit entry is written even when delete returned an
