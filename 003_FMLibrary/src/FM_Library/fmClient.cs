@@ -130,6 +130,7 @@ namespace FM_Library
             catch (Exception e)
             {
                 fmServer.OnError(e);
+                throw;
             }
         }
 
