@@ -226,8 +226,8 @@ namespace FM_Library
                 DataTable actions = new DataTable();
                 adapter.Fill(actions);
 
-                // Unlike loadItems, Actions is not cleared, so loading twice duplicates the
-                // actions.
+                // The list is cleared before it is filled, so reloading replaces the actions.
+                this.Actions.Clear();
                 for (int i = 0; i < actions.Rows.Count; i++)
                 {
                     fmCompositSensorAction action = new fmCompositSensorAction();
@@ -392,13 +392,11 @@ namespace FM_Library
             {
                 if (pr != fmPriorityEnum.P_Normal)
                 {
-                    // Non-online packets may be older than the current state. Their priority is
-                    // still stored in LastPriority, but WasSend and LastCoordId are left
-                    // unchanged.
+                    // Non-online packets may be older than the current state, so LastPriority,
+                    // WasSend and LastCoordId are left unchanged.
                     if (paket.PakType != PaketType.PT_current)
                     {
                         checkBlackBoxAlarm(ref conn, 1, CoordId, EvTime, pr);
-                        this.LastPriority = pr;
                     }
                     else
                     {
@@ -427,7 +425,7 @@ namespace FM_Library
                 }
                 else
                 {
-                    if (this.WasSend)
+                    if (this.WasSend && paket.PakType == PaketType.PT_current)
                     {
                         closeAlarm(ref conn, 0, CoordId, EvTime, pr);
                     }
@@ -501,8 +499,9 @@ namespace FM_Library
                 }
 
                 // Set after eraseEvent, so a priority change is detected there against the value
-                // from the previous packet.
-                this.LastPriority = pr;
+                // from the previous online packet.
+                if (paket.PakType == PaketType.PT_current)
+                    this.LastPriority = pr;
             }
             catch (Exception ex)
             {
@@ -898,10 +897,10 @@ namespace FM_Library
                         {
                             closeAlarm(ref conn, long.Parse(bt.Rows[0]["coordid"].ToString()), alarm_id);
                             beginAndCloseAlarm(ref conn, Speed, CoordId, EvTime, pr);
-                            // reopenAlarm moves every row of the old alarm id to the new copy, so
-                            // the split must run after closeAlarm and beginAndCloseAlarm have used
-                            // the old id.
-                            reopenAlarm(ref conn, Speed, CoordId, saf.Rows[0]["zend"], EvTime, pr, saf.Rows[0]["alarmtext"].ToString(), alarm_id1);
+                            // reopenAlarm moves the rows of the old alarm id after this point to
+                            // the new copy, so the split must run after closeAlarm and
+                            // beginAndCloseAlarm have used the old id.
+                            reopenAlarm(ref conn, Speed, long.Parse(ft.Rows[0]["coordid"].ToString()), saf.Rows[0]["zend"], EvTime, (fmPriorityEnum)int.Parse(saf.Rows[0]["priority"].ToString()), saf.Rows[0]["alarmtext"].ToString(), alarm_id1);
                         }
                     }
                     else
@@ -1031,7 +1030,7 @@ namespace FM_Library
                     beginAndCloseAlarm(ref conn, Speed, CoordId, EvTime, pr);
                 }
             }
-            catch (Exception ) { }
+            catch (Exception ex) { fmServer.OnError(ex); }
             finally
             {
                 command = null;
@@ -1076,8 +1075,9 @@ namespace FM_Library
         private void reopenAlarm(ref MySqlConnection conn, double Speed, long ACoordId, object ZCoordId, DateTime EvTime, fmPriorityEnum pr, String alarmText, long old_uid)
         {
             String query = "";
-            // A null end coordinate leaves zend unset, so the copied alarm stays open.
-            if (ZCoordId != null)
+            // A null (or database NULL) end coordinate leaves zend unset, so the copied alarm
+            // stays open.
+            if (ZCoordId != null && ZCoordId != DBNull.Value)
                 query = String.Format("insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid,zend) values ({0},{1},@alarmtext,{2},{3},{4},{5})", fmObjectId, ACoordId, (int)pr, 4, SensorId, ZCoordId);
             else
                 query = String.Format("insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid) values ({0},{1},@alarmtext,{2},{3},{4})", fmObjectId, ACoordId, (int)pr, 4, SensorId);
@@ -1092,9 +1092,10 @@ namespace FM_Library
             long alarm_id = id;
 
 
-            // This moves every point row of the old alarm to the copy, so the old alarm keeps no
-            // rows.
-            command.CommandText = String.Format("update fm_a{0} set alarmid={1} where alarmid={2}", ObjectIMEI, alarm_id,old_uid);
+            // This moves the point rows of the old alarm after this point to the copy, so the old
+            // alarm keeps its earlier rows.
+            command.CommandText = String.Format("update fm_a{0} set alarmid={1} where alarmid={2} and eventtime>@evtime", ObjectIMEI, alarm_id,old_uid);
+            command.Parameters.AddWithValue("@evtime", EvTime);
             command.ExecuteNonQuery();
         }
         private void updateBeginAlarm(ref MySqlConnection conn, long CoordId, long alarm_id)
