@@ -148,7 +148,6 @@ namespace FM_Library
                     if (pak_type != PaketType.PT_current)
                     {
                         checkBlackBoxAlarm(ref conn, Speed, CoordId, EvTime, pr);
-                        LastPriority = pr;
                         return pr;
                     }
                     // иначе действуем по обычной технологии
@@ -184,9 +183,9 @@ namespace FM_Library
                 }
                 else
                 {
-                    // A Normal reading closes an alarm only if one was sent. Normal readings with
-                    // nothing open do nothing.
-                    if (WasSend)
+                    // A live Normal reading closes an alarm only if one was sent. Normal readings
+                    // with nothing open, or from the stored log, do nothing.
+                    if (WasSend && pak_type == PaketType.PT_current)
                     {
                         // нормализация происходит только при сообщениях данного типа
                         closeAlarm(ref conn, Speed, CoordId, EvTime, pr);
@@ -195,7 +194,8 @@ namespace FM_Library
                 }
                 // Recorded for every standard packet, including Normal ones, so the next
                 // non-Normal reading compares against the latest level.
-                LastPriority = pr;
+                if (pak_type == PaketType.PT_current)
+                    LastPriority = pr;
                 // конец обычной технологии
             }
             catch (Exception ex)
@@ -545,7 +545,7 @@ namespace FM_Library
                             // чтобы разбить тревогу на две необходимо связать 
                             // новую и старую тревогу но только в случае если это разные тревоги
                             // зададим новую конечную координату для новой тревоги
-                            reopenAlarm(ref conn, Speed, CoordId, av_table.Rows[0]["zend"], EvTime, pr, av_table.Rows[0]["alarmtext"].ToString(), now_id);
+                            reopenAlarm(ref conn, Speed, long.Parse(nowTable.Rows[0]["coordid"].ToString()), av_table.Rows[0]["zend"], EvTime, (fmPriorityEnum)int.Parse(av_table.Rows[0]["priority"].ToString()), av_table.Rows[0]["alarmtext"].ToString(), now_id);
                         }
                     }
                     else
@@ -782,9 +782,9 @@ namespace FM_Library
         private void reopenAlarm(ref MySqlConnection conn, double Speed, long ACoordId, Object ZCoordId, DateTime EvTime, fmPriorityEnum pr, string alarmText, Int64 old_uid)
         {
             string Sql = "";
-            // A non-null ZCoordId is written straight into the SQL as the end. Null leaves zend to
-            // its column default.
-            if (ZCoordId != null)
+            // A non-null ZCoordId is written straight into the SQL as the end. Null or a database
+            // NULL leaves zend to its column default.
+            if (ZCoordId != null && !(ZCoordId is DBNull))
             {
                 Sql = string.Format("insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid,zend) values ({0},{1},@alarmtext,{2},{3},{4},{5})", fmObjectId, ACoordId, (int)pr, 4, SensorId, ZCoordId);
             }
@@ -803,7 +803,8 @@ namespace FM_Library
 
             Int64 el_id = alarm_id;
 
-            Cmd.CommandText = string.Format("update fm_a{0} set alarmid={1} where alarmid={2}", ObjectIMEI, el_id, old_uid);
+            Cmd.CommandText = string.Format("update fm_a{0} set alarmid={1} where alarmid={2} and eventtime>@evtime", ObjectIMEI, el_id, old_uid);
+            Cmd.Parameters.AddWithValue("@evtime", EvTime);
             Cmd.ExecuteNonQuery();
         }
 
