@@ -34,9 +34,8 @@ namespace FM_Library
 					{
 						//начинаем и закрываем тревоги, т.к. не допускаются разрывы во времени тревоги от врезки в БЧ
 						checkBlackBoxAlarm(ref conn, Value, CoordId, EvTime, pr);
-						// Stored-log packets return here, so WasSend and LastCoordId are left as
-						// they were for the live stream.
-						LastPriority = pr;
+						// Stored-log packets return here, so WasSend, LastPriority and LastCoordId
+						// are left as they were for the live stream.
 
 						return pr;
 					}
@@ -82,17 +81,18 @@ namespace FM_Library
 				}
 				else
 				{
-					// A normal value closes only an alarm that is currently open.
-					if (WasSend)
+					// A normal live value closes only an alarm that is currently open.
+					if (WasSend && paket.PakType == PaketType.PT_current)
 					{
 						closeAlarm(ref conn, Value, CoordId, EvTime, pr);
 					}
 					//else закрывать не нужно
 				}
 
-				// Also runs for normal values, so the next abnormal reading is compared with
+				// Also runs for normal live values, so the next abnormal reading is compared with
 				// P_Normal.
-				LastPriority = pr;
+				if (paket.PakType == PaketType.PT_current)
+					LastPriority = pr;
 			}
 			catch (Exception ex)
 			{
@@ -106,7 +106,7 @@ namespace FM_Library
         /// <summary>
         /// Fits a reading from a stored log between alarm events already recorded for this sensor,
         /// so a stored alarm has no time gaps. The earlier neighbour is searched only 14 days back.
-        /// Any exception is swallowed here.
+        /// Any exception is reported through fmServer.OnError here and not rethrown.
         /// </summary>
         private void checkBlackBoxAlarm(ref MySqlConnection conn, double Speed, long CoordId, DateTime EvTime, fmPriorityEnum pr)
         {
@@ -162,11 +162,11 @@ namespace FM_Library
                         {
                             // Splitting: the old alarm is closed at its last point before the
                             // reading, the reading becomes its own closed alarm, and reopenAlarm
-                            // moves all of the old alarm's points, later ones included, to a new
-                            // alarm with the old text and end.
+                            // moves the old alarm's points after the reading to a new alarm with
+                            // the old priority, text and end.
                             closeAlarm(ref conn, long.Parse(dt_lastalarm.Rows[0]["coordid"].ToString()), al_last_id);
                             beginAndCloseAlarm(ref conn, Speed, CoordId, EvTime, pr);
-							reopenAlarm(ref conn, Speed, CoordId, dt_alarm.Rows[0]["zend"], EvTime, pr, dt_alarm.Rows[0]["alarmtext"].ToString(), al_next_id);
+							reopenAlarm(ref conn, Speed, long.Parse(dt_nextalarm.Rows[0]["coordid"].ToString()), dt_alarm.Rows[0]["zend"], EvTime, (fmPriorityEnum)int.Parse(dt_alarm.Rows[0]["priority"].ToString()), dt_alarm.Rows[0]["alarmtext"].ToString(), al_next_id);
                         }
                     }
                     else
@@ -311,9 +311,9 @@ namespace FM_Library
                     beginAndCloseAlarm(ref conn, Speed, CoordId, EvTime, pr);
                 }
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
-
+				fmServer.OnError(ex);
 			}
 			finally
 			{
@@ -436,7 +436,8 @@ namespace FM_Library
                     long new_alarm_id = alarm_id;
 
 
-                    command.CommandText = string.Format("update fm_a{0} set alarmid={1} where alarmid={2}", ObjectIMEI, new_alarm_id, old_uid);
+                    command.CommandText = string.Format("update fm_a{0} set alarmid={1} where alarmid={2} and eventtime>@evtime", ObjectIMEI, new_alarm_id, old_uid);
+                    command.Parameters.AddWithValue("@evtime", EvTime);
                     qq = command.CommandText;
                     command.ExecuteNonQuery();
 
@@ -469,7 +470,8 @@ namespace FM_Library
 
                     long new_alarm_id = alarm_id;
 
-                    command.CommandText = string.Format("update fm_a{0} set alarmid={1} where alarmid={2}", ObjectIMEI, new_alarm_id, old_uid);
+                    command.CommandText = string.Format("update fm_a{0} set alarmid={1} where alarmid={2} and eventtime>@evtime", ObjectIMEI, new_alarm_id, old_uid);
+                    command.Parameters.AddWithValue("@evtime", EvTime);
                     qq = command.CommandText;
                     command.ExecuteNonQuery();
                 }
