@@ -528,10 +528,10 @@ namespace FM_Library
                 a = 0;
                 while (a < ReportTypes.Count)
                 {
-                    // begin and end are local to the subscription's zone; ToUniversalTime converts
-                    // them using the server's own zone, and every data call below receives these
+                    // begin and end are local to the subscription's zone; subtracting timeZone hours
+                    // converts them to UTC, and every data call below receives these
                     // converted values together with timeZone.
-                    string id = string.Format("Получение отчета по e-mail. Тип отчета: {3}. Since {1} to {2}. Objects: {0}", objects, begin.ToUniversalTime(), end.ToUniversalTime(), ReportTypes[a]);
+                    string id = string.Format("Получение отчета по e-mail. Тип отчета: {3}. Since {1} to {2}. Objects: {0}", objects, begin.AddHours(-timeZone), end.AddHours(-timeZone), ReportTypes[a]);
 
                     addToLogAction(string.Format("Начало выполнения: {0}.", id));
 
@@ -545,7 +545,7 @@ namespace FM_Library
                             // The fuel and full-fuel reports are exported only if at least one
                             // object has a fuel sensor entry; objects with none are still passed
                             // to the form.
-                            fmFuelObjectInfo fuel = fmRep.getObjectFuelReport(Objects[i], begin.ToUniversalTime(), end.ToUniversalTime(), ref conn, timeZone, owner.GroupId, true);
+                            fmFuelObjectInfo fuel = fmRep.getObjectFuelReport(Objects[i], begin.AddHours(-timeZone), end.AddHours(-timeZone), ref conn, timeZone, owner.GroupId, true);
                             fuelDatas.Add(fuel);
                             reportsCount += fuel.sensorsInfo.Count;
                         }
@@ -581,7 +581,7 @@ namespace FM_Library
                         int reportsCount = 0;
                         for (int i = 0; i < Objects.Count; i++)
                         {
-                            fmFuelObjectInfo fuel = fmRep.getObjectFuelReport(Objects[i], begin.ToUniversalTime(), end.ToUniversalTime(), ref conn, timeZone, owner.GroupId, true);
+                            fmFuelObjectInfo fuel = fmRep.getObjectFuelReport(Objects[i], begin.AddHours(-timeZone), end.AddHours(-timeZone), ref conn, timeZone, owner.GroupId, true);
                             fuelDatas.Add(fuel);
                             reportsCount += fuel.sensorsInfo.Count;
                         }
@@ -611,7 +611,7 @@ namespace FM_Library
                         int reportsCount = 0;
                         for (int i = 0; i < Objects.Count; i++)
                         {
-                            List<DistanceDayReportClass> dist = fmRep.getObjectDistanceReport(Objects[i], begin.ToUniversalTime(), end.ToUniversalTime(), timeZone, minParkingDuration, UpSpeedThreshold, UpTimeThreshold, ref conn, false, fmReportTypeEnum.RT_Distance, owner.GroupId);
+                            List<DistanceDayReportClass> dist = fmRep.getObjectDistanceReport(Objects[i], begin.AddHours(-timeZone), end.AddHours(-timeZone), timeZone, minParkingDuration, UpSpeedThreshold, UpTimeThreshold, ref conn, false, fmReportTypeEnum.RT_Distance, owner.GroupId);
                             fuelDatas[Objects[i].Uid] = dist;
                             reportsCount += dist.Count;
                         }
@@ -639,7 +639,7 @@ namespace FM_Library
                         int reportsCount = 0;
                         for (int i = 0; i < Objects.Count; i++)
                         {
-                            List<fmParkingDayReportClass> parking = fmRep.getObjectParkingReport(Objects[i], ref conn, begin.ToUniversalTime(), end.ToUniversalTime(), timeZone, true, ref address, owner.GroupId);
+                            List<fmParkingDayReportClass> parking = fmRep.getObjectParkingReport(Objects[i], ref conn, begin.AddHours(-timeZone), end.AddHours(-timeZone), timeZone, true, ref address, owner.GroupId);
                             fuelDatas[Objects[i].Uid] = parking;
                             reportsCount += parking.Count;
                         }
@@ -669,7 +669,7 @@ namespace FM_Library
                         int reportsCount = 0;
                         for (int i = 0; i < Objects.Count; i++)
                         {
-                            fmFuelingDayReportClass fueling = fmRep.getFuelingReport(Objects[i], ref conn, begin.ToUniversalTime(), end.ToUniversalTime(), timeZone, minParkingDuration, UpSpeedThreshold, UpTimeThreshold, owner.GroupId);
+                            fmFuelingDayReportClass fueling = fmRep.getFuelingReport(Objects[i], ref conn, begin.AddHours(-timeZone), end.AddHours(-timeZone), timeZone, minParkingDuration, UpSpeedThreshold, UpTimeThreshold, owner.GroupId);
                             fuelDatas[Objects[i].Uid] = fueling;
                             reportsCount += fueling.Fuelings.Count;
                         }
@@ -696,7 +696,7 @@ namespace FM_Library
                         int reportsCount = 0;
                         for (int i = 0; i < Objects.Count; i++)
                         {
-                            List<DistanceDayReportClass> moto = fmRep.getObjectMotoReport(Objects[i], begin.ToUniversalTime(), end.ToUniversalTime(), timeZone, ref conn, owner.GroupId);
+                            List<DistanceDayReportClass> moto = fmRep.getObjectMotoReport(Objects[i], begin.AddHours(-timeZone), end.AddHours(-timeZone), timeZone, ref conn, owner.GroupId);
                             fuelDatas[Objects[i].Uid] = moto;
                             reportsCount += moto.Count;
                         }
@@ -724,7 +724,7 @@ namespace FM_Library
                         int reportsCount = 0;
                         for (int i = 0; i < Objects.Count; i++)
                         {
-                            List<CounterDayReportClass> counters = fmRep.getObjectCounterReport2(Objects[i], begin.ToUniversalTime(), end.ToUniversalTime(), timeZone, ref conn, false);
+                            List<CounterDayReportClass> counters = fmRep.getObjectCounterReport2(Objects[i], begin.AddHours(-timeZone), end.AddHours(-timeZone), timeZone, ref conn, false);
                             fuelDatas[Objects[i].Uid] = counters;
                             reportsCount += counters.Count;
                         }
@@ -753,7 +753,7 @@ namespace FM_Library
                         int reportsCount = 0;
                         for (int i = 0; i < Objects.Count; i++)
                         {
-                            OverviewReportClass overview = fmRep.getOverviewObjectReport(Objects[i], begin.ToUniversalTime(), end.ToUniversalTime(), timeZone, minParkingDuration, UpSpeedThreshold, UpTimeThreshold, ref conn, owner.GroupId);
+                            OverviewReportClass overview = fmRep.getOverviewObjectReport(Objects[i], begin.AddHours(-timeZone), end.AddHours(-timeZone), timeZone, minParkingDuration, UpSpeedThreshold, UpTimeThreshold, ref conn, owner.GroupId);
                             fuelDatas[Objects[i].Uid] = overview;
                             // Every object counts here, so an overview is exported whenever
                             // Objects is non-empty, even with no data.
@@ -839,7 +839,7 @@ namespace FM_Library
                         fmClient fcl = new fmClient(operatorUser, allObjectsGroup);
                         // getActionReport fills TrackMarkList through its out parameter; only a
                         // non-empty list is exported.
-                        fcl.getActionReport(Objects, begin.ToUniversalTime(), end.ToUniversalTime(), out TrackMarkList, timeZone);
+                        fcl.getActionReport(Objects, begin.AddHours(-timeZone), end.AddHours(-timeZone), out TrackMarkList, timeZone);
                         if (TrackMarkList.Count > 0)
                         {
 
@@ -926,7 +926,7 @@ namespace FM_Library
                             filter.AlarmTypes.Add(fmAlarmTypeEnum.AT_ForbiddenZone);
                             filter.AlarmTypes.Add(fmAlarmTypeEnum.AT_MultAlarmZone);
 
-                            filter.fillAlarms(out alarms, ok_objects, ref conn, begin.ToUniversalTime(), end.ToUniversalTime(), allObjectsGroup, features, cFeatures);
+                            filter.fillAlarms(out alarms, ok_objects, ref conn, begin.AddHours(-timeZone), end.AddHours(-timeZone), allObjectsGroup, features, cFeatures);
 
                             // filterTypes narrows the alarms to the three AlarmTypes added above
                             // and writes back into the same list variable.
@@ -939,7 +939,7 @@ namespace FM_Library
 
                                 // Track points are fetched up to the window end; alarms without
                                 // points are dropped from the report.
-                                filter.getAlarmsPoint(object_, alarms[k], out points, ref conn, end.ToUniversalTime());
+                                filter.getAlarmsPoint(object_, alarms[k], out points, ref conn, end.AddHours(-timeZone));
 
                                 if (points.Count == 0)
                                 {
@@ -1030,7 +1030,7 @@ namespace FM_Library
                         List<fmZonesAndCPReportInfo> TrackMarkList = new List<fmZonesAndCPReportInfo>();
                         fmReportsClass checkPointRep = new fmReportsClass();
                         // The checkpoint report is built for all Objects at once, not per object.
-                        TrackMarkList = checkPointRep.getCheckPointsReport(Objects, begin.ToUniversalTime(), end.ToUniversalTime(), ref conn, owner.GroupId);
+                        TrackMarkList = checkPointRep.getCheckPointsReport(Objects, begin.AddHours(-timeZone), end.AddHours(-timeZone), ref conn, owner.GroupId);
                         if (TrackMarkList.Count > 0)
                         {
 
@@ -1059,7 +1059,7 @@ namespace FM_Library
                         int reportsCount = 0;
                         for (int i = 0; i < Objects.Count; i++)
                         {
-                            List<fmRFIDReportInfo> moto = rfidRep.getObjectRFIDReport(Objects[i], begin.ToUniversalTime(), end.ToUniversalTime(), timeZone, ref conn, drivers, owner.GroupId);
+                            List<fmRFIDReportInfo> moto = rfidRep.getObjectRFIDReport(Objects[i], begin.AddHours(-timeZone), end.AddHours(-timeZone), timeZone, ref conn, drivers, owner.GroupId);
                             // A null RFID result skips that object instead of stopping the loop.
                             if (moto != null)
                             {
@@ -1098,7 +1098,7 @@ namespace FM_Library
 
                         for (int i = 0; i < Objects.Count; i++)
                         {
-                            fuelDatas.AddRange(fmRep.getShiftsReport2(Objects[i], begin.ToUniversalTime(), end.ToUniversalTime(), ref conn, timeZone, features, owner.GroupId));
+                            fuelDatas.AddRange(fmRep.getShiftsReport2(Objects[i], begin.AddHours(-timeZone), end.AddHours(-timeZone), ref conn, timeZone, features, owner.GroupId));
                             reportsCount += fuelDatas.Count;
                         }
                         if (reportsCount > 0)
@@ -1126,7 +1126,7 @@ namespace FM_Library
                         int reportsCount = 0;
                         for (int i = 0; i < Objects.Count; i++)
                         {
-                            fmFuelingDayReportClass moto = fmRep.getWeightReport(Objects[i], begin.ToUniversalTime(), end.ToUniversalTime(), timeZone, minParkingDuration, UpSpeedThreshold, UpTimeThreshold, owner.GroupId);
+                            fmFuelingDayReportClass moto = fmRep.getWeightReport(Objects[i], begin.AddHours(-timeZone), end.AddHours(-timeZone), timeZone, minParkingDuration, UpSpeedThreshold, UpTimeThreshold, owner.GroupId);
                             fuelDatas[Objects[i].Uid] = moto;
                             reportsCount += moto.Fuelings.Count;
                         }
@@ -1153,7 +1153,7 @@ namespace FM_Library
                         List<fmObjWorkTimeInfo> fuelDatas = new List<fmObjWorkTimeInfo>();
                         for (int i = 0; i < Objects.Count; i++)
                         {
-                            List<fmObjWorkTimeInfo> agro = fmRep.getWorkTimeReport(Objects[i], begin.ToUniversalTime(), end.ToUniversalTime(), timeZone, ref conn);
+                            List<fmObjWorkTimeInfo> agro = fmRep.getWorkTimeReport(Objects[i], begin.AddHours(-timeZone), end.AddHours(-timeZone), timeZone, ref conn);
                             if (agro != null && agro.Count>0)
                                 fuelDatas.AddRange(agro);
                         }
@@ -1183,7 +1183,7 @@ namespace FM_Library
                         int reportsCount = 0;
                         for (int i = 0; i < Objects.Count; i++)
                         {
-                            fmObjAgroZoneInfo agro = agroRep.getAgroZonesReport(Objects[i], begin.ToUniversalTime(), end.ToUniversalTime(), timeZone, ref conn);
+                            fmObjAgroZoneInfo agro = agroRep.getAgroZonesReport(Objects[i], begin.AddHours(-timeZone), end.AddHours(-timeZone), timeZone, ref conn);
                             // Only results with a positive objId count as data for the agro
                             // report.
                             if (agro != null && agro.objId > 0)
@@ -1305,10 +1305,9 @@ namespace FM_Library
                 }
                 if (error == null)
                 {
-                    // LastSendTime is stored in server local time, while checkSendTime compares it
-                    // with the zone-shifted clock; the day and month comparisons rely on these
-                    // usually falling on the same calendar day.
-                    LastSendTime = DateTime.Now;
+                    // LastSendTime is stored in the subscription's zone-shifted clock, the same
+                    // clock checkSendTime uses for the day and month comparisons.
+                    LastSendTime = DateTime.Now.ToUniversalTime().AddHours(timeZone);
                     // update rewrites the object and type rows as well, and its return value is
                     // not checked.
                     update();
