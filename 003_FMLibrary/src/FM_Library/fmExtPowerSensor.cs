@@ -42,8 +42,8 @@ namespace FM_Library
 
             try
             {
-                // Only a non-normal priority opens or extends an alarm; a normal reading can only
-                // close one that was already sent.
+                // Only a non-normal priority opens or extends an alarm; a normal live reading can
+                // only close one that was already sent.
                 if (pr != fmPriorityEnum.P_Normal)
                 {
                     // Any packet other than an on-event packet is treated as black-box data and is
@@ -82,7 +82,7 @@ namespace FM_Library
                 }
                 else
                 {
-                    if (WasSend)
+                    if (WasSend && pak_type == LanviNo.PaketType.PT_current)
                     {
                         closeAlarm(ref conn, Value, CoordId, EvTime, pr);
                     }
@@ -165,8 +165,8 @@ namespace FM_Library
                             // split.
                             closeAlarm(ref conn, long.Parse(previousAlarm.Rows[0]["coordid"].ToString()), uidPrevious); //закрываем тревогу
                             beginAndCloseAlarm(ref conn, Speed, CoordId, EvTime, pr); //создаем новую тревогу с записью начала и конца
-                            reopenAlarm(ref conn, Speed, CoordId, alarms.Rows[0]["zend"], EvTime, 
-                                pr, alarms.Rows[0]["alarmtext"].ToString(), uidLast); //создаем новую тревогу для последующих записей
+                            reopenAlarm(ref conn, Speed, long.Parse(lastAlarm.Rows[0]["coordid"].ToString()), alarms.Rows[0]["zend"], EvTime, 
+                                (fmPriorityEnum)int.Parse(alarms.Rows[0]["priority"].ToString()), alarms.Rows[0]["alarmtext"].ToString(), uidLast); //создаем новую тревогу для последующих записей
                         }
                     }
                     else
@@ -341,9 +341,9 @@ namespace FM_Library
                     beginAndCloseAlarm(ref conn, Speed, CoordId, EvTime, pr);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                fmServer.OnError(ex);
             }
             finally
             {
@@ -462,8 +462,9 @@ namespace FM_Library
 
             long lastUid = id;
 
-            string cmd_text = @"update fm_a{0} set alarmid={1} where alarmid={2}";
+            string cmd_text = @"update fm_a{0} set alarmid={1} where alarmid={2} and eventtime>@evtime";
             mcInsert.CommandText = string.Format(cmd_text, ObjectIMEI, lastUid, old_uid);
+            mcInsert.Parameters.AddWithValue("@evtime", EvTime);
             mcInsert.ExecuteNonQuery();
         }
 
