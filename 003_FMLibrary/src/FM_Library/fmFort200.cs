@@ -65,7 +65,7 @@ namespace FM_Library
                 string commandQuery = "";
                 MySqlCommand Cmd = new MySqlCommand(commandQuery, conn);
 
-                Cmd.CommandText = string.Format("create table if not exists fm_fort200 (uid bigint, devicepass varchar(8), lat double,lon double, index uid_idx(uid))");
+                Cmd.CommandText = string.Format("create table if not exists fm_fort200 (uid bigint, cfgfile varchar(255), devicepass varchar(8), lat double,lon double, index uid_idx(uid))");
                 Cmd.ExecuteNonQuery();
 
                 Cmd.CommandText = "insert into fm_fort200 (uid,cfgfile,devicepass,lat,lon) values(@uid,@cfgfile,@devicepass,@lat,@lon)";
@@ -90,16 +90,18 @@ namespace FM_Library
                 if (fm1CConf.loadConfig() && fm1CConf.use1C)
                 {
                     //-----1C
-                    string currDB = conn.Database;
-                    conn.ChangeDatabase(fm1CConf.BaseName);
-                    Cmd.CommandText = "insert into fm_1c_object (id,imei,obj_type,name) values(@id,@imei,@obj_type,@name)";
-                    Cmd.Parameters.Clear();
-                    Cmd.Parameters.AddWithValue("@id", this.Uid);
-                    Cmd.Parameters.AddWithValue("@imei", this.IMEI);
-                    Cmd.Parameters.AddWithValue("@obj_type", "Fort200");
-                    Cmd.Parameters.AddWithValue("@name", this.Name);
-                    Cmd.ExecuteNonQuery();
-                    conn.ChangeDatabase(currDB);
+                    using (MySqlConnection conn1C = new MySqlConnection(fm1CConf.getConnString()))
+                    {
+                        conn1C.Open();
+                        Cmd.Connection = conn1C;
+                        Cmd.CommandText = "insert into fm_1c_object (id,imei,obj_type,name) values(@id,@imei,@obj_type,@name)";
+                        Cmd.Parameters.Clear();
+                        Cmd.Parameters.AddWithValue("@id", this.Uid);
+                        Cmd.Parameters.AddWithValue("@imei", this.IMEI);
+                        Cmd.Parameters.AddWithValue("@obj_type", "Fort200");
+                        Cmd.Parameters.AddWithValue("@name", this.Name);
+                        Cmd.ExecuteNonQuery();
+                    }
                     //------
                 }
 
