@@ -105,7 +105,6 @@ namespace FM_Library
                     if (pak_type == LanviNo.PaketType.PT_BlackBox)
                     {
                         checkBlackBoxAlarm(ref conn, val, CoordId, EvTime, p);
-                        LastPriority = p;
                         return p;
                     }
                     else
@@ -135,7 +134,9 @@ namespace FM_Library
                     }
                 }
                 else
-                    if (WasSend)
+                    if (pak_type == LanviNo.PaketType.PT_BlackBox)
+                        return p;
+                    else if (WasSend)
                         closeAlarm(ref conn, val, CoordId, EvTime, p);
 
                 LastPriority = p;
@@ -443,8 +444,8 @@ namespace FM_Library
                         {
                             closeAlarm(ref conn, long.Parse(prevAbnormalEvent.Rows[0]["coordid"].ToString()), prevAlarmId);                       
                              beginAndCloseAlarm(ref conn, Speed, CoordId, EvTime, pr);
-                             reopenAlarm(ref conn, Speed, CoordId, prev_Abnorm_alarm.Rows[0]["zend"],
-                                 EvTime, pr, prev_Abnorm_alarm.Rows[0]["alarmtext"].ToString(), nextAlarmId);
+                             reopenAlarm(ref conn, Speed, long.Parse(nextAbnormalEvent.Rows[0]["coordid"].ToString()), prev_Abnorm_alarm.Rows[0]["zend"],
+                                 EvTime, (fmPriorityEnum)int.Parse(prev_Abnorm_alarm.Rows[0]["priority"].ToString()), prev_Abnorm_alarm.Rows[0]["alarmtext"].ToString(), nextAlarmId);
                         }
 
 
@@ -695,8 +696,8 @@ namespace FM_Library
 
         /// <summary>
         /// Creates a new alarm with the given start and the old end (zend is left unset when the
-        /// value passed is null), then moves every event of old_uid to the new alarm. The old row
-        /// itself is kept.
+        /// value passed is null), then moves the events of old_uid after EvTime to the new alarm.
+        /// The old row itself is kept.
         /// </summary>
         private void reopenAlarm(ref MySql.Data.MySqlClient.MySqlConnection conn, double Speed,
             long ACoordId, object ZCoordId, DateTime EvTime, fmPriorityEnum pr, string alarmText, long old_uid)
@@ -704,9 +705,9 @@ namespace FM_Library
 
 
             string sql;
-            // A database NULL read through a DataRow is DBNull rather than null, so this branch is
-            // taken for it too and the formatted value is then empty.
-            if (ZCoordId != null)
+            // A database NULL read through a DataRow is DBNull rather than null, so it is treated
+            // the same as null.
+            if (ZCoordId != null && ZCoordId != DBNull.Value)
             {
                 sql = "insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid,zend) values " +
                     "({0},{1},@alarmtext,{2},{3},{4},{5})";
@@ -729,7 +730,8 @@ namespace FM_Library
             comm.CommandText = "select LAST_INSERT_ID()";
             long id = Convert.ToInt64(comm.ExecuteScalar());
             long alarmId = id;
-            comm.CommandText = String.Format("update fm_a{0} set alarmid={1} where alarmid={2}", ObjectIMEI, alarmId, old_uid);
+            comm.CommandText = String.Format("update fm_a{0} set alarmid={1} where alarmid={2} and eventtime>@evtime", ObjectIMEI, alarmId, old_uid);
+            comm.Parameters.AddWithValue("@evtime", EvTime);
             comm.ExecuteNonQuery();
         }
         /// <summary>
