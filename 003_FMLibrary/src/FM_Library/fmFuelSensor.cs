@@ -140,10 +140,9 @@ namespace FM_Library
                     }
                     else
                     {
-                        // Archived readings return here, so LastCoordId is not updated for them.
-                        // Only LastPriority is touched.
+                        // Archived readings return here, so LastCoordId and LastPriority are not
+                        // updated for them.
                         checkBlackBoxAlarm(ref conn, calibrValue, CoordId, EvTime, retVal);
-                        LastPriority = retVal;
                         return retVal;
 
                     }
@@ -151,9 +150,9 @@ namespace FM_Library
                 }
                 else
                 {
-                    // A Normal reading closes the alarm only if one was sent. Repeated Normal
-                    // readings with WasSend false do nothing.
-                    if (WasSend)
+                    // A live Normal reading closes the alarm only if one was sent. Repeated Normal
+                    // readings with WasSend false, and archived ones, do nothing.
+                    if (WasSend && pak_type == PaketType.PT_current)
                     {
                         base.closeAlarm(ref conn, calibrValue, CoordId, EvTime, retVal);
                         LastPriority = retVal;
@@ -434,7 +433,7 @@ namespace FM_Library
                                 // The right part is inserted as a new alarm that keeps the old end
                                 // coordinate and text. Its archive rows are re-pointed from the
                                 // old id to the new one.
-                                reopenAlarm(ref conn, Speed, CoordId, dtAlarm.Rows[0]["zend"], EvTime, pr, dtAlarm.Rows[0]["alarmtext"].ToString(), rightId);
+                                reopenAlarm(ref conn, Speed, long.Parse(dtRight.Rows[0]["coordid"].ToString()), dtAlarm.Rows[0]["zend"], EvTime, (fmPriorityEnum)int.Parse(dtAlarm.Rows[0]["priority"].ToString()), dtAlarm.Rows[0]["alarmtext"].ToString(), rightId);
                                 fmServer.debugLog(String.Format("reopen right alarm {0}", DateTime.Now - startTime));
                             }
                         }
@@ -608,8 +607,9 @@ namespace FM_Library
                         fmServer.debugLog(String.Format("open and close alarm {0}", DateTime.Now - startTime));
                     }
                 }
-                catch (Exception)
+                catch (Exception e)
                 {
+                    fmServer.OnError(e);
                 }
             }
             finally
@@ -697,8 +697,9 @@ namespace FM_Library
         {
             string query = "";
             string command = "";
-            // Without an end coordinate, zend is left out so the reopened alarm stays open.
-            if (ZCoordId != null)
+            // Without an end coordinate (null or database NULL), zend is left out so the reopened
+            // alarm stays open.
+            if (ZCoordId != null && ZCoordId != DBNull.Value)
             {
                 query = "insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid,zend) values ({0},{1},@alarmtext,{3},{4},{5},{6})";
                 command = String.Format(query, fmObjectId, ACoordId, alarmText, (int)pr, 4, SensorId,ZCoordId);
@@ -717,8 +718,9 @@ namespace FM_Library
             comm.CommandText = "select LAST_INSERT_ID()";
             long res = Convert.ToInt64(comm.ExecuteScalar());
             long andId = res;
-            // Every point row of the old alarm is moved to the new uid, whatever its time.
-            comm.CommandText = String.Format("update fm_a{0} set alarmid={1} where alarmid={2}", ObjectIMEI, andId,old_uid);
+            // Point rows of the old alarm later than the new point are moved to the new uid.
+            comm.CommandText = String.Format("update fm_a{0} set alarmid={1} where alarmid={2} and eventtime>@evtime", ObjectIMEI, andId,old_uid);
+            comm.Parameters.AddWithValue("@evtime", EvTime);
             comm.ExecuteNonQuery();
         }
         /// <summary>
