@@ -23,6 +23,7 @@ namespace FM_Library
         private System.Timers.Timer pollTimer;
         public fmGSMConfig Config;
         private Thread pollThread;
+        private readonly object portLock = new object();
         
         private SerialPort SerialPort = null;
 
@@ -378,7 +379,8 @@ namespace FM_Library
         /// <summary>
         /// Reads one message by index in PDU mode and decodes it with SMSPDULib. PhoneNumber and
         /// SMS_Text are filled only for a regular SMS; a status report is decoded and its data
-        /// dropped. With delete set, the slot is removed as soon as the read returns OK.
+        /// dropped. With delete set, a slot that holds no regular SMS is removed once decoded; the
+        /// caller removes a regular SMS after handling it.
         /// </summary>
         private bool SMS_Read(ref string SMS_Text, out string PhoneNumber, decimal SMS_num, bool delete, out List<string> OutDt, out SMS sms)
         {
@@ -400,8 +402,6 @@ namespace FM_Library
                     fmServer.AddToLogGSM("No OK found");
                     return false;
                 }
-                if (delete)
-                    SendATCommand("AT" + cmgd + "=" + SMS_num.ToString(), out dt1, false);
                 string line;
                 int pos = -1;
                 // The last line that holds the "+CMGR:" header marks where the PDU starts.
@@ -445,6 +445,8 @@ namespace FM_Library
                         SMSStatusReport.Fetch(sms_status, ref line);
                         break;
                 }
+                if (delete && sms == null)
+                    SendATCommand("AT" + cmgd + "=" + SMS_num.ToString(), out dt1, false);
 
                 return true;
             }
@@ -765,7 +767,7 @@ namespace FM_Library
                     tp.GPSData.Direction = dtemp;
 
                     // the first byte flags
-                    Byte1 = Convert.ToString(Convert.ToByte(buffer[pos].ToString("X2")), 2);
+                    Byte1 = Convert.ToString(Convert.ToByte(buffer[pos].ToString()), 2);
                     while (Byte1.Length < 8)
                         Byte1 = "0" + Byte1;
                     // The low four bits map to ActionNumber; values above 7 give -1, which becomes
@@ -977,6 +979,8 @@ namespace FM_Library
                                         fmServer.AddToLogGSM("Неизвестный формат сообщения");
                                         break;
                                 }
+                                if (delete)
+                                    SendATCommand("AT" + cmgd + "=" + i.ToString(), out allData, false);
                             }
                         }
                         catch (Exception e) { fmServer.OnGSMError(e); }
@@ -1020,13 +1024,16 @@ namespace FM_Library
             string res = sms.Compose(SMS.SMSEncoding.UCS2);
             // The +CMGS length counts PDU octets without the one-byte SMSC length field: a PDU of
             // 60 hex characters gives 30 - 1 = 29.
-            if (!SendATCommand("AT" + cmgs + "=" + ((res.Length / 2) - 1).ToString(), out dt, false))
-                return false;
-            if (!SendATCommand(res, out dt, true))
-                return false;
-            // Sends +CMGF again after each message to put the modem back in PDU mode.
-            SendATCommand("AT" + cmgf, out dt, false);
+            lock (portLock)
+            {
+                if (!SendATCommand("AT" + cmgs + "=" + ((res.Length / 2) - 1).ToString(), out dt, false))
+                    return false;
+                if (!SendATCommand(res, out dt, true))
+                    return false;
+                // Sends +CMGF again after each message to put the modem back in PDU mode.
+                SendATCommand("AT" + cmgf, out dt, false);
                 sendedSMS++;
+            }
             return true;
         }
 
@@ -1051,6 +1058,7 @@ namespace FM_Library
             }
             else
                 textlist.Add(text);
+            lock (portLock)
             for (int i = 0; i < textlist.Count; i++)
             {
                 SMS sms = new SMS();
@@ -1075,7 +1083,8 @@ namespace FM_Library
         void pollTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
             pollTimer.Stop();
-            ReadandSendAllSMS(Config.SMSSource, true);
+            lock (portLock)
+                ReadandSendAllSMS(Config.SMSSource, true);
             pollTimer.Start();
         }
     }
