@@ -52,11 +52,11 @@ namespace FM_Library
                 if (result != fmPriorityEnum.P_Normal)
                 {
                     // Stored black-box packets are merged into alarms around their own event time
-                    // rather than the live alarm. The early return leaves LastCoordId unchanged.
+                    // rather than the live alarm. The early return leaves LastCoordId and
+                    // LastPriority unchanged.
                     if (pak_type != LanviNo.PaketType.PT_current)
                     {
                         checkBlackBoxAlarm(ref conn, Value, CoordId, EvTime, result);
-                        LastPriority = result;
                         return result;
                     }
 
@@ -89,6 +89,9 @@ namespace FM_Library
                 }
                 else
                 {
+                    if (pak_type != LanviNo.PaketType.PT_current)
+                        return result;
+
                     //если значение не находится в диапазоне тревоги, проверяем, была ли начата тревога
                     if (WasSend)
                     {
@@ -97,8 +100,8 @@ namespace FM_Library
                     }
                 }
 
-                // Recorded for every packet, so the next packet compares its priority against this
-                // one.
+                // Recorded for every live packet, so the next packet compares its priority against
+                // this one.
                 LastPriority = result;
             }
             catch (Exception e)
@@ -112,7 +115,8 @@ namespace FM_Library
         /// <summary>
         /// Places a black-box point among stored alarm points. A is the first point after EvTime
         /// and Z is the last point before it. Depending on which exist and on their priorities, it
-        /// continues, splits or creates an alarm. Any exception is swallowed without a report.
+        /// continues, splits or creates an alarm. Any exception is reported through
+        /// fmServer.OnError.
         /// </summary>
         private void checkBlackBoxAlarm(ref MySqlConnection conn, double Speed, long CoordId, DateTime EvTime, fmPriorityEnum pr)
         {
@@ -162,8 +166,8 @@ namespace FM_Library
                             // создаём новую
                             beginAndCloseAlarm(ref conn, Speed, CoordId, EvTime, pr);
                             // создаём старую
-                            reopenAlarm(ref conn, Speed, CoordId, dtAlarm.Rows[0]["zend"],
-                                EvTime, pr, dtAlarm.Rows[0]["alarmtext"].ToString(), aAlarmId);
+                            reopenAlarm(ref conn, Speed, Int64.Parse(dtA.Rows[0]["coordid"].ToString()), dtAlarm.Rows[0]["zend"],
+                                EvTime, (fmPriorityEnum)Int32.Parse(dtAlarm.Rows[0]["priority"].ToString()), dtAlarm.Rows[0]["alarmtext"].ToString(), aAlarmId);
                         }
                         
                     }
@@ -335,8 +339,9 @@ namespace FM_Library
                     beginAndCloseAlarm(ref conn, Speed, CoordId, EvTime, pr);
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                fmServer.OnError(e);
             }
             finally
             {
@@ -413,7 +418,7 @@ namespace FM_Library
         {
             String sql = "";
 
-            if (ZCoordId != null)
+            if (ZCoordId != null && ZCoordId != DBNull.Value)
             {
                 sql = String.Format("insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid,zend) values ({0},{1},@alarmtext,{2},{3},{4},{5})",
                     fmObjectId, ACoordId, (int)pr, 4, SensorId, ZCoordId);
@@ -437,9 +442,10 @@ namespace FM_Library
             long alarmId = val;
 
 
-            // Moves every point of the old alarm, not only later ones, onto the new id.
-            cmd.CommandText = String.Format("update {0} set alarmid={1} where alarmid={2}",
+            // Moves the points of the old alarm that come after EvTime onto the new id.
+            cmd.CommandText = String.Format("update {0} set alarmid={1} where alarmid={2} and eventtime>@evtime",
                 imeiTable("fm_a", ObjectIMEI), alarmId, old_uid);
+            cmd.Parameters.AddWithValue("@evtime", EvTime);
             cmd.ExecuteNonQuery();
         }
 
