@@ -42,8 +42,8 @@ namespace FM_Library
                 message = TextOnAlarm;
             try
             {
-                // Only readings outside the normal range open or extend an alarm; a normal reading
-                // can only close one that is already open.
+                // Only readings outside the normal range open or extend an alarm; a normal live
+                // reading can only close one that is already open.
                 if (pr != fmPriorityEnum.P_Normal)
                 {
                     //Create events
@@ -80,7 +80,7 @@ namespace FM_Library
                     LastCoordId = CoordId;
                 }
                 else
-                    if (WasSend == true)
+                    if (WasSend == true && pak_type == PaketType.PT_current)
                     {
                         // The closing coordinate is the first normal reading, not the last
                         // abnormal one.
@@ -100,7 +100,7 @@ namespace FM_Library
         /// Merges an archived reading into the alarm history around its event time: the nearest
         /// later reading and the nearest earlier reading (within 14 days) of this sensor decide
         /// whether it extends an existing alarm, splits one, or becomes a one-point alarm. Any
-        /// exception is swallowed, so a failed merge leaves the reading without an alarm.
+        /// exception is reported through fmServer.OnError.
         /// </summary>
         private void checkBlackBoxAlarm(ref MySqlConnection conn, double Speed, Int64 CoordId, DateTime EvTime, 
             fmPriorityEnum pr)
@@ -152,7 +152,8 @@ namespace FM_Library
                             //создаем новое
                             beginAndCloseAlarm(ref conn, Speed, CoordId, EvTime, pr);
                             //и открываем предыдущее заново
-                            reopenAlarm(ref conn, Speed, CoordId, aData.Rows[0]["zend"], EvTime, pr, aData.Rows[0]["alarmtext"].ToString(), AuId);
+                            reopenAlarm(ref conn, Speed, Int64.Parse(au_dt.Rows[0]["coordid"].ToString()), aData.Rows[0]["zend"], EvTime,
+                                (fmPriorityEnum)Int32.Parse(aData.Rows[0]["priority"].ToString()), aData.Rows[0]["alarmtext"].ToString(), AuId);
                         }
                     }
                     else
@@ -289,8 +290,9 @@ namespace FM_Library
                                 beginAndCloseAlarm(ref conn, Speed, CoordId, EvTime, pr);
                             }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                fmServer.OnError(ex);
             }
             finally
             {
@@ -359,7 +361,7 @@ namespace FM_Library
 
         /// <summary>
         /// Creates the later part of a split alarm with the old text. With no stored end it stays
-        /// open. All readings of the old alarm are then moved to the new id.
+        /// open. Readings of the old alarm later than the event time are then moved to the new id.
         /// </summary>
         private void reopenAlarm(ref MySqlConnection conn, double Speed, Int64 ACoordId, object ZCoordId, DateTime EvTime,
             fmPriorityEnum pr, string alarmText, Int64 old_uid)
@@ -385,9 +387,10 @@ namespace FM_Library
             Int64 AutoId = Convert.ToInt64(cmd.ExecuteScalar());
             //Меняем идентификатор события в данных датчика
             Int64 alarmId = AutoId;
-            string sc1 = "update fm_a{0} set alarmid={1} where alarmid={2}";
-            string sc = string.Format(sc1, new object[] { ObjectIMEI, alarmId, old_uid});
+            string sc1 = "update fm_a{0} set alarmid={1} where alarmid={2} and eventtime>@evtime";
+            string sc = string.Format(sc1, new object[] { ObjectIMEI, alarmId, old_uid });
             cmd.CommandText = sc;
+            cmd.Parameters.AddWithValue("@evtime", EvTime);
             cmd.ExecuteNonQuery();
         }
 
