@@ -79,7 +79,7 @@ namespace FM_Library
                 OleDbCommand c = oleConn.CreateCommand();
                 // At most 3000 rows are read per call; the rest come on later calls once base_uid
                 // has moved forward.
-                c.CommandText = "SELECT TOP 3000 * FROM " + filePath + " where p99999>@last_nku";
+                c.CommandText = "SELECT TOP 3000 * FROM " + filePath + " where p99999>@last_nku order by p99999";
                 
                 string ignore_index_s = ignoreIndex.ToString();
                 if(needPadding)
