@@ -21,8 +21,10 @@ namespace FM_Library
             {
                 if (File.Exists(file))
                 {
-                    FileStream f = new FileStream(file, FileMode.Open);
+                    FileStream f = new FileStream(file, FileMode.Open, FileAccess.Read);
                     StreamReader s = new StreamReader(f);
+                    try
+                    {
                     while (!s.EndOfStream)
                     {
                         string str = s.ReadLine();
@@ -56,8 +58,12 @@ namespace FM_Library
 
                     }
                     ret = true;
+                    }
+                    finally
+                    {
                     s.Close();
                     f.Close();
+                    }
                 }
             }
             catch { }
