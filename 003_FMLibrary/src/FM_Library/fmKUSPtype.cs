@@ -442,7 +442,7 @@ namespace FM_Library
                         int house_num_digit = 0;
                         Int32.TryParse(house_num_str, out house_num_digit);
 
-                        int shortHouse = 0;
+                        int shortHouse = -1;
                         for (int i = 0; i < rows.Length; i++)
                         {
                             string dthouse = "";
@@ -474,8 +474,8 @@ namespace FM_Library
                             }
                         }
 
-                        // Row 0 is never chosen here, because 0 also means that no row was picked.
-                        if (shortHouse > 0)
+                        // A value of -1 means that no row was picked.
+                        if (shortHouse >= 0)
                         {
                             gp.lat = double.Parse(rows[shortHouse]["lat"].ToString().Replace('.', ','));
                             gp.lon = double.Parse(rows[shortHouse]["lon"].ToString().Replace('.', ','));
