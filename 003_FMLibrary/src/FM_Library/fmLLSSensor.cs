@@ -96,12 +96,11 @@ namespace FM_Library
                 if (nextPriority != fmPriorityEnum.P_Normal)
                 {
                     // Buffered packets arrive late. They are placed among the stored alarms by
-                    // event time instead of using the live state, so WasSend and LastCoordId stay
-                    // untouched.
+                    // event time instead of using the live state, so WasSend, LastPriority and
+                    // LastCoordId stay untouched.
                     if (pak_type == PaketType.PT_BlackBox)
                     {
                         checkBlackBoxAlarm(ref conn, lastValue, CoordId, EvTime, nextPriority);
-                        LastPriority = nextPriority;
                         return nextPriority;
                     }
                     else
@@ -134,8 +133,8 @@ namespace FM_Library
                 }
                 else
                 {
-                    // A normal value closes an alarm only if one was sent.
-                    if (WasSend)
+                    // A normal live value closes an alarm only if one was sent.
+                    if (WasSend && pak_type != PaketType.PT_BlackBox)
                     {
                         closeAlarm(ref conn, lastValue, CoordId, EvTime, nextPriority);
                         LastPriority = nextPriority;
@@ -379,8 +378,8 @@ namespace FM_Library
                         da.Fill(a_before_sel);
                         // With the same priority, the point joins the alarm. Otherwise the old
                         // alarm is closed at the earlier row, a one-point alarm is written, and
-                        // the rest is reopened as a new alarm with the old end coordinate. All
-                        // rows of the old id are then moved to the new one.
+                        // the rest is reopened as a new alarm with the old end coordinate. Rows
+                        // of the old id after the point are then moved to the new one.
                         if ((int)pr == int.Parse(a_before_sel.Rows[0]["priority"].ToString()))
                         {
                             continueAlarm(ref conn, CoordId, EvTime, pr, before_aid);
@@ -393,7 +392,7 @@ namespace FM_Library
                             beginAndCloseAlarm(ref conn, Speed, CoordId, EvTime, pr);
                             /// заново открываем тревогу, которая была закрыта, чтобы
                             /// текущая тревога не влезла в старую тревогу
-                            reopenAlarm(ref conn, Speed, CoordId, a_before_sel.Rows[0]["zend"], EvTime, pr, a_before_sel.Rows[0]["alarmtext"].ToString(), after_aid);
+                            reopenAlarm(ref conn, Speed, long.Parse(a_after.Rows[0]["coordid"].ToString()), a_before_sel.Rows[0]["zend"], EvTime, (fmPriorityEnum)int.Parse(a_before_sel.Rows[0]["priority"].ToString()), a_before_sel.Rows[0]["alarmtext"].ToString(), after_aid);
 
                         }
                     }
@@ -518,6 +517,7 @@ namespace FM_Library
             }
             catch (Exception ex)
             {
+                throw;
             }
             finally
             {
@@ -629,7 +629,8 @@ namespace FM_Library
             long id = Convert.ToInt64(cmd1.ExecuteScalar());
             long alarm_id = id;
             ///Меняем айди закрытой тревоги на открытую в последний раз
-            cmd1.CommandText = String.Format("update fm_a{0} set alarmid={1} where alarmid={2}",ObjectIMEI,alarm_id,old_uid);
+            cmd1.CommandText = String.Format("update fm_a{0} set alarmid={1} where alarmid={2} and eventtime>@evtime",ObjectIMEI,alarm_id,old_uid);
+            cmd1.Parameters.AddWithValue("@evtime", EvTime);
             cmd1.ExecuteNonQuery();
         }
 
