@@ -625,6 +625,15 @@ namespace FM_Library
                         Result.Add(Alarm);
                     }
                 }
+
+                //Последние пакеты без валидных координат - тревога не завершена.
+                if (Send == true)
+                {
+                    Send = false;
+                    fmAlarms Alarm = createPostAlarm(obj, startTp, endTp, AlarmText, Result.Count + 1, conn);
+                    Alarm.ZTime = DateTime.MinValue;
+                    Result.Add(Alarm);
+                }
             }catch(Exception exc){fmServer.OnError(exc);}
             return Result;
         }
