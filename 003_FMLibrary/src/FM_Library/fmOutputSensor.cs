@@ -69,17 +69,17 @@ namespace FM_Library
                         // Late data returns before LastCoordId is updated, so stored packets never
                         // move the live position.
                         checkBlackBoxAlarm(ref conn, Value, CoordId, EvTime, pr);
-                        LastPriority = pr;
                         return pr;
                     }
                 }
                 else
                 {
-                    if (WasSend){
+                    if (WasSend && paket.PakType == PaketType.PT_current){
                         base.closeAlarm(ref conn, Value, CoordId, EvTime, pr);
                     }                        
                 }
-                LastPriority = pr;
+                if (paket.PakType == PaketType.PT_current)
+                    LastPriority = pr;
             }
             catch (Exception ex)
             {
@@ -91,7 +91,7 @@ namespace FM_Library
         /// <summary>
         /// Inserts an event into the alarm history by its time. It finds the nearest later event
         /// and the nearest earlier event within 14 days, then joins, extends or splits alarms. All
-        /// errors are swallowed.
+        /// errors are reported through fmServer.OnError.
         /// </summary>
         private void checkBlackBoxAlarm(ref MySqlConnection conn, double Speed, long CoordId, System.DateTime EvTime, fmPriorityEnum pr)
         {
@@ -142,7 +142,7 @@ namespace FM_Library
                                 // the original end under a new id.
                                 this.closeAlarm(ref conn, long.Parse(dtBefore.Rows[0]["coordid"].ToString()), alarm_end_id);                                
                                 this.beginAndCloseAlarm(ref conn, Speed, CoordId, EvTime, pr);                                
-                                reopenAlarm(ref conn, Speed, CoordId, dtAlarm_Id.Rows[0]["zend"], EvTime, pr, dtAlarm_Id.Rows[0]["alarmtext"].ToString(), alarm_begin_id);
+                                reopenAlarm(ref conn, Speed, long.Parse(dtAfter.Rows[0]["coordid"].ToString()), dtAlarm_Id.Rows[0]["zend"], EvTime, (fmPriorityEnum)int.Parse(dtAlarm_Id.Rows[0]["priority"].ToString()), dtAlarm_Id.Rows[0]["alarmtext"].ToString(), alarm_begin_id);
                             }
                         }
                         #endregion
@@ -311,8 +311,9 @@ namespace FM_Library
                     this.beginAndCloseAlarm(ref conn, Speed, CoordId, EvTime, pr); 
                 }                
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                fmServer.OnError(ex);
             }
             finally
             {
@@ -367,7 +368,7 @@ namespace FM_Library
         {
             string query = "";
             // A null end leaves zend out of the insert, so the reopened alarm stays open.
-            if (ZCoordId != null)
+            if (ZCoordId != null && ZCoordId != DBNull.Value)
             {
                 query = "insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid,zend) values ({0},{1},@alarmtext,{2},{3},{4},{5})";
                 query = string.Format(query, this.fmObjectId, /*coordid*/ ACoordId, (int)pr, 4, SensorId, ZCoordId);
@@ -386,9 +387,9 @@ namespace FM_Library
             cmd.CommandText = "select LAST_INSERT_ID()";
             Int64 _uid = Convert.ToInt64(cmd.ExecuteScalar());
             long uid = _uid;
-            // All history rows of the old alarm move to the new id, including rows already before
-            // the split.
-            cmd.CommandText = string.Format("update fm_a{0} set alarmid={1} where alarmid={2}", ObjectIMEI, uid, old_uid);
+            // History rows of the old alarm after the split event move to the new id.
+            cmd.CommandText = string.Format("update fm_a{0} set alarmid={1} where alarmid={2} and eventtime>@evtime", ObjectIMEI, uid, old_uid);
+            cmd.Parameters.AddWithValue("@evtime", EvTime);
             cmd.ExecuteNonQuery();
         }
 
