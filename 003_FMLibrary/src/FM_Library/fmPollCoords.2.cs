@@ -434,10 +434,12 @@ namespace FM_Library
                             // корректируем айди по типу терминала!!!
                             if (maindt.Rows[j]["obj_type"].ToString().ToLower().Contains("hiton")) IMEI = "hiton" + IMEI;
                             if (maindt.Rows[j]["obj_type"].ToString().ToLower().Contains("nuc-51")) IMEI = "nuc" + IMEI;
+                            if (maindt.Rows[j]["obj_type"].ToString().ToLower().Contains("autopeleng")) IMEI = "ap" + IMEI;
                             if (maindt.Rows[j]["obj_type"].ToString().ToLower().Contains("agv7")) IMEI = "agv7" + IMEI;
                             if (maindt.Rows[j]["obj_type"].ToString().ToLower().Contains("vt310")) IMEI = "gtvt" + IMEI;
                             if (maindt.Rows[j]["obj_type"].ToString().ToLower().Contains("granit")) IMEI = "granit" + IMEI;
                             if (maindt.Rows[j]["obj_type"].ToString().ToLower().Contains("locarus")) IMEI = "loc" + IMEI;
+                            if (maindt.Rows[j]["obj_type"].ToString().ToLower().Contains("statt")) IMEI = "statt" + IMEI;
                             if (maindt.Rows[j]["obj_type"].ToString().ToLower().Contains("intellitrac-x8")) IMEI = "itx8" + IMEI;
                             // Compared against the prefixed id, the same as in the online pass.
                             if (unrestrictedTerminals.Contains(IMEI)) continue;
