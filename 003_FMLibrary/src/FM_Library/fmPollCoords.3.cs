@@ -23,10 +23,10 @@ namespace FM_Library
             if (tp.IOData == null)
                 return text;
             #region Аналоговые входы
-            int i = 1;
+            int i = obj.getAnalogCount;
             // Analog channels are numbered from 1 up to the object's analog input count. A
             // placeholder whose channel is above that count is left in the text as is.
-            while (i <= obj.getAnalogCount)
+            while (i >= 1)
             {
                 if (text.Contains("%an" + i.ToString()))
                 {
@@ -47,7 +47,7 @@ namespace FM_Library
                     // "12.35".
                     text = text.Replace("%an" + i.ToString(), fmUtils.doubleToStr(voltage, 2));
                 }
-                i++;
+                --i;
             }
             #endregion
             #region Дискретные входы
@@ -730,10 +730,10 @@ namespace FM_Library
                 // With the "###.########" format a zero coordinate formats as an empty string, and
                 // that would leave an empty value in the SQL. The check below puts "0" in its
                 // place.
-                string Lat = tp.GPSData.Latitude.ToString("###.########", new System.Globalization.CultureInfo("en-US"));
+                string Lat = tp.GPSData != null ? tp.GPSData.Latitude.ToString("###.########", new System.Globalization.CultureInfo("en-US")) : "0";
                 if (String.IsNullOrEmpty(Lat))
                     Lat = "0";
-                string Lon = tp.GPSData.Longitude.ToString("###.########", new System.Globalization.CultureInfo("en-US"));
+                string Lon = tp.GPSData != null ? tp.GPSData.Longitude.ToString("###.########", new System.Globalization.CultureInfo("en-US")) : "0";
                 if (String.IsNullOrEmpty(Lon))
                     Lon = "0";
 
