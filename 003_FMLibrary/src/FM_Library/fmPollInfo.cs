@@ -693,6 +693,8 @@ namespace FM_Library
             System.Data.DataTable t10 = new System.Data.DataTable();
             for (int i = 0;i < t.Rows.Count;i++)
             {
+                try
+                {
                 t10.Clear();
                 // The table name is built from the imei column, one table per object. Only the
                 // newest row by eventtime is read.
@@ -721,6 +723,8 @@ namespace FM_Library
                             this.updateObjectPaketsEvent(info);
                     }
                 }
+                }
+                catch (Exception ex) { fmServer.OnError(ex); }
             }
             }
             catch (Exception exp) { fmServer.OnError(exp); }
