@@ -117,15 +117,14 @@ namespace FM_Library
                     else
                     {
                         // Offline data may fall between stored readings, so it does not change
-                        // LastCoordId or WasSend.
+                        // LastCoordId, WasSend or LastPriority.
                         checkBlackBoxAlarm(ref conn, ncv, CoordId, EvTime, result);
-                        LastPriority = result;
                         return result;
                     }
                 }
                 else
                 {
-                    if (WasSend == true)
+                    if (WasSend == true && pak_type == LanviNo.PaketType.PT_current)
                     {
                         closeAlarm(ref conn, ncv, CoordId, EvTime, result);
                         LastPriority = result;
@@ -375,7 +374,7 @@ namespace FM_Library
                         {
                             closeAlarm(ref conn, long.Parse(dtBelow.Rows[0]["coordid"].ToString()), belid);
                             beginAndCloseAlarm(ref conn, Speed, CoordId, EvTime, pr);
-                            reopenAlarm(ref conn, Speed, CoordId, dtAl.Rows[0]["zend"], EvTime, pr, dtAl.Rows[0]["alarmtext"].ToString(), abvid);
+                            reopenAlarm(ref conn, Speed, long.Parse(dtAbove.Rows[0]["coordid"].ToString()), dtAl.Rows[0]["zend"], EvTime, (fmPriorityEnum)int.Parse(dtAl.Rows[0]["priority"].ToString()), dtAl.Rows[0]["alarmtext"].ToString(), abvid);
                         }
                     }
                     else
@@ -518,7 +517,7 @@ namespace FM_Library
                     beginAndCloseAlarm(ref conn, Speed, CoordId, EvTime, pr);
                 }
             }
-            catch (Exception) { }
+            catch (Exception e) { fmServer.OnError(e); }
             finally
             {
                 cmnd = null;
@@ -595,9 +594,10 @@ namespace FM_Library
 
             long alarm_id = id;
 
-            // Moves every point of the old alarm to the new id, including points before the split;
-            // the later call that cut at the earlier point only changed the old alarm's end.
-            cmd.CommandText = string.Format("update fm_a{0} set alarmid={1} where alarmid={2}", ObjectIMEI, alarm_id, old_uid);
+            // Moves the points of the old alarm after the split (EvTime) to the new id; points
+            // before the split stay with the old alarm, whose end was set at the earlier point.
+            cmd.CommandText = string.Format("update fm_a{0} set alarmid={1} where alarmid={2} and eventtime>@evtime", ObjectIMEI, alarm_id, old_uid);
+            cmd.Parameters.AddWithValue("@evtime", EvTime);
             cmd.ExecuteNonQuery();
         }
 
