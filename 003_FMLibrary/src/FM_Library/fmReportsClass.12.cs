@@ -189,11 +189,11 @@ namespace FM_Library
             long perevalRType = 0;
 
 
-            // Counter 1 becomes a running total over all packets but the last. Values 5, 3, 4
+            // Counter 1 becomes a running total over all packets. Values 5, 3, 4
             // become 5, 8, 12. Packets without ExtendedData neither change nor reset the sum.
             if (obj.summTeltCount)
             {
-                for (int k = 0; k < pakets.Count - 1; k++)
+                for (int k = 0; k < pakets.Count; k++)
                 {
                     if(pakets[k].ExtendedData!=null)
                     {
@@ -710,12 +710,13 @@ namespace FM_Library
                       {
                           tp1 = new Terminal_Paket();
                           tp1.Time = start_time.ToLocalTime().AddHours(tz);
-                          tp1.GPSData = pakets[i].GPSData;
+                          tp1.GPSData = cloneShallow(pakets[i].GPSData);
                           tp1.PakType = pakets[i].PakType;
                           if (tp1.GPSData.Speed > obj.correctSpeed)
                           {
                               Terminal_Paket tp11 = new Terminal_Paket();
-                              tp11 = tp1;
+                              tp11.GPSData = tp1.GPSData;
+                              tp11.PakType = tp1.PakType;
                               tp11.Time = pakets[i].Time;
                               tp11.GPSData.Speed = 0;
                               tp1.GPSData.Speed = 0;
@@ -735,12 +736,13 @@ namespace FM_Library
                       {
                           tp2 = new Terminal_Paket();
                           tp2.Time = stop_time.ToLocalTime().AddHours(tz);
-                          tp2.GPSData = pakets[i].GPSData;
+                          tp2.GPSData = cloneShallow(pakets[i].GPSData);
                           tp2.PakType = pakets[i].PakType;
                           if (tp2.GPSData.Speed > obj.correctSpeed)
                           {
                               Terminal_Paket tp11 = new Terminal_Paket();
-                              tp11 = tp2;
+                              tp11.GPSData = tp2.GPSData;
+                              tp11.PakType = tp2.PakType;
                               tp11.Time = pakets[i].Time;
                               tp11.GPSData.Speed = 0;
                               tp2.GPSData.Speed = 0;
@@ -756,7 +758,7 @@ namespace FM_Library
 
                   if (obj.summTeltCount)
                   {
-                      for (int i = 0; i < pakets.Count - 1; i++)
+                      for (int i = 0; i < pakets.Count; i++)
                       {
                           if(pakets[i].ExtendedData!=null)
                           {
