@@ -174,12 +174,11 @@ namespace FM_Library
 
                     long val = 0;
                     // With summTeltCount set, counter 1 is turned into a running total over the
-                    // shift's packets, each value adding the previous sum. The last packet is not
-                    // included: for raw values 3, 4, 5 the first two become 3 and 7, and the 5
-                    // stays as it is.
+                    // shift's packets, each value adding the previous sum. The last packet is
+                    // included: for raw values 3, 4, 5 they become 3, 7 and 12.
                     if (obj.summTeltCount)
                     {
-                      for (int i = 0; i < pkts.Count - 1; i++)
+                      for (int i = 0; i < pkts.Count; i++)
                         {
                             if (pkts[i].ExtendedData != null)
                             {
@@ -413,8 +412,8 @@ namespace FM_Library
         /// <summary>
         /// Fills template.xls through late-bound Excel COM, writing one row per object with
         /// kz_rateGsm &gt; 0. It saves a timestamped copy under Reports and mails it to every
-        /// address in emails. Excel must be installed. The Excel instance is released in finally,
-        /// but the application is never told to Quit.
+        /// address in emails. Excel must be installed. The Excel application is told to Quit and
+        /// released in finally.
         /// </summary>
         public void getKzReport(DateTime start, DateTime stop, List<string> emails)
            {
@@ -489,10 +488,10 @@ namespace FM_Library
                        kz.loadGsm = obj.kz_loadGsm;
                        kz.rateGsm = obj.kz_rateGsm;
                        bool qqq = true;
-                       // The base rate applies only when the month lies strictly between EndSummer
-                       // and BeginSummer. Otherwise the rate is raised by WinterFuelCost percent:
+                       // The base rate applies only when the month lies from BeginSummer to
+                       // EndSummer inclusive. Otherwise the rate is raised by WinterFuelCost percent:
                        // rate 30 with 10 gives 33.
-                       if (start.Month < obj.BeginSummer && start.Month > obj.EndSummer)
+                       if (start.Month >= obj.BeginSummer && start.Month <= obj.EndSummer)
                        {
                            qqq = true;
                        }
@@ -505,13 +504,15 @@ namespace FM_Library
                            kz.rateGsm = kz.rateGsm + kz.rateGsm * obj.WinterFuelCost * 0.01;
 
                        }
-                       // isInNow and flights are not reset between geofences. A trip counts each
+                       // isInNow is reset for each geofence, and flights is not. A trip counts each
                        // time the track leaves a geofence it was inside, and a track that ends
                        // inside one is not counted.
                        bool isInNow = false;
                        int flights = 0;
 
                        for (int y = 0; y < feats.Count; y++)
+                       {
+                           isInNow = false;
                            for (int x = 0; x < pkts.Count; x++)
                            {
                                if (!feats[y].pointIntoFeature(pkts[x].GPSData.Latitude, pkts[x].GPSData.Longitude))
@@ -524,6 +525,7 @@ namespace FM_Library
                                else
                                    isInNow = true;
                            }
+                       }
                        kz.numberFlights = flights;
                        kz.volumeSmug = 0;
                        kz.saveingOverruns = string.Format("=D{0}-E{0}", startPos);
@@ -580,6 +582,12 @@ namespace FM_Library
                finally
                {
                    conn.Close();
+                   try
+                   {
+                       excelObj.GetType().InvokeMember("DisplayAlerts", System.Reflection.BindingFlags.SetProperty, null, excelObj, new object[] { false });
+                       excelObj.GetType().InvokeMember("Quit", System.Reflection.BindingFlags.InvokeMethod, null, excelObj, null);
+                   }
+                   catch { }
                    // Forcing a full collection helps release the COM references held by the
                    // InvokeMember results.
                    System.Runtime.InteropServices.Marshal.ReleaseComObject(excelObj);
