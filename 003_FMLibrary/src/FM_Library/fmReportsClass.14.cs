@@ -153,8 +153,8 @@ namespace FM_Library
                 double dialogFuel = 0;
                 
                 
-                // Each sensor overwrites fuel, so the result is that of the last sensor chosen,
-                // not a sum. fillFuel and dialogFuel are not used.
+                // Each sensor's fuel is added, so the result is the sum over the sensors chosen.
+                // fillFuel and dialogFuel are not used.
                 for (int i = 0; i < fuelSensors.Count; i++)
                 {
                     if (!fmServer.useNewFuelCount)
@@ -162,7 +162,7 @@ namespace FM_Library
                         // Sensor 47 is paired with the fill counter and all others with the drain
                         // counter.
                         if (fuelSensors[i].SensorId == 47 )
-                            fuel = getFuel(obj,
+                            fuel += getFuel(obj,
                                          fuelSensors[i],
                                          pkts,
                                          DateTime.Now,
@@ -176,7 +176,7 @@ namespace FM_Library
                                          out temp,
                                          false);
                         else
-                            fuel = getFuel(obj,
+                            fuel += getFuel(obj,
                                         fuelSensors[i],
                                         pkts,
                                         DateTime.Now,
@@ -193,7 +193,7 @@ namespace FM_Library
                     else
                     {
                         if (fuelSensors[i].SensorId == 47)
-                            fuel = getFuelNew(obj,
+                            fuel += getFuelNew(obj,
                                          fuelSensors[i],
                                          pkts,
                                          DateTime.Now,
@@ -209,7 +209,7 @@ namespace FM_Library
                                          0,
                                          ref conn);
                         else
-                            fuel = getFuelNew(obj,
+                            fuel += getFuelNew(obj,
                                         fuelSensors[i],
                                         pkts,
                                         DateTime.Now,
@@ -304,10 +304,10 @@ namespace FM_Library
                         long startMilage = 0;
                         // With summed counters, each packet's counter 1 gets the previous packet's
                         // value added. Counter 1 is then made cumulative before the distance is
-                        // measured. The last packet is left as it was.
+                        // measured. The last packet is included.
                         if (obj.summTeltCount)
                         {
-                            for (int k = 0; k < pktsCur.Count - 1; k++)
+                            for (int k = 0; k < pktsCur.Count; k++)
                             {
                                 if (pktsCur[k].ExtendedData != null)
                                 {
@@ -822,12 +822,12 @@ namespace FM_Library
 
                                             for (int x = 0; x < token.idents.Count; x++)
                                             {
-                                                // A read from the same vehicle that matched the
-                                                // previous window is skipped. With a second vehicle,
+                                                // With a second vehicle, a read from the same vehicle
+                                                // that matched the previous window is skipped, and
                                                 // a card read on the other vehicle is preferred for
                                                 // each new check.
                                                 if (token.idents[x].time >= start && token.idents[x].time <= stop
-                                                    && lastuid != token.idents[x].objUid)
+                                                    && (obj2 == null || lastuid != token.idents[x].objUid))
                                                 {
                                                     token2.objUid = token.idents[x].objUid;
                                                     token2.objName = token.idents[x].objName;
