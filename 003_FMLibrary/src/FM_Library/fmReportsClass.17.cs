@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using MySql.Data.MySqlClient;
 
@@ -19,6 +20,7 @@ namespace FM_Library
         object ExcelApp = Activator.CreateInstance(ExcelType);
         // The connection is opened inside the try block and always closed in finally.
         MySqlConnection conn0 = new MySqlConnection(fmServer.getConnectionString());
+        object Workbook = null;
 
         try
         {
@@ -26,89 +28,91 @@ namespace FM_Library
             object Workbooks = ExcelApp.GetType().InvokeMember("Workbooks",
                                    BindingFlags.GetProperty, null, ExcelApp, null);
 
-            // Создаем новый Workbook
-            object[] Parameters = new Object[1];
-            // The workbook is created from the pass.xls template next to the executable, which
-            // must exist.
-            string filp=string.Format(Application.StartupPath + "\\pass.xls");
-            Parameters[0] = filp;
-            object Workbook = Workbooks.GetType().InvokeMember("Add",
-                      BindingFlags.InvokeMethod, null, Workbooks, Parameters);
-
-            // Получаем набор Sheets
-            object Sheets = Workbook.GetType().InvokeMember("Worksheets",
-                                   BindingFlags.GetProperty, null, Workbook, null);
-
-            // Получаем объект ActiveSheet
-            Parameters[0] = 1;
-            // Only the first worksheet of the template is filled.
-            object ActiveSheet = Sheets.GetType().InvokeMember("Item",
-                     BindingFlags.GetProperty, null, Sheets, Parameters);
-
             conn0.Open();
 
             fmObjectGroupsGroup groups = new fmObjectGroupsGroup();
             groups.loadAllGroups(ref conn0);
-
-            // Row 3 holds the column headers written below, and object rows start at row 4.
-            int i = 4;
-            DateTime timeStart = new DateTime();
-            DateTime timeStop = new DateTime();
-
-            object range = ActiveSheet.GetType().InvokeMember("Range",
-                       BindingFlags.GetProperty, null, ActiveSheet, new Object[]{"A3"});
-            range.GetType().InvokeMember("Value", BindingFlags.SetProperty, null, range, new Object[] { "Объект"});
-
-            range = ActiveSheet.GetType().InvokeMember("Range",BindingFlags.GetProperty, null, ActiveSheet, new Object[] { "B3" });;
-            range.GetType().InvokeMember("Value", BindingFlags.SetProperty, null, range, new Object[] { "Перевезено пассажиров, шт" });
-
-            range = ActiveSheet.GetType().InvokeMember("Range", BindingFlags.GetProperty, null, ActiveSheet, new Object[] { "C3" });
-            range.GetType().InvokeMember("Value", BindingFlags.SetProperty, null, range, new Object[] { "Перевезено пассажиров (Тариф 1), шт" });
-
-            range = ActiveSheet.GetType().InvokeMember("Range", BindingFlags.GetProperty, null, ActiveSheet, new Object[] { "D3" });
-            range.GetType().InvokeMember("Value", BindingFlags.SetProperty, null, range, new Object[] { "Перевезено пассажиров (Тариф 2), шт" });
-
-            range = ActiveSheet.GetType().InvokeMember("Range", BindingFlags.GetProperty, null, ActiveSheet, new Object[] { "E3" });
-            range.GetType().InvokeMember("Value", BindingFlags.SetProperty, null, range, new Object[] {"Движение с открытой дверью, раз" });
-
-            range = ActiveSheet.GetType().InvokeMember("Range", BindingFlags.GetProperty, null, ActiveSheet, new Object[] { "F3" });
-            range.GetType().InvokeMember("Value", BindingFlags.SetProperty, null, range, new Object[] {"Пробег, км" });
-
-            range = ActiveSheet.GetType().InvokeMember("Range", BindingFlags.GetProperty, null, ActiveSheet, new Object[] { "G3" });
-            range.GetType().InvokeMember("Value", BindingFlags.SetProperty, null, range, new Object[] {"Расход топлива по датчику, л"});
-
-            range = ActiveSheet.GetType().InvokeMember("Range", BindingFlags.GetProperty, null, ActiveSheet, new Object[] { "H3" });
-            range.GetType().InvokeMember("Value", BindingFlags.SetProperty, null, range, new Object[] { "Норморасход топлива, л"});
-
-            range = ActiveSheet.GetType().InvokeMember("Range", BindingFlags.GetProperty, null, ActiveSheet, new Object[] { "I3" });
-            range.GetType().InvokeMember("Value", BindingFlags.SetProperty, null, range, new Object[] { "Дата и время выезда из парка"});
-
-            range = ActiveSheet.GetType().InvokeMember("Range", BindingFlags.GetProperty, null, ActiveSheet, new Object[] { "J3" });
-            range.GetType().InvokeMember("Value", BindingFlags.SetProperty, null, range, new Object[] { "Дата и время возвращения в парк"});
-
-            range = ActiveSheet.GetType().InvokeMember("Range", BindingFlags.GetProperty, null, ActiveSheet, new Object[] { "K3" });
-            range.GetType().InvokeMember("Value", BindingFlags.SetProperty, null, range, new Object[] {"Время прибытия на маршрут"});
-
-            range = ActiveSheet.GetType().InvokeMember("Range", BindingFlags.GetProperty, null, ActiveSheet, new Object[] { "L3" });
-            range.GetType().InvokeMember("Value", BindingFlags.SetProperty, null, range, new Object[] { "Время убытия с маршрута"});
-                    
-            range = ActiveSheet.GetType().InvokeMember("Range", BindingFlags.GetProperty, null, ActiveSheet, new Object[] { "M3" });
-            range.GetType().InvokeMember("Value", BindingFlags.SetProperty, null, range, new Object[] { "Сход с маршрута, раз"});
-
-            range = ActiveSheet.GetType().InvokeMember("Range", BindingFlags.GetProperty, null, ActiveSheet, new Object[] { "N3" });
-            range.GetType().InvokeMember("Value", BindingFlags.SetProperty, null, range, new Object[] { "Количество рейсов, шт"});
-
-            range = ActiveSheet.GetType().InvokeMember("Range", BindingFlags.GetProperty, null, ActiveSheet, new Object[] { "O3" });
-            range.GetType().InvokeMember("Value", BindingFlags.SetProperty, null, range, new Object[] { "План рейсов, шт"});
-
-            range = ActiveSheet.GetType().InvokeMember("Range", BindingFlags.GetProperty, null, ActiveSheet, new Object[] { "P3" });
-            range.GetType().InvokeMember("Value", BindingFlags.SetProperty, null, range, new Object[] {"Нарушение скоростного режима, раз"});
 
             // Each entry of emails must have the form "GroupName:address;address"; the part before
             // the colon is matched against group names and the part after it lists the recipients.
             // An entry without a colon makes splitted[1] throw.
             for (int groupNumber = 0; groupNumber < emails.Count; groupNumber++)
             {
+                // Создаем новый Workbook
+                // Each group gets its own workbook from the template, so no rows of an earlier
+                // group reach the next group's mail.
+                object[] Parameters = new Object[1];
+                // The workbook is created from the pass.xls template next to the executable, which
+                // must exist.
+                string filp=string.Format(Application.StartupPath + "\\pass.xls");
+                Parameters[0] = filp;
+                Workbook = Workbooks.GetType().InvokeMember("Add",
+                          BindingFlags.InvokeMethod, null, Workbooks, Parameters);
+
+                // Получаем набор Sheets
+                object Sheets = Workbook.GetType().InvokeMember("Worksheets",
+                                       BindingFlags.GetProperty, null, Workbook, null);
+
+                // Получаем объект ActiveSheet
+                Parameters[0] = 1;
+                // Only the first worksheet of the template is filled.
+                object ActiveSheet = Sheets.GetType().InvokeMember("Item",
+                         BindingFlags.GetProperty, null, Sheets, Parameters);
+
+                // Row 3 holds the column headers written below, and object rows start at row 4.
+                int i = 4;
+                DateTime timeStart = new DateTime();
+                DateTime timeStop = new DateTime();
+
+                object range = ActiveSheet.GetType().InvokeMember("Range",
+                           BindingFlags.GetProperty, null, ActiveSheet, new Object[]{"A3"});
+                range.GetType().InvokeMember("Value", BindingFlags.SetProperty, null, range, new Object[] { "Объект"});
+
+                range = ActiveSheet.GetType().InvokeMember("Range",BindingFlags.GetProperty, null, ActiveSheet, new Object[] { "B3" });;
+                range.GetType().InvokeMember("Value", BindingFlags.SetProperty, null, range, new Object[] { "Перевезено пассажиров, шт" });
+
+                range = ActiveSheet.GetType().InvokeMember("Range", BindingFlags.GetProperty, null, ActiveSheet, new Object[] { "C3" });
+                range.GetType().InvokeMember("Value", BindingFlags.SetProperty, null, range, new Object[] { "Перевезено пассажиров (Тариф 1), шт" });
+
+                range = ActiveSheet.GetType().InvokeMember("Range", BindingFlags.GetProperty, null, ActiveSheet, new Object[] { "D3" });
+                range.GetType().InvokeMember("Value", BindingFlags.SetProperty, null, range, new Object[] { "Перевезено пассажиров (Тариф 2), шт" });
+
+                range = ActiveSheet.GetType().InvokeMember("Range", BindingFlags.GetProperty, null, ActiveSheet, new Object[] { "E3" });
+                range.GetType().InvokeMember("Value", BindingFlags.SetProperty, null, range, new Object[] {"Движение с открытой дверью, раз" });
+
+                range = ActiveSheet.GetType().InvokeMember("Range", BindingFlags.GetProperty, null, ActiveSheet, new Object[] { "F3" });
+                range.GetType().InvokeMember("Value", BindingFlags.SetProperty, null, range, new Object[] {"Пробег, км" });
+
+                range = ActiveSheet.GetType().InvokeMember("Range", BindingFlags.GetProperty, null, ActiveSheet, new Object[] { "G3" });
+                range.GetType().InvokeMember("Value", BindingFlags.SetProperty, null, range, new Object[] {"Расход топлива по датчику, л"});
+
+                range = ActiveSheet.GetType().InvokeMember("Range", BindingFlags.GetProperty, null, ActiveSheet, new Object[] { "H3" });
+                range.GetType().InvokeMember("Value", BindingFlags.SetProperty, null, range, new Object[] { "Норморасход топлива, л"});
+
+                range = ActiveSheet.GetType().InvokeMember("Range", BindingFlags.GetProperty, null, ActiveSheet, new Object[] { "I3" });
+                range.GetType().InvokeMember("Value", BindingFlags.SetProperty, null, range, new Object[] { "Дата и время выезда из парка"});
+
+                range = ActiveSheet.GetType().InvokeMember("Range", BindingFlags.GetProperty, null, ActiveSheet, new Object[] { "J3" });
+                range.GetType().InvokeMember("Value", BindingFlags.SetProperty, null, range, new Object[] { "Дата и время возвращения в парк"});
+
+                range = ActiveSheet.GetType().InvokeMember("Range", BindingFlags.GetProperty, null, ActiveSheet, new Object[] { "K3" });
+                range.GetType().InvokeMember("Value", BindingFlags.SetProperty, null, range, new Object[] {"Время прибытия на маршрут"});
+
+                range = ActiveSheet.GetType().InvokeMember("Range", BindingFlags.GetProperty, null, ActiveSheet, new Object[] { "L3" });
+                range.GetType().InvokeMember("Value", BindingFlags.SetProperty, null, range, new Object[] { "Время убытия с маршрута"});
+                    
+                range = ActiveSheet.GetType().InvokeMember("Range", BindingFlags.GetProperty, null, ActiveSheet, new Object[] { "M3" });
+                range.GetType().InvokeMember("Value", BindingFlags.SetProperty, null, range, new Object[] { "Сход с маршрута, раз"});
+
+                range = ActiveSheet.GetType().InvokeMember("Range", BindingFlags.GetProperty, null, ActiveSheet, new Object[] { "N3" });
+                range.GetType().InvokeMember("Value", BindingFlags.SetProperty, null, range, new Object[] { "Количество рейсов, шт"});
+
+                range = ActiveSheet.GetType().InvokeMember("Range", BindingFlags.GetProperty, null, ActiveSheet, new Object[] { "O3" });
+                range.GetType().InvokeMember("Value", BindingFlags.SetProperty, null, range, new Object[] { "План рейсов, шт"});
+
+                range = ActiveSheet.GetType().InvokeMember("Range", BindingFlags.GetProperty, null, ActiveSheet, new Object[] { "P3" });
+                range.GetType().InvokeMember("Value", BindingFlags.SetProperty, null, range, new Object[] {"Нарушение скоростного режима, раз"});
+
                 //формируем список объектов группы, у которых есть все три составных датчика
                 List<fmObject> objs = new List<fmObject>();
                 bool hasSensor1 = false;
@@ -556,6 +560,7 @@ namespace FM_Library
                 Parameters[0] = true;
                 // Passing true to Close saves changes.
                 Workbook.GetType().InvokeMember("Close", BindingFlags.InvokeMethod, null, Workbook, Parameters);
+                Workbook = null;
 
                 fmMailSender sender = new fmMailSender();
 
@@ -583,6 +588,16 @@ namespace FM_Library
         finally
         {
             conn0.Close();
+            try
+            {
+                if (Workbook != null)
+                    Workbook.GetType().InvokeMember("Close", BindingFlags.InvokeMethod, null, Workbook, new Object[] { false });
+            }
+            catch
+            {
+            }
+            ExcelApp.GetType().InvokeMember("Quit", BindingFlags.InvokeMethod, null, ExcelApp, null);
+            Marshal.ReleaseComObject(ExcelApp);
             // Forces a full garbage collection before returning, which also lets the runtime
             // release the Excel COM wrappers created above.
             GC.GetTotalMemory(true);
