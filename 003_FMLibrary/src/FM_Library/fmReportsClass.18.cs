@@ -202,15 +202,14 @@ namespace FM_Library
                         point.IMEI = obj.IMEI;
                         try
                         {
-                            // Missing GPS data leaves Lat and Lon at their defaults here. Speed on
-                            // the next line reads GPSData without a guard, so an exception there
-                            // ends the whole scan through the outer catch.
+                            // Missing GPS data leaves Lat and Lon at their defaults here, and speed
+                            // below is only read when GPSData is present.
                             point.Lat = packets[i].GPSData.Latitude;
                             point.Lon = packets[i].GPSData.Longitude;
                         }
                         catch { }
                         point.Reason = fmBindReasonsEnum.BR_NoBind;
-                        point.speed = packets[i].GPSData.Speed;
+                        if (null != packets[i].GPSData) point.speed = packets[i].GPSData.Speed;
                         point.Status = priority;
                         point.time = packets[i].Time;
                         point.Uid = 0;
@@ -329,23 +328,22 @@ namespace FM_Library
                     //create start: get first and last coordinates for creating parking line
                     Terminal_Paket tp1 = null;
                     // Adds a point at the window start that copies the first valid GPS fix. The
-                    // copied GPSData object is shared with that packet.
+                    // GPSData is a copy, so that packet keeps its own speed.
                     for (int i = 0; i < packs.Count; i++)
                     {
                         if (null == packs[i].GPSData || packs[i].GPSData.State != GPSstate.GPS_valid) continue;
                         tp1 = new Terminal_Paket();
                         tp1.Time = start_time.ToLocalTime().AddHours(timeZoneDifference);
-                        tp1.GPSData = packs[i].GPSData;
+                        tp1.GPSData = cloneShallow(packs[i].GPSData);
                         tp1.PakType = packs[i].PakType;
                         tp1.IOData = null;
                         if (tp1.GPSData.Speed > obj.correctSpeed)
                         {
+                            // tp2 is a separate zero-speed packet at the fix time; it shares the
+                            // copied GPSData with tp1.
                             Terminal_Paket tp2 = new Terminal_Paket();
-                            // tp2 is the same object as tp1, not a copy. Setting Time here and
-                            // zero Speed changes tp1 and the shared GPSData of packs[i], so that
-                            // packet's speed also becomes 0. As a result the one object is
-                            // inserted twice.
-                            tp2 = tp1;
+                            tp2.GPSData = tp1.GPSData;
+                            tp2.PakType = tp1.PakType;
                             tp2.Time = packs[i].Time;
                             tp2.GPSData.Speed = 0;
                             tp2.IOData = null;
@@ -360,19 +358,20 @@ namespace FM_Library
                     }
                     Terminal_Paket tp3 = null;
                     // Mirrors the start case: a closing point at the window end that copies the
-                    // last valid fix, with the same shared-object behaviour.
+                    // last valid fix.
                     for (int i = packs.Count - 1; i >= 0; i--)
                     {
                         if (null == packs[i].GPSData || packs[i].GPSData.State != GPSstate.GPS_valid) continue;
                             tp3 = new Terminal_Paket();
                         tp3.Time = end_time.ToLocalTime().AddHours(timeZoneDifference);
-                        tp3.GPSData = packs[i].GPSData;
+                        tp3.GPSData = cloneShallow(packs[i].GPSData);
                         tp3.PakType = packs[i].PakType;
                         tp3.IOData = null;
                         if (tp3.GPSData.Speed > obj.correctSpeed)
                         {
                             Terminal_Paket tp2 = new Terminal_Paket();
-                            tp2 = tp3;
+                            tp2.GPSData = tp3.GPSData;
+                            tp2.PakType = tp3.PakType;
                             tp2.Time = packs[i].Time;
                             tp2.GPSData.Speed = 0;
                             tp2.IOData = null;
@@ -420,6 +419,13 @@ namespace FM_Library
                         }
                         packs2.AddRange(packs3);
                         packs = packs2;
+                        if (packs.Count == 0)
+                        {
+                            start_time = start_time.AddDays(1);
+                            end_time = end_time.AddDays(1);
+                            deep++;
+                            continue;
+                        }
 
                     }
                     FM_Address address = new FM_Address();
@@ -608,9 +614,9 @@ namespace FM_Library
                             // Looks up one stored coordinate with coordtype starting with '1' at
                             // or before the alarm stop, and resolves that to the alarm's address.
                             // Lookup failures leave the address unset.
-                            ad.SelectCommand.CommandText = String.Format("select lat,lon from fm_t{0} where eventtime <= @stop and coordtype like '1__' limit 1", obj.IMEI);
+                            ad.SelectCommand.CommandText = String.Format("select lat,lon from fm_t{0} where eventtime <= @stop and coordtype like '1__' order by eventtime desc limit 1", obj.IMEI);
                             ad.SelectCommand.Parameters.Clear();
-                            ad.SelectCommand.Parameters.AddWithValue("@stop", alarmList[j].stop);
+                            ad.SelectCommand.Parameters.AddWithValue("@stop", alarmList[j].stop.AddHours(-timeZoneDifference).ToUniversalTime());
                             ad.SelectCommand.CommandTimeout = 120;
                             dt.Clear();
                             ad.Fill(dt);
