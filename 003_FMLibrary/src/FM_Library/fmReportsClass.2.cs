@@ -516,9 +516,9 @@ namespace FM_Library
                         catch
                         {
                         }
-                        // Value is the signed change, so large increases also pass this check and
-                        // are added.
-                        if (Math.Abs(slivs_slivs.Value) >= sens.MinFueling)
+                        // Value is the signed change; only decreases of at least MinFueling are
+                        // added.
+                        if (Math.Abs(slivs_slivs.Value) >= sens.MinFueling && slivs_slivs.Value < 0)
                             slivs.Fuelings.Add(slivs_slivs);
                         fl = 0;
                         fl2 = 0;
