@@ -575,6 +575,7 @@ namespace FM_Library
                     double val = 0;
                     if (sens.SensorType == fmSensorTypeEnum.ST_Weight)
                     {
+                        if (fuel_pakets[i].IOData == null) { continue; }
                         if (!fmUtils.checkSensorOnPower(obj, sens.SensorId, fuel_pakets[i]))
                         {
                             numraznih = sens.numPointAfterIgnition;
@@ -585,8 +586,8 @@ namespace FM_Library
                             numraznih--;
                             continue;
                         }
-                        // Unlike getFuelings, this does not check IOData for null. A packet
-                        // without IOData throws, and the catch below ends the scan.
+                        // As in getFuelings, a packet without IOData is skipped before this
+                        // point.
                         val = ((fmWeightSensor)sens).getCalibrValue(fuel_pakets[i].IOData.getAnalogInputValue(sens.SensorId));
                         if (obj.summAnalogWeight) //суммировать 2 дат_чика уровня (on 18.05.2010)
                         {
