@@ -802,7 +802,7 @@ namespace FM_Library
                 // values 5 and 3 become 5 and 8.
                 if (obj.summTeltCount)
                 {
-                    for (int i = 0; i < pakets.Count - 1; i++)
+                    for (int i = 0; i < pakets.Count; i++)
                     {
                         if (pakets[i].ExtendedData != null)
                         {
