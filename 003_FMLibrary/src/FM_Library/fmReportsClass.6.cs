@@ -7,6 +7,7 @@ using MySql.Data.MySqlClient;
 using LanviNo;
 using Microsoft.Win32;
 using System.Xml.Serialization;
+using System.Reflection;
 
 namespace FM_Library
 {
@@ -101,13 +102,14 @@ namespace FM_Library
                             if (start.GPSData.Speed > obj.correctSpeed)
                             {
                                 Terminal_Paket temp = new Terminal_Paket();
-                                // temp is the same object as start, so the speed reset and time
-                                // change also apply to start, and the same packet is inserted
-                                // twice at the head.
-                                temp = start;
+                                // temp is a separate packet one second before the first fix; it
+                                // and start share a copy of the GPS data.
+                                temp.GPSData = cloneShallow(start.GPSData);
+                                temp.PakType = start.PakType;
+                                start.GPSData = temp.GPSData;
                                 temp.Time = data[i].Time.AddSeconds(-1);
-                                // GPSData is shared with the data packet, so zeroing speed here
-                                // also zeroes the real packet's speed.
+                                // Speed is zeroed on the copy only, so the real packet keeps its
+                                // speed.
                                 temp.GPSData.Speed = 0;
                                 start.GPSData.Speed = 0;
                                 temp.IOData = null;
@@ -140,7 +142,9 @@ namespace FM_Library
                             if (stop.GPSData.Speed > obj.correctSpeed)
                             {
                                 Terminal_Paket temp = new Terminal_Paket();
-                                temp = stop;
+                                temp.GPSData = cloneShallow(stop.GPSData);
+                                temp.PakType = stop.PakType;
+                                stop.GPSData = temp.GPSData;
                                 temp.Time = data[i].Time.AddSeconds(1);
                                 temp.GPSData.Speed = 0;
                                 stop.GPSData.Speed = 0;
@@ -179,6 +183,11 @@ namespace FM_Library
                         // pair so the final day is always written.
                         if (data[i].Time.Date != data[i + 1].Time.Date || i==data.Count-2)
                         {
+                            Terminal_Paket dayEnd = data[i].Time.Date != data[i + 1].Time.Date ? data[i] : data[i + 1];
+                            if (dayEnd.GPSData != null && dayEnd.GPSData.State == GPSstate.GPS_valid)
+                                summ_speed += dayEnd.GPSData.Speed;
+                            locals.Add(dayEnd);
+                            summ_counter++;
                             DateTime StartRunTime = DateTime.MinValue;
                             DateTime StopRunTime = DateTime.MinValue;
 
@@ -203,8 +212,8 @@ namespace FM_Library
                             try { if (is_add) locals.RemoveAt(locals.Count - 1); }
                             catch { }
 
-                            // summ_counter can be zero when a day has one packet, giving NaN; such
-                            // a day is written only if locals has two or more packets.
+                            // summ_counter is at least one here; a day is written only if locals
+                            // has two or more packets.
                             DistanceDayReportClass addClass = new DistanceDayReportClass(data[i].Time.Date, summ_dist, summ_speed/ summ_counter);
                             addClass.StartRunTime = StartRunTime;
                             addClass.StopRunTime = StopRunTime;
@@ -495,13 +504,12 @@ namespace FM_Library
                 long sum_curr = 0;
                 if (obj.summTeltCount)
                 {
-                    for (int i = 0; i < data.Count - 1; i++)
+                    for (int i = 0; i < data.Count; i++)
                     {
                         if (data[i].ExtendedData != null)
                         {
                             // Counter 1 is made cumulative: each packet with ExtendedData gets the
-                            // running total added, e.g. readings 10, 5, 7 become 10, 15, 22. The
-                            // last packet is never changed.
+                            // running total added, e.g. readings 10, 5, 7 become 10, 15, 22.
                             data[i].ExtendedData.setCounter(1, sum_curr + data[i].ExtendedData.getCounter(1));
                             sum_curr = data[i].ExtendedData.getCounter(1);
                         }
@@ -718,6 +726,12 @@ namespace FM_Library
 
 
             return rfid;
+        }
+
+        internal static T cloneShallow<T>(T src) where T : class
+        {
+            if (src == null) return null;
+            return (T)typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(src, null);
         }
 
 
