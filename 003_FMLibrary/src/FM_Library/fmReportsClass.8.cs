@@ -114,10 +114,10 @@ namespace FM_Library
                     else
                         if (pakets[i].GPSData.State == GPSstate.GPS_valid)
                     {
-                        // A month counts for list only when it is both below BeginSummer and above
-                        // EndSummer. For example, with BeginSummer 4 and EndSummer 10, no month is
-                        // both below 4 and above 10, so every packet goes to list2.
-                        if (pakets[i].Time.Month < obj.BeginSummer && pakets[i].Time.Month > obj.EndSummer)
+                        // A month counts for list when it is below BeginSummer or above
+                        // EndSummer. For example, with BeginSummer 4 and EndSummer 10, months
+                        // below 4 or above 10 go to list and the rest go to list2.
+                        if (pakets[i].Time.Month < obj.BeginSummer || pakets[i].Time.Month > obj.EndSummer)
                         {
                             list.Add(pakets[i]);
                         }
@@ -133,10 +133,10 @@ namespace FM_Library
                 // before pricing; the two out dates it returns are overwritten and not used.
                 num2 = getDistance(list, out dateTime, out dateTime2, obj, true);
                 num3 = getDistance(list2, out dateTime, out dateTime2, obj, true);
-                // The list2 distance is priced with WinterFuelCost as the percentage add-on and
-                // the list distance with no add-on. Example: SummerFuelCost 10, 200 km,
+                // The list distance is priced with WinterFuelCost as the percentage add-on and
+                // the list2 distance with no add-on. Example: SummerFuelCost 10, 200 km,
                 // WinterFuelCost 15 gives 0.01*10*200*1.15 = 23.
-                num = getNormFuelObjType(obj, num3 / 1000, obj.WinterFuelCost) + getNormFuelObjType(obj, num2 / 1000, 0);
+                num = getNormFuelObjType(obj, num2 / 1000, obj.WinterFuelCost) + getNormFuelObjType(obj, num3 / 1000, 0);
                 // Example: 1.5 hours of parking at MotoHoursFuel 2 adds 3.
                 num += ParkingMotohours.TotalHours * obj.MotoHoursFuel;
             }
