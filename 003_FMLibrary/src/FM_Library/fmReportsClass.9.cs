@@ -754,10 +754,10 @@ namespace FM_Library
                                 {                                    
                                     // A level drop counts as consumption and a rise is ignored.
                                     // For the CAN fuel counter the value grows, so the rise is
-                                    // counted through Math.Abs. A drop in that counter counts too.
+                                    // counted through Math.Abs. A drop in that counter is ignored.
                                     double dif = countFuel[i] - countFuel[i + 1];
                                     double dif0 = 0;
-                                    if (dif > 0) dif0 = dif;
+                                    if (dif > 0 && sens.SensorType != fmSensorTypeEnum.ST_CANFuel) dif0 = dif;
                                     if (sens.SensorType == fmSensorTypeEnum.ST_CANFuel && dif < 0)
                                         dif0 = Math.Abs(dif);
                                     // Steps taken while the engine is off are not counted at all.
@@ -801,7 +801,7 @@ namespace FM_Library
                             {
                                 double dif = countFuel[i] - countFuel[i + 1];                                
                                 double dif0 = 0;
-                                if (dif > 0) dif0 = dif;
+                                if (dif > 0 && sens.SensorType != fmSensorTypeEnum.ST_CANFuel) dif0 = dif;
                                 if (sens.SensorType == fmSensorTypeEnum.ST_CANFuel && dif < 0)
                                     dif0 = Math.Abs(dif);
                                 if (obj.isMotorOn(gpsPakets[i]))
