@@ -333,9 +333,8 @@ namespace FM_Library
                         long aver_speed = 0;
                         if (obj.summTeltCount)
                         {
-                            // This loop stops at Count-1, so the last packet's counter 1 is never
-                            // added to the running total.
-                            for (int i = 0; i < parking.Count-1;i++)
+                            // This loop adds every packet's counter 1 to the running total.
+                            for (int i = 0; i < parking.Count;i++)
                             {
                                 if(parking[i].ExtendedData!=null)
                                 {
@@ -358,16 +357,15 @@ namespace FM_Library
                                 // fix was moving, a zero-speed copy is inserted too.
                                 st_prk = new Terminal_Paket();
                                 st_prk.Time = start.ToLocalTime().AddHours(tmz);
-                                st_prk.GPSData = parking[i].GPSData;
+                                st_prk.GPSData = cloneShallow(parking[i].GPSData);
                                 st_prk.PakType = parking[i].PakType;
                                 st_prk.IOData = null;
                                 if (st_prk.GPSData.Speed > obj.correctSpeed)
                                 {
                                     Terminal_Paket zerop = new Terminal_Paket();
-                                    // zerop is assigned the same object as st_prk, so the Time and
-                                    // Speed set here also change st_prk. Both inserts then add one
-                                    // shared instance.
-                                    zerop = st_prk;
+                                    // zerop shares the copied GPS data of st_prk, so the Speed set
+                                    // here also changes st_prk but not the real packet.
+                                    zerop.GPSData = st_prk.GPSData; zerop.PakType = st_prk.PakType;
                                     zerop.Time = parking[i].Time;
                                     zerop.GPSData.Speed = 0;
                                     zerop.IOData = null;
@@ -389,13 +387,13 @@ namespace FM_Library
                                 end_prk = new Terminal_Paket();
                                 end_prk.Time = stop.ToLocalTime().AddHours(tmz);
 
-                                end_prk.GPSData = parking[i].GPSData;
+                                end_prk.GPSData = cloneShallow(parking[i].GPSData);
                                 end_prk.PakType = parking[i].PakType;
                                 end_prk.IOData = null;
                                 if (end_prk.GPSData.Speed > obj.correctSpeed)
                                 {
                                     Terminal_Paket zerop = new Terminal_Paket();
-                                    zerop = end_prk;
+                                    zerop.GPSData = end_prk.GPSData; zerop.PakType = end_prk.PakType;
                                     zerop.Time = parking[i].Time;
                                     zerop.GPSData.Speed = 0;
                                     zerop.IOData = null;
