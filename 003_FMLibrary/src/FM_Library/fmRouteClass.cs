@@ -465,7 +465,10 @@ namespace FM_Library
                     else
                     {
                         if (orderAlarmId != -1)
+                        {
                             closeAlarm(lastPacket.Time, lastPacketCoordId, orderAlarmId, ref conn, obj);
+                            orderAlarmId = -1;
+                        }
                     }
                 }
 
@@ -1163,6 +1166,8 @@ namespace FM_Library
             DateTime lastPodachaTime = DateTime.MinValue;
             fmRouteReportInfo lastInfo = new fmRouteReportInfo();
 			try{
+            int lastGoodIdx = pkts2.Count - 1;
+            while (lastGoodIdx > 0 && (pkts2[lastGoodIdx].GPSData == null || pkts2[lastGoodIdx].GPSData.State != LanviNo.GPSstate.GPS_valid)) lastGoodIdx--;
             for (int i = 0; i < pkts2.Count; i++)
             {
                 LanviNo.Terminal_Paket pkt = pkts2[i];
@@ -1280,8 +1285,9 @@ namespace FM_Library
                         {
                             speedAlarm = new fmAlarms();
                             speedAlarm.ATime = pkt.Time;
-                            string direction;
-                            direction = string.Format("{0} - {1}", stopList[lastPointNum].uoc.Name, stopList[lastPointNum + 1].uoc.Name);
+                            string direction = "";
+                            if (isDirect != 1)
+                                direction = string.Format("{0} - {1}", stopList[lastPointNum].uoc.Name, stopList[lastPointNum + 1].uoc.Name);
                             if (isDirect == 1)
                             {
                                 direction = string.Format("{0} - {1}", backStopList[lastPointNum].uoc.Name, backStopList[lastPointNum + 1].uoc.Name);
@@ -1829,7 +1835,7 @@ namespace FM_Library
                 
                 // The last packet closes every open alarm and reports a running trip, so a track
                 // that ends mid-trip still produces output.
-                if (i == pkts2.Count - 1)
+                if (i == lastGoodIdx)
                 {
                     visitPointAlarmId = -1;
                     if (pointAlarm != null)
