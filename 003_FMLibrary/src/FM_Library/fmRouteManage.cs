@@ -117,7 +117,14 @@ namespace FM_Library
             {
                 conn = null;
                 conn = new MySqlConnection(fmServer.getConnectionString());
-                conn.Open();
+                try
+                {
+                    conn.Open();
+                }
+                catch (Exception ex)
+                {
+                    fmServer.OnError(ex);
+                }
             }
             // Only GPS packets carrying navigation data are checked. The probe above still runs
             // for every packet.
@@ -252,10 +259,23 @@ namespace FM_Library
                             MySqlDataAdapter da = new MySqlDataAdapter(sel);
                             DataTable tabl = new DataTable();
                             da.Fill(tabl);
+                            // The entry takes the row with its own start and stop times. When that
+                            // row is gone (the transportation's times were changed), it takes the
+                            // row with the times this update carries.
+                            DateTime st = route.startTime, en = route.endTime;
+                            for (int j = 0; j < tabl.Rows.Count; j++)
+                                if (Convert.ToInt64(tabl.Rows[j]["uid"]) == route.uid
+                                    && Convert.ToDateTime(tabl.Rows[j]["st"]) == cur[i].startTime && Convert.ToDateTime(tabl.Rows[j]["en"]) == cur[i].endTime)
+                                {
+                                    st = cur[i].startTime;
+                                    en = cur[i].endTime;
+                                }
                             for (int j = 0; j < tabl.Rows.Count; j++)
                             {
                                 long uid = Convert.ToInt64(tabl.Rows[j]["uid"]);
                                 if (uid != route.uid)
+                                    continue;
+                                if (Convert.ToDateTime(tabl.Rows[j]["st"]) != st || Convert.ToDateTime(tabl.Rows[j]["en"]) != en)
                                     continue;
                                 fmRouteClass r = fmRouteClass.load(uid);
                                 if(r==null)
@@ -272,7 +292,7 @@ namespace FM_Library
                                 {
                                     r.start_times.Add(DateTime.Parse(dt.Rows[k]["time"].ToString()));
                                 }
-                                // Only the first transportation row with this route id is used.
+                                // Only the row with the times chosen above is used.
                                 cur[i] = r;
                                 break;
                             }
