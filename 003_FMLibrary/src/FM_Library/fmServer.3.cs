@@ -733,10 +733,10 @@ index tsk_idx (taskuid)) CHARACTER SET=utf8");
                minVInfo = minClientVersion.Split('.');
                curVInfo = ClientVersion.Split('.');
 
-               int minVer = int.Parse(minVInfo[0] + minVInfo[1]);
-               int curVer = int.Parse(curVInfo[0] + curVInfo[1]);
+               int minMaj = int.Parse(minVInfo[0]), minMin = int.Parse(minVInfo[1]);
+               int curMaj = int.Parse(curVInfo[0]), curMin = int.Parse(curVInfo[1]);
 
-               if (!(curVer < minVer)) retVal = true;
+               if (curMaj > minMaj || (curMaj == minMaj && curMin >= minMin)) retVal = true;
             }
             catch(Exception e)
             {
