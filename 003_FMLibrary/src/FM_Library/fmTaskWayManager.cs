@@ -18,6 +18,7 @@ namespace FM_Library
         private bool stopped = true;
         private System.Timers.Timer checkTaskTimer;
         private DateTime currentDate;
+        private readonly object syncRoot = new object();
 
         /// <summary>
         /// These maps are keyed by IMEI. wasAlarm tells whether an alarm is open for the unit, and
@@ -62,6 +63,8 @@ namespace FM_Library
                 return;
             }
             checkTaskTimer.Stop();
+            lock (syncRoot)
+            {
             try
             {
                 bool firstCycle = false;
@@ -104,6 +107,7 @@ namespace FM_Library
             // within the next 30 minutes, including tasks just moved by updateTask.
             this.currentDate = DateTime.Now.ToUniversalTime().Date;
             loadCurrentTasks();
+            }
             checkTaskTimer.Start();
         }
 
@@ -237,6 +241,8 @@ namespace FM_Library
         public fmPriorityEnum checkTasks(LanviNo.Terminal_Paket tp, long coordId, fmObject obj)
         {
             fmPriorityEnum res = fmPriorityEnum.P_NotConnect;
+            lock (syncRoot)
+            {
             try
             {
                 bool res2 = false;
@@ -292,6 +298,7 @@ namespace FM_Library
             catch (Exception e)
             {
                 fmServer.OnError(e);
+            }
             }
             return res;
         }
@@ -372,6 +379,7 @@ namespace FM_Library
         /// </summary>
         public void updateTaskWayInfo(Int64 uid, bool delete)
         {
+            lock (syncRoot)
             for (int i = 0; i < currentTasks.Count; i++)
                 if (currentTasks[i].uid == uid)
                 {
@@ -397,6 +405,7 @@ namespace FM_Library
         public void addTaskWay(fmTaskWay task)
         {
             DateTime currentDateTime = DateTime.Now.ToUniversalTime();
+            lock (syncRoot)
             if (task.startTime.Date == currentDateTime.Date || task.stopTime.Date == currentDateTime.Date)
             currentTasks.Add(task);
             else
