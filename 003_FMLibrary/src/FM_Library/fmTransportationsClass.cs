@@ -42,7 +42,7 @@ namespace FM_Library
                 cmd.Parameters.AddWithValue("@stop_time", stop_time ?? "");
                 cmd.ExecuteNonQuery();
                 // получение uid добавленной записи
-                cmd.CommandText = string.Format("select max(uid) from fm_transportations");
+                cmd.CommandText = string.Format("select last_insert_id()");
                 MySqlDataReader dr = cmd.ExecuteReader();
                 dr.Read();
                 long id_transp = Convert.ToInt64(dr[0]);
