@@ -55,13 +55,14 @@ namespace FM_Library
         {
             pingTimer.Stop();
 
+            MySqlConnection conn = null;
             try
             {
                 // space_flg is a shared scratch value. The progress loop overwrites it for each
                 // row before using it.
                 space_flg++;
                 
-                MySqlConnection conn = new MySqlConnection(fmServer.getConnectionString());
+                conn = new MySqlConnection(fmServer.getConnectionString());
                 conn.Open();
                 MySqlDataAdapter da = new MySqlDataAdapter("select uid,obj_uid,cmd_text,imei from fm_firmware_cmd where send_time is null", conn);
                 DataTable dt = new DataTable();
@@ -204,6 +205,8 @@ namespace FM_Library
                     lastCheckTime = DateTime.UtcNow;
                     pingTimer.Start();
                 }
+                if (conn != null)
+                    conn.Close();
             }
         }
 
