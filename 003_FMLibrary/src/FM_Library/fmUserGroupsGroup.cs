@@ -229,6 +229,7 @@ namespace FM_Library
                 {
                     fmUserGroup Group = this.getGroup(groupId);
                     errorMsg = Group.deleteFromBase();
+                    if (errorMsg == null) Groups.Remove(Group);
 
                   
 
