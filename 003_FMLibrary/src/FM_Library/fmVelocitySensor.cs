@@ -33,9 +33,9 @@ namespace FM_Library
         }
 
         /// <summary>
-        /// Only PT_current packets drive the live alarm state (WasSend, LastCoordId) and parking;
-        /// other packet types are late black-box data merged into existing history. Errors are
-        /// reported and the computed priority is still returned.
+        /// Only PT_current packets drive the live alarm state (WasSend, LastPriority, LastCoordId)
+        /// and parking; other packet types are late black-box data merged into existing history.
+        /// Errors are reported and the computed priority is still returned.
         /// </summary>
         public fmPriorityEnum checkAlarm(ref MySql.Data.MySqlClient.MySqlConnection conn, double Speed, long CoordId,
                                          DateTime EvTime, PaketType pak_type, Boolean power_on)
@@ -57,9 +57,8 @@ namespace FM_Library
                     if (pak_type != PaketType.PT_current)
                     {
                         // A late packet must not touch the open live alarm, so it goes to the
-                        // history merge; LastPriority is still updated.
+                        // history merge; LastPriority is left as it is.
                         checkBlackBoxAlarm(ref conn, Speed, CoordId, EvTime, pr);
-                        LastPriority = pr;
                         return pr;
                     }
                     if (!WasSend)
@@ -84,14 +83,15 @@ namespace FM_Library
                     }
                     LastCoordId = CoordId;
                 }
-                else if (WasSend)
+                else if (WasSend && pak_type == PaketType.PT_current)
                 {
                     //закрываем тревогу
                     closeAlarm(ref conn, Speed, CoordId, EvTime, pr);
                 }
-                // Also set on normal speed, so the next non-normal reading is compared with the
-                // latest priority and not an older one.
-                LastPriority = pr;
+                // Also set on normal live speed, so the next non-normal reading is compared with
+                // the latest priority and not an older one.
+                if (pak_type == PaketType.PT_current)
+                    LastPriority = pr;
             }
             catch (Exception e)
             {
@@ -104,8 +104,8 @@ namespace FM_Library
         /// Places a late non-normal reading in history by looking at the nearest speed-alarm rows
         /// after it and before it (within 14 days). It joins a neighbouring alarm of the same
         /// priority unless a row in fm_t with coordtype 1xx falls between them, and otherwise
-        /// writes a one-point alarm. Any exception is swallowed, so a failed merge only loses this
-        /// one reading.
+        /// writes a one-point alarm. Any exception is reported through fmServer.OnError, and a
+        /// failed merge only loses this one reading.
         /// </summary>
         private void checkBlackBoxAlarm(ref MySql.Data.MySqlClient.MySqlConnection conn, double Speed, long CoordId, DateTime EvTime, fmPriorityEnum pr)
         {
@@ -161,7 +161,7 @@ namespace FM_Library
                             //откроем и закроем в следующем новую тревогу но с таким же номером тревоги
                             beginAndCloseAlarm(ref conn, Speed, CoordId, EvTime, pr);
                             //и создадим и продолжим новую тревогу с тем же номером тревоги
-                            reopenAlarm(ref conn, Speed, CoordId, dtal.Rows[0]["zend"], EvTime, pr,
+                            reopenAlarm(ref conn, Speed, long.Parse(dt_next.Rows[0]["coordid"].ToString()), dtal.Rows[0]["zend"], EvTime, (fmPriorityEnum)int.Parse(dtal.Rows[0]["priority"].ToString()),
                                         dtal.Rows[0]["alarmtext"].ToString(), al_next);
                         }
                         else
@@ -335,9 +335,9 @@ namespace FM_Library
                 }
 
             }
-            catch (Exception)
+            catch (Exception e)
             {
-                
+                fmServer.OnError(e);
             }
             finally
             {
@@ -439,7 +439,8 @@ namespace FM_Library
             long alarm_id = Convert.ToInt64(cmd.ExecuteScalar());
             long sqlUid = alarm_id;
 
-            cmd.CommandText = string.Format("update fm_a{0} set alarmid={1} where alarmid={2}", ObjectIMEI, sqlUid, old_uid);
+            cmd.CommandText = string.Format("update fm_a{0} set alarmid={1} where alarmid={2} and eventtime>@evtime", ObjectIMEI, sqlUid, old_uid);
+            cmd.Parameters.AddWithValue("@evtime", EvTime);
             cmd.ExecuteNonQuery();
 
         }
