@@ -88,12 +88,11 @@ namespace FM_Library
                 }
                 if (p_Normal != fmPriorityEnum.P_Normal)
                 {
-                    // Archived packets are reconciled against history and leave WasSend and
-                    // LastCoordId alone. Only LastPriority follows them.
+                    // Archived packets are reconciled against history and leave WasSend,
+                    // LastPriority and LastCoordId alone.
                     if (pak_type != PaketType.PT_current)
                     {
                         this.checkBlackBoxAlarm(ref conn, result, CoordId, EvTime, p_Normal);
-                        base.LastPriority = p_Normal;
                         return p_Normal;
                     }
                     if (!base.WasSend)
@@ -118,7 +117,7 @@ namespace FM_Library
                     base.LastCoordId = CoordId;
                     base.LastPriority = p_Normal;
                 }
-                else if (base.WasSend)
+                else if (base.WasSend && pak_type == PaketType.PT_current)
                 {
                     base.closeAlarm(ref conn, result, CoordId, EvTime, p_Normal);
                     base.LastPriority = p_Normal;
@@ -382,7 +381,7 @@ namespace FM_Library
                             fmServer.debugLog(string.Format("create alarm {0}", DateTime.Now - start));
 
                             start = DateTime.Now;
-                            this.reopenAlarm(ref conn, Speed, CoordId, alarmTable.Rows[0]["zend"], EvTime, pr, alarmTable.Rows[0]["alarmtext"].ToString(), right_alarmid);
+                            this.reopenAlarm(ref conn, Speed, long.Parse(rightTable.Rows[0]["coordid"].ToString()), alarmTable.Rows[0]["zend"], EvTime, (fmPriorityEnum)int.Parse(alarmTable.Rows[0]["priority"].ToString()), alarmTable.Rows[0]["alarmtext"].ToString(), right_alarmid);
                             fmServer.debugLog(string.Format("reopen right alarm {0}", DateTime.Now - start));
                         }
                     }
@@ -572,8 +571,9 @@ namespace FM_Library
                     fmServer.debugLog(string.Format("open and close alarm {0}", DateTime.Now - start));
                 }
             }
-            catch (Exception)
+            catch (Exception exception)
             {
+                fmServer.OnError(exception);
             }
             finally
             {
@@ -635,13 +635,13 @@ namespace FM_Library
 
         /// <summary>
         /// Inserts a new alarm starting at ACoordId with the given text and priority. It keeps
-        /// ZCoordId as the end when one is given, then moves every point row of old_uid to the new
-        /// id.
+        /// ZCoordId as the end when one is given, then moves the point rows of old_uid after EvTime
+        /// to the new id.
         /// </summary>
         private void reopenAlarm(ref MySqlConnection conn, double Speed, long ACoordId, object ZCoordId, DateTime EvTime, fmPriorityEnum pr, string alarmText, long old_uid)
         {
             string commandText = "";
-            if (ZCoordId != null)
+            if (ZCoordId != null && ZCoordId != DBNull.Value)
             {
                 commandText = string.Format("insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid,zend) values ({0},{1},@alarmtext,{2},{3},{4},{5})", new object[] { base.fmObjectId, ACoordId, (int)pr, 4, base.SensorId, ZCoordId});
             }
@@ -663,7 +663,8 @@ namespace FM_Library
 
 
 
-            command.CommandText = string.Format("update fm_a{0} set alarmid={1} where alarmid={2}", base.ObjectIMEI, aid, old_uid);
+            command.CommandText = string.Format("update fm_a{0} set alarmid={1} where alarmid={2} and eventtime>@evtime", base.ObjectIMEI, aid, old_uid);
+            command.Parameters.AddWithValue("@evtime", EvTime);
             command.ExecuteNonQuery();
         }
 
