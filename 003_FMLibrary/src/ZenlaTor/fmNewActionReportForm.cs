@@ -327,8 +327,8 @@ namespace ZenlaTor
 
                                 // The last pair also has to account for point k+1, since the loop
                                 // never visits it on its own. A run still open ends at k+1's stop
-                                // as one row. Otherwise the row for k is added, plus a separate
-                                // row from k's stop to k+1's stop.
+                                // as one row. Otherwise the row for k (widened over a run still
+                                // open) is added, plus a separate row from k's stop to k+1's stop.
                                 if (k == data[i].actions[j].actionPoints.Count - 2)
                                 {
                                     if (isContinue && sameStreet)
@@ -348,6 +348,21 @@ namespace ZenlaTor
                                     }
                                     else
                                     {
+                                        if (isContinue)
+                                        {
+                                            tRow[StartRunColumn] = ap_beg.start.ToLocalTime().ToString("dd.MM.yy HH:mm:ss");
+                                            tRow[StopRunColumn] = data[i].actions[j].actionPoints[k].stop.ToLocalTime().ToString("dd.MM.yy HH:mm:ss");
+                                            TimeSpan cts2 = data[i].actions[j].actionPoints[k].stop - ap_beg.start;
+                                            tRow[RunTimeColumn] = cts2.ToString();
+                                            if (!NameReplacer)
+                                                tRow[AddressColumn] = ap_beg.Address;
+                                            else
+                                            {
+                                                string[] arr = ap_beg.Address.Split(',');
+                                                tRow[AddressColumn] = arr[0] + ", " + arr[arr.Length - 1];
+                                            }
+                                            isContinue = false;
+                                        }
                                         dataTable.Rows.Add(tRow);
                                         DataRow tRow2 = dataTable.NewRow();
                                         tRow2[StartParkColumn] = 0;
