@@ -206,7 +206,7 @@ namespace ZenlaTor
             public double fuel = 0;
         }
         /// <summary>
-        /// Totals are keyed by zone Uid and type only. obUid and Name come from the first record
+        /// Totals are keyed by zone Uid, type and object Uid. Name comes from the first record
         /// that creates the entry. Alarms add to distance and time but not to fuel or the visit
         /// count.
         /// </summary>
@@ -215,7 +215,7 @@ namespace ZenlaTor
             bool exist = false;
             for (int i = 0; i < info.Count; i++)
             {
-                if (info[i].UId == uid && info[i].type == type)
+                if (info[i].UId == uid && info[i].type == type && info[i].obUid == obUid)
                 {
                     exist = true;
                     if (!alarm)
