@@ -251,8 +251,7 @@ namespace ZenlaTor
                                     }
                                     dataTable.Rows.Add(row);
                                     // After a month change, the new sum starts with the day that
-                                    // broke the run. On the last day, that day is left pending and
-                                    // is never written out.
+                                    // broke the run. If that is the last day, it gets its own row.
                                     sum_month_part_c1 = 0;
                                     sum_month_part_c2 = 0;
 
@@ -261,6 +260,22 @@ namespace ZenlaTor
                                     
                                     monthLine.Clear();
                                     monthLine.Add(dr[j]);
+                                    if ((j == (dr.Count - 1)) && (dr[j].Day.Month != firstDate.Month))
+                                    {
+                                        System.Data.DataRow lastRow = dataTable.NewRow();
+                                        lastRow[ObRelUidColumn] = objectId;
+                                        lastRow[TimeColumn] = dr[j].Day.ToString("MMMM yyyy");
+                                        lastRow[Count1Column] = sum_month_part_c1;
+                                        lastRow[Count2Column] = sum_month_part_c2;
+                                        if (UseSubcheckBox.Checked && counterSensor1 != null)
+                                        {
+                                            if (counterSensor1.subCounter == 1)
+                                                lastRow[Count1Column] = sum_month_part_c1 - sum_month_part_c2;
+                                            if (counterSensor1.subCounter == 2)
+                                                lastRow[Count1Column] = sum_month_part_c2 - sum_month_part_c1;
+                                        }
+                                        dataTable.Rows.Add(lastRow);
+                                    }
                                     firstDate = dr[j].Day;
                                 }
                             }
@@ -319,11 +334,12 @@ namespace ZenlaTor
                             // that fillGraph added in this loop form one graph.
                             getGraphPoints(obj[i].Uid, true, out xVals, out yVals, out yVals2);
                             ZenlaTor.fmReportGraphForm gr = new fmReportGraphForm();
-                            // counterSensor1 is dereferenced here, so graphs require the first
-                            // counter to be matched. The second getGraph call writes to the same
-                            // file name and replaces the first picture in nGraphColumn.
-                            objTable.Rows[objTable.Rows.Count - 1][nGraphColumn] = gr.getGraph(graphPicName, true, xVals, 
-                                yVals, counterSensor1.CalibrationUnits, counterSensor1.Name, "Дата приема");
+                            // The first graph is drawn only when the first counter is matched.
+                            // The second getGraph call writes to the same file name and replaces
+                            // the first picture in nGraphColumn.
+                            if (counterSensor1 != null)
+                                objTable.Rows[objTable.Rows.Count - 1][nGraphColumn] = gr.getGraph(graphPicName, true, xVals, 
+                                    yVals, counterSensor1.CalibrationUnits, counterSensor1.Name, "Дата приема");
                             if (counterSensor2 != null && !UseSubcheckBox.Checked)
                             {
                                 objTable.Rows[objTable.Rows.Count - 1][nGraphColumn] = gr.getGraph(graphPicName, true, xVals,
