@@ -577,13 +577,14 @@ namespace ZenlaTor
 
             try
             {
-                // The report document is loaded, edited and saved back into the slot. The hidden
-                // "data" band therefore stays in the stored layout that the viewer renders.
-                if (!SplitCheckBox.Checked)
+                // Rows of an earlier run are dropped, so a second run does not repeat an object.
+                dataSet1.Clear();
+                // The report document is loaded, edited and saved back into the slot, so the
+                // "data" band in the stored layout follows the split setting of this run.
                 {
                     PerpetuumSoft.Reporting.DOM.Document document = inlineReportSlot1.LoadReport();
                     PerpetuumSoft.Reporting.DOM.Detail detail = (PerpetuumSoft.Reporting.DOM.Detail)document.ControlByName("data");
-                    detail.Visible = false;
+                    detail.Visible = SplitCheckBox.Checked;
                     inlineReportSlot1.SaveReport(document);
                 }
 
