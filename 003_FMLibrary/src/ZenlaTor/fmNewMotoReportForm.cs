@@ -532,13 +532,20 @@ namespace ZenlaTor
                 Document document;
                 Detail data_detail;
                 // When days are not split, the "data" detail band is hidden in the stored report
-                // template. It is never set visible again here, so the template stays hidden for
-                // later runs on this slot.
+                // template. When they are split, it is set visible again, so each run on this slot
+                // follows the current checkbox state.
                 if (!this.SplitCheckBox.Checked)
                 {
                     document = inlineReportSlot1.LoadReport();
                     data_detail = (Detail)document.ControlByName("data");
                     data_detail.Visible = false;
+                    inlineReportSlot1.SaveReport(document);
+                }
+                else
+                {
+                    document = inlineReportSlot1.LoadReport();
+                    data_detail = (Detail)document.ControlByName("data");
+                    data_detail.Visible = true;
                     inlineReportSlot1.SaveReport(document);
                 }
 
