@@ -137,12 +137,11 @@ namespace ZenlaTor
             string s = ts.ToString();
             try
             {
-                String result = ts.ToString().Replace(".", "д ");
-                // TimeSpan.ToString gives "[d.]hh:mm:ss[.fffffff]". The first dot becomes the day
-                // mark and the last three characters are cut off. Seconds are dropped only when
-                // there is no fractional part: "1.02:03:04" becomes "1д 02:03". When the value has
-                // fractions, the cut falls inside the fraction and the seconds remain. If anything
-                // throws, the plain ToString text is returned.
+                String result = new TimeSpan(ts.Ticks - ts.Ticks % TimeSpan.TicksPerSecond).ToString().Replace(".", "д ");
+                // TimeSpan.ToString gives "[d.]hh:mm:ss[.fffffff]". The value is cut to whole
+                // seconds first, so the only dot left is the day dot, which becomes the day mark.
+                // The last three characters, the seconds, are cut off: "1.02:03:04" becomes
+                // "1д 02:03". If anything throws, the plain ToString text is returned.
                 result = result.Remove(result.Length - 3);
                 s = result;
             }
