@@ -84,14 +84,14 @@ namespace ZenlaTor
                 DataRow objRow = objTable.NewRow();
                 string logoPath = fmServer.logoPath;
                 string companyPath = fmServer.companyPath;
-                // ReadAllLines and Image.FromFile throw when a file is missing, and the catch then
-                // skips the layout as well.
-                string[] lines_company = System.IO.File.ReadAllLines(companyPath, System.Text.Encoding.Default);
+                // A missing company file leaves the built-in name, and a missing logo leaves the
+                // logo cell empty, so the layout below is still built.
+                string[] lines_company = System.IO.File.Exists(companyPath) ? System.IO.File.ReadAllLines(companyPath, System.Text.Encoding.Default) : new string[0];
                 string company = "ООО \"Пример Компания\"";
                 // Only the first line of the company file is used. The built-in name stays when
                 // the file is empty.
                 if (lines_company.Length > 0) company = lines_company[0];
-                objRow[nCompanyLogoColumn] = System.Drawing.Image.FromFile(logoPath);
+                objRow[nCompanyLogoColumn] = System.IO.File.Exists(logoPath) ? (object)System.Drawing.Image.FromFile(logoPath) : DBNull.Value;
                 objRow[nCompanyNameColumn] = company;
                 objTable.Rows.Add(objRow);                
 
