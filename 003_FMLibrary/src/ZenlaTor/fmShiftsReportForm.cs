@@ -727,7 +727,7 @@ namespace ZenlaTor
             string  res = ts.ToString();
             try
             {
-                string tmpStr = ts.ToString().Replace(".", "д ");
+                string tmpStr = new TimeSpan(ts.Ticks - ts.Ticks % TimeSpan.TicksPerSecond).ToString().Replace(".", "д ");
                 tmpStr = tmpStr.Remove(tmpStr.Length - 3);
                 res = tmpStr;
             }
