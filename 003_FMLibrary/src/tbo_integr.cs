@@ -84,10 +84,17 @@ public class tbo_integr
     
     void tmr1_Elapsed(object sender, ElapsedEventArgs e)
     {
-        // As with tmr2, processing does not overlap. An exception escaping find_and_process_files
-        // would skip Start and stop the input timer.
+        // As with tmr2, processing does not overlap. Exceptions are logged so that Start always
+        // runs again.
         tmr1.Stop();
-        find_and_process_files();
+        try
+        {
+            find_and_process_files();
+        }
+        catch (Exception err)
+        {
+            fmServer.OnError(err);
+        }
 
         tmr1.Start();
     }
@@ -187,14 +194,17 @@ public class tbo_integr
             BinaryClientFormatterSinkProvider cltProvider = new BinaryClientFormatterSinkProvider();
 
             srvProvider.TypeFilterLevel = System.Runtime.Serialization.Formatters.TypeFilterLevel.Low;
+            if (tcp_channel == null)
+            {
             tcp_channel = new TcpChannel(props, cltProvider, srvProvider);
-            // Registration is attempted on every connect. The error from registering again is
-            // swallowed, so reconnecting on later ticks does not fail here.
+            // The channel is created and registered only on the first connect and reused on later
+            // ticks. A registration error is swallowed, so connecting does not fail here.
             try 
             { 
                 ChannelServices.RegisterChannel(tcp_channel,false); 
             }
             catch { }
+            }
             client = (fmServer)Activator.GetObject(typeof(fmServer), "tcp://" + server_ip + ":" + server_port + "/Server");
             string client_info = "1Сint ";
             fmConnectionStatusEnum res = client.connect(ref login, password, "2.13;vendor", client_info);
@@ -282,6 +292,8 @@ public class tbo_integr
             
         DateTime dt;
         Hashtable strings = new Hashtable();
+        XmlTextReader r = null;
+        XmlTextWriter w = null;
         try
         {
             try
@@ -292,9 +304,9 @@ public class tbo_integr
                     File.Delete(Application.StartupPath + "\\xml_out\\" + file_name);
             }
             catch { }
-            XmlTextReader r = new XmlTextReader(Application.StartupPath+"\\xml_in\\"+file_name);
+            r = new XmlTextReader(Application.StartupPath+"\\xml_in\\"+file_name);
             r.XmlResolver = null;
-            XmlTextWriter w = new XmlTextWriter(Application.StartupPath + "\\xml_out\\" + file_name, Encoding.GetEncoding("windows-1251"));
+            w = new XmlTextWriter(Application.StartupPath + "\\xml_out\\" + file_name, Encoding.GetEncoding("windows-1251"));
             fmTaskWay task = new fmTaskWay();
             task.controlArriveTime = true;
             task.controlOrderPoint = false;
@@ -344,9 +356,8 @@ public class tbo_integr
                             {
                                 err_string = "Автомобиль с гос. номером " + nomer + " в БД не найден";
                                 r.Close();
-                                // When the vehicle number is unknown, the input is deleted but the
-                                // writer stays open, so the partly written output file is left
-                                // behind.
+                                // When the vehicle number is unknown, the input is deleted and the
+                                // partly written output file is left behind.
                                 File.Delete(Application.StartupPath + "\\xml_in\\" + file_name);
                                 return err_string;
                             }
@@ -598,6 +609,13 @@ public class tbo_integr
                 err_string = e.Message;
             return err_string;
         }
+        finally
+        {
+            if (w != null)
+                w.Close();
+            if (r != null)
+                r.Close();
+        }
         return "";
     }
 
@@ -675,6 +693,8 @@ public class tbo_integr
             // Application.StartupPath has no trailing separator, so this file is created beside
             // the startup folder with the folder name as a prefix, not inside it.
             XmlTextWriter w = new XmlTextWriter(Application.StartupPath + "temp.xml", Encoding.GetEncoding("windows-1251"));
+            try
+            {
             w.WriteStartDocument();
             w.WriteStartElement("СменноеЗадание");
             string gos_num="";
@@ -813,11 +833,11 @@ public class tbo_integr
                     }
                 }
             }
-            // This pass runs over every task of the day, not only task i, and writes into the file
-            // being rebuilt for task i. Rows moved in from other tasks can therefore land in
-            // whichever file is open when their task is reached.
+            // This pass looks over the tasks of the day but handles only task i, whose file is
+            // being rebuilt, so rows moved in from other tasks land in their own task's file.
             for (int j = 0; j < task_list.Count; j++)
             {
+                if (j != i) continue;
                 bool f = false;
                 string task_path = Application.StartupPath + "\\xml_out\\" + task_list[j].name.Substring(9).Trim() + ".xml";
                 for (int i1 = 0; i1 < task_list[j].pointsList.Count; i1++)
@@ -884,6 +904,18 @@ public class tbo_integr
             w.Flush();
             w.Close();
             r.Close();
+            }
+            catch (Exception e)
+            {
+                // A failing task is logged and skipped; its file is left as it was.
+                AddToLog(e.Message);
+                continue;
+            }
+            finally
+            {
+                w.Close();
+                r.Close();
+            }
 
             // The rebuilt file replaces the old one only after both readers and the writer are
             // closed, since the old file was open for reading until then.
