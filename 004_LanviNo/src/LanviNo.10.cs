@@ -771,9 +771,11 @@ namespace LanviNo {
                                     if (Tag == 2) { //'Информация от CAN//-------------------------------
                                         byte can_periph = (byte)(data[I + j++] & 0x0F);
                                         // The CAN entry carries its own length byte. Peripherals
-                                        // other than 0x01 are skipped by that length.
+                                        // other than 0x01, and CAN entries of a length not decoded
+                                        // here, are skipped by that length.
                                         byte Len = (byte)data[I + j++];
                                         if (can_periph == 0x01) { //Проверка на CAN
+                                            if (Len != 0x1C && Len != 0x14) j += Len;
                                                                   //Новый CAN_10
                                             if (Len == 0x1C) {
                                                 Extends_CAN ecan = new Extends_CAN();
