@@ -522,7 +522,7 @@ namespace LanviNo
                                             // which is about 55.752 degrees.
                                             float coordf = BitConverter.ToSingle(buf, 0);
                                             int d = (int)(coordf / 100);
-                                            coordf = (float)Math.Abs(coordf - d * 100);
+                                            coordf = (float)(coordf - d * 100);
                                             TerminalPaket.GPSData.Latitude = d + coordf / 60;
 
                                             buf = new byte[4];
@@ -533,7 +533,7 @@ namespace LanviNo
 
                                             coordf = BitConverter.ToSingle(buf, 0);
                                             d = (int)(coordf / 100);
-                                            coordf = (float)Math.Abs(coordf - d * 100);
+                                            coordf = (float)(coordf - d * 100);
                                             TerminalPaket.GPSData.Longitude = d + coordf / 60;
                                             // BitConverter reads in host byte order, which is
                                             // least significant first on the usual little-endian
