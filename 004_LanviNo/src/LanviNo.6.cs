@@ -532,7 +532,7 @@ namespace LanviNo
                     {
                         if (TerminalPaket.GSMData == null) TerminalPaket.GSMData = new GSM_Data();
                         TerminalPaket.GSMData.State = GSMstate.GSM_GPRS;
-                        TerminalPaket.GSMData._GSMStrength = ((double)data[36])*100/31;
+                        TerminalPaket.GSMData._GSMStrength = ((double)data[pak_i++])*100/31;
                     }
                     if ((f_flag & 0x80) > 0)
                     {
