@@ -318,7 +318,8 @@ namespace LanviNo
         /// <summary>
         /// Rewrites the buffer in place into the Fort V3 layout. Fort V3 input is returned
         /// untouched; Unknown and unsupported types leave data as an empty array and return false.
-        /// On an exception, data may keep its original bytes.
+        /// A packet its decoder fails keeps its bytes and returns false. On an exception, data may
+        /// keep its original bytes.
         /// </summary>
         public bool TranZcoding(ref byte[] data)
         {
@@ -334,20 +335,20 @@ namespace LanviNo
                     case Protocol_Type.Unknown: data = new byte[0]; return false;
                     case Protocol_Type.Fort_V3: return true;
                     case Protocol_Type.Fort_1x:
-                        Razbor_Fort_v1(data, out TerminalPaket);
-                        ConvertToV3(TerminalPaket, out data);
+                        result = Razbor_Fort_v1(data, out TerminalPaket);
+                        if (result) ConvertToV3(TerminalPaket, out data);
                         break;
                     case Protocol_Type.Fort_2x:
-                        Razbor_Fort_v2(data, out TerminalPaket);
-                        ConvertToV3(TerminalPaket, out data);
+                        result = Razbor_Fort_v2(data, out TerminalPaket);
+                        if (result) ConvertToV3(TerminalPaket, out data);
                         break;
                     case Protocol_Type.Morion_AT:
-                        Razbor_AT(data, out TerminalPaket);
-                        ConvertToV3(TerminalPaket, out data);
+                        result = Razbor_AT(data, out TerminalPaket);
+                        if (result) ConvertToV3(TerminalPaket, out data);
                         break;
                     case Protocol_Type.TR102:
-                        Razbor_TR102(data, out TerminalPaket);
-                        ConvertToV3(TerminalPaket, out data);
+                        result = Razbor_TR102(data, out TerminalPaket);
+                        if (result) ConvertToV3(TerminalPaket, out data);
                         break;
 
                     default:
@@ -650,7 +651,7 @@ namespace LanviNo
                         // silently at the first piece that does not fit; cells added before that
                         // are kept.
                         string[] cells = buf.Split('\"');
-                        int num = 0;
+                        int num = 1;
 
                         TerminalPaket.GSMData = new GSM_Data();
                         TerminalPaket.GSMData.Cells = new System.Collections.Generic.List<CellIDinfo>();
@@ -658,7 +659,6 @@ namespace LanviNo
                         for (; ; )
                         {
                             if (num >= cells.Length) break;
-                            num++;
 
                             string[] cell = cells[num].Split(',');
                             CellIDinfo CI = new CellIDinfo();
@@ -668,6 +668,7 @@ namespace LanviNo
                             CI.CellID = Convert.ToInt32(cell[3], 16);
                             CI.RSSI = int.Parse(cell[5]);
                             TerminalPaket.GSMData.Cells.Add(CI);
+                            num += 2;
                         }
                     }
                     catch { }
