@@ -507,7 +507,14 @@ namespace ZenlaTor
 
                 if (client != null)
                 {
-                    client.disconnect(Login);
+                    try
+                    {
+                        client.disconnect(Login);
+                    }
+                    catch (Exception exc)
+                    {
+                        OnError(exc, false);
+                    }
                 }
                 // The client is cleared before the grids are read, so nothing below reaches the
                 // server.
