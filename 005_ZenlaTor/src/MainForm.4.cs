@@ -88,8 +88,8 @@ namespace ZenlaTor
                         }
                     }
                 }
-                // This throws if the address is null. The outer catch then stops the whole panel.
-                if (currAddress.Contains("%ingit"))
+                // A null address skips the placeholder step.
+                if (currAddress != null && currAddress.Contains("%ingit"))
                 {
                     // The "%ingit" placeholder is replaced with an address resolved locally from
                     // the coordinates.
