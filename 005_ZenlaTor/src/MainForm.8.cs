@@ -204,6 +204,13 @@ namespace ZenlaTor
             int count = res.Count;
         }
 
+        private static T shallowCopy<T>(T source) where T : class
+        {
+            if (source == null) return null;
+            return (T)typeof(object).GetMethod("MemberwiseClone",
+                System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(source, null);
+        }
+
         private bool parsePaket(Byte[] bytes, fmObject obj, LanviNo.LanviNo pars, out Terminal_Paket paket)
         {
             bool isSuccess = false;
@@ -312,14 +319,15 @@ namespace ZenlaTor
                     {
                         firstS = new Terminal_Paket();
                         firstS.Time = first.ToLocalTime().AddHours(dif);
-                        firstS.GPSData = pakets[i].GPSData;
+                        firstS.GPSData = shallowCopy(pakets[i].GPSData);
                         firstS.PakType = pakets[i].PakType;
                         firstS.IOData = null;
 
                         if (firstS.GPSData.Speed > obj.correctSpeed)
                         {
                             Terminal_Paket notMovePacket = new Terminal_Paket();
-                            notMovePacket = firstS;
+                            notMovePacket.GPSData = firstS.GPSData;
+                            notMovePacket.PakType = firstS.PakType;
                             notMovePacket.Time = pakets[i].Time.AddSeconds(-1);
                             notMovePacket.GPSData.Speed = 0;
                             firstS.GPSData.Speed = 0;
@@ -341,14 +349,15 @@ namespace ZenlaTor
                     {
                         lastS = new Terminal_Paket();
                         lastS.Time = second.ToLocalTime().AddHours(dif);
-                        lastS.GPSData = pakets[i].GPSData;
+                        lastS.GPSData = shallowCopy(pakets[i].GPSData);
                         lastS.PakType = pakets[i].PakType;
                         lastS.IOData = null;
 
                         if (lastS.GPSData.Speed > obj.correctSpeed)
                         {
                             Terminal_Paket notMovePacket = new Terminal_Paket();
-                            notMovePacket = lastS;
+                            notMovePacket.GPSData = lastS.GPSData;
+                            notMovePacket.PakType = lastS.PakType;
                             notMovePacket.Time = pakets[i].Time.AddSeconds(1);
                             notMovePacket.GPSData.Speed = 0;
                             lastS.GPSData.Speed = 0;
