@@ -34,6 +34,7 @@ namespace ZenlaTor
         FileName = UIF_FileName;
         Login = UserLogin;
         CheckedObjectsId = new List<Int64>();
+        CheckedAlarmsId = new List<Int64>();
         ExpandedGroupId = new List<Int64>();
         FiltersPath = new List<String>();
       }
@@ -72,10 +73,10 @@ namespace ZenlaTor
           ObjInfo = (UserLoginInfoClass)serializer.ReadObject(fs);
         }
 
-        // FileName is taken from the file's contents, not from the filename argument, so saving
-        // goes wherever the stored object points.
+        // FileName is taken from the filename argument, not from the file's contents, so saving
+        // goes back to the file that was loaded.
         Login = ObjInfo.Login;
-        FileName = ObjInfo.FileName;
+        FileName = filename;
 
         CheckedObjectsId     = ObjInfo.CheckedObjectsId;
         CheckedAlarmsId      = ObjInfo.CheckedAlarmsId;
@@ -94,15 +95,16 @@ namespace ZenlaTor
       }
       catch (Exception e)
       {
-        // On a read failure only some lists are reset, so CheckedAlarmsId stays null and
-        // agroZonesUids keeps its initializer value.
+        // On a read failure every list is reset to an empty list.
         MainForm.OnError(e);
 
         FileName = Application.StartupPath + "\\" + UserLogin + ".uif";
         Login = UserLogin;
         CheckedObjectsId = new List<Int64>();
+        CheckedAlarmsId = new List<Int64>();
         ExpandedGroupId = new List<Int64>();
         FiltersPath = new List<String>();
+        agroZonesUids = new List<long>();
       }
     }
 
