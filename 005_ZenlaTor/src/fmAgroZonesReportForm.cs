@@ -838,6 +838,10 @@ namespace ZenlaTor
                         _SinceDate.ToUniversalTime(),
                         _ToDate.ToUniversalTime(), offset.TotalHours);
                 }
+                catch (Exception exc)
+                {
+                    error = exc.Message;
+                }
                 finally
                 {
                     // The finally block always closes the wait form. When connected, it restarts
