@@ -171,12 +171,6 @@ namespace ZenlaTor
                         wfrm.Close();
                     }
 
-                    // The period is stored even when the answer is empty. Clicking again with the
-                    // same dates then skips the request and plots the packets kept from the last
-                    // successful fetch.
-                    PrevSinceDate = sinceTimeGraph;
-                    PrevToDate = toTimeGraph;
-
                     //если информация отсутствует
                     if (info == null || info.Count == 0)
                     {
@@ -194,6 +188,11 @@ namespace ZenlaTor
                         MessageBox.Show("Информация отсутствует");
                         return;
                     }
+
+                    // The period is stored only once packets were parsed, so an empty answer is
+                    // requested again on the next click with the same dates.
+                    PrevSinceDate = sinceTimeGraph;
+                    PrevToDate = toTimeGraph;
                 }
                 //получаем график указанного класса, очищаем его и выставляем стандартные настройки
                 GraphPane myPane = zg1.GraphPane;
@@ -201,7 +200,7 @@ namespace ZenlaTor
                 myPane.Title.IsVisible = false;
                 myPane.XAxis.Title.Text = "Дата приема";
                 myPane.XAxis.Type = ZedGraph.AxisType.Date;
-                myPane.XAxis.Scale.Format = "dd.MM.yyyy hh:mm:ss";
+                myPane.XAxis.Scale.Format = "dd.MM.yyyy HH:mm:ss";
                 myPane.ZoomStack.Clear();
                 myPane.CurveList.Clear();
                 myPane.GraphObjList.Clear();
@@ -354,21 +353,20 @@ namespace ZenlaTor
 
             double begin_val = 0;
             double begin_val12 = 0;
-            // The loop stops one packet short of the end, and the packet at Count-2 always closes
-            // the last group. The final packet is never read.
-            for (int i = 0; i < term_packets.Count - 1; i++)
+            // The loop visits every packet, and the final packet always closes the last group.
+            for (int i = 0; i < term_packets.Count; i++)
             {
                 DateTime curTime = new DateTime(term_packets[i].Time.Year, term_packets[i].Time.Month, 
                     term_packets[i].Time.Day, term_packets[i].Time.Hour, term_packets[i].Time.Minute, 0);
                 
                 // A group is closed when the minute changes, or on the last packet the loop
                 // visits.
-                if (comparedTime == curTime && i != term_packets.Count - 2)
+                if (comparedTime == curTime && i != term_packets.Count - 1)
                     term_packets_split.Add(term_packets[i]);
                 else
                 {
                     double sumCounters = 0;
-                    if (i == term_packets.Count - 2)
+                    if (i == term_packets.Count - 1)
                     {
                         term_packets_split.Add(term_packets[i]);
                     }
@@ -392,7 +390,7 @@ namespace ZenlaTor
                     // per second. Then 10 s of that (begin_val12) is added to 10:00, and the 20 s
                     // past 10:01:00 (begin_val) is carried into 10:01.
                     double averageVelocity = 0;
-                    if (i != term_packets.Count - 2)
+                    if (i != term_packets.Count - 1)
                     {
                         TimeSpan ts = new TimeSpan();
                         ts = term_packets[i].Time - term_packets_split[term_packets_split.Count - 1].Time;
@@ -447,19 +445,19 @@ namespace ZenlaTor
             double begin_val = 0;
             double begin_val12 = 0;
 
-            for (int i = 0; i < term_packets.Count - 1; i++)
+            for (int i = 0; i < term_packets.Count; i++)
             {
                 DateTime curTime = new DateTime(term_packets[i].Time.Year, term_packets[i].Time.Month,
                     term_packets[i].Time.Day, term_packets[i].Time.Hour, 0, 0);
                
-                if (comparedTime == curTime && i != term_packets.Count - 2)                
+                if (comparedTime == curTime && i != term_packets.Count - 1)                
                     term_packets_split.Add(term_packets[i]);                
                 else
                 {
                     double sumCounters = 0;
                     long sumCounters2 = 0;
 
-                    if (i == term_packets.Count - 2)
+                    if (i == term_packets.Count - 1)
                     {
                         term_packets_split.Add(term_packets[i]);
                     }
@@ -488,7 +486,7 @@ namespace ZenlaTor
                     double curValue = sens.getCalibrValue(term_packets[i].ExtendedData.getCounter(sens.SensorId-25));
 
                     double averageVelocity = 0;
-                    if (i != term_packets.Count - 2)
+                    if (i != term_packets.Count - 1)
                     {
                         TimeSpan ts = new TimeSpan();
                         ts = term_packets[i].Time - term_packets_split[term_packets_split.Count - 1].Time;
@@ -546,17 +544,17 @@ namespace ZenlaTor
             double begin_val = 0;
             double begin_val12 = 0;
             
-            for (int i = 0; i < term_packets.Count - 1; i++)
+            for (int i = 0; i < term_packets.Count; i++)
             {
                 DateTime curTime = new DateTime(term_packets[i].Time.Year, term_packets[i].Time.Month,
                     term_packets[i].Time.Day, 0, 0, 0);
                
-                if (comparedTime == curTime && i != term_packets.Count - 2)
+                if (comparedTime == curTime && i != term_packets.Count - 1)
                     term_packets_split.Add(term_packets[i]);
                 else
                 {
                     double sumCounters = 0;
-                    if (i == term_packets.Count - 2)
+                    if (i == term_packets.Count - 1)
                     {
                         term_packets_split.Add(term_packets[i]);
                     }
@@ -574,7 +572,7 @@ namespace ZenlaTor
                     double curValue = sens.getCalibrValue(term_packets[i].ExtendedData.getCounter(sens.SensorId-25));
 
                     double averageVelocity=0;
-                    if (i != term_packets.Count - 2)
+                    if (i != term_packets.Count - 1)
                     {
                         TimeSpan ts = new TimeSpan();
                         ts = term_packets[i].Time - term_packets_split[term_packets_split.Count - 1].Time;
@@ -631,17 +629,17 @@ namespace ZenlaTor
             double begin_val = 0;
             double begin_val12 = 0;
             
-            for (int i = 0; i < term_packets.Count - 1; i++)
+            for (int i = 0; i < term_packets.Count; i++)
             {
                 DateTime curTime = new DateTime(term_packets[i].Time.Year, term_packets[i].Time.Month,
                     1, 0, 0, 0);               
                 
-                if (comparedTime == curTime && i != term_packets.Count - 2)                
+                if (comparedTime == curTime && i != term_packets.Count - 1)                
                     term_packets_split.Add(term_packets[i]);
                 else
                 {
                     double sumCounters = 0;
-                    if (i == term_packets.Count - 2)
+                    if (i == term_packets.Count - 1)
                     {
                         term_packets_split.Add(term_packets[i]);
                     }
@@ -661,7 +659,7 @@ namespace ZenlaTor
                     double curValue = sens.getCalibrValue(term_packets[i].ExtendedData.getCounter(sens.SensorId-25));
 
                     double averageVelocity = 0;
-                    if (i != term_packets.Count - 2)
+                    if (i != term_packets.Count - 1)
                     {
                         TimeSpan ts = new TimeSpan();
                         ts = term_packets[i].Time - term_packets_split[term_packets_split.Count - 1].Time;              
