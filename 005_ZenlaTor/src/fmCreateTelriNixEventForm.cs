@@ -69,8 +69,8 @@ namespace ZenlaTor
                         convertSuccess = SpatialReference.ProjectPoint(ref x, ref y, shpf.Projection, "+proj=longlat +ellps=WGS84 +datum=WGS84 +no_defs");
                     }
                     // Save the new values to the cache
-                    camLat = x;
-                    camLon = y;
+                    camLat = y;
+                    camLon = x;
                     fillCoords();
                 }
             }
