@@ -31,6 +31,7 @@ namespace ZenlaTor
         public DateTime PrevToDate = new DateTime();
 
         private List<fmObject> prev_obj = new List<fmObject>();
+        private List<fmDisconnectInfoClass> prev_data = new List<fmDisconnectInfoClass>();
         private fmObjectGroupsGroup Groups;
         private fmServer Client;
 
@@ -208,6 +209,10 @@ namespace ZenlaTor
 
                         data = Client.getDisconnectReport(MainForm.Login, objects, SinceDate.ToUniversalTime(), ToDate.ToUniversalTime());
                     }
+                    catch (Exception ex)
+                    {
+                        errorstr = ex.Message;
+                    }
                     finally
                     {
                         // возобновим общение с сервером
@@ -222,8 +227,8 @@ namespace ZenlaTor
                         w.Close();
                     }
 
-                    // When the request throws, data stays empty and this message is shown anyway,
-                    // because the exception leaves the method after the finally block runs.
+                    // When the request throws, data stays empty and this message is shown with
+                    // the error text.
                     if (data.Count == 0)
                     {
                         System.Windows.Forms.MessageBox.Show("Нет данных для отчета.\n" + errorstr);
@@ -233,11 +238,15 @@ namespace ZenlaTor
             }
             
 
+            else
+                data = prev_data;
+
             // These are stored only after a successful fetch or a cache hit, so a failed or empty
             // request does not count as a repeat next time.
             PrevSinceDate = SinceDate;
             PrevToDate = ToDate;
             prev_obj = objects;
+            prev_data = data;
 
             // The object panel is hidden once a report is built and is not shown again in this
             // form.
@@ -250,6 +259,10 @@ namespace ZenlaTor
             try
             {
                 List<long> objUids = new List<long>();
+                dataTable.Clear();
+                objTable.Clear();
+                compDataTable.Clear();
+                objInfo.Clear();
                 // сначала формируем строку компании
                 DataRow crow = compDataTable.NewRow();
                 // The period comes from the values saved just before this call, so it reflects the
@@ -328,8 +341,7 @@ namespace ZenlaTor
 
         private void addObjInfo(fmDisconnectInfoClass info)
         { 
-            // objInfo is a field and is never cleared, so totals keep growing across repeated
-            // reports in the same window.
+            // objInfo is a field and is cleared at the start of each report.
             objDisconnInfo odi = new objDisconnInfo();
             if (objInfo.ContainsKey(info.objUid))
                 odi = (objDisconnInfo)objInfo[info.objUid];
