@@ -36,8 +36,8 @@ namespace ZenlaTor
 
         /// <summary>
         /// Builds a two-level tree, groups at the root and objects below. Null objects are skipped.
-        /// The index i follows group order, which matches the node index because the sort runs only
-        /// after filling.
+        /// Objects are added under the group node itself, so the sorted position of the group
+        /// does not matter.
         /// </summary>
         private void FillObjectsTree()
         {
@@ -54,6 +54,7 @@ namespace ZenlaTor
                     objnode.Tag = g;
                     objnode.ImageIndex = -1;
                     ObjectsTreeView.Nodes.Add(objnode);
+                    TreeNode groupnode = objnode;
                     //бегаем по объекта в итекущией группе
                     foreach (fmObject o in g.fmObjects)
                     {
@@ -74,7 +75,7 @@ namespace ZenlaTor
                                 "Число датчиков: " +
                                 o.Sensors.Count.ToString();
                             objnode.Tag = o;
-                            ObjectsTreeView.Nodes[i].Nodes.Add(objnode);                            
+                            groupnode.Nodes.Add(objnode);                            
                         }
                     }
                     i++;
@@ -167,6 +168,7 @@ namespace ZenlaTor
                 //запрос на показ
                 TimeSpan TimeZoneDelta = (First - First.ToUniversalTime());
                 string result;
+                Hashtable newData = null;
                 WaitForm wf = new WaitForm();
                 wf.Show(this);
                 result = null;
@@ -195,10 +197,10 @@ namespace ZenlaTor
                         }
                         catch { }
                     }
-                    // The requested data is written into the field data, keyed by object Uid, each
-                    // value being a list of DistanceDayReportClass; a null result string means
-                    // success.
-                    result = Client.getDistanceReport(MainForm.Login, objList, First.ToUniversalTime(), Second.ToUniversalTime(), out data, TimeZoneDelta.TotalHours, period, max_range, epsilon);
+                    // The requested data is returned keyed by object Uid, each value being a list
+                    // of DistanceDayReportClass, and is kept in the field data only when the null
+                    // result string means success.
+                    result = Client.getDistanceReport(MainForm.Login, objList, First.ToUniversalTime(), Second.ToUniversalTime(), out newData, TimeZoneDelta.TotalHours, period, max_range, epsilon);
                 }
                 finally
                 {
@@ -217,6 +219,7 @@ namespace ZenlaTor
                     MessageBox.Show("Ошибка при генерации отчета.\n" + result);
                     return;
                 }
+                data = newData;
             }
 
             // The cache keys are updated only after a successful query, because a failed report
@@ -283,13 +286,14 @@ namespace ZenlaTor
                         row.Cells[AvgSpeedColumn.Index].Value = str_speed;
                         row.Cells[RunColumn.Index].Value = list[j].RunTime;
                         //если день последний - отнимаем от него то, что не дошло до конца, иначе обычно
+                        TimeSpan day_start = (j == 0) ? First.TimeOfDay : TimeSpan.Zero;
                         if (j == (list.Count - 1))
                         {
                             TimeSpan last_diff= new TimeSpan(Second.Hour, Second.Minute, Second.Second);
-                            row.Cells[ParkingColumn.Index].Value = last_diff - list[j].RunTime; 
+                            row.Cells[ParkingColumn.Index].Value = last_diff - day_start - list[j].RunTime; 
                         }
                         else
-                            row.Cells[ParkingColumn.Index].Value = day_stop_time - list[j].RunTime; 
+                            row.Cells[ParkingColumn.Index].Value = day_stop_time - day_start - list[j].RunTime; 
                         dataGridView1.Rows.Add(row);
                         overall_dist += list[j].Distance;
                         overall_avg_speed += list[j].AvgSpeed;
