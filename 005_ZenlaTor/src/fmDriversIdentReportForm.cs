@@ -164,6 +164,10 @@ namespace ZenlaTor
                     }
                     allData = Client.getRouteDriverReport(MainForm.Login,objs, since.ToUniversalTime(), to.ToUniversalTime());
                 }
+                catch (Exception ex)
+                {
+                    exep = ex.Message;
+                }
                 finally
                 {
                     // Restarts refresh on a new background thread whether or not the fetch threw,
@@ -257,15 +261,15 @@ namespace ZenlaTor
                             objRow[routeArrivePlanTimeColumn] = data[i].routes[j].plan_stop.ToLocalTime().ToString("dd.MM.yyyy HH:mm");
                             // The sign of the difference is carried by each TimeSpan component.
                             // For 1 h 5 min 30 s late, Minutes=5, Seconds=30, Hours=1 and the text
-                            // is "01:05:30". When early, only the minutes part shows the minus
-                            // sign, and hours and days are prepended only when positive.
+                            // is "01:05:30". When early, only the leading part shows the minus
+                            // sign, and hours and days are prepended when not zero.
                             TimeSpan ts = (data[i].routes[j].stop - data[i].routes[j].plan_stop);
-                            string pTimeArrive = ts.Minutes.ToString("00") + ":" + Math.Abs(ts.Seconds).ToString("00");
+                            string pTimeArrive = (ts < TimeSpan.Zero ? "-" : "") + Math.Abs(ts.Minutes).ToString("00") + ":" + Math.Abs(ts.Seconds).ToString("00");
 
-                            if (ts.Hours > 0)
+                            if (ts.Hours != 0)
                                 pTimeArrive = ts.Hours.ToString("00") + ":" + pTimeArrive.Replace("-", "");
 
-                            if (ts.Days > 0)
+                            if (ts.Days != 0)
                                 pTimeArrive = ts.Days + "д " + pTimeArrive.Replace("-", "");
 
                             objRow[routeArriveDeltaColumn] = pTimeArrive;
@@ -283,12 +287,12 @@ namespace ZenlaTor
                         {
                             objRow[routeLeavePlanTimeColumn] = data[i].routes[j].plan_start.ToLocalTime().ToString("dd.MM.yyyy HH:mm");
                             TimeSpan ts = (data[i].routes[j].start - data[i].routes[j].plan_start);
-                            string pTimeArrive = ts.Minutes.ToString("00") + ":" + Math.Abs(ts.Seconds).ToString("00");
+                            string pTimeArrive = (ts < TimeSpan.Zero ? "-" : "") + Math.Abs(ts.Minutes).ToString("00") + ":" + Math.Abs(ts.Seconds).ToString("00");
 
-                            if (ts.Hours > 0)
+                            if (ts.Hours != 0)
                                 pTimeArrive = ts.Hours.ToString("00") + ":" + pTimeArrive.Replace("-", "");
 
-                            if (ts.Days > 0)
+                            if (ts.Days != 0)
                                 pTimeArrive = ts.Days + "д " + pTimeArrive.Replace("-", "");
 
                             objRow[routeLeaveDeltaColumn] = pTimeArrive;
