@@ -128,6 +128,10 @@ namespace ZenlaTor
                     // time with ToLocalTime before it is stored or shown.
                     rd = Client.getRouteDriverIdentsReport(MainForm.Login, sel_drivers, sd.ToUniversalTime(), td.ToUniversalTime());
                 }
+                catch (Exception ex)
+                {
+                    errMess = ex.Message;
+                }
                 finally
                 {
                     if (mainForm.IsConnected)
@@ -280,7 +284,8 @@ namespace ZenlaTor
                     {
                         // Merge step for a route seen before: each checkpoint that is still
                         // unidentified takes its data from this driver's identified checkpoint
-                        // whose "HH:mm - HH:mm" plan text is the same. Already identified
+                        // whose plan text ("HH:mm - HH:mm", or the point name for cleaners)
+                        // is the same. Already identified
                         // checkpoints keep their first owner.
                         for (int k = 0; k < rtinfo.idents.Count; k++)
                         {
@@ -289,6 +294,7 @@ namespace ZenlaTor
                             for (int x = 0; x < data[i].routes[j].idents.Count; x++)
                             {
                                 string plan_time = data[i].routes[j].idents[x].start_plan_time.ToLocalTime().ToString("HH:mm") + " - " + data[i].routes[j].idents[x].stop_plan_time.ToLocalTime().ToString("HH:mm");
+                                if (data[i].prof == "Уборщик") plan_time = data[i].routes[j].idents[x].usObjName;
                                 if (data[i].routes[j].idents[x].objUid == 0)
                                     continue;
                                 // The match compares formatted minute strings, so two checkpoints
@@ -321,9 +327,9 @@ namespace ZenlaTor
                 {
                     // The prefix 0/1/2 keeps conductor, guard and cleaner routes apart in their
                     // key. The key also contains the planned start formatted by the current
-                    // culture. Two routes of one profession with the same start but different
-                    // directions get the same key.
-                    string uid = "0 - " + routes[i].plan_start_time.ToString();
+                    // culture and the direction, so two routes of one profession with the same
+                    // start but different directions get different keys.
+                    string uid = "0 - " + routes[i].plan_start_time.ToString() + " - " + routes[i].routeDirection;
                     DataRow rt = condRoutesTable.NewRow();
                     rt[condRouteRelUidColumn] = uid;
                     rt[condRouteLatedataColumn] = routes[i].late_time;
@@ -367,7 +373,7 @@ namespace ZenlaTor
                 }
                 if (routes[i].profUid == "Охранник")
                 {
-                    string uid = "1 - " + routes[i].plan_start_time.ToString();
+                    string uid = "1 - " + routes[i].plan_start_time.ToString() + " - " + routes[i].routeDirection;
                     DataRow rt = ohrRoutesdataTable.NewRow();
                     rt[ohrRoutesRelUidColumn] = uid;
                     rt[ohrRoutesLateTimeColumn] = routes[i].late_time;
@@ -401,7 +407,7 @@ namespace ZenlaTor
                 }
                 if (routes[i].profUid == "Уборщик")
                 {
-                    string uid = "2 - " + routes[i].plan_start_time.ToString();
+                    string uid = "2 - " + routes[i].plan_start_time.ToString() + " - " + routes[i].routeDirection;
                     DataRow rt = uborRoutesTable.NewRow();
                     rt[uborRouteRelatUidColumn] = uid;
                     rt[uborRouteLateTimeColumn] = routes[i].late_time;
