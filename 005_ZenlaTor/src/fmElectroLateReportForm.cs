@@ -189,6 +189,10 @@ namespace ZenlaTor
                     // with ToLocalTime before formatting them.
                     responce = Client.getRouteReport(MainForm.Login, selected_objects, sinceDate.ToUniversalTime(), toDate.ToUniversalTime());
                 }
+                catch (Exception exc)
+                {
+                    ex = exc.Message;
+                }
                 finally
                 {
                     // This runs even if getRouteReport throws, so pinging and the refresh thread
