@@ -149,7 +149,7 @@ namespace ZenlaTor
                 pane.Title.IsVisible = false;
                 pane.XAxis.Title.Text = "Дата приема";
                 pane.XAxis.Type = zed21.AxisType.Date;
-                pane.XAxis.Scale.Format="dd.MM.yyyy hh:mm:ss";
+                pane.XAxis.Scale.Format="dd.MM.yyyy HH:mm:ss";
                 pane.ZoomStack.Clear();
                 pane.CurveList.Clear();
                 pane.GraphObjList.Clear();
@@ -182,7 +182,7 @@ namespace ZenlaTor
                     if (this.obj.Sensors[i].SensorType == FM_Library.fmSensorTypeEnum.ST_Counter)
                     {
                         if (((FM_Library.fmCounterSensorClass)this.obj.Sensors[i]).realSensorType == FM_Library.fmSensorTypeEnum.ST_Counter) continue;
-                        if (useSub) continue;
+                        if (useSub && (sens.SensorId == 26 || sens.SensorId == 27)) continue;
                         if (((FM_Library.fmCounterSensorClass)this.obj.Sensors[i]).useSub)
                         {
                             if (sens.SensorId == 26)
