@@ -109,6 +109,8 @@ namespace ZenlaTor
 
 		private void saveCoordsbutton_Click(object sender, EventArgs e)
 		{
+			double oldLat = crd.lat;
+			double oldLon = crd.lon;
 			try
 			{
 				// Exact double comparison: the request is skipped only when the position is
@@ -118,19 +120,23 @@ namespace ZenlaTor
 					MessageBox.Show("Координаты совпадают со старыми");
 					return;
 				}
-				// The card is updated before the server call, so after a failed save it already
-				// holds the new position.
+				// The card is updated before the server call and set back to the old position
+				// if the save fails.
 				crd.lat = lat;
 				crd.lon = lon;
 				string s = main.client.updateKUSPCards(MainForm.Login, crd, useForNewCheckBox.Checked);
 				// A null reply means success; any other string is the server's error text.
 				if (s != null)
 				{
+					crd.lat = oldLat;
+					crd.lon = oldLon;
 					MessageBox.Show("Ошибка: " + s);
 				}
 			}
 			catch (Exception ex)
 			{
+				crd.lat = oldLat;
+				crd.lon = oldLon;
 				MainForm.OnError(ex, true);
 			}
 		}
