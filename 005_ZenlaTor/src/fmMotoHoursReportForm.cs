@@ -203,6 +203,7 @@ namespace ZenlaTor
                 wf.Show(this);
 
                 string error = null;
+                Hashtable newData;
 
                 try
                 {
@@ -232,7 +233,7 @@ namespace ZenlaTor
                     }
 
                     error = Client.getDistanceReport(MainForm.Login, SelectedObjects, FirstDate.ToUniversalTime(), 
-                        SecondDate.ToUniversalTime(), out data, diff.TotalHours, period, max_range, epsilon);
+                        SecondDate.ToUniversalTime(), out newData, diff.TotalHours, period, max_range, epsilon);
                 }
                 finally
                 {
@@ -258,6 +259,7 @@ namespace ZenlaTor
                     MessageBox.Show("Ошибка при генерации отчета.\n" + error);
                     return;
                 }
+                data = newData;
             }
 
             // prev_obj keeps this call's list instance. A new list is built on every click, so
