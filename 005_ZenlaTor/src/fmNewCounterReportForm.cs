@@ -506,16 +506,16 @@ namespace ZenlaTor
                                 Row[TimeColumn] = curSplitDay.ToString("MMMM yyyy");
                                 if (UseSubcheckBox.Checked)
                                 {
-                                    // In subtraction mode cr1 and cr3 are dereferenced directly,
-                                    // so both pairs must have been matched.
-                                    if (cr1.subCounter == 1)
+                                    // In subtraction mode a pair whose sensor was not matched
+                                    // leaves its column empty.
+                                    if (cr1 != null && cr1.subCounter == 1)
                                         Row[Count1Column] = count1total - count2total;
-                                    if (cr1.subCounter == 2)
+                                    if (cr1 != null && cr1.subCounter == 2)
                                         Row[Count1Column] = count2total - count1total;
 
-                                    if (cr3.subCounter == 1)
+                                    if (cr3 != null && cr3.subCounter == 1)
                                         Row[Count3Column] = count3total - count4total;
-                                    if (cr3.subCounter == 2)
+                                    if (cr3 != null && cr3.subCounter == 2)
                                         Row[Count3Column] = count4total - count3total;
                                 }
                                 else
@@ -533,6 +533,14 @@ namespace ZenlaTor
                                 count3total = 0;
                                 count4total = 0;
 
+                                if (j == values.Count - 1 && values[j].Day.Month != curSplitDay.Month)
+                                {
+                                    curSplitDay = values[j].Day;
+                                    j--;
+                                    continue;
+                                }
+                                curSplitDay = values[j].Day;
+
                                 count1total += values[j].Counter1Value;
                                 count2total += values[j].Counter2Value;
 
@@ -549,14 +557,14 @@ namespace ZenlaTor
                             Row[TimeColumn] = values[j].Day.ToShortDateString();
                             if (UseSubcheckBox.Checked)
                             {
-                                if (cr1.subCounter == 1)
+                                if (cr1 != null && cr1.subCounter == 1)
                                     Row[Count1Column] = values[j].Counter1Value - values[j].Counter2Value;
-                                if (cr1.subCounter == 2)
+                                if (cr1 != null && cr1.subCounter == 2)
                                     Row[Count1Column] = values[j].Counter2Value - values[j].Counter1Value;
 
-                                if (cr3.subCounter == 1)
+                                if (cr3 != null && cr3.subCounter == 1)
                                     Row[Count3Column] = values[j].Counter3Value - values[j].Counter4Value;
-                                if (cr3.subCounter == 2)
+                                if (cr3 != null && cr3.subCounter == 2)
                                     Row[Count3Column] = values[j].Counter4Value - values[j].Counter3Value;
                             }
                             else
@@ -584,14 +592,14 @@ namespace ZenlaTor
                     
                     if (UseSubcheckBox.Checked)
                     {
-                        if (cr1.subCounter == 1)
+                        if (cr1 != null && cr1.subCounter == 1)
                             objTable.Rows[objTable.Rows.Count - 1][nTotalCount1Column] = (total1 - total2);
-                        if (cr1.subCounter == 2)
+                        if (cr1 != null && cr1.subCounter == 2)
                             objTable.Rows[objTable.Rows.Count - 1][nTotalCount1Column] = (total2 - total1);
                         
-                        if (cr3.subCounter == 1)
+                        if (cr3 != null && cr3.subCounter == 1)
                             objTable.Rows[objTable.Rows.Count - 1][nTotalCount3Column] = (total3 - total4);
-                        if (cr3.subCounter == 2)
+                        if (cr3 != null && cr3.subCounter == 2)
                             objTable.Rows[objTable.Rows.Count - 1][nTotalCount3Column] = (total4 - total3);
                     }
                     else
@@ -618,7 +626,8 @@ namespace ZenlaTor
                         
                         // Each getGraph call overwrites nGraphColumn, so the last present
                         // counter's chart is the one kept.
-                        objTable.Rows[objTable.Rows.Count - 1][nGraphColumn] = graphForm.getGraph(graphPath, true, xVals, yVals, cr1.CalibrationUnits, cr1.Name, "Дата приема");
+                        if (cr1 != null)
+                            objTable.Rows[objTable.Rows.Count - 1][nGraphColumn] = graphForm.getGraph(graphPath, true, xVals, yVals, cr1.CalibrationUnits, cr1.Name, "Дата приема");
                         if (cr2 != null && !UseSubcheckBox.Checked)
                             objTable.Rows[objTable.Rows.Count - 1][nGraphColumn] = graphForm.getGraph(graphPath, true, xVals, y2Vals, cr2.CalibrationUnits, cr2.Name, "Дата приема");
                         if (cr3 != null)
