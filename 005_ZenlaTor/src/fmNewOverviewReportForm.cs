@@ -899,7 +899,7 @@ namespace ZenlaTor
                     }
                     index++;
                 }
-                if (this.showDiagrammCheckBox.Checked)
+                if (this.showDiagrammCheckBox.Checked && (num > 0))
                 {
                     // The summary block uses uid -1 on both tables so the relation links its
                     // header to its diagram row; showCaption 0 hides the per-object caption for
@@ -921,9 +921,8 @@ namespace ZenlaTor
                     this.objTable.Rows.Add(row3);
                     DataRow row4 = this.dataTable.NewRow();
                     row4[this.ObRelUidColumn] = -1L;
-                    // If the diagram box is ticked but no selected object got data back, num stays
-                    // 0 and this division throws DivideByZeroException; the outer catch reports it
-                    // and the report is not refreshed.
+                    // The summary block is built only when at least one selected object got data
+                    // back, so num is never 0 here.
                     span = new TimeSpan(span.Ticks / num);
                     span2 = new TimeSpan(span2.Ticks / num);
                     span3 = new TimeSpan(span3.Ticks / num);
