@@ -619,6 +619,7 @@ namespace ZenlaTor
                 catch (Exception err)
                 {
                     MainForm.OnError(err, true);
+                    return;
                 }
                 finally
                 {
