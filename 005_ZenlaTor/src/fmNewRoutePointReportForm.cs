@@ -578,6 +578,10 @@ namespace ZenlaTor
                     // The period is sent in UTC.
                     reportData = Client.getRoutePointReport(MainForm.Login, sources, from_date.ToUniversalTime(), to_date.ToUniversalTime());
                 }
+                catch (Exception ex)
+                {
+                    errStr = ex.Message;
+                }
                 finally
                 {
                     if (mainForm.IsConnected)
