@@ -67,6 +67,7 @@ namespace ZenlaTor
                     tn.Tag = objGroup;
                     tn.ImageIndex = -1;
                     ObjectsTreeView.Nodes.Add(tn);
+                    TreeNode groupNode = tn;
                     foreach (fmObject obj in objGroup.fmObjects)
                     {
                         if (obj == null) continue;
@@ -78,12 +79,12 @@ namespace ZenlaTor
                             if (obj.Uid == selectedObj.Uid)
                                 tn.Checked = true;
                         }
-                        ObjectsTreeView.Nodes[count].Nodes.Add(tn);
+                        groupNode.Nodes.Add(tn);
                     }
                     if (selectedObj != null)
                     {
                         if (objGroup.Uid == selectedObj.GroupId)
-                            ObjectsTreeView.Nodes[count].Expand();
+                            groupNode.Expand();
                     }
                     count++;
                 }
@@ -197,6 +198,10 @@ namespace ZenlaTor
                     // Times are sent to the server in UTC and converted back to local time in
                     // generateReport.
                     reportInfo = Client.getRouteReport(MainForm.Login, objList, sinceDate.ToUniversalTime(), toDate.ToUniversalTime());
+                }
+                catch (Exception ex)
+                {
+                    exception = ex.Message;
                 }
                 finally
                 {
