@@ -255,6 +255,10 @@ namespace ZenlaTor
                     // back with ToLocalTime.
                     routeList=Client.getRouteReport(MainForm.Login, objList, SinceDate.ToUniversalTime(), ToDate.ToUniversalTime());
                 }
+                catch (Exception ex)
+                {
+                    error = ex.Message;
+                }
                 finally
                 {
                     if (mainForm.IsConnected)
@@ -362,18 +366,17 @@ namespace ZenlaTor
                              {
                                  pointRow[pointPlanArriveTimeColumn] = objData[j].visitedPoints[k].planATime.ToLocalTime().ToString("HH:mm:ss");
                                  // Deviation is actual minus planned, so a late arrival is
-                                 // positive and an early one is negative. The minutes part keeps
-                                 // its sign and the seconds are made absolute. For example, 5 min
-                                 // 30 s early gives "-05:30", and 1 h 5 min 30 s late gives
-                                 // "01:05:30".
+                                 // positive and an early one is negative. Only the leading part
+                                 // carries the minus sign. For example, 5 min 30 s early gives
+                                 // "-05:30", and 1 h 5 min 30 s late gives "01:05:30".
                                  TimeSpan diff = objData[j].visitedPoints[k].ATime - objData[j].visitedPoints[k].planATime;
-                                 string str = diff.Minutes.ToString("00") + ":" + Math.Abs(diff.Seconds).ToString("00");
-                                 // Hours are only prefixed when positive, and any minus sign is
-                                 // then stripped from the minutes part. A whole-day deviation is
+                                 string str = (diff < TimeSpan.Zero ? "-" : "") + Math.Abs(diff.Minutes).ToString("00") + ":" + Math.Abs(diff.Seconds).ToString("00");
+                                 // Hours are prefixed when not zero, and the minus sign then moves
+                                 // from the minutes part to them. A whole-day deviation is
                                  // prefixed the same way, so 1 day 1 h 5 min 30 s late gives "1д
                                  // 01:05:30".
-                                 if (diff.Hours > 0) str = diff.Hours.ToString("00")+":"+str.Replace("-","");
-                                 if (diff.Days > 0) str =diff.Days+"д "+ str.Replace("-", "");
+                                 if (diff.Hours != 0) str = diff.Hours.ToString("00")+":"+str.Replace("-","");
+                                 if (diff.Days != 0) str =diff.Days+"д "+ str.Replace("-", "");
                                  pointRow[pointDiffArriveColumn] = str;
                                  // The flag is 1 only when the absolute deviation in minutes is
                                  // strictly greater than the route's routeMinDiff. A deviation
@@ -389,9 +392,9 @@ namespace ZenlaTor
                              {
                                  pointRow[pointPlanLeaveTimeColumn] = objData[j].visitedPoints[k].planZTime.ToLocalTime().ToString("HH:mm:ss");
                                  TimeSpan diff = objData[j].visitedPoints[k].ZTime - objData[j].visitedPoints[k].planZTime;
-                                 string str = diff.Minutes.ToString("00") + ":" + Math.Abs(diff.Seconds).ToString("00");
-                                 if (diff.Hours > 0) str = diff.Hours.ToString("00") + ":" + str.Replace("-", "");
-                                 if (diff.Days > 0) str = diff.Days + "д " + str.Replace("-", "");
+                                 string str = (diff < TimeSpan.Zero ? "-" : "") + Math.Abs(diff.Minutes).ToString("00") + ":" + Math.Abs(diff.Seconds).ToString("00");
+                                 if (diff.Hours != 0) str = diff.Hours.ToString("00") + ":" + str.Replace("-", "");
+                                 if (diff.Days != 0) str = diff.Days + "д " + str.Replace("-", "");
                                  pointRow[pointDiffLeaveColumn] = str;
                                  if ((Math.Abs((objData[j].visitedPoints[k].ZTime - objData[j].visitedPoints[k].planZTime).TotalMinutes) > objData[j].routeMinDiff)) pointRow[pointColor2Column] = 1; else pointRow[pointColor2Column] = 0;
                              }
