@@ -156,6 +156,7 @@ namespace ZenlaTor
         {
             try
             {
+                obj1 = new List<fmObject>();
                 for (int i = 0; i < ObjectsTreeView.Nodes.Count; i++)
                     for (int j = 0; j < ObjectsTreeView.Nodes[i].Nodes.Count; j++)
                         if (ObjectsTreeView.Nodes[i].Nodes[j].Checked)
@@ -247,6 +248,15 @@ namespace ZenlaTor
                     MessageBox.Show("Нет данных для отчета");
                     return;
                 }
+                taskEventsTable.Clear();
+                pointVivsitTable.Clear();
+                taskDataTable.Clear();
+                objectTotalDataTable.Clear();
+                nTasksTable.Clear();
+                nObjectsTable.Clear();
+                groupsTable.Clear();
+                totalInfo.Clear();
+                groupInfo.Clear();
                 for (int i = 0; i < obj.Count; i++)
                 {
 
