@@ -866,6 +866,7 @@ namespace ZenlaTor
             {
                 // Only second-level nodes (objects under a group) are read; group nodes themselves
                 // are never added.
+                obj1 = new List<fmObject>();
                 for (int i = 0; i < this.ObjectsTreeView.Nodes.Count; i++)
                 {
                     for (int j = 0; j < this.ObjectsTreeView.Nodes[i].Nodes.Count; j++)
@@ -1043,10 +1044,10 @@ namespace ZenlaTor
                                     trdr2[taskStartColumn] = objReps[j].realStart.ToLocalTime();
                                 if (objReps[j].realStop.Year > 2000)
                                     trdr2[taskStopColumn] = objReps[j].realStop.ToLocalTime();
-                                // Duration is realStop minus realStart even when either bound was
-                                // left blank above, so a missing time still yields a (possibly
-                                // huge or negative) span string.
-                                trdr2[taskTimeColumn] = timeSpanToStr(objReps[j].realStop - objReps[j].realStart);
+                                // Duration is realStop minus realStart, shown only when both
+                                // bounds are set; otherwise the cell is left empty.
+                                if (objReps[j].realStart.Year > 2000 && objReps[j].realStop.Year > 2000)
+                                    trdr2[taskTimeColumn] = timeSpanToStr(objReps[j].realStop - objReps[j].realStart);
 
                                 taskDataTable.Rows.Add(trdr2);
                                 for (int l = 0; l < objReps[j].alarms.Count; l++)
@@ -1100,7 +1101,8 @@ namespace ZenlaTor
                             oti.totalMotoHour += objReps[j].motoHours;
                             // Total time sums the same realStop - realStart span shown per task,
                             // so the object total equals the sum of the task rows.
-                            oti.totalTime += objReps[j].realStop - objReps[j].realStart;
+                            if (objReps[j].realStart.Year > 2000 && objReps[j].realStop.Year > 2000)
+                                oti.totalTime += objReps[j].realStop - objReps[j].realStart;
                         }
                     }
                     DataRow otdr = objectTotalDataTable.NewRow();
