@@ -196,9 +196,11 @@ namespace ZenlaTor
         {
             try
             {
-                // obj1 and userObjs1 are fields and are never cleared here, so each click appends
-                // the ticked nodes to what earlier clicks collected. Only level-1 nodes are read;
+                // obj1 and userObjs1 are fields and are cleared here, so each click collects only
+                // the currently ticked nodes. Only level-1 nodes are read;
                 // group nodes at level 0 are skipped.
+                obj1.Clear();
+                userObjs1.Clear();
                 for (int i = 0; i < ObjectsTreeView.Nodes.Count; i++)
                     for (int j = 0; j < ObjectsTreeView.Nodes[i].Nodes.Count; j++)
                         if (ObjectsTreeView.Nodes[i].Nodes[j].Checked)
@@ -251,10 +253,9 @@ namespace ZenlaTor
                         data1=Client.getUserObjectReport(MainForm.Login, obj1, userObjs1, sinceTime.ToUniversalTime(), toTime.ToUniversalTime());
                         PrevSinceDate = sinceTime;
                         PrevToDate = toTime;
-                        // prev_obj now refers to the same list as obj1, so later Add calls on obj1
-                        // also change prev_obj. From then on, equalsObjectsList compares the list
-                        // with itself.
-                        prev_obj = obj1;
+                        // prev_obj holds a copy of obj1, so later changes to obj1 do not change
+                        // prev_obj.
+                        prev_obj = new List<fmObject>(obj1);
                         panel1.Visible = false;
                         generateReport(data1, obj1, userObjs1);
                     }
@@ -287,6 +288,8 @@ namespace ZenlaTor
             // Генерация отчета
             try
             {
+                dataTable.Rows.Clear();
+                nObjectsTable.Rows.Clear();
                 if (data.Count == 0)
                 {
                     MessageBox.Show("Нет данных для отчета");
