@@ -271,6 +271,7 @@ namespace ZenlaTor
                     catch (Exception exc)
                     {
                         MainForm.OnError(exc, true);
+                        return;
                     }
                     finally
                     {
