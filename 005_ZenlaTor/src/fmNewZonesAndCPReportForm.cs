@@ -271,15 +271,18 @@ namespace ZenlaTor
         }
 
         /// <summary>
-        /// Rows are appended to objTable, dataTable and totalTable, and info keeps growing; nothing
-        /// here clears them. Each extra run adds to the existing rows, and a second run with the
-        /// same objects fails on the unique key of nObjUidColumn; that error goes to
-        /// MainForm.OnError.
+        /// objTable, dataTable, totalTable and info are cleared at the start of each run and then
+        /// filled again, so each run shows only its own rows. Errors go to MainForm.OnError.
         /// </summary>
         public void generateReport(List<FM_Library.fmZonesAndCPReportInfo> data, List<FM_Library.fmObject> obj)
         {
             try
             {
+                dataTable.Rows.Clear();
+                totalTable.Rows.Clear();
+                objTable.Rows.Clear();
+                info.Clear();
+
                 for (int i = 0; i < obj.Count; i++)
                 {
                     DataRow row = objTable.NewRow();
