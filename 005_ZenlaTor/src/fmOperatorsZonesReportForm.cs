@@ -88,6 +88,7 @@ namespace ZenlaTor
                     node.Tag = g;
                     node.ImageIndex = -1;
                     ObjectsTreeView.Nodes.Add(node);
+                    TreeNode groupNode = node;
 
                     //объекты группы
                     foreach (FM_Library.fmObject o in g.fmObjects)
@@ -98,13 +99,13 @@ namespace ZenlaTor
                                 "\nОписание: " + o.Description + "\nЧисло датчиков: " + o.Sensors.Count.ToString();
                         node.Tag = o;
                         if (selectedObj != null && o.Uid == selectedObj.Uid) node.Checked = true;
-                        // Children are added through Nodes[cnt], which relies on the tree being
-                        // unsorted until the loop ends.
-                        ObjectsTreeView.Nodes[cnt].Nodes.Add(node);
+                        // Children are added through the group node itself, so the group's
+                        // position in a sorted tree does not matter.
+                        groupNode.Nodes.Add(node);
                     }
 
                     //раскрываем группу объектов, если внутри нее был ранее выбран объект
-                    if (selectedObj != null && g.Uid == selectedObj.GroupId) ObjectsTreeView.Nodes[cnt].Expand();
+                    if (selectedObj != null && g.Uid == selectedObj.GroupId) groupNode.Expand();
 
                     //переходим к следующей отображаемой группе
                     cnt++;
@@ -116,8 +117,8 @@ namespace ZenlaTor
             {
                 MainForm.OnError(ex, false);
             }
-            // Sorting happens after the tree is built, so the index-based inserts above stay
-            // valid.
+            // Sorting happens after the tree is built; the inserts above go through the group
+            // nodes directly.
             ObjectsTreeView.Sort();
         }
         /// <summary>
@@ -311,6 +312,7 @@ namespace ZenlaTor
                 catch (Exception ex)
                 {
                     MainForm.OnError(ex, false);
+                    error = ex.Message;
                 }
                 finally
                 {
