@@ -65,6 +65,7 @@ namespace ZenlaTor
 					node_group.Tag = gr;
 					node_group.ImageIndex = -1;
 					ObjectsTreeView.Nodes.Add(node_group);
+					TreeNode groupNode = node_group;
 
 					foreach (fmObject obj in gr.fmObjects)
 					{
@@ -77,10 +78,9 @@ namespace ZenlaTor
 								"\nОписание: " + obj.Description +
 								"\nЧисло датчиков: " + obj.Sensors.Count.ToString();
 							node_group.Tag = obj;
-							// The group was just appended at position 'index'. Sorting waits until
-							// after the loop so this position stays valid while children are
-							// added.
-							ObjectsTreeView.Nodes[index].Nodes.Add(node_group);
+							// Children are added through the group node itself, so the group's
+							// position in the sorted tree does not matter.
+							groupNode.Nodes.Add(node_group);
 						}
 					}
 
@@ -164,6 +164,7 @@ namespace ZenlaTor
 				WaitForm frm = new WaitForm();
 				frm.Show(this);
 				string err = null;
+				Hashtable newData = null;
 				try
 				{
 					// The main form's ping, refresh timer and refresh thread are stopped while the
@@ -185,7 +186,7 @@ namespace ZenlaTor
 						}
 						catch { }
 					}
-					err = Client.getParkingReport(MainForm.Login, selected, since.ToUniversalTime(), to.ToUniversalTime(), out data, Offset.TotalHours);
+					err = Client.getParkingReport(MainForm.Login, selected, since.ToUniversalTime(), to.ToUniversalTime(), out newData, Offset.TotalHours);
 				}
 				finally
 				{
@@ -209,6 +210,7 @@ namespace ZenlaTor
 					MessageBox.Show("Ошибка при генерации отчета.\n" + err);
 					return;
 				}
+				data = newData;
 			}
 
 			// The cache keys are stored only after a successful request or a cache hit. They must
