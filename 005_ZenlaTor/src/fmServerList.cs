@@ -66,10 +66,11 @@ namespace ZenlaTor {
                         // duplicate ip wins.
                         if (strArray.Length == 2) {
                             if (!this.ips.Contains(strArray[0])) {
+                                // The port is converted before the ip is added, so a port that is
+                                // not a number adds neither and the lists stay in step.
+                                int port = Convert.ToInt32(strArray[1]);
                                 this.ips.Add(strArray[0]);
-                                // If the port is not a number, the ip has already been added
-                                // without a port and the lists go out of step.
-                                this.ports.Add(Convert.ToInt32(strArray[1]));
+                                this.ports.Add(port);
                             }
                         }
                     } catch {
