@@ -737,6 +737,10 @@ namespace ZenlaTor
                     }
                     data1 = Client.getShiftsReport(MainForm.Login, objects, sinceTime.ToUniversalTime(), toTime.ToUniversalTime(), tz.TotalHours);
                 }
+                catch (Exception ex)
+                {
+                    err = ex.Message;
+                }
                 finally
                 {
                     if (mainForm.IsConnected)
