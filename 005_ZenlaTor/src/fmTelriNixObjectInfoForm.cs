@@ -25,6 +25,7 @@ namespace ZenlaTor
 
         private void fmTelriNixObjectInfoForm_FormClosing(object sender, FormClosingEventArgs e)
         {
+            if (e.CloseReason != CloseReason.UserClosing) return;
             this.Hide();
             // Cancelling keeps this instance undisposed, so the owner can call Show on it again;
             // without this the form would be disposed once closed.
