@@ -235,6 +235,10 @@ namespace ZenlaTor
                     objInfos =
                         Client.getTermoReport(MainForm.Login, objects, SinceDate.ToUniversalTime(), ToDate.ToUniversalTime(), utc_diff.TotalHours, showAlarmscheckBox.Checked, onlyWorkTimecheckBox.Checked);
                 }
+                catch (Exception ex)
+                {
+                    log = ex.Message;
+                }
                 finally
                 {
                     if (mainForm.IsConnected)
