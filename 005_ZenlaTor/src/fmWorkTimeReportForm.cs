@@ -227,6 +227,10 @@ namespace ZenlaTor
                     data = Client.getWorkTimeReport(MainForm.Login, objectsList, sinceTime.ToUniversalTime(),
                         toTime.ToUniversalTime(), ts.TotalHours);
                 }
+                catch (Exception ex)
+                {
+                    errorMessage = ex.Message;
+                }
                 finally
                 {
                     if (mainForm.IsConnected)
@@ -239,8 +243,7 @@ namespace ZenlaTor
                     }
                     wf.Close();
                 }
-                // errorMessage is never assigned in this method, so this branch does not run; an
-                // exception from the request propagates after the finally block.
+                // errorMessage holds the text of an exception thrown by the request.
                 if (errorMessage != null)
                 {
                     MessageBox.Show("Ошибка при генерации отчета.\n" + errorMessage);
