@@ -109,7 +109,6 @@ namespace FM_Library
                         //передача данный из "чёрного ящика" - оповещения отдельно обрабатываем
                         checkBlackBoxAlarm(ref conn, Value, CoordId, EvTime, p);
 
-                        LastPriority = p;
                         return p;
                     }
 
@@ -141,12 +140,13 @@ namespace FM_Library
                     LastCoordId = CoordId;
                 }
                 // если необходимо закрыть тревогу
-                else if (WasSend)
+                else if (WasSend && pak_type == LanviNo.PaketType.PT_current)
                     base.closeAlarm(ref conn, Value, CoordId, EvTime, p);
 
                 // LastPriority is updated even when the alarm calls throw, because the catch sits
                 // outside this assignment's path only for the failing call.
-                LastPriority = p;
+                if (pak_type == LanviNo.PaketType.PT_current)
+                    LastPriority = p;
             }
             catch (Exception ex) { fmServer.OnError(ex); }
             
@@ -203,8 +203,8 @@ namespace FM_Library
                             //создаём и закрываем тревогу по текущему события
                             beginAndCloseAlarm(ref conn, Speed, CoordId, EvTime,pr);
                             //исправляем начало тревоги по правому событию на текущее с сохранением всех остальных полей
-                            reopenAlarm(ref conn, Speed, CoordId, 
-                                d.Rows[0]["zend"], EvTime, pr, d.Rows[0]["alarmtext"].ToString(),
+                            reopenAlarm(ref conn, Speed, long.Parse(t_next.Rows[0]["coordid"].ToString()), 
+                                d.Rows[0]["zend"], EvTime, (fmPriorityEnum)int.Parse(d.Rows[0]["priority"].ToString()), d.Rows[0]["alarmtext"].ToString(),
                                 alarm_id_next);
                         }
                     }
@@ -364,8 +364,9 @@ namespace FM_Library
                     beginAndCloseAlarm(ref conn, Speed, CoordId, EvTime, pr);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             { 
+                fmServer.OnError(ex);
             }
             finally
             {
@@ -496,9 +497,10 @@ namespace FM_Library
 
             long unique_id = (long)uuid;
 
-            //присваиваем все оповещения с нужным идентификатором нового идентификатора
-            comm.CommandText = string.Format("update fm_a{0} set alarmid={1} where alarmid={2}",
+            // Rows of the old alarm after EvTime get the id of the new alarm.
+            comm.CommandText = string.Format("update fm_a{0} set alarmid={1} where alarmid={2} and eventtime>@evtime",
                 ObjectIMEI, unique_id, old_uid);
+            comm.Parameters.AddWithValue("@evtime", EvTime);
             comm.ExecuteNonQuery();
         }
         ///////////////////////////////////////

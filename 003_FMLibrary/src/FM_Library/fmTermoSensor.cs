@@ -386,7 +386,8 @@ namespace FM_Library
                                     double Speed, Int64 CoordId, DateTime EvTime, fmPriorityEnum pr)
         {
             // Merges a stored reading that arrives late with the alarm rows of this sensor around
-            // its time. Speed holds the calibrated value. All errors are swallowed.
+            // its time. Speed holds the calibrated value. All errors are reported through
+            // fmServer.OnError.
             MySqlCommand comm = new MySqlCommand("", conn);
             MySqlDataAdapter da = new MySqlDataAdapter("", conn);
 
@@ -436,7 +437,7 @@ namespace FM_Library
                             beginAndCloseAlarm(ref conn, Speed, CoordId, EvTime, pr);
 
                             //заново открывавем прежнюю тревогу уже с новой начальной координатой
-                            reopenAlarm(ref conn, Speed, CoordId, al.Rows[0]["zend"], EvTime, pr, al.Rows[0]["alarmtext"].ToString(),cur_alarm);
+                            reopenAlarm(ref conn, Speed, long.Parse(cur_dt.Rows[0]["coordid"].ToString()), al.Rows[0]["zend"], EvTime, (fmPriorityEnum)int.Parse(al.Rows[0]["priority"].ToString()), al.Rows[0]["alarmtext"].ToString(),cur_alarm);
                         }
                     }
                     else
@@ -578,9 +579,9 @@ namespace FM_Library
                 }
                 #endregion
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-              
+                fmServer.OnError(ex);
             }
             finally
             {
@@ -659,8 +660,9 @@ namespace FM_Library
             comm.CommandText = "select LAST_INSERT_ID()";
             Int64 Alarm_ID = Convert.ToInt64(comm.ExecuteScalar());
 
-            //Заменим все альфа на ИД новой тревоги
-            comm.CommandText = string.Format("update fm_a{0} set alarmid={1} where alarmid={2}",ObjectIMEI,Alarm_ID,old_uid);
+            // Rows of the old alarm after EvTime get the id of the new alarm.
+            comm.CommandText = string.Format("update fm_a{0} set alarmid={1} where alarmid={2} and eventtime>@evtime",ObjectIMEI,Alarm_ID,old_uid);
+            comm.Parameters.AddWithValue("@evtime", EvTime);
             comm.ExecuteNonQuery();
         }
 
