@@ -376,7 +376,10 @@ namespace ZenlaTor
                     if (i < TraceInfo.Count - 1)
                     {
                         if (!obj.useSpeedforDist)
-                            dist += GeogrToMetric(TraceInfo[i].Lat, TraceInfo[i].Lon, TraceInfo[i + 1].Lat, TraceInfo[i + 1].Lon, 0, 0);
+                        {
+                            if (TraceInfo[i + 1].Lat != 0 || TraceInfo[i + 1].Lon != 0)
+                                dist += GeogrToMetric(TraceInfo[i].Lat, TraceInfo[i].Lon, TraceInfo[i + 1].Lat, TraceInfo[i + 1].Lon, 0, 0);
+                        }
                         else
                         {
                             Terminal_Paket tp1 = null, tp2 = null;
