@@ -2,7 +2,9 @@ extern alias client;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Data;
 using System.IO;
+using System.Linq;
 using System.Xml;
 using FM_Library;
 using Xunit;
@@ -147,5 +149,57 @@ public class ClientFormsTests
     {
         Assert.Equal("http://10.0.0.5/snap.jpg", fmTelriNixActiveXForm.videoUrl(new fmCam { moniker = "http://10.0.0.5/snap.jpg" }));
         Assert.Equal("http://127.0.0.1:3107/4", fmTelriNixActiveXForm.videoUrl(new fmCam { host = "127.0.0.1:3107", moniker = "4" }));
+    }
+
+    /// <summary>The company line and logo the report forms print, shipped beside the client.</summary>
+    static void CompanyFiles()
+    {
+        MainForm.companyPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "company.name");
+        MainForm.logoPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "logo.jpg");
+    }
+
+    [Fact]
+    public void ElectroIdentsKeepsTwoRoutesOfOneStartInTwoDirections()
+    {
+        CompanyFiles();
+        DateTime start = new DateTime(2024, 3, 1, 6, 0, 0, DateTimeKind.Utc);
+        fmDriverRouteIdentInfo d = new fmDriverRouteIdentInfo { name = "Иванов И.И.", prof = "Кондуктор" };
+        foreach (string dir in new[] { "Вокзал - Рынок", "Рынок - Вокзал" })
+        {
+            fmDriverRouteRouteInfo r = new fmDriverRouteRouteInfo { direct = dir, plan_start = start, plan_stop = start.AddHours(1) };
+            r.idents.Add(new fmDriverRouteRfidInfo { start_plan_time = start, stop_plan_time = start.AddMinutes(10) });
+            d.routes.Add(r);
+        }
+        fmServer none = null;
+        using (fmElectroIdentsReportForm f = new fmElectroIdentsReportForm(new fmObjectGroupsGroup(), ref none, null, new List<fmDriver>()))
+        {
+            f.generateReport(new List<fmDriver>(), new List<fmDriverRouteIdentInfo> { d });
+            Assert.Equal(new[] { "Вокзал - Рынок", "Рынок - Вокзал" },
+                ClientSession.Get<DataTable>(f, "condRoutesTable").Rows.Cast<DataRow>().Select(r => (string)r["condRouteNamedataColumn"]));
+        }
+    }
+
+    [Fact]
+    public void TaskWayTotalCountsOnlyTasksWithBothTimes()
+    {
+        CompanyFiles();
+        fmObjectGroupsGroup groups = new fmObjectGroupsGroup();
+        fmObjectGroup g = new fmObjectGroup("Колонна", "");
+        fmObject bus = new fmObject { Uid = 7, Name = "ЛиАЗ 12" };
+        g.fmObjects.Add(bus);
+        groups.Groups.Add(g);
+        // One trip done in an hour, one started and not yet finished.
+        DateTime t = new DateTime(2024, 3, 1, 8, 0, 0, DateTimeKind.Utc);
+        List<fmTaskWayReportInfo> data = new List<fmTaskWayReportInfo>
+        {
+            new fmTaskWayReportInfo { taskUid = 1, objUid = 7, taskName = "Рейс 1", taskStart = t, taskStop = t.AddHours(1), realStart = t, realStop = t.AddHours(1) },
+            new fmTaskWayReportInfo { taskUid = 2, objUid = 7, taskName = "Рейс 2", taskStart = t.AddHours(2), taskStop = t.AddHours(3), realStart = t.AddHours(2) }
+        };
+        fmServer none = null;
+        using (fmNewTaskWayReportFormForm f = new fmNewTaskWayReportFormForm(groups, ref none, null))
+        {
+            f.generateReport(data, new List<fmObject> { bus });
+            Assert.Equal("01:00", ClientSession.Get<DataTable>(f, "objectTotalDataTable").Rows[0]["totalTimeTasksColumn"]);
+        }
     }
 }

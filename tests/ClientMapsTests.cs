@@ -75,6 +75,20 @@ public class ClientMapsTests
     }
 
     [Fact]
+    public void Maps_C5_GMTraceLengthLeavesOutAPointWithoutAFix()
+    {
+        GMForm form = GmMap(TempDir());
+        fmObject car = new fmObject();
+        car.Uid = 8; car.Name = "8";
+        // Two fixes 0.01 deg of latitude apart, then a point without a fix, stored as (0, 0).
+        List<fmTrackPoint> pts = new List<fmTrackPoint>();
+        foreach (double[] c in new[] { new[] { 58.0, 56.3 }, new[] { 58.01, 56.3 }, new[] { 0.0, 0.0 } })
+            pts.Add(new fmTrackPoint { Lat = c[0], Lon = c[1], speed = 40, time = new DateTime(2024, 5, 1, 8, pts.Count, 0) });
+        GMClass.PaintTrace(form, pts, car, Color.Blue);
+        Assert.Equal(new CountDistanceClass().Distance(58.0, 56.3, 58.01, 56.3, 0, 0), form.TraceInfo.TraceLength, 3);
+    }
+
+    [Fact]
     public void Maps_C5_WinGisMapFileKeepsLayersInOrderWithTheirParameters()
     {
         string dir = TempDir();

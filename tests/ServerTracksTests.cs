@@ -222,4 +222,30 @@ public class ServerTracksTests : IClassFixture<ServerTracksFixture>
         Assert.Equal(0L, Convert.ToInt64(ServerTests.Scalar(host.Db, "select count(*) from fm_plocAB000042")));
         Assert.Equal(pts[1].Uid, Convert.ToInt64(Alarm(Alarms(tractor.Uid), fmAlarmTypeEnum.AT_Sensor, "Большой расход")["aend"]));
     }
+
+    [Fact]
+    public void S3_LateReadingOfAnotherLevelSplitsTheSensorAlarmAndEachPartKeepsItsPoints()
+    {
+        // Analog 1 in volts: 3-5 V is a warning, 5-9 V an alarm of a higher level.
+        fmAnalogSensor pressure = new fmAnalogSensor { Name = "Давление", SensorId = 1 };
+        pressure.Priority.addPriority(fmPriorityEnum.P_UnSerious, 5, 3, "Давление высокое");
+        pressure.Priority.addPriority(fmPriorityEnum.P_Serious, 9, 5, "Давление критическое");
+        fmObject pump = Create(new fmIntelliTracX8 { Name = "Pump X8", IMEI = "1000000803", Sensors = new List<fmSensor> { pressure } }, fmObjectClassEnum.OC_IntelliTracX8);
+
+        // Warnings at t0 and t2 make one alarm; the higher reading of t1 arrives after them.
+        DateTime t0 = DateTime.UtcNow.AddMinutes(-10);
+        ServerTests.Terminal(host, Itx8("1000000803", t0, 55.750, 37.9, 4, 0), Itx8("1000000803", t0.AddMinutes(2), 55.760, 37.9, 4, 0));
+        WaitPoints(pump.IMEI, t0.AddMinutes(-1), t0.AddMinutes(3), 2);
+        ServerTests.Terminal(host, Itx8("1000000803", t0.AddMinutes(1), 55.755, 37.9, 6, 0));
+        List<fmTrackPoint> pts = WaitPoints(pump.IMEI, t0.AddMinutes(-1), t0.AddMinutes(3), 3);
+        Assert.Equal(new[] { 55.750, 55.755, 55.760 }, pts.Select(p => Math.Round(p.Lat, 3)));
+
+        // The warning is cut at t0, t1 is an alarm of its own, and the warning goes on from t2 under
+        // a new id: each part starts at its own point and keeps it.
+        DataTable alarms = Alarms(pump.Uid);
+        Assert.Equal(new[] { (int)fmPriorityEnum.P_UnSerious, (int)fmPriorityEnum.P_Serious, (int)fmPriorityEnum.P_UnSerious },
+            alarms.Rows.Cast<DataRow>().Select(r => Convert.ToInt32(r["priority"])));
+        Assert.Equal(pts.Select(p => p.Uid + ":" + p.Uid), alarms.Rows.Cast<DataRow>().Select(r => r["aend"] + ":" +
+            ServerTests.Scalar(host.Db, "select group_concat(coordid) from fm_a" + pump.IMEI + " where alarmid=" + r["uid"])));
+    }
 }
