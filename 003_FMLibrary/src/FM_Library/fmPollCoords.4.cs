@@ -510,11 +510,11 @@ namespace FM_Library
                 // coordBinding may change tp through ref before the coordinates are read. Its
                 // result is both the third coordtype digit and the bind reason.
                 int num3 = (int)coordBinding(ref tp, IMEI, obj);
-                // tp.GPSData is read here without a null check. With format "###.########", zero
-                // formats as an empty string, so it is replaced by "0".
-                string Lat = tp.GPSData.Latitude.ToString("###.########", new CultureInfo("en-US"));
+                // A packet without GPS data gets "0". With format "###.########", zero formats as
+                // an empty string, so it is replaced by "0".
+                string Lat = tp.GPSData != null ? tp.GPSData.Latitude.ToString("###.########", new CultureInfo("en-US")) : "0";
                 if (string.IsNullOrEmpty(Lat)) Lat = "0";
-                string Lon = tp.GPSData.Longitude.ToString("###.########", new CultureInfo("en-US"));
+                string Lon = tp.GPSData != null ? tp.GPSData.Longitude.ToString("###.########", new CultureInfo("en-US")) : "0";
                 if (string.IsNullOrEmpty(Lon)) Lon = "0";
                 byte[] array = null;
 
