@@ -79,16 +79,17 @@ namespace FM_Library
             fm1CServerConfiguration f1cConf = new fm1CServerConfiguration();
             if (f1cConf.loadConfig() && f1cConf.use1C)
             {
-              string currentBase = conn.Database;
-              // The accounting insert runs in another schema on the same connection; the original
-              // database is restored afterwards because the connection is used after it.
-              conn.ChangeDatabase(f1cConf.BaseName);
-              comm.CommandText = String.Format("insert into fm_1c_object (id,imei,obj_type,name) values({0},@imei,@objtype,@name)", this.Uid);
-              comm.Parameters.AddWithValue("@imei", this.IMEI.Replace("agv7", ""));
-              comm.Parameters.AddWithValue("@objtype", "AGv7");
-              comm.Parameters.AddWithValue("@name", this.Name ?? "");
-              comm.ExecuteNonQuery();
-              conn.ChangeDatabase(currentBase);
+              // The 1C row is written over its own connection, made from the 1C settings.
+              using (MySqlConnection conn1C = new MySqlConnection(f1cConf.getConnString()))
+              {
+                  conn1C.Open();
+                  comm.Connection = conn1C;
+                  comm.CommandText = String.Format("insert into fm_1c_object (id,imei,obj_type,name) values({0},@imei,@objtype,@name)", this.Uid);
+                  comm.Parameters.AddWithValue("@imei", this.IMEI.Replace("agv7", ""));
+                  comm.Parameters.AddWithValue("@objtype", "AGv7");
+                  comm.Parameters.AddWithValue("@name", this.Name ?? "");
+                  comm.ExecuteNonQuery();
+              }
             }
             
           }

@@ -50,18 +50,19 @@ namespace FM_Library
 
                 //1С
 				fm1CServerConfiguration SetUp = new fm1CServerConfiguration();
-				// The accounting insert reuses this connection on another database and then
-				// switches back, because the command is bound to this connection.
+				// The 1C row is written over its own connection, made from the 1C settings.
 				if (SetUp.loadConfig() && SetUp.use1C)
 				{
-					string old = conn.Database;
-					conn.ChangeDatabase(SetUp.BaseName);
-					com.Parameters.Clear();
-					com.CommandText = string.Format("insert into fm_1c_object (id,imei,obj_type,name) values({1},@imei,'{0}',@name)", "Autopeleng", Uid);
-					com.Parameters.AddWithValue("@imei", IMEI);
-					com.Parameters.AddWithValue("@name", Name);
-					com.ExecuteNonQuery();
-					conn.ChangeDatabase(old);
+					using (MySqlConnection conn1C = new MySqlConnection(SetUp.getConnString()))
+					{
+						conn1C.Open();
+						com.Connection = conn1C;
+						com.Parameters.Clear();
+						com.CommandText = string.Format("insert into fm_1c_object (id,imei,obj_type,name) values({1},@imei,'{0}',@name)", "Autopeleng", Uid);
+						com.Parameters.AddWithValue("@imei", IMEI);
+						com.Parameters.AddWithValue("@name", Name);
+						com.ExecuteNonQuery();
+					}
 				}
             }
             catch (Exception e)

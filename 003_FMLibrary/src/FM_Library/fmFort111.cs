@@ -101,13 +101,15 @@ namespace FM_Library
                 fm1CServerConfiguration cfg = new fm1CServerConfiguration();
                 if (cfg.loadConfig() && cfg.use1C)
                 {
-                    //Change database
-                    string bn = conn.Database;
-                    conn.ChangeDatabase(cfg.BaseName);
-                    cmd.CommandText = string.Format("insert into fm_1c_object (id,imei,obj_type,name) values({1},@imei,'{0}',@name)", new object[] {
-                        "Fort111", Uid });
-                    cmd.ExecuteNonQuery();
-                    conn.ChangeDatabase(bn);
+                    // The 1C row is written over its own connection, made from the 1C settings.
+                    using (MySqlConnection conn1C = new MySqlConnection(cfg.getConnString()))
+                    {
+                        conn1C.Open();
+                        cmd.Connection = conn1C;
+                        cmd.CommandText = string.Format("insert into fm_1c_object (id,imei,obj_type,name) values({1},@imei,'{0}',@name)", new object[] {
+                            "Fort111", Uid });
+                        cmd.ExecuteNonQuery();
+                    }
                 }
             }
             catch (Exception ex)

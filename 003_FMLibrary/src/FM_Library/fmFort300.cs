@@ -122,18 +122,18 @@ namespace FM_Library
         if (config1C.loadConfig())
           if (config1C.use1C)
           {
-            string dbname = conn.Database;
-            // The same connection is pointed at the accounting database and then switched back. If
-            // the insert throws, the switch back is skipped, but the connection is closed in
-            // finally anyway.
-            conn.ChangeDatabase(config1C.BaseName);
-            cmd.Parameters.Clear();
-            cmd.CommandText = "insert into fm_1c_object (id,imei,obj_type,name) values(@id,@imei,'Fort300',@name)";
-            cmd.Parameters.AddWithValue("@id", this.Uid);
-            cmd.Parameters.AddWithValue("@imei", Convert.ToString(this.IMEI));
-            cmd.Parameters.AddWithValue("@name", Convert.ToString(this.Name));
-            cmd.ExecuteNonQuery();
-            conn.ChangeDatabase(dbname);
+            // The 1C row is written over its own connection, made from the 1C settings.
+            using (MySqlConnection conn1C = new MySqlConnection(config1C.getConnString()))
+            {
+                conn1C.Open();
+                cmd.Connection = conn1C;
+                cmd.Parameters.Clear();
+                cmd.CommandText = "insert into fm_1c_object (id,imei,obj_type,name) values(@id,@imei,'Fort300',@name)";
+                cmd.Parameters.AddWithValue("@id", this.Uid);
+                cmd.Parameters.AddWithValue("@imei", Convert.ToString(this.IMEI));
+                cmd.Parameters.AddWithValue("@name", Convert.ToString(this.Name));
+                cmd.ExecuteNonQuery();
+            }
           }
 
       }

@@ -57,16 +57,16 @@ namespace FM_Library
                 fm1CServerConfiguration configuration = new fm1CServerConfiguration();
                 if (configuration.loadConfig() && configuration.use1C)
                 {
-                    // The connection's default database is switched for the export and then
-                    // restored. If the insert throws, the restore is skipped, but the connection
-                    // is closed anyway.
-                    string database = conn.Database;
-                    conn.ChangeDatabase(configuration.BaseName);
-                    // @imei is still on the command from the listener insert and is reused here.
-                    command.CommandText = string.Format("insert into fm_1c_object (id,imei,obj_type,name) values({1},@imei,'{0}',@name)", new object[] { "TR102", Uid });
-                    command.Parameters.AddWithValue("@name", Name ?? "");
-                    command.ExecuteNonQuery();
-                    conn.ChangeDatabase(database);
+                    // The 1C row is written over its own connection, made from the 1C settings.
+                    using (MySqlConnection conn1C = new MySqlConnection(configuration.getConnString()))
+                    {
+                        conn1C.Open();
+                        command.Connection = conn1C;
+                        // @imei is still on the command from the listener insert and is reused here.
+                        command.CommandText = string.Format("insert into fm_1c_object (id,imei,obj_type,name) values({1},@imei,'{0}',@name)", new object[] { "TR102", Uid });
+                        command.Parameters.AddWithValue("@name", Name ?? "");
+                        command.ExecuteNonQuery();
+                    }
                 }
             }
             catch (Exception exception)

@@ -65,16 +65,17 @@ namespace FM_Library
                 {
                     if (conf.use1C)
                     {
-                        // The current database is restored afterwards so later use of the
-                        // connection hits the main schema.
-                        string cdb = conn.Database;
-                        conn.ChangeDatabase(conf.BaseName);
-                        cmd.CommandText = String.Format("insert into fm_1c_object (id,imei,obj_type,name) values({1},@imei,'{0}',@name)", "TR151", Uid);
-                        cmd.Parameters.AddWithValue("@imei", IMEI);
-                        cmd.Parameters.AddWithValue("@name", Name);
-                        cmd.ExecuteNonQuery();
-                        cmd.Parameters.Clear();
-                        conn.ChangeDatabase(cdb);
+                        // The 1C row is written over its own connection, made from the 1C settings.
+                        using (MySqlConnection conn1C = new MySqlConnection(conf.getConnString()))
+                        {
+                            conn1C.Open();
+                            cmd.Connection = conn1C;
+                            cmd.CommandText = String.Format("insert into fm_1c_object (id,imei,obj_type,name) values({1},@imei,'{0}',@name)", "TR151", Uid);
+                            cmd.Parameters.AddWithValue("@imei", IMEI);
+                            cmd.Parameters.AddWithValue("@name", Name);
+                            cmd.ExecuteNonQuery();
+                            cmd.Parameters.Clear();
+                        }
                     }
                 }
             }

@@ -78,18 +78,19 @@ namespace FM_Library
                     // set.
                     if (cfgLoad && cfg.use1C)
                     {
-                        string currDb = connection.Database;
 
-                        // This switches databases on the same connection. If the insert throws,
-                        // the switch back never runs, but the connection is closed anyway.
-                        connection.ChangeDatabase(cfg.BaseName);
-                        command.Parameters.Clear();
-                        command.CommandText = string.Format("insert into fm_1c_object (id,imei,obj_type,name) values({0},@imei,@objType,@name)", Uid);
-                        command.Parameters.AddWithValue("@imei", IMEI);
-                        command.Parameters.AddWithValue("@objType", "TR203");
-                        command.Parameters.AddWithValue("@name", Name);
-                        command.ExecuteNonQuery();
-                        connection.ChangeDatabase(currDb);
+                        // The 1C row is written over its own connection, made from the 1C settings.
+                        using (MySqlConnection conn1C = new MySqlConnection(cfg.getConnString()))
+                        {
+                            conn1C.Open();
+                            command.Connection = conn1C;
+                            command.Parameters.Clear();
+                            command.CommandText = string.Format("insert into fm_1c_object (id,imei,obj_type,name) values({0},@imei,@objType,@name)", Uid);
+                            command.Parameters.AddWithValue("@imei", IMEI);
+                            command.Parameters.AddWithValue("@objType", "TR203");
+                            command.Parameters.AddWithValue("@name", Name);
+                            command.ExecuteNonQuery();
+                        }
                     }
                 }
                 catch (Exception ex)

@@ -82,20 +82,20 @@ namespace FM_Library
                     if (sc1c.use1C)
                     {
                         //Сохраняем id и imei из параметров объекта в БД графическог сервера в таблицу fm_1c_object
-                        string currBase = conn.Database;
-                        // The same connection is switched to the accounting database and then
-                        // back, so the restore on the next lines must follow every insert done
-                        // there.
-                        conn.ChangeDatabase(sc1c.BaseName);
-                        // The listener parameters are cleared because this command object is
-                        // reused and @imei would otherwise keep its trimmed value.
-                        cmd.Parameters.Clear();
-                        cmd.CommandText = @"insert into fm_1c_object (id,imei,obj_type,name) values(@id,@imei,'Granit',@name)";
-                        cmd.Parameters.AddWithValue("@id", Uid);
-                        cmd.Parameters.AddWithValue("@imei", IMEI);
-                        cmd.Parameters.AddWithValue("@name", Name);
-                        cmd.ExecuteNonQuery();
-                        conn.ChangeDatabase(currBase);
+                        // The 1C row is written over its own connection, made from the 1C settings.
+                        using (MySqlConnection conn1C = new MySqlConnection(sc1c.getConnString()))
+                        {
+                            conn1C.Open();
+                            cmd.Connection = conn1C;
+                            // The listener parameters are cleared because this command object is
+                            // reused and @imei would otherwise keep its trimmed value.
+                            cmd.Parameters.Clear();
+                            cmd.CommandText = @"insert into fm_1c_object (id,imei,obj_type,name) values(@id,@imei,'Granit',@name)";
+                            cmd.Parameters.AddWithValue("@id", Uid);
+                            cmd.Parameters.AddWithValue("@imei", IMEI);
+                            cmd.Parameters.AddWithValue("@name", Name);
+                            cmd.ExecuteNonQuery();
+                        }
                     }
                 }
 

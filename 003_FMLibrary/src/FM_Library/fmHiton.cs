@@ -83,20 +83,19 @@ namespace FM_Library
                     fm1CServerConfiguration cfg = new fm1CServerConfiguration();
                     if (cfg.loadConfig() && cfg.use1C)
                     {
-                        /// Сохраняем текущую базу данных
-                        string CurrDb = conn.Database;
-                        // The same connection is switched to the accounting database and switched
-                        // back afterwards. If the insert throws, the switch back is skipped, but
-                        // the connection is closed in finally anyway.
-                        conn.ChangeDatabase(cfg.BaseName);
-                        // Unlike the listener row, this row stores the IMEI unchanged, with the
-                        // "hiton" part still in it.
-                        cmd.CommandText = String.Format("insert into fm_1c_object (id,imei,obj_type,name) values({3},@imei,'{1}',@name)", IMEI, "Hiton", Name, Uid);
-                        cmd.Parameters.Clear();
-                        cmd.Parameters.AddWithValue("@imei", IMEI ?? "");
-                        cmd.Parameters.AddWithValue("@name", Name ?? "");
-                        cmd.ExecuteNonQuery();
-                        conn.ChangeDatabase(CurrDb);
+                        // The 1C row is written over its own connection, made from the 1C settings.
+                        using (MySqlConnection conn1C = new MySqlConnection(cfg.getConnString()))
+                        {
+                            conn1C.Open();
+                            cmd.Connection = conn1C;
+                            // Unlike the listener row, this row stores the IMEI unchanged, with the
+                            // "hiton" part still in it.
+                            cmd.CommandText = String.Format("insert into fm_1c_object (id,imei,obj_type,name) values({3},@imei,'{1}',@name)", IMEI, "Hiton", Name, Uid);
+                            cmd.Parameters.Clear();
+                            cmd.Parameters.AddWithValue("@imei", IMEI ?? "");
+                            cmd.Parameters.AddWithValue("@name", Name ?? "");
+                            cmd.ExecuteNonQuery();
+                        }
                     }
                 }
             }

@@ -95,16 +95,15 @@ namespace FM_Library
                 fm1CServerConfiguration cfg = new fm1CServerConfiguration();
                 if (cfg.loadConfig() && cfg.use1C)
                 {
-                    //Change database
-                    string bn = conn.Database;
-                    // The 1C record goes to another database on the same connection. The original
-                    // database is restored afterwards so later commands hit the main schema; if
-                    // the insert throws, the connection is closed without restoring it.
-                    conn.ChangeDatabase(cfg.BaseName);
-                    cmd.CommandText = string.Format("insert into fm_1c_object (id,imei,obj_type,name) values({1},@imei,'{0}',@name)", new object[] {
-                        "IntelliTrac-A1", Uid });
-                    cmd.ExecuteNonQuery();
-                    conn.ChangeDatabase(bn);
+                    // The 1C row is written over its own connection, made from the 1C settings.
+                    using (MySqlConnection conn1C = new MySqlConnection(cfg.getConnString()))
+                    {
+                        conn1C.Open();
+                        cmd.Connection = conn1C;
+                        cmd.CommandText = string.Format("insert into fm_1c_object (id,imei,obj_type,name) values({1},@imei,'{0}',@name)", new object[] {
+                            "IntelliTrac-A1", Uid });
+                        cmd.ExecuteNonQuery();
+                    }
                 }
             }
             catch (Exception ex)

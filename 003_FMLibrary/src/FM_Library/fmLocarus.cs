@@ -60,17 +60,18 @@ namespace FM_Library
                 // The 1C copy is written only if the 1C settings load and use1C is set.
                 if (conf1c.loadConfig() && conf1c.use1C)
                 {
-                    // The starting database is remembered so the connection is switched back after
-                    // the insert into the 1C base.
-                    string bБазаПриЗапуске = conn.Database;
-                    conn.ChangeDatabase(conf1c.BaseName);
+                    // The 1C row is written over its own connection, made from the 1C settings.
+                    using (MySqlConnection conn1C = new MySqlConnection(conf1c.getConnString()))
+                    {
+                        conn1C.Open();
+                        c.Connection = conn1C;
 
-                    c.Parameters.Clear();
-                    c.CommandText = string.Format("insert into fm_1c_object (id,imei,obj_type,name) values({1},@imei,'{0}',@name)", "Locarus", Uid);
-                    c.Parameters.AddWithValue("@imei", IMEI);
-                    c.Parameters.AddWithValue("@name", Name);
-                    c.ExecuteNonQuery();
-                    conn.ChangeDatabase(bБазаПриЗапуске);
+                        c.Parameters.Clear();
+                        c.CommandText = string.Format("insert into fm_1c_object (id,imei,obj_type,name) values({1},@imei,'{0}',@name)", "Locarus", Uid);
+                        c.Parameters.AddWithValue("@imei", IMEI);
+                        c.Parameters.AddWithValue("@name", Name);
+                        c.ExecuteNonQuery();
+                    }
                 }
             }
             catch (Exception ex)

@@ -53,16 +53,16 @@ namespace FM_Library
                 fm1CServerConfiguration config1C = new fm1CServerConfiguration();
                 if (config1C.loadConfig() && config1C.use1C)
                 {
-                    string curDataBase = conn.Database;
-                    // The accounting copy is written into another database on the same connection.
-                    // The original database is restored afterwards, but only when the insert
-                    // succeeds.
-                    conn.ChangeDatabase(config1C.BaseName);
-                    comm.CommandText = String.Format("insert into fm_1c_object (id,imei,obj_type,name) values({1},@imei,'{0}',@name)", "Melvinor NEO", this.Uid);
-                    comm.Parameters.AddWithValue("@imei", this.IMEI ?? "");
-                    comm.Parameters.AddWithValue("@name", this.Name ?? "");
-                    comm.ExecuteNonQuery();
-                    conn.ChangeDatabase(curDataBase);
+                    // The 1C row is written over its own connection, made from the 1C settings.
+                    using (MySqlConnection conn1C = new MySqlConnection(config1C.getConnString()))
+                    {
+                        conn1C.Open();
+                        comm.Connection = conn1C;
+                        comm.CommandText = String.Format("insert into fm_1c_object (id,imei,obj_type,name) values({1},@imei,'{0}',@name)", "Melvinor NEO", this.Uid);
+                        comm.Parameters.AddWithValue("@imei", this.IMEI ?? "");
+                        comm.Parameters.AddWithValue("@name", this.Name ?? "");
+                        comm.ExecuteNonQuery();
+                    }
                 }
             }
             catch (Exception ex)

@@ -102,17 +102,18 @@ namespace FM_Library
                 {
                     if (conf.use1C)
                     {
-                        // The original database is remembered so the connection is switched back
-                        // after writing to the accounting database.
-                        string cdb = conn.Database;
-                        conn.ChangeDatabase(conf.BaseName);
-                        // Placeholders are swapped here: {1} is the uid and {0} the type name.
-                        cmd.CommandText = String.Format("insert into fm_1c_object (id,imei,obj_type,name) values({1},@imei,'{0}',@name)", "MorionAT200", Uid);
-                        cmd.Parameters.AddWithValue("@imei", IMEI);
-                        cmd.Parameters.AddWithValue("@name", Name);
-                        cmd.ExecuteNonQuery();
-                        cmd.Parameters.Clear();
-                        conn.ChangeDatabase(cdb);
+                        // The 1C row is written over its own connection, made from the 1C settings.
+                        using (MySqlConnection conn1C = new MySqlConnection(conf.getConnString()))
+                        {
+                            conn1C.Open();
+                            cmd.Connection = conn1C;
+                            // Placeholders are swapped here: {1} is the uid and {0} the type name.
+                            cmd.CommandText = String.Format("insert into fm_1c_object (id,imei,obj_type,name) values({1},@imei,'{0}',@name)", "MorionAT200", Uid);
+                            cmd.Parameters.AddWithValue("@imei", IMEI);
+                            cmd.Parameters.AddWithValue("@name", Name);
+                            cmd.ExecuteNonQuery();
+                            cmd.Parameters.Clear();
+                        }
                     }
                 }
             }

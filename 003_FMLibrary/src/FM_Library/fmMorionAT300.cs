@@ -87,15 +87,17 @@ namespace FM_Library
                 fm1CServerConfiguration config1C = new fm1CServerConfiguration();
                 if (config1C.loadConfig() && config1C.use1C)
                 {
-                    string curDataBase = conn.Database;
-                    conn.ChangeDatabase(config1C.BaseName);
-                    // This copy is made only when the accounting configuration loads and has use1C
-                    // set.
-                    comm.CommandText = String.Format("insert into fm_1c_object (id,imei,obj_type,name) values({1},@imei,'{0}',@name)", "MorionAT300", this.Uid);
-                    comm.Parameters.AddWithValue("@imei", this.IMEI ?? "");
-                    comm.Parameters.AddWithValue("@name", this.Name ?? "");
-                    comm.ExecuteNonQuery();
-                    conn.ChangeDatabase(curDataBase);
+                    using (MySqlConnection conn1C = new MySqlConnection(config1C.getConnString()))
+                    {
+                        conn1C.Open();
+                        comm.Connection = conn1C;
+                        // This copy is made only when the accounting configuration loads and has use1C
+                        // set.
+                        comm.CommandText = String.Format("insert into fm_1c_object (id,imei,obj_type,name) values({1},@imei,'{0}',@name)", "MorionAT300", this.Uid);
+                        comm.Parameters.AddWithValue("@imei", this.IMEI ?? "");
+                        comm.Parameters.AddWithValue("@name", this.Name ?? "");
+                        comm.ExecuteNonQuery();
+                    }
                 }
             }
             catch (Exception ex)

@@ -71,19 +71,19 @@ namespace FM_Library
                 {
                     if (config.use1C)
                     {
-                        // Both inserts share one connection, so the database is switched for the
-                        // accounting insert and restored afterwards; an exception skips the
-                        // restore, but finally closes the connection.
-                        string lastDB = conn.Database;
-                        conn.ChangeDatabase(config.BaseName);
-                        dcmd.Parameters.Clear();
-                        dcmd.CommandText = "insert into fm_1c_object (id,imei,obj_type,name) values(@id,@imei,@obj_type,@name)";
-                        dcmd.Parameters.AddWithValue("@id", this.Uid);
-                        dcmd.Parameters.AddWithValue("@imei", this.IMEI);
-                        dcmd.Parameters.AddWithValue("@obj_type", "NUC-51");
-                        dcmd.Parameters.AddWithValue("@name", this.Name);
-                        dcmd.ExecuteNonQuery();
-                        conn.ChangeDatabase(lastDB);
+                        // The 1C row is written over its own connection, made from the 1C settings.
+                        using (MySqlConnection conn1C = new MySqlConnection(config.getConnString()))
+                        {
+                            conn1C.Open();
+                            dcmd.Connection = conn1C;
+                            dcmd.Parameters.Clear();
+                            dcmd.CommandText = "insert into fm_1c_object (id,imei,obj_type,name) values(@id,@imei,@obj_type,@name)";
+                            dcmd.Parameters.AddWithValue("@id", this.Uid);
+                            dcmd.Parameters.AddWithValue("@imei", this.IMEI);
+                            dcmd.Parameters.AddWithValue("@obj_type", "NUC-51");
+                            dcmd.Parameters.AddWithValue("@name", this.Name);
+                            dcmd.ExecuteNonQuery();
+                        }
                     }
                 }
             }

@@ -46,18 +46,18 @@ namespace FM_Library
                 fm1CServerConfiguration oCfg = new fm1CServerConfiguration();
                 if (oCfg.loadConfig() && oCfg.use1C)
                 {
-                    // меняем базу данных
-                    string currdb = Connection.Database;
-                    Connection.ChangeDatabase(oCfg.BaseName);
+                    // The 1C row is written over its own connection, made from the 1C settings.
+                    using (MySqlConnection conn1C = new MySqlConnection(oCfg.getConnString()))
+                    {
+                        conn1C.Open();
+                        myCommand.Connection = conn1C;
 
-                    myCommand.Parameters.Clear();
-                    myCommand.CommandText = string.Format("insert into fm_1c_object (id,imei,obj_type,name) values({1},@imei,'{0}',@name)", "NaviTech2B", Uid);
-                    myCommand.Parameters.AddWithValue("@imei", IMEI);
-                    myCommand.Parameters.AddWithValue("@name", Name);
-                    myCommand.ExecuteNonQuery();
-
-                    // меняем назад
-                    Connection.ChangeDatabase(currdb);
+                        myCommand.Parameters.Clear();
+                        myCommand.CommandText = string.Format("insert into fm_1c_object (id,imei,obj_type,name) values({1},@imei,'{0}',@name)", "NaviTech2B", Uid);
+                        myCommand.Parameters.AddWithValue("@imei", IMEI);
+                        myCommand.Parameters.AddWithValue("@name", Name);
+                        myCommand.ExecuteNonQuery();
+                    }
                 }
             }
             catch (Exception e)

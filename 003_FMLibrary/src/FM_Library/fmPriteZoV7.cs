@@ -35,7 +35,6 @@ namespace FM_Library
             MySqlConnection conn = new MySqlConnection(fmServer.getConnectionString());
             try
             {
-                string str3;
                 fm1CServerConfiguration configuration;
                 str = base.saveObject();
                 if (string.IsNullOrEmpty(str))
@@ -56,19 +55,19 @@ namespace FM_Library
                     // The accounting insert runs only when its configuration loads and enables it.
                     if (configuration.loadConfig() && configuration.use1C)
                     {
-                        // The database is switched on the same connection, so the original name is
-                        // kept to switch back afterwards; if the insert throws, the switch back is
-                        // skipped, but the connection is closed anyway.
-                        str3 = conn.Database;
-                        conn.ChangeDatabase(configuration.BaseName);
-                        cmd.Parameters.Clear();
-                        cmd.CommandText = "insert into fm_1c_object (id,imei,obj_type,name) values(@id,@imei,@obj_type,@name)";
-                        cmd.Parameters.AddWithValue("@id", base.Uid);
-                        cmd.Parameters.AddWithValue("@imei", base.IMEI);
-                        cmd.Parameters.AddWithValue("@obj_type", "PriteZoV7");
-                        cmd.Parameters.AddWithValue("@name", base.Name);
-                        cmd.ExecuteNonQuery();
-                        conn.ChangeDatabase(str3);
+                        // The 1C row is written over its own connection, made from the 1C settings.
+                        using (MySqlConnection conn1C = new MySqlConnection(configuration.getConnString()))
+                        {
+                            conn1C.Open();
+                            cmd.Connection = conn1C;
+                            cmd.Parameters.Clear();
+                            cmd.CommandText = "insert into fm_1c_object (id,imei,obj_type,name) values(@id,@imei,@obj_type,@name)";
+                            cmd.Parameters.AddWithValue("@id", base.Uid);
+                            cmd.Parameters.AddWithValue("@imei", base.IMEI);
+                            cmd.Parameters.AddWithValue("@obj_type", "PriteZoV7");
+                            cmd.Parameters.AddWithValue("@name", base.Name);
+                            cmd.ExecuteNonQuery();
+                        }
                     }
                 }
             }

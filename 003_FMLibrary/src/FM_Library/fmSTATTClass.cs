@@ -62,16 +62,17 @@ namespace FM_Library
                 {
                     if (cfg.use1C)
                     {
-                        // The database is switched only for the accounting insert and switched
-                        // back afterwards, so the connection keeps its original database.
-                        string old_db = conn.Database;
-                        conn.ChangeDatabase(cfg.BaseName);
-                        cmd.Parameters.Clear();
-                        cmd.CommandText = string.Format("insert into fm_1c_object (id,imei,obj_type,name) values({1},@imei,'{0}',@name)", "STATT", Uid);
-                        cmd.Parameters.AddWithValue("@imei", IMEI ?? "");
-                        cmd.Parameters.AddWithValue("@name", Name ?? "");
-                        cmd.ExecuteNonQuery();
-                        conn.ChangeDatabase(old_db);
+                        // The 1C row is written over its own connection, made from the 1C settings.
+                        using (MySqlConnection conn1C = new MySqlConnection(cfg.getConnString()))
+                        {
+                            conn1C.Open();
+                            cmd.Connection = conn1C;
+                            cmd.Parameters.Clear();
+                            cmd.CommandText = string.Format("insert into fm_1c_object (id,imei,obj_type,name) values({1},@imei,'{0}',@name)", "STATT", Uid);
+                            cmd.Parameters.AddWithValue("@imei", IMEI ?? "");
+                            cmd.Parameters.AddWithValue("@name", Name ?? "");
+                            cmd.ExecuteNonQuery();
+                        }
                     }
                 }
             }

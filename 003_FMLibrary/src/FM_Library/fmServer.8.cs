@@ -864,18 +864,18 @@ namespace FM_Library
                 fm1CServerConfiguration config1C = new fm1CServerConfiguration();
                 if (config1C.loadConfig() && config1C.use1C)
                 {
-                    // The 1C insert runs on the same connection in another database, and the
-                    // original database is restored afterwards; if the insert throws, the
-                    // connection is closed without restoring it.
-                    string db = conn.Database;
-                    conn.ChangeDatabase(config1C.BaseName);
-                    cmd.CommandText = string.Format("insert into fm_1c_object (id,imei,obj_type,name) values({1},@imei,'{0}',@fullName)",
-                        "GalileoSky", Uid);
-                    // The @imei parameter added for listener_table is reused here, so 1C gets the
-                    // same IMEI.
-                    cmd.Parameters.AddWithValue("@fullName", Name);
-                    cmd.ExecuteNonQuery();
-                    conn.ChangeDatabase(db);
+                    // The 1C row is written over its own connection, made from the 1C settings.
+                    using (MySqlConnection conn1C = new MySqlConnection(config1C.getConnString()))
+                    {
+                        conn1C.Open();
+                        cmd.Connection = conn1C;
+                        cmd.CommandText = string.Format("insert into fm_1c_object (id,imei,obj_type,name) values({1},@imei,'{0}',@fullName)",
+                            "GalileoSky", Uid);
+                        // The @imei parameter added for listener_table is reused here, so 1C gets the
+                        // same IMEI.
+                        cmd.Parameters.AddWithValue("@fullName", Name);
+                        cmd.ExecuteNonQuery();
+                    }
                 }
             }
             catch (Exception E)
@@ -993,13 +993,15 @@ namespace FM_Library
                 fm1CServerConfiguration config1C = new fm1CServerConfiguration();
                 if (config1C.loadConfig() && config1C.use1C)
                 {
-                    string db = conn.Database;
-                    conn.ChangeDatabase(config1C.BaseName);
-                    cmd.CommandText = string.Format("insert into fm_1c_object (id,imei,obj_type,name) values({1},@imei,'{0}',@fullName)",
-                        "TR203", Uid);
-                    cmd.Parameters.AddWithValue("@fullName", Name);
-                    cmd.ExecuteNonQuery();
-                    conn.ChangeDatabase(db);
+                    using (MySqlConnection conn1C = new MySqlConnection(config1C.getConnString()))
+                    {
+                        conn1C.Open();
+                        cmd.Connection = conn1C;
+                        cmd.CommandText = string.Format("insert into fm_1c_object (id,imei,obj_type,name) values({1},@imei,'{0}',@fullName)",
+                            "TR203", Uid);
+                        cmd.Parameters.AddWithValue("@fullName", Name);
+                        cmd.ExecuteNonQuery();
+                    }
                 }
             }
             catch (Exception E)

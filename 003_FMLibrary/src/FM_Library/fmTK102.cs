@@ -62,19 +62,19 @@ namespace FM_Library
 
                     if ((srv1cConfig.loadConfig()) && (srv1cConfig.use1C))
                     {
-                        string old_base = conn.Database;
-                        // The accounting rows go to another schema on the same connection; the
-                        // original database is restored afterwards, but not if the insert throws.
-                        conn.ChangeDatabase(srv1cConfig.BaseName);
+                        // The 1C row is written over its own connection, made from the 1C settings.
+                        using (MySql.Data.MySqlClient.MySqlConnection conn1C = new MySql.Data.MySqlClient.MySqlConnection(srv1cConfig.getConnString()))
+                        {
+                            conn1C.Open();
+                            cmd.Connection = conn1C;
 
-                        cmd.Parameters.Clear();
-                        cmd.CommandText = string.Format("insert into fm_1c_object (id,imei,obj_type,name) values({1},@imei,'{0}',@name)",
-                                                    "TK102", Uid);
-                        cmd.Parameters.AddWithValue("@imei", IMEI);
-                        cmd.Parameters.AddWithValue("@name", Name);
-                        cmd.ExecuteNonQuery();
-
-                        conn.ChangeDatabase(old_base);
+                            cmd.Parameters.Clear();
+                            cmd.CommandText = string.Format("insert into fm_1c_object (id,imei,obj_type,name) values({1},@imei,'{0}',@name)",
+                                                        "TK102", Uid);
+                            cmd.Parameters.AddWithValue("@imei", IMEI);
+                            cmd.Parameters.AddWithValue("@name", Name);
+                            cmd.ExecuteNonQuery();
+                        }
                     }
                 }
                 catch (Exception e)

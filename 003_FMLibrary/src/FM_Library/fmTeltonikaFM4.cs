@@ -68,19 +68,19 @@ namespace FM_Library
                 {
                     if (cfg.use1C)
                     {
-                        string old_db = conn.Database;
-                        // The accounting table lives in another database on the same connection;
-                        // the original database is restored afterwards so the connection is left
-                        // as it was found.
-                        conn.ChangeDatabase(cfg.BaseName);
-                        // Parameters from the listener insert must be cleared, or the repeated
-                        // names would be added twice.
-                        cmd.Parameters.Clear();
-                        cmd.CommandText = string.Format("insert into fm_1c_object (id,imei,obj_type,name) values({1},@imei,'{0}',@name)", "Teltonika-FM4", Uid);
-                        cmd.Parameters.AddWithValue("@imei", IMEI ?? "");
-                        cmd.Parameters.AddWithValue("@name", Name ?? "");
-                        cmd.ExecuteNonQuery();
-                        conn.ChangeDatabase(old_db);
+                        // The 1C row is written over its own connection, made from the 1C settings.
+                        using (MySqlConnection conn1C = new MySqlConnection(cfg.getConnString()))
+                        {
+                            conn1C.Open();
+                            cmd.Connection = conn1C;
+                            // Parameters from the listener insert must be cleared, or the repeated
+                            // names would be added twice.
+                            cmd.Parameters.Clear();
+                            cmd.CommandText = string.Format("insert into fm_1c_object (id,imei,obj_type,name) values({1},@imei,'{0}',@name)", "Teltonika-FM4", Uid);
+                            cmd.Parameters.AddWithValue("@imei", IMEI ?? "");
+                            cmd.Parameters.AddWithValue("@name", Name ?? "");
+                            cmd.ExecuteNonQuery();
+                        }
                     }
                 }
              }

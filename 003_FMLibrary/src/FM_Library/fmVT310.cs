@@ -54,21 +54,21 @@ namespace FM_Library
                 fm1CServerConfiguration cfg = new fm1CServerConfiguration();
                 if (cfg.loadConfig() && cfg.use1C)
                 {
-                    string curDbName = conn.Database;
-                    // The accounting row goes into the configured database over the same
-                    // connection. If this insert throws, the switch back is skipped, but the
-                    // connection is closed in finally anyway.
-                    conn.ChangeDatabase(cfg.BaseName);
-                    // Parameters from the listener insert must be cleared before the command is
-                    // reused.
-                    command.Parameters.Clear();
-                    command.CommandText = "insert into fm_1c_object (id,imei,obj_type,name) values(@id,@imei,@obj_type,@name)";
-                    command.Parameters.AddWithValue("@id", this.Uid);
-                    command.Parameters.AddWithValue("@imei", this.IMEI.Replace("gtvt", ""));
-                    command.Parameters.AddWithValue("@obj_type", "VT310");
-                    command.Parameters.AddWithValue("@name", this.Name);
-                    command.ExecuteNonQuery();
-                    conn.ChangeDatabase(curDbName);
+                    // The 1C row is written over its own connection, made from the 1C settings.
+                    using (MySqlConnection conn1C = new MySqlConnection(cfg.getConnString()))
+                    {
+                        conn1C.Open();
+                        command.Connection = conn1C;
+                        // Parameters from the listener insert must be cleared before the command is
+                        // reused.
+                        command.Parameters.Clear();
+                        command.CommandText = "insert into fm_1c_object (id,imei,obj_type,name) values(@id,@imei,@obj_type,@name)";
+                        command.Parameters.AddWithValue("@id", this.Uid);
+                        command.Parameters.AddWithValue("@imei", this.IMEI.Replace("gtvt", ""));
+                        command.Parameters.AddWithValue("@obj_type", "VT310");
+                        command.Parameters.AddWithValue("@name", this.Name);
+                        command.ExecuteNonQuery();
+                    }
                 }
 
             }
