@@ -72,6 +72,23 @@ public class FmLibraryDomainTests
     }
 
     [Fact]
+    public void MultiZoneHistoryKeepsTheOpenBreachWhenTheTrackEndsWithoutAFix()
+    {
+        fmMultipleZone mz = new fmMultipleZone { active = true, prior = fmPriorityEnum.P_Serious };
+        mz.zonesItems.Add(Square(fmAlarmFeatureEnum.AF_AllowZone));
+        fmObject obj = new fmObject { Uid = 7, IMEI = "1000000007" };
+        mz.objectsUids.Add(obj.Uid);
+        // inside, then two fixes outside the allowed zone, then a packet without a fix ends the track
+        DateTime t0 = new DateTime(2024, 5, 1, 8, 0, 0);
+        List<Terminal_Paket> track = new List<Terminal_Paket> { Fix(55.5, 37.5, 10), Fix(56.5, 37.5, 10), Fix(56.6, 37.5, 10), new Terminal_Paket() };
+        for (int i = 0; i < track.Count; i++) track[i].Time = t0.AddMinutes(i);
+        MySql.Data.MySqlClient.MySqlConnection conn = null;
+        fmAlarms open = Assert.Single(mz.getPostAlarms(obj, track, ref conn));
+        Assert.Equal(t0.AddMinutes(1), open.ATime);
+        Assert.Equal(DateTime.MinValue, open.ZTime);
+    }
+
+    [Fact]
     public void ZoneWithFewerThanThreePointsContainsNothing()
     {
         fmAlarmFeature zone = Square(fmAlarmFeatureEnum.AF_AllowZone);

@@ -334,6 +334,22 @@ public class ServerReportsTests : IDisposable
                 Assert.Contains("login: fleet", envelope);
                 Assert.Contains("to: <boss@fleet.test>", envelope);
                 Assert.Contains("subject: Отчет Топливо", envelope);
+
+                // The same fuel report for a subscriber five hours west of UTC: the window is that
+                // zone's day up to the send hour, so the track of three hours ago is in it.
+                if (DateTime.UtcNow.Minute == 59 && DateTime.UtcNow.Second > 50) Thread.Sleep(11000);
+                fmEMailReport west = new fmEMailReport { Name = "Запад", EMails = "boss@fleet.test", timeZone = -5, reportForm = "csv",
+                    ReportTime = fmEMailReportTime.ET_EveryDay, ReportSendHour = DateTime.UtcNow.AddHours(-5).Hour };
+                west.Objects.Add(truck);
+                west.ReportTypes.Add(fmEMailReportType.ET_Fuel);
+                Assert.Null(west.save());
+                west.LastSendTime = DateTime.UtcNow.AddDays(-2);
+                conn.Open();
+                west.sendReport(groups, ref conn);
+                conn.Close();
+                string[] westFuel = Directory.GetFiles(Path.Combine(sink.Folder, "2"), "fuel_report_*.csv");
+                Assert.Single(westFuel);
+                Assert.True(Lines(westFuel[0]).Where(l => l.Contains("ДУТ бак")).Sum(l => double.Parse(l.Split(';')[9])) > 1.0);
             }
         }
         finally
