@@ -79,13 +79,13 @@ namespace GWXLib {
 		[In, Out] ref int LineColor, [In, Out] ref int ZOrder);
 
 	/// <summary>
-	/// The InterfaceIsIUnknown layout calls members by vtable slot, so the members must keep this
-	/// declaration order; the DispId attributes do not set the slot.
+	/// The dual layout calls members by vtable slot after the IDispatch slots, so the members must keep
+	/// this declaration order; the DispId attributes do not set the slot.
 	/// </summary>
 	[TypeLibType(0x40)]
 	[Guid("BD885540-EAA1-11D2-A748-00C00CB08F5B")]
 	[ComImport]
-	[InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+	[InterfaceType(ComInterfaceType.InterfaceIsDual)]
 	public interface IGWStringList
 	{
 		/// <summary>The ItemCount property specifies the number of items within a list</summary>
