@@ -660,7 +660,7 @@ namespace ZenlaTor
             }
         }
         /// <summary>
-        /// Totals are keyed by zone Uid together with zone type. Distance and time always
+        /// Totals are keyed by zone Uid, zone type and object Uid. Distance and time always
         /// accumulate. The count and fuel grow only for non-alarm calls, and alarm_count only for
         /// alarm calls.
         /// </summary>
@@ -669,7 +669,7 @@ namespace ZenlaTor
             bool found = false;
             for(int i=0; i<info.Count; i++)
             {
-                if (info[i].UId == uid && info[i].type == type)
+                if (info[i].UId == uid && info[i].type == type && info[i].obUid == obUid)
                 {
                     found = true;
                     if (!alarm)
