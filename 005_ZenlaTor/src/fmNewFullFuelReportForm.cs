@@ -293,13 +293,12 @@ namespace ZenlaTor
         {
             try
             {
-                if (!this.SplitCheckBox.Checked || !this.GraphcheckBox.Checked)
-                {
-                    Document doc = this.inlineReportSlot1.LoadReport();
-                    if (!this.SplitCheckBox.Checked) ((Detail)doc.ControlByName("data")).Visible = false;
-                    if (!this.GraphcheckBox.Checked) ((Detail)doc.ControlByName("graph")).Visible = false;
-                    this.inlineReportSlot1.SaveReport(doc);
-                }
+                // Both bands are set on every run, so a band hidden by an earlier run shows again
+                // once its box is ticked.
+                Document doc = this.inlineReportSlot1.LoadReport();
+                ((Detail)doc.ControlByName("data")).Visible = this.SplitCheckBox.Checked;
+                ((Detail)doc.ControlByName("graph")).Visible = this.GraphcheckBox.Checked;
+                this.inlineReportSlot1.SaveReport(doc);
                 long sensKey = 0;
                 for (int n = 0; n < obj.Count; n++)
                 {
