@@ -241,6 +241,22 @@ public class LanviNoTests
         Assert.Equal(-150, tp.GPSData.Altitude);
     }
 
+    // Rule: V3.1 float coordinates are signed ddmm.mmmm: south and west give negative degrees.
+    [Fact]
+    public void V3_1_float_coordinates_keep_their_sign()
+    {
+        // DA 02, protocol 0B, length 23, type 5A (no identity), one GPS block 2F of 15 bytes:
+        // tag 0x42 (float coordinates), latitude, longitude, speed, direction, altitude.
+        byte[] d = new byte[23];
+        d[0] = 0xDA; d[1] = 0x02; d[2] = 0x0B; d[4] = 23; d[5] = 0x5A; d[6] = 0x2F; d[7] = 15; d[8] = 0x42;
+        PutFloat(d, 9, -5545.0f);   // 55°45' S
+        PutFloat(d, 13, -3730.0f);  // 37°30' W
+        Terminal_Paket tp;
+        Assert.True(new LanviNo.LanviNo().Razbor(d, out tp));
+        Assert.Equal(-55.75, tp.GPSData.Latitude, 4);
+        Assert.Equal(-37.5, tp.GPSData.Longitude, 4);
+    }
+
     // Rule: a terminal time that is no date falls back to server time and fails the packet.
     [Fact]
     public void Unreadable_time_falls_back_to_server_time()

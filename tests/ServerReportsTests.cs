@@ -163,6 +163,30 @@ public class ServerReportsTests : IDisposable
     }
 
     [Fact]
+    public void CheckPointTotalsStayWithTheirObject()
+    {
+        DateTime t = new DateTime(2024, 3, 1, 8, 0, 0, DateTimeKind.Local);
+        List<fmZonesAndCPReportInfo> data = new List<fmZonesAndCPReportInfo>
+        {
+            new fmZonesAndCPReportInfo { Uid = 5, Name = "Склад", ObjUid = 41, type = fmAlarmFeatureEnum.AF_CheckPoint, begin = t, end = t.AddHours(1), dist = 10, fuel = 3, text = "Выполнение задания" },
+            new fmZonesAndCPReportInfo { Uid = 5, Name = "Склад", ObjUid = 42, type = fmAlarmFeatureEnum.AF_CheckPoint, begin = t, end = t.AddHours(2), dist = 20, fuel = 5, text = "Выполнение задания" },
+        };
+        using (ZenlaTor.fmNewCheckPointReportForm form = new ZenlaTor.fmNewCheckPointReportForm())
+        {
+            form.PrevSinceDate = new DateTime(2024, 3, 1);
+            form.PrevToDate = new DateTime(2024, 3, 2);
+            form.generateReport(data, new List<fmObject> { new fmObject { Uid = 41, Name = "КАМАЗ 41" }, new fmObject { Uid = 42, Name = "МАЗ 42" } });
+            string csv = Path.Combine(dir, "checkpoint_report");
+            form.exportReport(ref csv, "csv");
+            string[] lines = Lines(csv);
+            // One totals row per object in the same zone, each with its own time, alarms and fuel.
+            Assert.Contains(lines, l => l.StartsWith("41;Склад;") && l.EndsWith(";01:00:00;0;3"));
+            Assert.Contains(lines, l => l.StartsWith("42;Склад;") && l.EndsWith(";02:00:00;0;5"));
+        }
+        NoErrors();
+    }
+
+    [Fact]
     public void EveryServerReportFormRendersItsTemplateAndExports()
     {
         Assembly lib = typeof(ZenlaTor.fmNewFuelReportForm2).Assembly;
