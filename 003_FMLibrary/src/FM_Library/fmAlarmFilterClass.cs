@@ -671,11 +671,10 @@ namespace FM_Library
                 List<LanviNo.Terminal_Paket> pakets = getPaket(obj, points);
                 long tmpTelt = 0;
                 // With summTeltCount set, counter 1 becomes a running total. Readings 2, 3 and 1
-                // become 2, 5 and 6. Packets without ExtendedData are skipped, and the last packet
-                // is left as it is.
+                // become 2, 5 and 6. Packets without ExtendedData are skipped.
                 if (obj.summTeltCount)
                 {
-                    for (int k = 0; k < pakets.Count-1; k++)
+                    for (int k = 0; k < pakets.Count; k++)
                     {
 
                         if (pakets[k].ExtendedData != null)
@@ -843,7 +842,7 @@ namespace FM_Library
                         continue;
                     if (pakets[i].GPSData.State != GPSstate.GPS_valid)
                         continue;
-                    if (pakets[i].Time.Month <= obj.BeginSummer && pakets[i].Time.Month >= obj.EndSummer)
+                    if (pakets[i].Time.Month >= obj.BeginSummer && pakets[i].Time.Month <= obj.EndSummer)
                     {
                         summerList.Add(pakets[i]);
                     }
@@ -1645,12 +1644,13 @@ namespace FM_Library
                 // interval start is measured from it. If the first fix is faster than
                 // correctSpeed, a zero-speed copy one second earlier is inserted as well.
                 Terminal_Paket tmpFirst = new Terminal_Paket();
-                tmpFirst.GPSData = valid[0].GPSData;
+                tmpFirst.GPSData = fmReportsClass.cloneShallow(valid[0].GPSData);
                 tmpFirst.Time = valid[0].Time;
                 if (tmpFirst.GPSData.Speed > Object.correctSpeed)
                 {
-                    Terminal_Paket tmpPaket = tmpFirst;
-                    tmpPaket.Time = tmpPaket.Time.AddSeconds(-1);
+                    Terminal_Paket tmpPaket = new Terminal_Paket();
+                    tmpPaket.GPSData = tmpFirst.GPSData;
+                    tmpPaket.Time = tmpFirst.Time.AddSeconds(-1);
                     tmpPaket.GPSData.Speed = 0;
                     valid.Insert(0, tmpPaket);
                     tmpFirst.GPSData.Speed = 0;
@@ -1661,12 +1661,13 @@ namespace FM_Library
                 // The same is done at the end, with a copy pinned at end_time and, if the last fix
                 // is moving, a zero-speed copy one second later.
                 Terminal_Paket tmpLast = new Terminal_Paket();
-                tmpLast.GPSData = valid[valid.Count - 1].GPSData;
+                tmpLast.GPSData = fmReportsClass.cloneShallow(valid[valid.Count - 1].GPSData);
                 tmpLast.Time = valid[valid.Count - 1].Time;
                 if (tmpLast.GPSData.Speed > Object.correctSpeed)
                 {
-                    Terminal_Paket tmpPaket = tmpLast;
-                    tmpPaket.Time = tmpPaket.Time.AddSeconds(1);
+                    Terminal_Paket tmpPaket = new Terminal_Paket();
+                    tmpPaket.GPSData = tmpLast.GPSData;
+                    tmpPaket.Time = tmpLast.Time.AddSeconds(1);
                     tmpPaket.GPSData.Speed = 0;
                     valid.Add(tmpPaket);
                     tmpLast.GPSData.Speed = 0;

@@ -821,10 +821,10 @@ namespace FM_Library
                     long preCounter = 0;
 
                     // This makes counter 1 cumulative: each packet gets its own value plus the
-                    // previous one's. The last packet is left out of the loop.
+                    // previous one's.
                     if (obj[j].summTeltCount)
                     {
-                        for (int i = 0; i < pakets.Count - 1; i++)
+                        for (int i = 0; i < pakets.Count; i++)
                         {
                             if (pakets[i].ExtendedData != null)
                             {

@@ -659,11 +659,10 @@ namespace FM_Library
                         continue;
                     }
                     long tek = 0;
-                    // Turns counter 1 into a running total over the packets. The last packet is
-                    // left out and keeps its raw value.
+                    // Turns counter 1 into a running total over the packets.
                     if (obj.summTeltCount)
                     {
-                        for (int t = 0; t < pkt.Count - 1; t++)
+                        for (int t = 0; t < pkt.Count; t++)
                         {
                             if (pkt[t].ExtendedData != null)
                             {

@@ -318,9 +318,8 @@ namespace FM_Library
                     {
                         // For objects that count totals, each packet's counter 1 becomes a running
                         // sum of all counters before it. For example, raw values 10, 5, 7 become
-                        // 10, 15, 22. The last packet is left out of the loop and keeps its raw
-                        // value.
-                        for (int j = 0; j < all_pakets.Count - 1; j++)
+                        // 10, 15, 22.
+                        for (int j = 0; j < all_pakets.Count; j++)
                             if (all_pakets[j].ExtendedData != null)
                             {
                                 all_pakets[j].ExtendedData.setCounter(1, full_summ_time + all_pakets[j].ExtendedData.getCounter(1));
@@ -698,8 +697,8 @@ namespace FM_Library
                     // The first valid fix is copied to a packet placed at the start of the day, so
                     // time in zones is counted from the start of the day. If the vehicle was
                     // moving, a zero-speed copy at the real fix time is also added. Both copies
-                    // share the same GPSData object, so both end up with speed 0, and the fix in
-                    // the list does too.
+                    // share one copy of the GPSData, so both end up with speed 0 while the fix in
+                    // the list keeps its speed.
                     for (int j = 0; j < all_pakets.Count; j++)
                     {
                         if (all_pakets[j].GPSData != null)
@@ -707,7 +706,7 @@ namespace FM_Library
                             {
                                 current_good_pkt = new LanviNo.Terminal_Paket();
                                 current_good_pkt.Time = current_start.ToLocalTime().AddHours(hfriToUtc);
-                                current_good_pkt.GPSData = all_pakets[j].GPSData;
+                                current_good_pkt.GPSData = cloneShallow(all_pakets[j].GPSData);
                                 current_good_pkt.PakType = all_pakets[j].PakType;
                                 current_good_pkt.IOData = null;
 
@@ -715,7 +714,8 @@ namespace FM_Library
                                 if (current_good_pkt.GPSData.Speed > obj.correctSpeed)
                                 {
                                     LanviNo.Terminal_Paket stop_tp = new LanviNo.Terminal_Paket();
-                                    stop_tp = current_good_pkt;
+                                    stop_tp.GPSData = current_good_pkt.GPSData;
+                                    stop_tp.PakType = current_good_pkt.PakType;
                                     stop_tp.Time = all_pakets[j].Time;
                                     stop_tp.GPSData.Speed = 0;
                                     stop_tp.IOData = null;
@@ -739,7 +739,7 @@ namespace FM_Library
                             {
                                 current_good_pkt = new LanviNo.Terminal_Paket();
                                 current_good_pkt.Time = current_end.ToLocalTime().AddHours(hfriToUtc);
-                                current_good_pkt.GPSData = all_pakets[j].GPSData;
+                                current_good_pkt.GPSData = cloneShallow(all_pakets[j].GPSData);
                                 current_good_pkt.PakType = all_pakets[j].PakType;
                                 current_good_pkt.IOData = null;
 
@@ -747,7 +747,8 @@ namespace FM_Library
                                 if (current_good_pkt.GPSData.Speed > obj.correctSpeed)
                                 {
                                     LanviNo.Terminal_Paket stop_tp = new LanviNo.Terminal_Paket();
-                                    stop_tp = current_good_pkt;
+                                    stop_tp.GPSData = current_good_pkt.GPSData;
+                                    stop_tp.PakType = current_good_pkt.PakType;
                                     stop_tp.Time = all_pakets[j].Time;
                                     stop_tp.GPSData.Speed = 0;
                                     stop_tp.IOData = null;
@@ -767,7 +768,7 @@ namespace FM_Library
                     //если необходимо суммировать полные счетчики работы, то суммируем
                     if (obj.summTeltCount)
                     {
-                        for (int j = 0; j < all_pakets.Count - 1; j++)
+                        for (int j = 0; j < all_pakets.Count; j++)
                             if (all_pakets[j].ExtendedData != null)
                             {
                                 all_pakets[j].ExtendedData.setCounter(1, full_summ_time + all_pakets[j].ExtendedData.getCounter(1));

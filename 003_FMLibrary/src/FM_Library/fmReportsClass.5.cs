@@ -162,10 +162,10 @@ namespace FM_Library
 
                     // When summTeltCount is set, counter 1 is turned into a running total. Each
                     // packet's value is added to the previous running value. Example: raw 5, 3, 4
-                    // becomes 5, 8, 12. The last packet is left out of this loop.
+                    // becomes 5, 8, 12.
                     if (obj.summTeltCount)
                     {
-                        for (i = 0; i < glist.Count - 1; i++)
+                        for (i = 0; i < glist.Count; i++)
                         {
                             if (glist[i].ExtendedData != null)
                             {
@@ -457,7 +457,7 @@ namespace FM_Library
                     // is set.
                     if (obj.summTeltCount)
                     {
-                        for (i = 0; i < glist.Count - 1; i++)
+                        for (i = 0; i < glist.Count; i++)
                         {
                             if (glist[i].ExtendedData != null)
                             {

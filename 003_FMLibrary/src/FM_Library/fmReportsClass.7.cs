@@ -251,9 +251,8 @@ namespace FM_Library
                     if (obj.summTeltCount)
                     {
                         // When summTeltCount is set, counter 1 becomes a running total across the
-                        // day's packets. The final packet is not included, because the loop stops
-                        // at Count - 1.
-                        for (int i = 0; i < pakets.Count - 1; i++)
+                        // day's packets.
+                        for (int i = 0; i < pakets.Count; i++)
                         {
                             if (pakets[i].ExtendedData != null)
                             {
@@ -278,17 +277,17 @@ namespace FM_Library
                             // so parking and run time cover the time from the day's beginning.
                             start_tp = new Terminal_Paket();
                             start_tp.Time = cur_dt.ToLocalTime().AddHours(dif);
-                            start_tp.GPSData = pakets[i].GPSData;
+                            start_tp.GPSData = cloneShallow(pakets[i].GPSData);
                             start_tp.PakType = pakets[i].PakType;
 
                             if (start_tp.GPSData.Speed > obj.correctSpeed)
                             {
+                                // tp2 is a separate zero-speed packet at the fix time. It shares
+                                // the copied GPSData with start_tp, so the original packet keeps
+                                // its speed.
                                 Terminal_Paket tp2 = new Terminal_Paket();
-                                // tp2 is the same object as start_tp, not a copy. Both inserts put
-                                // one instance into the list twice, and its Time ends as the fix
-                                // time with speed 0. GPSData is shared with the original packet,
-                                // so that packet's speed is also zeroed.
-                                tp2 = start_tp;
+                                tp2.GPSData = start_tp.GPSData;
+                                tp2.PakType = start_tp.PakType;
                                 tp2.Time = pakets[i].Time;
                                 tp2.GPSData.Speed = 0d;
                                 start_tp.GPSData.Speed = 0d;
@@ -308,16 +307,17 @@ namespace FM_Library
                         if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.GPS_valid)
                         {
                             // The mirror step at the window end copies the last valid fix to
-                            // real_end_dt, with the same shared-object behaviour.
+                            // real_end_dt.
                             stop_tp = new Terminal_Paket();
                             stop_tp.Time = real_end_dt.ToLocalTime().AddHours(dif);
-                            stop_tp.GPSData = pakets[i].GPSData;
+                            stop_tp.GPSData = cloneShallow(pakets[i].GPSData);
                             stop_tp.PakType = pakets[i].PakType;
 
                             if (stop_tp.GPSData.Speed > obj.correctSpeed)
                             {
                                 Terminal_Paket tp2 = new Terminal_Paket();
-                                tp2 = stop_tp;
+                                tp2.GPSData = stop_tp.GPSData;
+                                tp2.PakType = stop_tp.PakType;
                                 tp2.Time = pakets[i].Time;
                                 tp2.GPSData.Speed = 0d;
                                 stop_tp.GPSData.Speed = 0d;
@@ -680,7 +680,7 @@ namespace FM_Library
                 long telt_max = 0;
                 if (obj.summTeltCount)
                 {
-                    for (int i = 0; i < pakets.Count - 1; i++)
+                    for (int i = 0; i < pakets.Count; i++)
                     {
                         if (pakets[i].ExtendedData != null)
                         {
