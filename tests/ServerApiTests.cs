@@ -607,6 +607,9 @@ public class ServerApiTests
         task.pointsList.Add(pp);
         Assert.Null(S.createTaskWay(L, ref task));
         Assert.True(S.getNextTaskUid(L) > first);
+        // A task that encloses the first one on the same object is refused like any other overlap.
+        fmTaskWay wide = new fmTaskWay { name = "Весь день " + first, taskObject = obj, objectIdent = obj.IMEI, startTime = start.AddHours(-1), stopTime = start.AddHours(3) };
+        Assert.Equal("Для данного объекта в указанный период уже существует другое задание.", S.createTaskWay(L, ref wide));
 
         fmTaskWay got = S.getTaskWay(L, first);
         Assert.Equal("Доставка " + first, got.name);

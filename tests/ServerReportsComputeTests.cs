@@ -199,6 +199,14 @@ public class ServerReportsComputeTests : IClassFixture<ReportsTrackFixture>
         Assert.Equal(new[] { f.Day.AddDays(-1), f.Day }, days.Select(d => d.Day));
         // Each day counts its own packets: 9 steps before midnight, 15 after (the step across it is in neither).
         Assert.Equal(new[] { 9 * 0.6 * 1.8553, 15 * 0.6 * 1.8553 }.Select(x => Math.Round(x, 1)), days.Select(d => Math.Round(d.Distance / 1000, 1)));
+        // Driving 23:42-23:58 and 00:00-00:10, 00:32-00:50: the packet at 00:00 keeps its speed.
+        Assert.Equal(new[] { TimeSpan.FromMinutes(16), TimeSpan.FromMinutes(32) }, days.Select(d => d.RunTime));
+
+        // The engine-hours form: the same run time, and each day keeps its last packet (23:58).
+        Assert.Null(srv.getMotoReport(L, objs, a, b, out h, tz));
+        List<DistanceDayReportClass> moto = (List<DistanceDayReportClass>)h[f.Truck.Uid];
+        Assert.Equal(new[] { TimeSpan.FromMinutes(16), TimeSpan.FromMinutes(32) }, moto.Select(d => d.RunTime));
+        Assert.Equal(new[] { TimeSpan.FromMinutes(16), TimeSpan.FromMinutes(38) }, moto.Select(d => d.MotoHours));
 
         List<fmFuelDayInfo> fuel = srv.getFuelReport(L, objs, a, b, tz, false).Single().sensorsInfo.Single().days;
         Assert.Equal(new[] { f.Day.AddDays(-1), f.Day }, fuel.Select(d => d.date));
