@@ -299,36 +299,37 @@ namespace ZenlaTor
 
                                 // Every pair except the last emits exactly one row. If a run was
                                 // open, the row is widened to span from the run's first start to
-                                // this point's stop, and the run is closed.
+                                // this point's stop, and the run is closed; so is the last pair's
+                                // row for k unless its run goes on to k+1 (below).
+                                if (isContinue && !(k == data[i].actions[j].actionPoints.Count - 2 && sameStreet))
+                                {
+                                    tRow[StartRunColumn] = ap_beg.start.ToLocalTime().ToString("dd.MM.yy HH:mm:ss");
+                                    tRow[StopRunColumn] = data[i].actions[j].actionPoints[k].stop.ToLocalTime().ToString("dd.MM.yy HH:mm:ss");
+                                    TimeSpan cts2 = data[i].actions[j].actionPoints[k].stop - ap_beg.start;
+                                    tRow[RunTimeColumn] = cts2.ToString();
+                                    if (!NameReplacer)
+                                        tRow[AddressColumn] = ap_beg.Address;
+                                    else
+                                    {
+                                        // In "%ingit" mode, only the first and last
+                                        // comma-separated parts are shown. For example,
+                                        // "Street, 5, Town" becomes "Street, Town". An address
+                                        // without a comma shows its single part twice.
+                                        string[] arr = ap_beg.Address.Split(',');
+                                        tRow[AddressColumn] = arr[0] + ", " + arr[arr.Length - 1];
+                                    }
+                                    isContinue = false;
+                                }
                                 if (k < data[i].actions[j].actionPoints.Count - 2)
                                 {
-                                    if (isContinue)
-                                    {
-                                        tRow[StartRunColumn] = ap_beg.start.ToLocalTime().ToString("dd.MM.yy HH:mm:ss");
-                                        tRow[StopRunColumn] = data[i].actions[j].actionPoints[k].stop.ToLocalTime().ToString("dd.MM.yy HH:mm:ss");
-                                        TimeSpan cts2 = data[i].actions[j].actionPoints[k].stop - ap_beg.start;
-                                        tRow[RunTimeColumn] = cts2.ToString();
-                                        if (!NameReplacer)
-                                            tRow[AddressColumn] = ap_beg.Address;
-                                        else
-                                        {
-                                            // In "%ingit" mode, only the first and last
-                                            // comma-separated parts are shown. For example,
-                                            // "Street, 5, Town" becomes "Street, Town". An address
-                                            // without a comma shows its single part twice.
-                                            string[] arr = ap_beg.Address.Split(',');
-                                            tRow[AddressColumn] = arr[0] + ", " + arr[arr.Length - 1];
-                                        }
-                                        isContinue = false;
-                                    }
                                     last_addr = addr;
                                     dataTable.Rows.Add(tRow);
                                 }
 
                                 // The last pair also has to account for point k+1, since the loop
                                 // never visits it on its own. A run still open ends at k+1's stop
-                                // as one row. Otherwise the row for k (widened over a run still
-                                // open) is added, plus a separate row from k's stop to k+1's stop.
+                                // as one row. Otherwise the row for k (widened above over a run
+                                // still open) is added, plus a separate row from k's stop to k+1's stop.
                                 if (k == data[i].actions[j].actionPoints.Count - 2)
                                 {
                                     if (isContinue && sameStreet)
@@ -348,21 +349,6 @@ namespace ZenlaTor
                                     }
                                     else
                                     {
-                                        if (isContinue)
-                                        {
-                                            tRow[StartRunColumn] = ap_beg.start.ToLocalTime().ToString("dd.MM.yy HH:mm:ss");
-                                            tRow[StopRunColumn] = data[i].actions[j].actionPoints[k].stop.ToLocalTime().ToString("dd.MM.yy HH:mm:ss");
-                                            TimeSpan cts2 = data[i].actions[j].actionPoints[k].stop - ap_beg.start;
-                                            tRow[RunTimeColumn] = cts2.ToString();
-                                            if (!NameReplacer)
-                                                tRow[AddressColumn] = ap_beg.Address;
-                                            else
-                                            {
-                                                string[] arr = ap_beg.Address.Split(',');
-                                                tRow[AddressColumn] = arr[0] + ", " + arr[arr.Length - 1];
-                                            }
-                                            isContinue = false;
-                                        }
                                         dataTable.Rows.Add(tRow);
                                         DataRow tRow2 = dataTable.NewRow();
                                         tRow2[StartParkColumn] = 0;
