@@ -249,6 +249,8 @@ namespace ZenlaTor
                     MessageBox.Show("Ошибка при генерации отчета.\n" + errorMessage);
                     return;
                 }
+                dataTable.Rows.Clear();
+                objTable.Rows.Clear();
             }
             // The period and vehicle list are remembered only after a request completes without
             // throwing, so a failed request is retried next time.
@@ -264,6 +266,7 @@ namespace ZenlaTor
             try
             {
                 // заполняем таблицу для отчета
+                compDataTable.Rows.Clear();
                 DataRow drComp = compDataTable.NewRow();
 
                 drComp[compPeriodColumn] = string.Format(@"{0} - {1}", PrevSinceDate.ToString("dd.MM.yy HH:mm"),
