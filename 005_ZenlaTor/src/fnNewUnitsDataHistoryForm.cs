@@ -229,9 +229,8 @@ namespace ZenlaTor
                                     bool ok = true;
                                     for (int l = 0; l < data.Columns.Count; l++)
                                     {
-                                        // A row with any empty member value is left as it is.
-                                        // Unlike the weight, tank and LLS blocks, this one does
-                                        // not clear the cell.
+                                        // A row with any empty member value gets an empty cell,
+                                        // as in the weight, tank and LLS blocks.
                                         if (string.IsNullOrEmpty(data.Rows[j][data.Columns[l]].ToString()))
                                         {
                                             ok = false;
@@ -244,7 +243,7 @@ namespace ZenlaTor
                                         if (data.Columns[l].ColumnName.Contains("_")) continue;
                                         sum += Convert.ToDouble(data.Rows[j][data.Columns[l]].ToString());
                                     }
-                                    if(ok) dt.Rows[j][sens[i].Uid.ToString()] = sum.ToString();
+                                    if(ok) dt.Rows[j][sens[i].Uid.ToString()] = sum.ToString(); else dt.Rows[j][sens[i].Uid.ToString()] = "";
                                 }
                             }
                             break;
@@ -783,9 +782,9 @@ namespace ZenlaTor
                     if (curvecolorNumber >= 6) curvecolorNumber = curvecolorNumber - 6;
                 }
 
-                // The Y2 settings are applied only when there is more than one curve. Fueling and
+                // The Y2 settings are applied whenever there is at least one curve. Fueling and
                 // drain curves count toward this.
-                if (myPane.CurveList.Count > 1)
+                if (myPane.CurveList.Count > 0)
                 {
                     myPane.Y2Axis.IsVisible = isNeedEnableY2Axis;
                     myPane.Y2Axis.Title.Text = y2AxisTitleText;
