@@ -139,6 +139,9 @@ namespace gisOverlay
 
                             }
                         }
+                        p.Dispose();
+                        p1.Dispose();
+                        p2.Dispose();
                     }
 
 
@@ -196,7 +199,7 @@ namespace gisOverlay
                 int left = FMO.main.Width;
 
                 Pen p = new Pen(Color.CornflowerBlue, 2);
-                p.Brush = new SolidBrush(Color.CornflowerBlue);
+                using (SolidBrush pb = new SolidBrush(Color.CornflowerBlue)) p.Brush = pb;
                 Font f = new Font("MS Sans Serif", 9, FontStyle.Regular);
                 Font f2 = new Font("MS Sans Serif", 9, FontStyle.Bold);
                 SolidBrush fb = new SolidBrush(Color.DodgerBlue);
@@ -267,6 +270,7 @@ namespace gisOverlay
                     lineCount -= 1;//подсказка
                     li += 1;
                 }
+                p.Dispose(); f.Dispose(); f2.Dispose(); fb.Dispose(); fb2.Dispose(); b.Dispose();
             }
             catch (Exception Ex)
             {
