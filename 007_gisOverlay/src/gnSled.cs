@@ -17,9 +17,10 @@ namespace gisOverlay
 
         public void Draw()
         {
+            Graphics grap = null;
             try
             {
-                Graphics grap = canva.main.CreateGraphics();
+                grap = canva.main.CreateGraphics();
 
                 if (sprite != null)
                 {
@@ -27,7 +28,12 @@ namespace gisOverlay
                 }
 
                 //изготавливаем новый спрайт
+                Bitmap oldSprite = sprite;
                 sprite = canva.CreateBitmapFromGraphics(grap, gradus, 100, resImages.Mazda_car_blue.Width / 2, resImages.Mazda_car_blue.Height / 2);
+                if (oldSprite != null)
+                {
+                    oldSprite.Dispose();
+                }
 
                 spritePoint = new Point(gradus, 100);
 
@@ -38,6 +44,13 @@ namespace gisOverlay
                 if (canva != null)
                 {
                     canva.log("gnSled.Draw: " + ex.Message);
+                }
+            }
+            finally
+            {
+                if (grap != null)
+                {
+                    grap.Dispose();
                 }
             }
         }
