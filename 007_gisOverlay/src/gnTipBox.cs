@@ -39,6 +39,8 @@ namespace gisOverlay
                 if (sprite != null)
                 {
                     grap.DrawImageUnscaled(sprite, spritePoint);
+                    sprite.Dispose();
+                    sprite = null;
                 }
 
 
@@ -79,6 +81,9 @@ namespace gisOverlay
                 RectangleF spriteRect = new RectangleF(spriteCoords[0] + 10, spriteCoords[1] + 22, spriteCoords[2], spriteCoords[3]);
                 StringFormat stringFormat = new StringFormat();
                 grap.DrawString(tipText, printFont, brush1, spriteRect, stringFormat);
+                stringFormat.Dispose();
+                brush1.Dispose();
+                grap.Dispose();
 
             }
             catch (Exception ex)
@@ -99,7 +104,9 @@ namespace gisOverlay
                 if (sprite != null)
                 {
                     grap.DrawImageUnscaled(sprite, spritePoint);
+                    sprite.Dispose();
                 }
+                grap.Dispose();
                 this.OverlayTip.Visible = false;
                 sprite = null;
             }
@@ -117,6 +124,7 @@ namespace gisOverlay
         /// </summary>
         public void EraseBufer()
         {
+            if (sprite != null) sprite.Dispose();
             sprite = null;
         }
     }
