@@ -188,8 +188,9 @@ namespace gisOverlay
                         _TTtext = _TTtext + name + az.name + '\n';
                     }
 
-                    // Zones alone end the text here; otherwise later sections are appended.
-                    if (TTCars.Count == 0 && TTRoutes.Count == 0 && TTSPs.Count == 0 && TTT == null) return _TTtext;
+                    // Alarm zones alone end the text here; otherwise later sections, farm zones
+                    // included, are appended.
+                    if (TTCars.Count == 0 && TTRoutes.Count == 0 && TTSPs.Count == 0 && TTT == null && TTAgroZs.Count == 0) return _TTtext;
                 }
 
                 if (TTAgroZs.Count > 0)
