@@ -253,15 +253,9 @@ namespace GM_engine
             
             try
             {
-                // First estimate of longitude without the Delta shift, used to size the shift
-                // removed below.
-                double lg = (x - BitmapOrigo()) / PixelsPerLonDegree();
-
-                // The cast truncates toward zero, so the inverse may differ by a pixel from what
-                // toX applied.
-                x = x-(long)(lg * gmc.settings.Delta);
-
-                r = (x - BitmapOrigo()) / PixelsPerLonDegree();
+                // toX scales by PixelsPerLonDegree plus Delta, so the inverse divides by the same
+                // sum; the whole-pixel part alone is 0 at level 1.
+                r = (x - BitmapOrigo()) / (PixelsPerLonDegree() + gmc.settings.Delta);
 
                 return r;
             }
