@@ -317,6 +317,8 @@ namespace GM_engine
                 // GM_Level.
                 GM_Level = sets.MapLev;
                 isOnline = sets.isOnline;
+                UsingCache = sets.UsingCache;
+                UsingCache1day = sets.UsingCache1day;
                 isProxy = sets.isProxy;
                 isGisProxy = sets.isGisProxy;
                 isProxyAuth = sets.isProxyAuth;
