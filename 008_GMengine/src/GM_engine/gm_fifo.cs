@@ -411,9 +411,12 @@ namespace GM_engine
                                     gmc.screen.files.Remove(url.filePath);
                                 }
                                 catch { }
-                                // Recursive call on the same thread; when it returns it has
-                                // already decremented countThreads once, and this call decrements
-                                // again at its end.
+                                // Recursive call on the same thread; it decrements countThreads
+                                // once when it returns, so the count is raised for it first.
+                                lock (thisLock)
+                                {
+                                    countThreads++;
+                                }
                                 Down(url);
                             }
                         }
@@ -469,6 +472,7 @@ namespace GM_engine
                 logg.logDebug("Downloading completed" + url.filePath);
                 lock (thisLock)
                 {
+                    inProgress.Remove(url.filePath);
                     countThreads--;
                 }
                 Check();
@@ -510,6 +514,7 @@ namespace GM_engine
                             }
                         }
                         inProgress.Add(url.filePath);
+                        countThreads++;
 
 
                     }
@@ -520,9 +525,6 @@ namespace GM_engine
                     gmc.NowDownloading = true;
                     Thread dt = new Thread(new ParameterizedThreadStart(Down));
                     dt.IsBackground = true;
-                    // Incremented outside thisLock while Down decrements inside it, so the count
-                    // can drift under concurrent calls.
-                    countThreads++;
                     dt.Start(url);
                 }
                 else
