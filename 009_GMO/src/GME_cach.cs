@@ -66,7 +66,8 @@ namespace GMO
 							{
 								try
 								{
-									OpenImg(su);
+									// After a failed first open the retry thread reads the file.
+									if (!su.reOpenImg) OpenImg(su);
 									su.exist = true;
 								}
 								catch (Exception ex) { logg.errorr("FromFile", ex); }
@@ -93,7 +94,7 @@ namespace GMO
 							try
 							{
 								OpenImg(su);
-								su.exist = true;
+								su.exist = su.img != null;
 								FileInfo fileinfo = new FileInfo(su.file);
 
 								// Tiles on disk older than 20 hours are still shown but are queued
@@ -123,7 +124,6 @@ namespace GMO
 										Bitmap img = new Bitmap(256, 256);
 										FileStream fs = new FileStream(tfile, FileMode.Open);
 										Image nimg = Image.FromStream(fs);
-										fs.Close();
 										Graphics grs = Graphics.FromImage(img);
 										// X mod 2 and Y mod 2 pick the quarter; the parent is
 										// drawn at double size (about 512 px) shifted by -256 in
@@ -135,6 +135,9 @@ namespace GMO
 										xx *= -256;
 										yy *= -256;
 										grs.DrawImage(nimg, xx, yy, 513, 513);
+										grs.Dispose();
+										nimg.Dispose();
+										fs.Close();
 										su.img = img;
 										su.Zameshenie = true;
 									}
@@ -179,8 +182,15 @@ namespace GMO
 					// written time to finish.
 					if (su.reOpenImg) System.Threading.Thread.Sleep(500);
 					fs = new FileStream(su.file, FileMode.Open);
-					su.img = Image.FromStream(fs);
-					fs.Close();
+					try
+					{
+						using (Image tmp = Image.FromStream(fs))
+							su.img = new Bitmap(tmp);
+					}
+					finally
+					{
+						fs.Close();
+					}
 				}
 				catch (Exception e1)
 				{
