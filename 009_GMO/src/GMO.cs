@@ -78,8 +78,8 @@ namespace GMO
             Stuff.CachePath = settings.MapsCacheDir;
             //Направляем на последние координаты
             ScreenBaseGeoPoint = settings.MapBasePoint;          
-            // The proxy is set per map here, but a few lines below it is overwritten with the
-            // system default before the base layer goes online.
+            // The proxy is set per map here, and set again from the settings before the base
+            // layer goes online.
             if (settings.currentMap != "")
             {               
                 GMEL.downloader.myProxy = getProxy(false);
@@ -142,7 +142,7 @@ namespace GMO
             
 
             GMEL.downloader.map = GMEL.CurrentMap;
-            GMEL.downloader.myProxy = WebProxy.GetDefaultProxy();
+            GMEL.downloader.myProxy = getProxy(GMEL.CurrentMap is Maps.GisServer_map);
             GMEL.downloader.ToOnline();
                       
            if (settings.currentMapOvl != "")
@@ -238,21 +238,21 @@ namespace GMO
         {
             if (Level == settings.currentZoom) return;
             if (!canZoom) return;
-            // The lock is taken before the clamping. The early returns inside try still reach the
-            // timer below, which unlocks it again after 400 ms.
+            // The lock is taken before the clamping. The early returns inside try unlock it at
+            // once; otherwise the timer below unlocks it again after 400 ms.
             canZoom = false;
             GeoPoint p = getScreenCenter();
             try
             {
                 if (Level > 20)
                 {
-                    if (settings.currentZoom == 20) return;
+                    if (settings.currentZoom == 20) { canZoom = true; return; }
                     Level = 20;
                 }
 
                 if (Level < 4)
                 {
-                    if (settings.currentZoom == 4) return;
+                    if (settings.currentZoom == 4) { canZoom = true; return; }
                     Level = 4;
                 }
 
