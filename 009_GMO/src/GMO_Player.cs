@@ -354,10 +354,16 @@ namespace GMO
             {
                 if (CurrentCar == null) return;
                 if (!Player) return;
+                if (GMOform.InvokeRequired)
+                {
+                    GMOform.BeginInvoke(timerDelegate, new object[] { stateInfo });
+                    return;
+                }
                 int iTimerdelay = 0;
-                // Runs on a thread-pool thread, not the UI thread. Raising the track bar value
-                // fires trackBar1_ValueChanged, which moves the marker and refreshes the grid for
-                // the new point.
+                // The timer fires on a thread-pool thread; the step is handed to the UI thread
+                // above before any control is touched. Raising the track bar value fires
+                // trackBar1_ValueChanged, which moves the marker and refreshes the grid for the
+                // new point.
                 GMOform.trackBar1.Value += 1;
                 int Pos = GMOform.trackBar1.Value;
                 // Reaching Maximum stops playback, since the last point has no next point to time
