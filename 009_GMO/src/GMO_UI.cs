@@ -567,11 +567,11 @@ namespace GMO
         {
             try
             {
-                // Only a left press on the thumb's vertical band starts a drag. The X position is
-                // not checked here.
+                // Only a left press on the thumb's vertical band inside the slider column starts
+                // a drag.
                 if (e.Button == MouseButtons.Left)
                 {
-                    if (e.Y > LevelerPoint.Y && e.Y < LevelerPoint.Y + GMO_UI_res.LevelChoozer.Height)
+                    if (isInUInav(e.X, e.Y) && e.Y > LevelerPoint.Y && e.Y < LevelerPoint.Y + GMO_UI_res.LevelChoozer.Height)
                         LevelerMoving = true;
                     else
                         LevelerMoving = false;
