@@ -69,7 +69,8 @@ namespace GMO
                         {
                             try
                             {
-                                OpenImg( su );
+                                // After a failed first open the retry thread reads the file.
+                                if ( !su.reOpenImg ) OpenImg( su );
                                 su.exist = true;
                             }
                             catch ( Exception e1 )
@@ -110,7 +111,7 @@ namespace GMO
                         try
                         {
                             OpenImg( su );
-                            su.exist = true;
+                            su.exist = su.img != null;
                             FileInfo fi = new FileInfo( su.file );
                             // A cached tile older than 20 hours is still shown but is queued to
                             // download again.
@@ -148,7 +149,6 @@ namespace GMO
                                     Bitmap bmp = new Bitmap( 256, 256 );
                                     FileStream fil = new FileStream( newFile, FileMode.Open );
                                     Image ima2 = Image.FromStream( fil );
-                                    fil.Close();
 
                                     Graphics g1 = Graphics.FromImage( bmp );
 
@@ -161,6 +161,9 @@ namespace GMO
                                     // The extra pixel on the scaled size covers the seam at tile
                                     // edges.
                                     g1.DrawImage( ima2, x, y, ( 256 * 2 ) + 1, ( 256 * 2 ) + 1 );
+                                    g1.Dispose();
+                                    ima2.Dispose();
+                                    fil.Close();
 
                                     su.img = bmp;
                                     su.Zameshenie = true;
@@ -210,8 +213,17 @@ namespace GMO
                     // file that is still being written time to finish; only one retry is made.
                     if (su.reOpenImg) System.Threading.Thread.Sleep(500);
                     FileStream fil = new FileStream(su.file, FileMode.Open);
-                    su.img = Image.FromStream(fil);
-                    fil.Close();
+                    try
+                    {
+                        using (Image tmp = Image.FromStream(fil))
+                        {
+                            su.img = new Bitmap(tmp);
+                        }
+                    }
+                    finally
+                    {
+                        fil.Close();
+                    }
                 }
                 catch (Exception e1)
                 {
