@@ -178,16 +178,14 @@ namespace GMO
         }
 
         /// <summary>
-        /// Takes out the same Delta correction toX added, using a first estimate of the longitude,
-        /// then recomputes.
+        /// Takes out the same Delta correction toX added, by dividing by the corrected
+        /// pixels-per-degree value.
         /// </summary>
         public double fromX(int x)
         {
             try
             {
-                double z = (x - BitmapOrigo()) / PixelsPerLonDegree();
-                x -= (int)(z * Delta);
-                double Lon = (x - BitmapOrigo()) / PixelsPerLonDegree();
+                double Lon = (x - BitmapOrigo()) / (PixelsPerLonDegree() + Delta);
                 return Lon;
             }
             catch (Exception e)
