@@ -114,14 +114,17 @@ namespace GMO
         {
             // Passing an empty keep-list evicts every tile and disposes its image, so a full cache
             // is emptied completely, not trimmed.
-            if (matrix.Count >= maxCache)
+            lock (matrix)
             {
-                List<Point> list = new List<Point>(0);
-                this.ClearPointsNotIn(ref list);
+                if (matrix.Count >= maxCache)
+                {
+                    List<Point> list = new List<Point>(0);
+                    this.ClearPointsNotIn(ref list);
+                }
+                // If the point is already present, the entry is replaced; callers add only after the
+                // indexer returned null.
+                matrix[p] = su;
             }
-            // Add throws if the point is already present; callers add only after the indexer
-            // returned null.
-            matrix.Add(p,su);
         }
 
         internal Boolean isCacheFull()
