@@ -196,8 +196,8 @@ namespace GMO.Maps
             {
                 if (osu == null) { logg.log("osu is null"); return; }
                 GM_screen_unit su = (GM_screen_unit)osu;
-                if (su.file == "") { logg.log("su.file is null"); return; }
-                if (su.url == "") { logg.log("su.url is null"); return; }
+                if (su.file == "") { logg.log("su.file is null"); lock (inProgress) { inProgress.Remove(su); } lock (files) countThreads--; Check(); return; }
+                if (su.url == "") { logg.log("su.url is null"); lock (inProgress) { inProgress.Remove(su); } lock (files) countThreads--; Check(); return; }
 
                 try {
                     if (!File.Exists(su.file))
@@ -232,9 +232,8 @@ namespace GMO.Maps
                                  //czytaem
                                  try
                                  {
-                                    FileStream fss = new FileStream(temp, System.IO.FileMode.Open);
-                                    su.img = Image.FromStream(fss);
-                                    fss.Close();
+                                    using (FileStream fss = new FileStream(temp, System.IO.FileMode.Open))
+                                    using (Image im = Image.FromStream(fss)) su.img = new Bitmap(im);
                                  }
                                  catch (Exception e){}
 
@@ -311,6 +310,7 @@ namespace GMO.Maps
                                     catch (Exception e) { logg.errorr("RefreshForMe", e); }
                                 }
                                 Down(su);
+                                return;
                             }
                         }
                         else
@@ -356,7 +356,7 @@ namespace GMO.Maps
                 {
                     inProgress.Remove(su);
                 }
-                countThreads--;
+                lock (files) countThreads--;
 
                 Check();
             }
