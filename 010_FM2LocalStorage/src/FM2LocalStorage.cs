@@ -307,31 +307,33 @@ namespace FM2LocalStorage
             fmFuelingDayReportClass tRep = (fmFuelingDayReportClass)Fueling[Obj.Uid];
             if (tRep != null)
             {
-                DateTime nNS = FromOrig;
-                DateTime nNF = ToOrig;
+                DateTime nNS = From;
+                DateTime nNF = To;
                 foreach (fmFuelingInfoClass fInfo in tRep.Fuelings)
                 {
 
-                    // A fuelling that starts at or before the span start, or ends at or after its
-                    // end, widens the request window to cover it, and the report is fetched again
+                    // A fuelling that starts before the window start, or ends after its end,
+                    // widens the request window to cover it, and the report is fetched again
                     // for the wider window.
-                    if (fInfo.StartTime.ToUniversalTime() <= FromOrig)
+                    if (fInfo.StartTime.ToUniversalTime() < nNS)
                     {
                         nNS = fInfo.StartTime.ToUniversalTime();
                     }
-                    if (fInfo.StopTime.ToUniversalTime() >= ToOrig)
+                    if (fInfo.StopTime.ToUniversalTime() > nNF)
                     {
                         nNF = fInfo.StopTime.ToUniversalTime();
                     }
                 }
 
-                // Recursion ends when no event crosses the original edges; events are inserted
-                // only from a report whose window equals the original span, so FromOrig and ToOrig
-                // stay fixed across calls.
-                if (nNS != FromOrig || nNF != ToOrig)
+                // Recursion ends when no event crosses the current window's edges; events are
+                // inserted only from the report of that final window, and only those that begin
+                // or end in the original span (FromOrig..ToOrig), as the reload deletes them.
+                if (nNS != From || nNF != To)
                     getDayFueling(conn, Obj, FromOrig, ToOrig, nNS, nNF);
                 else foreach (fmFuelingInfoClass fInfo in tRep.Fuelings)
                     {
+                        DateTime fBegin = fInfo.StartTime.ToUniversalTime(), fEnd = fInfo.StopTime.ToUniversalTime();
+                        if ((fBegin < FromOrig || fBegin > ToOrig) && (fEnd < FromOrig || fEnd > ToOrig)) continue;
 
                         using (SQLiteCommand Command = new SQLiteCommand(conn))
                         {
