@@ -86,7 +86,7 @@ namespace gisOverlay
         {
             // Draws onto the main control's surface, not e.Graphics; main and canva must be set
             // before the first paint.
-            canva.refresh(main.CreateGraphics());
+            using (Graphics g = main.CreateGraphics()) canva.refresh(g);
         }
 
 

@@ -494,6 +494,7 @@ namespace gisOverlay
 					{
 						canva.Xolst.FillRectangle(b, point.ObjectBasePoint.X - size, point.ObjectBasePoint.Y - size, 2 * size, 2 * size);
 					}
+					b.Dispose();
 				}
 			}
 			catch (Exception ex)
@@ -533,6 +534,8 @@ namespace gisOverlay
 						canva.Xolst.FillPolygon(b, zone);
 					}
 					canva.Xolst.DrawLines(p, zone);
+					p.Dispose();
+					b.Dispose();
 				}
 			}
 			catch (Exception ex)

@@ -72,6 +72,7 @@ namespace gisOverlay
 					{
 						canva.Xolst.FillRectangle(aBrush ,(int)basobj.ObjectBasePoint.X - height, (int)basobj.ObjectBasePoint.Y - height, 2 * height, 2 * height);
 					}
+					aBrush.Dispose();
 				}
 			}
             catch (Exception exc) { if (canva != null) canva.log("gnAlarmZone.ShowPoints: " + exc.Message); }
@@ -101,6 +102,8 @@ namespace gisOverlay
                         canva.Xolst.FillPolygon(aBrush, zone);						
 					}
 					canva.Xolst.DrawLines(aPen,zone);
+					aPen.Dispose();
+					aBrush.Dispose();
 				}
 			}
             catch (Exception exc) { if (canva != null) canva.log("gnAlarmZone.DrawLines: " + exc.Message); }

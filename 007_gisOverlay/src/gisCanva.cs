@@ -269,6 +269,7 @@ namespace gisOverlay
                     gp.userobject = stop.uoc;
                     gp.Draw();
                 }
+                pen.Dispose();
             }
             catch (Exception ex)
             {
@@ -291,12 +292,14 @@ namespace gisOverlay
                         if (TelriNixShowKrug && cam.dir_angle >= 0)
                         {
                             int r = cam.diameter / 2;
-                            Xolst.FillPie(new SolidBrush(Color.FromArgb(80, Color.DodgerBlue)), p.X - r, p.Y - r, 2 * r, 2 * r,
-                                cam.dir_angle - 90 - cam.view_angle / 2, cam.view_angle);
+                            using (SolidBrush pie = new SolidBrush(Color.FromArgb(80, Color.DodgerBlue)))
+                                Xolst.FillPie(pie, p.X - r, p.Y - r, 2 * r, 2 * r,
+                                    cam.dir_angle - 90 - cam.view_angle / 2, cam.view_angle);
                         }
                         Xolst.DrawImageUnscaled(resImages.tochka_blue_10, p.X - 5, p.Y - 5);
                         if (cam.name != "") Xolst.DrawString(cam.name, font, Brushes.Black, p.X + 7, p.Y - 6);
                     }
+                font.Dispose();
             }
             catch (Exception ex)
             {

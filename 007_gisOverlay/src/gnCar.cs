@@ -490,6 +490,7 @@ namespace gisOverlay
                         StringFormat sfStringFormat = new StringFormat();
                         sfStringFormat.Alignment = StringAlignment.Center;
                         canva.Xolst.DrawString(NA, drawFont, drawBrush, rect, sfStringFormat);
+                        drawFont.Dispose(); drawBrush.Dispose(); p.Dispose(); drawBgBrush.Dispose(); sfStringFormat.Dispose();
                     }
 
                     // At map scales up to 2, the name uses a 7 pt font; above that it uses 9 pt.
@@ -518,6 +519,7 @@ namespace gisOverlay
                         StringFormat sfStringFormat = new StringFormat();
                         sfStringFormat.Alignment = StringAlignment.Center;
                         canva.Xolst.DrawString(tmp, drawFont, drawBrush, rect, sfStringFormat);
+                        drawFont.Dispose(); drawBrush.Dispose(); p.Dispose(); drawBgBrush.Dispose(); sfStringFormat.Dispose();
                     }
                     else
                     {
@@ -544,6 +546,7 @@ namespace gisOverlay
                         StringFormat sfStringFormat = new StringFormat();
                         sfStringFormat.Alignment = StringAlignment.Center;
                         canva.Xolst.DrawString(tmp, drawFont, drawBrush, rect, sfStringFormat);
+                        drawFont.Dispose(); drawBrush.Dispose(); p.Dispose(); drawBgBrush.Dispose(); sfStringFormat.Dispose();
                     }
                 }
             }
@@ -599,6 +602,7 @@ namespace gisOverlay
                     StringFormat sfStringFormat = new StringFormat();
                     sfStringFormat.Alignment = StringAlignment.Center;
                     canva.Xolst.DrawString(RouteLenght, drawFont, drawBrush, rect, sfStringFormat);
+                    drawFont.Dispose(); drawBrush.Dispose(); p.Dispose(); drawBgBrush.Dispose(); sfStringFormat.Dispose();
                 }
                 else
                 {
@@ -619,6 +623,7 @@ namespace gisOverlay
                     StringFormat sfStringFormat = new StringFormat();
                     sfStringFormat.Alignment = StringAlignment.Center;
                     canva.Xolst.DrawString(RouteLenght, drawFont, drawBrush, rect, sfStringFormat);
+                    drawFont.Dispose(); drawBrush.Dispose(); p.Dispose(); drawBgBrush.Dispose(); sfStringFormat.Dispose();
                 }
             }
             catch (Exception ex)
@@ -677,6 +682,7 @@ namespace gisOverlay
                     sfStringFormat.Alignment = StringAlignment.Center;
                     canva.Xolst.DrawString(tmpA, drawFont, drawBrush, Arect, sfStringFormat);
                     if (Ziss) canva.Xolst.DrawString(tmpZ, drawFont, drawBrush, Zrect, sfStringFormat);
+                    drawFont.Dispose(); drawBrush.Dispose(); p.Dispose(); drawBgBrush.Dispose(); sfStringFormat.Dispose();
                 }
             }
             catch (Exception ex)

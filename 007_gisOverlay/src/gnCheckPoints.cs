@@ -63,6 +63,7 @@ namespace gisOverlay
                         MyPen.Width = MyPen.Width * 2;
                         MyPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dash;
                         this.canva.Xolst.DrawLine(MyPen, this.UserObjects[i - 1].point, this.UserObjects[i].point);
+                        MyPen.Dispose();
                     }
                 }
                 
@@ -101,6 +102,7 @@ namespace gisOverlay
                                         this.canva.Xolst.DrawImage(resImages.tochka_gray_10, gngPointClass1.X - ((this.canva.MapScale * 5) + 10) / 2, gngPointClass1.Y - ((this.canva.MapScale * 5) + 10) / 2, (this.canva.MapScale * 5) + 10, (this.canva.MapScale * 5) + 10);
                                     }
                                     this.canva.Xolst.FillEllipse(brush, gngPointClass1.X - temp[0], gngPointClass1.Y - temp[1], temp[0] * 2, temp[1] * 2);
+                                    brush.Dispose();
                                     if ((userobject1.Name != "") && (this.canva.MapScale > 2))
                                     {
                                         Font printFont = new Font("MS Sans Serif", 9);
@@ -122,6 +124,7 @@ namespace gisOverlay
 
                                         StringFormat stringFormat = new StringFormat();
                                         canva.Xolst.DrawString(userobject1.Name, printFont, brush1, spriteRect, stringFormat);
+                                        printFont.Dispose(); brush1.Dispose(); rectPen1.Dispose(); brush11.Dispose(); stringFormat.Dispose();
                                     }
                                 }
                                 break;

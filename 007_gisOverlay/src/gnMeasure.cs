@@ -112,6 +112,7 @@ namespace gisOverlay
                             StringFormat stringFormat = new StringFormat();
                             stringFormat.Alignment = StringAlignment.Center;
                             canva.Xolst.DrawString(temp, printFont, brush1, spriteRect, stringFormat);
+                            printFont.Dispose(); brush1.Dispose(); rectPen1.Dispose(); brush11.Dispose(); stringFormat.Dispose();
                         }
                         else
                         {
@@ -135,8 +136,10 @@ namespace gisOverlay
                             StringFormat stringFormat = new StringFormat();
                             stringFormat.Alignment = StringAlignment.Center;
                             canva.Xolst.DrawString(temp, printFont, brush1, spriteRect, stringFormat);
+                            printFont.Dispose(); brush1.Dispose(); rectPen1.Dispose(); brush11.Dispose(); stringFormat.Dispose();
                         }
                     }
+                    brush.Dispose();
                 }
             }
             catch (Exception ex)
@@ -169,6 +172,7 @@ namespace gisOverlay
                         MyPen.Width = 3;
                     }
                     canva.Xolst.DrawLines(MyPen, this.zone);
+                    MyPen.Dispose();
 
                 }
             }

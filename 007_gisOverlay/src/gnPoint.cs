@@ -79,6 +79,7 @@ namespace gisOverlay
 
                                             System.Drawing.StringFormat format11 = new System.Drawing.StringFormat();
                                             canva.Xolst.DrawString(userobject.Name, _Font, _Brush, rectF1, format11);
+                                            _Font.Dispose(); _Brush.Dispose(); r1.Dispose(); bb1.Dispose(); format11.Dispose();
                                         }
                                     }
                                 }

@@ -74,6 +74,7 @@ namespace gisOverlay
                             }
                         }
                 }
+                penLine.Dispose();
             }
             catch (Exception e)
             {
@@ -241,6 +242,7 @@ namespace gisOverlay
                                 StringFormat drawFormat = new StringFormat();
                                 drawFormat.Alignment = StringAlignment.Center;
                                 canva.Xolst.DrawString(timeOnStopping, fontStepTime, fontStepTimeColor, rect, drawFormat);
+                                fontStepTime.Dispose(); fontStepTimeColor.Dispose(); penLine.Dispose(); brushFrame.Dispose(); drawFormat.Dispose();
 
                             }
                         }

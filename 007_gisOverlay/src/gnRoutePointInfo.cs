@@ -148,6 +148,7 @@ namespace gisOverlay
                 gr.DrawRectangle(bp, BackRect);
 
                 gr.DrawString(tipText, font1, brush, rect1, format1);
+                font1.Dispose(); brush.Dispose(); format1.Dispose(); bp.Dispose(); sb.Dispose();
             }
             catch(Exception)
             { }

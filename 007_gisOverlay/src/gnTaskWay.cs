@@ -33,6 +33,7 @@ namespace gisOverlay
                         int[] rad = this.getRadius(PP.point1.userObject.Points[0].Lon, PP.point1.userObject.Points[0].Lat, PP.point1.userObject.Radius);
                         SolidBrush bb = new SolidBrush(Color.FromArgb(125, Color.DodgerBlue));
                         canva.Xolst.FillEllipse(bb, pDraw.X - rad[0], pDraw.Y - rad[1], rad[0] * 2, rad[1] * 2);
+                        bb.Dispose();
                     }
 
                     if (curPos.X == -100 && curPos.Y == -100)
@@ -59,6 +60,7 @@ namespace gisOverlay
 
                         if (TW.trackPoints == null || TW.trackPoints.Count == 0)
                             canva.Xolst.DrawLine(pp4, curPos, pDraw);
+                        pp4.Dispose();
                     }
                     // Without point2, curPos does not move, so the next connector starts from the
                     // previous pair's end rather than from this point1.
@@ -71,6 +73,7 @@ namespace gisOverlay
                             int[] rad = this.getRadius(PP.point2.userObject.Points[0].Lon, PP.point2.userObject.Points[0].Lat, PP.point2.userObject.Radius);
                             SolidBrush bb = new SolidBrush(Color.FromArgb(125, Color.DodgerBlue));
                             canva.Xolst.FillEllipse(bb, pDraw2.X - rad[0], pDraw2.Y - rad[1], rad[0] * 2, rad[1] * 2);
+                            bb.Dispose();
                         }
 
                         Pen pp5 = new Pen(Color.FromArgb(175, Color.DodgerBlue));
@@ -83,6 +86,7 @@ namespace gisOverlay
                         pp5.DashStyle = System.Drawing.Drawing2D.DashStyle.Dash;
                         pp5.EndCap = System.Drawing.Drawing2D.LineCap.ArrowAnchor;
                         canva.Xolst.DrawLine(pp5, pDraw, pDraw2);
+                        pp5.Dispose();
                     }
                 }
 
@@ -121,10 +125,12 @@ namespace gisOverlay
                     // A gray line 2 px wider under the blue one gives a 1 px outline on each side.
                     p2.Width = width+2;
                     canva.Xolst.DrawLines(p2, pts);
+                    p2.Dispose();
 
                     p2 = new Pen(System.Drawing.Color.DodgerBlue);
                     p2.Width = width;
                     canva.Xolst.DrawLines(p2, pts);
+                    p2.Dispose();
                 }
             }
             catch (Exception Ex)

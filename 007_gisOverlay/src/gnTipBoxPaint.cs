@@ -81,6 +81,8 @@ namespace gisOverlay
                     gr.FillRectangle(bsh, TB_BasePoint.X + 10, TB_BasePoint.Y, TB_BaseWidth - 10, TB_BaseHeight);
                     gr.DrawRectangle(pncl, TB_BasePoint.X + 10, TB_BasePoint.Y, TB_BaseWidth - 10, TB_BaseHeight);
                 }
+                pncl.Dispose();
+                bsh.Dispose();
             }
             catch (Exception ex)
             {

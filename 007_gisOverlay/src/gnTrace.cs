@@ -97,6 +97,7 @@ namespace gisOverlay
                                               2 * dr,
                                               2 * dr);
                     }
+                    sbTT.Dispose();
                 }
 
             }
@@ -124,6 +125,7 @@ namespace gisOverlay
                         if (TraceInfo.UseTime) PenVis.DashStyle = System.Drawing.Drawing2D.DashStyle.Dash;
                         
                         canva.Xolst.DrawLines(PenVis, zone);
+                        PenVis.Dispose();
                    
                 }
 

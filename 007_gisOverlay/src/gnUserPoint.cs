@@ -61,6 +61,7 @@ namespace gisOverlay
                                 StringFormat stringFormat = new StringFormat();
 
                                 this.canva.Xolst.DrawString(this.text, printFont, brush1, spriteRect, stringFormat);
+                                printFont.Dispose(); brush1.Dispose(); rectPen1.Dispose(); brush11.Dispose(); stringFormat.Dispose();
 
                                 break;
                             }
@@ -88,6 +89,7 @@ namespace gisOverlay
                                 StringFormat stringFormat = new StringFormat();
 
                                 this.canva.Xolst.DrawString(this.text, printFont, brush1, spriteRect, stringFormat);
+                                printFont.Dispose(); brush1.Dispose(); rectPen1.Dispose(); brush11.Dispose(); stringFormat.Dispose();
 
 
                                 break;
