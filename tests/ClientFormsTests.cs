@@ -202,4 +202,23 @@ public class ClientFormsTests
             Assert.Equal("01:00", ClientSession.Get<DataTable>(f, "objectTotalDataTable").Rows[0]["totalTimeTasksColumn"]);
         }
     }
+
+    [Fact]
+    public void SensorHistoryShowsTheRightAxisOfASingleLowCurve()
+    {
+        // A door switch reading 0 and 1, the only curve, is drawn against the right-hand axis (values up to 5): it must show.
+        fmDigitalSensor door = new fmDigitalSensor { Uid = 5, Name = "Дверь" };
+        using (fnNewUnitsDataHistoryForm f = new fnNewUnitsDataHistoryForm(null, new fmObject { Uid = 7, Name = "ЛиАЗ 12" }, null))
+        {
+            System.Windows.Forms.DataGridView grid = ClientSession.Get<System.Windows.Forms.DataGridView>(f, "dataGridView1");
+            grid.Columns.Add("time2", "Время");
+            grid.Columns.Add("5", "Дверь");
+            DateTime t = new DateTime(2024, 3, 1, 8, 0, 0);
+            grid.Rows.Add(t.ToString(), "0");
+            grid.Rows.Add(t.AddMinutes(1).ToString(), "1");
+            typeof(fnNewUnitsDataHistoryForm).GetMethod("PaintGraph", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .Invoke(f, new object[] { new ProgressForm(), new List<fmSensor> { door } });
+            Assert.True(ClientSession.Get<ZedGraph.ZedGraphControl>(f, "zg1").GraphPane.Y2Axis.IsVisible);
+        }
+    }
 }

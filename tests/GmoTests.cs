@@ -184,6 +184,33 @@ public class GmoTests : IDisposable
     }
 
     [Fact]
+    public void GmoTileMathFromXInvertsToXAtLowZoom()
+    {
+        GM_math m = new GM_math();
+        // Levels 1 and 4 have 0 and 5 whole pixels per degree before Delta; the longitude found
+        // for a pixel leads back to that pixel.
+        foreach (int z in new[] { 1, 4 })
+        {
+            m.GM_ZoomLevel = z;
+            int x = m.toX(37.6);
+            Assert.InRange(m.toX(m.fromX(x)), x - 1, x);
+        }
+    }
+
+    [Fact]
+    public void GmoZoomPastTheLimitKeepsZoomWorking()
+    {
+        // Each zoom locks zooming for 400 ms.
+        SpinWait.SpinUntil(() => form.gemoov.canZoom, 5000);
+        form.gemoov.ChangeZoom(null, 20);
+        SpinWait.SpinUntil(() => form.gemoov.canZoom, 5000);
+        // Zooming in at the top level does nothing, and zoom still works afterwards.
+        form.gemoov.ChangeZoom(null, 21);
+        form.gemoov.ChangeZoom(null, 15);
+        Assert.Equal(15, form.gemoov.settings.currentZoom);
+    }
+
+    [Fact]
     public void GmoVisibleTilesStayInsideTheWorld()
     {
         // Zoom 2 has 2x2 tiles; a window from tile (-1, 0) sees columns -1..1, of which 0 and 1

@@ -152,4 +152,53 @@ public class LocalStorageTests
                 Assert.Equal(2L, (long)new SQLiteCommand("select count(*) from sqlite_master where type='index' and tbl_name='" + table + "'", c).ExecuteScalar());
         }
     }
+
+    // A server stand-in: the counts differ, the track is empty, and the fueling report holds every
+    // event that overlaps the asked window.
+    class FuelingServer : System.Runtime.Remoting.Proxies.RealProxy
+    {
+        public long Uid;
+        public int Reports;
+        public List<fmFuelingInfoClass> Events = new List<fmFuelingInfoClass>();
+        public FuelingServer() : base(typeof(fmServer)) { }
+        public override System.Runtime.Remoting.Messaging.IMessage Invoke(System.Runtime.Remoting.Messaging.IMessage msg)
+        {
+            var call = (System.Runtime.Remoting.Messaging.IMethodCallMessage)msg;
+            object[] args = call.Args;
+            object ret = call.MethodName == "getObjectPaketsNum" ? (object)1L : new List<fmTrackPoint>();
+            if (call.MethodName == "getFuelingReport")
+            {
+                if (++Reports > 20) return new System.Runtime.Remoting.Messaging.ReturnMessage(new InvalidOperationException("endless reload"), call);
+                DateTime from = (DateTime)args[2], to = (DateTime)args[3];
+                fmFuelingDayReportClass rep = new fmFuelingDayReportClass();
+                rep.Fuelings.AddRange(Events.FindAll(f => f.StopTime >= from && f.StartTime <= to));
+                args[4] = new System.Collections.Hashtable { { Uid, rep } };
+                ret = null;
+            }
+            return new System.Runtime.Remoting.Messaging.ReturnMessage(ret, args, args.Length, call.LogicalCallContext, call);
+        }
+    }
+
+    // A fueling that crosses the reloaded day's start widens the report window once and is stored
+    // once; another tank's fueling wholly on the day before, which the wider window brings, is not.
+    [Fact]
+    public void FuelingAcrossMidnightIsStoredOnce()
+    {
+        string db = Path.GetDirectoryName(typeof(FM2LocalStorage.FM2LocalStorage).Assembly.Location) + "\\fm2ls.db3";
+        if (File.Exists(db)) File.Delete(db);
+        DateTime day = DateTime.UtcNow.Date.AddDays(-2);
+        fmObject truck = new fmObject { IMEI = "333", Uid = 7 };
+        truck.Sensors.Add(new fmFuelSensor { SensorId = 1, Name = "ДУТ бак" });
+        FuelingServer server = new FuelingServer { Uid = truck.Uid };
+        server.Events.Add(new fmFuelingInfoClass { StartTime = day.AddMinutes(-10), StopTime = day.AddMinutes(10), Value = 50, sensorName = "ДУТ бак" });
+        server.Events.Add(new fmFuelingInfoClass { StartTime = day.AddMinutes(-8), StopTime = day.AddMinutes(-5), Value = 20, sensorName = "ДУТ 2" });
+        FM2LocalStorage.FM2LocalStorage ls = new FM2LocalStorage.FM2LocalStorage("op", (fmServer)server.GetTransparentProxy());
+        ls.CheckObj(truck);
+        ls.newPakets(truck, day, day.AddDays(1).AddSeconds(-1));
+        using (SQLiteConnection c = new SQLiteConnection("Data Source = " + db))
+        {
+            c.Open();
+            Assert.Equal("50", new SQLiteCommand("select group_concat(fuel) from fueling", c).ExecuteScalar());
+        }
+    }
 }

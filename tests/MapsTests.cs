@@ -125,6 +125,16 @@ public class MapsTests : IClassFixture<TileServerFixture>
     }
 
     [Fact]
+    public void Maps_GMMath_LongitudeRoundTripAtLevels1And2()
+    {
+        // Level 1 has 0 whole pixels per degree plus Delta 0.65, level 2 has 1 plus 0.47.
+        GM_control c = Control(MapFile("OSM_Mapnik", "", 1, 0, 0));
+        Assert.InRange(c.gmath.fromX(c.gmath.toX(30)), 28.4, 30.01);
+        c.settings.GM_Level = c.gmath.GM_Level = 2;
+        Assert.InRange(c.gmath.fromX(c.gmath.toX(30)), 29.3, 30.01);
+    }
+
+    [Fact]
     public void Maps_GMMath_YandexUsesEllipsoidalLatitude()
     {
         GM_control c = Control(MapFile("Yandex_Map", "", 12, 0, 0));
@@ -181,6 +191,19 @@ public class MapsTests : IClassFixture<TileServerFixture>
             Assert.Empty(c.download.BaseLayer.files);
             Assert.Equal(bad, c.download.BaseLayer.badFiles.Count);
         }
+    }
+
+    [Fact]
+    public void Maps_DownloadQueue_TileFetchedAgainOnceItsFileIsGone()
+    {
+        GM_control c = Control(MapFile("GIS_Server", "127.0.0.1:" + tiles.Port, 12, 56.25, 58.0));
+        string key;
+        string path = c.TilePath(GM_BaseType.GIS_Server, 2700, 1200, 12, out key);
+        c.download.AddGisServer(key, 12);
+        Assert.True(WaitFor(() => File.Exists(path) && !c.NowDownloading, 20000), "tile not downloaded");
+        File.Delete(path);
+        c.download.AddGisServer(key, 12);
+        Assert.True(WaitFor(() => File.Exists(path), 20000), "tile not downloaded again");
     }
 
     [Fact]
@@ -278,6 +301,17 @@ public class OverlayTests
         c.DeleteAlarmZone(1);
         using (Bitmap bmp = Paint(c))
             Assert.Equal(Color.White.ToArgb(), bmp.GetPixel(150, 150).ToArgb());
+    }
+
+    [Fact]
+    public void Maps_ToolTip_AlarmZoneKeepsFarmZoneUnderCursor()
+    {
+        var tt = new gisOverlay.gnToolTip { canva = Canva() };
+        tt.TTAZs.Add(new gisOverlay.gnAlarmZone { name = "Z1", AlarmInfo = Feature(3, FM_Library.fmAlarmFeatureEnum.AF_AllowZone) });
+        tt.TTAgroZs.Add(new gisOverlay.gnAgroZone { name = "F1", AgroInfo = new FM_Library.fmAgroZone { culture = new FM_Library.fmAgroCulture { name = "Wheat" } } });
+        string text = tt.fillTT();
+        Assert.Contains("Z1", text);
+        Assert.Contains("F1\nКультура: Wheat", text);
     }
 
     [Fact]
