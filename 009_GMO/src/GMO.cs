@@ -78,11 +78,10 @@ namespace GMO
             Stuff.CachePath = settings.MapsCacheDir;
             //Направляем на последние координаты
             ScreenBaseGeoPoint = settings.MapBasePoint;          
-            // The proxy is set per map here, and set again from the settings before the base
-            // layer goes online.
+            // The proxy is set from the settings once the map is known, before the base layer goes
+            // online.
             if (settings.currentMap != "")
             {               
-                GMEL.downloader.myProxy = getProxy(false);
                 string s = settings.currentMap;
                 switch (s)
                 {
@@ -119,12 +118,11 @@ namespace GMO
                     case "GMO.Maps.Yahoo_Sat":
                         GMEL.CurrentMap = new Maps.Yahoo_Sat();
                         break;                    
-                    // The in-house server needs its address and its own proxy rule, so both are
-                    // set after the map object is made.
+                    // The in-house server needs its address, set after the map object is made; its
+                    // own proxy rule is applied below.
                     case "GMO.Maps.GisServer_map":
                         GMEL.CurrentMap = new Maps.GisServer_map();
                         GMEL.CurrentMap.servIP = settings.GisServerIP;
-                        GMEL.downloader.myProxy = getProxy(true);                        
                         break;
                     // An unknown saved class name falls back to OSM_map1, so a renamed map class
                     // does not stop start-up.
