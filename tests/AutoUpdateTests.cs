@@ -9,7 +9,7 @@ using System.Threading;
 using Xunit;
 using client::ZenlaTor;
 
-// C1, the client's self-update: the server host with a changed file in its ClientUpdate/ folder and ZenlaTor.exe run
+// The client's self-update: the server host with a changed file in its ClientUpdate/ folder and ZenlaTor.exe run
 // as users run it, in a copy of the client's folder (the test's output holds the client and AutoUpdate.exe). Its
 // windows are worked with xdotool. Needs MariaDB and a display (xvfb-run).
 [Collection("Database")]

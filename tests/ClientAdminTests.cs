@@ -9,7 +9,7 @@ using Xunit;
 using client::ZenlaTor;
 
 /// <summary>
-/// C10: the administrator's SQL console and the address and coordinates dialog, in a client logged in to a
+/// The administrator's SQL console and the address and coordinates dialog, in a client logged in to a
 /// server host that reaches the geocoding services stand-in as its proxy (http_proxy, as the README starts it).
 /// </summary>
 public class ClientAdminTests : IClassFixture<GeoServicesFixture>

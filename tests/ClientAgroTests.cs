@@ -12,7 +12,7 @@ using Xunit;
 using client::ZenlaTor;
 
 /// <summary>
-/// C7, the client's agro menu: cultures, an agro group and a zone (on the GMO map, its boundary read
+/// The client's agro menu: cultures, an agro group and a zone (on the GMO map, its boundary read
 /// from a GRN file), objects set to zones, implements (tiles) and the journal of implements attached
 /// to objects, made through the menu's windows and their own buttons; the rows the server writes are
 /// read back from its database.
@@ -67,7 +67,7 @@ public class ClientAgroTests
     }
 
     [Fact]
-    public void C7_CulturesZoneObjectsTileAndJournal()
+    public void CulturesZoneObjectsTileAndJournal()
     {
         using (ClientSession s = new ClientSession(Db, (srv, login) =>
         {

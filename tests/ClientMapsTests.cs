@@ -36,7 +36,7 @@ public class ClientMapsTests
     }
 
     [Fact]
-    public void Maps_C5_GMFormCentresAndFollowsTheObjectInFocus()
+    public void Maps_GMFormCentresAndFollowsTheObjectInFocus()
     {
         GMForm form = GmMap(TempDir());
         // The map file's position is the centre of the window.
@@ -75,7 +75,7 @@ public class ClientMapsTests
     }
 
     [Fact]
-    public void Maps_C5_GMTraceLengthLeavesOutAPointWithoutAFix()
+    public void Maps_GMTraceLengthLeavesOutAPointWithoutAFix()
     {
         GMForm form = GmMap(TempDir());
         fmObject car = new fmObject();
@@ -89,7 +89,7 @@ public class ClientMapsTests
     }
 
     [Fact]
-    public void Maps_C5_WinGisMapFileKeepsLayersInOrderWithTheirParameters()
+    public void Maps_WinGisMapFileKeepsLayersInOrderWithTheirParameters()
     {
         string dir = TempDir();
         WinGisMapClass map = new WinGisMapClass();

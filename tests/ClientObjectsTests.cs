@@ -38,7 +38,7 @@ public class ClientObjectsTests
     }
 
     [Fact]
-    public void C3_GroupAndObjectsMadeThroughTheDialogsAreFoundByTheSearchButtonOnTheChosenField()
+    public void GroupAndObjectsMadeThroughTheDialogsAreFoundByTheSearchButtonOnTheChosenField()
     {
         using (ClientSession s = new ClientSession("fm_clobjects_test"))
         {
@@ -94,7 +94,7 @@ public class ClientObjectsTests
     }
 
     [Fact]
-    public void C5_TickingAnObjectOrItsGroupDrawsOrHidesItsCarOnTheOpenMap()
+    public void TickingAnObjectOrItsGroupDrawsOrHidesItsCarOnTheOpenMap()
     {
         using (ClientSession s = new ClientSession("fm_clticks_test", (srv, login) =>
         {

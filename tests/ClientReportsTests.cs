@@ -12,7 +12,7 @@ using Xunit;
 using client::ZenlaTor;
 
 /// <summary>
-/// Job C4: the report screens the main window's menus open fetch their report from the server for a
+/// The report screens the main window's menus open fetch their report from the server for a
 /// track the terminal stand-in sent, show it in the report viewer and export it through the viewer's
 /// Export button; in the cerber start mode, the operators' zones and group actions reports.
 /// </summary>
@@ -80,7 +80,7 @@ public class ClientReportsTests
     }
 
     [Fact]
-    public void C4_ReportScreensFetchShowAndExport()
+    public void ReportScreensFetchShowAndExport()
     {
         string dir = Path.Combine(Path.GetTempPath(), "fm_h15_reports_" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dir);
@@ -172,7 +172,7 @@ public class ClientReportsTests
     }
 
     [Fact]
-    public void C4_CerberReportScreens()
+    public void CerberReportScreens()
     {
         using (ClientSession s = new ClientSession("fm_client_cerber_test", (srv, login) =>
         {

@@ -11,7 +11,7 @@ using Xunit;
 using client::ZenlaTor;
 
 /// <summary>
-/// C8: the TelriNix mode (telrinix.cfg beside the client) in a client started with its own Load, which reads
+/// The TelriNix mode (telrinix.cfg beside the client) in a client started with its own Load, which reads
 /// telrinix.cfg and appl.cfg (the server's port) and connects. Incident cards and their types come from
 /// outside (the KUSP register import), so they are put in the tables; everything else goes through the
 /// main window's items and the dialogs' buttons.

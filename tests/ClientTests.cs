@@ -80,7 +80,7 @@ public class ClientTests
     }
 
     /// <summary>
-    /// C2: packets of the object are stored as the listener stores them; MainForm's refresh (the
+    /// Packets of the object are stored as the listener stores them; MainForm's refresh (the
     /// work of its refresh timer: TestMethod, then RefreshObjectsInfo2) moves the object to its
     /// last position, fills the info grid of the selected object and lists the zone alarm and the
     /// fuel sensor alarm, each with its end once it is over.

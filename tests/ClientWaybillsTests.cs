@@ -6,7 +6,7 @@ using FM_Library;
 using Xunit;
 using client::ZenlaTor;
 
-// 005_ZenlaTor, job C6: waybills, multi-zones, routes, carriers, transportations, voice stops, the
+// The client: waybills, multi-zones, routes, carriers, transportations, voice stops, the
 // driver registration journal and driver cards, through MainForm's menu items and the dialogs'
 // own buttons. Needs MariaDB, python3 and a display (xvfb-run).
 public class ClientWaybillsTests

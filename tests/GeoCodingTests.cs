@@ -63,7 +63,7 @@ public class GeoCodingTests : IClassFixture<GeoServicesFixture>
         this.svc = svc;
     }
 
-    // G1: Google rejects its key (status 610), Yandex finds the house.
+    // Google rejects its key (status 610), Yandex finds the house.
     [Fact]
     public void ForwardGeocodingFallsBackToYandex()
     {
@@ -132,7 +132,7 @@ public class GeoCodingTests : IClassFixture<GeoServicesFixture>
         Assert.Equal(1, geo.CounterNominatimError);
     }
 
-    // G2: a point 13 m from a house; Google names it.
+    // A point 13 m from a house; Google names it.
     [Fact]
     public void ReverseGeocodingNamesNearestHouse()
     {
@@ -184,7 +184,7 @@ public class GeoCodingTests : IClassFixture<GeoServicesFixture>
         Assert.False(svc.NewGeoCoder("", "", "wrong", "").CheckApiKeyVisicom());
     }
 
-    // G3: route start -> one transit point -> stop, as GPX.
+    // Route start -> one transit point -> stop, as GPX.
     [Fact]
     public void CloudMadeRouteReturnsTrackAndDistance()
     {
@@ -212,7 +212,7 @@ public class GeoCodingTests : IClassFixture<GeoServicesFixture>
         Assert.Empty(lats);
     }
 
-    // G3: stop order; the transit points are given far stop first.
+    // Stop order; the transit points are given far stop first.
     [Fact]
     public void MapQuestOrdersStops()
     {

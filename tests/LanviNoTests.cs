@@ -153,10 +153,10 @@ public class LanviNoTests
             Protocol_Type.AVL, Imei, 55.758333, 37.502057, T2008, true };
     }
 
-    // L1: each recognised signature reaches its decoder and gives the position, id and time.
+    // Each recognised signature reaches its decoder and gives the position, id and time.
     [Theory]
     [MemberData(nameof(OnePacketPerProtocol))]
-    public void L1_Razbor_decodes_one_packet_per_protocol(string name, byte[] packet, Protocol_Type protocol, string imei,
+    public void Razbor_decodes_one_packet_per_protocol(string name, byte[] packet, Protocol_Type protocol, string imei,
         double lat, double lon, DateTime? time, bool ok)
     {
         var lv = new LanviNo.LanviNo();
@@ -172,9 +172,9 @@ public class LanviNoTests
         if (time.HasValue) Assert.Equal(time.Value, tp.Time);
     }
 
-    // L2: a packet goes to the storage form (V3) and back.
+    // A packet goes to the storage form (V3) and back.
     [Fact]
-    public void L2_TranZcoding_round_trip_through_V3()
+    public void TranZcoding_round_trip_through_V3()
     {
         var lv = new LanviNo.LanviNo();
         var tp = new Terminal_Paket();
@@ -310,7 +310,7 @@ public class LanviNoTests
         Assert.Equal(value, tp.ExtendedData.getCounter(1));
     }
 
-    // ---- L3: terminal stand-in -> MultiListener stand-in -> LanviNo, and a command back ----
+    // ---- terminal stand-in -> MultiListener stand-in -> LanviNo, and a command back ----
     static string RepoRoot()
     {
         string d = AppDomain.CurrentDomain.BaseDirectory;

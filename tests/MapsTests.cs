@@ -78,7 +78,7 @@ public class MapsTests : IClassFixture<TileServerFixture>
     }
 
     [Fact]
-    public void Maps_M2_GMControlConvertsAndDownloadsTileIntoCache()
+    public void Maps_GMControlConvertsAndDownloadsTileIntoCache()
     {
         GM_control c = Control(MapFile("GIS_Server", "127.0.0.1:" + tiles.Port, 12, 56.25, 58.0));
 
@@ -272,7 +272,7 @@ public class OverlayTests
     }
 
     [Fact]
-    public void Maps_M1_CanvaDrawsCarTraceAndZoneThroughDelegates()
+    public void Maps_CanvaDrawsCarTraceAndZoneThroughDelegates()
     {
         var c = Canva();
         c.AddAlarmZone(Feature(1, FM_Library.fmAlarmFeatureEnum.AF_ForbiddenZone, 30.1, 59.9, 30.2, 59.9, 30.2, 59.8, 30.1, 59.8));

@@ -258,7 +258,7 @@ public class ServerApiTests
         return u;
     }
 
-    // ---- S7: commands and firmware ----
+    // ---- commands and firmware ----
 
     [Fact]
     public void CommandReachesTheTerminalAndClosesTheCommandAlarm()
@@ -376,7 +376,7 @@ public class ServerApiTests
         finally { S.disconnect(oper); }
     }
 
-    // ---- S10: geocoding ----
+    // ---- geocoding ----
 
     [Fact]
     public void GeocodingGoesThroughTheServerBothWays()
@@ -398,7 +398,7 @@ public class ServerApiTests
         Assert.Equal(55.7494, lats.Last(), 4);
     }
 
-    // ---- S11: SMS through the SMSC ----
+    // ---- SMS through the SMSC ----
 
     [Fact]
     public void SmppTestMessageAndSmsCommandReachTheSmsc()
@@ -424,7 +424,7 @@ public class ServerApiTests
         Assert.Contains(lines, l => l.Contains("+79005550000") && l.EndsWith("4321#5#"));
     }
 
-    // ---- S12: zones, agro, KUSP, cams, divisions ----
+    // ---- zones, agro, KUSP, cams, divisions ----
 
     [Fact]
     public void AgroZoneIsStoredWithItsPointsAndMeasuredInHectares()
@@ -523,7 +523,7 @@ public class ServerApiTests
         Assert.Equal(new[] { "Драка у магазина,", "задержаны двое" }, fab.Select("p99999=42").Select(r => r["fab"].ToString()).ToArray());
     }
 
-    // ---- S12: user objects, routes, carriers, transportations, waybills ----
+    // ---- user objects, routes, carriers, transportations, waybills ----
 
     [Fact]
     public void UserObjectNamesTheAddressAndStaysLoadableAfterAnUpdate()
@@ -660,7 +660,7 @@ public class ServerApiTests
         Assert.NotEmpty(task.trackPoints);
     }
 
-    // ---- S12: client self-update, raw SQL, Yandex objects ----
+    // ---- client self-update, raw SQL, Yandex objects ----
 
     [Fact]
     public void ClientUpdateFilesAreZippedAndPathsOutsideTheFolderRefused()

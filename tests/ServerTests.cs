@@ -210,7 +210,7 @@ public class ServerTests : IClassFixture<ServerHostFixture>
     }
 
     [Fact]
-    public void S1_HostCreatesSchemaAndFirstAdministrator()
+    public void HostCreatesSchemaAndFirstAdministrator()
     {
         Assert.Equal(1, host.Lines("Administrator created: Admin"));
         Assert.Equal(1L, Convert.ToInt64(Scalar(host.Db, "select count(*) from fm_usergroup where isadmin=1")));
@@ -221,7 +221,7 @@ public class ServerTests : IClassFixture<ServerHostFixture>
     }
 
     [Fact]
-    public void S4_SessionRules()
+    public void SessionRules()
     {
         string l = "Admin";
         Assert.Equal(fmConnectionStatusEnum.CS_BadLogin, srv.connect(ref l, "wrong", Version, "TCP 127.0.0.1:1"));
@@ -244,7 +244,7 @@ public class ServerTests : IClassFixture<ServerHostFixture>
     }
 
     [Fact]
-    public void S2_S3_TerminalPacketsBecomeTrackAndLastInfo()
+    public void TerminalPacketsBecomeTrackAndLastInfo()
     {
         const string imei = "359586015829802", unknown = "359586015800000";
         string admin = Login("Admin", "Password");
@@ -291,7 +291,7 @@ public class ServerTests : IClassFixture<ServerHostFixture>
     }
 
     [Fact]
-    public void S5_UsersGroupsDivisionsDriversCards()
+    public void UsersGroupsDivisionsDriversCards()
     {
         string admin = Login("Admin", "Password");
         try
@@ -359,7 +359,7 @@ public class ServerTests : IClassFixture<ServerHostFixture>
     }
 
     [Fact]
-    public void S9_S1_DataOlderThanClearDaysGoesAt2amAndHostStops()
+    public void DataOlderThanClearDaysGoesAt2amAndHostStops()
     {
         // The host runs on a clock 20 s before 02:00 of the next day, when startClearDB purges.
         DateTime now = DateTime.Now, clear = now.Date.AddDays(1).AddHours(2);

@@ -94,7 +94,7 @@ public class ServerTracksTests : IClassFixture<ServerTracksFixture>
     }
 
     [Fact]
-    public void S3_TrackMileageCalibratedSensorsAndZoneAlarms()
+    public void TrackMileageCalibratedSensorsAndZoneAlarms()
     {
         // Fuel level on analog 1 (volts -> litres) and temperature on analog 2, each alarming only
         // in a range its raw volts never reach, so an alarm means the calibration was applied.
@@ -143,7 +143,7 @@ public class ServerTracksTests : IClassFixture<ServerTracksFixture>
     }
 
     [Fact]
-    public void S3_CheckpointRouteMultiZoneAndTaskWayAlarms()
+    public void CheckpointRouteMultiZoneAndTaskWayAlarms()
     {
         fmObject van = Create(new fmIntelliTracX8 { Name = "Van X8", IMEI = "1000000802" }, fmObjectClassEnum.OC_IntelliTracX8);
         UserObjectClass depot = Place("Депо", 55.750, 37.700), client = Place("Клиент", 55.770, 37.700);
@@ -202,7 +202,7 @@ public class ServerTracksTests : IClassFixture<ServerTracksFixture>
     }
 
     [Fact]
-    public void S2_PrefixedTerminalIsStoredUnderPrefixAndPolledWithCalibratedCounter()
+    public void PrefixedTerminalIsStoredUnderPrefixAndPolledWithCalibratedCounter()
     {
         // Counter 1 (sensor 26) counts 1 pulse as 2 litres; the alarm range is reached only in litres.
         fmCounterSensorClass counter = new fmCounterSensorClass { Name = "Расходомер", SensorId = 26 };
@@ -224,7 +224,7 @@ public class ServerTracksTests : IClassFixture<ServerTracksFixture>
     }
 
     [Fact]
-    public void S3_LateReadingOfAnotherLevelSplitsTheSensorAlarmAndEachPartKeepsItsPoints()
+    public void LateReadingOfAnotherLevelSplitsTheSensorAlarmAndEachPartKeepsItsPoints()
     {
         // Analog 1 in volts: 3-5 V is a warning, 5-9 V an alarm of a higher level.
         fmAnalogSensor pressure = new fmAnalogSensor { Name = "Давление", SensorId = 1 };
