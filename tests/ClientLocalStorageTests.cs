@@ -10,7 +10,7 @@ using FM_Library;
 using Xunit;
 using client::ZenlaTor;
 
-// The client's sensor history from its local store (010_FM2LocalStorage), filled through the
+// The client's sensor history from its local store (FM2LocalStorage), filled through the
 // main window's "fill local storage" dialog from a server host process (ClientSession).
 [Collection("Database")]
 public class ClientLocalStorageTests

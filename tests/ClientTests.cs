@@ -11,7 +11,7 @@ using MySql.Data.MySqlClient;
 using Xunit;
 using client::ZenlaTor;
 
-// 005_ZenlaTor: the client's own start path (MainForm.ConnectToServer) against ZenlaTorServer.exe in its own
+// ZenlaTor: the client's own start path (MainForm.ConnectToServer) against ZenlaTorServer.exe in its own
 // process (ClientSession). Needs MariaDB (.ci/mariadb-setup), python3 and a display (xvfb-run).
 [Collection("Database")]
 public class ClientTests

@@ -14,7 +14,7 @@ using LanviNo;
 using MySql.Data.MySqlClient;
 using Xunit;
 
-// 010_FM2LocalStorage: the client's local SQLite cache of an object's sensor history and fuelings,
+// FM2LocalStorage: the client's local SQLite cache of an object's sensor history and fuelings,
 // filled from a server started as ZenlaTorServer starts it (server.cfg, startServer) and reached
 // over .NET Remoting as the client reaches it. Needs MariaDB (.ci/mariadb-setup).
 [Collection("Database")]

@@ -16,7 +16,7 @@ using LanviNo;
 using MySql.Data.MySqlClient;
 using Xunit;
 
-// The server's headless report forms (003_FMLibrary/src/ZenlaTor): fill from report data, render
+// The server's headless report forms (FM_Library/src/ZenlaTor): fill from report data, render
 // through the report stand-in, export; e-mailed reports go out through fmMailSender to the SMTP sink.
 // The e-mail test needs MariaDB (.ci/mariadb-setup). fmServer's connection and error event are
 // static, so this class runs in the "Database" collection, and only errors raised on the test's

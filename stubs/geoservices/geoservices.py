@@ -1,5 +1,5 @@
 #!/usr/bin/env python3
-"""Stand-in for the outside geocoding and routing web services that 006_GeoCoding (GeoCoder.cs) calls:
+"""Stand-in for the outside geocoding and routing web services that GeoCoding (GeoCoder.cs) calls:
 Google geocoder (maps.google.ru/maps/geo, XML), Yandex geocoder (geocode-maps.yandex.ru/1.x/, XML),
 Visicom (api.visicom.ua/.../adr_address.csv, CSV), Nominatim (/search and /reverse, XML),
 CloudMade routing (routes.cloudmade.com/<key>/api/0.3/<points>/car/<type>.gpx, GPX) and
