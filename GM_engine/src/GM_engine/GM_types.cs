@@ -1,4 +1,4 @@
-// The engine's own types, taken from src/ZenlaTor/ZenlaTor.cs, whose options classes belong to the client.
+// The engine's own types, taken from ZenlaTor.cs, whose options classes belong to the client (ZenlaTor/src).
 using System;
 
 namespace GM_engine
