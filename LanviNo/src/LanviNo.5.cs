@@ -60,27 +60,27 @@ namespace LanviNo
                 // little-endian 16-bit value. 3712 gives "3712", which is 37 degrees and 12
                 // minutes. The padding to 4 digits keeps Substring from throwing on small values.
                 Int32 Temp = data[13] * 256 + data[12];
-                string stemp = Temp.ToString();
-                while (stemp.Length < 4) stemp = '0' + stemp;
-                TerminalPaket.GPSData.Longitude = Int32.Parse(stemp.Substring(0, 2));
-                double dtemp = Int32.Parse(stemp.Substring(2, 2));
+                string degMinText = Temp.ToString();
+                while (degMinText.Length < 4) degMinText = '0' + degMinText;
+                TerminalPaket.GPSData.Longitude = Int32.Parse(degMinText.Substring(0, 2));
+                double minutes = Int32.Parse(degMinText.Substring(2, 2));
                 // Bytes 9..11 are the minute fraction in millionths. For example, 12 +
                 // 500000/1000000 = 12.5 minutes, and 12.5/60 adds 0.2083 degrees.
                 Temp = data[11] * 256 * 256 + data[10] * 256 + data[9];
-                dtemp += Temp / 1000000.0;
-                TerminalPaket.GPSData.Longitude += dtemp / 60.0;
+                minutes += Temp / 1000000.0;
+                TerminalPaket.GPSData.Longitude += minutes / 60.0;
 
                 // Latitude uses five digits: three for degrees, then two for minutes. So 12345 is
                 // 123 degrees and 45 minutes. It is padded to 5 digits so Substring(3, 2) always
                 // exists. A value of 100000 or more would give six digits and misplace the split.
                 Temp = data[18] * 256 + data[17];
-                stemp = Temp.ToString();
-                while (stemp.Length < 5) stemp = '0' + stemp;
-                TerminalPaket.GPSData.Latitude = Int32.Parse(stemp.Substring(0, 3));
-                dtemp = Int32.Parse(stemp.Substring(3, 2));
+                degMinText = Temp.ToString();
+                while (degMinText.Length < 5) degMinText = '0' + degMinText;
+                TerminalPaket.GPSData.Latitude = Int32.Parse(degMinText.Substring(0, 3));
+                minutes = Int32.Parse(degMinText.Substring(3, 2));
                 Temp = data[16] * 256 * 256 + data[15] * 256 + data[14];
-                dtemp += Temp / 1000000.0;
-                TerminalPaket.GPSData.Latitude += dtemp / 60.0;
+                minutes += Temp / 1000000.0;
+                TerminalPaket.GPSData.Latitude += minutes / 60.0;
 
                 // Byte 19 is speed in knots, converted to km/h at 1.852 km/h per knot. So 10 knots
                 // gives 18.52.
@@ -113,25 +113,25 @@ namespace LanviNo
                 TerminalPaket.IOData.AnalogInputs.Add(new AnalogUnitsData(8, data[32] * key5));
 
                 //бинарные входы
-                Boolean BoolTemp;
+                Boolean bitSet;
                 // Each bit of byte 33 maps to one digital input, from bit 0 (input 1) to bit 7
                 // (input 8).
-                if ((data[33] & 0x01) > 0) BoolTemp = true; else BoolTemp = false;
-                TerminalPaket.IOData.Inputs.Add(new DigitUnitsData(1, BoolTemp));
-                if ((data[33] & 0x02) > 0) BoolTemp = true; else BoolTemp = false;
-                TerminalPaket.IOData.Inputs.Add(new DigitUnitsData(2, BoolTemp));
-                if ((data[33] & 0x04) > 0) BoolTemp = true; else BoolTemp = false;
-                TerminalPaket.IOData.Inputs.Add(new DigitUnitsData(3, BoolTemp));
-                if ((data[33] & 0x08) > 0) BoolTemp = true; else BoolTemp = false;
-                TerminalPaket.IOData.Inputs.Add(new DigitUnitsData(4, BoolTemp));
-                if ((data[33] & 0x10) > 0) BoolTemp = true; else BoolTemp = false;
-                TerminalPaket.IOData.Inputs.Add(new DigitUnitsData(5, BoolTemp));
-                if ((data[33] & 0x20) > 0) BoolTemp = true; else BoolTemp = false;
-                TerminalPaket.IOData.Inputs.Add(new DigitUnitsData(6, BoolTemp));
-                if ((data[33] & 0x40) > 0) BoolTemp = true; else BoolTemp = false;
-                TerminalPaket.IOData.Inputs.Add(new DigitUnitsData(7, BoolTemp));
-                if ((data[33] & 0x80) > 0) BoolTemp = true; else BoolTemp = false;
-                TerminalPaket.IOData.Inputs.Add(new DigitUnitsData(8, BoolTemp));
+                if ((data[33] & 0x01) > 0) bitSet = true; else bitSet = false;
+                TerminalPaket.IOData.Inputs.Add(new DigitUnitsData(1, bitSet));
+                if ((data[33] & 0x02) > 0) bitSet = true; else bitSet = false;
+                TerminalPaket.IOData.Inputs.Add(new DigitUnitsData(2, bitSet));
+                if ((data[33] & 0x04) > 0) bitSet = true; else bitSet = false;
+                TerminalPaket.IOData.Inputs.Add(new DigitUnitsData(3, bitSet));
+                if ((data[33] & 0x08) > 0) bitSet = true; else bitSet = false;
+                TerminalPaket.IOData.Inputs.Add(new DigitUnitsData(4, bitSet));
+                if ((data[33] & 0x10) > 0) bitSet = true; else bitSet = false;
+                TerminalPaket.IOData.Inputs.Add(new DigitUnitsData(5, bitSet));
+                if ((data[33] & 0x20) > 0) bitSet = true; else bitSet = false;
+                TerminalPaket.IOData.Inputs.Add(new DigitUnitsData(6, bitSet));
+                if ((data[33] & 0x40) > 0) bitSet = true; else bitSet = false;
+                TerminalPaket.IOData.Inputs.Add(new DigitUnitsData(7, bitSet));
+                if ((data[33] & 0x80) > 0) bitSet = true; else bitSet = false;
+                TerminalPaket.IOData.Inputs.Add(new DigitUnitsData(8, bitSet));
 
                 // key9 is 55/255 and key10 is 5/255. An external supply byte of 255 reads 55 and
                 // an internal one reads 5. Note that external power is byte 35 and internal power
@@ -204,37 +204,37 @@ namespace LanviNo
             // The identifier is only the 16-bit big-endian value of bytes 3..4, written in
             // decimal.
             TerminalPaket.TerminalInfo.IMEI = (data[3] * 256 + data[4]).ToString();
-            String stemp;
-            Double temp1;
-            Double temp2;
-            Byte btemp;
-            Double dtemp;
-            Boolean temp;
+            String bcdText;
+            Double latitude;
+            Double longitude;
+            Byte signalLevel;
+            Double rawValue;
+            Boolean bitSet;
             try
             {
                 #region Year-Month-Day, Hour:Minutes:Seconds
-                stemp = "";
+                bcdText = "";
                 try
                 {
                     // Six BCD bytes are turned into text and parsed with the current culture's
                     // DateTime rules. The field order therefore depends on machine culture
                     // settings.
-                    stemp = this.ConvertBCDtoStr(data[8]);
-                    stemp += ".";
-                    stemp += this.ConvertBCDtoStr(data[9]);
-                    stemp += ".";
-                    stemp += this.ConvertBCDtoStr(data[10]);
-                    stemp += " ";
-                    stemp += this.ConvertBCDtoStr(data[11]);
-                    stemp += ":";
-                    stemp += this.ConvertBCDtoStr(data[12]);
-                    stemp += ":";
-                    stemp += this.ConvertBCDtoStr(data[13]);
+                    bcdText = this.ConvertBCDtoStr(data[8]);
+                    bcdText += ".";
+                    bcdText += this.ConvertBCDtoStr(data[9]);
+                    bcdText += ".";
+                    bcdText += this.ConvertBCDtoStr(data[10]);
+                    bcdText += " ";
+                    bcdText += this.ConvertBCDtoStr(data[11]);
+                    bcdText += ":";
+                    bcdText += this.ConvertBCDtoStr(data[12]);
+                    bcdText += ":";
+                    bcdText += this.ConvertBCDtoStr(data[13]);
                     // A zero first field means the terminal has no date yet. Server time is used
                     // in that case, and TimeSource is left unset.
-                    if (int.Parse(stemp.Substring(0, 2)) > 0)
+                    if (int.Parse(bcdText.Substring(0, 2)) > 0)
                     {
-                        TerminalPaket.Time = DateTime.Parse(stemp);
+                        TerminalPaket.Time = DateTime.Parse(bcdText);
                     }
                     else
                     {
@@ -256,36 +256,36 @@ namespace LanviNo
                 // Whole degrees come as a binary byte, while the minutes are BCD. For example,
                 // "12" + separator + "3456" gives 12.3456 minutes, divided by 60 to get degrees.
                 // No hemisphere sign is applied.
-                temp1 = data[14];
-                stemp = this.ConvertBCDtoStr(data[15]);
+                latitude = data[14];
+                bcdText = this.ConvertBCDtoStr(data[15]);
                 // The current culture's separator is used so that Double.Parse, which also uses
                 // the current culture, reads the fraction.
-                stemp += CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator;
-                stemp += this.ConvertBCDtoStr(data[16]);
-                stemp += this.ConvertBCDtoStr(data[17]);
-                temp1 += (Double)(Double.Parse(stemp) / 60);
-                TerminalPaket.GPSData.Latitude = temp1;
+                bcdText += CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator;
+                bcdText += this.ConvertBCDtoStr(data[16]);
+                bcdText += this.ConvertBCDtoStr(data[17]);
+                latitude += Double.Parse(bcdText) / 60;
+                TerminalPaket.GPSData.Latitude = latitude;
 
-                temp2 = data[18];
-                stemp = this.ConvertBCDtoStr(data[19]);
-                stemp += CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator;
-                stemp += this.ConvertBCDtoStr(data[20]);
-                stemp += this.ConvertBCDtoStr(data[21]);
-                temp2 += (Double)(Double.Parse(stemp) / 60);
-                TerminalPaket.GPSData.Longitude = temp2;
+                longitude = data[18];
+                bcdText = this.ConvertBCDtoStr(data[19]);
+                bcdText += CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator;
+                bcdText += this.ConvertBCDtoStr(data[20]);
+                bcdText += this.ConvertBCDtoStr(data[21]);
+                longitude += Double.Parse(bcdText) / 60;
+                TerminalPaket.GPSData.Longitude = longitude;
                 #endregion
 
                 #region Скорость и Напрвление и время
-                stemp = this.ConvertBCDtoStr(data[22]);
-                stemp += this.ConvertBCDtoStr(data[23]);
+                bcdText = this.ConvertBCDtoStr(data[22]);
+                bcdText += this.ConvertBCDtoStr(data[23]);
                 // Four BCD digits with the separator after the third. "1234" becomes 123.4.
-                stemp = stemp.Insert(3, CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator);
-                TerminalPaket.GPSData.Speed = Double.Parse(stemp);
+                bcdText = bcdText.Insert(3, CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator);
+                TerminalPaket.GPSData.Speed = Double.Parse(bcdText);
 
-                stemp = this.ConvertBCDtoStr(data[24]);
-                stemp += this.ConvertBCDtoStr(data[25]);
-                stemp = stemp.Insert(3, CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator);
-                TerminalPaket.GPSData.Direction = Double.Parse(stemp);
+                bcdText = this.ConvertBCDtoStr(data[24]);
+                bcdText += this.ConvertBCDtoStr(data[25]);
+                bcdText = bcdText.Insert(3, CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator);
+                TerminalPaket.GPSData.Direction = Double.Parse(bcdText);
 
                 if (data[26] == 0x41)
                     TerminalPaket.GPSData.State = GPSstate.GPS_valid;
@@ -311,56 +311,56 @@ namespace LanviNo
                 #region GSM
                 // Signal level sits in the top five bits of byte 27, so the >31 check can never
                 // fire here. A value of 31 gives 100 percent.
-                btemp = (Byte)(data[27] >> 3);
-                if ((btemp > 31))
+                signalLevel = (Byte)(data[27] >> 3);
+                if ((signalLevel > 31))
                     TerminalPaket.GSMData.State = GSMstate.GSM_unknown;
                 else
-                    TerminalPaket.GSMData._GSMStrength = btemp * 100.0 / 31;
+                    TerminalPaket.GSMData._GSMStrength = signalLevel * 100.0 / 31;
                 #endregion
 
                 #region Inputs, Outputs, Powers
                 // Supply and analog values are little-endian in units of 1/32, so 384 gives 12.0.
                 // The analog channel numbers do not follow the byte order.
-                dtemp = (Double)(data[30] + data[31] * 256);
-                TerminalPaket.TerminalInfo.ExtPower = dtemp / 32;
+                rawValue = (Double)(data[30] + data[31] * 256);
+                TerminalPaket.TerminalInfo.ExtPower = rawValue / 32;
 
                 //Binary imputs state
-                temp = false;
-                if ((data[32] & 0x01) > 0) temp = true; else temp = false;
-                TerminalPaket.IOData.Inputs.Add(new DigitUnitsData(1, temp));
+                bitSet = false;
+                if ((data[32] & 0x01) > 0) bitSet = true; else bitSet = false;
+                TerminalPaket.IOData.Inputs.Add(new DigitUnitsData(1, bitSet));
 
-                if ((data[32] & 0x02) > 0) temp = true; else temp = false;
-                TerminalPaket.IOData.Inputs.Add(new DigitUnitsData(2, temp));
+                if ((data[32] & 0x02) > 0) bitSet = true; else bitSet = false;
+                TerminalPaket.IOData.Inputs.Add(new DigitUnitsData(2, bitSet));
 
                 //Analog imputs state
-                dtemp = (Double)(data[33] + data[34] * 256);
-                TerminalPaket.IOData.AnalogInputs.Add(new AnalogUnitsData(4, dtemp / 32));
+                rawValue = (Double)(data[33] + data[34] * 256);
+                TerminalPaket.IOData.AnalogInputs.Add(new AnalogUnitsData(4, rawValue / 32));
 
-                dtemp = (Double)(data[35] + data[36] * 256);
-                TerminalPaket.IOData.AnalogInputs.Add(new AnalogUnitsData(5, dtemp / 32));
+                rawValue = (Double)(data[35] + data[36] * 256);
+                TerminalPaket.IOData.AnalogInputs.Add(new AnalogUnitsData(5, rawValue / 32));
 
-                dtemp = (Double)(data[41] + data[42] * 256);
-                TerminalPaket.IOData.AnalogInputs.Add(new AnalogUnitsData(1, dtemp / 32));
+                rawValue = (Double)(data[41] + data[42] * 256);
+                TerminalPaket.IOData.AnalogInputs.Add(new AnalogUnitsData(1, rawValue / 32));
 
-                dtemp = (Double)(data[43] + data[44] * 256);
-                TerminalPaket.IOData.AnalogInputs.Add(new AnalogUnitsData(2, dtemp / 32));
+                rawValue = (Double)(data[43] + data[44] * 256);
+                TerminalPaket.IOData.AnalogInputs.Add(new AnalogUnitsData(2, rawValue / 32));
 
-                dtemp = (Double)(data[45] + data[46] * 256);
-                TerminalPaket.IOData.AnalogInputs.Add(new AnalogUnitsData(3, dtemp / 32));
+                rawValue = (Double)(data[45] + data[46] * 256);
+                TerminalPaket.IOData.AnalogInputs.Add(new AnalogUnitsData(3, rawValue / 32));
 
                 //Binary outputs state
-                temp = false;
-                if ((data[37] & 0x01) > 0) temp = true; else temp = false;
-                TerminalPaket.IOData.Outputs.Add(new DigitUnitsData(1, temp));
+                bitSet = false;
+                if ((data[37] & 0x01) > 0) bitSet = true; else bitSet = false;
+                TerminalPaket.IOData.Outputs.Add(new DigitUnitsData(1, bitSet));
 
-                if ((data[37] & 0x02) > 0) temp = true; else temp = false;
-                TerminalPaket.IOData.Outputs.Add(new DigitUnitsData(2, temp));
+                if ((data[37] & 0x02) > 0) bitSet = true; else bitSet = false;
+                TerminalPaket.IOData.Outputs.Add(new DigitUnitsData(2, bitSet));
 
-                if ((data[37] & 0x04) > 0) temp = true; else temp = false;
-                TerminalPaket.IOData.Outputs.Add(new DigitUnitsData(3, temp));
+                if ((data[37] & 0x04) > 0) bitSet = true; else bitSet = false;
+                TerminalPaket.IOData.Outputs.Add(new DigitUnitsData(3, bitSet));
 
-                if ((data[37] & 0x08) > 0) temp = true; else temp = false;
-                TerminalPaket.IOData.Outputs.Add(new DigitUnitsData(4, temp));
+                if ((data[37] & 0x08) > 0) bitSet = true; else bitSet = false;
+                TerminalPaket.IOData.Outputs.Add(new DigitUnitsData(4, bitSet));
 
                 #endregion
 
@@ -369,12 +369,12 @@ namespace LanviNo
                 // Five BCD digits form the network code: four from bytes 38..39 and the high digit
                 // of byte 40. The low digit of byte 40 is the SIM number. A value that does not
                 // parse becomes 0.
-                stemp = this.ConvertBCDtoStr(data[38]) + this.ConvertBCDtoStr(data[39]) + this.ConvertBCDtoStr(data[40]).Substring(0, 1);
-                if (!Int32.TryParse(stemp, out TerminalPaket.GSMData.NetworkCode))
+                bcdText = this.ConvertBCDtoStr(data[38]) + this.ConvertBCDtoStr(data[39]) + this.ConvertBCDtoStr(data[40]).Substring(0, 1);
+                if (!Int32.TryParse(bcdText, out TerminalPaket.GSMData.NetworkCode))
                     TerminalPaket.GSMData.NetworkCode = 0;
 
-                stemp = this.ConvertBCDtoStr(data[40]).Substring(1, 1);
-                if (!Int32.TryParse(stemp, out TerminalPaket.GSMData.NumberSIM))
+                bcdText = this.ConvertBCDtoStr(data[40]).Substring(1, 1);
+                if (!Int32.TryParse(bcdText, out TerminalPaket.GSMData.NumberSIM))
                     TerminalPaket.GSMData.NumberSIM = 0;
 
                 #endregion
@@ -401,36 +401,36 @@ namespace LanviNo
             TerminalPaket.PakType = PaketType.PT_current;
             // The identifier is the little-endian 16-bit value of bytes 0..1.
             TerminalPaket.TerminalInfo.IMEI = (data[1] * 256 + data[0]).ToString();
-            String stemp;
+            String dateText;
             Int32 Temp;
-            String stemp0;
-            Double dtemp;
-            Boolean BoolTemp;
-            Int32 Inttemp;
+            String dateDigits;
+            Double millivolts;
+            Boolean bitSet;
+            Int32 statusWord;
             try
             {
                 #region Year-Month-Day, Hour:Minutes:Seconds
-                stemp = "";
+                dateText = "";
                 try
                 {
                     // The date is a decimal number with six digits, built from bytes 36..39
                     // little-endian. Only one leading zero is added, so a five-digit value works
                     // but shorter ones make Substring throw, which leads to server time.
                     Temp = data[36] + data[37] * 256 + data[38] * 256 * 256 + data[39] * 256 * 256 * 256;
-                    stemp0 = Temp.ToString();
-                    if (stemp0.Length < 6) stemp0 = "0" + stemp0;
-                    stemp = stemp0.Substring(0, 2);
-                    stemp += ".";
-                    stemp += stemp0.Substring(2, 2);
-                    stemp += ".";
-                    stemp += stemp0.Substring(4, 2);
+                    dateDigits = Temp.ToString();
+                    if (dateDigits.Length < 6) dateDigits = "0" + dateDigits;
+                    dateText = dateDigits.Substring(0, 2);
+                    dateText += ".";
+                    dateText += dateDigits.Substring(2, 2);
+                    dateText += ".";
+                    dateText += dateDigits.Substring(4, 2);
 
                     // Bytes 32..35 hold the seconds since midnight, added to the parsed date.
                     Temp = data[32] + data[33] * 256 + data[34] * 256 * 256 + data[35] * 256 * 256 * 256;
 
                     // The dotted date text is parsed by current culture rules, so its field order
                     // depends on the machine.
-                    TerminalPaket.Time = DateTime.Parse(stemp);
+                    TerminalPaket.Time = DateTime.Parse(dateText);
                     TerminalPaket.Time = TerminalPaket.Time.AddSeconds(Temp);
                 }
                 catch
@@ -476,89 +476,89 @@ namespace LanviNo
                 // Supplies and analog inputs are little-endian millivolts, converted to volts, so
                 // 12000 gives 12.0. The analog channels are stored in descending byte order:
                 // channel 1 is at bytes 24..25.
-                dtemp = (Double)(data[29] + data[30] * 256);
-                TerminalPaket.TerminalInfo.IntPower = dtemp / 1000;
+                millivolts = (Double)(data[29] + data[30] * 256);
+                TerminalPaket.TerminalInfo.IntPower = millivolts / 1000;
 
-                dtemp = (Double)(data[27] + data[28] * 256);
-                TerminalPaket.TerminalInfo.ExtPower = dtemp / 1000;
+                millivolts = (Double)(data[27] + data[28] * 256);
+                TerminalPaket.TerminalInfo.ExtPower = millivolts / 1000;
                 #endregion
 
                 #region Outputs
 
-                BoolTemp = false;
-                if ((data[26] & 0x01) > 0) BoolTemp = true; else BoolTemp = false;
-                TerminalPaket.IOData.Outputs.Add(new DigitUnitsData(1, BoolTemp));
+                bitSet = false;
+                if ((data[26] & 0x01) > 0) bitSet = true; else bitSet = false;
+                TerminalPaket.IOData.Outputs.Add(new DigitUnitsData(1, bitSet));
 
-                BoolTemp = false;
-                if ((data[26] & 0x02) > 0) BoolTemp = true; else BoolTemp = false;
-                TerminalPaket.IOData.Outputs.Add(new DigitUnitsData(2, BoolTemp));
+                bitSet = false;
+                if ((data[26] & 0x02) > 0) bitSet = true; else bitSet = false;
+                TerminalPaket.IOData.Outputs.Add(new DigitUnitsData(2, bitSet));
 
-                BoolTemp = false;
-                if ((data[26] & 0x04) > 0) BoolTemp = true; else BoolTemp = false;
-                TerminalPaket.IOData.Outputs.Add(new DigitUnitsData(3, BoolTemp));
+                bitSet = false;
+                if ((data[26] & 0x04) > 0) bitSet = true; else bitSet = false;
+                TerminalPaket.IOData.Outputs.Add(new DigitUnitsData(3, bitSet));
 
-                BoolTemp = false;
-                if ((data[26] & 0x08) > 0) BoolTemp = true; else BoolTemp = false;
-                TerminalPaket.IOData.Outputs.Add(new DigitUnitsData(4, BoolTemp));
+                bitSet = false;
+                if ((data[26] & 0x08) > 0) bitSet = true; else bitSet = false;
+                TerminalPaket.IOData.Outputs.Add(new DigitUnitsData(4, bitSet));
 
-                BoolTemp = false;
-                if ((data[26] & 0x10) > 0) BoolTemp = true; else BoolTemp = false;
-                TerminalPaket.IOData.Outputs.Add(new DigitUnitsData(5, BoolTemp));
+                bitSet = false;
+                if ((data[26] & 0x10) > 0) bitSet = true; else bitSet = false;
+                TerminalPaket.IOData.Outputs.Add(new DigitUnitsData(5, bitSet));
 
-                BoolTemp = false;
-                if ((data[26] & 0x20) > 0) BoolTemp = true; else BoolTemp = false;
-                TerminalPaket.IOData.Outputs.Add(new DigitUnitsData(6, BoolTemp));
+                bitSet = false;
+                if ((data[26] & 0x20) > 0) bitSet = true; else bitSet = false;
+                TerminalPaket.IOData.Outputs.Add(new DigitUnitsData(6, bitSet));
                 #endregion
 
                 #region Analog Inputs 1-6
-                dtemp = data[24] + data[25] * 256;
-                TerminalPaket.IOData.AnalogInputs.Add(new AnalogUnitsData(1, dtemp / 1000));
+                millivolts = data[24] + data[25] * 256;
+                TerminalPaket.IOData.AnalogInputs.Add(new AnalogUnitsData(1, millivolts / 1000));
 
-                dtemp = data[22] + data[23] * 256;
-                TerminalPaket.IOData.AnalogInputs.Add(new AnalogUnitsData(2, dtemp / 1000));
+                millivolts = data[22] + data[23] * 256;
+                TerminalPaket.IOData.AnalogInputs.Add(new AnalogUnitsData(2, millivolts / 1000));
 
-                dtemp = data[20] + data[21] * 256;
-                TerminalPaket.IOData.AnalogInputs.Add(new AnalogUnitsData(3, dtemp / 1000));
+                millivolts = data[20] + data[21] * 256;
+                TerminalPaket.IOData.AnalogInputs.Add(new AnalogUnitsData(3, millivolts / 1000));
 
-                dtemp = data[18] + data[19] * 256;
-                TerminalPaket.IOData.AnalogInputs.Add(new AnalogUnitsData(4, dtemp / 1000));
+                millivolts = data[18] + data[19] * 256;
+                TerminalPaket.IOData.AnalogInputs.Add(new AnalogUnitsData(4, millivolts / 1000));
 
-                dtemp = data[16] + data[17] * 256;
-                TerminalPaket.IOData.AnalogInputs.Add(new AnalogUnitsData(5, dtemp / 1000));
+                millivolts = data[16] + data[17] * 256;
+                TerminalPaket.IOData.AnalogInputs.Add(new AnalogUnitsData(5, millivolts / 1000));
 
-                dtemp = data[14] + data[15] * 256;
-                TerminalPaket.IOData.AnalogInputs.Add(new AnalogUnitsData(6, dtemp / 1000));
+                millivolts = data[14] + data[15] * 256;
+                TerminalPaket.IOData.AnalogInputs.Add(new AnalogUnitsData(6, millivolts / 1000));
                 #endregion
 
                 #region Inputs 1-5
                 // In the status word, bits 0..2 mean restarted and bits 8..12 are inputs 1..5. Bit
                 // 13 sets ActionNumber to 1 and bit 14 sets CaseOpen to 1. Neither of these two is
                 // ever cleared here.
-                Inttemp = data[8] + data[9] * 256;
-                if ((Inttemp & 0x07) > 0) TerminalPaket.TerminalInfo.Restarted = true;
+                statusWord = data[8] + data[9] * 256;
+                if ((statusWord & 0x07) > 0) TerminalPaket.TerminalInfo.Restarted = true;
 
-                BoolTemp = false;
-                if ((Inttemp & 0x100) > 0) BoolTemp = true; else BoolTemp = false;
-                TerminalPaket.IOData.Inputs.Add(new DigitUnitsData(1, BoolTemp));
+                bitSet = false;
+                if ((statusWord & 0x100) > 0) bitSet = true; else bitSet = false;
+                TerminalPaket.IOData.Inputs.Add(new DigitUnitsData(1, bitSet));
 
-                BoolTemp = false;
-                if ((Inttemp & 0x200) > 0) BoolTemp = true; else BoolTemp = false;
-                TerminalPaket.IOData.Inputs.Add(new DigitUnitsData(2, BoolTemp));
+                bitSet = false;
+                if ((statusWord & 0x200) > 0) bitSet = true; else bitSet = false;
+                TerminalPaket.IOData.Inputs.Add(new DigitUnitsData(2, bitSet));
 
-                BoolTemp = false;
-                if ((Inttemp & 0x400) > 0) BoolTemp = true; else BoolTemp = false;
-                TerminalPaket.IOData.Inputs.Add(new DigitUnitsData(3, BoolTemp));
+                bitSet = false;
+                if ((statusWord & 0x400) > 0) bitSet = true; else bitSet = false;
+                TerminalPaket.IOData.Inputs.Add(new DigitUnitsData(3, bitSet));
 
-                BoolTemp = false;
-                if ((Inttemp & 0x800) > 0) BoolTemp = true; else BoolTemp = false;
-                TerminalPaket.IOData.Inputs.Add(new DigitUnitsData(4, BoolTemp));
+                bitSet = false;
+                if ((statusWord & 0x800) > 0) bitSet = true; else bitSet = false;
+                TerminalPaket.IOData.Inputs.Add(new DigitUnitsData(4, bitSet));
 
-                BoolTemp = false;
-                if ((Inttemp & 0x1000) > 0) BoolTemp = true; else BoolTemp = false;
-                TerminalPaket.IOData.Inputs.Add(new DigitUnitsData(5, BoolTemp));
+                bitSet = false;
+                if ((statusWord & 0x1000) > 0) bitSet = true; else bitSet = false;
+                TerminalPaket.IOData.Inputs.Add(new DigitUnitsData(5, bitSet));
 
-                if ((Inttemp & 0x2000) > 0) TerminalPaket.TerminalInfo.ActionNumber = 1;
-                if ((Inttemp & 0x4000) > 0) TerminalPaket.TerminalInfo.CaseOpen = 1;
+                if ((statusWord & 0x2000) > 0) TerminalPaket.TerminalInfo.ActionNumber = 1;
+                if ((statusWord & 0x4000) > 0) TerminalPaket.TerminalInfo.CaseOpen = 1;
                 #endregion
             }
             catch (Exception e)
@@ -583,32 +583,32 @@ namespace LanviNo
             TerminalPaket.ProtocolType = Protocol_Type.t2B;
             TerminalPaket.PakType = PaketType.PT_current;
             TerminalPaket.TerminalInfo.IMEI = (data[1] * 256 + data[0]).ToString();
-            String stemp;
+            String dateText;
             Int32 Temp;
-            String stemp0;
-            Double dtemp;
-            Boolean BoolTemp;
-            Int32 Inttemp;
+            String dateDigits;
+            Double millivolts;
+            Boolean bitSet;
+            Int32 statusWord;
             try
             {
                 #region Year-Month-Day, Hour:Minutes:Seconds
-                stemp = "";
+                dateText = "";
                 try
                 {
                     // Same date rules as NUC51. A six-digit decimal date with one leading zero of
                     // padding, parsed by current culture, plus seconds from bytes 32..35.
                     Temp = data[36] + data[37] * 256 + data[38] * 256 * 256 + data[39] * 256 * 256 * 256;
-                    stemp0 = Temp.ToString();
-                    if (stemp0.Length < 6) stemp0 = "0" + stemp0;
-                    stemp = stemp0.Substring(0, 2);
-                    stemp += ".";
-                    stemp += stemp0.Substring(2, 2);
-                    stemp += ".";
-                    stemp += stemp0.Substring(4, 2);
+                    dateDigits = Temp.ToString();
+                    if (dateDigits.Length < 6) dateDigits = "0" + dateDigits;
+                    dateText = dateDigits.Substring(0, 2);
+                    dateText += ".";
+                    dateText += dateDigits.Substring(2, 2);
+                    dateText += ".";
+                    dateText += dateDigits.Substring(4, 2);
 
                     Temp = data[32] + data[33] * 256 + data[34] * 256 * 256 + data[35] * 256 * 256 * 256;
 
-                    TerminalPaket.Time = DateTime.Parse(stemp);
+                    TerminalPaket.Time = DateTime.Parse(dateText);
                     TerminalPaket.Time = TerminalPaket.Time.AddSeconds(Temp);
                 }
                 catch
@@ -647,86 +647,86 @@ namespace LanviNo
                 TerminalPaket.GPSData.HDOP = BitConverter.ToSingle(new Byte[4] { data[60], data[61], data[62], data[63] }, 0);
 
                 #region Powers
-                dtemp = (Double)(data[29] + data[30] * 256);
-                TerminalPaket.TerminalInfo.IntPower = dtemp / 1000;
+                millivolts = (Double)(data[29] + data[30] * 256);
+                TerminalPaket.TerminalInfo.IntPower = millivolts / 1000;
 
-                dtemp = (Double)(data[27] + data[28] * 256);
-                TerminalPaket.TerminalInfo.ExtPower = dtemp / 1000;
+                millivolts = (Double)(data[27] + data[28] * 256);
+                TerminalPaket.TerminalInfo.ExtPower = millivolts / 1000;
                 #endregion
 
                 #region Outputs
 
-                BoolTemp = false;
-                if ((data[26] & 0x01) > 0) BoolTemp = true; else BoolTemp = false;
-                TerminalPaket.IOData.Outputs.Add(new DigitUnitsData(1, BoolTemp));
+                bitSet = false;
+                if ((data[26] & 0x01) > 0) bitSet = true; else bitSet = false;
+                TerminalPaket.IOData.Outputs.Add(new DigitUnitsData(1, bitSet));
 
-                BoolTemp = false;
-                if ((data[26] & 0x02) > 0) BoolTemp = true; else BoolTemp = false;
-                TerminalPaket.IOData.Outputs.Add(new DigitUnitsData(2, BoolTemp));
+                bitSet = false;
+                if ((data[26] & 0x02) > 0) bitSet = true; else bitSet = false;
+                TerminalPaket.IOData.Outputs.Add(new DigitUnitsData(2, bitSet));
 
-                BoolTemp = false;
-                if ((data[26] & 0x04) > 0) BoolTemp = true; else BoolTemp = false;
-                TerminalPaket.IOData.Outputs.Add(new DigitUnitsData(3, BoolTemp));
+                bitSet = false;
+                if ((data[26] & 0x04) > 0) bitSet = true; else bitSet = false;
+                TerminalPaket.IOData.Outputs.Add(new DigitUnitsData(3, bitSet));
 
-                BoolTemp = false;
-                if ((data[26] & 0x08) > 0) BoolTemp = true; else BoolTemp = false;
-                TerminalPaket.IOData.Outputs.Add(new DigitUnitsData(4, BoolTemp));
+                bitSet = false;
+                if ((data[26] & 0x08) > 0) bitSet = true; else bitSet = false;
+                TerminalPaket.IOData.Outputs.Add(new DigitUnitsData(4, bitSet));
 
-                BoolTemp = false;
-                if ((data[26] & 0x10) > 0) BoolTemp = true; else BoolTemp = false;
-                TerminalPaket.IOData.Outputs.Add(new DigitUnitsData(5, BoolTemp));
+                bitSet = false;
+                if ((data[26] & 0x10) > 0) bitSet = true; else bitSet = false;
+                TerminalPaket.IOData.Outputs.Add(new DigitUnitsData(5, bitSet));
 
-                BoolTemp = false;
-                if ((data[26] & 0x20) > 0) BoolTemp = true; else BoolTemp = false;
-                TerminalPaket.IOData.Outputs.Add(new DigitUnitsData(6, BoolTemp));
+                bitSet = false;
+                if ((data[26] & 0x20) > 0) bitSet = true; else bitSet = false;
+                TerminalPaket.IOData.Outputs.Add(new DigitUnitsData(6, bitSet));
                 #endregion
 
                 #region Analog Inputs 1-6
-                dtemp = data[24] + data[25] * 256;
-                TerminalPaket.IOData.AnalogInputs.Add(new AnalogUnitsData(1, dtemp / 1000));
+                millivolts = data[24] + data[25] * 256;
+                TerminalPaket.IOData.AnalogInputs.Add(new AnalogUnitsData(1, millivolts / 1000));
 
-                dtemp = data[22] + data[23] * 256;
-                TerminalPaket.IOData.AnalogInputs.Add(new AnalogUnitsData(2, dtemp / 1000));
+                millivolts = data[22] + data[23] * 256;
+                TerminalPaket.IOData.AnalogInputs.Add(new AnalogUnitsData(2, millivolts / 1000));
 
-                dtemp = data[20] + data[21] * 256;
-                TerminalPaket.IOData.AnalogInputs.Add(new AnalogUnitsData(3, dtemp / 1000));
+                millivolts = data[20] + data[21] * 256;
+                TerminalPaket.IOData.AnalogInputs.Add(new AnalogUnitsData(3, millivolts / 1000));
 
-                dtemp = data[18] + data[19] * 256;
-                TerminalPaket.IOData.AnalogInputs.Add(new AnalogUnitsData(4, dtemp / 1000));
+                millivolts = data[18] + data[19] * 256;
+                TerminalPaket.IOData.AnalogInputs.Add(new AnalogUnitsData(4, millivolts / 1000));
 
-                dtemp = data[16] + data[17] * 256;
-                TerminalPaket.IOData.AnalogInputs.Add(new AnalogUnitsData(5, dtemp / 1000));
+                millivolts = data[16] + data[17] * 256;
+                TerminalPaket.IOData.AnalogInputs.Add(new AnalogUnitsData(5, millivolts / 1000));
 
-                dtemp = data[14] + data[15] * 256;
-                TerminalPaket.IOData.AnalogInputs.Add(new AnalogUnitsData(6, dtemp / 1000));
+                millivolts = data[14] + data[15] * 256;
+                TerminalPaket.IOData.AnalogInputs.Add(new AnalogUnitsData(6, millivolts / 1000));
                 #endregion
 
                 #region Inputs 1-5
-                Inttemp = data[8] + data[9] * 256;
-                if ((Inttemp & 0x07) > 0) TerminalPaket.TerminalInfo.Restarted = true;
+                statusWord = data[8] + data[9] * 256;
+                if ((statusWord & 0x07) > 0) TerminalPaket.TerminalInfo.Restarted = true;
 
-                BoolTemp = false;
-                if ((Inttemp & 0x100) > 0) BoolTemp = true; else BoolTemp = false;
-                TerminalPaket.IOData.Inputs.Add(new DigitUnitsData(1, BoolTemp));
+                bitSet = false;
+                if ((statusWord & 0x100) > 0) bitSet = true; else bitSet = false;
+                TerminalPaket.IOData.Inputs.Add(new DigitUnitsData(1, bitSet));
 
-                BoolTemp = false;
-                if ((Inttemp & 0x200) > 0) BoolTemp = true; else BoolTemp = false;
-                TerminalPaket.IOData.Inputs.Add(new DigitUnitsData(2, BoolTemp));
+                bitSet = false;
+                if ((statusWord & 0x200) > 0) bitSet = true; else bitSet = false;
+                TerminalPaket.IOData.Inputs.Add(new DigitUnitsData(2, bitSet));
 
-                BoolTemp = false;
-                if ((Inttemp & 0x400) > 0) BoolTemp = true; else BoolTemp = false;
-                TerminalPaket.IOData.Inputs.Add(new DigitUnitsData(3, BoolTemp));
+                bitSet = false;
+                if ((statusWord & 0x400) > 0) bitSet = true; else bitSet = false;
+                TerminalPaket.IOData.Inputs.Add(new DigitUnitsData(3, bitSet));
 
-                BoolTemp = false;
-                if ((Inttemp & 0x800) > 0) BoolTemp = true; else BoolTemp = false;
-                TerminalPaket.IOData.Inputs.Add(new DigitUnitsData(4, BoolTemp));
+                bitSet = false;
+                if ((statusWord & 0x800) > 0) bitSet = true; else bitSet = false;
+                TerminalPaket.IOData.Inputs.Add(new DigitUnitsData(4, bitSet));
 
-                BoolTemp = false;
-                if ((Inttemp & 0x1000) > 0) BoolTemp = true; else BoolTemp = false;
-                TerminalPaket.IOData.Inputs.Add(new DigitUnitsData(5, BoolTemp));
+                bitSet = false;
+                if ((statusWord & 0x1000) > 0) bitSet = true; else bitSet = false;
+                TerminalPaket.IOData.Inputs.Add(new DigitUnitsData(5, bitSet));
 
-                if ((Inttemp & 0x2000) > 0) TerminalPaket.TerminalInfo.ActionNumber = 1;
-                if ((Inttemp & 0x4000) > 0) TerminalPaket.TerminalInfo.CaseOpen = 1;
+                if ((statusWord & 0x2000) > 0) TerminalPaket.TerminalInfo.ActionNumber = 1;
+                if ((statusWord & 0x4000) > 0) TerminalPaket.TerminalInfo.CaseOpen = 1;
                 #endregion
             }
             catch (Exception e)
