@@ -24,9 +24,9 @@ namespace LanviNo
                     // Bytes 10..13 are a little-endian count of seconds since 1970. Byte 13 is
                     // widened to Int64 before the multiply so that values of 128 and above do not
                     // overflow Int32.
-                    Int64 num = (Int64)(data[10] + data[11] * 256 + data[12] * 256 * 256) + (Int64)(data[13] * 256 * 256 * 256);
+                    Int64 seconds = (Int64)(data[10] + data[11] * 256 + data[12] * 256 * 256) + (Int64)(data[13] * 256 * 256 * 256);
                     DateTime DateBase = new DateTime(1970, 1, 1, 0, 0, 0);
-                    TerminalPaket.TerminalInfo.TerminalTime = DateBase.AddSeconds(num);
+                    TerminalPaket.TerminalInfo.TerminalTime = DateBase.AddSeconds(seconds);
                     // A terminal clock more than about half a year away from the server clock
                     // marks the whole packet as failed. The decoded fields are still filled in.
                     if (Math.Abs((DateTime.Now - TerminalPaket.TerminalInfo.TerminalTime).TotalDays) > 182.0)
@@ -154,16 +154,16 @@ namespace LanviNo
                 TerminalPaket.TerminalInfo.IMEI += ch.ToString();
 
 
-                Int32 num = data[3] * 256 * 256 + data[2] * 256 + data[1];
-                string str_num = num.ToString();
+                Int32 serialNumber = data[3] * 256 * 256 + data[2] * 256 + data[1];
+                string serialText = serialNumber.ToString();
 
                 // The 24-bit serial number is left-padded to six digits after the two letters. For
                 // example, 42 becomes "000042".
-                while (str_num.Length<6)
+                while (serialText.Length<6)
                 {
-                    str_num = "0" + str_num;
+                    serialText = "0" + serialText;
                 }
-                TerminalPaket.TerminalInfo.IMEI += str_num;
+                TerminalPaket.TerminalInfo.IMEI += serialText;
 
 
                 try
@@ -316,16 +316,16 @@ namespace LanviNo
                 {
                     // Bytes 3..8 form a big-endian millisecond timestamp. It is divided by 1000 to
                     // give whole seconds since 1970.
-                    Int64 num = (Int64)data[7];
-                    num = (Int64)data[8] + (Int64)num * 256;
-                    num += (Int64)data[6] * 256 * 256;
-                    num += (Int64)data[5] * 256 * 256 * 256;
-                    num += (Int64)data[4] * 256 * 256 * 256 * 256;
-                    num += (Int64)data[3] * 256 * 256 * 256 * 256 * 256;
-                    num = num / 1000;
+                    Int64 timestamp = (Int64)data[7];
+                    timestamp = (Int64)data[8] + timestamp * 256;
+                    timestamp += (Int64)data[6] * 256 * 256;
+                    timestamp += (Int64)data[5] * 256 * 256 * 256;
+                    timestamp += (Int64)data[4] * 256 * 256 * 256 * 256;
+                    timestamp += (Int64)data[3] * 256 * 256 * 256 * 256 * 256;
+                    timestamp = timestamp / 1000;
 
                     DateTime DateBase = new DateTime(1970, 1, 1, 0, 0, 0);
-                    TerminalPaket.TerminalInfo.TerminalTime = DateBase.AddSeconds(num);
+                    TerminalPaket.TerminalInfo.TerminalTime = DateBase.AddSeconds(timestamp);
                     Double Dday=(DateTime.Now - TerminalPaket.TerminalInfo.TerminalTime).TotalDays;
                     // The tolerance here is about a year, which is wider than the Granit decoder
                     // allows.
@@ -373,64 +373,64 @@ namespace LanviNo
                     // the packet, so the position data already decoded is kept.
                     try
                     {
-                        Int32 temp=27;
-                        Byte CountX1 = data[temp];
+                        Int32 offset=27;
+                        Byte CountX1 = data[offset];
                         if (CountX1 > 0)
                         {
-                            temp++;
-                            // Every entry moves temp forward by 1 plus the value size. The next
-                            // group's count byte is then read at the new temp.
+                            offset++;
+                            // Every entry moves offset forward by 1 plus the value size. The next
+                            // group's count byte is then read at the new offset.
                             for (Int32 i = 0; i < CountX1; i++)
                             {
-                                Int64 ValueA = data[temp + 1];
-                                Razbor_FM4_value(data[temp], ValueA, ref TerminalPaket);
-                                temp += 2;
+                                Int64 ValueA = data[offset + 1];
+                                Razbor_FM4_value(data[offset], ValueA, ref TerminalPaket);
+                                offset += 2;
                             }
                         }
                         else
-                            temp++;
-                        Byte CountX2 = data[temp];
+                            offset++;
+                        Byte CountX2 = data[offset];
                         if (CountX2 > 0)
                         {
-                            temp++;
+                            offset++;
                             for (Int32 i = 0; i < CountX2; i++)
                             {
-                                Int64 ValueA = data[temp + 2] + data[temp + 1] * 256;
-                                Razbor_FM4_value(data[temp], ValueA, ref TerminalPaket);
-                                temp += 3;
+                                Int64 ValueA = data[offset + 2] + data[offset + 1] * 256;
+                                Razbor_FM4_value(data[offset], ValueA, ref TerminalPaket);
+                                offset += 3;
                             }
                         }
                         else
-                            temp++;
+                            offset++;
 
-                        Byte CountX4 = data[temp];
+                        Byte CountX4 = data[offset];
                         if (CountX4 > 0)
                         {
-                            temp++;
+                            offset++;
                             for (Int32 i = 0; i < CountX4; i++)
                             {
-                                Int64 ValueA = data[temp + 4] + data[temp + 3] * 256 + data[temp + 2] * 256 * 256 + (Int64)data[temp + 1] * 256 * 256 * 256;
-                                Razbor_FM4_value(data[temp], ValueA, ref TerminalPaket);
-                                temp += 5;
+                                Int64 ValueA = data[offset + 4] + data[offset + 3] * 256 + data[offset + 2] * 256 * 256 + (Int64)data[offset + 1] * 256 * 256 * 256;
+                                Razbor_FM4_value(data[offset], ValueA, ref TerminalPaket);
+                                offset += 5;
                             }
                         }
                         else
-                            temp++;
-                        Byte CountX8 = data[temp];
+                            offset++;
+                        Byte CountX8 = data[offset];
                         if (CountX8 > 0)
                         {
-                            temp++;
+                            offset++;
                             for (Int32 i = 0; i < CountX8; i++)
                             {
                                 // The upper bytes are widened to Int64 before shifting. A top byte
                                 // of 0x80 or more makes the value negative.
-                                Int64 ValueA = data[temp + 8] + data[temp + 7] * 256 + data[temp + 6] * 256 * 256 + (Int64)data[temp + 5] * 256 * 256 * 256 + (Int64)data[temp + 4] * 256 * 256 * 256 * 256 + (Int64)data[temp + 3] * 256 * 256 * 256 * 256 * 256 + (Int64)data[temp + 2] * 256 * 256 * 256 * 256 * 256 * 256 + (Int64)data[temp + 1] * 256 * 256 * 256 * 256 * 256 * 256 * 256;
-                                Razbor_FM4_value(data[temp], ValueA, ref TerminalPaket);
-                                temp += 9;
+                                Int64 ValueA = data[offset + 8] + data[offset + 7] * 256 + data[offset + 6] * 256 * 256 + (Int64)data[offset + 5] * 256 * 256 * 256 + (Int64)data[offset + 4] * 256 * 256 * 256 * 256 + (Int64)data[offset + 3] * 256 * 256 * 256 * 256 * 256 + (Int64)data[offset + 2] * 256 * 256 * 256 * 256 * 256 * 256 + (Int64)data[offset + 1] * 256 * 256 * 256 * 256 * 256 * 256 * 256;
+                                Razbor_FM4_value(data[offset], ValueA, ref TerminalPaket);
+                                offset += 9;
                             }
                         }
                         else
-                            temp++;
+                            offset++;
                     }
                     catch (Exception ex) { goErrorEvent(ex); }
         
@@ -460,10 +460,10 @@ namespace LanviNo
                     // Only the low nibble of byte 3 belongs to the time, and the count is in
                     // seconds from the start of 2007. The top two bits of byte 3 are the action
                     // number.
-                    Int64 num = (Int64)data[6] + (Int64)data[5] * 256 + (Int64)data[4] * 256 * 256 + (Int64)(data[3] & 0x0F) * 256 * 256 * 256;
+                    Int64 seconds = (Int64)data[6] + (Int64)data[5] * 256 + (Int64)data[4] * 256 * 256 + (Int64)(data[3] & 0x0F) * 256 * 256 * 256;
 
                     DateTime DateBase = new DateTime(2007, 1, 1, 0, 0, 0);
-                    TerminalPaket.TerminalInfo.TerminalTime = DateBase.AddSeconds(num);
+                    TerminalPaket.TerminalInfo.TerminalTime = DateBase.AddSeconds(seconds);
                     Double Dday = (DateTime.Now - TerminalPaket.TerminalInfo.TerminalTime).TotalDays;
                     if (Math.Abs(Dday) > 360.0)
                     {

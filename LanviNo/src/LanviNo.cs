@@ -651,16 +651,16 @@ namespace LanviNo
                         // silently at the first piece that does not fit; cells added before that
                         // are kept.
                         string[] cells = buf.Split('\"');
-                        int num = 1;
+                        int cellIndex = 1;
 
                         TerminalPaket.GSMData = new GSM_Data();
                         TerminalPaket.GSMData.Cells = new System.Collections.Generic.List<CellIDinfo>();
 
                         for (; ; )
                         {
-                            if (num >= cells.Length) break;
+                            if (cellIndex >= cells.Length) break;
 
-                            string[] cell = cells[num].Split(',');
+                            string[] cell = cells[cellIndex].Split(',');
                             CellIDinfo CI = new CellIDinfo();
                             CI.MCC = int.Parse(cell[0]);
                             CI.MNC = int.Parse(cell[1]);
@@ -668,7 +668,7 @@ namespace LanviNo
                             CI.CellID = Convert.ToInt32(cell[3], 16);
                             CI.RSSI = int.Parse(cell[5]);
                             TerminalPaket.GSMData.Cells.Add(CI);
-                            num += 2;
+                            cellIndex += 2;
                         }
                     }
                     catch { }
