@@ -34,7 +34,7 @@ namespace LanviNo
 
             try
             {
-                string strTmp = "";
+                string bcdText = "";
                 string nDateBCD = "";
                 string nMonthBCD = "";
                 string nYearBCD = "";
@@ -47,21 +47,21 @@ namespace LanviNo
                 if (data[0] == 45) TerminalPaket.PakType = PaketType.PT_BlackBox; // 2d
 
                 // IMEI
-                strTmp = "";
+                bcdText = "";
                 for (int i = 1; i < 9; i++)
                 {
-                    strTmp += ConvertBCDtoStr(data[i]);
+                    bcdText += ConvertBCDtoStr(data[i]);
                 }
                 // Eight BCD bytes give 16 digits; the first digit is dropped, leaving a 15-digit
                 // IMEI.
-                TerminalPaket.TerminalInfo.IMEI = strTmp.Substring(1);
+                TerminalPaket.TerminalInfo.IMEI = bcdText.Substring(1);
 
                 // Номер действия
                 TerminalPaket.TerminalInfo.ActionNumber = byte.Parse(ConvertBCDtoStr(data[9]));
 
 
                 int Flag = 1;
-                double dblTmp = 0d;
+                double degrees = 0d;
                 int itmp;
 
                 // gps
@@ -69,21 +69,21 @@ namespace LanviNo
                 // Latitude
                 Flag = 1;
                 if (data[10] == 1) Flag = -1;
-                dblTmp = 0;
-                dblTmp = double.Parse(ConvertBCDtoStr(data[11]));
+                degrees = 0;
+                degrees = double.Parse(ConvertBCDtoStr(data[11]));
 
-                strTmp = ConvertBCDtoStr(data[12]);
+                bcdText = ConvertBCDtoStr(data[12]);
                 // The separator comes from the current culture so that double.Parse with that
                 // culture reads it back; a fixed "." would fail or misread on cultures that use a
                 // comma.
-                strTmp += System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator;
-                strTmp += ConvertBCDtoStr(data[13]);
-                strTmp += ConvertBCDtoStr(data[14]);
+                bcdText += System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator;
+                bcdText += ConvertBCDtoStr(data[13]);
+                bcdText += ConvertBCDtoStr(data[14]);
                 // Degrees arrive as a whole BCD byte plus minutes as MM.mmmm. For example, bytes
                 // 55 45 12 34 give 55 + 45.1234 / 60 = 55.752057 degrees.
-                dblTmp += (double)(double.Parse(strTmp) / 60d);
+                degrees += double.Parse(bcdText) / 60d;
 
-                TerminalPaket.GPSData.Latitude = dblTmp * Flag;
+                TerminalPaket.GPSData.Latitude = degrees * Flag;
 
                 // Longitude
                 Flag = 1;
@@ -97,16 +97,16 @@ namespace LanviNo
                 // Degrees are three digits, with the low nibble of data[15] as hundreds and
                 // data[16] as tens and units. A BCD of the low nibble alone gives "0d", so nibble
                 // 1 with 0x37 yields "0137", which is 137.
-                strTmp = ConvertBCDtoStr((byte)itmp);
-                strTmp += ConvertBCDtoStr(data[16]);
-                dblTmp = double.Parse(strTmp);
-                strTmp = ConvertBCDtoStr(data[17]);
-                strTmp += System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator;
-                strTmp += ConvertBCDtoStr(data[18]);
-                strTmp += ConvertBCDtoStr(data[19]);
-                dblTmp += (double)(double.Parse(strTmp) / 60d);
+                bcdText = ConvertBCDtoStr((byte)itmp);
+                bcdText += ConvertBCDtoStr(data[16]);
+                degrees = double.Parse(bcdText);
+                bcdText = ConvertBCDtoStr(data[17]);
+                bcdText += System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator;
+                bcdText += ConvertBCDtoStr(data[18]);
+                bcdText += ConvertBCDtoStr(data[19]);
+                degrees += double.Parse(bcdText) / 60d;
 
-                TerminalPaket.GPSData.Longitude = dblTmp * Flag;
+                TerminalPaket.GPSData.Longitude = degrees * Flag;
 
                 // вычисляем дату и время
                 nYearBCD = ConvertBCDtoStr(data[20]);
@@ -118,7 +118,7 @@ namespace LanviNo
 
                 // The string is built as yy.MM.dd HH:mm:ss and read by DateTime.Parse with the
                 // current culture, so the result depends on that culture's date order.
-                strTmp = nYearBCD + "." + nMonthBCD + "." + nDateBCD + " " + nHourBCD + ":" + nMinuteBCD + ":" + nSecondBCD;
+                bcdText = nYearBCD + "." + nMonthBCD + "." + nDateBCD + " " + nHourBCD + ":" + nMinuteBCD + ":" + nSecondBCD;
 
                 // Validity
                 try
@@ -142,7 +142,7 @@ namespace LanviNo
                         TerminalPaket.TimeSource = Time_Source.TS_Terminal;
                     // Parsing comes after TimeSource is set, so a parse failure goes to the catch
                     // and falls back to server time.
-                    TerminalPaket.Time = System.DateTime.Parse(strTmp);
+                    TerminalPaket.Time = System.DateTime.Parse(bcdText);
                 }
                 catch
                 {
@@ -156,18 +156,18 @@ namespace LanviNo
                 }
 
                 // Speed
-                strTmp = ConvertBCDtoStr(data[26]);
-                strTmp += ConvertBCDtoStr(data[27]);
+                bcdText = ConvertBCDtoStr(data[26]);
+                bcdText += ConvertBCDtoStr(data[27]);
                 // Four BCD digits get an implied point after the third, so "0456" becomes 045.6;
                 // the same layout is used for speed and direction.
-                strTmp = strTmp.Insert(3, System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator);
-                TerminalPaket.GPSData.Speed = double.Parse(strTmp);
+                bcdText = bcdText.Insert(3, System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator);
+                TerminalPaket.GPSData.Speed = double.Parse(bcdText);
 
                 // Direction
-                strTmp = ConvertBCDtoStr(data[28]);
-                strTmp += ConvertBCDtoStr(data[29]);
-                strTmp = strTmp.Insert(3, System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator);
-                TerminalPaket.GPSData.Direction = double.Parse(strTmp);
+                bcdText = ConvertBCDtoStr(data[28]);
+                bcdText += ConvertBCDtoStr(data[29]);
+                bcdText = bcdText.Insert(3, System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator);
+                TerminalPaket.GPSData.Direction = double.Parse(bcdText);
 
                 // Altitude
                 Flag = 1;
@@ -178,11 +178,11 @@ namespace LanviNo
                 if (itmp == 1) Flag = -1;
                 itmp = (data[30] & 0x0F);
 
-                strTmp = ConvertBCDtoStr((byte)itmp);
-                strTmp += ConvertBCDtoStr(data[31]);
-                strTmp += ConvertBCDtoStr(data[32]);
+                bcdText = ConvertBCDtoStr((byte)itmp);
+                bcdText += ConvertBCDtoStr(data[31]);
+                bcdText += ConvertBCDtoStr(data[32]);
 
-                TerminalPaket.GPSData.Altitude = (double.Parse(strTmp) * Flag);
+                TerminalPaket.GPSData.Altitude = (double.Parse(bcdText) * Flag);
 
                 // SatelliteVisible
                 TerminalPaket.GPSData.VisibleSatellites = byte.Parse(ConvertBCDtoStr(data[33]));
@@ -238,31 +238,31 @@ namespace LanviNo
                 StU2 = new DigitUnitsData(0x0a, (tm[6] == '1' ? true : false));
                 TerminalPaket.IOData.Inputs.Add(StU2);
 
-                strTmp = ConvertBCDtoStr(data[39]);
-                strTmp += ConvertBCDtoStr(data[40]);
+                bcdText = ConvertBCDtoStr(data[39]);
+                bcdText += ConvertBCDtoStr(data[40]);
                 // Four BCD digits get an implied point after the second, so "1234" becomes 12.34.
                 // Analog inputs and supply voltages use this layout.
-                strTmp = strTmp.Insert(2, System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator);
-                AnalogUnitsData AnU = new AnalogUnitsData(1, double.Parse(strTmp));
+                bcdText = bcdText.Insert(2, System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator);
+                AnalogUnitsData AnU = new AnalogUnitsData(1, double.Parse(bcdText));
                 TerminalPaket.IOData.AnalogInputs.Add(AnU);
 
 
-                strTmp = ConvertBCDtoStr(data[41]);
-                strTmp += ConvertBCDtoStr(data[42]);
-                strTmp = strTmp.Insert(2, System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator);
-                AnalogUnitsData AnU2 = new AnalogUnitsData(2, double.Parse(strTmp));
+                bcdText = ConvertBCDtoStr(data[41]);
+                bcdText += ConvertBCDtoStr(data[42]);
+                bcdText = bcdText.Insert(2, System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator);
+                AnalogUnitsData AnU2 = new AnalogUnitsData(2, double.Parse(bcdText));
                 TerminalPaket.IOData.AnalogInputs.Add(AnU2);
 
-                strTmp = ConvertBCDtoStr(data[43]);
-                strTmp += ConvertBCDtoStr(data[44]);
-                strTmp = strTmp.Insert(2, System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator);
-                AnalogUnitsData AnU3 = new AnalogUnitsData(3, double.Parse(strTmp));
+                bcdText = ConvertBCDtoStr(data[43]);
+                bcdText += ConvertBCDtoStr(data[44]);
+                bcdText = bcdText.Insert(2, System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator);
+                AnalogUnitsData AnU3 = new AnalogUnitsData(3, double.Parse(bcdText));
                 TerminalPaket.IOData.AnalogInputs.Add(AnU3);
 
-                strTmp = ConvertBCDtoStr(data[45]);
-                strTmp += ConvertBCDtoStr(data[46]);
-                strTmp = strTmp.Insert(2, System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator);
-                AnalogUnitsData AnU4 = new AnalogUnitsData(4, double.Parse(strTmp));
+                bcdText = ConvertBCDtoStr(data[45]);
+                bcdText += ConvertBCDtoStr(data[46]);
+                bcdText = bcdText.Insert(2, System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator);
+                AnalogUnitsData AnU4 = new AnalogUnitsData(4, double.Parse(bcdText));
                 TerminalPaket.IOData.AnalogInputs.Add(AnU4);
 
 
@@ -297,15 +297,15 @@ namespace LanviNo
 
 
                 // power
-                strTmp = ConvertBCDtoStr(data[49]);
-                strTmp += ConvertBCDtoStr(data[50]);
-                strTmp = strTmp.Insert(2, System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator);
-                TerminalPaket.TerminalInfo.IntPower = double.Parse(strTmp);
+                bcdText = ConvertBCDtoStr(data[49]);
+                bcdText += ConvertBCDtoStr(data[50]);
+                bcdText = bcdText.Insert(2, System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator);
+                TerminalPaket.TerminalInfo.IntPower = double.Parse(bcdText);
 
-                strTmp = ConvertBCDtoStr(data[51]);
-                strTmp += ConvertBCDtoStr(data[52]);
-                strTmp = strTmp.Insert(2, System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator);
-                TerminalPaket.TerminalInfo.ExtPower = double.Parse(strTmp);
+                bcdText = ConvertBCDtoStr(data[51]);
+                bcdText += ConvertBCDtoStr(data[52]);
+                bcdText = bcdText.Insert(2, System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator);
+                TerminalPaket.TerminalInfo.ExtPower = double.Parse(bcdText);
 
             }
             catch (Exception ex)
@@ -336,7 +336,7 @@ namespace LanviNo
 
             try
             {
-                string strTmp = "";
+                string bcdText = "";
                 string nDateBCD = "";
                 string nMonthBCD = "";
                 string nYearBCD = "";
@@ -348,20 +348,20 @@ namespace LanviNo
                 TerminalPaket.PakType = PaketType.PT_current;
 
                 // IMEI
-                strTmp = "";
+                bcdText = "";
                 for (int i = 1; i < 6; i++)
                 {
-                    strTmp += ConvertBCDtoStr(data[i]);
+                    bcdText += ConvertBCDtoStr(data[i]);
                 }
                 // Only five BCD bytes (ten digits) are sent. The fixed five-digit prefix completes
                 // a 15-digit IMEI.
-                TerminalPaket.TerminalInfo.IMEI = "35204" + strTmp;
+                TerminalPaket.TerminalInfo.IMEI = "35204" + bcdText;
 
                 // Номер действия
                 TerminalPaket.TerminalInfo.ActionNumber = byte.Parse(ConvertBCDtoStr(data[6]));
 
                 int Flag = 1;
-                double dblTmp = 0;
+                double degrees = 0;
                 int itmp;
 
                 // gps
@@ -370,16 +370,16 @@ namespace LanviNo
                 // Latitude
                 Flag = 1;
                 if (data[7] == 1) Flag = -1;
-                dblTmp = 0;
-                dblTmp = double.Parse(ConvertBCDtoStr(data[8]));
+                degrees = 0;
+                degrees = double.Parse(ConvertBCDtoStr(data[8]));
 
-                strTmp = ConvertBCDtoStr(data[9]);
-                strTmp += System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator;
-                strTmp += ConvertBCDtoStr(data[10]);
-                strTmp += ConvertBCDtoStr(data[11]);
-                dblTmp += (double)(double.Parse(strTmp) / 60d);
+                bcdText = ConvertBCDtoStr(data[9]);
+                bcdText += System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator;
+                bcdText += ConvertBCDtoStr(data[10]);
+                bcdText += ConvertBCDtoStr(data[11]);
+                degrees += double.Parse(bcdText) / 60d;
 
-                TerminalPaket.GPSData.Latitude = dblTmp * Flag;
+                TerminalPaket.GPSData.Latitude = degrees * Flag;
 
                 // Longitude
                 Flag = 1;
@@ -388,16 +388,16 @@ namespace LanviNo
                 if (itmp == 1) Flag = -1;
                 itmp = (data[12] & 0x0F);
 
-                strTmp = ConvertBCDtoStr((byte)itmp);
-                strTmp += ConvertBCDtoStr(data[13]);
-                dblTmp = double.Parse(strTmp);
-                strTmp = ConvertBCDtoStr(data[14]);
-                strTmp += System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator;
-                strTmp += ConvertBCDtoStr(data[15]);
-                strTmp += ConvertBCDtoStr(data[16]);
-                dblTmp += (double)(double.Parse(strTmp) / 60d);
+                bcdText = ConvertBCDtoStr((byte)itmp);
+                bcdText += ConvertBCDtoStr(data[13]);
+                degrees = double.Parse(bcdText);
+                bcdText = ConvertBCDtoStr(data[14]);
+                bcdText += System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator;
+                bcdText += ConvertBCDtoStr(data[15]);
+                bcdText += ConvertBCDtoStr(data[16]);
+                degrees += double.Parse(bcdText) / 60d;
 
-                TerminalPaket.GPSData.Longitude = dblTmp * Flag;
+                TerminalPaket.GPSData.Longitude = degrees * Flag;
 
                 // вычисляем дату и время
                 nYearBCD = ConvertBCDtoStr(data[17]);
@@ -407,7 +407,7 @@ namespace LanviNo
                 nMinuteBCD = ConvertBCDtoStr(data[21]);
                 nSecondBCD = ConvertBCDtoStr(data[22]);
 
-                strTmp = nYearBCD + "." + nMonthBCD + "." + nDateBCD + " " + nHourBCD + ":" + nMinuteBCD + ":" + nSecondBCD;
+                bcdText = nYearBCD + "." + nMonthBCD + "." + nDateBCD + " " + nHourBCD + ":" + nMinuteBCD + ":" + nSecondBCD;
 
                 // Validity
                 try
@@ -429,7 +429,7 @@ namespace LanviNo
                     else
                         TerminalPaket.TimeSource = Time_Source.TS_Terminal;
 
-                    TerminalPaket.Time = System.DateTime.Parse(strTmp);
+                    TerminalPaket.Time = System.DateTime.Parse(bcdText);
                 }
                 catch
                 {
@@ -441,16 +441,16 @@ namespace LanviNo
                 }
 
                 // Speed
-                strTmp = ConvertBCDtoStr(data[23]);
-                strTmp += ConvertBCDtoStr(data[24]);
-                strTmp = strTmp.Insert(3, System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator);
-                TerminalPaket.GPSData.Speed = double.Parse(strTmp);
+                bcdText = ConvertBCDtoStr(data[23]);
+                bcdText += ConvertBCDtoStr(data[24]);
+                bcdText = bcdText.Insert(3, System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator);
+                TerminalPaket.GPSData.Speed = double.Parse(bcdText);
 
                 // Direction
-                strTmp = ConvertBCDtoStr(data[25]);
-                strTmp += ConvertBCDtoStr(data[26]);
-                strTmp = strTmp.Insert(3, System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator);
-                TerminalPaket.GPSData.Direction = double.Parse(strTmp);
+                bcdText = ConvertBCDtoStr(data[25]);
+                bcdText += ConvertBCDtoStr(data[26]);
+                bcdText = bcdText.Insert(3, System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator);
+                TerminalPaket.GPSData.Direction = double.Parse(bcdText);
 
                 // Altitude
                 Flag = 1;
@@ -459,10 +459,10 @@ namespace LanviNo
                 if (itmp == 1) Flag = -1;
                 itmp = (data[27] & 0x0F);
 
-                strTmp = ConvertBCDtoStr((byte)itmp);
-                strTmp += ConvertBCDtoStr(data[28]);
-                strTmp += ConvertBCDtoStr(data[29]);
-                TerminalPaket.GPSData.Altitude = (double.Parse(strTmp) * Flag);
+                bcdText = ConvertBCDtoStr((byte)itmp);
+                bcdText += ConvertBCDtoStr(data[28]);
+                bcdText += ConvertBCDtoStr(data[29]);
+                TerminalPaket.GPSData.Altitude = (double.Parse(bcdText) * Flag);
 
                 // SatelliteVisible
                 TerminalPaket.GPSData.VisibleSatellites = byte.Parse(ConvertBCDtoStr(data[30]));
@@ -504,23 +504,23 @@ namespace LanviNo
                     TerminalPaket.IOData.Inputs.Add(StU);
                 }
 
-                strTmp = ConvertBCDtoStr(data[35]);
-                strTmp += ConvertBCDtoStr(data[36]);
-                strTmp = strTmp.Insert(2, System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator);
-                AnalogUnitsData AnU = new AnalogUnitsData(1, double.Parse(strTmp));
+                bcdText = ConvertBCDtoStr(data[35]);
+                bcdText += ConvertBCDtoStr(data[36]);
+                bcdText = bcdText.Insert(2, System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator);
+                AnalogUnitsData AnU = new AnalogUnitsData(1, double.Parse(bcdText));
                 TerminalPaket.IOData.AnalogInputs.Add(AnU);
 
 
-                strTmp = ConvertBCDtoStr(data[37]);
-                strTmp += ConvertBCDtoStr(data[38]);
-                strTmp = strTmp.Insert(2, System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator);
-                AnalogUnitsData AnU2 = new AnalogUnitsData(2, double.Parse(strTmp));
+                bcdText = ConvertBCDtoStr(data[37]);
+                bcdText += ConvertBCDtoStr(data[38]);
+                bcdText = bcdText.Insert(2, System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator);
+                AnalogUnitsData AnU2 = new AnalogUnitsData(2, double.Parse(bcdText));
                 TerminalPaket.IOData.AnalogInputs.Add(AnU2);
 
-                strTmp = ConvertBCDtoStr(data[39]);
-                strTmp += ConvertBCDtoStr(data[40]);
-                strTmp = strTmp.Insert(2, System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator);
-                AnalogUnitsData AnU3 = new AnalogUnitsData(3, double.Parse(strTmp));
+                bcdText = ConvertBCDtoStr(data[39]);
+                bcdText += ConvertBCDtoStr(data[40]);
+                bcdText = bcdText.Insert(2, System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator);
+                AnalogUnitsData AnU3 = new AnalogUnitsData(3, double.Parse(bcdText));
                 TerminalPaket.IOData.AnalogInputs.Add(AnU3);
 
                 // output
@@ -540,15 +540,15 @@ namespace LanviNo
                 }
 
                 // power
-                strTmp = ConvertBCDtoStr(data[42]);
-                strTmp += ConvertBCDtoStr(data[43]);
-                strTmp = strTmp.Insert(2, System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator);
-                TerminalPaket.TerminalInfo.IntPower = double.Parse(strTmp);
+                bcdText = ConvertBCDtoStr(data[42]);
+                bcdText += ConvertBCDtoStr(data[43]);
+                bcdText = bcdText.Insert(2, System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator);
+                TerminalPaket.TerminalInfo.IntPower = double.Parse(bcdText);
 
-                strTmp = ConvertBCDtoStr(data[44]);
-                strTmp += ConvertBCDtoStr(data[45]);
-                strTmp = strTmp.Insert(2, System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator);
-                TerminalPaket.TerminalInfo.ExtPower = double.Parse(strTmp);
+                bcdText = ConvertBCDtoStr(data[44]);
+                bcdText += ConvertBCDtoStr(data[45]);
+                bcdText = bcdText.Insert(2, System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator);
+                TerminalPaket.TerminalInfo.ExtPower = double.Parse(bcdText);
             }
             catch (Exception ex)
             {
@@ -567,17 +567,17 @@ namespace LanviNo
         private string ConvertBCDtoStr(byte BCD)
         {
             string result = "";
-            string tmp = "";
+            string bits = "";
 
-            tmp = Convert.ToString(BCD, 2);
+            bits = Convert.ToString(BCD, 2);
 
-            while (tmp.Length < 8)
+            while (bits.Length < 8)
             {
-                tmp = "0" + tmp;
+                bits = "0" + bits;
             }
             // Each nibble becomes its own decimal string, so 0x25 gives "25" and 0x07 gives "07";
             // a nibble above 9 gives two digits, e.g. 0x3A gives "310".
-            result = Convert.ToInt32(tmp.Substring(0, 4), 2).ToString() + Convert.ToInt32(tmp.Substring(4), 2).ToString();
+            result = Convert.ToInt32(bits.Substring(0, 4), 2).ToString() + Convert.ToInt32(bits.Substring(4), 2).ToString();
             return result;
         }
 
@@ -586,16 +586,16 @@ namespace LanviNo
         /// "45" becomes 0x45. More than two digits are not checked, and only the first two are
         /// used.
         /// </summary>
-        private static byte ConvertStrtoBCD(string str)
+        private static byte ConvertStrtoBCD(string digits)
         {
             byte result = 0;
-            while (str.Length < 2)
+            while (digits.Length < 2)
             {
-                str = "0" + str;
+                digits = "0" + digits;
             }
 
-            byte high = (byte)Convert.ToInt32(str[0].ToString());
-            byte low = (byte)Convert.ToInt32(str[1].ToString());
+            byte high = (byte)Convert.ToInt32(digits[0].ToString());
+            byte low = (byte)Convert.ToInt32(digits[1].ToString());
             result = (byte)(high << 4);
             result += low;
             return result;
