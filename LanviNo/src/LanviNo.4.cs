@@ -37,20 +37,20 @@ namespace LanviNo
             // Most CAN fields are packed BCD, one decimal digit per nibble. A nibble above 9 marks
             // the field as absent. Speed takes the low nibble of byte 1 and both nibbles of byte
             // 2, so 0x01,0x23 gives "123" and a speed of 123.
-            int bb = (data[start + 1] & 0xF0) >> 4;
-            int tt = data[start + 1] & 0x0F;
-            string xxxx = "";
-            if (tt > 9) canExtend.Speed = 0; else
+            int highNibble = (data[start + 1] & 0xF0) >> 4;
+            int lowNibble = data[start + 1] & 0x0F;
+            string digits = "";
+            if (lowNibble > 9) canExtend.Speed = 0; else
             {
-              xxxx = tt.ToString();
-              bb = (data[start + 2] & 0xF0) >> 4;
-              tt = data[start + 2] & 0x0F;
-              if (bb > 9 || tt > 9) canExtend.Speed = 0; else
+              digits = lowNibble.ToString();
+              highNibble = (data[start + 2] & 0xF0) >> 4;
+              lowNibble = data[start + 2] & 0x0F;
+              if (highNibble > 9 || lowNibble > 9) canExtend.Speed = 0; else
               {
-                xxxx += bb.ToString() + tt.ToString();
+                digits += highNibble.ToString() + lowNibble.ToString();
                 try
                 {
-                  canExtend.Speed = int.Parse(xxxx);
+                  canExtend.Speed = int.Parse(digits);
                 }
                 catch
                 {
@@ -59,20 +59,20 @@ namespace LanviNo
               }
             }
 
-            xxxx = "";
-            bb = (data[start + 3] & 0xF0) >> 4;
-            tt = data[start + 3] & 0x0F;
-            if (tt > 9) canExtend.Gas = 0; else
+            digits = "";
+            highNibble = (data[start + 3] & 0xF0) >> 4;
+            lowNibble = data[start + 3] & 0x0F;
+            if (lowNibble > 9) canExtend.Gas = 0; else
             {
-              xxxx = tt.ToString();
-              bb = (data[start + 4] & 0xF0) >> 4;
-              tt = data[start + 4] & 0x0F;
-              if (bb > 9 || tt > 9) canExtend.Gas = 0; else
+              digits = lowNibble.ToString();
+              highNibble = (data[start + 4] & 0xF0) >> 4;
+              lowNibble = data[start + 4] & 0x0F;
+              if (highNibble > 9 || lowNibble > 9) canExtend.Gas = 0; else
               {
-                xxxx += bb.ToString() + tt.ToString();
+                digits += highNibble.ToString() + lowNibble.ToString();
                 try
                 {
-                  canExtend.Gas = int.Parse(xxxx);
+                  canExtend.Gas = int.Parse(digits);
                 }
                 catch
                 {
@@ -84,39 +84,39 @@ namespace LanviNo
             // The six-byte counters set -1 when a digit is bad and keep collecting digits anyway.
             // Only a value still at 0 afterwards is parsed, and a -1 flag becomes 0. This assumes
             // the field starts at 0 in a new Extends_CAN.
-            xxxx = "";
-            bb = (data[start + 5] & 0xF0) >> 4;
-            tt = data[start + 5] & 0x0F;
-            if (bb > 9 || tt > 9) canExtend.FuelCounter = -1;
-            xxxx = bb.ToString() + tt.ToString();
-            bb = (data[start + 6] & 0xF0) >> 4;
-            tt = data[start + 6] & 0x0F;
-            if (bb > 9 || tt > 9) canExtend.FuelCounter = -1;
-            xxxx += bb.ToString() + tt.ToString();
-            bb = (data[start + 7] & 0xF0) >> 4;
-            tt = data[start + 7] & 0x0F;
-            if (bb > 9 || tt > 9) canExtend.FuelCounter = -1;
-            xxxx += bb.ToString() + tt.ToString();
-            bb = (data[start + 8] & 0xF0) >> 4;
-            tt = data[start + 8] & 0x0F;
-            if (bb > 9 || tt > 9) canExtend.FuelCounter = -1;
-            xxxx += bb.ToString() + tt.ToString();
-            bb = (data[start + 9] & 0xF0) >> 4;
-            tt = data[start + 9] & 0x0F;
-            if (bb > 9 || tt > 9) canExtend.FuelCounter = -1;
-            xxxx += bb.ToString() + tt.ToString();
-            bb = (data[start + 10] & 0xF0) >> 4;
-            tt = data[start + 10] & 0x0F;
+            digits = "";
+            highNibble = (data[start + 5] & 0xF0) >> 4;
+            lowNibble = data[start + 5] & 0x0F;
+            if (highNibble > 9 || lowNibble > 9) canExtend.FuelCounter = -1;
+            digits = highNibble.ToString() + lowNibble.ToString();
+            highNibble = (data[start + 6] & 0xF0) >> 4;
+            lowNibble = data[start + 6] & 0x0F;
+            if (highNibble > 9 || lowNibble > 9) canExtend.FuelCounter = -1;
+            digits += highNibble.ToString() + lowNibble.ToString();
+            highNibble = (data[start + 7] & 0xF0) >> 4;
+            lowNibble = data[start + 7] & 0x0F;
+            if (highNibble > 9 || lowNibble > 9) canExtend.FuelCounter = -1;
+            digits += highNibble.ToString() + lowNibble.ToString();
+            highNibble = (data[start + 8] & 0xF0) >> 4;
+            lowNibble = data[start + 8] & 0x0F;
+            if (highNibble > 9 || lowNibble > 9) canExtend.FuelCounter = -1;
+            digits += highNibble.ToString() + lowNibble.ToString();
+            highNibble = (data[start + 9] & 0xF0) >> 4;
+            lowNibble = data[start + 9] & 0x0F;
+            if (highNibble > 9 || lowNibble > 9) canExtend.FuelCounter = -1;
+            digits += highNibble.ToString() + lowNibble.ToString();
+            highNibble = (data[start + 10] & 0xF0) >> 4;
+            lowNibble = data[start + 10] & 0x0F;
             // A high nibble of 0xF stands for the decimal point. The culture's separator is
             // inserted so that double.Parse under the current culture reads it. For example, ...99
             // F5 gives "...99,5" in a comma culture.
-            if (bb != 0x0F) canExtend.FuelCounter = -1; else xxxx += System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator;
-            if (tt > 9) canExtend.FuelCounter = -1; else xxxx += tt.ToString();
+            if (highNibble != 0x0F) canExtend.FuelCounter = -1; else digits += System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator;
+            if (lowNibble > 9) canExtend.FuelCounter = -1; else digits += lowNibble.ToString();
             if (canExtend.FuelCounter == 0)
             {
               try
               {
-                canExtend.FuelCounter = double.Parse(xxxx);
+                canExtend.FuelCounter = double.Parse(digits);
               }
               catch
               {
@@ -126,20 +126,20 @@ namespace LanviNo
             else
               canExtend.FuelCounter = 0;
 
-            xxxx = "";
-            bb = (data[start + 11] & 0xF0) >> 4;
-            tt = data[start + 11] & 0x0F;
-            if (tt > 9) canExtend.FuelTank = 0; else
+            digits = "";
+            highNibble = (data[start + 11] & 0xF0) >> 4;
+            lowNibble = data[start + 11] & 0x0F;
+            if (lowNibble > 9) canExtend.FuelTank = 0; else
             {
-              xxxx = tt.ToString();
-              bb = (data[start + 12] & 0xF0) >> 4;
-              tt = data[start + 12] & 0x0F;
-              if (bb > 9 || tt > 9) canExtend.FuelTank = 0; else
+              digits = lowNibble.ToString();
+              highNibble = (data[start + 12] & 0xF0) >> 4;
+              lowNibble = data[start + 12] & 0x0F;
+              if (highNibble > 9 || lowNibble > 9) canExtend.FuelTank = 0; else
               {
-                xxxx += bb.ToString() + tt.ToString();
+                digits += highNibble.ToString() + lowNibble.ToString();
                 try
                 {
-                  canExtend.FuelTank = int.Parse(xxxx);
+                  canExtend.FuelTank = int.Parse(digits);
                 }
                 catch
                 {
@@ -148,20 +148,20 @@ namespace LanviNo
               }
             }
 
-            xxxx = "";
-            bb = (data[start + 13] & 0xF0) >> 4;
-            tt = data[start + 13] & 0x0F;
-            if (bb > 9 || tt > 9) canExtend.RPM = 0; else
+            digits = "";
+            highNibble = (data[start + 13] & 0xF0) >> 4;
+            lowNibble = data[start + 13] & 0x0F;
+            if (highNibble > 9 || lowNibble > 9) canExtend.RPM = 0; else
             {
-              xxxx = bb.ToString() + tt.ToString();
-              bb = (data[start + 14] & 0xF0) >> 4;
-              tt = data[start + 14] & 0x0F;
-              if (bb > 9 || tt > 9) canExtend.RPM = 0; else
+              digits = highNibble.ToString() + lowNibble.ToString();
+              highNibble = (data[start + 14] & 0xF0) >> 4;
+              lowNibble = data[start + 14] & 0x0F;
+              if (highNibble > 9 || lowNibble > 9) canExtend.RPM = 0; else
               {
-                xxxx += bb.ToString() + tt.ToString();
+                digits += highNibble.ToString() + lowNibble.ToString();
                 try
                 {
-                  canExtend.RPM = int.Parse(xxxx);
+                  canExtend.RPM = int.Parse(digits);
                 }
                 catch
                 {
@@ -173,31 +173,31 @@ namespace LanviNo
             // Axle load is built in a separate object and attached only if every nibble is valid;
             // otherwise NagruzkaOsi is null. The layout is: axle number in byte 15 low, overlap
             // count in byte 16 high, then five weight digits, 0xF as the point, and one decimal.
-            xxxx = "";
+            digits = "";
             bool ok = true;
             CAN_NagruzkaOsi NagruzkaOsi = new CAN_NagruzkaOsi();
-            bb = (data[start + 15] & 0xF0) >> 4;
-            tt = data[start + 15] & 0x0F;
-            if (tt > 9) ok = false; else NagruzkaOsi.AxisNumb = tt;
-            bb = (data[start + 16] & 0xF0) >> 4;
-            tt = data[start + 16] & 0x0F;
-            if (bb > 9) ok = false; else NagruzkaOsi.OverlapCount = bb;
-            if (tt > 9) ok = false; else xxxx = tt.ToString();
-            bb = (data[start + 17] & 0xF0) >> 4;
-            tt = data[start + 17] & 0x0F;
-            if (bb > 9 || tt > 9) ok = false; else xxxx += bb.ToString() + tt.ToString();
-            bb = (data[start + 18] & 0xF0) >> 4;
-            tt = data[start + 18] & 0x0F;
-            if (bb > 9 || tt > 9) ok = false; else xxxx += bb.ToString() + tt.ToString();
-            bb = (data[start + 19] & 0xF0) >> 4;
-            tt = data[start + 19] & 0x0F;
-            if (bb != 0x0F) ok = false; else xxxx += System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator;
-            if (tt > 9) ok = false; else xxxx += tt.ToString();
+            highNibble = (data[start + 15] & 0xF0) >> 4;
+            lowNibble = data[start + 15] & 0x0F;
+            if (lowNibble > 9) ok = false; else NagruzkaOsi.AxisNumb = lowNibble;
+            highNibble = (data[start + 16] & 0xF0) >> 4;
+            lowNibble = data[start + 16] & 0x0F;
+            if (highNibble > 9) ok = false; else NagruzkaOsi.OverlapCount = highNibble;
+            if (lowNibble > 9) ok = false; else digits = lowNibble.ToString();
+            highNibble = (data[start + 17] & 0xF0) >> 4;
+            lowNibble = data[start + 17] & 0x0F;
+            if (highNibble > 9 || lowNibble > 9) ok = false; else digits += highNibble.ToString() + lowNibble.ToString();
+            highNibble = (data[start + 18] & 0xF0) >> 4;
+            lowNibble = data[start + 18] & 0x0F;
+            if (highNibble > 9 || lowNibble > 9) ok = false; else digits += highNibble.ToString() + lowNibble.ToString();
+            highNibble = (data[start + 19] & 0xF0) >> 4;
+            lowNibble = data[start + 19] & 0x0F;
+            if (highNibble != 0x0F) ok = false; else digits += System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator;
+            if (lowNibble > 9) ok = false; else digits += lowNibble.ToString();
             if (ok)
             {
               try
               {
-                NagruzkaOsi.Weight = double.Parse(xxxx);
+                NagruzkaOsi.Weight = double.Parse(digits);
               }
               catch
               {
@@ -210,36 +210,36 @@ namespace LanviNo
 
             // Engine hours place the point in the low nibble of byte 24, not the high one, so
             // there are nine integer digits and two decimals.
-            xxxx = "";
-            bb = (data[start + 20] & 0xF0) >> 4;
-            tt = data[start + 20] & 0x0F;
-            if (bb > 9 || tt > 9) canExtend.MotoHoursCounter = -1;
-            xxxx = bb.ToString() + tt.ToString();
-            bb = (data[start + 21] & 0xF0) >> 4;
-            tt = data[start + 21] & 0x0F;
-            if (bb > 9 || tt > 9) canExtend.MotoHoursCounter = -1;
-            xxxx += bb.ToString() + tt.ToString();
-            bb = (data[start + 22] & 0xF0) >> 4;
-            tt = data[start + 22] & 0x0F;
-            if (bb > 9 || tt > 9) canExtend.MotoHoursCounter = -1;
-            xxxx += bb.ToString() + tt.ToString();
-            bb = (data[start + 23] & 0xF0) >> 4;
-            tt = data[start + 23] & 0x0F;
-            if (bb > 9 || tt > 9) canExtend.MotoHoursCounter = -1;
-            xxxx += bb.ToString() + tt.ToString();
-            bb = (data[start + 24] & 0xF0) >> 4;
-            tt = data[start + 24] & 0x0F;
-            if (bb > 9) canExtend.MotoHoursCounter = -1; else xxxx += bb.ToString();
-            if (tt != 0x0F) canExtend.MotoHoursCounter = -1; else xxxx += System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator;
-            bb = (data[start + 25] & 0xF0) >> 4;
-            tt = data[start + 25] & 0x0F;
-            if (bb > 9 || tt > 9) canExtend.MotoHoursCounter = -1;
-            xxxx += bb.ToString() + tt.ToString();
+            digits = "";
+            highNibble = (data[start + 20] & 0xF0) >> 4;
+            lowNibble = data[start + 20] & 0x0F;
+            if (highNibble > 9 || lowNibble > 9) canExtend.MotoHoursCounter = -1;
+            digits = highNibble.ToString() + lowNibble.ToString();
+            highNibble = (data[start + 21] & 0xF0) >> 4;
+            lowNibble = data[start + 21] & 0x0F;
+            if (highNibble > 9 || lowNibble > 9) canExtend.MotoHoursCounter = -1;
+            digits += highNibble.ToString() + lowNibble.ToString();
+            highNibble = (data[start + 22] & 0xF0) >> 4;
+            lowNibble = data[start + 22] & 0x0F;
+            if (highNibble > 9 || lowNibble > 9) canExtend.MotoHoursCounter = -1;
+            digits += highNibble.ToString() + lowNibble.ToString();
+            highNibble = (data[start + 23] & 0xF0) >> 4;
+            lowNibble = data[start + 23] & 0x0F;
+            if (highNibble > 9 || lowNibble > 9) canExtend.MotoHoursCounter = -1;
+            digits += highNibble.ToString() + lowNibble.ToString();
+            highNibble = (data[start + 24] & 0xF0) >> 4;
+            lowNibble = data[start + 24] & 0x0F;
+            if (highNibble > 9) canExtend.MotoHoursCounter = -1; else digits += highNibble.ToString();
+            if (lowNibble != 0x0F) canExtend.MotoHoursCounter = -1; else digits += System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator;
+            highNibble = (data[start + 25] & 0xF0) >> 4;
+            lowNibble = data[start + 25] & 0x0F;
+            if (highNibble > 9 || lowNibble > 9) canExtend.MotoHoursCounter = -1;
+            digits += highNibble.ToString() + lowNibble.ToString();
             if (canExtend.MotoHoursCounter == 0)
             {
               try
               {
-                canExtend.MotoHoursCounter = double.Parse(xxxx);
+                canExtend.MotoHoursCounter = double.Parse(digits);
               }
               catch
               {
@@ -251,36 +251,36 @@ namespace LanviNo
 
             // Mileage has eight integer digits, the point in byte 30, then three decimals taken
             // from bytes 30 and 31.
-            xxxx = "";
-            bb = (data[start + 26] & 0xF0) >> 4;
-            tt = data[start + 26] & 0x0F;
-            if (bb > 9 || tt > 9) canExtend.Probeg = -1;
-            xxxx = bb.ToString() + tt.ToString();
-            bb = (data[start + 27] & 0xF0) >> 4;
-            tt = data[start + 27] & 0x0F;
-            if (bb > 9 || tt > 9) canExtend.Probeg = -1;
-            xxxx += bb.ToString() + tt.ToString();
-            bb = (data[start + 28] & 0xF0) >> 4;
-            tt = data[start + 28] & 0x0F;
-            if (bb > 9 || tt > 9) canExtend.Probeg = -1;
-            xxxx += bb.ToString() + tt.ToString();
-            bb = (data[start + 29] & 0xF0) >> 4;
-            tt = data[start + 29] & 0x0F;
-            if (bb > 9 || tt > 9) canExtend.Probeg = -1;
-            xxxx += bb.ToString() + tt.ToString();
-            bb = (data[start + 30] & 0xF0) >> 4;
-            tt = data[start + 30] & 0x0F;
-            if (bb != 0x0F) canExtend.Probeg = -1; else xxxx += System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator;
-            if (tt > 9) canExtend.Probeg = -1; else xxxx += tt.ToString();
-            bb = (data[start + 31] & 0xF0) >> 4;
-            tt = data[start + 31] & 0x0F;
-            if (bb > 9 || tt > 9) canExtend.Probeg = -1;
-            xxxx += bb.ToString() + tt.ToString();
+            digits = "";
+            highNibble = (data[start + 26] & 0xF0) >> 4;
+            lowNibble = data[start + 26] & 0x0F;
+            if (highNibble > 9 || lowNibble > 9) canExtend.Probeg = -1;
+            digits = highNibble.ToString() + lowNibble.ToString();
+            highNibble = (data[start + 27] & 0xF0) >> 4;
+            lowNibble = data[start + 27] & 0x0F;
+            if (highNibble > 9 || lowNibble > 9) canExtend.Probeg = -1;
+            digits += highNibble.ToString() + lowNibble.ToString();
+            highNibble = (data[start + 28] & 0xF0) >> 4;
+            lowNibble = data[start + 28] & 0x0F;
+            if (highNibble > 9 || lowNibble > 9) canExtend.Probeg = -1;
+            digits += highNibble.ToString() + lowNibble.ToString();
+            highNibble = (data[start + 29] & 0xF0) >> 4;
+            lowNibble = data[start + 29] & 0x0F;
+            if (highNibble > 9 || lowNibble > 9) canExtend.Probeg = -1;
+            digits += highNibble.ToString() + lowNibble.ToString();
+            highNibble = (data[start + 30] & 0xF0) >> 4;
+            lowNibble = data[start + 30] & 0x0F;
+            if (highNibble != 0x0F) canExtend.Probeg = -1; else digits += System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator;
+            if (lowNibble > 9) canExtend.Probeg = -1; else digits += lowNibble.ToString();
+            highNibble = (data[start + 31] & 0xF0) >> 4;
+            lowNibble = data[start + 31] & 0x0F;
+            if (highNibble > 9 || lowNibble > 9) canExtend.Probeg = -1;
+            digits += highNibble.ToString() + lowNibble.ToString();
             if (canExtend.Probeg == 0)
             {
               try
               {
-                canExtend.Probeg = double.Parse(xxxx);
+                canExtend.Probeg = double.Parse(digits);
               }
               catch
               {
@@ -293,23 +293,23 @@ namespace LanviNo
 
             // Temperature skips bytes 32 to 35. A high nibble of 0xE means a minus sign and 0xC
             // means plus; anything else sets -40. Three digits follow, so E0 25 gives -25.
-            bb = (data[start + 36] & 0xF0) >> 4;
-            tt = data[start + 36] & 0x0F;
-            xxxx = "";
-            if (bb == 0x0E)
-              xxxx = "-"; else
-              if (bb != 0x0C) canExtend.Temp = -40;  //  Temp на самом деле дефолтный
-            if (canExtend.Temp != -100 && tt < 10)
+            highNibble = (data[start + 36] & 0xF0) >> 4;
+            lowNibble = data[start + 36] & 0x0F;
+            digits = "";
+            if (highNibble == 0x0E)
+              digits = "-"; else
+              if (highNibble != 0x0C) canExtend.Temp = -40;  //  Temp на самом деле дефолтный
+            if (canExtend.Temp != -100 && lowNibble < 10)
             {
-              xxxx += tt.ToString();
-              bb = (data[start + 37] & 0xF0) >> 4;
-              tt = data[start + 37] & 0x0F;
-              if (bb > 9 || tt > 9) canExtend.Temp = -40; else
+              digits += lowNibble.ToString();
+              highNibble = (data[start + 37] & 0xF0) >> 4;
+              lowNibble = data[start + 37] & 0x0F;
+              if (highNibble > 9 || lowNibble > 9) canExtend.Temp = -40; else
               {
-                xxxx += bb.ToString() + tt.ToString();
+                digits += highNibble.ToString() + lowNibble.ToString();
                 try
                 {
-                  canExtend.Temp = int.Parse(xxxx);
+                  canExtend.Temp = int.Parse(digits);
                 }
                 catch
                 {
@@ -364,20 +364,20 @@ namespace LanviNo
             Extends_CAN canExtend2 = (Extends_CAN)retExtend;
             retExtend.Extend_Type = ExtendType.ET_CAN;
 
-            xxxx = "";
-            bb = (data[start + 1] & 0xF0) >> 4;
-            tt = data[start + 1] & 0x0F;
-            if (tt > 9) canExtend2.FuelTank = 0; else
+            digits = "";
+            highNibble = (data[start + 1] & 0xF0) >> 4;
+            lowNibble = data[start + 1] & 0x0F;
+            if (lowNibble > 9) canExtend2.FuelTank = 0; else
             {
-              xxxx = tt.ToString();
-              bb = (data[start + 2] & 0xF0) >> 4;
-              tt = data[start + 2] & 0x0F;
-              if (bb > 9 || tt > 9) canExtend2.FuelTank = 0; else
+              digits = lowNibble.ToString();
+              highNibble = (data[start + 2] & 0xF0) >> 4;
+              lowNibble = data[start + 2] & 0x0F;
+              if (highNibble > 9 || lowNibble > 9) canExtend2.FuelTank = 0; else
               {
-                xxxx += bb.ToString() + tt.ToString();
+                digits += highNibble.ToString() + lowNibble.ToString();
                 try
                 {
-                  canExtend2.FuelTank = int.Parse(xxxx);
+                  canExtend2.FuelTank = int.Parse(digits);
                 }
                 catch
                 {
@@ -386,31 +386,31 @@ namespace LanviNo
               }
             }
 
-            xxxx = "";
+            digits = "";
             ok = true;
             CAN_NagruzkaOsi NagruzkaOsi2 = new CAN_NagruzkaOsi();
-            bb = (data[start + 3] & 0xF0) >> 4;
-            tt = data[start + 3] & 0x0F;
-            if (tt > 9) ok = false; else NagruzkaOsi2.AxisNumb = tt;
-            bb = (data[start + 4] & 0xF0) >> 4;
-            tt = data[start + 4] & 0x0F;
-            if (bb > 9) ok = false; else NagruzkaOsi2.OverlapCount = bb;
-            if (tt > 9) ok = false; else xxxx = tt.ToString();
-            bb = (data[start + 5] & 0xF0) >> 4;
-            tt = data[start + 5] & 0x0F;
-            if (bb > 9 || tt > 9) ok = false; else xxxx += bb.ToString() + tt.ToString();
-            bb = (data[start + 6] & 0xF0) >> 4;
-            tt = data[start + 6] & 0x0F;
-            if (bb > 9 || tt > 9) ok = false; else xxxx += bb.ToString() + tt.ToString();
-            bb = (data[start + 7] & 0xF0) >> 4;
-            tt = data[start + 7] & 0x0F;
-            if (bb != 0x0F) ok = false; else xxxx += System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator;
-            if (tt > 9) ok = false; else xxxx += tt.ToString();
+            highNibble = (data[start + 3] & 0xF0) >> 4;
+            lowNibble = data[start + 3] & 0x0F;
+            if (lowNibble > 9) ok = false; else NagruzkaOsi2.AxisNumb = lowNibble;
+            highNibble = (data[start + 4] & 0xF0) >> 4;
+            lowNibble = data[start + 4] & 0x0F;
+            if (highNibble > 9) ok = false; else NagruzkaOsi2.OverlapCount = highNibble;
+            if (lowNibble > 9) ok = false; else digits = lowNibble.ToString();
+            highNibble = (data[start + 5] & 0xF0) >> 4;
+            lowNibble = data[start + 5] & 0x0F;
+            if (highNibble > 9 || lowNibble > 9) ok = false; else digits += highNibble.ToString() + lowNibble.ToString();
+            highNibble = (data[start + 6] & 0xF0) >> 4;
+            lowNibble = data[start + 6] & 0x0F;
+            if (highNibble > 9 || lowNibble > 9) ok = false; else digits += highNibble.ToString() + lowNibble.ToString();
+            highNibble = (data[start + 7] & 0xF0) >> 4;
+            lowNibble = data[start + 7] & 0x0F;
+            if (highNibble != 0x0F) ok = false; else digits += System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator;
+            if (lowNibble > 9) ok = false; else digits += lowNibble.ToString();
             if (ok)
             {
               try
               {
-                NagruzkaOsi2.Weight = double.Parse(xxxx);
+                NagruzkaOsi2.Weight = double.Parse(digits);
               }
               catch
               {
@@ -437,33 +437,33 @@ namespace LanviNo
             #region Новый протокол 1Е Данные_FMS test
             // The fuel level here comes as ASCII text in the next five bytes. An 'h' or 'H' means
             // the text before it is hex; otherwise a decimal value is read up to a comma.
-            string AAA = "";
+            string fuelText = "";
             int index_H=-1;
-            int AA02 = 0;
+            int charIndex = 0;
             //ищем hex
-            for (AA02 = 0; AA02 < 5; AA02++)
+            for (charIndex = 0; charIndex < 5; charIndex++)
             {
-              AAA = AAA + System.Convert.ToChar(data[start + 1 + AA02]);//предполагается наличие 'h' не далее 5 байт в начале стринги
-              if ((AAA[AA02] == 'h') || (AAA[AA02] == 'H')) 
+              fuelText = fuelText + System.Convert.ToChar(data[start + 1 + charIndex]);//предполагается наличие 'h' не далее 5 байт в начале стринги
+              if ((fuelText[charIndex] == 'h') || (fuelText[charIndex] == 'H')) 
               {
-                index_H = AA02; 
+                index_H = charIndex; 
               }
             }
             // A marker at position 0 leaves index_H at 0, which is not taken as hex. "3Ah" gives
             // 0x3A = 58, and "7h" is padded to "07".
             if (index_H > 0)
             {
-              string[] split_AAA = AAA.Split('H', 'h');
-              if (split_AAA[0].Length == 0) split_AAA[0] = "00";
-              if (split_AAA[0].Length == 1) split_AAA[0] = "0" + split_AAA[0];
-              byte b = System.Convert.ToByte(split_AAA[0], 16); 
+              string[] fuelParts = fuelText.Split('H', 'h');
+              if (fuelParts[0].Length == 0) fuelParts[0] = "00";
+              if (fuelParts[0].Length == 1) fuelParts[0] = "0" + fuelParts[0];
+              byte b = System.Convert.ToByte(fuelParts[0], 16); 
               canExtend3.FuelTank = b;
             }
             else
             {//десятичный вариант запятая?
-              AAA = AAA.Trim();
-              string[] split_AAA = AAA.Split(',');
-              canExtend3.FuelTank = int.Parse(split_AAA[0]);
+              fuelText = fuelText.Trim();
+              string[] fuelParts = fuelText.Split(',');
+              canExtend3.FuelTank = int.Parse(fuelParts[0]);
             }
             // Values above 250 are treated as invalid and the block is dropped.
             if (canExtend3.FuelTank > 250)
@@ -657,11 +657,11 @@ namespace LanviNo
           TempStr = "0" + TempStr;
         }
         // TempStr[7] is bit 0. Bits 0 to 6 become inputs 10 to 16, and bit 7 is not read.
-        int tempEnum = 10;
+        int inputNumber = 10;
         //два не используемых входа нужно еще и передвинуть - не существующие старшие - вверх
         for (int i = 7; i > 0; i--)
         {
-          DigitUnitsData D_Data_in = new DigitUnitsData(tempEnum++, b = TempStr[i] == '1' ? true : false);
+          DigitUnitsData D_Data_in = new DigitUnitsData(inputNumber++, b = TempStr[i] == '1' ? true : false);
           TerminalPaket.IOData.Inputs.Add(D_Data_in);
         }
         #region Разбор Аналоговых входов
@@ -693,10 +693,10 @@ namespace LanviNo
           TempStr = "0" + TempStr;
         }
         // Bits 0 to 5 of byte 41 become outputs 2 to 7. Bits 6 and 7 are not read.
-        tempEnum = 2;
+        inputNumber = 2;
         for (int i = 7; i > 1; i--)
         {
-          DigitUnitsData D_Data_in = new DigitUnitsData(tempEnum++, b = TempStr[i] == '1' ? true : false);
+          DigitUnitsData D_Data_in = new DigitUnitsData(inputNumber++, b = TempStr[i] == '1' ? true : false);
           TerminalPaket.IOData.Outputs.Add(D_Data_in);
         }
         #endregion
