@@ -124,13 +124,13 @@ namespace LanviNo {
                                                 try {
                                                     // Takes the marker plus the two year digits, so
                                                     // "&&23" becomes "23".
-                                                    string tmpY = buf.Substring(buf.LastIndexOf("&&"), 4).Replace("&&", "");
-                                                    int tmpYY = -1;
-                                                    if (int.TryParse(tmpY, out tmpYY)) {
+                                                    string yearText = buf.Substring(buf.LastIndexOf("&&"), 4).Replace("&&", "");
+                                                    int shortYear = -1;
+                                                    if (int.TryParse(yearText, out shortYear)) {
                                                         // Two-digit years below 90 are read as 20xx. Larger
                                                         // years keep the bare two digits and leave the
                                                         // century choice to DateTime.Parse.
-                                                        if (tmpYY < 90) buf = buf.Replace("&&", "20");
+                                                        if (shortYear < 90) buf = buf.Replace("&&", "20");
                                                     }
                                                     buf = buf.Replace("&&", "");
                                                     // The ru-RU culture is fixed so that the day.month
@@ -161,10 +161,10 @@ namespace LanviNo {
                                                         ConvertBCDtoStr(data[I + j++]) + ":" +
                                                         ConvertBCDtoStr(data[I + j++]);
                                                 try {
-                                                    string tmpY = buf.Substring(buf.LastIndexOf("&&"), 4).Replace("&&", "");
-                                                    int tmpYY = -1;
-                                                    if (int.TryParse(tmpY, out tmpYY)) {
-                                                        if (tmpYY < 90) buf = buf.Replace("&&", "20");
+                                                    string yearText = buf.Substring(buf.LastIndexOf("&&"), 4).Replace("&&", "");
+                                                    int shortYear = -1;
+                                                    if (int.TryParse(yearText, out shortYear)) {
+                                                        if (shortYear < 90) buf = buf.Replace("&&", "20");
                                                     }
                                                     buf = buf.Replace("&&", "");
                                                     TerminalPaket.Time = DateTime.Parse(buf,
@@ -190,10 +190,10 @@ namespace LanviNo {
                                                         ConvertBCDtoStr(data[I + j++]) + ":" +
                                                         ConvertBCDtoStr(data[I + j++]);
                                                 try {
-                                                    string tmpY = buf.Substring(buf.LastIndexOf("&&"), 4).Replace("&&", "");
-                                                    int tmpYY = -1;
-                                                    if (int.TryParse(tmpY, out tmpYY)) {
-                                                        if (tmpYY < 90) buf = buf.Replace("&&", "20");
+                                                    string yearText = buf.Substring(buf.LastIndexOf("&&"), 4).Replace("&&", "");
+                                                    int shortYear = -1;
+                                                    if (int.TryParse(yearText, out shortYear)) {
+                                                        if (shortYear < 90) buf = buf.Replace("&&", "20");
                                                     }
                                                     buf = buf.Replace("&&", "");
                                                     TerminalPaket.Time = DateTime.Parse(buf,

@@ -466,14 +466,14 @@ namespace LanviNo
                                             // For example, 55 then 45.1234 minutes gives 55 +
                                             // 45.1234/60, which is about 55.75206.
                                             latitude = double.Parse(ConvertBCDtoStr(data[p_n + i++]));
-                                            string temp = ConvertBCDtoStr(data[p_n + i++]);
+                                            string bcdText = ConvertBCDtoStr(data[p_n + i++]);
                                             // The current culture's separator is inserted so that
                                             // double.Parse, which uses the same culture, reads the
                                             // minutes as a fraction.
-                                            temp += CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator;
-                                            temp += ConvertBCDtoStr(data[p_n + i++]);
-                                            temp += ConvertBCDtoStr(data[p_n + i++]);
-                                            latitude += (double)(double.Parse(temp) / 60);
+                                            bcdText += CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator;
+                                            bcdText += ConvertBCDtoStr(data[p_n + i++]);
+                                            bcdText += ConvertBCDtoStr(data[p_n + i++]);
+                                            latitude += double.Parse(bcdText) / 60;
                                             TerminalPaket.GPSData.Latitude = latitude * sign;
 
                                             sign = 1;
@@ -482,26 +482,26 @@ namespace LanviNo
                                             // degree digits. The minutes follow as in the
                                             // latitude.
                                             if ((data[p_n + i] & 0xF0) == 0x10) sign = -1;
-                                            temp = ConvertBCDtoStr((byte)(data[p_n + i++] & 0xF));
-                                            temp += ConvertBCDtoStr(data[p_n + i++]);
-                                            double longitude = double.Parse(temp);
+                                            bcdText = ConvertBCDtoStr((byte)(data[p_n + i++] & 0xF));
+                                            bcdText += ConvertBCDtoStr(data[p_n + i++]);
+                                            double longitude = double.Parse(bcdText);
 
-                                            temp = ConvertBCDtoStr(data[p_n + i++]);
-                                            temp += CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator;
-                                            temp += ConvertBCDtoStr(data[p_n + i++]);
-                                            temp += ConvertBCDtoStr(data[p_n + i++]);
-                                            longitude += (double)(double.Parse(temp) / 60);
+                                            bcdText = ConvertBCDtoStr(data[p_n + i++]);
+                                            bcdText += CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator;
+                                            bcdText += ConvertBCDtoStr(data[p_n + i++]);
+                                            bcdText += ConvertBCDtoStr(data[p_n + i++]);
+                                            longitude += double.Parse(bcdText) / 60;
                                             TerminalPaket.GPSData.Longitude = longitude * sign;
 
-                                            temp = ConvertBCDtoStr(data[p_n + i++]);
-                                            temp += ConvertBCDtoStr(data[p_n + i++]);
+                                            bcdText = ConvertBCDtoStr(data[p_n + i++]);
+                                            bcdText += ConvertBCDtoStr(data[p_n + i++]);
                                             // Speed and direction are four BCD digits in tenths.
                                             // For example, 0x01 0x23 gives 12.3.
-                                            TerminalPaket.GPSData.Speed = double.Parse(temp) / 10;
+                                            TerminalPaket.GPSData.Speed = double.Parse(bcdText) / 10;
 
-                                            temp = ConvertBCDtoStr(data[p_n + i++]);
-                                            temp += ConvertBCDtoStr(data[p_n + i++]);
-                                            TerminalPaket.GPSData.Direction = double.Parse(temp) / 10;
+                                            bcdText = ConvertBCDtoStr(data[p_n + i++]);
+                                            bcdText += ConvertBCDtoStr(data[p_n + i++]);
+                                            TerminalPaket.GPSData.Direction = double.Parse(bcdText) / 10;
 
                                             // Altitude is big-endian with an offset of 1000. For
                                             // example, 0x03 0xE8 gives 0 and 0x04 0x4C gives 100.
@@ -690,15 +690,15 @@ namespace LanviNo
                                             {
                                                 res_str = "0" + res_str;
                                             }
-                                            string temp_str = "";
-                                            temp_str = Convert.ToString(data[p_n + i++], 2);
-                                            while (temp_str.Length < 8)
+                                            string byteBits = "";
+                                            byteBits = Convert.ToString(data[p_n + i++], 2);
+                                            while (byteBits.Length < 8)
                                             {
-                                                temp_str = "0" + temp_str;
+                                                byteBits = "0" + byteBits;
                                             }
                                             // Each later byte is put in front, so the first byte
                                             // holds inputs 1 to 8 and the second holds 9 to 16.
-                                            res_str = temp_str + res_str;
+                                            res_str = byteBits + res_str;
                                             for (int n = 15; n >= 0; n--)
                                             {
                                                 if (res_str[n] == '1')
@@ -717,20 +717,20 @@ namespace LanviNo
                                             {
                                                 res_str = "0" + res_str;
                                             }
-                                            string temp_str = "";
-                                            temp_str = Convert.ToString(data[p_n + i++], 2);
-                                            while (temp_str.Length < 8)
+                                            string byteBits = "";
+                                            byteBits = Convert.ToString(data[p_n + i++], 2);
+                                            while (byteBits.Length < 8)
                                             {
-                                                temp_str = "0" + temp_str;
+                                                byteBits = "0" + byteBits;
                                             }
-                                            res_str = temp_str + res_str;
-                                            temp_str = "";
-                                            temp_str = Convert.ToString(data[p_n + i++], 2);
-                                            while (temp_str.Length < 8)
+                                            res_str = byteBits + res_str;
+                                            byteBits = "";
+                                            byteBits = Convert.ToString(data[p_n + i++], 2);
+                                            while (byteBits.Length < 8)
                                             {
-                                                temp_str = "0" + temp_str;
+                                                byteBits = "0" + byteBits;
                                             }
-                                            res_str = temp_str + res_str;
+                                            res_str = byteBits + res_str;
                                             for (int n = 23; n >= 0; n--)
                                             {
                                                 if (res_str[n] == '1')
@@ -749,27 +749,27 @@ namespace LanviNo
                                             {
                                                 res_str = "0" + res_str;
                                             }
-                                            string temp_str = "";
-                                            temp_str = Convert.ToString(data[p_n + i++], 2);
-                                            while (temp_str.Length < 8)
+                                            string byteBits = "";
+                                            byteBits = Convert.ToString(data[p_n + i++], 2);
+                                            while (byteBits.Length < 8)
                                             {
-                                                temp_str = "0" + temp_str;
+                                                byteBits = "0" + byteBits;
                                             }
-                                            res_str = temp_str + res_str;
-                                            temp_str = "";
-                                            temp_str = Convert.ToString(data[p_n + i++], 2);
-                                            while (temp_str.Length < 8)
+                                            res_str = byteBits + res_str;
+                                            byteBits = "";
+                                            byteBits = Convert.ToString(data[p_n + i++], 2);
+                                            while (byteBits.Length < 8)
                                             {
-                                                temp_str = "0" + temp_str;
+                                                byteBits = "0" + byteBits;
                                             }
-                                            res_str = temp_str + res_str;
-                                            temp_str = "";
-                                            temp_str = Convert.ToString(data[p_n + i++], 2);
-                                            while (temp_str.Length < 8)
+                                            res_str = byteBits + res_str;
+                                            byteBits = "";
+                                            byteBits = Convert.ToString(data[p_n + i++], 2);
+                                            while (byteBits.Length < 8)
                                             {
-                                                temp_str = "0" + temp_str;
+                                                byteBits = "0" + byteBits;
                                             }
-                                            res_str = temp_str + res_str;
+                                            res_str = byteBits + res_str;
                                             for (int n = 31; n >= 0; n--)
                                             {
                                                 if (res_str[n] == '1')
@@ -815,13 +815,13 @@ namespace LanviNo
                                             {
                                                 res_str = "0" + res_str;
                                             }
-                                            string temp_str = "";
-                                            temp_str = Convert.ToString(data[p_n + i++], 2);
-                                            while (temp_str.Length < 8)
+                                            string byteBits = "";
+                                            byteBits = Convert.ToString(data[p_n + i++], 2);
+                                            while (byteBits.Length < 8)
                                             {
-                                                temp_str = "0" + temp_str;
+                                                byteBits = "0" + byteBits;
                                             }
-                                            res_str = temp_str + res_str;
+                                            res_str = byteBits + res_str;
                                             for (int n = 15; n >= 0; n--)
                                             {
                                                 if (res_str[n] == '1')
@@ -840,20 +840,20 @@ namespace LanviNo
                                             {
                                                 res_str = "0" + res_str;
                                             }
-                                            string temp_str = "";
-                                            temp_str = Convert.ToString(data[p_n + i++], 2);
-                                            while (temp_str.Length < 8)
+                                            string byteBits = "";
+                                            byteBits = Convert.ToString(data[p_n + i++], 2);
+                                            while (byteBits.Length < 8)
                                             {
-                                                temp_str = "0" + temp_str;
+                                                byteBits = "0" + byteBits;
                                             }
-                                            res_str = temp_str + res_str;
-                                            temp_str = "";
-                                            temp_str = Convert.ToString(data[p_n + i++], 2);
-                                            while (temp_str.Length < 8)
+                                            res_str = byteBits + res_str;
+                                            byteBits = "";
+                                            byteBits = Convert.ToString(data[p_n + i++], 2);
+                                            while (byteBits.Length < 8)
                                             {
-                                                temp_str = "0" + temp_str;
+                                                byteBits = "0" + byteBits;
                                             }
-                                            res_str = temp_str + res_str;
+                                            res_str = byteBits + res_str;
                                             for (int n = 23; n >= 0; n--)
                                             {
                                                 if (res_str[n] == '1')
@@ -872,27 +872,27 @@ namespace LanviNo
                                             {
                                                 res_str = "0" + res_str;
                                             }
-                                            string temp_str = "";
-                                            temp_str = Convert.ToString(data[p_n + i++], 2);
-                                            while (temp_str.Length < 8)
+                                            string byteBits = "";
+                                            byteBits = Convert.ToString(data[p_n + i++], 2);
+                                            while (byteBits.Length < 8)
                                             {
-                                                temp_str = "0" + temp_str;
+                                                byteBits = "0" + byteBits;
                                             }
-                                            res_str = temp_str + res_str;
-                                            temp_str = "";
-                                            temp_str = Convert.ToString(data[p_n + i++], 2);
-                                            while (temp_str.Length < 8)
+                                            res_str = byteBits + res_str;
+                                            byteBits = "";
+                                            byteBits = Convert.ToString(data[p_n + i++], 2);
+                                            while (byteBits.Length < 8)
                                             {
-                                                temp_str = "0" + temp_str;
+                                                byteBits = "0" + byteBits;
                                             }
-                                            res_str = temp_str + res_str;
-                                            temp_str = "";
-                                            temp_str = Convert.ToString(data[p_n + i++], 2);
-                                            while (temp_str.Length < 8)
+                                            res_str = byteBits + res_str;
+                                            byteBits = "";
+                                            byteBits = Convert.ToString(data[p_n + i++], 2);
+                                            while (byteBits.Length < 8)
                                             {
-                                                temp_str = "0" + temp_str;
+                                                byteBits = "0" + byteBits;
                                             }
-                                            res_str = temp_str + res_str;
+                                            res_str = byteBits + res_str;
                                             for (int n = 31; n >= 0; n--)
                                             {
                                                 if (res_str[n] == '1')
