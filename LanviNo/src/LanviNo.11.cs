@@ -548,7 +548,7 @@ namespace LanviNo
                                         byte size_ex = (byte)(data[p_n + i++] & 0xF);
                                         if (size_ex == 0x1)
                                         {
-                                            TerminalPaket.GPSData.MDOP = (double)(data[p_n + i++] / 10d);
+                                            TerminalPaket.GPSData.MDOP = data[p_n + i++] / 10d;
                                         }
 
                                         if (size_ex == 0x2)
@@ -556,7 +556,7 @@ namespace LanviNo
                                             // A 2-byte MDOP is big-endian, unlike the other
                                             // multi-byte counters, and is in tenths. For example,
                                             // 0x01 0x02 gives 25.8.
-                                            TerminalPaket.GPSData.MDOP = (double)((data[p_n + i++] * 256 + data[p_n + i++]) / 10d);
+                                            TerminalPaket.GPSData.MDOP = (data[p_n + i++] * 256 + data[p_n + i++]) / 10d;
                                         }
                                     }
                                     // Satellite counts use both high nibbles C and D, so the fifth

@@ -272,7 +272,7 @@ namespace LanviNo
                         // capped at 65000. Math.Abs is applied first, so a negative altitude is
                         // sent with the same value as the positive one. For example 250 m is sent
                         // as 1250, which is 0x04, 0xE2.
-                        d = Math.Round(Math.Abs((double)TerminalPaket.GPSData.Altitude)) + 1000;
+                        d = Math.Round(Math.Abs(TerminalPaket.GPSData.Altitude)) + 1000;
                         if (d < 0) d = 0;
                         if (d > 65000) d = 65000;
                         int alt = (int)d;

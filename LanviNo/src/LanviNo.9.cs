@@ -322,7 +322,7 @@ namespace LanviNo
                     {
                         // Signal strength is scaled from a percentage to 0..31 and truncated, then
                         // packed under 0xC0. Example: 75 gives 23.25, then 23, sent as 0xD7.
-                        double v = (double)TerminalPaket.GSMData._GSMStrength * 31 / 100;
+                        double v = TerminalPaket.GSMData._GSMStrength * 31 / 100;
                         byte b = (byte)v;
                         if (b > 0x1f) b = 0x1f;
                         _data[packetpos++] = (byte)(0xC0 + b);

@@ -689,8 +689,8 @@ namespace LanviNo
                                 }
                                 Byte[] IMEI = new Byte[10];
                                 Array.Copy(data, inbi, IMEI, 0, 10);
-                                Int64 inttime = 0;
-                                inttime = ((Int64)IMEI[1] << 56) + ((Int64)IMEI[2] << 48) + ((Int64)IMEI[3] << 40) + ((Int64)IMEI[4] << 32) +
+                                Int64 terminalNumber = 0;
+                                terminalNumber = ((Int64)IMEI[1] << 56) + ((Int64)IMEI[2] << 48) + ((Int64)IMEI[3] << 40) + ((Int64)IMEI[4] << 32) +
                                   ((Int64)IMEI[5] << 24) + ((Int64)IMEI[6] << 16) + ((Int64)IMEI[7] << 8) + IMEI[8];
                                 // The event is raised only when the trailing byte repeats the
                                 // type. Without that confirmation, the ten bytes are skipped
@@ -698,9 +698,9 @@ namespace LanviNo
                                 if (IMEI[9] == 0x0c)
                                 {
                                     if (listener.Scrutiny != null)
-                                        listener.Scrutiny.goTerminalConnected(inttime);
+                                        listener.Scrutiny.goTerminalConnected(terminalNumber);
                                     if (listener.Scrutiny != null)
-                                        listener.IMEIs.Add(inttime);
+                                        listener.IMEIs.Add(terminalNumber);
                                 }
                                 inbi += 10;
                                 inbp += 10;
@@ -721,15 +721,15 @@ namespace LanviNo
                                 }
                                 Byte[] DiscIMEI = new Byte[10];
                                 Array.Copy(data, inbi,DiscIMEI,0, 10);
-                                inttime = 0;
-                                inttime = ((Int64)DiscIMEI[1] << 56) + ((Int64)DiscIMEI[2] << 48) + ((Int64)DiscIMEI[3] << 40) + ((Int64)DiscIMEI[4] << 32) +
+                                terminalNumber = 0;
+                                terminalNumber = ((Int64)DiscIMEI[1] << 56) + ((Int64)DiscIMEI[2] << 48) + ((Int64)DiscIMEI[3] << 40) + ((Int64)DiscIMEI[4] << 32) +
                                   ((Int64)DiscIMEI[5] << 24) + ((Int64)DiscIMEI[6] << 16) + ((Int64)DiscIMEI[7] << 8) + DiscIMEI[8];
                                 if (DiscIMEI[9] == 0x0c)
                                 {
                                     if (listener.Scrutiny != null)
-                                        listener.Scrutiny.goTerminalDisconnected(inttime);
+                                        listener.Scrutiny.goTerminalDisconnected(terminalNumber);
                                     if (listener.Scrutiny != null)
-                                        listener.IMEIs.Remove(inttime);
+                                        listener.IMEIs.Remove(terminalNumber);
                                 }
                                 inbi += 10;
                                 inbp += 10;
@@ -750,13 +750,13 @@ namespace LanviNo
                                 }
                                 Byte[] SendedIMEI = new Byte[10];
                                 Array.Copy(data, inbi, SendedIMEI, 0, 10);
-                                Int64 Stime = 0;
-                                Stime = ((Int64)SendedIMEI[1] << 56) + ((Int64)SendedIMEI[2] << 48) + ((Int64)SendedIMEI[3] << 40) + ((Int64)SendedIMEI[4] << 32) +
+                                Int64 sentTerminalNumber = 0;
+                                sentTerminalNumber = ((Int64)SendedIMEI[1] << 56) + ((Int64)SendedIMEI[2] << 48) + ((Int64)SendedIMEI[3] << 40) + ((Int64)SendedIMEI[4] << 32) +
                                   ((Int64)SendedIMEI[5] << 24) + ((Int64)SendedIMEI[6] << 16) + ((Int64)SendedIMEI[7] << 8) + SendedIMEI[8];
                                 if (SendedIMEI[9] == 0x3C)
                                 {
                                     if (listener.Scrutiny != null)
-                                        listener.Scrutiny.goTerminalSendedKom(Stime);
+                                        listener.Scrutiny.goTerminalSendedKom(sentTerminalNumber);
                                 }
                                 inbi += 10;
                                 inbp += 10;
