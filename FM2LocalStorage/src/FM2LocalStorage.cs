@@ -860,23 +860,23 @@ namespace FM2LocalStorage
         {
             try
             {
-                string str = mess;
+                string logText = mess;
                 if (ex != null)
                 {
                     if (!string.IsNullOrEmpty(ex.Message))
                     {
-                        str = str + "\r\nMessage: " + ex.Message;
+                        logText = logText + "\r\nMessage: " + ex.Message;
                     }
                     if ((ex.InnerException != null) && !string.IsNullOrEmpty(ex.InnerException.Message))
                     {
-                        str = str + "\r\nInnerException.Message: " + ex.InnerException.Message;
+                        logText = logText + "\r\nInnerException.Message: " + ex.InnerException.Message;
                     }
                     if (!string.IsNullOrEmpty(ex.StackTrace))
                     {
-                        str = str + "\r\nStackTrace: " + ex.StackTrace;
+                        logText = logText + "\r\nStackTrace: " + ex.StackTrace;
                     }
                 }
-                ToLog(str);
+                ToLog(logText);
             }
             catch { }
         }

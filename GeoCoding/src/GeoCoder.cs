@@ -935,14 +935,14 @@ namespace GeoCoding
                     xml = xml.Replace('\'', '"');
                     result = xml;
                     
-                    List<String> list = GetNodeTextS(xml, "wpt");
+                    List<String> waypoints = GetNodeTextS(xml, "wpt");
                     
-                    if (list.Count > 0)
+                    if (waypoints.Count > 0)
                     {
                         // The distance is read only when waypoints were found; a parse failure
                         // here goes to the outer catch, and lists filled so far stay as they are.
                         dist = Double.Parse( GetNodeText(xml, "distance").Trim().Replace(",","."), cult.NumberFormat );
-                        foreach (String node in list)
+                        foreach (String node in waypoints)
                         {
                             try
                             {
@@ -1007,8 +1007,7 @@ namespace GeoCoding
                         {
                             try
                             {
-                                int ss = Int32.Parse(s);
-                                retlist.Add(ss);
+                                retlist.Add(Int32.Parse(s));
                             }
                             catch { }
                         }
@@ -1026,17 +1025,17 @@ namespace GeoCoding
         {
             try
             {
-                int n = xml.IndexOf("<" + node + " ");
-                if (n == -1)
-                    n = xml.IndexOf("<" + node + ">");
-                // When node is absent, n is -1 and the search restarts at 0, so a missing tag
+                int start = xml.IndexOf("<" + node + " ");
+                if (start == -1)
+                    start = xml.IndexOf("<" + node + ">");
+                // When node is absent, start is -1 and the search restarts at 0, so a missing tag
                 // returns text from the first '>' onward or throws into the empty-string catch;
                 // callers must treat odd text as not found.
-                n = xml.IndexOf(">", n)+1;
+                start = xml.IndexOf(">", start)+1;
                 // The first closing tag is used, so with repeated or nested tags of the same name
                 // the text stops at the first close.
-                int n2 = xml.IndexOf("</" + node + ">");
-                return xml.Substring(n, n2 - n);
+                int end = xml.IndexOf("</" + node + ">");
+                return xml.Substring(start, end - start);
             }
             catch
             {
@@ -1045,27 +1044,27 @@ namespace GeoCoding
         }
         private static List<String> GetNodeTextS(string xml, string node)
         {
-            List<String> l = new List<string>();
+            List<String> nodes = new List<string>();
             try
             {
                 // The search starts at 1, not 0, so a tag at position 0 is never found; the loop
                 // ends through the catch once IndexOf finds no further tag.
-                int n = 1;
-                while (n > 0)
+                int searchPos = 1;
+                while (searchPos > 0)
                 {
-                    n = xml.IndexOf("<" + node, n);
-                    int n1 = n;
-                    n = xml.IndexOf(">", n) + 1;
+                    searchPos = xml.IndexOf("<" + node, searchPos);
+                    int elementStart = searchPos;
+                    searchPos = xml.IndexOf(">", searchPos) + 1;
                     // Each entry is one self-closing element, from "<node" to its "/>"; a missing
                     // "/>" gives a negative length and ends the list through the catch.
-                    int n2 = xml.IndexOf("/>", n1) + 2;
-                    l.Add(xml.Substring(n1, n2 - n1));
+                    int elementEnd = xml.IndexOf("/>", elementStart) + 2;
+                    nodes.Add(xml.Substring(elementStart, elementEnd - elementStart));
                 }
-                return l;
+                return nodes;
             }
             catch
             {
-                return l;
+                return nodes;
             }
         }
         private static string GetAttribute(string xml, string name, string attribute)
@@ -1074,12 +1073,12 @@ namespace GeoCoding
             {
                 // Only the first element whose name starts with name is read; "<place" also
                 // matches "<placeholder", and later elements are ignored.
-                int n1 = xml.IndexOf("<" + name);
-                int n2 = xml.IndexOf(">", n1);
-                string s = xml.Substring(n1, n2 - n1);
+                int tagStart = xml.IndexOf("<" + name);
+                int tagEnd = xml.IndexOf(">", tagStart);
+                string tag = xml.Substring(tagStart, tagEnd - tagStart);
                 // The attribute name is used as a regex pattern unescaped and must be
                 // double-quoted; single-quoted values fail, so callers replace ' with " first.
-                Match m = Regex.Match(s, attribute + "\\s*=\"([^\"]*)\"");
+                Match m = Regex.Match(tag, attribute + "\\s*=\"([^\"]*)\"");
                 if (m.Success)
                     return m.Groups[1].Value;
                 return "";
@@ -1090,22 +1089,22 @@ namespace GeoCoding
             }
         }
 
-        private static int GetYandexPrecision(string str)
+        private static int GetYandexPrecision(string precisionName)
         {
-            int i = 0;
+            int precision = 0;
             // Yandex precision words map onto the same 0 to 9 scale as Google; unknown words give
             // 0.
-            if (str == "exact")
-                i = 9;
-            if (str == "number")
-                i = 8;
-            if (str == "near")
-                i = 7;
-            if (str == "street")
-                i = 6;
-            if (str == "other")
-                i = 4;
-            return i;
+            if (precisionName == "exact")
+                precision = 9;
+            if (precisionName == "number")
+                precision = 8;
+            if (precisionName == "near")
+                precision = 7;
+            if (precisionName == "street")
+                precision = 6;
+            if (precisionName == "other")
+                precision = 4;
+            return precision;
         }
 
         private static void AddLog(string txt)
