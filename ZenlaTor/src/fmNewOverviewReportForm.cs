@@ -567,14 +567,14 @@ namespace ZenlaTor
             try
             {
                 this.ObjectsTreeView.Nodes.Clear();
-                int num = 0;
-                TreeNode node = null;
-                fmObject tag = null;
+                int groupCount = 0;
+                TreeNode groupNode = null;
+                fmObject selectedObject = null;
                 try
                 {
                     if ((this.mainForm.ObjectsTreeView.SelectedNode != null) && (this.mainForm.ObjectsTreeView.SelectedNode.Tag != null))
                     {
-                        tag = (fmObject)this.mainForm.ObjectsTreeView.SelectedNode.Tag;
+                        selectedObject = (fmObject)this.mainForm.ObjectsTreeView.SelectedNode.Tag;
                     }
                 }
                 catch
@@ -586,31 +586,31 @@ namespace ZenlaTor
                     {
                         continue;
                     }
-                    node = new TreeNode(group.Name);
-                    node.ToolTipText = string.Format("Группа объектов {0}\nЧисло объектов: {1}", group.Name, group.fmObjects.Count);
-                    node.Tag = group;
-                    node.ImageIndex = -1;
-                    foreach (fmObject obj3 in group.fmObjects)
+                    groupNode = new TreeNode(group.Name);
+                    groupNode.ToolTipText = string.Format("Группа объектов {0}\nЧисло объектов: {1}", group.Name, group.fmObjects.Count);
+                    groupNode.Tag = group;
+                    groupNode.ImageIndex = -1;
+                    foreach (fmObject groupObject in group.fmObjects)
                     {
-                        if (obj3 != null)
+                        if (groupObject != null)
                         {
-                            TreeNode node2 = new TreeNode(obj3.Name);
-                            node2.ToolTipText = "Объект " + obj3.Name + "\nId: " + obj3.Uid.ToString() + "\nТелефон: " + obj3.Phone + "\nIMEI: " + obj3.IMEI + "\nОписание: " + obj3.Description + "\nЧисло датчиков: " + obj3.Sensors.Count.ToString();
-                            node2.Tag = obj3;
-                            if ((tag != null) && (obj3.Uid == tag.Uid))
+                            TreeNode objectNode = new TreeNode(groupObject.Name);
+                            objectNode.ToolTipText = "Объект " + groupObject.Name + "\nId: " + groupObject.Uid.ToString() + "\nТелефон: " + groupObject.Phone + "\nIMEI: " + groupObject.IMEI + "\nОписание: " + groupObject.Description + "\nЧисло датчиков: " + groupObject.Sensors.Count.ToString();
+                            objectNode.Tag = groupObject;
+                            if ((selectedObject != null) && (groupObject.Uid == selectedObject.Uid))
                             {
-                                node2.Checked = true;
+                                objectNode.Checked = true;
                             }
-                            node.Nodes.Add(node2);
+                            groupNode.Nodes.Add(objectNode);
                         }
                     }
-                    this.ObjectsTreeView.Nodes.Add(node);
+                    this.ObjectsTreeView.Nodes.Add(groupNode);
                     // Group nodes are matched to the preselected object through its GroupId.
-                    if ((tag != null) && (group.Uid == tag.GroupId))
+                    if ((selectedObject != null) && (group.Uid == selectedObject.GroupId))
                     {
-                        node.Expand();
+                        groupNode.Expand();
                     }
-                    num++;
+                    groupCount++;
                 }
             }
             catch (Exception exception)
@@ -641,35 +641,35 @@ namespace ZenlaTor
         /// True when both lists hold the same uids irrespective of order; counts must match, and
         /// duplicates are compared as they stand after sorting.
         /// </summary>
-        private bool equalsObjectsList(List<fmObject> list1, List<fmObject> list2)
+        private bool equalsObjectsList(List<fmObject> objects, List<fmObject> otherObjects)
         {
-            List<long> list = new List<long>();
-            List<long> list3 = new List<long>();
-            if (list1.Count != list2.Count)
+            List<long> uids = new List<long>();
+            List<long> otherUids = new List<long>();
+            if (objects.Count != otherObjects.Count)
             {
                 return false;
             }
-            int num = 0;
-            while (num < list1.Count)
+            int index = 0;
+            while (index < objects.Count)
             {
-                list.Add(list1[num].Uid);
-                list3.Add(list2[num].Uid);
-                num++;
+                uids.Add(objects[index].Uid);
+                otherUids.Add(otherObjects[index].Uid);
+                index++;
             }
-            list.Sort();
-            list3.Sort();
-            bool flag = true;
-            num = 0;
-            while (num < list.Count)
+            uids.Sort();
+            otherUids.Sort();
+            bool equal = true;
+            index = 0;
+            while (index < uids.Count)
             {
-                if (list[num] != list3[num])
+                if (uids[index] != otherUids[index])
                 {
-                    flag = false;
+                    equal = false;
                     break;
                 }
-                num++;
+                index++;
             }
-            return flag;
+            return equal;
         }
 
         /// <summary>
@@ -679,52 +679,52 @@ namespace ZenlaTor
         /// </summary>
         private string timeSpanToStr(TimeSpan ts)
         {
-            string str = ts.ToString();
+            string result = ts.ToString();
             try
             {
                 ts = TimeSpan.FromSeconds((double)((int)ts.TotalSeconds));
-                string str2 = ts.ToString().Replace(".", "д ");
-                str2 = str2.Remove(str2.Length - 3);
-                str = str2;
+                string shortText = ts.ToString().Replace(".", "д ");
+                shortText = shortText.Remove(shortText.Length - 3);
+                result = shortText;
             }
             catch (Exception exception)
             {
                 MainForm.OnError(exception, false);
             }
-            return str;
+            return result;
         }
 
         private void CreateButton_Click(object sender, EventArgs e)
         {
-            List<fmObject> obj2 = new List<fmObject>();
-            int num = 0;
-            while (num < this.ObjectsTreeView.Nodes.Count)
+            List<fmObject> selectedObjects = new List<fmObject>();
+            int groupIndex = 0;
+            while (groupIndex < this.ObjectsTreeView.Nodes.Count)
             {
-                for (int i = 0; i < this.ObjectsTreeView.Nodes[num].Nodes.Count; i++)
+                for (int i = 0; i < this.ObjectsTreeView.Nodes[groupIndex].Nodes.Count; i++)
                 {
-                    if (this.ObjectsTreeView.Nodes[num].Nodes[i].Checked)
+                    if (this.ObjectsTreeView.Nodes[groupIndex].Nodes[i].Checked)
                     {
-                        obj2.Add((fmObject)this.ObjectsTreeView.Nodes[num].Nodes[i].Tag);
+                        selectedObjects.Add((fmObject)this.ObjectsTreeView.Nodes[groupIndex].Nodes[i].Tag);
                     }
                 }
-                num++;
+                groupIndex++;
             }
-            if (obj2.Count != 0)
+            if (selectedObjects.Count != 0)
             {
                 DateTime sinceTime = this.mainForm.getSinceTime();
                 DateTime toTime = this.mainForm.getToTime();
                 // The server is asked again only when the period or the set of ticked objects has
                 // changed; otherwise the cached data1 from the previous request is reused, so
                 // toggling the diagram box alone costs no round trip.
-                if (((this.PrevSinceDate != sinceTime) || (this.PrevToDate != toTime)) || !this.equalsObjectsList(this.prev_obj, obj2))
+                if (((this.PrevSinceDate != sinceTime) || (this.PrevToDate != toTime)) || !this.equalsObjectsList(this.prev_obj, selectedObjects))
                 {
                     // Local offset of the start time, e.g. +3 hours in UTC+3; it is sent as
                     // TotalHours so the server can present times in local terms while the bounds
                     // themselves go out in UTC.
-                    TimeSpan span = sinceTime - sinceTime.ToUniversalTime();
-                    WaitForm form = new WaitForm();
-                    form.Show(this);
-                    string str = null;
+                    TimeSpan utcOffset = sinceTime - sinceTime.ToUniversalTime();
+                    WaitForm waitForm = new WaitForm();
+                    waitForm.Show(this);
+                    string error = null;
                     try
                     {
                         if (this.mainForm.IsConnected)
@@ -752,7 +752,7 @@ namespace ZenlaTor
                             {
                             }
                         }
-                        str = this.Client.getOverviewReport(MainForm.Login, obj2, sinceTime.ToUniversalTime(), toTime.ToUniversalTime(), out this.data1, span.TotalHours, this.period, this.max_range, this.epsilon);
+                        error = this.Client.getOverviewReport(MainForm.Login, selectedObjects, sinceTime.ToUniversalTime(), toTime.ToUniversalTime(), out this.data1, utcOffset.TotalHours, this.period, this.max_range, this.epsilon);
                     }
                     finally
                     {
@@ -767,14 +767,14 @@ namespace ZenlaTor
                             this.mainForm.r_thread.IsBackground = true;
                             this.mainForm.r_thread.Start();
                         }
-                        form.Close();
+                        waitForm.Close();
                     }
                     // A non-null string from getOverviewReport is the server's error text;
                     // returning here leaves the previous period and object list in place, so the
                     // next click asks again.
-                    if (str != null)
+                    if (error != null)
                     {
-                        MessageBox.Show("Ошибка при генерации отчета.\n" + str);
+                        MessageBox.Show("Ошибка при генерации отчета.\n" + error);
                         return;
                     }
                 }
@@ -782,11 +782,11 @@ namespace ZenlaTor
                 // cache hit, keeping them in step with the contents of data1.
                 this.PrevSinceDate = sinceTime;
                 this.PrevToDate = toTime;
-                this.prev_obj = obj2;
+                this.prev_obj = selectedObjects;
                 // The selection panel is hidden once a report is shown, so each form instance
                 // builds one report.
                 this.tableLayoutPanel1.Visible = false;
-                this.generateReport(this.data1, obj2);
+                this.generateReport(this.data1, selectedObjects);
             }
         }
 
@@ -799,138 +799,138 @@ namespace ZenlaTor
         {
             try
             {
-                int num = 0;
-                TimeSpan span = new TimeSpan();
-                TimeSpan span2 = new TimeSpan();
-                TimeSpan span3 = new TimeSpan();
+                int diagramCount = 0;
+                TimeSpan runTotal = new TimeSpan();
+                TimeSpan parkingTotal = new TimeSpan();
+                TimeSpan idleTotal = new TimeSpan();
                 int index = 0;
                 while (index < obj.Count)
                 {
-                    DataRow row = this.objTable.NewRow();
-                    row[this.nObjUidColumn] = obj[index].Uid;
-                    row[this.nObjectNameColumn] = obj[index].Name;
-                    row[this.nPeriodColumn] = $"{this.PrevSinceDate.ToString("dd.MM.yy HH:mm")} - {this.PrevToDate.ToString("dd.MM.yy HH:mm")}";
-                    string searchFileName = MainForm.logoPath;
-                    string path = MainForm.companyPath;
+                    DataRow objectRow = this.objTable.NewRow();
+                    objectRow[this.nObjUidColumn] = obj[index].Uid;
+                    objectRow[this.nObjectNameColumn] = obj[index].Name;
+                    objectRow[this.nPeriodColumn] = $"{this.PrevSinceDate.ToString("dd.MM.yy HH:mm")} - {this.PrevToDate.ToString("dd.MM.yy HH:mm")}";
+                    string logoPath = MainForm.logoPath;
+                    string companyPath = MainForm.companyPath;
                     // The first line of the company file supplies the company name; an empty file
                     // leaves the built-in name. The file and the logo are read again for every
                     // object.
-                    string[] strArray = File.ReadAllLines(path, Encoding.Default);
-                    string str2 = "ООО \"Ромашка-Сервис\"";
-                    if (strArray.Length > 0)
+                    string[] companyLines = File.ReadAllLines(companyPath, Encoding.Default);
+                    string companyName = "ООО \"Ромашка-Сервис\"";
+                    if (companyLines.Length > 0)
                     {
-                        str2 = strArray[0];
+                        companyName = companyLines[0];
                     }
-                    row[this.nCompanyLogoColumn] = Image.FromFile(searchFileName);
-                    row[this.nCompanyNameColumn] = str2;
-                    this.objTable.Rows.Add(row);
+                    objectRow[this.nCompanyLogoColumn] = Image.FromFile(logoPath);
+                    objectRow[this.nCompanyNameColumn] = companyName;
+                    this.objTable.Rows.Add(objectRow);
                     // The data table is keyed by object uid; an object with no entry still gets a
                     // header row but no figures.
-                    OverviewReportClass class2 = (OverviewReportClass)data[obj[index].Uid];
-                    if (class2 != null)
+                    OverviewReportClass overview = (OverviewReportClass)data[obj[index].Uid];
+                    if (overview != null)
                     {
-                        DataRow row2 = this.dataTable.NewRow();
-                        row2[this.ObRelUidColumn] = obj[index].Uid;
-                        row2[this.StartFuelColumn] = class2.startFuel;
-                        row2[this.StopFuelColumn] = class2.stopFuel;
-                        row2[this.ZaprColumn] = class2.Zapravki;
-                        row2[this.SlivColumn] = class2.Sliv;
-                        row2[this.FuelColumn] = class2.Fuel;
-                        row2[this.NormFuelColumn] = class2.NormFuel;
-                        row2[this.DistColumn] = class2.Distance;
-                        row2[this.MotoColumn] = this.timeSpanToStr(class2.MotoHours);
-                        row2[this.RunColumn] = this.timeSpanToStr(class2.RunTime);
+                        DataRow dataRow = this.dataTable.NewRow();
+                        dataRow[this.ObRelUidColumn] = obj[index].Uid;
+                        dataRow[this.StartFuelColumn] = overview.startFuel;
+                        dataRow[this.StopFuelColumn] = overview.stopFuel;
+                        dataRow[this.ZaprColumn] = overview.Zapravki;
+                        dataRow[this.SlivColumn] = overview.Sliv;
+                        dataRow[this.FuelColumn] = overview.Fuel;
+                        dataRow[this.NormFuelColumn] = overview.NormFuel;
+                        dataRow[this.DistColumn] = overview.Distance;
+                        dataRow[this.MotoColumn] = this.timeSpanToStr(overview.MotoHours);
+                        dataRow[this.RunColumn] = this.timeSpanToStr(overview.RunTime);
                         // Consumption per 100 units of distance, e.g. 30 of fuel over 250 of
                         // distance gives 12.00; skipped for objects flagged notCountDistFuel and
                         // for zero distance.
-                        if (!obj[index].notCountDistFuel && (class2.Distance > 0.0))
+                        if (!obj[index].notCountDistFuel && (overview.Distance > 0.0))
                         {
-                            row2[this.distFuelColumn] = fmUtils.doubleToStr((class2.Fuel / class2.Distance) * 100.0, 2);
+                            dataRow[this.distFuelColumn] = fmUtils.doubleToStr((overview.Fuel / overview.Distance) * 100.0, 2);
                         }
-                        if (class2.RunTime.TotalHours > 0.0)
+                        if (overview.RunTime.TotalHours > 0.0)
                         {
                             // Average speed over driving time only, e.g. 180 of distance in 2.5 h
                             // of running gives 72.0.
-                            row2[this.avgSpeedColumn] = fmUtils.doubleToStr(class2.Distance / class2.RunTime.TotalHours, 1);
+                            dataRow[this.avgSpeedColumn] = fmUtils.doubleToStr(overview.Distance / overview.RunTime.TotalHours, 1);
                         }
-                        row2[this.parkColumn] = this.timeSpanToStr(class2.ParkingTime);
+                        dataRow[this.parkColumn] = this.timeSpanToStr(overview.ParkingTime);
                         // Idle time is engine hours minus running time, clamped at zero when
                         // running time exceeds engine hours.
-                        TimeSpan span4 = class2.MotoHours - class2.RunTime;
-                        if (span4 < new TimeSpan(0, 0, 0))
+                        TimeSpan idleTime = overview.MotoHours - overview.RunTime;
+                        if (idleTime < new TimeSpan(0, 0, 0))
                         {
-                            span4 = new TimeSpan(0, 0, 0);
+                            idleTime = new TimeSpan(0, 0, 0);
                         }
-                        row2[this.holHodColumn] = this.timeSpanToStr(span4);
-                        row2[this.maxSpeedColumn] = class2.maxSpeed;
-                        row2[this.showDiagrammColumn] = this.showDiagrammCheckBox.Checked ? 1 : 0;
-                        row2[this.showCaptionColumn] = 1;
+                        dataRow[this.holHodColumn] = this.timeSpanToStr(idleTime);
+                        dataRow[this.maxSpeedColumn] = overview.maxSpeed;
+                        dataRow[this.showDiagrammColumn] = this.showDiagrammCheckBox.Checked ? 1 : 0;
+                        dataRow[this.showCaptionColumn] = 1;
                         if (this.showDiagrammCheckBox.Checked)
                         {
                             // For the diagram, parking time has the idle part removed, clamped at
                             // zero, so the three pie slices (run, parking, idle) do not overlap.
-                            TimeSpan span5 = class2.ParkingTime - span4;
-                            if (span5 < new TimeSpan(0, 0, 0))
+                            TimeSpan parkingTime = overview.ParkingTime - idleTime;
+                            if (parkingTime < new TimeSpan(0, 0, 0))
                             {
-                                span5 = new TimeSpan(0, 0, 0);
+                                parkingTime = new TimeSpan(0, 0, 0);
                             }
-                            fmWorkTimeDiagrammForm form = new fmWorkTimeDiagrammForm(class2.RunTime, span5, span4);
-                            row2[this.diagrammColumn] = form.getImage();
+                            fmWorkTimeDiagrammForm diagramForm = new fmWorkTimeDiagrammForm(overview.RunTime, parkingTime, idleTime);
+                            dataRow[this.diagrammColumn] = diagramForm.getImage();
                             // Only objects with data are counted and summed, so the summary
                             // diagram shows per-object averages over those objects.
-                            num++;
-                            span3 += span4;
-                            span2 += span5;
-                            span += class2.RunTime;
+                            diagramCount++;
+                            idleTotal += idleTime;
+                            parkingTotal += parkingTime;
+                            runTotal += overview.RunTime;
                         }
-                        row2[this.dopDeviceColumn] = this.timeSpanToStr(TimeSpan.FromHours(class2.dopDeviceTime));
-                        double totalHours = class2.MotoHours.TotalHours;
+                        dataRow[this.dopDeviceColumn] = this.timeSpanToStr(TimeSpan.FromHours(overview.dopDeviceTime));
+                        double totalHours = overview.MotoHours.TotalHours;
                         // Fuel per engine hour; zero engine hours gives 0 in place of a division
                         // by zero.
                         if (totalHours != 0.0)
                         {
-                            row2[this.MotoFuelColumn] = class2.Fuel / totalHours;
+                            dataRow[this.MotoFuelColumn] = overview.Fuel / totalHours;
                         }
                         else
                         {
-                            row2[this.MotoFuelColumn] = 0;
+                            dataRow[this.MotoFuelColumn] = 0;
                         }
-                        this.dataTable.Rows.Add(row2);
+                        this.dataTable.Rows.Add(dataRow);
                     }
                     index++;
                 }
-                if (this.showDiagrammCheckBox.Checked && (num > 0))
+                if (this.showDiagrammCheckBox.Checked && (diagramCount > 0))
                 {
                     // The summary block uses uid -1 on both tables so the relation links its
                     // header to its diagram row; showCaption 0 hides the per-object caption for
                     // it.
-                    DataRow row3 = this.objTable.NewRow();
-                    row3[this.nObjUidColumn] = -1L;
-                    row3[this.nObjectNameColumn] = "Итоговая диаграмма";
-                    row3[this.nPeriodColumn] = $"{this.PrevSinceDate.ToString("dd.MM.yy HH:mm")} - {this.PrevToDate.ToString("dd.MM.yy HH:mm")}";
-                    string str3 = MainForm.logoPath;
-                    string str4 = MainForm.companyPath;
-                    string[] strArray2 = File.ReadAllLines(str4, Encoding.Default);
-                    string str5 = "ООО \"Ромашка-Сервис\"";
-                    if (strArray2.Length > 0)
+                    DataRow objectRow = this.objTable.NewRow();
+                    objectRow[this.nObjUidColumn] = -1L;
+                    objectRow[this.nObjectNameColumn] = "Итоговая диаграмма";
+                    objectRow[this.nPeriodColumn] = $"{this.PrevSinceDate.ToString("dd.MM.yy HH:mm")} - {this.PrevToDate.ToString("dd.MM.yy HH:mm")}";
+                    string logoPath = MainForm.logoPath;
+                    string companyPath = MainForm.companyPath;
+                    string[] companyLines = File.ReadAllLines(companyPath, Encoding.Default);
+                    string companyName = "ООО \"Ромашка-Сервис\"";
+                    if (companyLines.Length > 0)
                     {
-                        str5 = strArray2[0];
+                        companyName = companyLines[0];
                     }
-                    row3[this.nCompanyLogoColumn] = Image.FromFile(str3);
-                    row3[this.nCompanyNameColumn] = str5;
-                    this.objTable.Rows.Add(row3);
-                    DataRow row4 = this.dataTable.NewRow();
-                    row4[this.ObRelUidColumn] = -1L;
+                    objectRow[this.nCompanyLogoColumn] = Image.FromFile(logoPath);
+                    objectRow[this.nCompanyNameColumn] = companyName;
+                    this.objTable.Rows.Add(objectRow);
+                    DataRow dataRow = this.dataTable.NewRow();
+                    dataRow[this.ObRelUidColumn] = -1L;
                     // The summary block is built only when at least one selected object got data
-                    // back, so num is never 0 here.
-                    span = new TimeSpan(span.Ticks / num);
-                    span2 = new TimeSpan(span2.Ticks / num);
-                    span3 = new TimeSpan(span3.Ticks / num);
-                    fmWorkTimeDiagrammForm form2 = new fmWorkTimeDiagrammForm(span, span2, span3);
-                    row4[this.diagrammColumn] = form2.getImage();
-                    row4[this.showDiagrammColumn] = this.showDiagrammCheckBox.Checked ? 1 : 0;
-                    row4[this.showCaptionColumn] = 0;
-                    this.dataTable.Rows.Add(row4);
+                    // back, so diagramCount is never 0 here.
+                    runTotal = new TimeSpan(runTotal.Ticks / diagramCount);
+                    parkingTotal = new TimeSpan(parkingTotal.Ticks / diagramCount);
+                    idleTotal = new TimeSpan(idleTotal.Ticks / diagramCount);
+                    fmWorkTimeDiagrammForm diagramForm = new fmWorkTimeDiagrammForm(runTotal, parkingTotal, idleTotal);
+                    dataRow[this.diagrammColumn] = diagramForm.getImage();
+                    dataRow[this.showDiagrammColumn] = this.showDiagrammCheckBox.Checked ? 1 : 0;
+                    dataRow[this.showCaptionColumn] = 0;
+                    this.dataTable.Rows.Add(dataRow);
                 }
                 this.reportViewer1.RefreshReport();
             }
@@ -962,32 +962,32 @@ namespace ZenlaTor
         /// </summary>
         public void exportReport(string filename, string repType)
         {
-            string str = repType.ToLower();
-            if (str != null)
+            string typeName = repType.ToLower();
+            if (typeName != null)
             {
-                if (str != "pdf")
+                if (typeName != "pdf")
                 {
-                    if (str == "excel")
+                    if (typeName == "excel")
                     {
                         this.excelExportFilter1.Export(this.reportViewer1.Document, filename, false);
                         return;
                     }
-                    if (str == "rtf")
+                    if (typeName == "rtf")
                     {
                         this.rtfExportFilter1.Export(this.reportViewer1.Document, filename, false);
                         return;
                     }
-                    if (str == "html")
+                    if (typeName == "html")
                     {
                         this.htmlExportFilter1.Export(this.reportViewer1.Document, filename, false);
                         return;
                     }
-                    if (str == "csv")
+                    if (typeName == "csv")
                     {
                         this.csvExportFilter1.Export(this.reportViewer1.Document, filename, false);
                         return;
                     }
-                    if (str != "emf")
+                    if (typeName != "emf")
                     {
                         return;
                     }

@@ -195,18 +195,18 @@ namespace ZenlaTor
             }
         }
 
-        private bool equalsObjectsList(List<FM_Library.fmObject> list1, List<FM_Library.fmObject> list2)
+        private bool equalsObjectsList(List<FM_Library.fmObject> objects, List<FM_Library.fmObject> otherObjects)
         {
             List<long> ids1 = new List<long>();
             List<long> ids2 = new List<long>();
 
             // This compares the lists as sets of Uid values, ignoring order. For example, [3,1]
             // and [1,3] are equal, while lists of different length never are.
-            if (list1.Count != list2.Count) return false;
-            for (int i = 0; i < list1.Count; i++)
+            if (objects.Count != otherObjects.Count) return false;
+            for (int i = 0; i < objects.Count; i++)
             {
-                ids1.Add(list1[i].Uid);
-                ids2.Add(list2[i].Uid);
+                ids1.Add(objects[i].Uid);
+                ids2.Add(otherObjects[i].Uid);
             }
             ids1.Sort();
             ids2.Sort();
@@ -565,7 +565,7 @@ namespace ZenlaTor
 
         }
 
-        private void getRoute(FM_Library.fmObject obj, DateTime time, DateTime time2)
+        private void getRoute(FM_Library.fmObject obj, DateTime fromTime, DateTime toTime)
         {
             try
             {
@@ -581,7 +581,7 @@ namespace ZenlaTor
 
                 // Hyperlink dates are local report times, so they are turned back to UTC for the
                 // trace request.
-                mainForm.buildTrace(obj, time.ToUniversalTime(), time2.ToUniversalTime(), Color.Blue);
+                mainForm.buildTrace(obj, fromTime.ToUniversalTime(), toTime.ToUniversalTime(), Color.Blue);
 
             }
             catch (Exception ex)
