@@ -431,34 +431,34 @@ namespace ZenlaTor
         /// </summary>
         private void savebutton_Click(object sender, EventArgs e)
         {
-            List<fmElectroIdent> list = new List<fmElectroIdent>();
+            List<fmElectroIdent> newIdents = new List<fmElectroIdent>();
             int index = 0;
             while (index < this.condListBox.Items.Count)
             {
-                fmElectroIdent item = new fmElectroIdent();
-                item.identType = 0;
+                fmElectroIdent timeIdent = new fmElectroIdent();
+                timeIdent.identType = 0;
                 // Because condListBox is sorted, windows are saved in text order, for example
                 // "08:00 - 08:10" before "21:00 - 21:10".
-                item.val = this.condListBox.Items[index].ToString();
-                list.Add(item);
+                timeIdent.val = this.condListBox.Items[index].ToString();
+                newIdents.Add(timeIdent);
                 index++;
             }
-            fmElectroIdent item2 = new fmElectroIdent();
-            item2.identType = 1;
-            item2.val = this.ohrNumericUpDown.Value.ToString();
-            list.Add(item2);
+            fmElectroIdent guardIdent = new fmElectroIdent();
+            guardIdent.identType = 1;
+            guardIdent.val = this.ohrNumericUpDown.Value.ToString();
+            newIdents.Add(guardIdent);
             index = 0;
             while (index < this.dataGridView2.Rows.Count)
             {
-                fmElectroIdent item3 = new fmElectroIdent();
-                item3.identType = 2;
+                fmElectroIdent objectIdent = new fmElectroIdent();
+                objectIdent.identType = 2;
                 // A row that reaches this point has a uid: a new row whose pick is cancelled is
                 // removed in dataGridView2_CellContentClick.
-                item3.val = this.dataGridView2.Rows[index].Cells[this.uidColumn2.Index].Value.ToString();
-                list.Add(item3);
+                objectIdent.val = this.dataGridView2.Rows[index].Cells[this.uidColumn2.Index].Value.ToString();
+                newIdents.Add(objectIdent);
                 index++;
             }
-            this.idents = list;
+            this.idents = newIdents;
             // The caller reads the new plan from idents after an OK result. Closing with the close
             // button leaves idents unchanged.
             base.DialogResult = DialogResult.OK;
@@ -467,17 +467,17 @@ namespace ZenlaTor
         
         private void buttonAddCondTime_Click(object sender, EventArgs e)
         {
-            bool flag = false;
+            bool exists = false;
             for (int i = 0; i < this.condListBox.Items.Count; i++)
             {
                 // Duplicates are matched by the exact "HH:mm - HH:mm" text, so windows that differ
                 // only by a minute both count as new.
                 if (this.condListBox.Items[i].ToString() == (this.condDateTimePicker.Value.ToString("HH:mm") + " - " + this.condDateTimePicker2.Value.ToString("HH:mm")))
                 {
-                    flag = true;
+                    exists = true;
                 }
             }
-            if (!flag)
+            if (!exists)
             {
                 this.condListBox.Items.Add(this.condDateTimePicker.Value.ToString("HH:mm") + " - " + this.condDateTimePicker2.Value.ToString("HH:mm"));
             }
@@ -501,16 +501,16 @@ namespace ZenlaTor
         /// </summary>
         private UserObjectClass getUserObject(long uid)
         {
-            UserObjectClass class2 = null;
+            UserObjectClass userObject = null;
             for (int i = 0; i < this.objectsList.Count; i++)
             {
                 if (this.objectsList[i].Uid == uid)
                 {
-                    class2 = this.objectsList[i];
+                    userObject = this.objectsList[i];
                     break;
                 }
             }
-            return class2;
+            return userObject;
         }
 
         

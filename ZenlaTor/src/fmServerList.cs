@@ -22,25 +22,25 @@ namespace ZenlaTor {
         /// Returns -1 when the ip is unknown; ports from the file are not range checked.
         /// </summary>
         public int getPort(string ip) {
-            int num = -1;
+            int port = -1;
             for (int i = 0; i < this.ips.Count; i++) {
                 if (this.ips[i] == ip) {
-                    num = this.ports[i];
+                    port = this.ports[i];
                     break;
                 }
             }
-            return num;
+            return port;
         }
 
         public void saveNewPaire(string ip, int port) {
-            int num;
+            int index;
             // An existing ip is removed first so it is re-added at the end with the new port,
             // keeping each ip unique.
             if (this.ips.Contains(ip)) {
-                for (num = 0; num < this.ips.Count; num++) {
-                    if (this.ips[num] == ip) {
-                        this.ips.RemoveAt(num);
-                        this.ports.RemoveAt(num);
+                for (index = 0; index < this.ips.Count; index++) {
+                    if (this.ips[index] == ip) {
+                        this.ips.RemoveAt(index);
+                        this.ports.RemoveAt(index);
                         break;
                     }
                 }
@@ -52,24 +52,24 @@ namespace ZenlaTor {
             if (File.Exists(this.configPath)) {
                 File.Delete(this.configPath);
             }
-            for (num = 0; num < this.ips.Count; num++) {
-                File.AppendAllText(this.configPath, this.ips[num] + ";" + this.ports[num].ToString() + "\r\n");
+            for (index = 0; index < this.ips.Count; index++) {
+                File.AppendAllText(this.configPath, this.ips[index] + ";" + this.ports[index].ToString() + "\r\n");
             }
         }
 
         public void loadPaires() {
             if (File.Exists(this.configPath)) {
-                foreach (string str in File.ReadAllLines(this.configPath)) {
+                foreach (string line in File.ReadAllLines(this.configPath)) {
                     try {
-                        string[] strArray = str.Split(new char[] { ';' });
+                        string[] parts = line.Split(new char[] { ';' });
                         // Lines without exactly one ';' are skipped, and the first entry for a
                         // duplicate ip wins.
-                        if (strArray.Length == 2) {
-                            if (!this.ips.Contains(strArray[0])) {
+                        if (parts.Length == 2) {
+                            if (!this.ips.Contains(parts[0])) {
                                 // The port is converted before the ip is added, so a port that is
                                 // not a number adds neither and the lists stay in step.
-                                int port = Convert.ToInt32(strArray[1]);
-                                this.ips.Add(strArray[0]);
+                                int port = Convert.ToInt32(parts[1]);
+                                this.ips.Add(parts[0]);
                                 this.ports.Add(port);
                             }
                         }

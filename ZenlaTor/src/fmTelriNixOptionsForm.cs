@@ -45,59 +45,59 @@ namespace ZenlaTor {
             if (System.IO.File.Exists(this.path)) {
                 // Each line is split on '='; a line with no '=' and a recognised key would throw
                 // when reading index 1, and unknown keys are ignored.
-                string[] strArray = System.IO.File.ReadAllLines(this.path);
-                for (int i = 0; i < strArray.Length; i++) {
-                    string[] strArray2 = strArray[i].Split(new char[] { '=' });
-                    if (strArray2[0] == "use_proxy") {
+                string[] lines = System.IO.File.ReadAllLines(this.path);
+                for (int i = 0; i < lines.Length; i++) {
+                    string[] keyValue = lines[i].Split(new char[] { '=' });
+                    if (keyValue[0] == "use_proxy") {
                         // Setting Checked here fires the CheckedChanged handlers, which is what
                         // enables the proxy fields and the group boxes to match the loaded values.
-                        this.usecheckBox.Checked = Convert.ToBoolean(strArray2[1]);
+                        this.usecheckBox.Checked = Convert.ToBoolean(keyValue[1]);
                     }
 
-                    if (strArray2[0] == "proxy_host") {
-                        this.IPtextBox.Text = strArray2[1];
+                    if (keyValue[0] == "proxy_host") {
+                        this.IPtextBox.Text = keyValue[1];
                     }
 
-                    if (strArray2[0] == "proxy_port") {
+                    if (keyValue[0] == "proxy_port") {
                         // Setting Value outside the control's Minimum/Maximum throws, so a
                         // hand-edited file must keep port 1..65535, levels 1..20 and hours 1..300.
-                        this.portNumericUpDown.Value = Convert.ToDecimal(strArray2[1]);
+                        this.portNumericUpDown.Value = Convert.ToDecimal(keyValue[1]);
                     }
 
-                    if (strArray2[0] == "min_level") {
-                        this.minScalenumericUpDown.Value = Convert.ToDecimal(strArray2[1]);
+                    if (keyValue[0] == "min_level") {
+                        this.minScalenumericUpDown.Value = Convert.ToDecimal(keyValue[1]);
                     }
 
-                    if (strArray2[0] == "max_level") {
-                        this.maxScalenumericUpDown.Value = Convert.ToDecimal(strArray2[1]);
+                    if (keyValue[0] == "max_level") {
+                        this.maxScalenumericUpDown.Value = Convert.ToDecimal(keyValue[1]);
                     }
 
-                    if (strArray2[0] == "show_angles") {
-                        this.showKrugcheckBox.Checked = Convert.ToBoolean(strArray2[1]);
+                    if (keyValue[0] == "show_angles") {
+                        this.showKrugcheckBox.Checked = Convert.ToBoolean(keyValue[1]);
                     }
 
-                    if (strArray2[0] == "card_hours") {
-                        this.cardTimenumericUpDown.Value = Convert.ToDecimal(strArray2[1]);
+                    if (keyValue[0] == "card_hours") {
+                        this.cardTimenumericUpDown.Value = Convert.ToDecimal(keyValue[1]);
                     }
 
-                    if (strArray2[0] == "use_cams") {
-                        this.useCamscheckBox.Checked = Convert.ToBoolean(strArray2[1]);
+                    if (keyValue[0] == "use_cams") {
+                        this.useCamscheckBox.Checked = Convert.ToBoolean(keyValue[1]);
                     }
 
-                    if (strArray2[0] == "use_objs") {
-                        this.useObjscheckBox.Checked = Convert.ToBoolean(strArray2[1]);
+                    if (keyValue[0] == "use_objs") {
+                        this.useObjscheckBox.Checked = Convert.ToBoolean(keyValue[1]);
                     }
 
-                    if (strArray2[0] == "use_cards") {
-                        this.useCardscheckBox.Checked = Convert.ToBoolean(strArray2[1]);
+                    if (keyValue[0] == "use_cards") {
+                        this.useCardscheckBox.Checked = Convert.ToBoolean(keyValue[1]);
                     }
 
-                    if (strArray2[0] == "show_window") {
-                        this.showCardWindowcheckBox.Checked = Convert.ToBoolean(strArray2[1]);
+                    if (keyValue[0] == "show_window") {
+                        this.showCardWindowcheckBox.Checked = Convert.ToBoolean(keyValue[1]);
                     }
 
-                    if (strArray2[0] == "show_cardstext") {
-                        this.showCardTextcheckBox.Checked = Convert.ToBoolean(strArray2[1]);
+                    if (keyValue[0] == "show_cardstext") {
+                        this.showCardTextcheckBox.Checked = Convert.ToBoolean(keyValue[1]);
                     }
                 }
             }

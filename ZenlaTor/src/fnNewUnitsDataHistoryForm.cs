@@ -897,9 +897,9 @@ namespace ZenlaTor
                 if (string.IsNullOrEmpty(units)) units = "В";
                 formUnit = units;
 
-                PointPairList list = new PointPairList();
-                PointPairList list2 = new PointPairList();
-                PointPairList list3 = new PointPairList();
+                PointPairList sensorPoints = new PointPairList();
+                PointPairList fuelingPoints = new PointPairList();
+                PointPairList drainPoints = new PointPairList();
 
                 progr.ProgressBar.Value = 0;
                 progr.Text = "Построение графика (Точек: " + this.dataGridView1.Rows.Count.ToString() + ")";
@@ -945,15 +945,15 @@ namespace ZenlaTor
                                 if (this.xAxisType == xAxisTypeEnum.Time)
                                 {
                                     XDate curT = new XDate(x);
-                                    list2.Add((double)curT, y);
+                                    fuelingPoints.Add((double)curT, y);
                                 }
                                 if (this.xAxisType == xAxisTypeEnum.Dist)
                                 {
-                                    list2.Add(Convert.ToDouble(this.dataGridView1.Rows[j].Cells["dist"].Value), y);
+                                    fuelingPoints.Add(Convert.ToDouble(this.dataGridView1.Rows[j].Cells["dist"].Value), y);
                                 }
                                 if (this.xAxisType == xAxisTypeEnum.Moto)
                                 {
-                                    list2.Add(Convert.ToDouble(this.dataGridView1.Rows[j].Cells["moto"].Value), y);
+                                    fuelingPoints.Add(Convert.ToDouble(this.dataGridView1.Rows[j].Cells["moto"].Value), y);
                                 }
                             }
                             else
@@ -961,22 +961,22 @@ namespace ZenlaTor
                                 if (this.xAxisType == xAxisTypeEnum.Time)
                                 {
                                     XDate curT = new XDate(x);
-                                    list3.Add((double)curT, y);
+                                    drainPoints.Add((double)curT, y);
                                 }
                                 if (this.xAxisType == xAxisTypeEnum.Dist)
                                 {
-                                    list3.Add(Convert.ToDouble(this.dataGridView1.Rows[j].Cells["dist"].Value), y);
+                                    drainPoints.Add(Convert.ToDouble(this.dataGridView1.Rows[j].Cells["dist"].Value), y);
                                 }
                                 if (this.xAxisType == xAxisTypeEnum.Moto)
                                 {
-                                    list3.Add(Convert.ToDouble(this.dataGridView1.Rows[j].Cells["moto"].Value), y);
+                                    drainPoints.Add(Convert.ToDouble(this.dataGridView1.Rows[j].Cells["moto"].Value), y);
                                 }
                             }
                         }
                         // A MaxValue point is added after each interval so that ZedGraph breaks
                         // the line, and separate intervals are not joined.
-                        if(f > 0) list2.Add(double.MaxValue, double.MaxValue);
-                        else list3.Add(double.MaxValue, double.MaxValue);
+                        if(f > 0) fuelingPoints.Add(double.MaxValue, double.MaxValue);
+                        else drainPoints.Add(double.MaxValue, double.MaxValue);
                     }
                 }
                 #endregion
@@ -998,15 +998,15 @@ namespace ZenlaTor
                     if (this.xAxisType == xAxisTypeEnum.Time)
                     {
                         XDate curT = new XDate(DateTime.Parse(dataGridView1.Rows[i].Cells[this.timeColumn].Value.ToString()));
-                        list.Add((double)curT, y);
+                        sensorPoints.Add((double)curT, y);
                     }
                     if (this.xAxisType == xAxisTypeEnum.Dist)
                     {
-                        list.Add(Convert.ToDouble(this.dataGridView1.Rows[i].Cells["dist"].Value), y);
+                        sensorPoints.Add(Convert.ToDouble(this.dataGridView1.Rows[i].Cells["dist"].Value), y);
                     }
                     if (this.xAxisType == xAxisTypeEnum.Moto)
                     {
-                        list.Add(Convert.ToDouble(this.dataGridView1.Rows[i].Cells["moto"].Value), y);
+                        sensorPoints.Add(Convert.ToDouble(this.dataGridView1.Rows[i].Cells["moto"].Value), y);
                     }
                 }
                 #endregion
@@ -1016,25 +1016,25 @@ namespace ZenlaTor
                 bool isCreateLineSecondAxis = max_val <= 5;
 
 
-                if (list2.Count > 0)
+                if (fuelingPoints.Count > 0)
                 {
-                    LineItem myCurve2 = myPane.AddCurve("Заправки", list2, Color.Green, SymbolType.None);
+                    LineItem fuelingCurve = myPane.AddCurve("Заправки", fuelingPoints, Color.Green, SymbolType.None);
                     
-                    myCurve2.Line.Width = 3;
-                    myCurve2.IsY2Axis = isCreateLineSecondAxis;
-                    myCurve2.Symbol.Fill = new Fill(Color.Green);
+                    fuelingCurve.Line.Width = 3;
+                    fuelingCurve.IsY2Axis = isCreateLineSecondAxis;
+                    fuelingCurve.Symbol.Fill = new Fill(Color.Green);
                 }
 
-                if (list3.Count > 0)
+                if (drainPoints.Count > 0)
                 {
-                    LineItem myCurve3 = myPane.AddCurve("Сливы", list3, Color.Red, SymbolType.None);
-                    myCurve3.IsY2Axis = isCreateLineSecondAxis;
-                    myCurve3.Symbol.Fill = new Fill(Color.Red);
-                    myCurve3.Line.Width = 3;
+                    LineItem drainCurve = myPane.AddCurve("Сливы", drainPoints, Color.Red, SymbolType.None);
+                    drainCurve.IsY2Axis = isCreateLineSecondAxis;
+                    drainCurve.Symbol.Fill = new Fill(Color.Red);
+                    drainCurve.Line.Width = 3;
                 }
 
 
-                LineItem myCurve = myPane.AddCurve(sens.Name, list, color, SymbolType.None);
+                LineItem myCurve = myPane.AddCurve(sens.Name, sensorPoints, color, SymbolType.None);
                 myCurve.IsY2Axis = isCreateLineSecondAxis;
                 myCurve.Symbol.Fill = new Fill(color);
             }
