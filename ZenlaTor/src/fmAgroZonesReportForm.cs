@@ -720,29 +720,29 @@ namespace ZenlaTor
         /// ids and sorted, then compared position by position. Lists of different length are never
         /// equal. A Uid that appears twice counts twice, so [1,1,2] does not equal [1,2,2].
         /// </summary>
-        private bool equalsObjectsList(List<fmObject> list1, List<fmObject> list2)
+        private bool equalsObjectsList(List<fmObject> objects, List<fmObject> otherObjects)
         {
-            List<long> list3 = new List<long>();
-            List<long> list4 = new List<long>();
+            List<long> uids = new List<long>();
+            List<long> otherUids = new List<long>();
             bool result = true;
 
             // Checking the length first also keeps the index loops below within range for both
             // lists.
-            if (list1.Count != list2.Count) return false;
+            if (objects.Count != otherObjects.Count) return false;
 
 
-            for (int i = 0; i < list1.Count; i++)
+            for (int i = 0; i < objects.Count; i++)
             {
-                list3.Add(list1[i].Uid);
-                list4.Add(list2[i].Uid);
+                uids.Add(objects[i].Uid);
+                otherUids.Add(otherObjects[i].Uid);
             }
 
-            list3.Sort();
-            list4.Sort();
+            uids.Sort();
+            otherUids.Sort();
 
-            for (int i = 0; i < list3.Count; i++)
+            for (int i = 0; i < uids.Count; i++)
             {
-                if (list3[i] != list4[i])
+                if (uids[i] != otherUids[i])
                 {
                     result = false;
                     break;

@@ -98,17 +98,17 @@ namespace ZenlaTor
         /// {2,5} are equal, while lists of different length are never equal. Duplicate Uids count
         /// separately, so {1,1,2} differs from {1,2,2}.
         /// </summary>
-        private bool equalsObjectsList(List<FM_Library.fmObject> list1, List<FM_Library.fmObject> list2)
+        private bool equalsObjectsList(List<FM_Library.fmObject> objects, List<FM_Library.fmObject> otherObjects)
         {
             List<long> uidsList1 = new List<long>();
             List<long> uidsList2 = new List<long>();
-            if (list1.Count != list2.Count) 
+            if (objects.Count != otherObjects.Count) 
                 return false;
            
-            for (int i = 0; i < list1.Count; i++)
+            for (int i = 0; i < objects.Count; i++)
             {
-                uidsList1.Add(list1[i].Uid);
-                uidsList2.Add(list2[i].Uid);
+                uidsList1.Add(objects[i].Uid);
+                uidsList2.Add(otherObjects[i].Uid);
             }
             uidsList1.Sort();
             uidsList2.Sort();

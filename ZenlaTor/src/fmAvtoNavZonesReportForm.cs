@@ -125,19 +125,19 @@ namespace ZenlaTor
         /// <param name="list1">списка объектов №1</param>
         /// <param name="list2"> списка объектов №2</param>
         /// <returns></returns>
-        private bool equalsObjectsList(List<fmObject> list1, List<fmObject> list2)
+        private bool equalsObjectsList(List<fmObject> objects, List<fmObject> otherObjects)
         {
             List<long> l1 = new List<long>();
             List<long> l2 = new List<long>();
-            if (list1.Count != list2.Count)
+            if (objects.Count != otherObjects.Count)
                 return false;
             else
             {
 
-                for (int i = 0; i < list1.Count; i++)
+                for (int i = 0; i < objects.Count; i++)
                 {
-                    l1.Add(list1[i].Uid);
-                    l2.Add(list2[i].Uid);
+                    l1.Add(objects[i].Uid);
+                    l2.Add(otherObjects[i].Uid);
                 }
                 l1.Sort();
                 l2.Sort();

@@ -135,16 +135,16 @@ namespace ZenlaTor
         /// Compares two object lists as multisets of Uid, ignoring order. For example, [3, 1] and
         /// [1, 3] are equal, but lists of different length never are.
         /// </summary>
-        private bool equalsObjectsList(List<fmObject> list1, List<fmObject> list2)
+        private bool equalsObjectsList(List<fmObject> objects, List<fmObject> otherObjects)
         {
             List<long> list1_id = new List<long>();
             List<long> list2_id = new List<long>();
-            if (list1.Count != list2.Count)
+            if (objects.Count != otherObjects.Count)
                 return false;
-            for (int i = 0; i < list1.Count; i++)
+            for (int i = 0; i < objects.Count; i++)
             {
-                list1_id.Add(list1[i].Uid);
-                list2_id.Add(list2[i].Uid);
+                list1_id.Add(objects[i].Uid);
+                list2_id.Add(otherObjects[i].Uid);
             }
             list1_id.Sort();
             list2_id.Sort();

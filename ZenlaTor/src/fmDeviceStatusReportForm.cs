@@ -97,16 +97,16 @@ namespace ZenlaTor
         /// This compares two lists as sets of Uid values, ignoring their order. Duplicate ids
         /// count, and lists of different lengths are never equal.
         /// </summary>
-        private bool equalsObjectsList(List<FM_Library.fmObject> list1, List<FM_Library.fmObject> list2)
+        private bool equalsObjectsList(List<FM_Library.fmObject> objects, List<FM_Library.fmObject> otherObjects)
         {
             List<long> ids1 = new List<long>();
             List<long> ids2 = new List<long>();
-            if (list1.Count != list2.Count)
+            if (objects.Count != otherObjects.Count)
                 return false;
-            for (int i = 0; i < list1.Count; i++)
+            for (int i = 0; i < objects.Count; i++)
             {
-                ids1.Add(list1[i].Uid);
-                ids2.Add(list2[i].Uid);
+                ids1.Add(objects[i].Uid);
+                ids2.Add(otherObjects[i].Uid);
             }
             ids1.Sort();
             ids2.Sort();

@@ -124,18 +124,18 @@ namespace ZenlaTor
         /// The lists are compared as sets of uids after sorting, so order does not matter; repeated
         /// uids count as many times as they appear.
         /// </summary>
-        private bool equalsObjectsList(List<fmObject> list1, List<fmObject> list2)
+        private bool equalsObjectsList(List<fmObject> objects, List<fmObject> otherObjects)
         {
             List<long> list1_ids = new List<long>();
             List<long> list2_ids = new List<long>();
 
-            if (list1.Count != list2.Count)
+            if (objects.Count != otherObjects.Count)
                 return false;
 
-            for (int i = 0; i < list1.Count; i++) 
+            for (int i = 0; i < objects.Count; i++) 
             {
-                list1_ids.Add(list1[i].Uid);
-                list2_ids.Add(list2[i].Uid);
+                list1_ids.Add(objects[i].Uid);
+                list2_ids.Add(otherObjects[i].Uid);
             }
             list1_ids.Sort();
             list2_ids.Sort();

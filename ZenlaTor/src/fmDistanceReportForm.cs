@@ -108,16 +108,16 @@ namespace ZenlaTor
         /// Compares the two lists as multisets of Uids, so order does not matter and duplicates
         /// must match in count; lists of different length are never equal.
         /// </summary>
-        private bool equalsObjectsList(List<fmObject> list1, List<fmObject> list2) 
+        private bool equalsObjectsList(List<fmObject> objects, List<fmObject> otherObjects) 
         {
             List<long> list_id1 = new List<long>();
             List<long> list_id2 = new List<long>();
-            if (list1.Count != list2.Count)
+            if (objects.Count != otherObjects.Count)
                 return false;
-            for (int i = 0; i < list1.Count; i++) 
+            for (int i = 0; i < objects.Count; i++) 
             {
-                list_id1.Add(list1[i].Uid);
-                list_id2.Add(list2[i].Uid);
+                list_id1.Add(objects[i].Uid);
+                list_id2.Add(otherObjects[i].Uid);
             }
             list_id1.Sort();
             list_id2.Sort();

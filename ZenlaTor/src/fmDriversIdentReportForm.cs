@@ -73,18 +73,18 @@ namespace ZenlaTor
         /// <returns>
         /// True - семантически равны
         /// </returns>
-        bool equalsObjectsList(List<FM_Library.fmObject> list1, List<FM_Library.fmObject> list2)
+        bool equalsObjectsList(List<FM_Library.fmObject> objects, List<FM_Library.fmObject> otherObjects)
         {
             List<long> listUID1 = new List<long>();
             List<long> listUID2 = new List<long>();
             // Lists of different length are never equal. Otherwise the sorted Uid lists are
             // compared item by item, so {5,2} equals {2,5}, and duplicates must match in count.
-            if (list1.Count == list2.Count)
+            if (objects.Count == otherObjects.Count)
             {
-                for (int i = 0; i < list1.Count; i++)
+                for (int i = 0; i < objects.Count; i++)
                 {
-                    listUID1.Add(list1[i].Uid);
-                    listUID2.Add(list2[i].Uid);
+                    listUID1.Add(objects[i].Uid);
+                    listUID2.Add(otherObjects[i].Uid);
                 }
 
                 listUID1.Sort();

@@ -115,15 +115,15 @@ namespace ZenlaTor
         /// Compares the lists by object Uid regardless of order. Duplicates count, so [1,1,2] and
         /// [1,2,2] are unequal.
         /// </summary>
-        private bool equalsObjectsList(List<fmObject> list1, List<fmObject> list2)
+        private bool equalsObjectsList(List<fmObject> objects, List<fmObject> otherObjects)
         {
             List<Int64> sorted1 = new List<Int64>();
             List<Int64> sorted2 = new List<Int64>();
-            if (list1.Count != list2.Count) return false;
-            for (int i = 0; i < list1.Count; i++)
+            if (objects.Count != otherObjects.Count) return false;
+            for (int i = 0; i < objects.Count; i++)
             {
-                sorted1.Add(list1[i].Uid);
-                sorted2.Add(list2[i].Uid);
+                sorted1.Add(objects[i].Uid);
+                sorted2.Add(otherObjects[i].Uid);
             }
             sorted1.Sort();
             sorted2.Sort();

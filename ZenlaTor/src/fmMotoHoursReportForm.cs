@@ -126,17 +126,17 @@ namespace ZenlaTor
         /// Compares two vehicle lists by Uid, ignoring order. Lists of different length are never
         /// equal. Duplicates count, so {1,1,2} and {1,2,2} differ.
         /// </summary>
-        private bool equalsObjectsList(List<fmObject> list1, List<fmObject> list2)
+        private bool equalsObjectsList(List<fmObject> objects, List<fmObject> otherObjects)
         {
             List<long> l1 = new List<long>();
             List<long> l2 = new List<long>();
-            if (list1.Count != list2.Count)
+            if (objects.Count != otherObjects.Count)
                 return false;
 
-            for (int i = 0; i < list1.Count; i++)
+            for (int i = 0; i < objects.Count; i++)
             {
-                l1.Add(list1[i].Uid);
-                l2.Add(list2[i].Uid);
+                l1.Add(objects[i].Uid);
+                l2.Add(otherObjects[i].Uid);
             }
 
             l1.Sort();

@@ -444,15 +444,15 @@ namespace ZenlaTor
         /// Compares the two lists as sorted sets of Uid, so the same objects in a different order
         /// count as equal. Lists of different length are unequal at once.
         /// </summary>
-        private bool equalsObjectsList(List<FM_Library.fmObject> list1, List<FM_Library.fmObject> list2)
+        private bool equalsObjectsList(List<FM_Library.fmObject> objects, List<FM_Library.fmObject> otherObjects)
         {
           List<long> objects_list = new List<long>();
           List<long> prev_objects_list = new List<long>();
-          if (list1.Count != list2.Count) return false;
-          for (int i = 0; i < list1.Count; i++)
+          if (objects.Count != otherObjects.Count) return false;
+          for (int i = 0; i < objects.Count; i++)
           {
-              objects_list.Add(list1[i].Uid);
-              prev_objects_list.Add(list2[i].Uid);
+              objects_list.Add(objects[i].Uid);
+              prev_objects_list.Add(otherObjects[i].Uid);
           }
           objects_list.Sort();
           prev_objects_list.Sort();

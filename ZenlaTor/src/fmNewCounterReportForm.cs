@@ -202,16 +202,16 @@ namespace ZenlaTor
         /// Compares two object lists by uid, ignoring order. Example: uids {3,1} and {1,3} are
         /// equal, and lists of different length never are.
         /// </summary>
-        private bool equalsObjectsList(List<fmObject> list1, List<fmObject> list2)
+        private bool equalsObjectsList(List<fmObject> objects, List<fmObject> otherObjects)
         {
             List<long> uid1 = new List<long>();
             List<long> uid2 = new List<long>();
 
-            if (list1.Count != list2.Count) return false;
-            for (int i = 0; i < list1.Count; i++)
+            if (objects.Count != otherObjects.Count) return false;
+            for (int i = 0; i < objects.Count; i++)
             {
-                uid1.Add(list1[i].Uid);
-                uid2.Add(list2[i].Uid);
+                uid1.Add(objects[i].Uid);
+                uid2.Add(otherObjects[i].Uid);
             }
             uid1.Sort();
             uid2.Sort();

@@ -140,17 +140,17 @@ namespace ZenlaTor
             FillObjectsTree();
         }
 
-        private bool equalsObjectsList(List<fmObject> list1, List<fmObject> list2)
+        private bool equalsObjectsList(List<fmObject> objects, List<fmObject> otherObjects)
         {
             List<long> id1 = new List<long>();
             List<long> id2 = new List<long>();
 
-            if (list1.Count != list2.Count) return false;
+            if (objects.Count != otherObjects.Count) return false;
 
-            for (int i=0; i<list1.Count; i++)
+            for (int i=0; i<objects.Count; i++)
             {
-                id1.Add(list1[i].Uid);
-                id2.Add(list2[i].Uid);
+                id1.Add(objects[i].Uid);
+                id2.Add(otherObjects[i].Uid);
             }
 
             id1.Sort();

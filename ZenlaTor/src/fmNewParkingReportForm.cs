@@ -553,16 +553,16 @@ namespace ZenlaTor
         /// Compares the two lists by Uid regardless of order. Lists of different length are never
         /// equal, and a repeated Uid counts as often as it occurs.
         /// </summary>
-        private bool equalsObjectsList(List<fmObject> list1, List<fmObject> list2)
+        private bool equalsObjectsList(List<fmObject> objects, List<fmObject> otherObjects)
         {
             List<long> uids1 = new List<long>();
             List<long> uids2 = new List<long>();
-            if (list1.Count != list2.Count)
+            if (objects.Count != otherObjects.Count)
                 return false;
-            for (int j = 0; j < list1.Count; j++)
+            for (int j = 0; j < objects.Count; j++)
             {
-                uids1.Add(list1[j].Uid);
-                uids2.Add(list2[j].Uid);
+                uids1.Add(objects[j].Uid);
+                uids2.Add(otherObjects[j].Uid);
             }
             uids1.Sort();
             uids2.Sort();

@@ -528,20 +528,20 @@ namespace ZenlaTor
         }
 
         //Проверка равенства двух списков объектов по их id.
-        private bool equalsObjectsList(List<fmObject> list1, List<fmObject> list2)
+        private bool equalsObjectsList(List<fmObject> objects, List<fmObject> otherObjects)
         {
             List<long> l1 = new List<long>();
             List<long> l2 = new List<long>();
 
             // Only the count and the sorted Uids are compared, so the order in which vehicles were
             // checked does not matter.
-            if (list1.Count != list2.Count)
+            if (objects.Count != otherObjects.Count)
                 return false;
 
-            for (int i = 0; i < list1.Count; i++)
+            for (int i = 0; i < objects.Count; i++)
             {
-                l1.Add(list1[i].Uid);
-                l2.Add(list2[i].Uid);
+                l1.Add(objects[i].Uid);
+                l2.Add(otherObjects[i].Uid);
             }
 
             l1.Sort();

@@ -174,15 +174,15 @@ namespace ZenlaTor
         /// then compared pairwise. Lists of different length are never equal, so a duplicate object
         /// counts. For example, uids {3,1} and {1,3} are equal, while {1,1} and {1,3} are not.
         /// </summary>
-        private bool equalsObjectsList(List<fmObject> list1, List<fmObject> list2)
+        private bool equalsObjectsList(List<fmObject> objects, List<fmObject> otherObjects)
         {
             List<long> objs1 = new List<long>();
             List<long> objs2 = new List<long>();
-            if (list1.Count != list2.Count) return false;
-            for (int i = 0; i < list1.Count; i++)
+            if (objects.Count != otherObjects.Count) return false;
+            for (int i = 0; i < objects.Count; i++)
             {
-                objs1.Add(list1[i].Uid);
-                objs2.Add(list2[i].Uid);
+                objs1.Add(objects[i].Uid);
+                objs2.Add(otherObjects[i].Uid);
             }
             objs1.Sort();
             objs2.Sort();

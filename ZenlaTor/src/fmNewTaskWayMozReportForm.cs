@@ -124,31 +124,31 @@ namespace ZenlaTor
         /// compared item by item. Lists of different length are never equal, and a duplicate Uid
         /// counts as a separate entry.
         /// </summary>
-        private bool equalsObjectsList(List<fmObject> list1, List<fmObject> list2)
+        private bool equalsObjectsList(List<fmObject> objects, List<fmObject> otherObjects)
         {
             List<long> idUid1 = new List<long>();
             List<long> idUid2 = new List<long>();
-            if (list1.Count != list2.Count)
+            if (objects.Count != otherObjects.Count)
                 return false;
             else
             {
-                for (int i = 0; i < list1.Count; i++)
+                for (int i = 0; i < objects.Count; i++)
                 {
-                    idUid1.Add(list1[i].Uid);
-                    idUid2.Add(list2[i].Uid);
+                    idUid1.Add(objects[i].Uid);
+                    idUid2.Add(otherObjects[i].Uid);
                 }
                 idUid1.Sort();
                 idUid2.Sort();
-                bool flag = true;
+                bool equal = true;
                 for (int i = 0; i < idUid1.Count; i++)
                 {
                     if (idUid1[i] != idUid2[i])
                     {
-                        flag = false;
+                        equal = false;
                         break;
                     }
                 }
-                return flag;
+                return equal;
             }
         }
 

@@ -163,18 +163,18 @@ namespace ZenlaTor
         //=====================================================================================
         // Функция проверки выбравшихся объектов
         //=====================================================================================
-        private bool equalsObjectsList(List<fmObject> list1, List<fmObject> list2)
+        private bool equalsObjectsList(List<fmObject> objects, List<fmObject> otherObjects)
         {
             // The lists are compared as sets of Uid by sorting. Two lists with the same uids in a
             // different order are equal; a different count is never equal.
             List<long> uids1 = new List<long>();
             List<long> uids2 = new List<long>();
-            if (list1.Count != list2.Count)
+            if (objects.Count != otherObjects.Count)
                 return false;
-            for (int i = 0; i < list1.Count; i++)
+            for (int i = 0; i < objects.Count; i++)
             {
-                uids1.Add(list1[i].Uid);
-                uids2.Add(list2[i].Uid);
+                uids1.Add(objects[i].Uid);
+                uids2.Add(otherObjects[i].Uid);
             }
             uids1.Sort();
             uids2.Sort();

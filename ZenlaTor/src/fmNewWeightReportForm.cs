@@ -183,17 +183,17 @@ namespace ZenlaTor
         /// Two lists are equal when they have the same count and the same Uids after sorting. With
         /// duplicate Uids, only the multiset of Uids is compared.
         /// </summary>
-        bool equalsObjectsList(List<fmObject> list1, List<fmObject> list2)
+        bool equalsObjectsList(List<fmObject> objects, List<fmObject> otherObjects)
         {
             List<long> l1 = new List<long>();
             List<long> l2 = new List<long>();
-            if (list1.Count != list2.Count)
+            if (objects.Count != otherObjects.Count)
                 return false;
 
-            for (int i=0; i< list1.Count; i++)
+            for (int i=0; i< objects.Count; i++)
             {
-                l1.Add(list1[i].Uid);
-                l2.Add(list2[i].Uid);
+                l1.Add(objects[i].Uid);
+                l2.Add(otherObjects[i].Uid);
             }
             l1.Sort();
             l2.Sort();

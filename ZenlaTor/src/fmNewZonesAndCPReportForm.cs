@@ -118,17 +118,17 @@ namespace ZenlaTor
         /// This compares the lists as sets of Uids, so order does not matter. Duplicates count, so
         /// [1,1,2] is not equal to [1,2,2].
         /// </summary>
-        private bool equalsObjectsList(List<FM_Library.fmObject> list1, List<FM_Library.fmObject> list2)
+        private bool equalsObjectsList(List<FM_Library.fmObject> objects, List<FM_Library.fmObject> otherObjects)
         {
             List<long> l1 = new List<long>();
             List<long> l2 = new List<long>();
 
-            if (list1.Count != list2.Count) return false;
+            if (objects.Count != otherObjects.Count) return false;
 
-            for (int i = 0; i < list1.Count; i++)
+            for (int i = 0; i < objects.Count; i++)
             {
-                l1.Add(list1[i].Uid);
-                l2.Add(list2[i].Uid);
+                l1.Add(objects[i].Uid);
+                l2.Add(otherObjects[i].Uid);
             }
 
             l1.Sort();

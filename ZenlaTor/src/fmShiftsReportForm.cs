@@ -658,16 +658,16 @@ namespace ZenlaTor
         /// Compares two object lists by Uid regardless of order, by sorting copies of the Uids.
         /// Lists of different length are never equal, so a repeated object counts.
         /// </summary>
-        private bool equalsObjectsList(List<fmObject> list1, List<fmObject> list2)
+        private bool equalsObjectsList(List<fmObject> objects, List<fmObject> otherObjects)
         {
             List<long> idl1 = new List<long>();
             List<long> idl2 = new List<long>();
-            if (list1.Count != list2.Count)
+            if (objects.Count != otherObjects.Count)
                 return false;
-            for(int i = 0; i < list1.Count; i++)
+            for(int i = 0; i < objects.Count; i++)
             {
-                idl1.Add(list1[i].Uid);
-                idl2.Add(list2[i].Uid);
+                idl1.Add(objects[i].Uid);
+                idl2.Add(otherObjects[i].Uid);
             }
             idl1.Sort();
             idl2.Sort();

@@ -151,17 +151,17 @@ namespace ZenlaTor
         /// <summary>
         /// проверка, совпадают ли списки list1 и list2
         /// </summary>
-        private bool equalsObjectsList(List<fmObject> list1, List<fmObject> list2)
+        private bool equalsObjectsList(List<fmObject> objects, List<fmObject> otherObjects)
         {
             List<long> punt1 = new List<long>();
             List<long> punt2 = new List<long>();
             // Compares by the multiset of Uid values, ignoring order, e.g. {3,1} equals {1,3}.
             // Both lists must hold no null items.
-            if (list1.Count != list2.Count) return false;
-            for (int i = 0; i < list1.Count; i++)
+            if (objects.Count != otherObjects.Count) return false;
+            for (int i = 0; i < objects.Count; i++)
             {
-                punt1.Add(list1[i].Uid);
-                punt2.Add(list2[i].Uid);
+                punt1.Add(objects[i].Uid);
+                punt2.Add(otherObjects[i].Uid);
             }
             punt1.Sort();
             punt2.Sort();

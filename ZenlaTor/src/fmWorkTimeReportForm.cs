@@ -116,28 +116,28 @@ namespace ZenlaTor
         /// Compares two vehicle lists by their sorted Uids, ignoring order; lists of different
         /// length are never equal, and duplicates count.
         /// </summary>
-        private bool equalsObjectsList(List<fmObject> list1, List<fmObject> list2)
+        private bool equalsObjectsList(List<fmObject> objects, List<fmObject> otherObjects)
         {
             List<long> list1tmp = new List<long>();
             List<long> list2tmp = new List<long>();
-            if (list1.Count != list2.Count) return false;
-            for (int i = 0; i < list1.Count; i++)
+            if (objects.Count != otherObjects.Count) return false;
+            for (int i = 0; i < objects.Count; i++)
             {
-                list1tmp.Add(list1[i].Uid);
-                list2tmp.Add(list2[i].Uid);
+                list1tmp.Add(objects[i].Uid);
+                list2tmp.Add(otherObjects[i].Uid);
             }
             list1tmp.Sort();
             list2tmp.Sort();
-            bool flag = true;
+            bool equal = true;
             for (int i = 0; i < list1tmp.Count; i++)
             {
                 if (list1tmp[i] != list2tmp[i])
                 {
-                    flag = false;
+                    equal = false;
                     break;
                 }
             }
-            return flag;
+            return equal;
         }
 
         /// <summary>

@@ -367,25 +367,25 @@ namespace ZenlaTor
         /// Compares the two lists as multisets of Uid, ignoring order. Lists of different length
         /// are never equal.
         /// </summary>
-        private bool equalsObjectsList(List<fmObject> list1, List<fmObject> list2)
+        private bool equalsObjectsList(List<fmObject> objects, List<fmObject> otherObjects)
         {
             List<long> l_1 = new List<long>();
             List<long> l_2 = new List<long>();
-            if (list1.Count != list2.Count) return false;
-            for (int i = 0; i < list1.Count; i++)
+            if (objects.Count != otherObjects.Count) return false;
+            for (int i = 0; i < objects.Count; i++)
             {
-                l_1.Add(list1[i].Uid);
-                l_2.Add(list2[i].Uid);
+                l_1.Add(objects[i].Uid);
+                l_2.Add(otherObjects[i].Uid);
             }
             l_1.Sort();
             l_2.Sort();
-            bool flag = true;
+            bool equal = true;
             for (int i = 0; i < l_1.Count; i++)
                 if (l_1[i] != l_2[i])
                 {
-                    flag = false; break;
+                    equal = false; break;
                 }
-            return flag;
+            return equal;
         }
 
 		private void CreateButton_Click(object sender, EventArgs e)
