@@ -374,7 +374,7 @@ namespace ZenlaTor
                 bool result = false;
                 try
                 {
-                    int num = 0;
+                    int badEdgeCount = 0;
                     for (int i = 0; i < xs.Count - 1; i++)
                     {
                         int p = i;
@@ -396,11 +396,11 @@ namespace ZenlaTor
                         }
                         if (!somweErr)
                         {
-                            if (num == 0) FirstPoint = p2;
-                            num++;
+                            if (badEdgeCount == 0) FirstPoint = p2;
+                            badEdgeCount++;
                         }
                     }
-                    if (num >= 1)
+                    if (badEdgeCount >= 1)
                     {
                         isOk = false;
                         return false;

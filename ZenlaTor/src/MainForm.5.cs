@@ -85,8 +85,8 @@ namespace ZenlaTor
             string err = client.createObject(Login, ref xmlobj, obj.ClassType);
             if (err != null)
             {
-                Exception e1 = new Exception(err);
-                Exception e = new Exception("Ошибка создания объекта:\n" + err, e1);
+                Exception innerException = new Exception(err);
+                Exception e = new Exception("Ошибка создания объекта:\n" + err, innerException);
                 OnError(e,true);
             }
             else
@@ -107,8 +107,8 @@ namespace ZenlaTor
             string err = client.updateObject(Login, ref xmlobj);
             if (err != null)
             {
-                Exception e1 = new Exception(err);
-                Exception e = new Exception("Ошибка редактирования объекта:\n" + err, e1);
+                Exception innerException = new Exception(err);
+                Exception e = new Exception("Ошибка редактирования объекта:\n" + err, innerException);
                 OnError(e, true);
             }
             else
@@ -157,8 +157,8 @@ namespace ZenlaTor
                         string err = client.createObject(Login, ref xmlobj, obj.ClassType);
                         if (err != null)
                         {
-                            Exception e1 = new Exception(err);
-                            Exception e = new Exception("Ошибка создания объекта:\n" + err, e1);
+                            Exception innerException = new Exception(err);
+                            Exception e = new Exception("Ошибка создания объекта:\n" + err, innerException);
                             OnError(e,true);
                             return;
                         }
@@ -253,8 +253,8 @@ namespace ZenlaTor
                     string err = client.updateObject(Login, ref xmlobj);
                     if (err != null)
                     {
-                        Exception e1 = new Exception(err);
-                        Exception e = new Exception("Ошибка изменения объекта", e1);
+                        Exception innerException = new Exception(err);
+                        Exception e = new Exception("Ошибка изменения объекта", innerException);
                         OnError(e, true);
                         return;
                     }
@@ -288,8 +288,8 @@ namespace ZenlaTor
                 string err = client.deleteObject(Login, ((fmObject)ObjectsTreeView.SelectedNode.Tag).Uid);
                 if (err != null)
                 {
-                    Exception e1 = new Exception(err);
-                    Exception e = new Exception("Ошибка удаления объекта", e1);
+                    Exception innerException = new Exception(err);
+                    Exception e = new Exception("Ошибка удаления объекта", innerException);
                     OnError(e, true);
                 }
                 else
@@ -376,8 +376,8 @@ namespace ZenlaTor
                     string err = client.deleteObjectGroup(Login, uid);
                     if (err != null)
                     {
-                        Exception e1 = new Exception(err);
-                        Exception e = new Exception("Ошибка удаления группы", e1);
+                        Exception innerException = new Exception(err);
+                        Exception e = new Exception("Ошибка удаления группы", innerException);
                         OnError(e, true);
                         return;
                     }
@@ -420,8 +420,8 @@ namespace ZenlaTor
                 string err = client.updateObjectGroup(Login, group);
                 if (err != null)
                 {
-                    Exception e1 = new Exception(err);
-                    Exception e = new Exception("Ошибка изменения группы", e1);
+                    Exception innerException = new Exception(err);
+                    Exception e = new Exception("Ошибка изменения группы", innerException);
                     OnError(e, true);
                     return;
                 }

@@ -57,23 +57,23 @@ namespace ZenlaTor
                     {
                         if (obj != null)
                         {
-                            TreeNode node1 = new TreeNode(obj.Name);
-                            node1.ToolTipText = 
+                            TreeNode objectNode = new TreeNode(obj.Name);
+                            objectNode.ToolTipText = 
                                 "Объект " + obj.Name +
                                 "\nId: " + obj.Uid.ToString() +
                                 "\nТелефон: " + obj.Phone +
                                 "\nIMEI: " + obj.IMEI +
                                 "\nОписание: " + obj.Description +
                                 "\nЧисло датчиков: " + obj.Sensors.Count.ToString();
-                            node1.Tag = obj;
+                            objectNode.Tag = obj;
 
                             // The node selected in the main window is ticked in advance, and its
                             // group is expanded below. A failure to read that selection is
                             // ignored, and the tree is then built with nothing ticked.
                             if (selObj != null && obj.Uid == selObj.Uid)
-                                node1.Checked = true;
+                                objectNode.Checked = true;
 
-                            groupNode.Nodes.Add(node1);
+                            groupNode.Nodes.Add(objectNode);
                         }
                     }
                     // Groups without any non-null objects are not shown.

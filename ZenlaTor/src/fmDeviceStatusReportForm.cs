@@ -246,13 +246,13 @@ namespace ZenlaTor
                         row[IMEIColumn] =tmpObj.IMEI.Replace("hiton", "").Replace("nuc", "").Replace("granit", "").Replace("ap", "").Replace("agv7", "").Replace("gtvt", "").Replace("loc", "").Replace("statt", "").Replace("itx8", "");
                     objTable.Rows.Add(row);
                 }
-                DataRow row1 = dataTable.NewRow();
-                row1[totalCountColumn] = data.Count;
+                DataRow totalRow = dataTable.NewRow();
+                totalRow[totalCountColumn] = data.Count;
                 // notWork is derived rather than counted, so the three totals always add up. For
                 // example, 10 rows with 7 in operation give 10 / 3 / 7.
-                row1[notWorkColumn] = data.Count-nums;
-                row1[workColumn] = nums;
-                dataTable.Rows.Add(row1);
+                totalRow[notWorkColumn] = data.Count-nums;
+                totalRow[workColumn] = nums;
+                dataTable.Rows.Add(totalRow);
 
                 reportViewer1.RefreshReport();
             }

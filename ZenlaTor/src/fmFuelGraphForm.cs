@@ -317,11 +317,11 @@ namespace ZenlaTor
         //проверку. Чтобы не пробелжаться по элеменам списка дважды.
         private void checkCounterFall(int counterNum, ref List<Terminal_Paket> ret)
         {
-            bool flag = true;
+            bool rescan = true;
             int startIdx = 0;
-            while (flag)
+            while (rescan)
             {
-                flag = false;
+                rescan = false;
                 bool bad = false;
                 // badIdx and newVal matter only when bad is set. If it is not, the while loop ends
                 // after this pass.
@@ -372,7 +372,7 @@ namespace ZenlaTor
 
                 if (bad)
                 {
-                    flag = true;
+                    rescan = true;
                     for (int i = badIdx + 1; i < ret.Count; i++)
                     {
                         if (ret[i].ExtendedData != null)

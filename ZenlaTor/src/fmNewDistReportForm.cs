@@ -346,15 +346,15 @@ namespace ZenlaTor
 
                     TimeSpan total_day = new TimeSpan(24, 0, 0);
 
-                    DataRow row1 = this.objTable.NewRow();
-                    row1[nObjUidColumn] = obj[i].Uid;
-                    row1[nObjectNameColumn] = obj[i].Name;
-                    row1[VisiblePrintColumn] = 1;
+                    DataRow objectRow = this.objTable.NewRow();
+                    objectRow[nObjUidColumn] = obj[i].Uid;
+                    objectRow[nObjectNameColumn] = obj[i].Name;
+                    objectRow[VisiblePrintColumn] = 1;
 
                     if (!PrintCheckBox.Checked)
-                        row1[VisiblePrintColumn] = 0;
+                        objectRow[VisiblePrintColumn] = 0;
 
-                    row1[nPeriodColumn] = String.Format("{0} - {1}", PrevSinceDate.ToString("dd.MM.yy HH:mm"), PrevToDate.ToString("dd.MM.yy HH:mm"));
+                    objectRow[nPeriodColumn] = String.Format("{0} - {1}", PrevSinceDate.ToString("dd.MM.yy HH:mm"), PrevToDate.ToString("dd.MM.yy HH:mm"));
 
                     string logoPath = MainForm.logoPath;
                     string companyPath = MainForm.companyPath;
@@ -365,8 +365,8 @@ namespace ZenlaTor
 
                     // The logo file is opened once per vehicle, and a missing logo or company file
                     // throws into the outer catch and stops the whole report.
-                    row1[nCompanyLogoColumn] = Image.FromFile(logoPath);
-                    row1[nCompanyNameColumn] = companyName;
+                    objectRow[nCompanyLogoColumn] = Image.FromFile(logoPath);
+                    objectRow[nCompanyNameColumn] = companyName;
 
                     
                     string path = Application.StartupPath + "\\map" + obj[i].Uid.ToString() + ".jpg";   
@@ -448,7 +448,7 @@ namespace ZenlaTor
                                     Image resized = resizeImage(image);
                                     image.Dispose();
                                     // Если картинка успешно создана добавим ее в строку таблицы по траектории и устройству
-                                    row1[nPrintColumn] = resized;
+                                    objectRow[nPrintColumn] = resized;
                                     System.Threading.Thread.Sleep(300);
                                 }
                                 // Удаляем трассу с формы. Это необходимо, т.к. при обращении к процедуре рисования трассы
@@ -462,7 +462,7 @@ namespace ZenlaTor
                     // The vehicle row is added before its day rows because the foreign key from
                     // Data to Objects needs the parent Uid to exist; the totals are then written
                     // into this last row.
-                    this.objTable.Rows.Add(row1);
+                    this.objTable.Rows.Add(objectRow);
                     //Формируем строчки данных по устройству
                     long uid = obj[i].Uid;
                     // Distance arrives in metres and is summed in kilometres, e.g. 12 500 + 7 500

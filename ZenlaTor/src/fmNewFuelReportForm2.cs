@@ -246,11 +246,11 @@ namespace ZenlaTor
             reportViewer1.RefreshReport();
         }
 
-        private static bool sameObjects(List<fmObject> list1, List<fmObject> list2)
+        private static bool sameObjects(List<fmObject> objects, List<fmObject> otherObjects)
         {
-            if (list1.Count != list2.Count) return false;
-            for (int i = 0; i < list1.Count; i++)
-                if (list1[i].Uid != list2[i].Uid) return false;
+            if (objects.Count != otherObjects.Count) return false;
+            for (int i = 0; i < objects.Count; i++)
+                if (objects[i].Uid != otherObjects[i].Uid) return false;
             return true;
         }
 
@@ -291,18 +291,18 @@ namespace ZenlaTor
                     // getObjectFuelReport returns null when the object's report failed.
                     if (data[k] == null) continue;
 
-                    DataRow row1 = this.objTable.NewRow();
-                    row1[this.nObjUidColumn] = data[k].objUid;
-                    row1[this.nObjectNameColumn] = data[k].objName;
-                    row1[this.nPeriodColumn] =
+                    DataRow objectRow = this.objTable.NewRow();
+                    objectRow[this.nObjUidColumn] = data[k].objUid;
+                    objectRow[this.nObjectNameColumn] = data[k].objName;
+                    objectRow[this.nPeriodColumn] =
                         string.Format("{0} - {1}", this.PrevSinceDate.ToString("dd.MM.yy HH:mm"), this.PrevToDate.ToString("dd.MM.yy HH:mm"));
 
                     string[] lines = File.ReadAllLines(MainForm.companyPath, Encoding.Default);
                     string companyName = "ООО \"Северная Линия\"";
                     if (lines.Length > 0) companyName = lines[0];
-                    row1[this.nCompanyLogoColumn] = Image.FromFile(MainForm.logoPath);
-                    row1[this.nCompanyNameColumn] = companyName;
-                    this.objTable.Rows.Add(row1);
+                    objectRow[this.nCompanyLogoColumn] = Image.FromFile(MainForm.logoPath);
+                    objectRow[this.nCompanyNameColumn] = companyName;
+                    this.objTable.Rows.Add(objectRow);
 
                     for (int i = 0; i < data[k].sensorsInfo.Count; i++)
                     {

@@ -258,11 +258,11 @@ namespace ZenlaTor
             reportViewer1.RefreshReport();
         }
 
-        private static bool sameObjects(List<fmObject> list1, List<fmObject> list2)
+        private static bool sameObjects(List<fmObject> objects, List<fmObject> otherObjects)
         {
-            if (list1.Count != list2.Count) return false;
-            for (int i = 0; i < list1.Count; i++)
-                if (list1[i].Uid != list2[i].Uid) return false;
+            if (objects.Count != otherObjects.Count) return false;
+            for (int i = 0; i < objects.Count; i++)
+                if (objects[i].Uid != otherObjects[i].Uid) return false;
             return true;
         }
 
@@ -306,20 +306,20 @@ namespace ZenlaTor
                     fmFuelObjectInfo info = data.Find(d => d != null && d.objUid == obj[n].Uid);
                     if (info == null) continue;
 
-                    DataRow row1 = this.objTable.NewRow();
-                    row1[this.nObjUidColumn] = obj[n].Uid;
-                    row1[this.nObjectNameColumn] = obj[n].Name;
-                    row1[this.nModelColumn] = obj[n].Model;
-                    row1[this.nMotoHoursFuelColumn] = obj[n].MotoHoursFuel;
-                    row1[this.nPeriodColumn] =
+                    DataRow objectRow = this.objTable.NewRow();
+                    objectRow[this.nObjUidColumn] = obj[n].Uid;
+                    objectRow[this.nObjectNameColumn] = obj[n].Name;
+                    objectRow[this.nModelColumn] = obj[n].Model;
+                    objectRow[this.nMotoHoursFuelColumn] = obj[n].MotoHoursFuel;
+                    objectRow[this.nPeriodColumn] =
                         string.Format("{0} - {1}", this.PrevSinceDate.ToString("dd.MM.yy HH:mm"), this.PrevToDate.ToString("dd.MM.yy HH:mm"));
 
                     string[] lines = File.ReadAllLines(MainForm.companyPath, Encoding.Default);
                     string companyName = "ООО \"Северная Линия\"";
                     if (lines.Length > 0) companyName = lines[0];
-                    row1[this.nCompanyLogoColumn] = Image.FromFile(MainForm.logoPath);
-                    row1[this.nCompanyNameColumn] = companyName;
-                    this.objTable.Rows.Add(row1);
+                    objectRow[this.nCompanyLogoColumn] = Image.FromFile(MainForm.logoPath);
+                    objectRow[this.nCompanyNameColumn] = companyName;
+                    this.objTable.Rows.Add(objectRow);
 
                     for (int i = 0; i < info.sensorsInfo.Count; i++)
                     {

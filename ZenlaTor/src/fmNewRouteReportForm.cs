@@ -264,7 +264,7 @@ namespace ZenlaTor
                         objNameColumnValue += ". Гос. номер: " + obj[i].StateNumber;
                     objNewRow[objUidColumn] = obj[i].Uid;
                     List<fmRouteReportInfo> objData = new List<fmRouteReportInfo>();
-                    bool flag = false;
+                    bool carrierAdded = false;
                     for (int k = 0; k < data.Count; k++)
                         if (data[k].objId == obj[i].Uid)
                         {
@@ -274,11 +274,11 @@ namespace ZenlaTor
                             data[k].endTime = data[k].endTime.ToLocalTime();
                             objData.Add(data[k]);
                             // The carrier name is taken from the first matching trip only.
-                            if (!flag)
+                            if (!carrierAdded)
                             {
                                 if (!string.IsNullOrEmpty(data[k].carrier_name))
                                     objNameColumnValue += ". Перевозчик: " + data[k].carrier_name;
-                                flag = true;
+                                carrierAdded = true;
                             }
                         }
                     // Objects without trips get no row. The objects row must be added before its

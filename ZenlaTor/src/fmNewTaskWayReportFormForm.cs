@@ -1001,11 +1001,11 @@ namespace ZenlaTor
                     string companyPath = MainForm.companyPath;
                     // The first line of the company file, when present, replaces the default
                     // company name.
-                    string[] text1 = File.ReadAllLines(companyPath, System.Text.Encoding.Default);
+                    string[] companyLines = File.ReadAllLines(companyPath, System.Text.Encoding.Default);
 
                     string company_name = "ООО \"Пример-Сервис\"";
-                    if (text1.Length > 0)
-                        company_name = text1[0];
+                    if (companyLines.Length > 0)
+                        company_name = companyLines[0];
 
                     dr[nCompanyLogoColumn] = Image.FromFile(logoPath);
 

@@ -332,9 +332,9 @@ namespace ZenlaTor
                     // example, in 10:00 and out 09:50 counts as 00:00:00.
                     if (dTime.TotalHours <= 0) dTime = new TimeSpan();
                     row[inTimeColumn] = timeSpanToStr(dTime);
-                    fmObject obj0 = Groups.getObject(data[i].objUid);
-                    if (obj0 != null)
-                        row[numberColumn] = obj0.StateNumber;
+                    fmObject dataObject = Groups.getObject(data[i].objUid);
+                    if (dataObject != null)
+                        row[numberColumn] = dataObject.StateNumber;
                     row[numSensorActColumn] = data[i].numSensorAction;
                     // Counters are summed per point uid, not per vehicle. The cast in
                     // addActionPoint throws if the server returns a pointUid that was not among

@@ -604,8 +604,8 @@ namespace ZenlaTor
             {
                 ObjectsTreeView.Nodes.Clear();
                 int i = 0;
-                TreeNode node;
-                TreeNode node2;
+                TreeNode groupNode;
+                TreeNode objectNode;
                 fmObject obj = null;
                 try
                 {
@@ -617,31 +617,31 @@ namespace ZenlaTor
                 catch { }
                 foreach(fmObjectGroup group in Groups.Groups)
                 {
-                    node = new TreeNode(group.Name);
-                    node.ToolTipText = string.Format("Группа объектов {0}\nЧисло объектов: {1}", 
+                    groupNode = new TreeNode(group.Name);
+                    groupNode.ToolTipText = string.Format("Группа объектов {0}\nЧисло объектов: {1}", 
                                         group.Name, group.fmObjects.Count);
-                    node.Tag = group;
-                    node.ImageIndex = -1;
+                    groupNode.Tag = group;
+                    groupNode.ImageIndex = -1;
                     foreach(fmObject o in group.fmObjects)
                     {
                         if (o == null)
                             continue;
-                        node2 = new TreeNode(o.Name);
-                        node2.ToolTipText = "Объект " + o.Name + "\nId: " + o.Uid.ToString() +
+                        objectNode = new TreeNode(o.Name);
+                        objectNode.ToolTipText = "Объект " + o.Name + "\nId: " + o.Uid.ToString() +
                                             "\nТелефон: " + o.Phone +
                                             "\nIMEI: " + o.IMEI +
                                             "\nОписание: " + o.Description +
                                             "\nЧисло датчиков: " + o.Sensors.Count.ToString();
-                        node2.Tag = o;
+                        objectNode.Tag = o;
                         if (obj != null && o.Uid == obj.Uid)
-                            node2.Checked = true;
-                        node.Nodes.Add(node2);
+                            objectNode.Checked = true;
+                        groupNode.Nodes.Add(objectNode);
                     }
                     // Groups whose objects are all null are not added to the tree.
-                    if (node.Nodes.Count > 0)
-                        ObjectsTreeView.Nodes.Add(node);
+                    if (groupNode.Nodes.Count > 0)
+                        ObjectsTreeView.Nodes.Add(groupNode);
                     if (obj != null && group.Uid == obj.GroupId)
-                        node.Expand();
+                        groupNode.Expand();
                     i++;
                 }
             }

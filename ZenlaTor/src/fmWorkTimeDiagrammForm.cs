@@ -61,25 +61,25 @@ namespace ZenlaTor
         }
         string timeSpanToStr(TimeSpan ts) 
         {
-            string str = ts.ToString();
+            string result = ts.ToString();
             try
             {
                 // Truncating to whole seconds drops fractional ticks, and the int cast holds up to
                 // about 68 years of seconds; beyond that the cast overflows, and the exception
                 // leaves the raw ToString text as the result.
                 ts = TimeSpan.FromSeconds((int)ts.TotalSeconds);
-                string str1 = string.Format("{0}д {1}:{2}", ts.Days, ts.Hours.ToString("00"), ts.Minutes.ToString("00"));
+                string shortText = string.Format("{0}д {1}:{2}", ts.Days, ts.Hours.ToString("00"), ts.Minutes.ToString("00"));
                 // Under one day the day part is left out, so 1 day 2 h 5 min shows as "1д 02:05"
                 // but 2 h 5 min shows as "02:05".
                 if (ts.Days == 0)
-                    str1 = string.Format("{1}:{2}", ts.Days, ts.Hours.ToString("00"), ts.Minutes.ToString("00"));
-                str = str1;
+                    shortText = string.Format("{1}:{2}", ts.Days, ts.Hours.ToString("00"), ts.Minutes.ToString("00"));
+                result = shortText;
             }
             catch (Exception e)
             {
                 MainForm.OnError(e, false);
             }
-            return str;
+            return result;
         }
         /// <summary>
         /// The image comes from the control's current pane, so it reflects the last redraw.
