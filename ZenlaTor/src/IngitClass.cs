@@ -292,8 +292,7 @@ namespace ZenlaTor
 
         public static ovAZTrack getTraceSlice(IngitForm form, long obj_id, int x, int y)
         {
-            ovAZTrack rtrn = form.canva.GetAZTrackFromCanva(obj_id, x, y);
-            return rtrn;
+            return form.canva.GetAZTrackFromCanva(obj_id, x, y);
             
         }
 

@@ -682,7 +682,7 @@ namespace ZenlaTor
             string result = ts.ToString();
             try
             {
-                ts = TimeSpan.FromSeconds((double)((int)ts.TotalSeconds));
+                ts = TimeSpan.FromSeconds((int)ts.TotalSeconds);
                 string shortText = ts.ToString().Replace(".", "д ");
                 shortText = shortText.Remove(shortText.Length - 3);
                 result = shortText;

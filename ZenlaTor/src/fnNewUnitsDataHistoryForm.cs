@@ -1227,8 +1227,7 @@ namespace ZenlaTor
 
         private string doubleToStr(double val)
         {
-            String fs = val.ToString("###0.####", new System.Globalization.CultureInfo("en-US"));
-            return fs;
+            return val.ToString("###0.####", new System.Globalization.CultureInfo("en-US"));
         }
 
         private void button1_Click(object sender, EventArgs e)
