@@ -371,7 +371,7 @@ namespace ZenlaTor
                         }
                         else
                         {
-                            double slivValue = Math.Abs((double)rep.Fuelings[k].Value);
+                            double slivValue = Math.Abs(rep.Fuelings[k].Value);
                             newrow[SlivColumn] = slivValue;
                             total_slivColumn += slivValue;
                         }
