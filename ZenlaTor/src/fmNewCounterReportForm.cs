@@ -234,23 +234,23 @@ namespace ZenlaTor
         private void CreateButton_Click(object sender, EventArgs e)
         {
         
-            List<fmObject> list = new List<fmObject>();
+            List<fmObject> selectedObjects = new List<fmObject>();
             // Only second-level nodes are objects. Group nodes at the first level are not read,
             // even when checked.
             for (int i = 0; i < ObjectsTreeView.Nodes.Count; i++)
                 for (int j = 0; j < ObjectsTreeView.Nodes[i].Nodes.Count; j++)
                     if (ObjectsTreeView.Nodes[i].Nodes[j].Checked)
                     {
-                        list.Add((fmObject)ObjectsTreeView.Nodes[i].Nodes[j].Tag);
+                        selectedObjects.Add((fmObject)ObjectsTreeView.Nodes[i].Nodes[j].Tag);
                     }
             
-            if (list.Count == 0)
+            if (selectedObjects.Count == 0)
                 return;
             DateTime SinceDate = mainForm.getSinceTime();
             DateTime ToDate = mainForm.getToTime();
             // Only the dates and the object set are compared. Changes to the split, subtraction or
             // graph boxes alone reuse the cached data.
-            if (PrevSinceDate != SinceDate || PrevToDate != ToDate || !equalsObjectsList(prev_obj, list))
+            if (PrevSinceDate != SinceDate || PrevToDate != ToDate || !equalsObjectsList(prev_obj, selectedObjects))
             {
                 // This is the local UTC offset at the start date. Example: at UTC+3 it gives 3,
                 // which goes to the server as hours.
@@ -282,7 +282,7 @@ namespace ZenlaTor
                         }
                         catch { }
                     }
-                    ret = Client.getCounterReport(MainForm.Login, list, SinceDate.ToUniversalTime(), ToDate.ToUniversalTime(),
+                    ret = Client.getCounterReport(MainForm.Login, selectedObjects, SinceDate.ToUniversalTime(), ToDate.ToUniversalTime(),
                     out data1, tt.TotalHours, GraphcheckBox.Checked);
                 }
                 finally
@@ -312,10 +312,10 @@ namespace ZenlaTor
             // prints the period from these fields.
             PrevSinceDate = SinceDate;
             PrevToDate = ToDate;
-            prev_obj = list;
+            prev_obj = selectedObjects;
             // Hides the selection panel, so the report viewer gets the whole form.
             this.tableLayoutPanel1.Visible = false;
-            generateReport(data1, list);
+            generateReport(data1, selectedObjects);
         }
         /// <summary>
         /// Fills objTable, dataTable and graphTable from the per-object day lists in data, keyed by

@@ -195,17 +195,17 @@ namespace ZenlaTor
         private void CreateButton_Click(object sender, EventArgs e)
         {               
             
-            List<fmObject> list = new List<fmObject>();
+            List<fmObject> selectedObjects = new List<fmObject>();
             for (int i = 0; i < ObjectsTreeView.Nodes.Count; i++ )
             {
                 for (int j = 0; j < ObjectsTreeView.Nodes[i].Nodes.Count; j++)
                     if (ObjectsTreeView.Nodes[i].Nodes[j].Checked == true)
                     {
-                        list.Add((fmObject)ObjectsTreeView.Nodes[i].Nodes[j].Tag);
+                        selectedObjects.Add((fmObject)ObjectsTreeView.Nodes[i].Nodes[j].Tag);
                     }
             }
 
-            if (list.Count == 0) return;
+            if (selectedObjects.Count == 0) return;
          
             DateTime givenTime = mainForm.getSinceTime();
             DateTime givenToTime = mainForm.getToTime();
@@ -213,7 +213,7 @@ namespace ZenlaTor
             // The server is queried again only when the period or the set of vehicles has changed;
             // otherwise the cached data1 is reused and only the report layout is rebuilt with the
             // current check boxes.
-            if ((PrevSinceDate != givenTime) || (PrevToDate != givenToTime) || !equalsObjectsList(prev_obj, list))
+            if ((PrevSinceDate != givenTime) || (PrevToDate != givenToTime) || !equalsObjectsList(prev_obj, selectedObjects))
             {
                 // Local offset from UTC for the chosen start time, passed to the server in hours,
                 // e.g. UTC+3 gives 3.0. It is taken from the start date only, so a period that
@@ -249,7 +249,7 @@ namespace ZenlaTor
                     }
 
                     int repId = 0;
-                    error = Client.getDistanceReport(MainForm.Login, list, givenTime.ToUniversalTime(), givenToTime.ToUniversalTime(), out data1, tsLocal.TotalHours, period, max_range, epsilon, ref repId, false, fmReportTypeEnum.RT_Distance);
+                    error = Client.getDistanceReport(MainForm.Login, selectedObjects, givenTime.ToUniversalTime(), givenToTime.ToUniversalTime(), out data1, tsLocal.TotalHours, period, max_range, epsilon, ref repId, false, fmReportTypeEnum.RT_Distance);
                 }
                 catch (Exception ex)
                 {
@@ -285,11 +285,11 @@ namespace ZenlaTor
             PrevSinceDate = givenTime;
             PrevToDate = givenToTime;
              
-            prev_obj = list;
+            prev_obj = selectedObjects;
 
             tableLayoutPanel1.Visible = false;
 
-            generateReport(data1, list);
+            generateReport(data1, selectedObjects);
         }
 
         public void generateReport(Hashtable data, List<fmObject> obj)
@@ -341,8 +341,8 @@ namespace ZenlaTor
                 {
                     // The server result is keyed by vehicle Uid; a vehicle missing from it gets no
                     // Objects row at all, unlike an empty list, which gets a blank row below.
-                    List<DistanceDayReportClass> list = (List<DistanceDayReportClass>)data[obj[i].Uid];
-                    if (list == null) continue;
+                    List<DistanceDayReportClass> days = (List<DistanceDayReportClass>)data[obj[i].Uid];
+                    if (days == null) continue;
 
                     TimeSpan total_day = new TimeSpan(24, 0, 0);
 
@@ -370,7 +370,7 @@ namespace ZenlaTor
 
                     
                     string path = Application.StartupPath + "\\map" + obj[i].Uid.ToString() + ".jpg";   
-                    if (list.Count > 0)
+                    if (days.Count > 0)
                     {
                         try
                         {
@@ -475,42 +475,42 @@ namespace ZenlaTor
                     double total_max_speed = 0;
                     DateTime total_start_run = DateTime.MinValue;
                     DateTime total_stop_run = DateTime.MinValue;
-                    for (int j = 0; j < list.Count; j++)
+                    for (int j = 0; j < days.Count; j++)
                     {
                         DataRow row = this.dataTable.NewRow();
                         row[ObRelUidColumn] = uid;
-                        row[TimeColumn] = list[j].Day.ToShortDateString();
-                        row[RunColumn] = timeSpanToStr(list[j].RunTime);
-                        if(list[j].StartRunTime != DateTime.MinValue)        
-                            row[StartRunColumn] = list[j].StartRunTime.ToString("HH:mm");
-                        if (list[j].StopRunTime != DateTime.MinValue)
-                            row[StopRunColumn] = list[j].StopRunTime.ToString("HH:mm");
-                        row[StopColumn] = timeSpanToStr(list[j].ParkingTime);
-                        row[DistColumn] = list[j].Distance / 1000d;
-                        row[SpeedColumn] = list[j].AvgSpeed;
-                        row[FuelColumn] = list[j].NormFuel;
+                        row[TimeColumn] = days[j].Day.ToShortDateString();
+                        row[RunColumn] = timeSpanToStr(days[j].RunTime);
+                        if(days[j].StartRunTime != DateTime.MinValue)        
+                            row[StartRunColumn] = days[j].StartRunTime.ToString("HH:mm");
+                        if (days[j].StopRunTime != DateTime.MinValue)
+                            row[StopRunColumn] = days[j].StopRunTime.ToString("HH:mm");
+                        row[StopColumn] = timeSpanToStr(days[j].ParkingTime);
+                        row[DistColumn] = days[j].Distance / 1000d;
+                        row[SpeedColumn] = days[j].AvgSpeed;
+                        row[FuelColumn] = days[j].NormFuel;
                         try
                         {
-                            row[maxSpeedColumn] = list[j].maxSpeed;
+                            row[maxSpeedColumn] = days[j].maxSpeed;
                         }
                         catch { }    
                         this.dataTable.Rows.Add(row);
 
-                        dist += ((double)list[j].Distance / 1000);
-                        total_run += list[j].RunTime;
-                        total_stop += list[j].ParkingTime;
-                        total_avg_speed += list[j].AvgSpeed;
-                        total_avg_fuel += list[j].NormFuel;
+                        dist += (days[j].Distance / 1000);
+                        total_run += days[j].RunTime;
+                        total_stop += days[j].ParkingTime;
+                        total_avg_speed += days[j].AvgSpeed;
+                        total_avg_fuel += days[j].NormFuel;
                         try
                         {
-                            total_max_speed = Math.Max(total_max_speed, list[j].maxSpeed);
+                            total_max_speed = Math.Max(total_max_speed, days[j].maxSpeed);
                         }
                         catch { }
                         
                         //устанавливаем общую дату начала движения на период
-                        if (total_start_run == DateTime.MinValue && list[j].StartRunTime != DateTime.MinValue) total_start_run = list[j].StartRunTime;
+                        if (total_start_run == DateTime.MinValue && days[j].StartRunTime != DateTime.MinValue) total_start_run = days[j].StartRunTime;
 
-                        if (list[j].StopRunTime != DateTime.MinValue) total_stop_run = list[j].StopRunTime;
+                        if (days[j].StopRunTime != DateTime.MinValue) total_stop_run = days[j].StopRunTime;
 
                        
 
@@ -534,7 +534,7 @@ namespace ZenlaTor
                     // A vehicle with no days still gets one empty child row so it appears in the
                     // report, and its totals are reset to blanks or zero, overwriting the MinValue
                     // dates written above.
-                    if (list.Count == 0)
+                    if (days.Count == 0)
                     {
                         DataRow row = this.dataTable.NewRow();
                         row[ObRelUidColumn] = uid;

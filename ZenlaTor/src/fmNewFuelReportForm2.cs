@@ -165,18 +165,18 @@ namespace ZenlaTor
 
         private void CreateButton_Click(object sender, EventArgs e)
         {
-            List<fmObject> list = new List<fmObject>();
+            List<fmObject> selectedObjects = new List<fmObject>();
             for (int i = 0; i < ObjectsTreeView.Nodes.Count; i++)
                 for (int j = 0; j < ObjectsTreeView.Nodes[i].Nodes.Count; j++)
                     if (ObjectsTreeView.Nodes[i].Nodes[j].Checked)
-                        list.Add((fmObject)ObjectsTreeView.Nodes[i].Nodes[j].Tag);
+                        selectedObjects.Add((fmObject)ObjectsTreeView.Nodes[i].Nodes[j].Tag);
 
-            if (list.Count == 0)
+            if (selectedObjects.Count == 0)
             {
                 MessageBox.Show("Не выбраны объекты для отчета.");
                 return;
             }
-            executeReport(list);
+            executeReport(selectedObjects);
         }
 
         /// <summary>
