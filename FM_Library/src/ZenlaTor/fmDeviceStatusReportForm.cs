@@ -125,13 +125,13 @@ namespace ZenlaTor
                     r[IMEIColumn] = data[i].imei.Replace("hiton", "").Replace("nuc", "").Replace("granit", "").Replace("ap", "").Replace("agv7", "").Replace("gtvt", "").Replace("loc", "").Replace("statt", "").Replace("itx8","");
                     objTable.Rows.Add(r);
                 }
-                DataRow r1 = dataTable.NewRow();
-                r1[totalCountColumn] = data.Count;
+                DataRow totalsRow = dataTable.NewRow();
+                totalsRow[totalCountColumn] = data.Count;
                 // Offline count is derived rather than counted. For example, 10 devices with 7
                 // working gives 3.
-                r1[notWorkColumn] = data.Count - working;
-                r1[workColumn] = working;
-                dataTable.Rows.Add(r1);
+                totalsRow[notWorkColumn] = data.Count - working;
+                totalsRow[workColumn] = working;
+                dataTable.Rows.Add(totalsRow);
                
             }
             catch (Exception ex)

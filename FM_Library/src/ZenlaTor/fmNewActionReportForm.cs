@@ -99,10 +99,10 @@ namespace ZenlaTor
             
             try
             {
-                string y = ts.ToString().Replace(".","д ");
+                string formatted = ts.ToString().Replace(".","д ");
                 // Drops the last three characters, which are the ":ss" seconds part.
-                y = y.Remove(y.Length - 3);
-                res = y;
+                formatted = formatted.Remove(formatted.Length - 3);
+                res = formatted;
             }
             catch (Exception)
             { }
@@ -132,10 +132,10 @@ namespace ZenlaTor
                 // The first line of the company file is the displayed company name. An empty file
                 // keeps the default name, while a missing file throws and aborts the whole report
                 // through the catch.
-                string[] bar = File.ReadAllLines(compPath, Encoding.Default);
+                string[] companyLines = File.ReadAllLines(compPath, Encoding.Default);
                 string companyName = "ООО \"Пример-Сервис\"";
-                if (bar.Length > 0)
-                    companyName = bar[0];
+                if (companyLines.Length > 0)
+                    companyName = companyLines[0];
 
                 // Image.FromFile keeps the logo file open for as long as the image lives.
                 currcompRow[compLogoColumn] = Image.FromFile(logoPath);
@@ -177,17 +177,17 @@ namespace ZenlaTor
                         if (data[i].actions[j].isParking)
                         {
                             totalRow[SpeedColumn] = "Стоянка";
-                            string s1 = data[i].actions[j].Address;
+                            string parkAddress = data[i].actions[j].Address;
                             // The "%ingit" marker is stripped from the stored action too, so later
                             // readers of data see the cleaned address.
-                            if (s1.Contains("%ingit"))
+                            if (parkAddress.Contains("%ingit"))
                             {
-                                string newS = s1.Replace("%ingit", "");
-                                s1 = newS;
+                                string newS = parkAddress.Replace("%ingit", "");
+                                parkAddress = newS;
                                 data[i].actions[j].Address = newS;
                                 NameReplacer = true;
                             }
-                            totalRow[AddressColumn] = s1;
+                            totalRow[AddressColumn] = parkAddress;
                             totalRow[ParkLatColumn] = data[i].actions[j].lat;
                             totalRow[ParkLonColumn] = data[i].actions[j].lon;
                             totalRow[StartParkColumn] = 1;
@@ -380,9 +380,9 @@ namespace ZenlaTor
 
 
             }
-            catch (Exception e2)
+            catch (Exception ex)
             {
-                fmServer.OnError(e2);
+                fmServer.OnError(ex);
             }
         }
         

@@ -69,9 +69,9 @@ namespace ZenlaTor
             string res = ts.ToString();
             try
             {
-                string temp = ts.ToString().Replace(".", "д ");
-                temp = temp.Remove(temp.Length - 3);
-                res = temp;
+                string formatted = ts.ToString().Replace(".", "д ");
+                formatted = formatted.Remove(formatted.Length - 3);
+                res = formatted;
             }
             catch (Exception e)
             {
@@ -171,12 +171,12 @@ namespace ZenlaTor
                     row[TotalDistColumn] = info[i].dist;
                     row[TotalNumColumn] = info[i].count;
                     row[TotalAlarmColumn] = info[i].alarm_count;
-                    double val1 = 100.0 * info[i].time.TotalSeconds;
+                    double scaledZoneSeconds = 100.0 * info[i].time.TotalSeconds;
                     // This is the share of the report period spent in the zone. For example, 1 h
                     // in a 10 h period gives 100*3600/36000 = 10. If the period has zero length,
                     // the double division gives Infinity or NaN, not an exception.
-                    double val2 = (PrevToDate - PrevSinceDate).TotalSeconds;
-                    row[TotalProcColumn] = fmUtils.doubleToStr(val1/val2);
+                    double periodSeconds = (PrevToDate - PrevSinceDate).TotalSeconds;
+                    row[TotalProcColumn] = fmUtils.doubleToStr(scaledZoneSeconds/periodSeconds);
                     row[TotalZoneNameColumn] = info[i].Name;
                     row[TotalZoneTypeColumn] = zoneTypeToStr(info[i].type);
                     row[TotalTimeColumn] = info[i].time.ToString();

@@ -83,12 +83,12 @@ namespace ZenlaTor
 
                     if (frep == null) continue;
 
-                    System.Data.DataRow objvar;
+                    System.Data.DataRow objRow;
 
-                    objvar = this.objTable.NewRow();
-                    objvar[this.nObjUidColumn] = obj[i].Uid;
-                    objvar[this.nObjectNameColumn] = obj[i].Name;
-                    objvar[this.nPeriodColumn] = string.Format("{0} - {1}", PrevSinceDate.ToString("dd.MM.yy HH:mm"), PrevToDate.ToString("dd.MM.yy HH:mm"));
+                    objRow = this.objTable.NewRow();
+                    objRow[this.nObjUidColumn] = obj[i].Uid;
+                    objRow[this.nObjectNameColumn] = obj[i].Name;
+                    objRow[this.nPeriodColumn] = string.Format("{0} - {1}", PrevSinceDate.ToString("dd.MM.yy HH:mm"), PrevToDate.ToString("dd.MM.yy HH:mm"));
                     
                     string logoPath = FM_Library.fmServer.logoPath;
                     string companyPath = FM_Library.fmServer.companyPath;
@@ -98,10 +98,10 @@ namespace ZenlaTor
                     
                     if (companyInfo.Length > 0) companyName = companyInfo[0];                    
 
-                    objvar[this.nCompanyLogoColumn] = System.Drawing.Image.FromFile(logoPath);
-                    objvar[this.nCompanyNameColumn] = companyName;
+                    objRow[this.nCompanyLogoColumn] = System.Drawing.Image.FromFile(logoPath);
+                    objRow[this.nCompanyNameColumn] = companyName;
 
-                    this.objTable.Rows.Add(objvar);
+                    this.objTable.Rows.Add(objRow);
 
                     double totalSliv = 0, totalZapr = 0, totalDT = 0;
                     for (int k = 0; k < frep.Fuelings.Count; k++)
@@ -109,9 +109,7 @@ namespace ZenlaTor
                         System.Data.DataRow row;
                         row = this.dataTable.NewRow();
 
-                        string tm = frep.Fuelings[k].Time.ToString("dd.MM.yy HH:mm");
-
-                        row[this.TimeColumn] = tm;
+                        row[this.TimeColumn] = frep.Fuelings[k].Time.ToString("dd.MM.yy HH:mm");
                         row[this.BeforeColumn] = frep.Fuelings[k].beforeFuel;
                         row[this.AfterColumn] = frep.Fuelings[k].afterFuel;
                         row[this.SensorColumn] = frep.Fuelings[k].sensorName;
@@ -138,10 +136,10 @@ namespace ZenlaTor
                         }
                         else
                         {
-                            double z = Math.Abs(frep.Fuelings[k].Value);
+                            double slivValue = Math.Abs(frep.Fuelings[k].Value);
 
-                            row[this.SlivColumn] = z;                                 
-                            totalSliv += z;                          
+                            row[this.SlivColumn] = slivValue;                                 
+                            totalSliv += slivValue;                          
                         }
                         this.dataTable.Rows.Add(row);
                     }
