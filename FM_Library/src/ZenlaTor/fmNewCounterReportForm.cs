@@ -46,23 +46,23 @@ namespace ZenlaTor
         /// </summary>
         private bool equalsObjectsList(List<FM_Library.fmObject> list1, List<FM_Library.fmObject> list2)
         {
-            List<long> l1 = new List<long>();
-            List<long> l2 = new List<long>();
+            List<long> uids1 = new List<long>();
+            List<long> uids2 = new List<long>();
             if (list1.Count != list2.Count)
                 return false;
             else
             {
                 for (int i = 0; i < list1.Count; i++)
                 {
-                    l1.Add(list1[i].Uid);
-                    l2.Add(list2[i].Uid);
+                    uids1.Add(list1[i].Uid);
+                    uids2.Add(list2[i].Uid);
                 }
-                l1.Sort();
-                l2.Sort();
+                uids1.Sort();
+                uids2.Sort();
                 bool result = true;
-                for (int i = 0; i < l1.Count; i++)
+                for (int i = 0; i < uids1.Count; i++)
                 {
-                    if (l1[i] != l2[i])
+                    if (uids1[i] != uids2[i])
                     {
                         result = false;
                         break;
@@ -110,8 +110,8 @@ namespace ZenlaTor
                 {
                     // The value for each Uid is expected to be a List of CounterDayReportClass. A
                     // missing key gives null and the object is skipped.
-                    List<FM_Library.CounterDayReportClass> dr = (List<FM_Library.CounterDayReportClass>)data[obj[i].Uid];
-                    if (dr == null) continue;
+                    List<FM_Library.CounterDayReportClass> dayReports = (List<FM_Library.CounterDayReportClass>)data[obj[i].Uid];
+                    if (dayReports == null) continue;
 
                     System.Data.DataRow newRow = objTable.NewRow();
 
@@ -133,12 +133,12 @@ namespace ZenlaTor
                     
                     // An object with an empty list still gets a header row, but with no counter
                     // names or totals.
-                    if (dr.Count == 0)
+                    if (dayReports.Count == 0)
                     {
                         objTable.Rows.Add(newRow);
                         continue;
                     }
-                    else //dr.Count > 0
+                    else //dayReports.Count > 0
                     {
                         int counter = 0;
                         FM_Library.fmCounterSensorClass counterSensor1 = null;
@@ -154,13 +154,13 @@ namespace ZenlaTor
                             if (obj[i].Sensors[j].SensorType == FM_Library.fmSensorTypeEnum.ST_Counter)
                             {
                                 counter++;
-                                if (dr[0].Counter1Id == obj[i].Sensors[j].SensorId)
+                                if (dayReports[0].Counter1Id == obj[i].Sensors[j].SensorId)
                                     counterSensor1 = (FM_Library.fmCounterSensorClass)obj[i].Sensors[j];
-                                if (dr[0].Counter2Id == obj[i].Sensors[j].SensorId)
+                                if (dayReports[0].Counter2Id == obj[i].Sensors[j].SensorId)
                                     counterSensor2 = (FM_Library.fmCounterSensorClass)obj[i].Sensors[j];
-                                if (dr[0].Counter3Id == obj[i].Sensors[j].SensorId)
+                                if (dayReports[0].Counter3Id == obj[i].Sensors[j].SensorId)
                                     counterSensor3 = (FM_Library.fmCounterSensorClass)obj[i].Sensors[j];
-                                if (dr[0].Counter4Id == obj[i].Sensors[j].SensorId)
+                                if (dayReports[0].Counter4Id == obj[i].Sensors[j].SensorId)
                                     counterSensor4 = (FM_Library.fmCounterSensorClass)obj[i].Sensors[j];
                             }
                         }
@@ -203,15 +203,15 @@ namespace ZenlaTor
                         double end_c1 = 0;
                         double end_c2 = 0;
 
-                        DateTime firstDate = dr[0].Day;
+                        DateTime firstDate = dayReports[0].Day;
 
-                        double start_c1 = dr[0].StartCounter1Value;
-                        double start_c2 = dr[0].StartCounter2Value;
+                        double start_c1 = dayReports[0].StartCounter1Value;
+                        double start_c2 = dayReports[0].StartCounter2Value;
 
                         List<FM_Library.CounterDayReportClass> monthLine = new List<FM_Library.CounterDayReportClass>();
 
                         //Составление строк отчета
-                        for (int j = 0; j < dr.Count; j++)
+                        for (int j = 0; j < dayReports.Count; j++)
                         {
                             // Month mode groups consecutive days by month number only. Days with
                             // the same month in different years fall into one group if they are
@@ -219,19 +219,19 @@ namespace ZenlaTor
                             if (SplitMonthCheckBox.Checked)
                             {
 
-                                if (dr[j].Day.Month == firstDate.Month)
+                                if (dayReports[j].Day.Month == firstDate.Month)
                                 {
-                                    sum_month_part_c1 += dr[j].Counter1Value;
-                                    sum_month_part_c2 += dr[j].Counter2Value;
-                                    monthLine.Add(dr[j]);
+                                    sum_month_part_c1 += dayReports[j].Counter1Value;
+                                    sum_month_part_c2 += dayReports[j].Counter2Value;
+                                    monthLine.Add(dayReports[j]);
                                 }
                                 // A row is written when the month changes or the last day is
                                 // reached. On the last day of an unchanged month, that day has
                                 // already been added above.
-                                if ((dr[j].Day.Month != firstDate.Month) || (j == (dr.Count - 1)))
+                                if ((dayReports[j].Day.Month != firstDate.Month) || (j == (dayReports.Count - 1)))
                                 {
-                                    end_c2 = dr[j].EndCounter2Value;
-                                    end_c1 = dr[j].EndCounter1Value;
+                                    end_c2 = dayReports[j].EndCounter2Value;
+                                    end_c1 = dayReports[j].EndCounter1Value;
                                     System.Data.DataRow row = dataTable.NewRow();
                                     row[ObRelUidColumn] = objectId;
                                     row[TimeColumn] = firstDate.ToString("MMMM yyyy");
@@ -255,16 +255,16 @@ namespace ZenlaTor
                                     sum_month_part_c1 = 0;
                                     sum_month_part_c2 = 0;
 
-                                    sum_month_part_c1 += dr[j].Counter1Value;
-                                    sum_month_part_c2 += dr[j].Counter2Value;
+                                    sum_month_part_c1 += dayReports[j].Counter1Value;
+                                    sum_month_part_c2 += dayReports[j].Counter2Value;
                                     
                                     monthLine.Clear();
-                                    monthLine.Add(dr[j]);
-                                    if ((j == (dr.Count - 1)) && (dr[j].Day.Month != firstDate.Month))
+                                    monthLine.Add(dayReports[j]);
+                                    if ((j == (dayReports.Count - 1)) && (dayReports[j].Day.Month != firstDate.Month))
                                     {
                                         System.Data.DataRow lastRow = dataTable.NewRow();
                                         lastRow[ObRelUidColumn] = objectId;
-                                        lastRow[TimeColumn] = dr[j].Day.ToString("MMMM yyyy");
+                                        lastRow[TimeColumn] = dayReports[j].Day.ToString("MMMM yyyy");
                                         lastRow[Count1Column] = sum_month_part_c1;
                                         lastRow[Count2Column] = sum_month_part_c2;
                                         if (UseSubcheckBox.Checked && counterSensor1 != null)
@@ -276,7 +276,7 @@ namespace ZenlaTor
                                         }
                                         dataTable.Rows.Add(lastRow);
                                     }
-                                    firstDate = dr[j].Day;
+                                    firstDate = dayReports[j].Day;
                                 }
                             }
                             //если отчет не по месяцам, то добавляется строка каждый день
@@ -285,27 +285,27 @@ namespace ZenlaTor
                                
                                 System.Data.DataRow row = dataTable.NewRow();
                                 row[ObRelUidColumn] = objectId;
-                                row[TimeColumn] = dr[j].Day.ToShortDateString();
-                                row[Count1Column] = dr[j].Counter1Value;
-                                row[Count2Column] = dr[j].Counter2Value;
+                                row[TimeColumn] = dayReports[j].Day.ToShortDateString();
+                                row[Count1Column] = dayReports[j].Counter1Value;
+                                row[Count2Column] = dayReports[j].Counter2Value;
                                 if (UseSubcheckBox.Checked)
                                 {
                                     if (counterSensor1 != null)
                                     {
                                         if (counterSensor1.subCounter == 1)
-                                            row[Count1Column] = dr[j].Counter1Value - dr[j].Counter2Value;
+                                            row[Count1Column] = dayReports[j].Counter1Value - dayReports[j].Counter2Value;
                                         if (counterSensor1.subCounter == 2)
-                                            row[Count1Column] = dr[j].Counter2Value - dr[j].Counter1Value;
+                                            row[Count1Column] = dayReports[j].Counter2Value - dayReports[j].Counter1Value;
                                     }
                                    
                                 }
                                 dataTable.Rows.Add(row);
                             }
                             
-                            sum_c1 += dr[j].Counter1Value;
-                            sum_c2 += dr[j].Counter2Value;
+                            sum_c1 += dayReports[j].Counter1Value;
+                            sum_c2 += dayReports[j].Counter2Value;
 
-                            fillGraph(objectId, dr[j].Graph, counterSensor1);
+                            fillGraph(objectId, dayReports[j].Graph, counterSensor1);
                         }
                         // Totals cover every day, whatever the split, and they go to the row added
                         // last for this object.
@@ -333,16 +333,16 @@ namespace ZenlaTor
                             // This reads back every graphTable row for the object, so the days
                             // that fillGraph added in this loop form one graph.
                             getGraphPoints(obj[i].Uid, true, out xVals, out yVals, out yVals2);
-                            ZenlaTor.fmReportGraphForm gr = new fmReportGraphForm();
+                            ZenlaTor.fmReportGraphForm graphForm = new fmReportGraphForm();
                             // The first graph is drawn only when the first counter is matched.
                             // The second getGraph call writes to the same file name and replaces
                             // the first picture in nGraphColumn.
                             if (counterSensor1 != null)
-                                objTable.Rows[objTable.Rows.Count - 1][nGraphColumn] = gr.getGraph(graphPicName, true, xVals, 
+                                objTable.Rows[objTable.Rows.Count - 1][nGraphColumn] = graphForm.getGraph(graphPicName, true, xVals, 
                                     yVals, counterSensor1.CalibrationUnits, counterSensor1.Name, "Дата приема");
                             if (counterSensor2 != null && !UseSubcheckBox.Checked)
                             {
-                                objTable.Rows[objTable.Rows.Count - 1][nGraphColumn] = gr.getGraph(graphPicName, true, xVals,
+                                objTable.Rows[objTable.Rows.Count - 1][nGraphColumn] = graphForm.getGraph(graphPicName, true, xVals,
                                     yVals2, counterSensor2.CalibrationUnits, counterSensor2.Name, "Дата приема");
                             }
                         }
@@ -360,7 +360,7 @@ namespace ZenlaTor
         /// shape of the rows depends on the GraphcomboBox index. Any exception, including an empty
         /// point list reaching a split method, is passed to OnError, and processing continues.
         /// </summary>
-        private void fillGraph(long SensUid, FM_Library.fmGraphInfoClass graph, FM_Library.fmCounterSensorClass cr1)
+        private void fillGraph(long SensUid, FM_Library.fmGraphInfoClass graph, FM_Library.fmCounterSensorClass counterSensor)
         {
             try
             {
@@ -380,9 +380,9 @@ namespace ZenlaTor
                         // In subtraction mode only the difference is plotted, and Y2 is
                         // zero-filled so all three lists stay the same length. If subCounter is
                         // neither 1 nor 2, y_data1 gets no entry, and indexing it below can throw.
-                        if (cr1.subCounter == 1)
+                        if (counterSensor.subCounter == 1)
                             y_data1.Add(graph.normListPoint[i].Y - graph.normListPoint[i].Y2);
-                        if (cr1.subCounter == 2)
+                        if (counterSensor.subCounter == 2)
                             y_data1.Add(graph.normListPoint[i].Y2 - graph.normListPoint[i].Y);
 
                         y_data2.Add(0);
@@ -396,26 +396,26 @@ namespace ZenlaTor
                     case 0:
                         for (int i = 0; i < x_data.Count; i++)
                         {
-                            System.Data.DataRow newRow1 = graphTable.NewRow();
+                            System.Data.DataRow graphRow = graphTable.NewRow();
 
                             // X and Y are stored as strings formatted for the current culture.
                             // getGraphPoints converts them back with the same culture.
-                            newRow1[XColumn] = x_data[i].ToString();
-                            newRow1[YColumn] = y_data1[i].ToString();
-                            newRow1[Y2Column] = y_data2[i].ToString();
+                            graphRow[XColumn] = x_data[i].ToString();
+                            graphRow[YColumn] = y_data1[i].ToString();
+                            graphRow[Y2Column] = y_data2[i].ToString();
                             
-                            newRow1[graphSensUidColumn] = SensUid;
-                            graphTable.Rows.Add(newRow1);
+                            graphRow[graphSensUidColumn] = SensUid;
+                            graphTable.Rows.Add(graphRow);
                         }
                         break;
                     case 1:
-                        minutesSplit(SensUid, cr1, x_data, y_data1, y_data2);
+                        minutesSplit(SensUid, counterSensor, x_data, y_data1, y_data2);
                         break;
                     case 2:
-                        hoursSplit(SensUid, cr1, x_data, y_data1, y_data2);
+                        hoursSplit(SensUid, counterSensor, x_data, y_data1, y_data2);
                         break;
                     case 3:
-                        daySplit(SensUid, cr1, x_data, y_data1, y_data2);
+                        daySplit(SensUid, counterSensor, x_data, y_data1, y_data2);
                         break;
                 }
 
@@ -431,7 +431,7 @@ namespace ZenlaTor
         /// hoursSplit, only the unit is seconds. See hoursSplit for a worked example. If x_data is
         /// empty, x_data[0] throws, and the try in fillGraph catches it.
         /// </summary>
-        private void minutesSplit(long SensUid, FM_Library.fmCounterSensorClass cr1, 
+        private void minutesSplit(long SensUid, FM_Library.fmCounterSensorClass counterSensor, 
             List<DateTime> x_data, List<double> y1, List<double> y2)
         {
             // The bucket key is the first reading's time truncated to the minute. A reading joins
@@ -452,10 +452,10 @@ namespace ZenlaTor
             for (int i = 0; i < x_data.Count - 1; i++)
             {
                 
-                DateTime curr = new DateTime(x_data[i].Year, x_data[i].Month, x_data[i].Day, x_data[i].Hour, x_data[i].Minute, 0);
+                DateTime readingBucket = new DateTime(x_data[i].Year, x_data[i].Month, x_data[i].Day, x_data[i].Hour, x_data[i].Minute, 0);
                 // The second-to-last reading is forced into the else branch. This makes sure the
                 // open bucket is written out even when it never crosses a boundary.
-                if ((currentValue == curr) && (i != x_data.Count - 2))
+                if ((currentValue == readingBucket) && (i != x_data.Count - 2))
                 {
                     value_list.Add(x_data[i]);
                     part1_list.Add(y1[i]);
@@ -481,41 +481,41 @@ namespace ZenlaTor
                         if (part2_list[j + 1] - part2_list[j] >= 0)
                             current_val2 += (part2_list[j + 1] - part2_list[j]);
                     }
-                    DateTime sec = currentValue;
+                    DateTime bucketStart = currentValue;
                     double last = part1_list[part1_list.Count - 1];
                     double currVal = y1[i];
                    
                     double last2 = part2_list[part2_list.Count - 1];
                     double curr2 = y2[i];
 
-                    double sec1_part1 = 0;
-                    double sec1_part2 = 0;
+                    double rate1 = 0;
+                    double rate2 = 0;
 
                     // The rate and the carry are worked out only at a real boundary. On the
                     // closing reading both sobs parts stay 0, because no next bucket follows.
                     if (i != x_data.Count - 2)
                     {
-                        TimeSpan s = x_data[i] - value_list[value_list.Count-1];
-                        double m = currVal - last;
-                        double m1 = curr2 - last2;
+                        TimeSpan gap = x_data[i] - value_list[value_list.Count-1];
+                        double gain1 = currVal - last;
+                        double gain2 = curr2 - last2;
                         // A negative difference across the boundary is read as the counter
                         // starting again from zero. The new reading itself is then taken as the
                         // amount gained.
-                        if (m < 0)
-                            m = currVal;
-                        if (m1 < 0)
-                            m1 = curr2;
+                        if (gain1 < 0)
+                            gain1 = currVal;
+                        if (gain2 < 0)
+                            gain2 = curr2;
                         // The rate is per second over the gap between the last reading of the old
                         // bucket and the first reading of the new one. If both readings share a
                         // timestamp, TotalSeconds is 0 and the rate becomes infinite or NaN.
-                        sec1_part1 = m / s.TotalSeconds;
-                        sec1_part2 = m1 / s.TotalSeconds;
+                        rate1 = gain1 / gap.TotalSeconds;
+                        rate2 = gain2 / gap.TotalSeconds;
 
                         currentValue = new DateTime(x_data[i].Year, x_data[i].Month, x_data[i].Day, x_data[i].Hour, x_data[i].Minute, 0);
                         // This is the share of the gap that falls before the boundary, added to
                         // the bucket that is closing.
-                        sobs_part1 = (currentValue-value_list[value_list.Count-1]).TotalSeconds * sec1_part1;
-                        sobs_part2 = (currentValue - value_list[value_list.Count - 1]).TotalSeconds * sec1_part2;
+                        sobs_part1 = (currentValue-value_list[value_list.Count-1]).TotalSeconds * rate1;
+                        sobs_part2 = (currentValue - value_list[value_list.Count - 1]).TotalSeconds * rate2;
                     }
                     else
                     {
@@ -528,9 +528,9 @@ namespace ZenlaTor
                     current_val2 += (sobs_hour_part2 + sobs_part2);
 
                     System.Data.DataRow newRow = graphTable.NewRow();
-                    // The row is labelled with the bucket's start time (sec), not with the new
+                    // The row is labelled with the bucket's start time (bucketStart), not with the new
                     // currentValue.
-                    newRow[XColumn] = sec.ToString();
+                    newRow[XColumn] = bucketStart.ToString();
 
 
                     newRow[YColumn] = current_val1.ToString();
@@ -550,8 +550,8 @@ namespace ZenlaTor
 
                     // This is the share of the gap after the boundary. It is kept back and added
                     // to the next bucket's row.
-                    sobs_hour_part1 = (x_data[i] - currentValue).TotalSeconds * sec1_part1;
-                    sobs_hour_part2 = (x_data[i] - currentValue).TotalSeconds * sec1_part2;
+                    sobs_hour_part1 = (x_data[i] - currentValue).TotalSeconds * rate1;
+                    sobs_hour_part2 = (x_data[i] - currentValue).TotalSeconds * rate2;
                 }
             }
         }
@@ -560,11 +560,11 @@ namespace ZenlaTor
         /// Splits the readings into one graph row per clock hour. Each row holds the increase in Y
         /// and Y2 inside that hour. The increase across a gap that spans an hour boundary is shared
         /// out by linear rate. Example with readings 10:20=5, 10:50=8, 11:10=12, 12:10=20: bucket
-        /// 10:00 sums its step 8-5=3. The gap 10:50→11:10 has m=4 over 1/3 h, a rate of 12 per
+        /// 10:00 sums its step 8-5=3. The gap 10:50→11:10 has gain1=4 over 1/3 h, a rate of 12 per
         /// hour. Of that gap, 1/6 h ×12 = 2 goes to 10:00, giving a row of 5. The other 2 is
         /// carried to the 11:00 row.
         /// </summary>
-        private void hoursSplit(long SensUid, FM_Library.fmCounterSensorClass cr1,
+        private void hoursSplit(long SensUid, FM_Library.fmCounterSensorClass counterSensor,
             List<DateTime> x_data, List<double> y1, List<double> y2)
         {
             DateTime currentValue = new DateTime(x_data[0].Year, x_data[0].Month, x_data[0].Day, x_data[0].Hour, 0, 0);
@@ -589,8 +589,8 @@ namespace ZenlaTor
             for (int i = 0; i < x_data.Count - 1; i++)
             {
 
-                DateTime curr = new DateTime(x_data[i].Year, x_data[i].Month, x_data[i].Day, x_data[i].Hour, 0, 0);
-                if ((currentValue == curr) && (i != x_data.Count - 2))
+                DateTime readingBucket = new DateTime(x_data[i].Year, x_data[i].Month, x_data[i].Day, x_data[i].Hour, 0, 0);
+                if ((currentValue == readingBucket) && (i != x_data.Count - 2))
                 {
                     value_list.Add(x_data[i]);
                     part1_list.Add(y1[i]);
@@ -614,32 +614,32 @@ namespace ZenlaTor
                         if (part2_list[j + 1] - part2_list[j] >= 0)
                                  current_val2 += (part2_list[j+1] - part2_list[j]);
                     }
-                    DateTime sec = currentValue;
+                    DateTime bucketStart = currentValue;
                     double last = part1_list[part1_list.Count - 1];
                     double currVal = y1[i];
                     double last2 = part2_list[part2_list.Count - 1];
                     double curr2 = y2[i];
-                    double sec1_part1 = 0;
-                    double sec1_part2 = 0;
+                    double rate1 = 0;
+                    double rate2 = 0;
 
                     if (i != x_data.Count - 2)
                     {
-                        TimeSpan s = x_data[i] - value_list[value_list.Count - 1];
-                        double m = currVal - last;
-                        double m1 = curr2 - last2;
-                        if (m < 0)
-                            m = currVal;
-                        if (m1 < 0)
-                            m1 = curr2;
+                        TimeSpan gap = x_data[i] - value_list[value_list.Count - 1];
+                        double gain1 = currVal - last;
+                        double gain2 = curr2 - last2;
+                        if (gain1 < 0)
+                            gain1 = currVal;
+                        if (gain2 < 0)
+                            gain2 = curr2;
                         // The rate is per hour. The carried shares below use TotalHours, so the
                         // units match.
-                        sec1_part1 = m / s.TotalHours;
-                        sec1_part2 = m1 / s.TotalHours;
+                        rate1 = gain1 / gap.TotalHours;
+                        rate2 = gain2 / gap.TotalHours;
 
                         currentValue = new DateTime(x_data[i].Year, x_data[i].Month, x_data[i].Day, x_data[i].Hour, 0, 0);
                         //накручиваем к существующему показанию в пред. часе
-                        sobs_part1 = (currentValue - value_list[value_list.Count - 1]).TotalHours * sec1_part1;
-                        sobs_part2 = (currentValue - value_list[value_list.Count - 1]).TotalHours * sec1_part2;
+                        sobs_part1 = (currentValue - value_list[value_list.Count - 1]).TotalHours * rate1;
+                        sobs_part2 = (currentValue - value_list[value_list.Count - 1]).TotalHours * rate2;
                     }
                     else
                     {
@@ -650,7 +650,7 @@ namespace ZenlaTor
                     current_val2 += (sobs_hour_part2 + sobs_part2);
 
                     System.Data.DataRow newRow = graphTable.NewRow();
-                    newRow[XColumn] = sec.ToString();
+                    newRow[XColumn] = bucketStart.ToString();
 
 
                     newRow[YColumn] = current_val1.ToString();
@@ -662,7 +662,7 @@ namespace ZenlaTor
                     // Only the first emitted row is remembered.
                     if (v_count == 0)
                     {
-                        prevValue = sec;
+                        prevValue = bucketStart;
                         prev_val = current_val1;
                         prev_val2 = current_val2;
                     }
@@ -675,8 +675,8 @@ namespace ZenlaTor
                     part1_list.Add(y1[i]);
                     part2_list.Add(y2[i]);
 
-                    sobs_hour_part1 = (x_data[i] - currentValue).TotalHours * sec1_part1;
-                    sobs_hour_part2 = (x_data[i] - currentValue).TotalHours * sec1_part2;
+                    sobs_hour_part1 = (x_data[i] - currentValue).TotalHours * rate1;
+                    sobs_hour_part2 = (x_data[i] - currentValue).TotalHours * rate2;
                 }
             }
             // With exactly one row, a copy of it is added one hour later. This gives the graph two
@@ -699,7 +699,7 @@ namespace ZenlaTor
         /// The per-day version of hoursSplit. It uses midnight as the bucket key and TotalDays for
         /// the rate and carry. A single-row result gets a copy one day later.
         /// </summary>
-        private void daySplit(long SensUid, FM_Library.fmCounterSensorClass cr1,
+        private void daySplit(long SensUid, FM_Library.fmCounterSensorClass counterSensor,
             List<DateTime> x_data, List<double> y1, List<double> y2)
         {
             DateTime currentValue = new DateTime(x_data[0].Year, x_data[0].Month, x_data[0].Day, 0, 0, 0);
@@ -720,8 +720,8 @@ namespace ZenlaTor
             for (int i = 0; i < x_data.Count - 1; i++)
             {
 
-                DateTime curr = new DateTime(x_data[i].Year, x_data[i].Month, x_data[i].Day, 0, 0, 0);
-                if ((currentValue == curr) && (i != x_data.Count - 2))
+                DateTime readingBucket = new DateTime(x_data[i].Year, x_data[i].Month, x_data[i].Day, 0, 0, 0);
+                if ((currentValue == readingBucket) && (i != x_data.Count - 2))
                 {
                     value_list.Add(x_data[i]);
                     part1_list.Add(y1[i]);
@@ -746,31 +746,31 @@ namespace ZenlaTor
                         if (part2_list[j + 1] - part2_list[j] >= 0)
                                  current_val2 += (part2_list[j+1] - part2_list[j]);
                     }
-                    DateTime sec = currentValue;
+                    DateTime bucketStart = currentValue;
                     double last = part1_list[part1_list.Count - 1];
                     double currVal = y1[i];
                     double last2 = part2_list[part2_list.Count - 1];
                     double curr2 = y2[i];
-                    double sec1_part1 = 0;
-                    double sec1_part2 = 0;
+                    double rate1 = 0;
+                    double rate2 = 0;
 
                     if (i != x_data.Count - 2)
                     {
-                        TimeSpan s = x_data[i] - value_list[value_list.Count - 1];
-                        double m = currVal - last;
-                        double m1 = curr2 - last2;
-                        if (m < 0)
-                            m = currVal;
-                        if (m1 < 0)
-                            m1 = curr2;
+                        TimeSpan gap = x_data[i] - value_list[value_list.Count - 1];
+                        double gain1 = currVal - last;
+                        double gain2 = curr2 - last2;
+                        if (gain1 < 0)
+                            gain1 = currVal;
+                        if (gain2 < 0)
+                            gain2 = curr2;
                         // The rate is per day. It pairs with the TotalDays shares on both sides of
                         // midnight.
-                        sec1_part1 = m / s.TotalDays;
-                        sec1_part2 = m1 / s.TotalDays;
+                        rate1 = gain1 / gap.TotalDays;
+                        rate2 = gain2 / gap.TotalDays;
 
                         currentValue = new DateTime(x_data[i].Year, x_data[i].Month, x_data[i].Day, 0, 0, 0);
-                        sobs_part1 = (currentValue - value_list[value_list.Count - 1]).TotalDays * sec1_part1;
-                        sobs_part2 = (currentValue - value_list[value_list.Count - 1]).TotalDays * sec1_part2;
+                        sobs_part1 = (currentValue - value_list[value_list.Count - 1]).TotalDays * rate1;
+                        sobs_part2 = (currentValue - value_list[value_list.Count - 1]).TotalDays * rate2;
                     }
                     else
                     {
@@ -781,7 +781,7 @@ namespace ZenlaTor
                     current_val2 += (sobs_hour_part2 + sobs_part2);
 
                     System.Data.DataRow newRow = graphTable.NewRow();
-                    newRow[XColumn] = sec.ToString();
+                    newRow[XColumn] = bucketStart.ToString();
 
 
                     newRow[YColumn] = current_val1.ToString();
@@ -792,7 +792,7 @@ namespace ZenlaTor
 
                     if (v_count == 0)
                     {
-                        prevValue = sec;
+                        prevValue = bucketStart;
                         prev_val = current_val1;
                         prev_val2 = current_val2;
                     }
@@ -805,8 +805,8 @@ namespace ZenlaTor
                     part1_list.Add(y1[i]);
                     part2_list.Add(y2[i]);
 
-                    sobs_hour_part1 = (x_data[i] - currentValue).TotalDays * sec1_part1;
-                    sobs_hour_part2 = (x_data[i] - currentValue).TotalDays * sec1_part2;
+                    sobs_hour_part1 = (x_data[i] - currentValue).TotalDays * rate1;
+                    sobs_hour_part2 = (x_data[i] - currentValue).TotalDays * rate2;
                 }
 
             }
