@@ -113,20 +113,20 @@ namespace ZenlaTor
         /// </summary>
         bool equalsObjectsList(List<fmObject> list1, List<fmObject> list2)
         {
-            List<long> list11 = new List<long>();
-            List<long> list22 = new List<long>();
+            List<long> uids1 = new List<long>();
+            List<long> uids2 = new List<long>();
             if (list1.Count != list2.Count) return false;
             for (int i = 0; i < list1.Count; i++)
             {
-                list11.Add(list1[i].Uid);
-                list22.Add(list2[i].Uid);
+                uids1.Add(list1[i].Uid);
+                uids2.Add(list2[i].Uid);
             }
-            list11.Sort();
-            list22.Sort();
+            uids1.Sort();
+            uids2.Sort();
             bool equal = true;
-            for (int i = 0; i < list11.Count; i++)
+            for (int i = 0; i < uids1.Count; i++)
             {
-                if (list11[i] != list22[i])
+                if (uids1[i] != uids2[i])
                 {
                     equal = false;
                     break;
@@ -145,9 +145,9 @@ namespace ZenlaTor
             String ret = ts.ToString();
             try
             {
-                String tmp = ts.ToString().Replace(".", "д ");
-                tmp = tmp.Remove(tmp.Length - 3, 3);
-                ret = tmp;
+                String formatted = ts.ToString().Replace(".", "д ");
+                formatted = formatted.Remove(formatted.Length - 3, 3);
+                ret = formatted;
             }
             catch (Exception e)
             {
@@ -614,34 +614,34 @@ namespace ZenlaTor
                         continue;
 
                     TimeSpan dayLenght = new TimeSpan(24, 0, 0);
-                    DataRow myRow = objTable.NewRow();
-                    myRow[nObjUidColumn] = obj[j].Uid;
-                    myRow[nObjectNameColumn] = obj[j].Name;
-                    myRow[VisiblePrintColumn] = 1;
-                    if (!PrintCheckBox.Checked) myRow[VisiblePrintColumn] = 0;
+                    DataRow objRow = objTable.NewRow();
+                    objRow[nObjUidColumn] = obj[j].Uid;
+                    objRow[nObjectNameColumn] = obj[j].Name;
+                    objRow[VisiblePrintColumn] = 1;
+                    if (!PrintCheckBox.Checked) objRow[VisiblePrintColumn] = 0;
 
-                    myRow[nPeriodColumn] =
+                    objRow[nPeriodColumn] =
                         String.Format("{0} - {1}", PrevSinceDate.ToString("dd.MM.yy HH:mm"), PrevToDate.ToString("dd.MM.yy HH:mm"));
 
                     String logoPath = fmServer.logoPath;
 
-                    String fname = fmServer.companyPath;
+                    String companyPath = fmServer.companyPath;
 
                     // The company file is read once per object. Its first line is the header name,
                     // and the fixed default name is kept when the file is empty.
-                    String[] strings = File.ReadAllLines(fname, Encoding.Default);
+                    String[] companyLines = File.ReadAllLines(companyPath, Encoding.Default);
 
                     String companyName = "ООО \"Пример\"";
 
-                    if (strings.Length > 0) companyName = strings[0];
+                    if (companyLines.Length > 0) companyName = companyLines[0];
 
-                    myRow[nCompanyLogoColumn] = Image.FromFile(logoPath);
-                    myRow[nCompanyNameColumn] = companyName;
+                    objRow[nCompanyLogoColumn] = Image.FromFile(logoPath);
+                    objRow[nCompanyNameColumn] = companyName;
 
                     // objTable has a unique constraint on nObjUidColumn. The same Uid appearing
                     // twice in obj throws here, and the outer catch then stops the fill. From this
                     // point, Rows[Count - 1] is the row just added.
-                    objTable.Rows.Add(myRow);
+                    objTable.Rows.Add(objRow);
                     long obUid = obj[j].Uid;
 
                     double totalDist = 0;

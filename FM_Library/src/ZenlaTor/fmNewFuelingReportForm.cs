@@ -84,27 +84,27 @@ namespace ZenlaTor
         /// </summary>
         private bool equalsObjectsList(List<fmObject> list1, List<fmObject> list2)
         {
-            List<long> list3 = new List<long>();
-            List<long> list4 = new List<long>();
+            List<long> uids1 = new List<long>();
+            List<long> uids2 = new List<long>();
             if (list1.Count != list2.Count) return false;
             for (int i = 0; i < list1.Count; i++)
             {
-                list3.Add(((fmObject)list1[i]).Uid);
-                list4.Add(((fmObject)list2[i]).Uid);
+                uids1.Add(list1[i].Uid);
+                uids2.Add(list2[i].Uid);
             }
-            list3.Sort();
-            list4.Sort();
-            bool flag = true;
-            for (int j = 0; j < list3.Count; j++)
+            uids1.Sort();
+            uids2.Sort();
+            bool equal = true;
+            for (int j = 0; j < uids1.Count; j++)
             {
-                if (list3[j] != list4[j])
+                if (uids1[j] != uids2[j])
                 {
-                    flag = false;
+                    equal = false;
                     break;
                 }
             }
 
-            return flag;
+            return equal;
         }
 
 
@@ -130,16 +130,16 @@ namespace ZenlaTor
                         continue;
                     }
 
-                    DataRow row1 = this.objTable.NewRow();
+                    DataRow objRow = this.objTable.NewRow();
 
                     // nObjUidColumn has a unique constraint. An object Uid appearing twice in obj
                     // throws here, and the catch ends the whole loop, leaving earlier rows in
                     // place.
-                    row1[this.nObjUidColumn] = obj[k].Uid;
-                    row1[this.nObjectNameColumn] = obj[k].Name;
+                    objRow[this.nObjUidColumn] = obj[k].Uid;
+                    objRow[this.nObjectNameColumn] = obj[k].Name;
                     // The period text comes from PrevSinceDate and PrevToDate, which the caller is
                     // expected to set before this call.
-                    row1[this.nPeriodColumn] =
+                    objRow[this.nPeriodColumn] =
                         string.Format("{0} - {1}", this.PrevSinceDate.ToString("dd.MM.yy HH:mm"), this.PrevToDate.ToString("dd.MM.yy HH:mm"));
 
                     string logoPath = fmServer.logoPath;
@@ -154,10 +154,10 @@ namespace ZenlaTor
                     // name is only used when the file has no lines.
                     if (lines.Length > 0) companyName = lines[0];
 
-                    row1[this.nCompanyLogoColumn] = Image.FromFile(logoPath);
-                    row1[this.nCompanyNameColumn] = companyName;
+                    objRow[this.nCompanyLogoColumn] = Image.FromFile(logoPath);
+                    objRow[this.nCompanyNameColumn] = companyName;
 
-                    this.objTable.Rows.Add(row1);
+                    this.objTable.Rows.Add(objRow);
 
                     // zapSumm is never added to; the fill-up total is kept in total.
                     double slivSumm = 0;

@@ -133,20 +133,20 @@ namespace ZenlaTor
                     fmFuelObjectInfo info = data.Find(d => d != null && d.objUid == obj[n].Uid);
                     if (info == null) continue;
 
-                    DataRow row1 = this.objTable.NewRow();
-                    row1[this.nObjUidColumn] = obj[n].Uid;
-                    row1[this.nObjectNameColumn] = obj[n].Name;
-                    row1[this.nModelColumn] = obj[n].Model;
-                    row1[this.nMotoHoursFuelColumn] = obj[n].MotoHoursFuel;
-                    row1[this.nPeriodColumn] =
+                    DataRow objRow = this.objTable.NewRow();
+                    objRow[this.nObjUidColumn] = obj[n].Uid;
+                    objRow[this.nObjectNameColumn] = obj[n].Name;
+                    objRow[this.nModelColumn] = obj[n].Model;
+                    objRow[this.nMotoHoursFuelColumn] = obj[n].MotoHoursFuel;
+                    objRow[this.nPeriodColumn] =
                         string.Format("{0} - {1}", this.PrevSinceDate.ToString("dd.MM.yy HH:mm"), this.PrevToDate.ToString("dd.MM.yy HH:mm"));
 
                     string[] lines = File.ReadAllLines(fmServer.companyPath, Encoding.Default);
                     string companyName = "ООО \"Северная Линия\"";
                     if (lines.Length > 0) companyName = lines[0];
-                    row1[this.nCompanyLogoColumn] = Image.FromFile(fmServer.logoPath);
-                    row1[this.nCompanyNameColumn] = companyName;
-                    this.objTable.Rows.Add(row1);
+                    objRow[this.nCompanyLogoColumn] = Image.FromFile(fmServer.logoPath);
+                    objRow[this.nCompanyNameColumn] = companyName;
+                    this.objTable.Rows.Add(objRow);
 
                     for (int i = 0; i < info.sensorsInfo.Count; i++)
                     {
@@ -167,45 +167,45 @@ namespace ZenlaTor
                             moto += day.motoTime;
                             holost += day.holostMotoTime;
 
-                            DataRow row = this.dataTable.NewRow();
-                            row[this.dSensUidColumn] = sensKey;
-                            row[this.DateColumn] = day.date.ToString("dd.MM.yy");
-                            row[this.StartFuelColumn] = Math.Round(day.start_fuel, 2);
-                            row[this.StopFuelColumn] = Math.Round(day.stop_fuel, 2);
-                            row[this.FuelColumn] = Math.Round(day.fuel, 2);
-                            row[this.ZaprColumn] = Math.Round(day.zapr, 2);
-                            row[this.SlivColumn] = Math.Round(day.sliv, 2);
-                            row[this.DistColumn] = Math.Round(day.dist, 2);
-                            row[this.DistFuelColumn] = Math.Round(day.dist_fuel, 2);
-                            row[this.RunTimeColumn] = timeSpanToStr(day.run_time);
-                            row[this.MotoTimeColumn] = timeSpanToStr(day.motoTime);
-                            row[this.HolostMotoTimeColumn] = timeSpanToStr(day.holostMotoTime);
-                            row[this.HolhodFuelColumn] = Math.Round(day.holhod_fuel, 2);
-                            row[this.NormFuelColumn] = Math.Round(day.norm_fuel, 2);
-                            this.dataTable.Rows.Add(row);
+                            DataRow dayRow = this.dataTable.NewRow();
+                            dayRow[this.dSensUidColumn] = sensKey;
+                            dayRow[this.DateColumn] = day.date.ToString("dd.MM.yy");
+                            dayRow[this.StartFuelColumn] = Math.Round(day.start_fuel, 2);
+                            dayRow[this.StopFuelColumn] = Math.Round(day.stop_fuel, 2);
+                            dayRow[this.FuelColumn] = Math.Round(day.fuel, 2);
+                            dayRow[this.ZaprColumn] = Math.Round(day.zapr, 2);
+                            dayRow[this.SlivColumn] = Math.Round(day.sliv, 2);
+                            dayRow[this.DistColumn] = Math.Round(day.dist, 2);
+                            dayRow[this.DistFuelColumn] = Math.Round(day.dist_fuel, 2);
+                            dayRow[this.RunTimeColumn] = timeSpanToStr(day.run_time);
+                            dayRow[this.MotoTimeColumn] = timeSpanToStr(day.motoTime);
+                            dayRow[this.HolostMotoTimeColumn] = timeSpanToStr(day.holostMotoTime);
+                            dayRow[this.HolhodFuelColumn] = Math.Round(day.holhod_fuel, 2);
+                            dayRow[this.NormFuelColumn] = Math.Round(day.norm_fuel, 2);
+                            this.dataTable.Rows.Add(dayRow);
                         }
 
-                        DataRow srow = this.sensTable.NewRow();
-                        srow[this.sSensUidColumn] = sensKey;
-                        srow[this.sObjUidColumn] = obj[n].Uid;
-                        srow[this.sObjectNameColumn] = obj[n].Name;
-                        srow[this.sSensorNameColumn] = sens.sensorName;
+                        DataRow sensorRow = this.sensTable.NewRow();
+                        sensorRow[this.sSensUidColumn] = sensKey;
+                        sensorRow[this.sObjUidColumn] = obj[n].Uid;
+                        sensorRow[this.sObjectNameColumn] = obj[n].Name;
+                        sensorRow[this.sSensorNameColumn] = sens.sensorName;
                         // The period starts with the first day's start level and ends with the
                         // last day's stop level.
                         if (sens.days.Count > 0)
                         {
-                            srow[this.sStartFuelColumn] = Math.Round(sens.days[0].start_fuel, 2);
-                            srow[this.sStopFuelColumn] = Math.Round(sens.days[sens.days.Count - 1].stop_fuel, 2);
+                            sensorRow[this.sStartFuelColumn] = Math.Round(sens.days[0].start_fuel, 2);
+                            sensorRow[this.sStopFuelColumn] = Math.Round(sens.days[sens.days.Count - 1].stop_fuel, 2);
                         }
-                        srow[this.sTotalFuelColumn] = Math.Round(fuel, 2);
-                        srow[this.sTotalZaprColumn] = Math.Round(zapr, 2);
-                        srow[this.sTotalSlivColumn] = Math.Round(sliv, 2);
-                        srow[this.sTotalDistColumn] = Math.Round(dist, 2);
-                        srow[this.sRunTimeColumn] = timeSpanToStr(run);
-                        srow[this.sMotoTimeColumn] = timeSpanToStr(moto);
-                        srow[this.sHolostMotoTimeColumn] = timeSpanToStr(holost);
-                        srow[this.sHolhodFuelColumn] = Math.Round(holhod, 2);
-                        srow[this.sNormFuelColumn] = Math.Round(sens.totalNormFuel, 2);
+                        sensorRow[this.sTotalFuelColumn] = Math.Round(fuel, 2);
+                        sensorRow[this.sTotalZaprColumn] = Math.Round(zapr, 2);
+                        sensorRow[this.sTotalSlivColumn] = Math.Round(sliv, 2);
+                        sensorRow[this.sTotalDistColumn] = Math.Round(dist, 2);
+                        sensorRow[this.sRunTimeColumn] = timeSpanToStr(run);
+                        sensorRow[this.sMotoTimeColumn] = timeSpanToStr(moto);
+                        sensorRow[this.sHolostMotoTimeColumn] = timeSpanToStr(holost);
+                        sensorRow[this.sHolhodFuelColumn] = Math.Round(holhod, 2);
+                        sensorRow[this.sNormFuelColumn] = Math.Round(sens.totalNormFuel, 2);
 
                         if (this.GraphcheckBox.Checked && sens.graphInfo != null && sens.graphInfo.normListPoint.Count > 0)
                         {
@@ -216,17 +216,17 @@ namespace ZenlaTor
                                 xVals.Add(sens.graphInfo.normListPoint[j].X);
                                 yVals.Add(sens.graphInfo.normListPoint[j].Y);
 
-                                DataRow grow = this.graphTable.NewRow();
-                                grow[this.graphSensUidColumn] = sensKey;
-                                grow[this.XColumn] = Convert.ToString(sens.graphInfo.normListPoint[j].X);
-                                grow[this.YColumn] = Math.Round(sens.graphInfo.normListPoint[j].Y, 2);
-                                this.graphTable.Rows.Add(grow);
+                                DataRow graphRow = this.graphTable.NewRow();
+                                graphRow[this.graphSensUidColumn] = sensKey;
+                                graphRow[this.XColumn] = Convert.ToString(sens.graphInfo.normListPoint[j].X);
+                                graphRow[this.YColumn] = Math.Round(sens.graphInfo.normListPoint[j].Y, 2);
+                                this.graphTable.Rows.Add(graphRow);
                             }
-                            fmReportGraphForm gr = new fmReportGraphForm();
-                            srow[this.sGraphColumn] = gr.getGraph("", true, xVals, yVals, "л", sens.sensorName, "Время", false);
-                            gr.Dispose();
+                            fmReportGraphForm graphForm = new fmReportGraphForm();
+                            sensorRow[this.sGraphColumn] = graphForm.getGraph("", true, xVals, yVals, "л", sens.sensorName, "Время", false);
+                            graphForm.Dispose();
                         }
-                        this.sensTable.Rows.Add(srow);
+                        this.sensTable.Rows.Add(sensorRow);
                     }
                 }
             }
@@ -244,9 +244,9 @@ namespace ZenlaTor
             string ret = ts.ToString();
             try
             {
-                string tmp = ts.ToString().Replace(".", "д ");
-                tmp = tmp.Remove(tmp.Length - 3, 3);
-                ret = tmp;
+                string formatted = ts.ToString().Replace(".", "д ");
+                formatted = formatted.Remove(formatted.Length - 3, 3);
+                ret = formatted;
             }
             catch (Exception e)
             {
