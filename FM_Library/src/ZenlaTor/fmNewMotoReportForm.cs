@@ -551,10 +551,10 @@ namespace ZenlaTor
 
                 for (int i = 0; i < obj.Count; i++)
                 {
-                    List<DistanceDayReportClass> data_dr = (List<DistanceDayReportClass>)data[obj[i].Uid];
+                    List<DistanceDayReportClass> day_reports = (List<DistanceDayReportClass>)data[obj[i].Uid];
                     // Objects with no entry in the hashtable are skipped entirely and get no
                     // Objects row.
-                    if (data_dr == null) continue;
+                    if (day_reports == null) continue;
 
                     DataRow row = objTable.NewRow();
                     row[this.nObjUidColumn] = obj[i].Uid;
@@ -569,67 +569,67 @@ namespace ZenlaTor
                     string company_path = fmServer.companyPath;
                     // The company file is read once per object. Only its first line is used, and
                     // the sample name above is kept when the file is empty.
-                    string[] company_name = System.IO.File.ReadAllLines(company_path, Encoding.Default);
-                    string cname = "ООО \"Пример\"";
-                    if (company_name.Length > 0) cname = company_name[0];
+                    string[] company_lines = System.IO.File.ReadAllLines(company_path, Encoding.Default);
+                    string company_name = "ООО \"Пример\"";
+                    if (company_lines.Length > 0) company_name = company_lines[0];
 
                     row[this.nCompanyLogoColumn] = Image.FromFile(logo_path);
-                    row[this.nCompanyNameColumn] = cname;
+                    row[this.nCompanyNameColumn] = company_name;
                     objTable.Rows.Add(row);
 
 
                     long obj_uid = obj[i].Uid;
 
-                    double nTotalDistColumn = 0;
-                    TimeSpan nTotalRunColumn = new TimeSpan(0);
-                    TimeSpan nTotalStopColumn = new TimeSpan(0);
-                    TimeSpan nTotalMotoColumn = new TimeSpan(0);
-                    double nTotalSpeedColumn = 0;
+                    double total_dist = 0;
+                    TimeSpan total_run = new TimeSpan(0);
+                    TimeSpan total_stop = new TimeSpan(0);
+                    TimeSpan total_moto = new TimeSpan(0);
+                    double total_speed = 0;
 
-                    for (int j = 0; j < data_dr.Count; j++)
+                    for (int j = 0; j < day_reports.Count; j++)
                     {
                         DataRow data_row = dataTable.NewRow();
                         data_row[this.ObRelUidColumn] = obj_uid;
-                        data_row[this.TimeColumn] = data_dr[j].Day.ToShortDateString();
-                        data_row[this.MotoColumn] = this.timeSpanToStr(data_dr[j].MotoHours);
-                        data_row[this.RunColumn] = this.timeSpanToStr(data_dr[j].RunTime);
+                        data_row[this.TimeColumn] = day_reports[j].Day.ToShortDateString();
+                        data_row[this.MotoColumn] = this.timeSpanToStr(day_reports[j].MotoHours);
+                        data_row[this.RunColumn] = this.timeSpanToStr(day_reports[j].RunTime);
 
                         // Idle time is engine time minus driving time, clamped at zero. A day
                         // whose run time exceeds its engine hours then counts as no idle rather
                         // than negative idle.
-                        TimeSpan stop_time = data_dr[j].MotoHours - data_dr[j].RunTime;
+                        TimeSpan stop_time = day_reports[j].MotoHours - day_reports[j].RunTime;
                         if (stop_time < new TimeSpan(0, 0, 0)) stop_time = new TimeSpan(0, 0, 0);
 
                         data_row[this.StopColumn] = this.timeSpanToStr(stop_time);
 
                         // Distance is divided by 1000 for the report. For example, 12500 becomes
                         // 12.5, in both the day row and the total.
-                        data_row[this.DistColumn] = data_dr[j].Distance / 1000.0;
-                        data_row[this.SpeedColumn] = data_dr[j].AvgSpeed;
+                        data_row[this.DistColumn] = day_reports[j].Distance / 1000.0;
+                        data_row[this.SpeedColumn] = day_reports[j].AvgSpeed;
                         dataTable.Rows.Add(data_row);
-                        nTotalDistColumn += data_dr[j].Distance / 1000.0;
-                        nTotalRunColumn += data_dr[j].RunTime;
-                        nTotalStopColumn += stop_time;
-                        nTotalSpeedColumn += data_dr[j].AvgSpeed;
-                        nTotalMotoColumn += data_dr[j].MotoHours;
+                        total_dist += day_reports[j].Distance / 1000.0;
+                        total_run += day_reports[j].RunTime;
+                        total_stop += stop_time;
+                        total_speed += day_reports[j].AvgSpeed;
+                        total_moto += day_reports[j].MotoHours;
                     }
                     // These totals are written into the row added above. They rely on it still
                     // being the last row in objTable, so no other Objects row may be added inside
                     // the day loop.
-                    objTable.Rows[objTable.Rows.Count - 1][this.nTotalDistColumn1] = nTotalDistColumn;
-                    objTable.Rows[objTable.Rows.Count - 1][this.nTotalRunColumn] = this.timeSpanToStr(nTotalRunColumn);
-                    objTable.Rows[objTable.Rows.Count - 1][this.nTotalStopColumn] = this.timeSpanToStr(nTotalStopColumn);
+                    objTable.Rows[objTable.Rows.Count - 1][this.nTotalDistColumn1] = total_dist;
+                    objTable.Rows[objTable.Rows.Count - 1][this.nTotalRunColumn] = this.timeSpanToStr(total_run);
+                    objTable.Rows[objTable.Rows.Count - 1][this.nTotalStopColumn] = this.timeSpanToStr(total_stop);
                     // This is a plain mean of the daily average speeds, not distance divided by
                     // driving time. For example, days at 40 and 60 give 50, however long each day
                     // was. With zero days the double division gives NaN; the empty-data branch
                     // below resets it to 0.
-                    objTable.Rows[objTable.Rows.Count - 1][this.nTotalSpeedColumn] = nTotalSpeedColumn / data_dr.Count;
-                    objTable.Rows[objTable.Rows.Count - 1][this.nTotalMotoColumn] = this.timeSpanToStr(nTotalMotoColumn);
+                    objTable.Rows[objTable.Rows.Count - 1][this.nTotalSpeedColumn] = total_speed / day_reports.Count;
+                    objTable.Rows[objTable.Rows.Count - 1][this.nTotalMotoColumn] = this.timeSpanToStr(total_moto);
 
                     // An object with no daily rows still gets one blank child row, so the
                     // Objects-to-Data relation has a match. The text totals are blanked because
                     // they would otherwise show a zero-length time.
-                    if (data_dr.Count == 0)
+                    if (day_reports.Count == 0)
                     {
                         DataRow data_row = dataTable.NewRow();
                         data_row[this.ObRelUidColumn] = obj_uid;

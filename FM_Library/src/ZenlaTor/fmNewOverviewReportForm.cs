@@ -113,23 +113,23 @@ namespace ZenlaTor
             // Compares two lists as sets of Uid values while ignoring order. Different lengths are
             // unequal without further checks. Duplicate uids count as many times as they appear.
             if (list1.Count != list2.Count) return false;
-            List<long> l1 = new List<long>();
-            List<long> l2 = new List<long>();
+            List<long> uids1 = new List<long>();
+            List<long> uids2 = new List<long>();
             for (int i = 0; i < list1.Count; i++)
             {
-                l1.Add(list1[i].Uid);
-                l2.Add(list2[i].Uid);
+                uids1.Add(list1[i].Uid);
+                uids2.Add(list2[i].Uid);
             }
-            l1.Sort();
-            l2.Sort();
-            bool eq = true;
-            for (int i = 0; i < l1.Count; i++)
-                if (l1[i] != l2[i])
+            uids1.Sort();
+            uids2.Sort();
+            bool equal = true;
+            for (int i = 0; i < uids1.Count; i++)
+                if (uids1[i] != uids2[i])
                 {
-                    eq = false;
+                    equal = false;
                     break;
                 }
-            return eq;
+            return equal;
         }
         
         private string timeSpanToStr(TimeSpan ts)
@@ -201,62 +201,62 @@ namespace ZenlaTor
 
                     // A vehicle with no entry in data still keeps its Objects row with name and
                     // period, but it gets no Data row.
-                    OverviewReportClass data1 = (OverviewReportClass)data[obj[i].Uid];
+                    OverviewReportClass overview = (OverviewReportClass)data[obj[i].Uid];
 
-                    if (data1 == null) continue;
+                    if (overview == null) continue;
 
-                    DataRow data1_row = dataTable.NewRow();
+                    DataRow overviewRow = dataTable.NewRow();
 
-                    data1_row[ObRelUidColumn] = obj[i].Uid;
-                    data1_row[StartFuelColumn] = data1.startFuel;
-                    data1_row[StopFuelColumn] = data1.stopFuel;
-                    data1_row[ZaprColumn] = data1.Zapravki;
-                    data1_row[SlivColumn] = data1.Sliv;
-                    data1_row[FuelColumn] = data1.Fuel;
-                    data1_row[NormFuelColumn] = data1.NormFuel;
-                    data1_row[DistColumn] = data1.Distance;
+                    overviewRow[ObRelUidColumn] = obj[i].Uid;
+                    overviewRow[StartFuelColumn] = overview.startFuel;
+                    overviewRow[StopFuelColumn] = overview.stopFuel;
+                    overviewRow[ZaprColumn] = overview.Zapravki;
+                    overviewRow[SlivColumn] = overview.Sliv;
+                    overviewRow[FuelColumn] = overview.Fuel;
+                    overviewRow[NormFuelColumn] = overview.NormFuel;
+                    overviewRow[DistColumn] = overview.Distance;
 
                     
-                    data1_row[MotoColumn] = timeSpanToStr(data1.MotoHours);
+                    overviewRow[MotoColumn] = timeSpanToStr(overview.MotoHours);
                    
-                    data1_row[RunColumn] = timeSpanToStr(data1.RunTime);
+                    overviewRow[RunColumn] = timeSpanToStr(overview.RunTime);
 
 
                     // Fuel per 100 units of distance, skipped at zero distance. 30 fuel over 250
                     // distance gives 12.00. Left unset, the cell stays empty.
-                    if (data1.Distance > 0)
-                        data1_row[distFuelColumn] = fmUtils.doubleToStr(data1.Fuel / data1.Distance * 100, 2);
+                    if (overview.Distance > 0)
+                        overviewRow[distFuelColumn] = fmUtils.doubleToStr(overview.Fuel / overview.Distance * 100, 2);
                     // Average speed counts only driving time. 250 distance over 4 h of driving
                     // gives 62.5.
-                    if (data1.RunTime.TotalHours > 0)
-                        data1_row[avgSpeedColumn] = fmUtils.doubleToStr(data1.Distance / data1.RunTime.TotalHours, 1);
-                    data1_row[parkColumn] = timeSpanToStr(data1.ParkingTime);
+                    if (overview.RunTime.TotalHours > 0)
+                        overviewRow[avgSpeedColumn] = fmUtils.doubleToStr(overview.Distance / overview.RunTime.TotalHours, 1);
+                    overviewRow[parkColumn] = timeSpanToStr(overview.ParkingTime);
 
                     // Idling is engine time minus driving time, clamped at zero so that driving
                     // longer than engine time cannot show as negative idling. With 6 h of engine
                     // time and 4 h 30 min of driving this gives 1 h 30 min.
-                    TimeSpan realRun = data1.MotoHours - data1.RunTime;
+                    TimeSpan realRun = overview.MotoHours - overview.RunTime;
                     if (realRun < new TimeSpan(0, 0, 0)) realRun = new TimeSpan(0, 0, 0);
-                    data1_row[holHodColumn] = timeSpanToStr(realRun);
-                    data1_row[maxSpeedColumn] = data1.maxSpeed;
+                    overviewRow[holHodColumn] = timeSpanToStr(realRun);
+                    overviewRow[maxSpeedColumn] = overview.maxSpeed;
 
                     // The report template reads these flags as 1 or 0 and not as booleans.
-                    data1_row[showDiagrammColumn] = showDiagrammCheckBox.Checked?1:0;
+                    overviewRow[showDiagrammColumn] = showDiagrammCheckBox.Checked?1:0;
                     
-                    data1_row[showCaptionColumn] = 1;
+                    overviewRow[showCaptionColumn] = 1;
 
                     if (showDiagrammCheckBox.Checked)
                     {
                         // Parking time minus idling time, clamped at zero. With 5 h of parking and
                         // 1 h 30 min of idling the diagram shows 3 h 30 min.
-                        TimeSpan realPark = data1.ParkingTime - realRun;
+                        TimeSpan realPark = overview.ParkingTime - realRun;
                         if (realPark < new TimeSpan(0, 0, 0)) realPark = new TimeSpan(0, 0, 0);
                        
-                        fmWorkTimeDiagrammForm workTimeDiagrammForm = new fmWorkTimeDiagrammForm(data1.RunTime,
+                        fmWorkTimeDiagrammForm workTimeDiagrammForm = new fmWorkTimeDiagrammForm(overview.RunTime,
                                                                                                  realPark,
                                                                                                  realRun);
 
-                        data1_row[diagrammColumn] = workTimeDiagrammForm.getImage();
+                        overviewRow[diagrammColumn] = workTimeDiagrammForm.getImage();
 
                         diagramCount ++;
                         // The accumulator names are crossed here: timeParking collects idling
@@ -265,20 +265,20 @@ namespace ZenlaTor
                         // together.
                         timeParking+=realRun;
                         timeStop += realPark;
-                        timeRun += data1.RunTime; 
+                        timeRun += overview.RunTime; 
                     }
 
-                    data1_row[dopDeviceColumn] = timeSpanToStr(TimeSpan.FromHours(data1.dopDeviceTime));
+                    overviewRow[dopDeviceColumn] = timeSpanToStr(TimeSpan.FromHours(overview.dopDeviceTime));
 
-                    // Despite the name, this holds hours, so the column gets fuel per engine hour.
+                    // This holds engine hours, so the column gets fuel per engine hour.
                     // 30 fuel over 6 h gives 5. With no engine time it is 0 instead of a division
                     // by zero.
-                    double sec = data1.MotoHours.TotalHours;
-                    if (sec != 0.0)
-                        data1_row[MotoFuelColumn] = data1.Fuel/sec;
-                    else data1_row[MotoFuelColumn] = 0;
+                    double motoHours = overview.MotoHours.TotalHours;
+                    if (motoHours != 0.0)
+                        overviewRow[MotoFuelColumn] = overview.Fuel/motoHours;
+                    else overviewRow[MotoFuelColumn] = 0;
 
-                    dataTable.Rows.Add(data1_row);
+                    dataTable.Rows.Add(overviewRow);
                 }
 
                 if (showDiagrammCheckBox.Checked)
@@ -304,8 +304,8 @@ namespace ZenlaTor
 
                     objTable.Rows.Add(row);
                     
-                    DataRow row_data = dataTable.NewRow();
-                    row_data[ObRelUidColumn] = -1;
+                    DataRow summaryRow = dataTable.NewRow();
+                    summaryRow[ObRelUidColumn] = -1;
                     
                     if (diagramCount > 0)
                     {
@@ -321,13 +321,13 @@ namespace ZenlaTor
                     fmWorkTimeDiagrammForm workTimeDiagrammForm = new fmWorkTimeDiagrammForm(timeRun,
                                                                                                  timeStop,
                                                                                                  timeParking);
-                    row_data[diagrammColumn] = workTimeDiagrammForm.getImage();
+                    summaryRow[diagrammColumn] = workTimeDiagrammForm.getImage();
 
-                    row_data[showDiagrammColumn] = showDiagrammCheckBox.Checked?1:0;
+                    summaryRow[showDiagrammColumn] = showDiagrammCheckBox.Checked?1:0;
                     // Caption flag is 0 only on this summary row; every per-vehicle row gets 1.
-                    row_data[showCaptionColumn] = 0;
+                    summaryRow[showCaptionColumn] = 0;
 
-                    dataTable.Rows.Add(row_data);
+                    dataTable.Rows.Add(summaryRow);
                 }
             }
             catch (Exception e)
