@@ -99,7 +99,7 @@ namespace ZenlaTor
                     row[nCompanyLogoColumn] = Image.FromFile(logo_path);
                     row[nCompanyNameColumn] = comp_name;
                     objTable.Rows.Add(row);
-                    int k = 0;
+                    int park_count = 0;
 
                     TimeSpan total=new TimeSpan();
                     double total_dis=0;
@@ -112,19 +112,19 @@ namespace ZenlaTor
                             // listed. MinParkingUpDown allows 1 to 10000 and defaults to 5.
                             if ((week_data[i].Parkings.Parking[n].StopTime - week_data[i].Parkings.Parking[n].StartTime).TotalMinutes >= (double)MinParkingUpDown.Value)
                             {
-                                DataRow drow = dataTable.NewRow();
-                                drow[ObRelUidColumn] = obj[j].Uid;
-                                drow[StartColumn] = week_data[i].Parkings.Parking[n].StartTime.ToString("dd.MM.yy HH:mm");
-                                drow[EndColumn] = week_data[i].Parkings.Parking[n].StopTime.ToString("dd.MM.yy HH:mm");
-                                drow[ParkColumn] = timeSpanToStr(week_data[i].Parkings.Parking[n].StopTime - week_data[i].Parkings.Parking[n].StartTime);
-                                drow[DistColumn] = week_data[i].Parkings.Parking[n].Distance;
-                                drow[AddressColumn] = week_data[i].Parkings.Parking[n].Address;
-                                drow[LatColumn] = week_data[i].Parkings.Parking[n].lat;
-                                drow[LonColumn] = week_data[i].Parkings.Parking[n].lon;
-                                dataTable.Rows.Add(drow);
+                                DataRow park_row = dataTable.NewRow();
+                                park_row[ObRelUidColumn] = obj[j].Uid;
+                                park_row[StartColumn] = week_data[i].Parkings.Parking[n].StartTime.ToString("dd.MM.yy HH:mm");
+                                park_row[EndColumn] = week_data[i].Parkings.Parking[n].StopTime.ToString("dd.MM.yy HH:mm");
+                                park_row[ParkColumn] = timeSpanToStr(week_data[i].Parkings.Parking[n].StopTime - week_data[i].Parkings.Parking[n].StartTime);
+                                park_row[DistColumn] = week_data[i].Parkings.Parking[n].Distance;
+                                park_row[AddressColumn] = week_data[i].Parkings.Parking[n].Address;
+                                park_row[LatColumn] = week_data[i].Parkings.Parking[n].lat;
+                                park_row[LonColumn] = week_data[i].Parkings.Parking[n].lon;
+                                dataTable.Rows.Add(park_row);
                                 total += week_data[i].Parkings.Parking[n].StopTime - week_data[i].Parkings.Parking[n].StartTime;
                                 total_dis = week_data[i].Parkings.Parking[n].Distance;
-                                k++;
+                                park_count++;
                             }
                         }
                     }
@@ -132,11 +132,11 @@ namespace ZenlaTor
                     objTable.Rows[objTable.Rows.Count - 1][nTotalStopColumn] = timeSpanToStr(total);
                     // When no stop passes the filter, an empty stop row keeps the object in the
                     // report and its total is cleared.
-                    if (k == 0)
+                    if (park_count == 0)
                     {
-                        DataRow drow = dataTable.NewRow();
-                        drow[ObRelUidColumn] = obj[j].Uid;
-                        dataTable.Rows.Add(drow);
+                        DataRow empty_row = dataTable.NewRow();
+                        empty_row[ObRelUidColumn] = obj[j].Uid;
+                        dataTable.Rows.Add(empty_row);
                         objTable.Rows[objTable.Rows.Count - 1][nTotalStopColumn] = "";
                     }
               }
@@ -172,11 +172,11 @@ namespace ZenlaTor
             string res = ts.ToString();
             try
             {
-                string str = ts.ToString().Replace(".", "д ");
+                string formatted = ts.ToString().Replace(".", "д ");
                 // Drops the last three characters ":ss", so the text keeps days, hours and
                 // minutes.
-                str = str.Remove(str.Length - 3);
-                res = str;
+                formatted = formatted.Remove(formatted.Length - 3);
+                res = formatted;
             }
             catch (Exception e)
             {

@@ -156,17 +156,17 @@ namespace ZenlaTor
                     row[this.nPeriodColumn] = string.Format("{0} - {1}", PrevSinceDate.ToString("dd.MM.yy HH:mm"), PrevToDate.ToString("dd.MM.yy HH:mm"));
 
                     //Формирование логотипа и имени комании для каждого объекта
-                    string compLogo = fmServer.logoPath;
-                    string compName = fmServer.companyPath;
+                    string logoPath = fmServer.logoPath;
+                    string companyPath = fmServer.companyPath;
                     // The company file and logo are read again for every object. Either file
                     // missing throws, which aborts the whole report through the catch. If the file
                     // is empty, the built-in name is used.
-                    string[] liness = System.IO.File.ReadAllLines(compName, System.Text.Encoding.Default);
+                    string[] companyLines = System.IO.File.ReadAllLines(companyPath, System.Text.Encoding.Default);
                     string companyName = "ООО \"Пример-Сервис\"";
-                    if (liness.Length > 0)
-                        companyName = liness[0];
+                    if (companyLines.Length > 0)
+                        companyName = companyLines[0];
 
-                    row[this.nCompanyLogoColumn] = Image.FromFile(compLogo);
+                    row[this.nCompanyLogoColumn] = Image.FromFile(logoPath);
                     row[this.nCompanyNameColumn] = companyName;
 
                     objTable.Rows.Add(row);
@@ -181,24 +181,24 @@ namespace ZenlaTor
                     
                     for (int j = 0; j < prev_zap.Count; j++)
                     {
-                        DataRow row1 = this.dataTable.NewRow();
-                        row1[this.TimeColumn] = prev_zap[j].start_time.ToString("dd.MM.yy HH:mm");
+                        DataRow fuelingRow = this.dataTable.NewRow();
+                        fuelingRow[this.TimeColumn] = prev_zap[j].start_time.ToString("dd.MM.yy HH:mm");
                         // Levels before and after are filled only when the sensor id is within the
                         // object's analog count; otherwise those cells stay DBNull.
                         if (prev_zap[j].sensorId<=obj[i].getAnalogCount)
                         { 
-                            row1[this.BeforeColumn] = prev_zap[j].start_val;
-                            row1[this.AfterColumn] = prev_zap[j].stop_val;
+                            fuelingRow[this.BeforeColumn] = prev_zap[j].start_val;
+                            fuelingRow[this.AfterColumn] = prev_zap[j].stop_val;
                         }
-                        row1[this.SensorColumn] = prev_zap[j].sensorName;
-                        row1[this.driverdataColumn] = prev_zap[j].rfid_name;
+                        fuelingRow[this.SensorColumn] = prev_zap[j].sensorName;
+                        fuelingRow[this.driverdataColumn] = prev_zap[j].rfid_name;
                         // Driver falls back from the card name to the raw card number, and to a
                         // fixed "not determined" text when the number is 0.
                         if (String.IsNullOrEmpty(prev_zap[j].rfid_name))
                         {
-                            row1[this.driverdataColumn] = prev_zap[j].rfid;
+                            fuelingRow[this.driverdataColumn] = prev_zap[j].rfid;
                             if (prev_zap[j].rfid == 0)
-                                row1[this.driverdataColumn] = "Не определен";
+                                fuelingRow[this.driverdataColumn] = "Не определен";
                         }
                         string address = prev_zap[j].address;
                         // A "%ingit" marker inside the address text is removed before display.
@@ -206,17 +206,17 @@ namespace ZenlaTor
                         {
                             address = address.Replace("%ingit", "");
                         }
-                        row1[this.AddressColumn] = address;
+                        fuelingRow[this.AddressColumn] = address;
                         // Every data row must carry the uid of an object row already in objTable,
                         // because of the foreign key constraint and the relation between the two
                         // tables.
-                        row1[this.ObRelUidColumn] = obj[i].Uid;
-                        row1[this.LatColumn] = prev_zap[j].lat;
-                        row1[this.LonColumn] = prev_zap[j].lon;
+                        fuelingRow[this.ObRelUidColumn] = obj[i].Uid;
+                        fuelingRow[this.LatColumn] = prev_zap[j].lat;
+                        fuelingRow[this.LonColumn] = prev_zap[j].lon;
 
                         if (prev_zap[j].value > 0)
                         {
-                            row1[this.ZaprColumn] = prev_zap[j].value;
+                            fuelingRow[this.ZaprColumn] = prev_zap[j].value;
                             TotalZapr += prev_zap[j].value;
 
                             // Day sums only count records matching day_date, which is advanced
@@ -229,7 +229,7 @@ namespace ZenlaTor
                         else
                         {
                             double eachsliv = Math.Abs(prev_zap[j].value);
-                            row1[this.SlivColumn] = eachsliv;
+                            fuelingRow[this.SlivColumn] = eachsliv;
                             TotalSliv += eachsliv;
 
                             if (prev_zap[j].start_time.Date == day_date)
@@ -237,8 +237,8 @@ namespace ZenlaTor
                         }
                         // isTotalDayColumn is "0" for ordinary rows and "1" for day subtotal rows,
                         // and the report tells the two apart by this flag.
-                        row1[this.isTotalDayColumn] = "0";
-                        dataTable.Rows.Add(row1);
+                        fuelingRow[this.isTotalDayColumn] = "0";
+                        dataTable.Rows.Add(fuelingRow);
 
                         if (splitCheckBox.Checked)
                         {
@@ -250,13 +250,13 @@ namespace ZenlaTor
                             // third.
                             if ((j < prev_zap.Count - 1 && prev_zap[j + 1].start_time.Date != day_date) || j == prev_zap.Count - 1)
                             {
-                                DataRow row2 = this.dataTable.NewRow();
-                                row2[this.TimeColumn] = prev_zap[j].start_time.ToString("dd.MM.yy");
-                                row2[this.SlivColumn] = TotalslivDayLit;
-                                row2[this.ZaprColumn] = TotalzaprDayLit;
-                                row2[this.ObRelUidColumn] = obj[i].Uid;
-                                row2[this.isTotalDayColumn] = "1";
-                                dataTable.Rows.Add(row2);
+                                DataRow dayTotalRow = this.dataTable.NewRow();
+                                dayTotalRow[this.TimeColumn] = prev_zap[j].start_time.ToString("dd.MM.yy");
+                                dayTotalRow[this.SlivColumn] = TotalslivDayLit;
+                                dayTotalRow[this.ZaprColumn] = TotalzaprDayLit;
+                                dayTotalRow[this.ObRelUidColumn] = obj[i].Uid;
+                                dayTotalRow[this.isTotalDayColumn] = "1";
+                                dataTable.Rows.Add(dayTotalRow);
                                 if (j < prev_zap.Count - 1)
                                     day_date = prev_zap[j + 1].start_time.Date;
                                 TotalslivDayLit = 0;
@@ -270,10 +270,10 @@ namespace ZenlaTor
                     // null check.
                     if (prev_zap.Count == 0)//если нет записей, то добавим пользователю пустую строку, чтобы он мог увидеть, что у него есть еще объекты
                     {
-                        DataRow row1 = this.dataTable.NewRow();
-                        row1[this.ObRelUidColumn] = obj[i].Uid;
-                        row1[this.isTotalDayColumn] = "0";
-                        dataTable.Rows.Add(row1);
+                        DataRow emptyRow = this.dataTable.NewRow();
+                        emptyRow[this.ObRelUidColumn] = obj[i].Uid;
+                        emptyRow[this.isTotalDayColumn] = "0";
+                        dataTable.Rows.Add(emptyRow);
                     }
 
 
@@ -352,9 +352,9 @@ namespace ZenlaTor
                         break;
                 }
             }
-            catch (Exception ee)
+            catch (Exception ex)
             {
-                fmServer.OnError(ee);
+                fmServer.OnError(ex);
             }
         }
         
