@@ -77,11 +77,7 @@ namespace ZenlaTor
 		/// </summary>
 		public Image getGraph(string fileName, bool isDateX, List<object> xVals, List<double> yVals, string unitsY, string curveName, string Xtitle)
 		{
-			List<List<DateTime>> tmp1 = null;
-			List<List<double>> tmp2 = null;
-			List<double> tmp3 = null;
-
-			return getGraph(fileName, isDateX, xVals, yVals, unitsY, curveName, Xtitle, tmp1, tmp2, tmp3, true);
+			return getGraph(fileName, isDateX, xVals, yVals, unitsY, curveName, Xtitle, null, null, null, true);
 		}
 
 		public Image getGraph(string fileName, bool isDateX, List<object> xVals, List<double> yVals, string unitsY, string curveName, string Xtitle, bool needSave)
@@ -177,7 +173,7 @@ namespace ZenlaTor
 				SetSize();
 
 				zg1.IsAutoScrollRange=true;
-				PointPairList list=new PointPairList();
+				PointPairList points=new PointPairList();
 				// yVals must have at least as many items as xVals.
 				for(int i=0;i<xVals.Count;i++)
 				{
@@ -186,18 +182,18 @@ namespace ZenlaTor
                         // Date values are parsed from their text, so they follow the current
                         // culture.
                         XDate x = new XDate(DateTime.Parse(xVals[i].ToString()));
-                        list.Add((double)x, yVals[i]);
+                        points.Add((double)x, yVals[i]);
                     }
                     else
-                        list.Add((double)xVals[i], yVals[i]);
+                        points.Add((double)xVals[i], yVals[i]);
 				}
                 pane.Legend.IsVisible = false;
-                Color col=Color.Blue;
+                Color curveColor=Color.Blue;
                 // The pane is not cleared between calls, so any curve already on it stays. The new
                 // curve is then drawn red and the legend is shown.
                 if (pane.CurveList.Count > 0)
                 {
-                    col = Color.Red;
+                    curveColor = Color.Red;
                     pane.Legend.IsVisible = true;
                 }
 				if(z_x!=null)
@@ -206,43 +202,43 @@ namespace ZenlaTor
 					// z_v[i] is the amount labelled for segment i.
 					for(int i=0;i<z_x.Count;i++)
 					{
-						PointPairList list1 = new PointPairList();
+						PointPairList segmentPoints = new PointPairList();
 						for(int j=0;j<z_x[i].Count;j++)
 						{
 							XDate x=new XDate(z_x[i][j]);
-							list1.Add((double)x, z_y[i][j]);
+							segmentPoints.Add((double)x, z_y[i][j]);
 						}
-						if(list1.Count>0)
+						if(segmentPoints.Count>0)
 						{
-							Color col1=Color.FromArgb(42, 231, 152);
-							double val=z_v[i];
-							PointF p=pane.GeneralTransform(list1[list1.Count-1].X,list1[list1.Count-1].Y,CoordType.AxisXYScale);
-							string text= fmUtils.doubleToStr(val, 2) + " л";
+							Color segmentColor=Color.FromArgb(42, 231, 152);
+							double amount=z_v[i];
+							PointF p=pane.GeneralTransform(segmentPoints[segmentPoints.Count-1].X,segmentPoints[segmentPoints.Count-1].Y,CoordType.AxisXYScale);
+							string text= fmUtils.doubleToStr(amount, 2) + " л";
 							// A negative amount is a drain: it is shown as its absolute value in
 							// red.
-							if (val < 0)
+							if (amount < 0)
 							{
-								text = fmUtils.doubleToStr(Math.Abs(val)) + " л";
-                                col1 = Color.Red;
+								text = fmUtils.doubleToStr(Math.Abs(amount)) + " л";
+                                segmentColor = Color.Red;
 							}
 							// The label is placed one Y unit above the segment's last point,
 							// extending up and to the right of it.
-							TextObj obj = new TextObj(text, list1[list1.Count-1].X,list1[list1.Count-1].Y+1);
-							obj.ZOrder = ZOrder.H_BehindAll;
-							obj.Location.AlignH = AlignH.Left;
-							obj.Location.AlignV = AlignV.Bottom;
-							obj.FontSpec = pane.XAxis.Title.FontSpec.Clone();
-							obj.FontSpec.Border.Width=1;
-							obj.FontSpec.Border.IsVisible=true;
-							obj.FontSpec.Fill=new Fill(Color.LightYellow);
-							pane.GraphObjList.Add(obj);
+							TextObj label = new TextObj(text, segmentPoints[segmentPoints.Count-1].X,segmentPoints[segmentPoints.Count-1].Y+1);
+							label.ZOrder = ZOrder.H_BehindAll;
+							label.Location.AlignH = AlignH.Left;
+							label.Location.AlignV = AlignV.Bottom;
+							label.FontSpec = pane.XAxis.Title.FontSpec.Clone();
+							label.FontSpec.Border.Width=1;
+							label.FontSpec.Border.IsVisible=true;
+							label.FontSpec.Fill=new Fill(Color.LightYellow);
+							pane.GraphObjList.Add(label);
 							// Segments have no name and are added before the main curve.
-							LineItem m = pane.AddCurve("", list1, col1, SymbolType.None);
-							m.Line.Width=4;
+							LineItem segmentCurve = pane.AddCurve("", segmentPoints, segmentColor, SymbolType.None);
+							segmentCurve.Line.Width=4;
 						}
 					}
 				}
-                LineItem myCurve = pane.AddCurve(curveName,list, col,SymbolType.None);
+                LineItem myCurve = pane.AddCurve(curveName,points, curveColor,SymbolType.None);
 				myCurve.Line.Width=2;
 
 
@@ -258,10 +254,10 @@ namespace ZenlaTor
 
 				// Lets pending window messages run before the image is captured.
 				Application.DoEvents();
-				Image img1 = zg1.GetImage();
+				Image graphImage = zg1.GetImage();
 				if (needSave)
-					img1.Save(fileName, ImageFormat.Bmp);
-				img = img1;
+					graphImage.Save(fileName, ImageFormat.Bmp);
+				img = graphImage;
 
 			}
 			catch(Exception ex)
