@@ -628,74 +628,74 @@ namespace ZenlaTor
                 int index = 0;
                 for (int i = 0; i < data.Count; i++)
                 {
-                    DataRow objRow = dataTable.NewRow();
+                    DataRow dayRow = dataTable.NewRow();
                     // objUid must match the uid of an Objects row added above, or the Relation1
                     // foreign key rejects the row. This is why objects are loaded before data.
-                    objRow[ObRelUidColumn] = data[i].objUid;
+                    dayRow[ObRelUidColumn] = data[i].objUid;
                     // The cell shows the shift name with the day on a second line, for example
                     // "Смена 1" then "05 марта".
-                    objRow[TimeColumn] = data[i].shiftName + "\r\n" + data[i].day.ToString("dd MMMM");
-                    objRow[DistColumn] = data[i].dist;
-                    objRow[FuelColumn] = data[i].fuel;
-                    objRow[startFuelColumn] = data[i].start_fuel;
-                    objRow[stopFuelColumn] = data[i].stop_fuel;
-                    objRow[MotoColumn] = timeSpanToStr(data[i].motohours);
+                    dayRow[TimeColumn] = data[i].shiftName + "\r\n" + data[i].day.ToString("dd MMMM");
+                    dayRow[DistColumn] = data[i].dist;
+                    dayRow[FuelColumn] = data[i].fuel;
+                    dayRow[startFuelColumn] = data[i].start_fuel;
+                    dayRow[stopFuelColumn] = data[i].stop_fuel;
+                    dayRow[MotoColumn] = timeSpanToStr(data[i].motohours);
 
                     // Idle engine time is engine hours minus driving time, clamped at zero. For
                     // example, 5:00 engine hours with 3:00 driving gives 2:00 idle. When driving
                     // exceeds engine hours, 0:00 is shown rather than a negative value.
-                    TimeSpan ts = data[i].motohours - data[i].run_time;
+                    TimeSpan idleTime = data[i].motohours - data[i].run_time;
 
-                    if (ts < new TimeSpan(0, 0, 0))
-                    ts = new TimeSpan(0, 0, 0);
+                    if (idleTime < new TimeSpan(0, 0, 0))
+                    idleTime = new TimeSpan(0, 0, 0);
 
-                    objRow[holostMotoColumn] = timeSpanToStr(ts);
-                    objRow[RunColumn] = timeSpanToStr(data[i].run_time);
-                    objRow[ParkColumn] = timeSpanToStr(data[i].park_time);
-                    objRow[zaprColumn] = data[i].zapr;
-                    objRow[slivColumn] = data[i].sliv;
+                    dayRow[holostMotoColumn] = timeSpanToStr(idleTime);
+                    dayRow[RunColumn] = timeSpanToStr(data[i].run_time);
+                    dayRow[ParkColumn] = timeSpanToStr(data[i].park_time);
+                    dayRow[zaprColumn] = data[i].zapr;
+                    dayRow[slivColumn] = data[i].sliv;
 
-                    objRow[startFuelColumn] = data[i].start_fuel;
-                    objRow[stopFuelColumn] = data[i].stop_fuel;
+                    dayRow[startFuelColumn] = data[i].start_fuel;
+                    dayRow[stopFuelColumn] = data[i].stop_fuel;
 
-                    objRow[startTimeColumn] = data[i].startRunTime.ToString("HH:mm");
-                    objRow[stopTimeColumn] = data[i].stopRunTime.ToString("HH:mm");
+                    dayRow[startTimeColumn] = data[i].startRunTime.ToString("HH:mm");
+                    dayRow[stopTimeColumn] = data[i].stopRunTime.ToString("HH:mm");
 
                     // dopDevice_time holds hours as a double. For example, 1.5 becomes 01:30.
-                    objRow[dopDeviceTimeColumn] = timeSpanToStr(TimeSpan.FromHours(data[i].dopDevice_time));
+                    dayRow[dopDeviceTimeColumn] = timeSpanToStr(TimeSpan.FromHours(data[i].dopDevice_time));
 
                     // This index is the key that links a Data row to its shiftsData rows through
                     // Relation2. The Data table holds it under a unique constraint. It must
                     // advance once per data item, whether or not that item has shifts.
-                    objRow[shiftsRelUidColumn] = index;
-                    dataTable.Rows.Add(objRow);
+                    dayRow[shiftsRelUidColumn] = index;
+                    dataTable.Rows.Add(dayRow);
                     for (int j1 = 0; j1 < data[i].shifts.Count; j1++)
                     {
-                        DataRow row = shiftsDataTable.NewRow();
+                        DataRow shiftRow = shiftsDataTable.NewRow();
                         // Each shift row carries the index of the Data row just added. The Data
                         // row must be added before its shift rows, or the foreign key constraint
                         // on shiftsData rejects them.
-                        row[shiftRelUidColumn] = index;
-                        row[shiftNameColumn] = data[i].shifts[j1].shiftName;
-                        row[shiftDistColumn] = data[i].shifts[j1].dist;
-                        row[shiftFuelColumn] = data[i].shifts[j1].fuel;
-                        row[shiftStartFuelColumn] = data[i].shifts[j1].start_fuel;
-                        row[shiftStopFuelColumn] = data[i].shifts[j1].stop_fuel;
-                        row[shiftMotoHoursColumn] = timeSpanToStr(data[i].shifts[j1].motohours);
+                        shiftRow[shiftRelUidColumn] = index;
+                        shiftRow[shiftNameColumn] = data[i].shifts[j1].shiftName;
+                        shiftRow[shiftDistColumn] = data[i].shifts[j1].dist;
+                        shiftRow[shiftFuelColumn] = data[i].shifts[j1].fuel;
+                        shiftRow[shiftStartFuelColumn] = data[i].shifts[j1].start_fuel;
+                        shiftRow[shiftStopFuelColumn] = data[i].shifts[j1].stop_fuel;
+                        shiftRow[shiftMotoHoursColumn] = timeSpanToStr(data[i].shifts[j1].motohours);
                         // Same idle calculation as for the day row: per-shift engine hours minus
                         // driving time, clamped at zero.
-                        TimeSpan ts1 = data[i].shifts[j1].motohours - data[i].shifts[j1].run_time;
-                        if (ts1 < new TimeSpan(0, 0, 0))
-                            ts1 = new TimeSpan(0, 0, 0);
-                        row[shiftHolostMotoColumn] = timeSpanToStr(ts1);
-                        row[shiftRunColumn] = timeSpanToStr(data[i].shifts[j1].run_time);
-                        row[shiftParkColumn] = timeSpanToStr(data[i].shifts[j1].park_time);
-                        row[shiftZaprColumn] = data[i].shifts[j1].zapr;
-                        row[shiftSlivColumn] = data[i].shifts[j1].sliv;
-                        row[shiftStartColumn] = data[i].shifts[j1].startRunTime.ToString("HH:mm");
-                        row[shiftStopColumn] = data[i].shifts[j1].stopRunTime.ToString("HH:mm");
-                        row[shiftDopDeviceTimeColumn] = timeSpanToStr(TimeSpan.FromHours(data[i].shifts[j1].dopDevice_time));
-                        shiftsDataTable.Rows.Add(row);
+                        TimeSpan shiftIdleTime = data[i].shifts[j1].motohours - data[i].shifts[j1].run_time;
+                        if (shiftIdleTime < new TimeSpan(0, 0, 0))
+                            shiftIdleTime = new TimeSpan(0, 0, 0);
+                        shiftRow[shiftHolostMotoColumn] = timeSpanToStr(shiftIdleTime);
+                        shiftRow[shiftRunColumn] = timeSpanToStr(data[i].shifts[j1].run_time);
+                        shiftRow[shiftParkColumn] = timeSpanToStr(data[i].shifts[j1].park_time);
+                        shiftRow[shiftZaprColumn] = data[i].shifts[j1].zapr;
+                        shiftRow[shiftSlivColumn] = data[i].shifts[j1].sliv;
+                        shiftRow[shiftStartColumn] = data[i].shifts[j1].startRunTime.ToString("HH:mm");
+                        shiftRow[shiftStopColumn] = data[i].shifts[j1].stopRunTime.ToString("HH:mm");
+                        shiftRow[shiftDopDeviceTimeColumn] = timeSpanToStr(TimeSpan.FromHours(data[i].shifts[j1].dopDevice_time));
+                        shiftsDataTable.Rows.Add(shiftRow);
                     }
                     index++;
                 }
@@ -727,9 +727,9 @@ namespace ZenlaTor
             string  res = ts.ToString();
             try
             {
-                string tmpStr = new TimeSpan(ts.Ticks - ts.Ticks % TimeSpan.TicksPerSecond).ToString().Replace(".", "д ");
-                tmpStr = tmpStr.Remove(tmpStr.Length - 3);
-                res = tmpStr;
+                string formatted = new TimeSpan(ts.Ticks - ts.Ticks % TimeSpan.TicksPerSecond).ToString().Replace(".", "д ");
+                formatted = formatted.Remove(formatted.Length - 3);
+                res = formatted;
             }
             catch (Exception ex) { fmServer.OnError(ex); }
             return res;

@@ -132,11 +132,11 @@ namespace ZenlaTor
             // and the last three characters are cut, so 1.02:30:00 shows as "1д 02:30". A span
             // with fractional seconds also contains a second dot, which is replaced too and leaves
             // the seconds partly cut.
-            try { string h = ts.ToString().Replace(".", "д ");
+            try { string formatted = ts.ToString().Replace(".", "д ");
             // For a span under one day there is no dot, so 02:30:00 becomes "02:30". The catch
             // keeps the plain ToString text if Remove fails.
-            h = h.Remove(h.Length - 3);
-             ret = h;
+            formatted = formatted.Remove(formatted.Length - 3);
+             ret = formatted;
             }
             catch (Exception) { }
             return ret;
@@ -165,11 +165,11 @@ namespace ZenlaTor
                 string companypath = fmServer.companyPath;
                 // Only the first line of the company file is used as the name; an empty file keeps
                 // the default name.
-                string[] compname = File.ReadAllLines(companypath, Encoding.Default);
+                string[] companyLines = File.ReadAllLines(companypath, Encoding.Default);
                 string comp_name = "ООО \"Пример\"";
 
-                if (compname.Length>0)
-                comp_name = compname[0];      
+                if (companyLines.Length>0)
+                comp_name = companyLines[0];      
                 // Image.FromFile keeps the logo file open for as long as the image lives.
                 compRow[compLogoColumn] = Image.FromFile(logopath);
                 compRow[compNameColumn] = comp_name;
@@ -179,24 +179,24 @@ namespace ZenlaTor
                 // adds to what earlier calls left.
                 for (int i = 0; i < data.Count; i++)
                 {
-                    DataRow drnObjects = objTable.NewRow();
-                    drnObjects[objRestDistColumn] = fmUtils.doubleToStr(data[i].restDist);
-                    drnObjects[objRestFuelColumn] = fmUtils.doubleToStr(data[i].restFuel);
-                    drnObjects[objRestMotoColumn] = timeSpanToStr(data[i].restMoto);
-                    drnObjects[objRestParkColumn] = timeSpanToStr(data[i].restPark);
-                    drnObjects[objRestRunColumn] = timeSpanToStr(data[i].restRun);
-                    drnObjects[objWorkDistColumn] = fmUtils.doubleToStr(data[i].workDist);
-                    drnObjects[objWorkFuelColumn] = fmUtils.doubleToStr(data[i].workFuel);
-                    drnObjects[objWorkMotoColumn] = timeSpanToStr(data[i].workMoto);
-                    drnObjects[objWorkParkColumn] = timeSpanToStr(data[i].workPark);
-                    drnObjects[objWorkRunColumn] = timeSpanToStr(data[i].workRun);
+                    DataRow objRow = objTable.NewRow();
+                    objRow[objRestDistColumn] = fmUtils.doubleToStr(data[i].restDist);
+                    objRow[objRestFuelColumn] = fmUtils.doubleToStr(data[i].restFuel);
+                    objRow[objRestMotoColumn] = timeSpanToStr(data[i].restMoto);
+                    objRow[objRestParkColumn] = timeSpanToStr(data[i].restPark);
+                    objRow[objRestRunColumn] = timeSpanToStr(data[i].restRun);
+                    objRow[objWorkDistColumn] = fmUtils.doubleToStr(data[i].workDist);
+                    objRow[objWorkFuelColumn] = fmUtils.doubleToStr(data[i].workFuel);
+                    objRow[objWorkMotoColumn] = timeSpanToStr(data[i].workMoto);
+                    objRow[objWorkParkColumn] = timeSpanToStr(data[i].workPark);
+                    objRow[objWorkRunColumn] = timeSpanToStr(data[i].workRun);
                     // nObjUidColumn has a unique constraint, and data holds one entry per day plus
                     // a total (day = MaxValue) for each object, so the key is the object and day.
-                    drnObjects[nObjUidColumn] = data[i].objId.ToString() + data[i].day.ToString();
+                    objRow[nObjUidColumn] = data[i].objId.ToString() + data[i].day.ToString();
                     // The object name carries its workTime value in parentheses, so the report
                     // groups rows by this label.
-                    drnObjects[nObjectNameColumn] = data[i].objName+"("+data[i].workTime+")";
-                    objTable.Rows.Add(drnObjects);
+                    objRow[nObjectNameColumn] = data[i].objName+"("+data[i].workTime+")";
+                    objTable.Rows.Add(objRow);
                     //ЗАПОЛНЕНИЕ зон для объекта
                     double objWorkDistTotal = 0.0;
                     double objWorkFuelTotal = 0.0;
@@ -206,19 +206,19 @@ namespace ZenlaTor
                     TimeSpan objRestTimeTotal = new TimeSpan();
                     for (int j = 0; j < data[i].zonesInfo.Count; j++)
                     {
-                        DataRow row = dataTable.NewRow();
-                        row[ZoneNameColumn] = data[i].zonesInfo[j].zoneName;
+                        DataRow zoneRow = dataTable.NewRow();
+                        zoneRow[ZoneNameColumn] = data[i].zonesInfo[j].zoneName;
                         // Zone rows are tied to their object through ObRelUidColumn and Relation1;
                         // the foreign key requires the object row to be added first, which is why
                         // objTable.Rows.Add comes before this loop.
-                        row[ObRelUidColumn] = data[i].objId.ToString() + data[i].day.ToString();
-                        row[zoneRestDistColumn] = fmUtils.doubleToStr(data[i].zonesInfo[j].restDist);
-                        row[zoneRestFuelColumn] = fmUtils.doubleToStr(data[i].zonesInfo[j].restFuel);
-                        row[zoneRestTimeColumn] = timeSpanToStr(data[i].zonesInfo[j].restTime);
-                        row[zoneWorkDistColumn] = fmUtils.doubleToStr(data[i].zonesInfo[j].workDist);
-                        row[zoneWorkFuelColumn] = fmUtils.doubleToStr(data[i].zonesInfo[j].workFuel);
-                        row[zoneWorkTimeColumn] = timeSpanToStr(data[i].zonesInfo[j].workTime);
-                        dataTable.Rows.Add(row);
+                        zoneRow[ObRelUidColumn] = data[i].objId.ToString() + data[i].day.ToString();
+                        zoneRow[zoneRestDistColumn] = fmUtils.doubleToStr(data[i].zonesInfo[j].restDist);
+                        zoneRow[zoneRestFuelColumn] = fmUtils.doubleToStr(data[i].zonesInfo[j].restFuel);
+                        zoneRow[zoneRestTimeColumn] = timeSpanToStr(data[i].zonesInfo[j].restTime);
+                        zoneRow[zoneWorkDistColumn] = fmUtils.doubleToStr(data[i].zonesInfo[j].workDist);
+                        zoneRow[zoneWorkFuelColumn] = fmUtils.doubleToStr(data[i].zonesInfo[j].workFuel);
+                        zoneRow[zoneWorkTimeColumn] = timeSpanToStr(data[i].zonesInfo[j].workTime);
+                        dataTable.Rows.Add(zoneRow);
                         // Totals are summed from the raw doubles and TimeSpans, not from the
                         // formatted strings, so rounding in doubleToStr does not build up across
                         // zones.
@@ -234,16 +234,16 @@ namespace ZenlaTor
                     if (data[i].zonesInfo.Count > 0)
                     {
                         //ИТОГОВАЯ строка
-                        DataRow row = dataTable.NewRow();
-                        row[ZoneNameColumn] = "Итого";
-                        row[ObRelUidColumn] = data[i].objId.ToString() + data[i].day.ToString();
-                        row[zoneRestDistColumn] = fmUtils.doubleToStr(objRestDistTotal);
-                        row[zoneRestFuelColumn] = fmUtils.doubleToStr(objRestFuelTotal);
-                        row[zoneRestTimeColumn] = timeSpanToStr(objRestTimeTotal);
-                        row[zoneWorkDistColumn] = fmUtils.doubleToStr(objWorkDistTotal);
-                        row[zoneWorkFuelColumn] = fmUtils.doubleToStr(objWorkFuelTotal);
-                        row[zoneWorkTimeColumn] = timeSpanToStr(objWorkTimeTotal);
-                        dataTable.Rows.Add(row);
+                        DataRow totalRow = dataTable.NewRow();
+                        totalRow[ZoneNameColumn] = "Итого";
+                        totalRow[ObRelUidColumn] = data[i].objId.ToString() + data[i].day.ToString();
+                        totalRow[zoneRestDistColumn] = fmUtils.doubleToStr(objRestDistTotal);
+                        totalRow[zoneRestFuelColumn] = fmUtils.doubleToStr(objRestFuelTotal);
+                        totalRow[zoneRestTimeColumn] = timeSpanToStr(objRestTimeTotal);
+                        totalRow[zoneWorkDistColumn] = fmUtils.doubleToStr(objWorkDistTotal);
+                        totalRow[zoneWorkFuelColumn] = fmUtils.doubleToStr(objWorkFuelTotal);
+                        totalRow[zoneWorkTimeColumn] = timeSpanToStr(objWorkTimeTotal);
+                        dataTable.Rows.Add(totalRow);
                     }
                 }
             }
