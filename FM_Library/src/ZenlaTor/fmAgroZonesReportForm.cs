@@ -48,22 +48,22 @@ namespace ZenlaTor
         /// </summary>
         string timeSpanToStr(TimeSpan ts)
         {
-            string temp = ts.ToString();
+            string result = ts.ToString();
             try
             {
                 // Whole seconds only, so the string has no fraction part and ends in ":ss". For
                 // example 1 day 2 h 30 min 45.7 s gives "1.02:30:45", then "1д 02:30:45", then "1д
                 // 02:30" once the seconds are cut.
                 ts = TimeSpan.FromSeconds((int)ts.TotalSeconds);
-                string hrs = ts.ToString().Replace(".", "д ");
+                string formatted = ts.ToString().Replace(".", "д ");
                 // Drops the last three characters, ":ss", so the text shows days, hours and
                 // minutes. Spans under one day have no day part and come out as "hh:mm".
-                hrs = hrs.Remove(hrs.Length - 3);
-                temp = hrs;
+                formatted = formatted.Remove(formatted.Length - 3);
+                result = formatted;
             }
             catch (Exception) { }
 
-            return temp;
+            return result;
         }
 
         /// <summary>
@@ -158,7 +158,7 @@ namespace ZenlaTor
                         // The tile belongs to the whole day. The same width is also used for every
                         // field row and outside-field row of that day below.
                         if (data[i].daysInfo[j].tile != null)
-                            curTileWidth = (double)data[i].daysInfo[j].tile.width;
+                            curTileWidth = data[i].daysInfo[j].tile.width;
 
                         // Worked area is distance times tool width, divided by 10. Distance is in
                         // km, as the per-100 km figures assume. For example 12.5 km × 8 m = 100,
@@ -172,8 +172,7 @@ namespace ZenlaTor
                         // the report.
                         if (curSqr > 0)
                         {
-                            double val = data[i].daysInfo[j].workFuel/curSqr;
-                            dailyRow[objFuel1GColumn] = fmUtils.doubleToStr(val);
+                            dailyRow[objFuel1GColumn] = fmUtils.doubleToStr(data[i].daysInfo[j].workFuel/curSqr);
                         }
 
                         if ( data[i].daysInfo[j].tile != null ) {
@@ -228,16 +227,16 @@ namespace ZenlaTor
                             zoneRow[zoneDateColumn] = data[i].daysInfo[j].day.ToShortDateString();
                             zoneRow[zoneDistColumn] = fmUtils.doubleToStr(data[i].daysInfo[j].zonesInfo[k].dist);
 
-                            double curSqr2 = 0;
+                            double zoneSqr = 0;
                             // Field area uses the distance inside that field with the day's tile
                             // width. It follows the same divide-by-10 rule as the daily area.
-                            curSqr2 = data[i].daysInfo[j].zonesInfo[k].dist * curTileWidth;
-                            curSqr2 = curSqr2/10.0;
+                            zoneSqr = data[i].daysInfo[j].zonesInfo[k].dist * curTileWidth;
+                            zoneSqr = zoneSqr/10.0;
 
                             {
-                                if(curSqr2 > 0)
+                                if(zoneSqr > 0)
                                     zoneRow[zoneFuel1GColumn] = fmUtils.doubleToStr(
-                                        data[i].daysInfo[j].zonesInfo[k].fuel / curSqr2);
+                                        data[i].daysInfo[j].zonesInfo[k].fuel / zoneSqr);
                                 if (data[i].daysInfo[j].zonesInfo[k].time.TotalHours > 0)
                                     zoneRow[zoneFuel1HColumn] = fmUtils.doubleToStr(data[i].daysInfo[j].zonesInfo[k].fuel / 
                                         data[i].daysInfo[j].zonesInfo[k].time.TotalHours);
@@ -247,7 +246,7 @@ namespace ZenlaTor
                             // The field row shows the field name and the crop name joined by " /
                             // ".
                             zoneRow[ZoneNameColumn] = data[i].daysInfo[j].zonesInfo[k].name+" / "+data[i].daysInfo[j].zonesInfo[k].cultureName;
-                            zoneRow[zoneSquareColumn] = fmUtils.doubleToStr(curSqr2);
+                            zoneRow[zoneSquareColumn] = fmUtils.doubleToStr(zoneSqr);
                             if (data[i].daysInfo[j].tile != null)
                             {
                                 zoneRow[zoneTileColumn] = data[i].daysInfo[j].tile.name;
@@ -266,7 +265,7 @@ namespace ZenlaTor
                             zonesDistTtl += data[i].daysInfo[j].zonesInfo[k].dist;
                             zonesFuelTtl += data[i].daysInfo[j].zonesInfo[k].fuel;
                             zonesTimeTtl += data[i].daysInfo[j].zonesInfo[k].time;
-                            zonesSqrTtl += curSqr2;
+                            zonesSqrTtl += zoneSqr;
                         }
                         // Counts the field rows written for this vehicle. A total row is added
                         // only if at least one exists, so vehicles with no field work get no empty
@@ -287,16 +286,16 @@ namespace ZenlaTor
                                 outZonesRow[outAvgSpeedColumn] = fmUtils.doubleToStr(
                                     data[i].daysInfo[j].workOutZones[k].dist / runTime.TotalHours);
 
-                            double curSqr2 = 0;
-                            curSqr2 = data[i].daysInfo[j].workOutZones[k].dist * curTileWidth;
-                            curSqr2 = curSqr2/10.0;
+                            double outZoneSqr = 0;
+                            outZoneSqr = data[i].daysInfo[j].workOutZones[k].dist * curTileWidth;
+                            outZoneSqr = outZoneSqr/10.0;
 
-                            if (curSqr2 > 0)
+                            if (outZoneSqr > 0)
                                 outZonesRow[out1GAFuelColumn] = fmUtils.doubleToStr(
-                                    data[i].daysInfo[j].workOutZones[k].fuel/curSqr2);
+                                    data[i].daysInfo[j].workOutZones[k].fuel/outZoneSqr);
 
                             outZonesRow[outFuelColumn] = fmUtils.doubleToStr(data[i].daysInfo[j].workOutZones[k].fuel);
-                            outZonesRow[outSquareColumn] = fmUtils.doubleToStr(curSqr2);
+                            outZonesRow[outSquareColumn] = fmUtils.doubleToStr(outZoneSqr);
                             if (data[i].daysInfo[j].tile != null)
                             {
                                 outZonesRow[outTileNameColumn] = data[i].daysInfo[j].tile.name;
@@ -307,7 +306,7 @@ namespace ZenlaTor
 
                             outZonesDistTtl += data[i].daysInfo[j].workOutZones[k].dist;
                             outZonesFuelTtl += data[i].daysInfo[j].workOutZones[k].fuel;
-                            outZonesSqrTtl += curSqr2;
+                            outZonesSqrTtl += outZoneSqr;
                             outZonesWrkTimeTtl += runTime;
                         }
                         outZoneInfCnt += data[i].daysInfo[j].workOutZones.Count;
