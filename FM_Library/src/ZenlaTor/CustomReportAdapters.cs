@@ -43,10 +43,10 @@ namespace ZenlaTor
         /// </summary>
         public override void Render(ReportControl control, RtfFile file)
         {
-            String Temp = control.Hyperlink;
+            String savedHyperlink = control.Hyperlink;
             control.Hyperlink = String.Empty;
             base.Render(control, file);
-            control.Hyperlink = Temp;
+            control.Hyperlink = savedHyperlink;
         }
      }
     /// <summary>
@@ -60,26 +60,26 @@ namespace ZenlaTor
         }
         public override void RenderBody(ReportControl control, IHtmlContext context)
         {
-            string temp = control.Hyperlink;
+            string savedHyperlink = control.Hyperlink;
             control.Hyperlink = string.Empty;
             base.RenderBody(control, context);
-            control.Hyperlink = temp;
+            control.Hyperlink = savedHyperlink;
         }
 
         public override void RenderSpan(ReportControl control, IHtmlContext context)
         {
-            string temp = control.Hyperlink;
+            string savedHyperlink = control.Hyperlink;
             control.Hyperlink = string.Empty;
             base.RenderSpan(control, context);
-            control.Hyperlink = temp;
+            control.Hyperlink = savedHyperlink;
         }
 
         public override void RenderStyle(ReportControl control, IHtmlContext context)
         {
-            string temp = control.Hyperlink;
+            string savedHyperlink = control.Hyperlink;
             control.Hyperlink = string.Empty;
             base.RenderStyle(control, context);
-            control.Hyperlink = temp;
+            control.Hyperlink = savedHyperlink;
         }
 
         /// <summary>
@@ -88,11 +88,11 @@ namespace ZenlaTor
         /// </summary>
         public override string RenderStyleCell(ReportControl control, IHtmlContext context)
         {
-            string temp = control.Hyperlink;
+            string savedHyperlink = control.Hyperlink;
             control.Hyperlink = string.Empty;
-            string s = base.RenderStyleCell(control, context);
-            control.Hyperlink = temp;
-            return s;
+            string cellStyle = base.RenderStyleCell(control, context);
+            control.Hyperlink = savedHyperlink;
+            return cellStyle;
         }
     }
 

@@ -184,9 +184,9 @@ namespace ZenlaTor
                 inlineReportSlot1.SaveReport(doc);
                 Application.DoEvents();
             }
-            catch (Exception Ex)
+            catch (Exception ex)
             {
-                fmServer.OnError(Ex);
+                fmServer.OnError(ex);
             }
         }
 
@@ -235,9 +235,9 @@ namespace ZenlaTor
                 }
                 
             }
-            catch (Exception Ex)
+            catch (Exception ex)
             {
-                fmServer.OnError(Ex);
+                fmServer.OnError(ex);
             }
         }
     }
