@@ -382,7 +382,7 @@ public class ServerApiTests
     public void GeocodingGoesThroughTheServerBothWays()
     {
         double lat = -1000, lon = 0;
-        // the client's call (MainForm.6.cs): no login, null Nominatim address, ref coordinates
+        // the client's call (MainForm.ReportMenus.cs): no login, null Nominatim address, ref coordinates
         Assert.True(S.getCoordByAddress("Москва, Тверская 13", null, ref lat, ref lon));
         Assert.Equal(55.7616, lat, 4);
         Assert.Equal(37.6094, lon, 4);
