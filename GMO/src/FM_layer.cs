@@ -62,59 +62,59 @@ namespace GMO
         /// </summary>
         internal Car addCar(fmObject obj)
         {
-            Car o = null;
-            foreach (Car car2 in this.Cars)
+            Car car = null;
+            foreach (Car knownCar in this.Cars)
             {
-                if (car2.obj.Uid == obj.Uid)
+                if (knownCar.obj.Uid == obj.Uid)
                 {
-                    o = car2;
+                    car = knownCar;
                     break;
                 }
             }
-            if (o == null)
+            if (car == null)
             {
-                o = new Car();
-                o.obj = obj;
-                o.canva = this.gemoov.canva;
-                this.Cars.Add(o);
+                car = new Car();
+                car.obj = obj;
+                car.canva = this.gemoov.canva;
+                this.Cars.Add(car);
             }
-            if (o.obj.ShowOnMap)
+            if (car.obj.ShowOnMap)
             {
                 // absLocation is in whole-map pixels. Location is relative to the screen origin
                 // ScreenBaseMapPoint.
-                o.absLocation = this.gemoov.GMEL.convertPoint(new GeoPoint(o.obj.Lon, o.obj.Lat));
-                if (this.inScreen(o.absLocation))
+                car.absLocation = this.gemoov.GMEL.convertPoint(new GeoPoint(car.obj.Lon, car.obj.Lat));
+                if (this.inScreen(car.absLocation))
                 {
-                    o.Location.X = o.absLocation.X - this.ScreenBaseMapPoint.X;
-                    o.Location.Y = o.absLocation.Y - this.ScreenBaseMapPoint.Y;
+                    car.Location.X = car.absLocation.X - this.ScreenBaseMapPoint.X;
+                    car.Location.Y = car.absLocation.Y - this.ScreenBaseMapPoint.Y;
                     // Checks by Uid so that a car already listed is not added a second time.
-                    foreach (mapObject obj3 in this.ObjSonScreen)
+                    foreach (mapObject listedObject in this.ObjSonScreen)
                     {
-                        if (obj3.ToString() == "GMO.Car")
+                        if (listedObject.ToString() == "GMO.Car")
                         {
-                            Car car3 = (Car)obj3;
-                            if (car3.obj.Uid == o.obj.Uid)
+                            Car listedCar = (Car)listedObject;
+                            if (listedCar.obj.Uid == car.obj.Uid)
                             {
-                                return o;
+                                return car;
                             }
                         }
                     }
-                    this.ObjSonScreen.Add(o);
-                    return o;
+                    this.ObjSonScreen.Add(car);
+                    return car;
                 }
                 // Cars that move off screen or are hidden are removed, so ObjSonScreen holds only
                 // drawable objects.
-                if (this.ObjSonScreen.Contains(o))
+                if (this.ObjSonScreen.Contains(car))
                 {
-                    this.ObjSonScreen.Remove(o);
+                    this.ObjSonScreen.Remove(car);
                 }
-                return o;
+                return car;
             }
-            if (this.ObjSonScreen.Contains(o))
+            if (this.ObjSonScreen.Contains(car))
             {
-                this.ObjSonScreen.Remove(o);
+                this.ObjSonScreen.Remove(car);
             }
-            return o;
+            return car;
         }
 
         /// <summary>
@@ -142,42 +142,42 @@ namespace GMO
         /// </summary>
         internal GMO_UserPoint add_UserPoint(UserObjectClass obj)
         {
-            GMO_UserPoint point = null;
-            foreach (GMO_UserPoint point2 in this.UserPoints)
+            GMO_UserPoint userPoint = null;
+            foreach (GMO_UserPoint knownPoint in this.UserPoints)
             {
-                if (point2.obj.Uid == obj.Uid)
+                if (knownPoint.obj.Uid == obj.Uid)
                 {
-                    point = point2;
+                    userPoint = knownPoint;
                     break;
                 }
             }
-            if (point == null)
+            if (userPoint == null)
             {
-                point = new GMO_UserPoint();
-                point.obj = obj;
-                this.UserPoints.Add(point);
+                userPoint = new GMO_UserPoint();
+                userPoint.obj = obj;
+                this.UserPoints.Add(userPoint);
             }
-            point.absLocation = this.gemoov.GMEL.convertPoint(new GeoPoint(point.obj.Points[0].Lon, point.obj.Points[0].Lat));
+            userPoint.absLocation = this.gemoov.GMEL.convertPoint(new GeoPoint(userPoint.obj.Points[0].Lon, userPoint.obj.Points[0].Lat));
             // Unlike addCar, a user point that leaves the screen is not removed here. Proceed
             // rebuilds the list on the next pass.
-            if (point.obj.ShowOnMap && this.inScreen(point.absLocation))
+            if (userPoint.obj.ShowOnMap && this.inScreen(userPoint.absLocation))
             {
-                point.Location.X = point.absLocation.X - this.ScreenBaseMapPoint.X;
-                point.Location.Y = point.absLocation.Y - this.ScreenBaseMapPoint.Y;
-                foreach (mapObject obj3 in this.ObjSonScreen)
+                userPoint.Location.X = userPoint.absLocation.X - this.ScreenBaseMapPoint.X;
+                userPoint.Location.Y = userPoint.absLocation.Y - this.ScreenBaseMapPoint.Y;
+                foreach (mapObject listedObject in this.ObjSonScreen)
                 {
-                    if (obj3.ToString() == "GMO.GMO_UserPoint")
+                    if (listedObject.ToString() == "GMO.GMO_UserPoint")
                     {
-                        GMO_UserPoint point3 = (GMO_UserPoint)obj3;
-                        if (point3.obj.Uid == point.obj.Uid)
+                        GMO_UserPoint listedPoint = (GMO_UserPoint)listedObject;
+                        if (listedPoint.obj.Uid == userPoint.obj.Uid)
                         {
-                            return point;
+                            return userPoint;
                         }
                     }
                 }
-                this.ObjSonScreen.Add(point);
+                this.ObjSonScreen.Add(userPoint);
             }
-            return point;
+            return userPoint;
         }
 
         /// <summary>
@@ -202,77 +202,77 @@ namespace GMO
                 }
                 if (car.obj.ShowOnMap && (car.TrackList.Count > 0))
                 {
-                    foreach (TrackPoint point in car.TrackList)
+                    foreach (TrackPoint trackPoint in car.TrackList)
                     {
-                        point.Location.X = point.absLocation.X - this.ScreenBaseMapPoint.X;
-                        point.Location.Y = point.absLocation.Y - this.ScreenBaseMapPoint.Y;
-                        if (this.inScreen(point.absLocation))
+                        trackPoint.Location.X = trackPoint.absLocation.X - this.ScreenBaseMapPoint.X;
+                        trackPoint.Location.Y = trackPoint.absLocation.Y - this.ScreenBaseMapPoint.Y;
+                        if (this.inScreen(trackPoint.absLocation))
                         {
-                            this.ObjSonScreen.Add(point);
+                            this.ObjSonScreen.Add(trackPoint);
                         }
                     }
                 }
             }
             if (this.gemoov.canva.SelectedRoutePoints != null)
             {
-                foreach (TrackPoint point2 in this.gemoov.canva.SelectedRoutePoints.points)
+                foreach (TrackPoint routePoint in this.gemoov.canva.SelectedRoutePoints.points)
                 {
                     // Route points without GPS data get no screen position and are not hit-tested.
-                    if (point2.tp.GPSData != null)
+                    if (routePoint.tp.GPSData != null)
                     {
-                        point2.Location.X = point2.absLocation.X - this.ScreenBaseMapPoint.X;
-                        point2.Location.Y = point2.absLocation.Y - this.ScreenBaseMapPoint.Y;
-                        if (this.inScreen(point2.absLocation))
+                        routePoint.Location.X = routePoint.absLocation.X - this.ScreenBaseMapPoint.X;
+                        routePoint.Location.Y = routePoint.absLocation.Y - this.ScreenBaseMapPoint.Y;
+                        if (this.inScreen(routePoint.absLocation))
                         {
-                            this.ObjSonScreen.Add(point2);
+                            this.ObjSonScreen.Add(routePoint);
                         }
                     }
                 }
             }
-            foreach (GMO_UserPoint point3 in this.UserPoints)
+            foreach (GMO_UserPoint userPoint in this.UserPoints)
             {
-                if (point3.obj.ShowOnMap && this.inScreen(point3.absLocation))
+                if (userPoint.obj.ShowOnMap && this.inScreen(userPoint.absLocation))
                 {
-                    point3.Location.X = point3.absLocation.X - this.ScreenBaseMapPoint.X;
-                    point3.Location.Y = point3.absLocation.Y - this.ScreenBaseMapPoint.Y;
-                    this.ObjSonScreen.Add(point3);
+                    userPoint.Location.X = userPoint.absLocation.X - this.ScreenBaseMapPoint.X;
+                    userPoint.Location.Y = userPoint.absLocation.Y - this.ScreenBaseMapPoint.Y;
+                    this.ObjSonScreen.Add(userPoint);
                 }
             }
-            foreach (gnAlarmZone zone in this.gemoov.canva.AlarmZones.AlarmZones)
+            foreach (gnAlarmZone alarmZone in this.gemoov.canva.AlarmZones.AlarmZones)
             {
-                zone.Location.X = zone.absLocation.X - this.ScreenBaseMapPoint.X;
-                zone.Location.Y = zone.absLocation.Y - this.ScreenBaseMapPoint.Y;
-                foreach (mapObject obj2 in zone.points)
+                alarmZone.Location.X = alarmZone.absLocation.X - this.ScreenBaseMapPoint.X;
+                alarmZone.Location.Y = alarmZone.absLocation.Y - this.ScreenBaseMapPoint.Y;
+                foreach (mapObject zonePoint in alarmZone.points)
                 {
-                    obj2.Location.X = obj2.absLocation.X - this.ScreenBaseMapPoint.X;
-                    obj2.Location.Y = obj2.absLocation.Y - this.ScreenBaseMapPoint.Y;
+                    zonePoint.Location.X = zonePoint.absLocation.X - this.ScreenBaseMapPoint.X;
+                    zonePoint.Location.Y = zonePoint.absLocation.Y - this.ScreenBaseMapPoint.Y;
                 }
             }
-            foreach (gnAgroZone zone2 in this.gemoov.canva.AgroZones.AgroZones)
+            foreach (gnAgroZone agroZone in this.gemoov.canva.AgroZones.AgroZones)
             {
-                zone2.Location.X = zone2.absLocation.X - this.ScreenBaseMapPoint.X;
-                zone2.Location.Y = zone2.absLocation.Y - this.ScreenBaseMapPoint.Y;
-                foreach (mapObject obj3 in zone2.points)
+                agroZone.Location.X = agroZone.absLocation.X - this.ScreenBaseMapPoint.X;
+                agroZone.Location.Y = agroZone.absLocation.Y - this.ScreenBaseMapPoint.Y;
+                foreach (mapObject zonePoint in agroZone.points)
                 {
-                    obj3.Location.X = obj3.absLocation.X - this.ScreenBaseMapPoint.X;
-                    obj3.Location.Y = obj3.absLocation.Y - this.ScreenBaseMapPoint.Y;
+                    zonePoint.Location.X = zonePoint.absLocation.X - this.ScreenBaseMapPoint.X;
+                    zonePoint.Location.Y = zonePoint.absLocation.Y - this.ScreenBaseMapPoint.Y;
                 }
             }
             foreach (gnTrace trace in this.gemoov.canva.Traces.Traces)
             {
-                foreach (mapObject obj4 in trace.points)
+                foreach (mapObject tracePoint in trace.points)
                 {
-                    obj4.Location.X = obj4.absLocation.X - this.ScreenBaseMapPoint.X;
-                    obj4.Location.Y = obj4.absLocation.Y - this.ScreenBaseMapPoint.Y;
+                    tracePoint.Location.X = tracePoint.absLocation.X - this.ScreenBaseMapPoint.X;
+                    tracePoint.Location.Y = tracePoint.absLocation.Y - this.ScreenBaseMapPoint.Y;
                 }
             }
-            foreach (gnUserPoint point4 in this.AlarmPoints)
+            foreach (gnUserPoint alarmPoint in this.AlarmPoints)
             {
-                if (this.inScreen(point4.absLocation))
+                if (this.inScreen(alarmPoint.absLocation))
                 {
-                    point4.Location.X = point4.absLocation.X - this.ScreenBaseMapPoint.X;
-                    point4.Location.Y = point4.absLocation.Y - this.ScreenBaseMapPoint.Y;
-                    this.ObjSonScreen.Add(point4);
+                    alarmPoint.Location.X = alarmPoint.absLocation.X - this.ScreenBaseMapPoint.X;
+                    alarmPoint.Location.Y = alarmPoint.absLocation.Y - this.ScreenBaseMapPoint.Y;
+                    this.ObjSonScreen.Add(alarmPoint);
                 }
             }
         }
@@ -290,19 +290,19 @@ namespace GMO
                 // which saves work on hidden tracks.
                 if ((car.obj.ShowOnMap && (car.TrackList.Count > 0)) && ((((car.Time2 - car.Time1).TotalSeconds == 0.0) && (DateTime.Now.ToUniversalTime() == car.Time2)) || TimeClass.isInInterval(car.obj.TimeStart, car.obj.TimeEnd, this.gemoov.Next_Start, this.gemoov.Next_End)))
                 {
-                    foreach (TrackPoint point in car.TrackList)
+                    foreach (TrackPoint trackPoint in car.TrackList)
                     {
-                        point.absLocation = this.gemoov.GMEL.convertPoint(new GeoPoint(point.obj.Lon, point.obj.Lat));
+                        trackPoint.absLocation = this.gemoov.GMEL.convertPoint(new GeoPoint(trackPoint.obj.Lon, trackPoint.obj.Lat));
                     }
                 }
             }
             if (this.gemoov.canva.SelectedRoutePoints != null)
             {
-                foreach (TrackPoint point2 in this.gemoov.canva.SelectedRoutePoints.points)
+                foreach (TrackPoint routePoint in this.gemoov.canva.SelectedRoutePoints.points)
                 {
-                    if (point2.tp.GPSData != null)
+                    if (routePoint.tp.GPSData != null)
                     {
-                        point2.absLocation = this.gemoov.GMEL.convertPoint(new GeoPoint(point2.obj.Lon, point2.obj.Lat));
+                        routePoint.absLocation = this.gemoov.GMEL.convertPoint(new GeoPoint(routePoint.obj.Lon, routePoint.obj.Lat));
                     }
                 }
             }
@@ -310,82 +310,82 @@ namespace GMO
             // projection.
             if (!this.gemoov.bOnlyRout)
             {
-                foreach (GMO_UserPoint point3 in this.UserPoints)
+                foreach (GMO_UserPoint userPoint in this.UserPoints)
                 {
-                    point3.absLocation = this.gemoov.GMEL.convertPoint(new GeoPoint(point3.obj.Points[0].Lon, point3.obj.Points[0].Lat));
+                    userPoint.absLocation = this.gemoov.GMEL.convertPoint(new GeoPoint(userPoint.obj.Points[0].Lon, userPoint.obj.Points[0].Lat));
                 }
-                foreach (gnUserPoint point4 in this.AlarmPoints)
+                foreach (gnUserPoint alarmPoint in this.AlarmPoints)
                 {
-                    point4.absLocation = this.gemoov.GMEL.convertPoint(point4.geo);
+                    alarmPoint.absLocation = this.gemoov.GMEL.convertPoint(alarmPoint.geo);
                 }
-                foreach (gnAlarmZone zone in this.gemoov.canva.AlarmZones.AlarmZones)
+                foreach (gnAlarmZone alarmZone in this.gemoov.canva.AlarmZones.AlarmZones)
                 {
-                    if (zone.points.Count > 0)
+                    if (alarmZone.points.Count > 0)
                     {
                         // Starts the minimum at int.MaxValue and the maximum at int.MinValue for
                         // the bounding box. An empty zone keeps its previous absLocation, and its
                         // size comes out as a large wrapped difference.
-                        zone.absLocation = new Point(0x7fffffff, 0x7fffffff);
+                        alarmZone.absLocation = new Point(0x7fffffff, 0x7fffffff);
                     }
                     Point p = new Point(-2147483648, -2147483648);
-                    foreach (mapObject obj2 in zone.points)
+                    foreach (mapObject zonePoint in alarmZone.points)
                     {
-                        obj2.absLocation = this.gemoov.GMEL.convertPoint(new GeoPoint(obj2.geoPoint.Lon, obj2.geoPoint.Lat));
-                        if (obj2.absLocation.X < zone.absLocation.X)
+                        zonePoint.absLocation = this.gemoov.GMEL.convertPoint(new GeoPoint(zonePoint.geoPoint.Lon, zonePoint.geoPoint.Lat));
+                        if (zonePoint.absLocation.X < alarmZone.absLocation.X)
                         {
-                            zone.absLocation.X = obj2.absLocation.X;
+                            alarmZone.absLocation.X = zonePoint.absLocation.X;
                         }
-                        if (obj2.absLocation.Y < zone.absLocation.Y)
+                        if (zonePoint.absLocation.Y < alarmZone.absLocation.Y)
                         {
-                            zone.absLocation.Y = obj2.absLocation.Y;
+                            alarmZone.absLocation.Y = zonePoint.absLocation.Y;
                         }
-                        if (obj2.absLocation.X > p.X)
+                        if (zonePoint.absLocation.X > p.X)
                         {
-                            p.X = obj2.absLocation.X;
+                            p.X = zonePoint.absLocation.X;
                         }
-                        if (obj2.absLocation.Y > p.Y)
+                        if (zonePoint.absLocation.Y > p.Y)
                         {
-                            p.Y = obj2.absLocation.Y;
+                            p.Y = zonePoint.absLocation.Y;
                         }
                     }
                     // size is the width and height of the zone's pixel bounding box, from the
                     // top-left corner absLocation to the bottom-right corner p.
-                    zone.size = new Size(p.X - zone.absLocation.X, p.Y - zone.absLocation.Y);
+                    alarmZone.size = new Size(p.X - alarmZone.absLocation.X, p.Y - alarmZone.absLocation.Y);
                 }
-                foreach (gnAgroZone zone2 in this.gemoov.canva.AgroZones.AgroZones)
+                foreach (gnAgroZone agroZone in this.gemoov.canva.AgroZones.AgroZones)
                 {
-                    if (zone2.points.Count > 0)
+                    if (agroZone.points.Count > 0)
                     {
-                        zone2.absLocation = new Point(0x7fffffff, 0x7fffffff);
+                        agroZone.absLocation = new Point(0x7fffffff, 0x7fffffff);
                     }
                     Point p = new Point(-2147483648, -2147483648);
-                    foreach (mapObject obj3 in zone2.points)
+                    foreach (mapObject zonePoint in agroZone.points)
                     {
-                        obj3.absLocation = this.gemoov.GMEL.convertPoint(new GeoPoint(obj3.geoPoint.Lon, obj3.geoPoint.Lat));
-                        if (obj3.absLocation.X < zone2.absLocation.X)
+                        zonePoint.absLocation = this.gemoov.GMEL.convertPoint(new GeoPoint(zonePoint.geoPoint.Lon, zonePoint.geoPoint.Lat));
+                        if (zonePoint.absLocation.X < agroZone.absLocation.X)
                         {
-                            zone2.absLocation.X = obj3.absLocation.X;
+                            agroZone.absLocation.X = zonePoint.absLocation.X;
                         }
-                        if (obj3.absLocation.Y < zone2.absLocation.Y)
+                        if (zonePoint.absLocation.Y < agroZone.absLocation.Y)
                         {
-                            zone2.absLocation.Y = obj3.absLocation.Y;
+                            agroZone.absLocation.Y = zonePoint.absLocation.Y;
                         }
-                        if (obj3.absLocation.X > p.X)
+                        if (zonePoint.absLocation.X > p.X)
                         {
-                            p.X = obj3.absLocation.X;
+                            p.X = zonePoint.absLocation.X;
                         }
-                        if (obj3.absLocation.Y > p.Y)
+                        if (zonePoint.absLocation.Y > p.Y)
                         {
-                            p.Y = obj3.absLocation.Y;
+                            p.Y = zonePoint.absLocation.Y;
                         }
                     }
-                    zone2.size = new Size(p.X - zone2.absLocation.X, p.Y - zone2.absLocation.Y);
+                    agroZone.size = new Size(p.X - agroZone.absLocation.X, p.Y - agroZone.absLocation.Y);
                 }
                 foreach (gnTrace trace in this.gemoov.canva.Traces.Traces)
                 {
-                    foreach (mapObject obj4 in trace.points)
+                    foreach (mapObject tracePoint in trace.points)
                     {
-                        obj4.absLocation = this.gemoov.GMEL.convertPoint(new GeoPoint(obj4.geoPoint.Lon, obj4.geoPoint.Lat));
+                        tracePoint.absLocation = this.gemoov.GMEL.convertPoint(new GeoPoint(tracePoint.geoPoint.Lon, tracePoint.geoPoint.Lat));
                     }
                 }
             }
@@ -407,25 +407,25 @@ namespace GMO
             }
             // Font sizes scale with zoom. Anything under 8 or 9 points is forced down to 7 or 8,
             // so small zooms get a fixed minimum size instead of a fractional one.
-            int a = (int)(9f * currentZoom);
-            int b = (int)(12f * currentZoom);
-            if (a < 8)
+            int smallFontSize = (int)(9f * currentZoom);
+            int largeFontSize = (int)(12f * currentZoom);
+            if (smallFontSize < 8)
             {
-                a = 7;
+                smallFontSize = 7;
             }
-            if (b < 9)
+            if (largeFontSize < 9)
             {
-                b = 8;
+                largeFontSize = 8;
             }
             // These fonts are created on every paint and never disposed.
-            Font font = new Font(FontFamily.GenericSansSerif, (float)a);
-            Font font2 = new Font("MS Sans Serif", (float)b);
+            Font smallFont = new Font(FontFamily.GenericSansSerif, (float)smallFontSize);
+            Font largeFont = new Font("MS Sans Serif", (float)largeFontSize);
             Gr.SmoothingMode = SmoothingMode.AntiAlias;
             if (!this.gemoov.bOnlyRout)
             {
-                foreach (gnAlarmZone zone in this.gemoov.canva.AlarmZones.AlarmZones)
+                foreach (gnAlarmZone alarmZone in this.gemoov.canva.AlarmZones.AlarmZones)
                 {
-                    zone.Show(Gr, currentZoom);
+                    alarmZone.Show(Gr, currentZoom);
                 }
                 foreach (gnTrace trace in this.gemoov.canva.Traces.Traces)
                 {
@@ -433,28 +433,28 @@ namespace GMO
                 }
                 // Hover radii are drawn first, in a separate pass, so that every user-point icon
                 // painted later sits on top of any translucent circle.
-                foreach (mapObject obj2 in this.ObjSonScreen)
+                foreach (mapObject screenObject in this.ObjSonScreen)
                 {
-                    if (obj2.ToString() == "GMO.GMO_UserPoint")
+                    if (screenObject.ToString() == "GMO.GMO_UserPoint")
                     {
-                        GMO_UserPoint point = (GMO_UserPoint)obj2;
-                        if (point.isHover && (point.obj.Radius > 0.0))
+                        GMO_UserPoint userPoint = (GMO_UserPoint)screenObject;
+                        if (userPoint.isHover && (userPoint.obj.Radius > 0.0))
                         {
-                            int[] numArray = this.getRadius(point.obj.Points[0].Lon, point.obj.Points[0].Lat, point.obj.Radius);
+                            int[] halfAxes = this.getRadius(userPoint.obj.Points[0].Lon, userPoint.obj.Points[0].Lat, userPoint.obj.Radius);
                             // The ellipse is centred on the point, using the half-axes from
                             // getRadius.
-                            Gr.FillEllipse(this.BrushDodgerBlueA, (int)(point.Location.X - numArray[0]), (int)(point.Location.Y - numArray[1]), (int)(numArray[0] * 2), (int)(numArray[1] * 2));
+                            Gr.FillEllipse(this.BrushDodgerBlueA, (int)(userPoint.Location.X - halfAxes[0]), (int)(userPoint.Location.Y - halfAxes[1]), (int)(halfAxes[0] * 2), (int)(halfAxes[1] * 2));
                         }
                     }
                 }
-                foreach (mapObject obj3 in this.ObjSonScreen)
+                foreach (mapObject screenObject in this.ObjSonScreen)
                 {
-                    if (obj3.ToString() == "GMO.GMO_UserPoint")
+                    if (screenObject.ToString() == "GMO.GMO_UserPoint")
                     {
-                        GMO_UserPoint point2 = (GMO_UserPoint)obj3;
+                        GMO_UserPoint userPoint = (GMO_UserPoint)screenObject;
                         // Building, Trafic and Line types draw nothing here. Only Point types get
                         // an icon and a label.
-                        switch (point2.obj.Type)
+                        switch (userPoint.obj.Type)
                         {
                             case UserObjectType.UO_Polygon:
                             case UserObjectType.UO_Unknown:
@@ -462,52 +462,52 @@ namespace GMO
                                 break;
 
                             case UserObjectType.UO_Point:
-                                if (point2.obj.Icon != null)
+                                if (userPoint.obj.Icon != null)
                                 {
-                                    float width = point2.obj.Icon.Width * currentZoom;
-                                    float height = point2.obj.Icon.Height * currentZoom;
+                                    float width = userPoint.obj.Icon.Width * currentZoom;
+                                    float height = userPoint.obj.Icon.Height * currentZoom;
                                     // Icons are scaled by the zoom factor and centred. size
                                     // records the drawn extent, which the label below uses to sit
                                     // under the icon.
-                                    Gr.DrawImage(point2.obj.Icon.ToBitmap(), point2.Location.X - (width / 2f), point2.Location.Y - (height / 2f), width, height);
-                                    point2.size = new Size((int)width, (int)height);
+                                    Gr.DrawImage(userPoint.obj.Icon.ToBitmap(), userPoint.Location.X - (width / 2f), userPoint.Location.Y - (height / 2f), width, height);
+                                    userPoint.size = new Size((int)width, (int)height);
                                 }
                                 else
                                 {
                                     // Without an icon a gray dot is drawn at twice the scaled
                                     // size. It is offset only by currentZoom, not by half its
                                     // size, so it is not centred on the point.
-                                    Gr.DrawImage(GMOres.tochka_gray_10, point2.Location.X - currentZoom, point2.Location.Y - currentZoom, (GMOres.tochka_gray_10.Width * currentZoom) * 2f, (GMOres.tochka_gray_10.Height * currentZoom) * 2f);
-                                    point2.size = new Size((int)((GMOres.tochka_gray_10.Width * currentZoom) * 2f), (int)((GMOres.tochka_gray_10.Height * currentZoom) * 2f));
+                                    Gr.DrawImage(GMOres.tochka_gray_10, userPoint.Location.X - currentZoom, userPoint.Location.Y - currentZoom, (GMOres.tochka_gray_10.Width * currentZoom) * 2f, (GMOres.tochka_gray_10.Height * currentZoom) * 2f);
+                                    userPoint.size = new Size((int)((GMOres.tochka_gray_10.Width * currentZoom) * 2f), (int)((GMOres.tochka_gray_10.Height * currentZoom) * 2f));
                                 }
                                 // Names appear only above map zoom 11, which keeps low zooms from
                                 // filling up with overlapping text.
-                                if ((point2.obj.Name != "") && (this.gemoov.GMEL.currentZoom > 11f))
+                                if ((userPoint.obj.Name != "") && (this.gemoov.GMEL.currentZoom > 11f))
                                 {
-                                    string s = point2.obj.Name;
-                                    float width = Gr.MeasureString(s, font).Width;
-                                    float num7 = Gr.MeasureString(s, font).Height;
-                                    float x = point2.Location.X - (width / 2f);
-                                    float y = point2.Location.Y + (point2.size.Height / 2f);
-                                    Gr.FillRectangle(this.BrushAquamarine, x - 1f, y, width + 2f, num7 + 1f);
-                                    Gr.DrawRectangle(this.PenWhite2, x - 1f, y, width + 2f, num7 + 1.5f);
-                                    Gr.DrawString(s, font, this.BrushBlackA, x, y + 1f);
+                                    string s = userPoint.obj.Name;
+                                    float width = Gr.MeasureString(s, smallFont).Width;
+                                    float height = Gr.MeasureString(s, smallFont).Height;
+                                    float x = userPoint.Location.X - (width / 2f);
+                                    float y = userPoint.Location.Y + (userPoint.size.Height / 2f);
+                                    Gr.FillRectangle(this.BrushAquamarine, x - 1f, y, width + 2f, height + 1f);
+                                    Gr.DrawRectangle(this.PenWhite2, x - 1f, y, width + 2f, height + 1.5f);
+                                    Gr.DrawString(s, smallFont, this.BrushBlackA, x, y + 1f);
                                 }
                                 break;
                         }
                     }
                 }
-                foreach (gnAlarmZone zone2 in this.gemoov.canva.AlarmZones.AlarmZones)
+                foreach (gnAlarmZone alarmZone in this.gemoov.canva.AlarmZones.AlarmZones)
                 {
-                    zone2.Show(Gr, currentZoom);
+                    alarmZone.Show(Gr, currentZoom);
                 }
-                foreach (gnAgroZone zone3 in this.gemoov.canva.AgroZones.AgroZones)
+                foreach (gnAgroZone agroZone in this.gemoov.canva.AgroZones.AgroZones)
                 {
-                    zone3.Show(Gr, currentZoom);
+                    agroZone.Show(Gr, currentZoom);
                 }
-                foreach (gnTrace trace2 in this.gemoov.canva.Traces.Traces)
+                foreach (gnTrace trace in this.gemoov.canva.Traces.Traces)
                 {
-                    trace2.Show(Gr, currentZoom);
+                    trace.Show(Gr, currentZoom);
                 }
                 foreach (Car car in this.Cars)
                 {
@@ -520,20 +520,20 @@ namespace GMO
                     {
                         this.PenCarTrace.Color = car.RouteColor;
                         this.PenCarTrace.Width = currentZoom * 3f;
-                        // point3 is the last vertex actually drawn to. Segments shorter than two
+                        // lastDrawnPoint is the last vertex actually drawn to. Segments shorter than two
                         // pixels of resolution are skipped and merged into the next long one,
                         // which thins dense tracks.
-                        TrackPoint point3 = car.TrackList[0];
-                        foreach (TrackPoint point4 in car.TrackList)
+                        TrackPoint lastDrawnPoint = car.TrackList[0];
+                        foreach (TrackPoint trackPoint in car.TrackList)
                         {
                             // A null fromTrackPoint marks the first point of a track, which has no
                             // segment leading into it.
-                            if (point4.fromTrackPoint != null)
+                            if (trackPoint.fromTrackPoint != null)
                             {
-                                if (this.isLongLineGeo(point3.obj.Lon, point3.obj.Lat, point4.obj.Lon, point4.obj.Lat))
+                                if (this.isLongLineGeo(lastDrawnPoint.obj.Lon, lastDrawnPoint.obj.Lat, trackPoint.obj.Lon, trackPoint.obj.Lat))
                                 {
-                                    Gr.DrawLine(this.PenCarTrace, point4.Location, point3.Location);
-                                    point3 = point4;
+                                    Gr.DrawLine(this.PenCarTrace, trackPoint.Location, lastDrawnPoint.Location);
+                                    lastDrawnPoint = trackPoint;
                                 }
                             }
                         }
@@ -550,153 +550,153 @@ namespace GMO
                 this.PenGrayA.StartCap = LineCap.Round;
                 // points[0] is read without a count check, so SelectedRoutePoints must be
                 // non-empty whenever it is set.
-                TrackPoint point5 = this.gemoov.canva.SelectedRoutePoints.points[0];
-                foreach (TrackPoint point6 in this.gemoov.canva.SelectedRoutePoints.points)
+                TrackPoint lastDrawnPoint = this.gemoov.canva.SelectedRoutePoints.points[0];
+                foreach (TrackPoint routePoint in this.gemoov.canva.SelectedRoutePoints.points)
                 {
-                    if (point6.fromTrackPoint != null)
+                    if (routePoint.fromTrackPoint != null)
                     {
-                        if (this.isLongLineGeo(point5.obj.Lon, point5.obj.Lat, point6.obj.Lon, point6.obj.Lat))
+                        if (this.isLongLineGeo(lastDrawnPoint.obj.Lon, lastDrawnPoint.obj.Lat, routePoint.obj.Lon, routePoint.obj.Lat))
                         {
-                            Gr.DrawLine(this.PenGrayA, point5.Location, point6.Location);
-                            point5 = point6;
+                            Gr.DrawLine(this.PenGrayA, lastDrawnPoint.Location, routePoint.Location);
+                            lastDrawnPoint = routePoint;
                         }
                     }
                 }
                 this.PenTomatoA.Width = currentZoom * 3f;
                 this.PenTomatoA.EndCap = LineCap.ArrowAnchor;
-                point5 = this.gemoov.canva.SelectedRoutePoints.points[0];
-                foreach (TrackPoint point7 in this.gemoov.canva.SelectedRoutePoints.points)
+                lastDrawnPoint = this.gemoov.canva.SelectedRoutePoints.points[0];
+                foreach (TrackPoint routePoint in this.gemoov.canva.SelectedRoutePoints.points)
                 {
-                    if (point7.fromTrackPoint != null)
+                    if (routePoint.fromTrackPoint != null)
                     {
-                        if (this.isLongLineGeo(point5.obj.Lon, point5.obj.Lat, point7.obj.Lon, point7.obj.Lat))
+                        if (this.isLongLineGeo(lastDrawnPoint.obj.Lon, lastDrawnPoint.obj.Lat, routePoint.obj.Lon, routePoint.obj.Lat))
                         {
-                            Gr.DrawLine(this.PenTomatoA, point5.Location, point7.Location);
-                            point5 = point7;
+                            Gr.DrawLine(this.PenTomatoA, lastDrawnPoint.Location, routePoint.Location);
+                            lastDrawnPoint = routePoint;
                         }
                     }
                 }
             }
-            float width2 = 20f * currentZoom;
-            float height2 = 15f * currentZoom;
-            foreach (Car car2 in this.Cars)
+            float markerWidth = 20f * currentZoom;
+            float markerHeight = 15f * currentZoom;
+            foreach (Car car in this.Cars)
             {
-                if ((car2.obj.ShowOnMap && (car2.TrackList.Count > 0)) && ((((car2.Time2 - car2.Time1).TotalSeconds == 0.0) && (DateTime.Now.ToUniversalTime() == car2.Time2)) || TimeClass.isInInterval(car2.obj.TimeStart, car2.obj.TimeEnd, this.gemoov.Next_Start, this.gemoov.Next_End)))
+                if ((car.obj.ShowOnMap && (car.TrackList.Count > 0)) && ((((car.Time2 - car.Time1).TotalSeconds == 0.0) && (DateTime.Now.ToUniversalTime() == car.Time2)) || TimeClass.isInInterval(car.obj.TimeStart, car.obj.TimeEnd, this.gemoov.Next_Start, this.gemoov.Next_End)))
                 {
-                    TrackPoint point9 = car2.TrackList[0];
-                    foreach (TrackPoint point10 in car2.TrackList)
+                    TrackPoint lastMarkedPoint = car.TrackList[0];
+                    foreach (TrackPoint trackPoint in car.TrackList)
                     {
                         // Default hit size for a track point. Later branches overwrite it for
                         // small dots.
-                        point10.size = new Size((int)height2, (int)height2);
-                        if (point10.fromTrackPoint != null)
+                        trackPoint.size = new Size((int)markerHeight, (int)markerHeight);
+                        if (trackPoint.fromTrackPoint != null)
                         {
                             double dist = 0.0;
                             // A point more than 25 pixels from the last marked point gets a full
                             // marker: a parking icon, a stop circle or a heading arrow. Closer
                             // points get only a small dot, and the reference point moves only when
                             // a full marker is drawn, so markers stay at least 25 pixels apart.
-                            if (this.isLongLine(point10.Location, point9.Location, ref dist))
+                            if (this.isLongLine(trackPoint.Location, lastMarkedPoint.Location, ref dist))
                             {
                                 // Speed below the car's correctSpeed counts as standing. Among
                                 // standing points, parking units get a priority-coloured P icon
                                 // and other stops get a small circle.
-                                if (point10.tp.GPSData.Speed < car2.obj.correctSpeed)
+                                if (trackPoint.tp.GPSData.Speed < car.obj.correctSpeed)
                                 {
-                                    if (point10.StopUnit.isParking())
+                                    if (trackPoint.StopUnit.isParking())
                                     {
-                                        if (point10.obj.Status == fmPriorityEnum.P_Normal)
+                                        if (trackPoint.obj.Status == fmPriorityEnum.P_Normal)
                                         {
-                                            Gr.DrawImage(GMOres.parking_green, point10.Location.X - (width2 / 2f), point10.Location.Y - (width2 / 2f), width2, width2);
+                                            Gr.DrawImage(GMOres.parking_green, trackPoint.Location.X - (markerWidth / 2f), trackPoint.Location.Y - (markerWidth / 2f), markerWidth, markerWidth);
                                         }
-                                        if (point10.obj.Status == fmPriorityEnum.P_Critical)
+                                        if (trackPoint.obj.Status == fmPriorityEnum.P_Critical)
                                         {
-                                            Gr.DrawImage(GMOres.parking_red, point10.Location.X - (width2 / 2f), point10.Location.Y - (width2 / 2f), width2, width2);
+                                            Gr.DrawImage(GMOres.parking_red, trackPoint.Location.X - (markerWidth / 2f), trackPoint.Location.Y - (markerWidth / 2f), markerWidth, markerWidth);
                                         }
-                                        if (point10.obj.Status == fmPriorityEnum.P_Serious)
+                                        if (trackPoint.obj.Status == fmPriorityEnum.P_Serious)
                                         {
-                                            Gr.DrawImage(GMOres.parking_orange, point10.Location.X - (width2 / 2f), point10.Location.Y - (width2 / 2f), width2, width2);
+                                            Gr.DrawImage(GMOres.parking_orange, trackPoint.Location.X - (markerWidth / 2f), trackPoint.Location.Y - (markerWidth / 2f), markerWidth, markerWidth);
                                         }
-                                        if (point10.obj.Status == fmPriorityEnum.P_UnSerious)
+                                        if (trackPoint.obj.Status == fmPriorityEnum.P_UnSerious)
                                         {
-                                            Gr.DrawImage(GMOres.parking_yellow, point10.Location.X - (width2 / 2f), point10.Location.Y - (width2 / 2f), width2, width2);
+                                            Gr.DrawImage(GMOres.parking_yellow, trackPoint.Location.X - (markerWidth / 2f), trackPoint.Location.Y - (markerWidth / 2f), markerWidth, markerWidth);
                                         }
-                                        if (point10.obj.Status == fmPriorityEnum.P_Information)
+                                        if (trackPoint.obj.Status == fmPriorityEnum.P_Information)
                                         {
-                                            Gr.DrawImage(GMOres.parking_blue, point10.Location.X - (width2 / 2f), point10.Location.Y - (width2 / 2f), width2, width2);
+                                            Gr.DrawImage(GMOres.parking_blue, trackPoint.Location.X - (markerWidth / 2f), trackPoint.Location.Y - (markerWidth / 2f), markerWidth, markerWidth);
                                         }
                                     }
                                     else
                                     {
-                                        this.DrawStopLitle(Gr, point10.obj.Status, point10.Location, currentZoom);
+                                        this.DrawStopLitle(Gr, trackPoint.obj.Status, trackPoint.Location, currentZoom);
                                     }
                                 }
                                 else
                                 {
-                                    this.DrawArrow(Gr, point10.obj.Status, point10.Location, point10.tp.GPSData.Direction, currentZoom);
+                                    this.DrawArrow(Gr, trackPoint.obj.Status, trackPoint.Location, trackPoint.tp.GPSData.Direction, currentZoom);
                                 }
-                                point9 = point10;
+                                lastMarkedPoint = trackPoint;
                             }
                             else
                             {
-                                if (point10.tp.GPSData.Speed < car2.obj.correctSpeed)
+                                if (trackPoint.tp.GPSData.Speed < car.obj.correctSpeed)
                                 {
-                                    if (point10.StopUnit.isParking())
+                                    if (trackPoint.StopUnit.isParking())
                                     {
-                                        if (point10.obj.Status == fmPriorityEnum.P_Normal)
+                                        if (trackPoint.obj.Status == fmPriorityEnum.P_Normal)
                                         {
-                                            Gr.DrawImage(GMOres.parking_green, point10.Location.X - (width2 / 2f), point10.Location.Y - (width2 / 2f), width2, width2);
+                                            Gr.DrawImage(GMOres.parking_green, trackPoint.Location.X - (markerWidth / 2f), trackPoint.Location.Y - (markerWidth / 2f), markerWidth, markerWidth);
                                         }
-                                        if (point10.obj.Status == fmPriorityEnum.P_Critical)
+                                        if (trackPoint.obj.Status == fmPriorityEnum.P_Critical)
                                         {
-                                            Gr.DrawImage(GMOres.parking_red, point10.Location.X - (width2 / 2f), point10.Location.Y - (width2 / 2f), width2, width2);
+                                            Gr.DrawImage(GMOres.parking_red, trackPoint.Location.X - (markerWidth / 2f), trackPoint.Location.Y - (markerWidth / 2f), markerWidth, markerWidth);
                                         }
-                                        if (point10.obj.Status == fmPriorityEnum.P_Serious)
+                                        if (trackPoint.obj.Status == fmPriorityEnum.P_Serious)
                                         {
-                                            Gr.DrawImage(GMOres.parking_orange, point10.Location.X - (width2 / 2f), point10.Location.Y - (width2 / 2f), width2, width2);
+                                            Gr.DrawImage(GMOres.parking_orange, trackPoint.Location.X - (markerWidth / 2f), trackPoint.Location.Y - (markerWidth / 2f), markerWidth, markerWidth);
                                         }
-                                        if (point10.obj.Status == fmPriorityEnum.P_UnSerious)
+                                        if (trackPoint.obj.Status == fmPriorityEnum.P_UnSerious)
                                         {
-                                            Gr.DrawImage(GMOres.parking_yellow, point10.Location.X - (width2 / 2f), point10.Location.Y - (width2 / 2f), width2, width2);
+                                            Gr.DrawImage(GMOres.parking_yellow, trackPoint.Location.X - (markerWidth / 2f), trackPoint.Location.Y - (markerWidth / 2f), markerWidth, markerWidth);
                                         }
-                                        if (point10.obj.Status == fmPriorityEnum.P_Information)
+                                        if (trackPoint.obj.Status == fmPriorityEnum.P_Information)
                                         {
-                                            Gr.DrawImage(GMOres.parking_blue, point10.Location.X - (width2 / 2f), point10.Location.Y - (width2 / 2f), width2, width2);
+                                            Gr.DrawImage(GMOres.parking_blue, trackPoint.Location.X - (markerWidth / 2f), trackPoint.Location.Y - (markerWidth / 2f), markerWidth, markerWidth);
                                         }
                                     }
                                     else
                                     {
-                                        this.DrawStopLitle(Gr, point10.obj.Status, point10.Location, currentZoom);
+                                        this.DrawStopLitle(Gr, trackPoint.obj.Status, trackPoint.Location, currentZoom);
                                     }
                                 }
-                                else if (!(point10.obj.Status == fmPriorityEnum.P_Normal))
+                                else if (!(trackPoint.obj.Status == fmPriorityEnum.P_Normal))
                                 {
-                                    Color routeColor = car2.RouteColor;
-                                    if (!(point10.obj.Status == fmPriorityEnum.P_Normal))
+                                    Color routeColor = car.RouteColor;
+                                    if (!(trackPoint.obj.Status == fmPriorityEnum.P_Normal))
                                     {
-                                        if (point10.obj.Status == fmPriorityEnum.P_Critical)
+                                        if (trackPoint.obj.Status == fmPriorityEnum.P_Critical)
                                         {
                                             routeColor = Color.Red;
                                         }
-                                        if (point10.obj.Status == fmPriorityEnum.P_Serious)
+                                        if (trackPoint.obj.Status == fmPriorityEnum.P_Serious)
                                         {
                                             routeColor = Color.Orange;
                                         }
-                                        if (point10.obj.Status == fmPriorityEnum.P_UnSerious)
+                                        if (trackPoint.obj.Status == fmPriorityEnum.P_UnSerious)
                                         {
                                             routeColor = Color.Yellow;
                                         }
-                                        if (point10.obj.Status == fmPriorityEnum.P_Information)
+                                        if (trackPoint.obj.Status == fmPriorityEnum.P_Information)
                                         {
                                             routeColor = Color.Blue;
                                         }
                                         this.BrushCarTracePoint.Color = routeColor;
-                                        Gr.FillEllipse(this.BrushCarTracePoint, point10.Location.X - (1.5f * currentZoom), point10.Location.Y - (1.5f * currentZoom), 3f * currentZoom, 3f * currentZoom);
-                                        point10.size = new Size((int)(3f * currentZoom), (int)(3f * currentZoom));
+                                        Gr.FillEllipse(this.BrushCarTracePoint, trackPoint.Location.X - (1.5f * currentZoom), trackPoint.Location.Y - (1.5f * currentZoom), 3f * currentZoom, 3f * currentZoom);
+                                        trackPoint.size = new Size((int)(3f * currentZoom), (int)(3f * currentZoom));
                                     }
                                     else
                                     {
-                                        point10.size = new Size((int)(1f * currentZoom), (int)(1f * currentZoom));
+                                        trackPoint.size = new Size((int)(1f * currentZoom), (int)(1f * currentZoom));
                                     }
                                 }
                             }
@@ -706,27 +706,27 @@ namespace GMO
                             // The first track point, which has no predecessor, always gets a full
                             // marker. A standing start gets a parking icon; a moving start gets an
                             // arrow image rotated to its heading.
-                            if (point10.tp.GPSData.Speed < car2.obj.correctSpeed)
+                            if (trackPoint.tp.GPSData.Speed < car.obj.correctSpeed)
                             {
-                                if (point10.obj.Status == fmPriorityEnum.P_Normal)
+                                if (trackPoint.obj.Status == fmPriorityEnum.P_Normal)
                                 {
-                                    Gr.DrawImage(GMOres.parking_green, point10.Location.X - (width2 / 2f), point10.Location.Y - (width2 / 2f), width2, width2);
+                                    Gr.DrawImage(GMOres.parking_green, trackPoint.Location.X - (markerWidth / 2f), trackPoint.Location.Y - (markerWidth / 2f), markerWidth, markerWidth);
                                 }
-                                if (point10.obj.Status == fmPriorityEnum.P_Critical)
+                                if (trackPoint.obj.Status == fmPriorityEnum.P_Critical)
                                 {
-                                    Gr.DrawImage(GMOres.parking_red, point10.Location.X - (width2 / 2f), point10.Location.Y - (width2 / 2f), width2, width2);
+                                    Gr.DrawImage(GMOres.parking_red, trackPoint.Location.X - (markerWidth / 2f), trackPoint.Location.Y - (markerWidth / 2f), markerWidth, markerWidth);
                                 }
-                                if (point10.obj.Status == fmPriorityEnum.P_Serious)
+                                if (trackPoint.obj.Status == fmPriorityEnum.P_Serious)
                                 {
-                                    Gr.DrawImage(GMOres.parking_orange, point10.Location.X - (width2 / 2f), point10.Location.Y - (width2 / 2f), width2, width2);
+                                    Gr.DrawImage(GMOres.parking_orange, trackPoint.Location.X - (markerWidth / 2f), trackPoint.Location.Y - (markerWidth / 2f), markerWidth, markerWidth);
                                 }
-                                if (point10.obj.Status == fmPriorityEnum.P_UnSerious)
+                                if (trackPoint.obj.Status == fmPriorityEnum.P_UnSerious)
                                 {
-                                    Gr.DrawImage(GMOres.parking_yellow, point10.Location.X - (width2 / 2f), point10.Location.Y - (width2 / 2f), width2, width2);
+                                    Gr.DrawImage(GMOres.parking_yellow, trackPoint.Location.X - (markerWidth / 2f), trackPoint.Location.Y - (markerWidth / 2f), markerWidth, markerWidth);
                                 }
-                                if (point10.obj.Status == fmPriorityEnum.P_Information)
+                                if (trackPoint.obj.Status == fmPriorityEnum.P_Information)
                                 {
-                                    Gr.DrawImage(GMOres.parking_blue, point10.Location.X - (width2 / 2f), point10.Location.Y - (width2 / 2f), width2, width2);
+                                    Gr.DrawImage(GMOres.parking_blue, trackPoint.Location.X - (markerWidth / 2f), trackPoint.Location.Y - (markerWidth / 2f), markerWidth, markerWidth);
                                 }
                             }
                             else
@@ -734,27 +734,27 @@ namespace GMO
                                 // Translate, then rotate, so the arrow image turns about the
                                 // point. ResetTransform afterwards keeps the rotation from
                                 // affecting later drawing.
-                                Gr.TranslateTransform((float)point10.Location.X, (float)point10.Location.Y);
-                                Gr.RotateTransform((float)point10.tp.GPSData.Direction);
-                                if (point10.obj.Status == fmPriorityEnum.P_Normal)
+                                Gr.TranslateTransform((float)trackPoint.Location.X, (float)trackPoint.Location.Y);
+                                Gr.RotateTransform((float)trackPoint.tp.GPSData.Direction);
+                                if (trackPoint.obj.Status == fmPriorityEnum.P_Normal)
                                 {
-                                    Gr.DrawImage(GMOres.arrow_green, (float)(-height2 / 2f), (float)(-width2 / 2f), height2, width2);
+                                    Gr.DrawImage(GMOres.arrow_green, (float)(-markerHeight / 2f), (float)(-markerWidth / 2f), markerHeight, markerWidth);
                                 }
-                                if (point10.obj.Status == fmPriorityEnum.P_Critical)
+                                if (trackPoint.obj.Status == fmPriorityEnum.P_Critical)
                                 {
-                                    Gr.DrawImage(GMOres.arrow_red, (float)(-height2 / 2f), (float)(-width2 / 2f), height2, width2);
+                                    Gr.DrawImage(GMOres.arrow_red, (float)(-markerHeight / 2f), (float)(-markerWidth / 2f), markerHeight, markerWidth);
                                 }
-                                if (point10.obj.Status == fmPriorityEnum.P_Serious)
+                                if (trackPoint.obj.Status == fmPriorityEnum.P_Serious)
                                 {
-                                    Gr.DrawImage(GMOres.arrow_orange, (float)(-height2 / 2f), (float)(-width2 / 2f), height2, width2);
+                                    Gr.DrawImage(GMOres.arrow_orange, (float)(-markerHeight / 2f), (float)(-markerWidth / 2f), markerHeight, markerWidth);
                                 }
-                                if (point10.obj.Status == fmPriorityEnum.P_UnSerious)
+                                if (trackPoint.obj.Status == fmPriorityEnum.P_UnSerious)
                                 {
-                                    Gr.DrawImage(GMOres.arrow_yellow, (float)(-height2 / 2f), (float)(-width2 / 2f), height2, width2);
+                                    Gr.DrawImage(GMOres.arrow_yellow, (float)(-markerHeight / 2f), (float)(-markerWidth / 2f), markerHeight, markerWidth);
                                 }
-                                if (point10.obj.Status == fmPriorityEnum.P_Information)
+                                if (trackPoint.obj.Status == fmPriorityEnum.P_Information)
                                 {
-                                    Gr.DrawImage(GMOres.arrow_blue, (float)(-height2 / 2f), (float)(-width2 / 2f), height2, width2);
+                                    Gr.DrawImage(GMOres.arrow_blue, (float)(-markerHeight / 2f), (float)(-markerWidth / 2f), markerHeight, markerWidth);
                                 }
                                 Gr.ResetTransform();
                             }
@@ -762,85 +762,85 @@ namespace GMO
                     }
                 }
             }
-            width2 = 20f * currentZoom;
-            height2 = 15f * currentZoom;
+            markerWidth = 20f * currentZoom;
+            markerHeight = 15f * currentZoom;
             if (this.gemoov.canva.SelectedRoutePoints != null)
             {
-                TrackPoint point11 = this.gemoov.canva.SelectedRoutePoints.points[0];
-                foreach (TrackPoint point12 in this.gemoov.canva.SelectedRoutePoints.points)
+                TrackPoint lastMarkedPoint = this.gemoov.canva.SelectedRoutePoints.points[0];
+                foreach (TrackPoint routePoint in this.gemoov.canva.SelectedRoutePoints.points)
                 {
-                    if (point12.tp.GPSData != null)
+                    if (routePoint.tp.GPSData != null)
                     {
-                        point12.size = new Size((int)width2, (int)width2);
-                        if (point12.fromTrackPoint != null)
+                        routePoint.size = new Size((int)markerWidth, (int)markerWidth);
+                        if (routePoint.fromTrackPoint != null)
                         {
-                            double num13 = 0.0;
+                            double dist = 0.0;
                             // For the selected route every spaced-out point, and the first point,
                             // gets a stop circle whatever its speed. Close points get the small
                             // priority dot in Firebrick or a priority colour.
-                            if (this.isLongLine(point12.Location, point11.Location, ref num13))
+                            if (this.isLongLine(routePoint.Location, lastMarkedPoint.Location, ref dist))
                             {
-                                this.DrawStopLitle(Gr, point12.obj.Status, point12.Location, currentZoom);
-                                point11 = point12;
+                                this.DrawStopLitle(Gr, routePoint.obj.Status, routePoint.Location, currentZoom);
+                                lastMarkedPoint = routePoint;
                             }
                             else
                             {
-                                Color firebrick = Color.Firebrick;
-                                if (!(point12.obj.Status == fmPriorityEnum.P_Normal))
+                                Color dotColor = Color.Firebrick;
+                                if (!(routePoint.obj.Status == fmPriorityEnum.P_Normal))
                                 {
-                                    if (point12.obj.Status == fmPriorityEnum.P_Critical)
+                                    if (routePoint.obj.Status == fmPriorityEnum.P_Critical)
                                     {
-                                        firebrick = Color.Red;
+                                        dotColor = Color.Red;
                                     }
-                                    if (point12.obj.Status == fmPriorityEnum.P_Serious)
+                                    if (routePoint.obj.Status == fmPriorityEnum.P_Serious)
                                     {
-                                        firebrick = Color.Orange;
+                                        dotColor = Color.Orange;
                                     }
-                                    if (point12.obj.Status == fmPriorityEnum.P_UnSerious)
+                                    if (routePoint.obj.Status == fmPriorityEnum.P_UnSerious)
                                     {
-                                        firebrick = Color.Yellow;
+                                        dotColor = Color.Yellow;
                                     }
-                                    if (point12.obj.Status == fmPriorityEnum.P_Information)
+                                    if (routePoint.obj.Status == fmPriorityEnum.P_Information)
                                     {
-                                        firebrick = Color.Blue;
+                                        dotColor = Color.Blue;
                                     }
-                                    this.BrushCarTracePoint.Color = firebrick;
-                                    Gr.FillEllipse(this.BrushCarTracePoint, point12.Location.X - (1.5f * currentZoom), point12.Location.Y - (1.5f * currentZoom), 3f * currentZoom, 3f * currentZoom);
-                                    point12.size = new Size((int)(3f * currentZoom), (int)(3f * currentZoom));
+                                    this.BrushCarTracePoint.Color = dotColor;
+                                    Gr.FillEllipse(this.BrushCarTracePoint, routePoint.Location.X - (1.5f * currentZoom), routePoint.Location.Y - (1.5f * currentZoom), 3f * currentZoom, 3f * currentZoom);
+                                    routePoint.size = new Size((int)(3f * currentZoom), (int)(3f * currentZoom));
                                 }
                                 else
                                 {
-                                    point12.size = new Size((int)(1f * currentZoom), (int)(1f * currentZoom));
+                                    routePoint.size = new Size((int)(1f * currentZoom), (int)(1f * currentZoom));
                                 }
                             }
                         }
                         else
                         {
-                            this.DrawStopLitle(Gr, point12.obj.Status, point12.Location, currentZoom);
+                            this.DrawStopLitle(Gr, routePoint.obj.Status, routePoint.Location, currentZoom);
                         }
                     }
                 }
             }
             if (!this.gemoov.bOnlyRout)
             {
-                float num14 = 25f;
-                float num15 = 40f;
-                foreach (mapObject obj5 in this.ObjSonScreen)
+                float iconWidth = 25f;
+                float iconHeight = 40f;
+                foreach (mapObject screenObject in this.ObjSonScreen)
                 {
-                    if (obj5.ToString() == "GMO.Car")
+                    if (screenObject.ToString() == "GMO.Car")
                     {
-                        Car car3 = (Car)obj5;
+                        Car car = (Car)screenObject;
                         // Icons are drawn in a frame translated to the car position. Most types
                         // are also rotated by the heading plus the map's own rotation. OT_General and
                         // OT_Stationary are not rotated.
-                        Gr.TranslateTransform((float)obj5.Location.X, (float)obj5.Location.Y);
-                        switch (car3.obj.Type)
+                        Gr.TranslateTransform((float)screenObject.Location.X, (float)screenObject.Location.Y);
+                        switch (car.obj.Type)
                         {
                             case fmObjectTypeEnum.OT_Car:
-                                Gr.RotateTransform((float)(car3.obj.Direction + this.gemoov.GMEL.getRotate()));
-                                num14 = GMOres.car.Width * currentZoom;
-                                num15 = GMOres.car.Height * currentZoom;
-                                Gr.DrawImage(GMOres.car, (float)(-num14 / 2f), (float)(-num15 / 2f), num14, num15);
+                                Gr.RotateTransform((float)(car.obj.Direction + this.gemoov.GMEL.getRotate()));
+                                iconWidth = GMOres.car.Width * currentZoom;
+                                iconHeight = GMOres.car.Height * currentZoom;
+                                Gr.DrawImage(GMOres.car, (float)(-iconWidth / 2f), (float)(-iconHeight / 2f), iconWidth, iconHeight);
                                 break;
 
                             case fmObjectTypeEnum.OT_AutoTruck:
@@ -850,52 +850,52 @@ namespace GMO
                             case fmObjectTypeEnum.OT_BortTruck:
                             case fmObjectTypeEnum.OT_TraktorTruck:
                             case fmObjectTypeEnum.OT_EvacuatTruck:
-                                Gr.RotateTransform((float)(car3.obj.Direction + this.gemoov.GMEL.getRotate()));
-                                num14 = GMOres.truck2.Width * currentZoom;
-                                num15 = GMOres.truck2.Height * currentZoom;
-                                Gr.DrawImage(GMOres.truck2, (float)(-num14 / 2f), (float)(-num15 / 2f), num14, num15);
+                                Gr.RotateTransform((float)(car.obj.Direction + this.gemoov.GMEL.getRotate()));
+                                iconWidth = GMOres.truck2.Width * currentZoom;
+                                iconHeight = GMOres.truck2.Height * currentZoom;
+                                Gr.DrawImage(GMOres.truck2, (float)(-iconWidth / 2f), (float)(-iconHeight / 2f), iconWidth, iconHeight);
                                 break;
 
                             case fmObjectTypeEnum.OT_Gazel:
-                                Gr.RotateTransform((float)(car3.obj.Direction + this.gemoov.GMEL.getRotate()));
-                                num14 = GMOres.my_pxl3.Width * currentZoom;
-                                num15 = GMOres.my_pxl3.Height * currentZoom;
-                                Gr.DrawImage(GMOres.my_pxl3, (float)(-num14 / 2f), (float)(-num15 / 2f), num14, num15);
+                                Gr.RotateTransform((float)(car.obj.Direction + this.gemoov.GMEL.getRotate()));
+                                iconWidth = GMOres.my_pxl3.Width * currentZoom;
+                                iconHeight = GMOres.my_pxl3.Height * currentZoom;
+                                Gr.DrawImage(GMOres.my_pxl3, (float)(-iconWidth / 2f), (float)(-iconHeight / 2f), iconWidth, iconHeight);
                                 break;
 
                             case fmObjectTypeEnum.OT_Tracker:
-                                Gr.RotateTransform((float)(car3.obj.Direction + this.gemoov.GMEL.getRotate()));
-                                num14 = GMOres.truck3_blue.Width * currentZoom;
-                                num15 = GMOres.truck3_blue.Height * currentZoom;
-                                Gr.DrawImage(GMOres.truck3_blue, (float)(-num14 / 2f), (float)(-num15 / 2f), num14, num15);
+                                Gr.RotateTransform((float)(car.obj.Direction + this.gemoov.GMEL.getRotate()));
+                                iconWidth = GMOres.truck3_blue.Width * currentZoom;
+                                iconHeight = GMOres.truck3_blue.Height * currentZoom;
+                                Gr.DrawImage(GMOres.truck3_blue, (float)(-iconWidth / 2f), (float)(-iconHeight / 2f), iconWidth, iconHeight);
                                 break;
 
                             case fmObjectTypeEnum.OT_General:
-                                num14 = GMOres.my_pxl7.Width * currentZoom;
-                                num15 = GMOres.my_pxl7.Height * currentZoom;
+                                iconWidth = GMOres.my_pxl7.Width * currentZoom;
+                                iconHeight = GMOres.my_pxl7.Height * currentZoom;
                                 // OT_General and the default icon are anchored at their bottom centre,
                                 // so the image sits above the point like a pin. The other types
                                 // are centred.
-                                Gr.DrawImage(GMOres.my_pxl7, (float)(-num14 / 2f), (float)-num15, num14, num15);
+                                Gr.DrawImage(GMOres.my_pxl7, (float)(-iconWidth / 2f), (float)-iconHeight, iconWidth, iconHeight);
                                 break;
 
                             case fmObjectTypeEnum.OT_Stationary:
-                                num14 = GMOres.house_blue.Width * currentZoom;
-                                num15 = GMOres.house_blue.Height * currentZoom;
-                                Gr.DrawImage(GMOres.house_blue, (float)(-num14 / 2f), (float)(-num15 / 2f), num14, num15);
+                                iconWidth = GMOres.house_blue.Width * currentZoom;
+                                iconHeight = GMOres.house_blue.Height * currentZoom;
+                                Gr.DrawImage(GMOres.house_blue, (float)(-iconWidth / 2f), (float)(-iconHeight / 2f), iconWidth, iconHeight);
                                 break;
 
                             case fmObjectTypeEnum.OT_Unknown:
-                                Gr.RotateTransform((float)(car3.obj.Direction + this.gemoov.GMEL.getRotate()));
-                                num14 = GMOres.my_pxl6.Width * currentZoom;
-                                num15 = GMOres.my_pxl6.Height * currentZoom;
-                                Gr.DrawImage(GMOres.my_pxl6, (float)(-num14 / 2f), (float)(-num15 / 2f), num14, num15);
+                                Gr.RotateTransform((float)(car.obj.Direction + this.gemoov.GMEL.getRotate()));
+                                iconWidth = GMOres.my_pxl6.Width * currentZoom;
+                                iconHeight = GMOres.my_pxl6.Height * currentZoom;
+                                Gr.DrawImage(GMOres.my_pxl6, (float)(-iconWidth / 2f), (float)(-iconHeight / 2f), iconWidth, iconHeight);
                                 break;
 
                             default:
-                                num14 = GMOres.Mazda_car_white.Width * currentZoom;
-                                num15 = GMOres.Mazda_car_white.Height * currentZoom;
-                                Gr.DrawImage(GMOres.Mazda_car_white, (float)(-num14 / 2f), (float)-num15, num14, num15);
+                                iconWidth = GMOres.Mazda_car_white.Width * currentZoom;
+                                iconHeight = GMOres.Mazda_car_white.Height * currentZoom;
+                                Gr.DrawImage(GMOres.Mazda_car_white, (float)(-iconWidth / 2f), (float)-iconHeight, iconWidth, iconHeight);
                                 break;
                         }
                         Gr.ResetTransform();
@@ -903,48 +903,48 @@ namespace GMO
                         // Direction: |h·sin θ|+|w·cos θ| wide and |h·cos θ|+|w·sin θ| high. For a
                         // 20×40 icon at 90° this gives 40×20. It uses Direction alone, without the
                         // map rotation.
-                        double num10 = (Math.Abs((double)(num15 * Math.Sin((car3.obj.Direction * 3.1415926535897931) / 180.0))) + Math.Abs((double)(num14 * Math.Cos((car3.obj.Direction * 3.1415926535897931) / 180.0))));
-                        double num11 = (Math.Abs((double)(num15 * Math.Cos((car3.obj.Direction * 3.1415926535897931) / 180.0))) + Math.Abs((double)(num14 * Math.Sin((car3.obj.Direction * 3.1415926535897931) / 180.0))));
-                        car3.size = new Size((int)num10, (int)num11);
+                        double boundsWidth = (Math.Abs((double)(iconHeight * Math.Sin((car.obj.Direction * 3.1415926535897931) / 180.0))) + Math.Abs((double)(iconWidth * Math.Cos((car.obj.Direction * 3.1415926535897931) / 180.0))));
+                        double boundsHeight = (Math.Abs((double)(iconHeight * Math.Cos((car.obj.Direction * 3.1415926535897931) / 180.0))) + Math.Abs((double)(iconWidth * Math.Sin((car.obj.Direction * 3.1415926535897931) / 180.0))));
+                        car.size = new Size((int)boundsWidth, (int)boundsHeight);
                         if (this.gemoov.GMEL.currentZoom > 11f)
                         {
-                            string str2 = car3.obj.Name;
-                            string s = "";
-                            float num16 = 0f;
-                            float num17 = 0f;
-                            float num18 = 0f;
-                            float num19 = 0f;
-                            int num12 = 0;
-                            // Times more than a year apart are treated as invalid and leave num12
+                            string carName = car.obj.Name;
+                            string offlineText = "";
+                            float labelWidth = 0f;
+                            float labelHeight = 0f;
+                            float labelX = 0f;
+                            float labelY = 0f;
+                            int offlineSeconds = 0;
+                            // Times more than a year apart are treated as invalid and leave offlineSeconds
                             // at 0, so no offline label is shown for them.
-                            if (Math.Abs((double)(DateTime.Now.ToUniversalTime() - car3.obj.LastActionTime).TotalDays) < 366.0)
+                            if (Math.Abs((double)(DateTime.Now.ToUniversalTime() - car.obj.LastActionTime).TotalDays) < 366.0)
                             {
-                                num12 = (int)(DateTime.Now.ToUniversalTime() - car3.obj.LastActionTime).TotalSeconds;
+                                offlineSeconds = (int)(DateTime.Now.ToUniversalTime() - car.obj.LastActionTime).TotalSeconds;
                             }
                             // "N/A" is shown only after more than 120 s offline and more than 90
                             // times PollTimeout in seconds. Under an hour it shows minutes, under
                             // a day hours and minutes, and after that the date of the last
                             // activity. Example: 5000 s gives "1 ч. 23 мин.".
-                            if ((num12 > 0x78) && (num12 > (((car3.obj.PollTimeout * 3) * 30))))
+                            if ((offlineSeconds > 0x78) && (offlineSeconds > (((car.obj.PollTimeout * 3) * 30))))
                             {
-                                if (num12 < 0xe10)
+                                if (offlineSeconds < 0xe10)
                                 {
-                                    s = s + "N/A: " + (num12 / 60) + " мин.";
+                                    offlineText = offlineText + "N/A: " + (offlineSeconds / 60) + " мин.";
                                 }
-                                else if (num12 < 0x15180)
+                                else if (offlineSeconds < 0x15180)
                                 {
-                                    int num13 = num12 / 0xe10;
-                                    s = s + "N/A: " + num13 + " ч. " + ((num12 - (num13 * 0xe10)) / 60) + " мин.";
+                                    int hours = offlineSeconds / 0xe10;
+                                    offlineText = offlineText + "N/A: " + hours + " ч. " + ((offlineSeconds - (hours * 0xe10)) / 60) + " мин.";
                                 }
                                 else
                                 {
-                                    s = s + "N/A с: " + car3.obj.LastActionTime.ToLocalTime().ToString("dd.MM.yyyy");
+                                    offlineText = offlineText + "N/A с: " + car.obj.LastActionTime.ToLocalTime().ToString("dd.MM.yyyy");
                                 }
                             }
                             // The label brushes are shared fields. P_Serious and P_UnSerious change only
                             // the background, so the text colour carries over from whichever car
                             // was labelled before.
-                            switch (car3.obj.Status)
+                            switch (car.obj.Status)
                             {
                                 case fmPriorityEnum.P_NotConnect:
                                     this.BrushBlackForCar.Color = Color.FromArgb(200, Color.LightGray);
@@ -974,63 +974,63 @@ namespace GMO
                                     this.BrushWhiteForCar.Color = Color.FromArgb(220, Color.White);
                                     break;
                             }
-                            num16 = Gr.MeasureString(str2, font2).Width;
-                            num17 = Gr.MeasureString(str2, font2).Height;
-                            num18 = obj5.Location.X - (num16 / 2f);
-                            num19 = obj5.Location.Y + (obj5.size.Height / 2f);
+                            labelWidth = Gr.MeasureString(carName, largeFont).Width;
+                            labelHeight = Gr.MeasureString(carName, largeFont).Height;
+                            labelX = screenObject.Location.X - (labelWidth / 2f);
+                            labelY = screenObject.Location.Y + (screenObject.size.Height / 2f);
                             // OT_General icons are drawn above the point, so their label starts just
                             // below the point instead of below half the icon height.
-                            if (car3.obj.Type == fmObjectTypeEnum.OT_General)
+                            if (car.obj.Type == fmObjectTypeEnum.OT_General)
                             {
-                                num19 = obj5.Location.Y + 2f;
+                                labelY = screenObject.Location.Y + 2f;
                             }
-                            Gr.FillRectangle(this.BrushBlackForCar, num18 - 1f, num19, num16 + 2f, num17 + 1f);
-                            Gr.DrawRectangle(this.PenBlackA, num18 - 1f, num19, num16 + 2f, num17 + 1.5f);
-                            Gr.DrawString(str2, font2, this.BrushWhiteForCar, num18, num19 + 1f);
-                            if (s != "")
+                            Gr.FillRectangle(this.BrushBlackForCar, labelX - 1f, labelY, labelWidth + 2f, labelHeight + 1f);
+                            Gr.DrawRectangle(this.PenBlackA, labelX - 1f, labelY, labelWidth + 2f, labelHeight + 1.5f);
+                            Gr.DrawString(carName, largeFont, this.BrushWhiteForCar, labelX, labelY + 1f);
+                            if (offlineText != "")
                             {
                                 // The offline line is stacked under the name plate with a 2-pixel
                                 // gap.
-                                num19 += (num17 + 2f);
-                                num16 = Gr.MeasureString(s, font).Width;
-                                num17 = Gr.MeasureString(s, font).Height;
-                                num18 = obj5.Location.X - (num16 / 2f);
-                                if (car3.obj.Type == fmObjectTypeEnum.OT_General)
+                                labelY += (labelHeight + 2f);
+                                labelWidth = Gr.MeasureString(offlineText, smallFont).Width;
+                                labelHeight = Gr.MeasureString(offlineText, smallFont).Height;
+                                labelX = screenObject.Location.X - (labelWidth / 2f);
+                                if (car.obj.Type == fmObjectTypeEnum.OT_General)
                                 {
-                                    num19 = obj5.Location.Y - 12f;
+                                    labelY = screenObject.Location.Y - 12f;
                                 }
-                                Gr.FillRectangle(this.BrushLightGrayA, num18 - 1f, (float)num19, (float)(num16 + 2f), num17 + 1f);
-                                Gr.DrawRectangle(this.PenBlackA, num18 - 1f, (float)num19, (float)(num16 + 2f), num17 + 1.5f);
-                                Gr.DrawString(s, font, this.BrushBlackA, num18, num19 + 1f);
+                                Gr.FillRectangle(this.BrushLightGrayA, labelX - 1f, (float)labelY, (float)(labelWidth + 2f), labelHeight + 1f);
+                                Gr.DrawRectangle(this.PenBlackA, labelX - 1f, (float)labelY, (float)(labelWidth + 2f), labelHeight + 1.5f);
+                                Gr.DrawString(offlineText, smallFont, this.BrushBlackA, labelX, labelY + 1f);
                             }
                         }
                     }
                 }
             }
-            foreach (Car car4 in this.Cars)
+            foreach (Car car in this.Cars)
             {
                 // Parking durations and route start/end tags are drawn for tracked cars, or cars
                 // marked isRoute, and only when not in route-only mode.
-                if ((((car4.TrackList.Count != 0) && (!this.gemoov.bOnlyRout || car4.isRoute)) && (((car4.obj.ShowOnMap && (car4.TrackList.Count > 0)) && ((((car4.Time2 - car4.Time1).TotalSeconds == 0.0) && (DateTime.Now.ToUniversalTime() == car4.Time2)) || TimeClass.isInInterval(car4.obj.TimeStart, car4.obj.TimeEnd, this.gemoov.Next_Start, this.gemoov.Next_End))) || car4.isRoute)) && !this.gemoov.bOnlyRout)
+                if ((((car.TrackList.Count != 0) && (!this.gemoov.bOnlyRout || car.isRoute)) && (((car.obj.ShowOnMap && (car.TrackList.Count > 0)) && ((((car.Time2 - car.Time1).TotalSeconds == 0.0) && (DateTime.Now.ToUniversalTime() == car.Time2)) || TimeClass.isInInterval(car.obj.TimeStart, car.obj.TimeEnd, this.gemoov.Next_Start, this.gemoov.Next_End))) || car.isRoute)) && !this.gemoov.bOnlyRout)
                 {
-                    foreach (TrackPoint point13 in car4.TrackList)
+                    foreach (TrackPoint trackPoint in car.TrackList)
                     {
                         try
                         {
                             // A parking unit is labelled once, on its first stop point, with the
                             // B−A interval. Any exception from a malformed unit is swallowed for
                             // that point only.
-                            if ((point13.StopUnit != null) && point13.StopUnit.isParking() && ((point13.StopUnit.StopPoints[0] == point13) && (this.gemoov.GMEL.currentZoom > 11f)))
+                            if ((trackPoint.StopUnit != null) && trackPoint.StopUnit.isParking() && ((trackPoint.StopUnit.StopPoints[0] == trackPoint) && (this.gemoov.GMEL.currentZoom > 11f)))
                             {
-                                string s = (point13.StopUnit.B - point13.StopUnit.A).ToString();
-                                float width = Gr.MeasureString(s, font).Width;
-                                float height = Gr.MeasureString(s, font).Height;
-                                float x = point13.Location.X - (width / 2f);
-                                float y = (point13.Location.Y + (height / 2f)) + (point13.size.Height / 2);
+                                string s = (trackPoint.StopUnit.B - trackPoint.StopUnit.A).ToString();
+                                float width = Gr.MeasureString(s, smallFont).Width;
+                                float height = Gr.MeasureString(s, smallFont).Height;
+                                float x = trackPoint.Location.X - (width / 2f);
+                                float y = (trackPoint.Location.Y + (height / 2f)) + (trackPoint.size.Height / 2);
                                 RectangleF layoutRectangle = new RectangleF(x, y, width + 1f, height + 1f);
                                 Gr.FillRectangle(this.BrushSteelBlueA, x - 1f, y, width + 2f, height + 1f);
                                 Gr.DrawRectangle(this.PenBlueA, x - 1f, y, width + 2f, height + 1f);
-                                Gr.DrawString(s, font, this.BrushWhiteA, layoutRectangle);
+                                Gr.DrawString(s, smallFont, this.BrushWhiteA, layoutRectangle);
                             }
                         }
                         catch
@@ -1039,33 +1039,33 @@ namespace GMO
                     }
                     try
                     {
-                        if (car4.Aend != null)
+                        if (car.Aend != null)
                         {
                             string s = "Начало";
-                            float width = Gr.MeasureString(s, font).Width;
-                            float height = Gr.MeasureString(s, font).Height;
+                            float width = Gr.MeasureString(s, smallFont).Width;
+                            float height = Gr.MeasureString(s, smallFont).Height;
                             // The "Начало" and "Конец" tags sit to the right of the Aend and Zend
                             // markers, offset by the width the marker last drew at.
-                            float x = car4.Aend.Location.X + car4.Aend.size.Width;
-                            float y = car4.Aend.Location.Y - (height / 2f);
+                            float x = car.Aend.Location.X + car.Aend.size.Width;
+                            float y = car.Aend.Location.Y - (height / 2f);
                             RectangleF layoutRectangle = new RectangleF(x, y, width + 1f, height + 1f);
                             Gr.FillRectangle(this.BrushLightGrayA, x - 1f, y, width + 2f, height + 1f);
-                            Pen pen = new Pen(car4.RouteColor, 2f);
-                            Gr.DrawRectangle(pen, x - 1f, y, width + 2f, height + 1f);
-                            Gr.DrawString(s, font, this.BrushBlackA, layoutRectangle);
+                            Pen framePen = new Pen(car.RouteColor, 2f);
+                            Gr.DrawRectangle(framePen, x - 1f, y, width + 2f, height + 1f);
+                            Gr.DrawString(s, smallFont, this.BrushBlackA, layoutRectangle);
                         }
-                        if (car4.Zend != null)
+                        if (car.Zend != null)
                         {
                             string s = "Конец";
-                            float width = Gr.MeasureString(s, font).Width;
-                            float height = Gr.MeasureString(s, font).Height;
-                            float x = car4.Zend.Location.X + car4.Zend.size.Width;
-                            float y = car4.Zend.Location.Y - (height / 2f);
+                            float width = Gr.MeasureString(s, smallFont).Width;
+                            float height = Gr.MeasureString(s, smallFont).Height;
+                            float x = car.Zend.Location.X + car.Zend.size.Width;
+                            float y = car.Zend.Location.Y - (height / 2f);
                             RectangleF layoutRectangle = new RectangleF(x, y, width + 1f, height + 1f);
                             Gr.FillRectangle(this.BrushLightGrayA, x - 1f, y, width + 2f, height + 1f);
-                            Pen pen2 = new Pen(car4.RouteColor, 2f);
-                            Gr.DrawRectangle(pen2, x - 1f, y, width + 2f, height + 1f);
-                            Gr.DrawString(s, font, this.BrushBlackA, layoutRectangle);
+                            Pen framePen = new Pen(car.RouteColor, 2f);
+                            Gr.DrawRectangle(framePen, x - 1f, y, width + 2f, height + 1f);
+                            Gr.DrawString(s, smallFont, this.BrushBlackA, layoutRectangle);
                         }
                     }
                     catch
@@ -1075,17 +1075,17 @@ namespace GMO
             }
             if (!this.gemoov.bOnlyRout)
             {
-                foreach (Car car5 in this.Cars)
+                foreach (Car car in this.Cars)
                 {
                     // The distance plate appears only when Tm.isUse is set and the car has
                     // travelled some distance. It shows the TotalDistance of the last track point,
                     // placed above that point.
-                    if (((car5.TrackList.Count != 0) && (!this.gemoov.bOnlyRout || car5.isRoute)) && ((((((car5.obj.ShowOnMap && (car5.TrackList.Count > 0)) && ((((car5.Time2 - car5.Time1).TotalSeconds == 0.0) && (DateTime.Now.ToUniversalTime() == car5.Time2)) || TimeClass.isInInterval(car5.obj.TimeStart, car5.obj.TimeEnd, this.gemoov.Next_Start, this.gemoov.Next_End))) || car5.isRoute) && car5.Tm.isUse) && (car5.TotalDistance > 0.0))))
+                    if (((car.TrackList.Count != 0) && (!this.gemoov.bOnlyRout || car.isRoute)) && ((((((car.obj.ShowOnMap && (car.TrackList.Count > 0)) && ((((car.Time2 - car.Time1).TotalSeconds == 0.0) && (DateTime.Now.ToUniversalTime() == car.Time2)) || TimeClass.isInInterval(car.obj.TimeStart, car.obj.TimeEnd, this.gemoov.Next_Start, this.gemoov.Next_End))) || car.isRoute) && car.Tm.isUse) && (car.TotalDistance > 0.0))))
                     {
                         try
                         {
                             string s = "0 м.";
-                            double totalDistance = car5.TrackList[car5.TrackList.Count - 1].TotalDistance;
+                            double totalDistance = car.TrackList[car.TrackList.Count - 1].TotalDistance;
                             if (totalDistance > 1000.0)
                             {
                                 // "###.#" prints nothing for zero digits; very small values can
@@ -1101,18 +1101,18 @@ namespace GMO
                             {
                                 s = "0 м.";
                             }
-                            float width = Gr.MeasureString(s, font2).Width;
-                            float height = Gr.MeasureString(s, font2).Height;
-                            float x = car5.TrackList[car5.TrackList.Count - 1].Location.X - (width / 2f);
-                            float y = (car5.TrackList[car5.TrackList.Count - 1].Location.Y - height) - (car5.TrackList[car5.TrackList.Count - 1].size.Height / 2);
+                            float width = Gr.MeasureString(s, largeFont).Width;
+                            float height = Gr.MeasureString(s, largeFont).Height;
+                            float x = car.TrackList[car.TrackList.Count - 1].Location.X - (width / 2f);
+                            float y = (car.TrackList[car.TrackList.Count - 1].Location.Y - height) - (car.TrackList[car.TrackList.Count - 1].size.Height / 2);
                             RectangleF layoutRectangle = new RectangleF(x, y, width + 1f, height + 1f);
-                            Pen pen3 = new Pen(car5.RouteColor, 2f);
-                            SolidBrush brush = new SolidBrush(Color.Yellow);
-                            Gr.FillRectangle(brush, x - 1f, y, width + 2f, height + 1f);
-                            Gr.DrawRectangle(pen3, x - 1f, y, width + 2f, height + 1f);
+                            Pen framePen = new Pen(car.RouteColor, 2f);
+                            SolidBrush plateBrush = new SolidBrush(Color.Yellow);
+                            Gr.FillRectangle(plateBrush, x - 1f, y, width + 2f, height + 1f);
+                            Gr.DrawRectangle(framePen, x - 1f, y, width + 2f, height + 1f);
                             StringFormat format = new StringFormat();
                             format.Alignment = StringAlignment.Center;
-                            Gr.DrawString(s, font2, this.BrushBlackA, layoutRectangle, format);
+                            Gr.DrawString(s, largeFont, this.BrushBlackA, layoutRectangle, format);
                         }
                         catch
                         {
@@ -1122,40 +1122,40 @@ namespace GMO
             }
             // Alarm points are drawn last, above everything else, as a red circle with a text
             // plate. A fixed 10 pt font is used, independent of zoom.
-            foreach (mapObject obj6 in this.ObjSonScreen)
+            foreach (mapObject screenObject in this.ObjSonScreen)
             {
                 SolidBrush brush2 = new SolidBrush(Color.Aquamarine);
-                Pen pen4 = new Pen(Color.White, 2f);
-                if (obj6.ToString() == "GMO.gnUserPoint")
+                Pen framePen = new Pen(Color.White, 2f);
+                if (screenObject.ToString() == "GMO.gnUserPoint")
                 {
-                    gnUserPoint point14 = (gnUserPoint)obj6;
-                    Gr.DrawImage(GMOres.circle_red, (float)(point14.Location.X - (8f * currentZoom)), (float)(point14.Location.Y - (8f * currentZoom)), (float)(16f * currentZoom), (float)(16f * currentZoom));
-                    Font font3 = new Font("MS Sans Serif", 10f);
-                    SolidBrush brush3 = new SolidBrush(Color.Black);
-                    int width = (int)Gr.MeasureString(point14.text, font3).Width;
-                    int height = (int)Gr.MeasureString(point14.text, font3).Height;
-                    int num22 = point14.Location.X - (width / 2);
-                    int num23 = (point14.Location.Y + (height / 2)) + 5;
-                    int num20 = width + 5;
-                    int num21 = height + 5;
-                    RectangleF layoutRectangle = new RectangleF((float)num22, (float)num23, (float)(num20 + 1), (float)(num21 + 1));
-                    SolidBrush brush4 = new SolidBrush(Color.Aquamarine);
-                    Gr.FillRectangle(brush4, num22 - 1, num23, (int)(num20 + 2), num21 + 1);
-                    Gr.DrawRectangle(pen4, num22 - 1, num23, (int)(num20 + 2), num21 + 1);
-                    StringFormat format2 = new StringFormat();
-                    Gr.DrawString(point14.text, font3, brush3, layoutRectangle, format2);
+                    gnUserPoint alarmPoint = (gnUserPoint)screenObject;
+                    Gr.DrawImage(GMOres.circle_red, (float)(alarmPoint.Location.X - (8f * currentZoom)), (float)(alarmPoint.Location.Y - (8f * currentZoom)), (float)(16f * currentZoom), (float)(16f * currentZoom));
+                    Font alarmFont = new Font("MS Sans Serif", 10f);
+                    SolidBrush textBrush = new SolidBrush(Color.Black);
+                    int width = (int)Gr.MeasureString(alarmPoint.text, alarmFont).Width;
+                    int height = (int)Gr.MeasureString(alarmPoint.text, alarmFont).Height;
+                    int x = alarmPoint.Location.X - (width / 2);
+                    int y = (alarmPoint.Location.Y + (height / 2)) + 5;
+                    int plateWidth = width + 5;
+                    int plateHeight = height + 5;
+                    RectangleF layoutRectangle = new RectangleF((float)x, (float)y, (float)(plateWidth + 1), (float)(plateHeight + 1));
+                    SolidBrush plateBrush = new SolidBrush(Color.Aquamarine);
+                    Gr.FillRectangle(plateBrush, x - 1, y, (int)(plateWidth + 2), plateHeight + 1);
+                    Gr.DrawRectangle(framePen, x - 1, y, (int)(plateWidth + 2), plateHeight + 1);
+                    StringFormat format = new StringFormat();
+                    Gr.DrawString(alarmPoint.text, alarmFont, textBrush, layoutRectangle, format);
                 }
             }
-            width2 = (GMO_UI_res.point_route.Width * currentZoom) * 1.5f;
-            height2 = (GMO_UI_res.point_route.Height * currentZoom) * 1.5f;
-            foreach (Car car6 in this.Cars)
+            markerWidth = (GMO_UI_res.point_route.Width * currentZoom) * 1.5f;
+            markerHeight = (GMO_UI_res.point_route.Height * currentZoom) * 1.5f;
+            foreach (Car car in this.Cars)
             {
-                if (((((car6.obj.ShowOnMap && (car6.TrackList.Count > 0)) && ((((car6.Time2 - car6.Time1).TotalSeconds == 0.0) && (DateTime.Now.ToUniversalTime() == car6.Time2)) || TimeClass.isInInterval(car6.obj.TimeStart, car6.obj.TimeEnd, this.gemoov.Next_Start, this.gemoov.Next_End))) || car6.isRoute) && !this.gemoov.bOnlyRout) && (car6.TrackList.Count > 0))
+                if (((((car.obj.ShowOnMap && (car.TrackList.Count > 0)) && ((((car.Time2 - car.Time1).TotalSeconds == 0.0) && (DateTime.Now.ToUniversalTime() == car.Time2)) || TimeClass.isInInterval(car.obj.TimeStart, car.obj.TimeEnd, this.gemoov.Next_Start, this.gemoov.Next_End))) || car.isRoute) && !this.gemoov.bOnlyRout) && (car.TrackList.Count > 0))
                 {
                     // CurrentPoint indexes TrackList without bounds checking, so it must stay
                     // below TrackList.Count. The marker image is anchored at its bottom centre.
-                    Gr.TranslateTransform((float)car6.TrackList[car6.CurrentPoint].Location.X, (float)car6.TrackList[car6.CurrentPoint].Location.Y);
-                    Gr.DrawImage(GMO_UI_res.point_route, (float)(-width2 / 2f), (float)-height2, width2, height2);
+                    Gr.TranslateTransform((float)car.TrackList[car.CurrentPoint].Location.X, (float)car.TrackList[car.CurrentPoint].Location.Y);
+                    Gr.DrawImage(GMO_UI_res.point_route, (float)(-markerWidth / 2f), (float)-markerHeight, markerWidth, markerHeight);
                     Gr.ResetTransform();
                 }
             }
@@ -1172,32 +1172,32 @@ namespace GMO
         {
             // Green/DarkGreen stays for P_Normal and for any priority not listed below, such as
             // P_NotConnect.
-            Color green = Color.Green;
-            Color darkGreen = Color.DarkGreen;
+            Color fillColor = Color.Green;
+            Color outlineColor = Color.DarkGreen;
             if (prior == fmPriorityEnum.P_Normal)
             {
-                green = Color.Green;
-                darkGreen = Color.DarkGreen;
+                fillColor = Color.Green;
+                outlineColor = Color.DarkGreen;
             }
             if (prior == fmPriorityEnum.P_Critical)
             {
-                green = Color.Red;
-                darkGreen = Color.DarkRed;
+                fillColor = Color.Red;
+                outlineColor = Color.DarkRed;
             }
             if (prior == fmPriorityEnum.P_Serious)
             {
-                green = Color.Orange;
-                darkGreen = Color.DarkOrange;
+                fillColor = Color.Orange;
+                outlineColor = Color.DarkOrange;
             }
             if (prior == fmPriorityEnum.P_UnSerious)
             {
-                green = Color.Yellow;
-                darkGreen = Color.Orange;
+                fillColor = Color.Yellow;
+                outlineColor = Color.Orange;
             }
             if (prior == fmPriorityEnum.P_Information)
             {
-                green = Color.Blue;
-                darkGreen = Color.DarkBlue;
+                fillColor = Color.Blue;
+                outlineColor = Color.DarkBlue;
             }
             // The arrow is built in local coordinates pointing up, with its tip at -8z and a notch
             // at +5z. The last point repeats the first so that DrawLines closes the outline. The
@@ -1217,8 +1217,8 @@ namespace GMO
             // Reset discards any transform the caller had set on Gr, not just this one.
             Gr.TranslateTransform((float)point.X, (float)point.Y);
             Gr.RotateTransform((float)direction);
-            this.BrushArrow.Color = green;
-            this.PenArrow.Color = darkGreen;
+            this.BrushArrow.Color = fillColor;
+            this.PenArrow.Color = outlineColor;
             this.PenArrow.Width = 2f * z;
             Gr.FillPolygon(this.BrushArrow, this.ArrowPoints);
             Gr.DrawLines(this.PenArrow, this.ArrowPoints);
@@ -1231,41 +1231,41 @@ namespace GMO
         /// </summary>
         private void DrawStopLitle(Graphics Gr, fmPriorityEnum prior, Point point, float z)
         {
-            Color green = Color.Green;
-            Color darkGreen = Color.DarkGreen;
+            Color fillColor = Color.Green;
+            Color outlineColor = Color.DarkGreen;
             if (prior == fmPriorityEnum.P_Normal)
             {
-                green = Color.Green;
-                darkGreen = Color.DarkGreen;
+                fillColor = Color.Green;
+                outlineColor = Color.DarkGreen;
             }
             if (prior == fmPriorityEnum.P_Critical)
             {
-                green = Color.Red;
-                darkGreen = Color.DarkRed;
+                fillColor = Color.Red;
+                outlineColor = Color.DarkRed;
             }
             if (prior == fmPriorityEnum.P_Serious)
             {
-                green = Color.Orange;
-                darkGreen = Color.DarkOrange;
+                fillColor = Color.Orange;
+                outlineColor = Color.DarkOrange;
             }
             if (prior == fmPriorityEnum.P_UnSerious)
             {
-                green = Color.Yellow;
-                darkGreen = Color.Orange;
+                fillColor = Color.Yellow;
+                outlineColor = Color.Orange;
             }
             if (prior == fmPriorityEnum.P_Information)
             {
-                green = Color.Blue;
-                darkGreen = Color.DarkBlue;
+                fillColor = Color.Blue;
+                outlineColor = Color.DarkBlue;
             }
             // BrushArrow and PenArrow are shared with DrawArrow and recoloured on every call, so
             // their colour after a call reflects the last marker drawn.
-            this.BrushArrow.Color = green;
-            this.PenArrow.Color = darkGreen;
+            this.BrushArrow.Color = fillColor;
+            this.PenArrow.Color = outlineColor;
             this.PenArrow.Width = 2f * z;
-            float num = 10f * z;
-            Gr.FillEllipse(this.BrushArrow, point.X - (num / 2f), point.Y - (num / 2f), num, num);
-            Gr.DrawEllipse(this.PenArrow, point.X - (num / 2f), point.Y - (num / 2f), num, num);
+            float diameter = 10f * z;
+            Gr.FillEllipse(this.BrushArrow, point.X - (diameter / 2f), point.Y - (diameter / 2f), diameter, diameter);
+            Gr.DrawEllipse(this.PenArrow, point.X - (diameter / 2f), point.Y - (diameter / 2f), diameter, diameter);
         }
 
         internal bool inScreen(Point p)
@@ -1288,34 +1288,34 @@ namespace GMO
         {
             try
             {
-                int[] numArray = new int[2];
+                int[] halfAxes = new int[2];
                 // Metres covered by one pixel along longitude, averaged over a 100-pixel step so
                 // that rounding in Distance matters less. Dividing the radius in metres by this
                 // gives the half-width in pixels.
-                double num = Math.Abs((double)(new CountDistanceClass().Distance(lat, lon, lat, lon + (this.gemoov.ResXY.Lon * 100.0), 0, 0) / 100.0));
+                double metresPerPixelX = Math.Abs((double)(new CountDistanceClass().Distance(lat, lon, lat, lon + (this.gemoov.ResXY.Lon * 100.0), 0, 0) / 100.0));
                 // A zero metres-per-pixel value would make the division infinite, so the radius
                 // collapses to 0 instead.
-                if (num == 0.0)
+                if (metresPerPixelX == 0.0)
                 {
-                    numArray[0] = 0;
+                    halfAxes[0] = 0;
                 }
                 else
                 {
-                    numArray[0] = (int)(radius / num);
+                    halfAxes[0] = (int)(radius / metresPerPixelX);
                 }
                 // The same measurement along latitude. X and Y can differ because a degree of
                 // longitude shrinks away from the equator, so the hover circle is drawn as an
                 // ellipse.
-                double num2 = Math.Abs((double)(new CountDistanceClass().Distance(lat, lon, lat + (this.gemoov.ResXY.Lat * 100.0), lon, 0, 0) / 100.0));
-                if (num2 == 0.0)
+                double metresPerPixelY = Math.Abs((double)(new CountDistanceClass().Distance(lat, lon, lat + (this.gemoov.ResXY.Lat * 100.0), lon, 0, 0) / 100.0));
+                if (metresPerPixelY == 0.0)
                 {
-                    numArray[1] = 0;
+                    halfAxes[1] = 0;
                 }
                 else
                 {
-                    numArray[1] = (int)(radius / num2);
+                    halfAxes[1] = (int)(radius / metresPerPixelY);
                 }
-                return numArray;
+                return halfAxes;
             }
             catch (Exception)
             {
