@@ -443,7 +443,7 @@ namespace GMO
                             int[] halfAxes = this.getRadius(userPoint.obj.Points[0].Lon, userPoint.obj.Points[0].Lat, userPoint.obj.Radius);
                             // The ellipse is centred on the point, using the half-axes from
                             // getRadius.
-                            Gr.FillEllipse(this.BrushDodgerBlueA, (int)(userPoint.Location.X - halfAxes[0]), (int)(userPoint.Location.Y - halfAxes[1]), (int)(halfAxes[0] * 2), (int)(halfAxes[1] * 2));
+                            Gr.FillEllipse(this.BrushDodgerBlueA, userPoint.Location.X - halfAxes[0], userPoint.Location.Y - halfAxes[1], halfAxes[0] * 2, halfAxes[1] * 2);
                         }
                     }
                 }
@@ -738,23 +738,23 @@ namespace GMO
                                 Gr.RotateTransform((float)trackPoint.tp.GPSData.Direction);
                                 if (trackPoint.obj.Status == fmPriorityEnum.P_Normal)
                                 {
-                                    Gr.DrawImage(GMOres.arrow_green, (float)(-markerHeight / 2f), (float)(-markerWidth / 2f), markerHeight, markerWidth);
+                                    Gr.DrawImage(GMOres.arrow_green, -markerHeight / 2f, -markerWidth / 2f, markerHeight, markerWidth);
                                 }
                                 if (trackPoint.obj.Status == fmPriorityEnum.P_Critical)
                                 {
-                                    Gr.DrawImage(GMOres.arrow_red, (float)(-markerHeight / 2f), (float)(-markerWidth / 2f), markerHeight, markerWidth);
+                                    Gr.DrawImage(GMOres.arrow_red, -markerHeight / 2f, -markerWidth / 2f, markerHeight, markerWidth);
                                 }
                                 if (trackPoint.obj.Status == fmPriorityEnum.P_Serious)
                                 {
-                                    Gr.DrawImage(GMOres.arrow_orange, (float)(-markerHeight / 2f), (float)(-markerWidth / 2f), markerHeight, markerWidth);
+                                    Gr.DrawImage(GMOres.arrow_orange, -markerHeight / 2f, -markerWidth / 2f, markerHeight, markerWidth);
                                 }
                                 if (trackPoint.obj.Status == fmPriorityEnum.P_UnSerious)
                                 {
-                                    Gr.DrawImage(GMOres.arrow_yellow, (float)(-markerHeight / 2f), (float)(-markerWidth / 2f), markerHeight, markerWidth);
+                                    Gr.DrawImage(GMOres.arrow_yellow, -markerHeight / 2f, -markerWidth / 2f, markerHeight, markerWidth);
                                 }
                                 if (trackPoint.obj.Status == fmPriorityEnum.P_Information)
                                 {
-                                    Gr.DrawImage(GMOres.arrow_blue, (float)(-markerHeight / 2f), (float)(-markerWidth / 2f), markerHeight, markerWidth);
+                                    Gr.DrawImage(GMOres.arrow_blue, -markerHeight / 2f, -markerWidth / 2f, markerHeight, markerWidth);
                                 }
                                 Gr.ResetTransform();
                             }
@@ -840,7 +840,7 @@ namespace GMO
                                 Gr.RotateTransform((float)(car.obj.Direction + this.gemoov.GMEL.getRotate()));
                                 iconWidth = GMOres.car.Width * currentZoom;
                                 iconHeight = GMOres.car.Height * currentZoom;
-                                Gr.DrawImage(GMOres.car, (float)(-iconWidth / 2f), (float)(-iconHeight / 2f), iconWidth, iconHeight);
+                                Gr.DrawImage(GMOres.car, -iconWidth / 2f, -iconHeight / 2f, iconWidth, iconHeight);
                                 break;
 
                             case fmObjectTypeEnum.OT_AutoTruck:
@@ -853,21 +853,21 @@ namespace GMO
                                 Gr.RotateTransform((float)(car.obj.Direction + this.gemoov.GMEL.getRotate()));
                                 iconWidth = GMOres.truck2.Width * currentZoom;
                                 iconHeight = GMOres.truck2.Height * currentZoom;
-                                Gr.DrawImage(GMOres.truck2, (float)(-iconWidth / 2f), (float)(-iconHeight / 2f), iconWidth, iconHeight);
+                                Gr.DrawImage(GMOres.truck2, -iconWidth / 2f, -iconHeight / 2f, iconWidth, iconHeight);
                                 break;
 
                             case fmObjectTypeEnum.OT_Gazel:
                                 Gr.RotateTransform((float)(car.obj.Direction + this.gemoov.GMEL.getRotate()));
                                 iconWidth = GMOres.my_pxl3.Width * currentZoom;
                                 iconHeight = GMOres.my_pxl3.Height * currentZoom;
-                                Gr.DrawImage(GMOres.my_pxl3, (float)(-iconWidth / 2f), (float)(-iconHeight / 2f), iconWidth, iconHeight);
+                                Gr.DrawImage(GMOres.my_pxl3, -iconWidth / 2f, -iconHeight / 2f, iconWidth, iconHeight);
                                 break;
 
                             case fmObjectTypeEnum.OT_Tracker:
                                 Gr.RotateTransform((float)(car.obj.Direction + this.gemoov.GMEL.getRotate()));
                                 iconWidth = GMOres.truck3_blue.Width * currentZoom;
                                 iconHeight = GMOres.truck3_blue.Height * currentZoom;
-                                Gr.DrawImage(GMOres.truck3_blue, (float)(-iconWidth / 2f), (float)(-iconHeight / 2f), iconWidth, iconHeight);
+                                Gr.DrawImage(GMOres.truck3_blue, -iconWidth / 2f, -iconHeight / 2f, iconWidth, iconHeight);
                                 break;
 
                             case fmObjectTypeEnum.OT_General:
@@ -876,26 +876,26 @@ namespace GMO
                                 // OT_General and the default icon are anchored at their bottom centre,
                                 // so the image sits above the point like a pin. The other types
                                 // are centred.
-                                Gr.DrawImage(GMOres.my_pxl7, (float)(-iconWidth / 2f), (float)-iconHeight, iconWidth, iconHeight);
+                                Gr.DrawImage(GMOres.my_pxl7, -iconWidth / 2f, -iconHeight, iconWidth, iconHeight);
                                 break;
 
                             case fmObjectTypeEnum.OT_Stationary:
                                 iconWidth = GMOres.house_blue.Width * currentZoom;
                                 iconHeight = GMOres.house_blue.Height * currentZoom;
-                                Gr.DrawImage(GMOres.house_blue, (float)(-iconWidth / 2f), (float)(-iconHeight / 2f), iconWidth, iconHeight);
+                                Gr.DrawImage(GMOres.house_blue, -iconWidth / 2f, -iconHeight / 2f, iconWidth, iconHeight);
                                 break;
 
                             case fmObjectTypeEnum.OT_Unknown:
                                 Gr.RotateTransform((float)(car.obj.Direction + this.gemoov.GMEL.getRotate()));
                                 iconWidth = GMOres.my_pxl6.Width * currentZoom;
                                 iconHeight = GMOres.my_pxl6.Height * currentZoom;
-                                Gr.DrawImage(GMOres.my_pxl6, (float)(-iconWidth / 2f), (float)(-iconHeight / 2f), iconWidth, iconHeight);
+                                Gr.DrawImage(GMOres.my_pxl6, -iconWidth / 2f, -iconHeight / 2f, iconWidth, iconHeight);
                                 break;
 
                             default:
                                 iconWidth = GMOres.Mazda_car_white.Width * currentZoom;
                                 iconHeight = GMOres.Mazda_car_white.Height * currentZoom;
-                                Gr.DrawImage(GMOres.Mazda_car_white, (float)(-iconWidth / 2f), (float)-iconHeight, iconWidth, iconHeight);
+                                Gr.DrawImage(GMOres.Mazda_car_white, -iconWidth / 2f, -iconHeight, iconWidth, iconHeight);
                                 break;
                         }
                         Gr.ResetTransform();
@@ -903,8 +903,8 @@ namespace GMO
                         // Direction: |h·sin θ|+|w·cos θ| wide and |h·cos θ|+|w·sin θ| high. For a
                         // 20×40 icon at 90° this gives 40×20. It uses Direction alone, without the
                         // map rotation.
-                        double boundsWidth = (Math.Abs((double)(iconHeight * Math.Sin((car.obj.Direction * 3.1415926535897931) / 180.0))) + Math.Abs((double)(iconWidth * Math.Cos((car.obj.Direction * 3.1415926535897931) / 180.0))));
-                        double boundsHeight = (Math.Abs((double)(iconHeight * Math.Cos((car.obj.Direction * 3.1415926535897931) / 180.0))) + Math.Abs((double)(iconWidth * Math.Sin((car.obj.Direction * 3.1415926535897931) / 180.0))));
+                        double boundsWidth = (Math.Abs(iconHeight * Math.Sin((car.obj.Direction * 3.1415926535897931) / 180.0)) + Math.Abs(iconWidth * Math.Cos((car.obj.Direction * 3.1415926535897931) / 180.0)));
+                        double boundsHeight = (Math.Abs(iconHeight * Math.Cos((car.obj.Direction * 3.1415926535897931) / 180.0)) + Math.Abs(iconWidth * Math.Sin((car.obj.Direction * 3.1415926535897931) / 180.0)));
                         car.size = new Size((int)boundsWidth, (int)boundsHeight);
                         if (this.gemoov.GMEL.currentZoom > 11f)
                         {
@@ -917,7 +917,7 @@ namespace GMO
                             int offlineSeconds = 0;
                             // Times more than a year apart are treated as invalid and leave offlineSeconds
                             // at 0, so no offline label is shown for them.
-                            if (Math.Abs((double)(DateTime.Now.ToUniversalTime() - car.obj.LastActionTime).TotalDays) < 366.0)
+                            if (Math.Abs((DateTime.Now.ToUniversalTime() - car.obj.LastActionTime).TotalDays) < 366.0)
                             {
                                 offlineSeconds = (int)(DateTime.Now.ToUniversalTime() - car.obj.LastActionTime).TotalSeconds;
                             }
@@ -999,8 +999,8 @@ namespace GMO
                                 {
                                     labelY = screenObject.Location.Y - 12f;
                                 }
-                                Gr.FillRectangle(this.BrushLightGrayA, labelX - 1f, (float)labelY, (float)(labelWidth + 2f), labelHeight + 1f);
-                                Gr.DrawRectangle(this.PenBlackA, labelX - 1f, (float)labelY, (float)(labelWidth + 2f), labelHeight + 1.5f);
+                                Gr.FillRectangle(this.BrushLightGrayA, labelX - 1f, labelY, labelWidth + 2f, labelHeight + 1f);
+                                Gr.DrawRectangle(this.PenBlackA, labelX - 1f, labelY, labelWidth + 2f, labelHeight + 1.5f);
                                 Gr.DrawString(offlineText, smallFont, this.BrushBlackA, labelX, labelY + 1f);
                             }
                         }
@@ -1129,7 +1129,7 @@ namespace GMO
                 if (screenObject.ToString() == "GMO.gnUserPoint")
                 {
                     gnUserPoint alarmPoint = (gnUserPoint)screenObject;
-                    Gr.DrawImage(GMOres.circle_red, (float)(alarmPoint.Location.X - (8f * currentZoom)), (float)(alarmPoint.Location.Y - (8f * currentZoom)), (float)(16f * currentZoom), (float)(16f * currentZoom));
+                    Gr.DrawImage(GMOres.circle_red, alarmPoint.Location.X - (8f * currentZoom), alarmPoint.Location.Y - (8f * currentZoom), 16f * currentZoom, 16f * currentZoom);
                     Font alarmFont = new Font("MS Sans Serif", 10f);
                     SolidBrush textBrush = new SolidBrush(Color.Black);
                     int width = (int)Gr.MeasureString(alarmPoint.text, alarmFont).Width;
@@ -1140,8 +1140,8 @@ namespace GMO
                     int plateHeight = height + 5;
                     RectangleF layoutRectangle = new RectangleF((float)x, (float)y, (float)(plateWidth + 1), (float)(plateHeight + 1));
                     SolidBrush plateBrush = new SolidBrush(Color.Aquamarine);
-                    Gr.FillRectangle(plateBrush, x - 1, y, (int)(plateWidth + 2), plateHeight + 1);
-                    Gr.DrawRectangle(framePen, x - 1, y, (int)(plateWidth + 2), plateHeight + 1);
+                    Gr.FillRectangle(plateBrush, x - 1, y, plateWidth + 2, plateHeight + 1);
+                    Gr.DrawRectangle(framePen, x - 1, y, plateWidth + 2, plateHeight + 1);
                     StringFormat format = new StringFormat();
                     Gr.DrawString(alarmPoint.text, alarmFont, textBrush, layoutRectangle, format);
                 }
@@ -1155,7 +1155,7 @@ namespace GMO
                     // CurrentPoint indexes TrackList without bounds checking, so it must stay
                     // below TrackList.Count. The marker image is anchored at its bottom centre.
                     Gr.TranslateTransform((float)car.TrackList[car.CurrentPoint].Location.X, (float)car.TrackList[car.CurrentPoint].Location.Y);
-                    Gr.DrawImage(GMO_UI_res.point_route, (float)(-markerWidth / 2f), (float)-markerHeight, markerWidth, markerHeight);
+                    Gr.DrawImage(GMO_UI_res.point_route, -markerWidth / 2f, -markerHeight, markerWidth, markerHeight);
                     Gr.ResetTransform();
                 }
             }
@@ -1292,7 +1292,7 @@ namespace GMO
                 // Metres covered by one pixel along longitude, averaged over a 100-pixel step so
                 // that rounding in Distance matters less. Dividing the radius in metres by this
                 // gives the half-width in pixels.
-                double metresPerPixelX = Math.Abs((double)(new CountDistanceClass().Distance(lat, lon, lat, lon + (this.gemoov.ResXY.Lon * 100.0), 0, 0) / 100.0));
+                double metresPerPixelX = Math.Abs(new CountDistanceClass().Distance(lat, lon, lat, lon + (this.gemoov.ResXY.Lon * 100.0), 0, 0) / 100.0);
                 // A zero metres-per-pixel value would make the division infinite, so the radius
                 // collapses to 0 instead.
                 if (metresPerPixelX == 0.0)
@@ -1306,7 +1306,7 @@ namespace GMO
                 // The same measurement along latitude. X and Y can differ because a degree of
                 // longitude shrinks away from the equator, so the hover circle is drawn as an
                 // ellipse.
-                double metresPerPixelY = Math.Abs((double)(new CountDistanceClass().Distance(lat, lon, lat + (this.gemoov.ResXY.Lat * 100.0), lon, 0, 0) / 100.0));
+                double metresPerPixelY = Math.Abs(new CountDistanceClass().Distance(lat, lon, lat + (this.gemoov.ResXY.Lat * 100.0), lon, 0, 0) / 100.0);
                 if (metresPerPixelY == 0.0)
                 {
                     halfAxes[1] = 0;
@@ -1350,11 +1350,11 @@ namespace GMO
         /// </summary>
         private bool isLongLineGeo(double x1, double y1, double x2, double y2)
         {
-            if (Math.Abs((double)(x1 - x2)) > (this.gemoov.ResXY.Lon * 2.0))
+            if (Math.Abs(x1 - x2) > (this.gemoov.ResXY.Lon * 2.0))
             {
                 return true;
             }
-            if (Math.Abs((double)(y1 - y2)) > (this.gemoov.ResXY.Lat * 2.0))
+            if (Math.Abs(y1 - y2) > (this.gemoov.ResXY.Lat * 2.0))
             {
                 return true;
             }
