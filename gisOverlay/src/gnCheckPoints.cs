@@ -33,14 +33,14 @@ namespace gisOverlay
                 // 1.
                 if ((this.CPF.ControlOrder) && (this.canva.MapScale >1))
                 {
-                    foreach (gnPoint point1 in this.UserObjects)
+                    foreach (gnPoint checkPoint in this.UserObjects)
                     {
                         try
                         {
                             // Each object's screen position comes from its first point; if
                             // conversion fails the previous position is kept and the line still
                             // uses it.
-                            point1.point = this.canva.goOverlayConvertPoint(point1.userobject.Points[0].MapLon, point1.userobject.Points[0].MapLat);
+                            checkPoint.point = this.canva.goOverlayConvertPoint(checkPoint.userobject.Points[0].MapLon, checkPoint.userobject.Points[0].MapLat);
                         }
                         catch (Exception)
                         {   
@@ -73,8 +73,8 @@ namespace gisOverlay
                 {
                     for (int i = 0; i < this.UserObjects.Count; i++)
                     {
-                        UserObjectClass userobject1 = this.UserObjects[i].userobject;
-                        switch (userobject1.Type)
+                        UserObjectClass userObject = this.UserObjects[i].userobject;
+                        switch (userObject.Type)
                         {
                             // Only check-point objects are drawn here; other object types are
                             // skipped.
@@ -84,47 +84,47 @@ namespace gisOverlay
                             break;
                             case FM_Library.UserObjectType.UO_Point:
                             {
-                                foreach (FM_Library.UserObjectPointClass pc in userobject1.Points)
+                                foreach (FM_Library.UserObjectPointClass pc in userObject.Points)
                                 {
-                                    Point gngPointClass1 = this.canva.goOverlayConvertPoint(pc.MapLon, pc.MapLat);
+                                    Point screenPoint = this.canva.goOverlayConvertPoint(pc.MapLon, pc.MapLat);
                                     // The radius is measured from the Lon/Lat fields while the
                                     // centre uses MapLon/MapLat.
-                                    int[] temp = this.getRadius(pc.Lon, pc.Lat, userobject1.Radius);
+                                    int[] halfAxes = this.getRadius(pc.Lon, pc.Lat, userObject.Radius);
                                     SolidBrush brush = new SolidBrush(Color.FromArgb(125, color));
-                                    if (userobject1.Icon != null)
+                                    if (userObject.Icon != null)
                                     {
                                         // Icons are scaled to MapScale * 5 + 10 pixels and
                                         // centred; MapScale 2 gives a 20 pixel square.
-                                        this.canva.Xolst.DrawImage(userobject1.Icon.ToBitmap(), gngPointClass1.X - ((this.canva.MapScale * 5) + 10) / 2, gngPointClass1.Y - ((this.canva.MapScale * 5) + 10) / 2, (this.canva.MapScale * 5) + 10, (this.canva.MapScale * 5) + 10);
+                                        this.canva.Xolst.DrawImage(userObject.Icon.ToBitmap(), screenPoint.X - ((this.canva.MapScale * 5) + 10) / 2, screenPoint.Y - ((this.canva.MapScale * 5) + 10) / 2, (this.canva.MapScale * 5) + 10, (this.canva.MapScale * 5) + 10);
                                     }
                                     else
                                     {
-                                        this.canva.Xolst.DrawImage(resImages.tochka_gray_10, gngPointClass1.X - ((this.canva.MapScale * 5) + 10) / 2, gngPointClass1.Y - ((this.canva.MapScale * 5) + 10) / 2, (this.canva.MapScale * 5) + 10, (this.canva.MapScale * 5) + 10);
+                                        this.canva.Xolst.DrawImage(resImages.tochka_gray_10, screenPoint.X - ((this.canva.MapScale * 5) + 10) / 2, screenPoint.Y - ((this.canva.MapScale * 5) + 10) / 2, (this.canva.MapScale * 5) + 10, (this.canva.MapScale * 5) + 10);
                                     }
-                                    this.canva.Xolst.FillEllipse(brush, gngPointClass1.X - temp[0], gngPointClass1.Y - temp[1], temp[0] * 2, temp[1] * 2);
+                                    this.canva.Xolst.FillEllipse(brush, screenPoint.X - halfAxes[0], screenPoint.Y - halfAxes[1], halfAxes[0] * 2, halfAxes[1] * 2);
                                     brush.Dispose();
-                                    if ((userobject1.Name != "") && (this.canva.MapScale > 2))
+                                    if ((userObject.Name != "") && (this.canva.MapScale > 2))
                                     {
                                         Font printFont = new Font("MS Sans Serif", 9);
-                                        SolidBrush brush1 = new SolidBrush(Color.Black);
+                                        SolidBrush textBrush = new SolidBrush(Color.Black);
 
-                                        int TBConst_razmerX = (int)this.canva.Xolst.MeasureString(userobject1.Name, printFont).Width;
-                                        int TBConst_razmerY = (int)this.canva.Xolst.MeasureString(userobject1.Name, printFont).Height;
+                                        int TBConst_razmerX = (int)this.canva.Xolst.MeasureString(userObject.Name, printFont).Width;
+                                        int TBConst_razmerY = (int)this.canva.Xolst.MeasureString(userObject.Name, printFont).Height;
 
-                                        int X1 = gngPointClass1.X - (TBConst_razmerX / 2);
-                                        int Y1 = gngPointClass1.Y + (TBConst_razmerY / 2 + 5);
+                                        int X1 = screenPoint.X - (TBConst_razmerX / 2);
+                                        int Y1 = screenPoint.Y + (TBConst_razmerY / 2 + 5);
                                         int H = TBConst_razmerX;
 
                                         RectangleF spriteRect = new RectangleF(X1, Y1, H + 1, TBConst_razmerY + 1);
-                                        Pen rectPen1 = new Pen(System.Drawing.Color.White, 2);
-                                        SolidBrush brush11 = new SolidBrush(Color.Aquamarine);
+                                        Pen framePen = new Pen(System.Drawing.Color.White, 2);
+                                        SolidBrush plateBrush = new SolidBrush(Color.Aquamarine);
 
-                                        this.canva.Xolst.FillRectangle(brush11, X1 - 1, Y1, H + 2, TBConst_razmerY + 1);
-                                        this.canva.Xolst.DrawRectangle(rectPen1, X1 - 1, Y1, H + 2, TBConst_razmerY + 1);
+                                        this.canva.Xolst.FillRectangle(plateBrush, X1 - 1, Y1, H + 2, TBConst_razmerY + 1);
+                                        this.canva.Xolst.DrawRectangle(framePen, X1 - 1, Y1, H + 2, TBConst_razmerY + 1);
 
                                         StringFormat stringFormat = new StringFormat();
-                                        canva.Xolst.DrawString(userobject1.Name, printFont, brush1, spriteRect, stringFormat);
-                                        printFont.Dispose(); brush1.Dispose(); rectPen1.Dispose(); brush11.Dispose(); stringFormat.Dispose();
+                                        canva.Xolst.DrawString(userObject.Name, printFont, textBrush, spriteRect, stringFormat);
+                                        printFont.Dispose(); textBrush.Dispose(); framePen.Dispose(); plateBrush.Dispose(); stringFormat.Dispose();
                                     }
                                 }
                                 break;

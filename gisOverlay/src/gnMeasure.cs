@@ -28,15 +28,15 @@ namespace gisOverlay
                     zone = new System.Drawing.Point[points.Count];
 
                     int i = 0;
-                    foreach (gnBaseObject point1 in points)
+                    foreach (gnBaseObject point in points)
                     {
                         // Without conversion the stored screen positions are reused, so they are
                         // only current if the map has not moved since the last conversion.
                         if (needConvert)
                         {
-                            point1.ObjectBasePoint = canva.goOverlayConvertPoint(point1.inMapCoord_X, point1.inMapCoord_Y);
+                            point.ObjectBasePoint = canva.goOverlayConvertPoint(point.inMapCoord_X, point.inMapCoord_Y);
                         }
-                        zone[i] = point1.ObjectBasePoint;
+                        zone[i] = point.ObjectBasePoint;
                         i++;
                     }
                 }
@@ -76,67 +76,67 @@ namespace gisOverlay
                         pointcenter = 3;
                     }
 
-                    foreach (gnBaseObject point1 in this.points)
+                    foreach (gnBaseObject point in this.points)
                     {
-                        canva.Xolst.FillRectangle(brush, point1.ObjectBasePoint.X - pointcenter, point1.ObjectBasePoint.Y - pointcenter, 2 * pointcenter, 2 * pointcenter);
+                        canva.Xolst.FillRectangle(brush, point.ObjectBasePoint.X - pointcenter, point.ObjectBasePoint.Y - pointcenter, 2 * pointcenter, 2 * pointcenter);
 
-                        string temp = "0 м.";
+                        string label = "0 м.";
                         // The "###.#" format drops the integer zero, so an altitude of 0 becomes "
                         // м." of length 3 and is replaced by "0 м."; 0.4 gives ".4 м." and stays.
-                        temp = point1.Paket.GPSData.Altitude.ToString("###.#") + " м.";
-                        if (temp.Length <= 3)
+                        label = point.Paket.GPSData.Altitude.ToString("###.#") + " м.";
+                        if (label.Length <= 3)
                         {
-                            temp = "0 м.";
+                            label = "0 м.";
                         }
                         // At MapScale 1 or below a smaller font and a smaller gap below the point
                         // are used, keeping labels compact when zoomed out.
                         if (canva.MapScale <= 1)
                         {
                             Font printFont = new Font("MS Sans Serif", 7);
-                            SolidBrush brush1 = new SolidBrush(Color.Black);
+                            SolidBrush textBrush = new SolidBrush(Color.Black);
 
-                            int TBConst_razmerX = (int)canva.Xolst.MeasureString(temp, printFont).Width;
-                            int TBConst_razmerY = (int)canva.Xolst.MeasureString(temp, printFont).Height;
+                            int TBConst_razmerX = (int)canva.Xolst.MeasureString(label, printFont).Width;
+                            int TBConst_razmerY = (int)canva.Xolst.MeasureString(label, printFont).Height;
 
-                            int X1 = point1.ObjectBasePoint.X - (TBConst_razmerX / 2);
-                            int Y1 = point1.ObjectBasePoint.Y + 7;
+                            int X1 = point.ObjectBasePoint.X - (TBConst_razmerX / 2);
+                            int Y1 = point.ObjectBasePoint.Y + 7;
                             int H = TBConst_razmerX;
 
                             RectangleF spriteRect = new RectangleF(X1, Y1, H + 1, TBConst_razmerY + 1);
-                            Pen rectPen1 = new Pen(System.Drawing.Color.DarkRed, 2);
-                            SolidBrush brush11 = new SolidBrush(Color.WhiteSmoke);
+                            Pen framePen = new Pen(System.Drawing.Color.DarkRed, 2);
+                            SolidBrush plateBrush = new SolidBrush(Color.WhiteSmoke);
 
-                            canva.Xolst.FillRectangle(brush11, X1 - 1, Y1, H + 2, TBConst_razmerY + 1);
-                            canva.Xolst.DrawRectangle(rectPen1, X1 - 1, Y1, H + 2, TBConst_razmerY + 1);
+                            canva.Xolst.FillRectangle(plateBrush, X1 - 1, Y1, H + 2, TBConst_razmerY + 1);
+                            canva.Xolst.DrawRectangle(framePen, X1 - 1, Y1, H + 2, TBConst_razmerY + 1);
 
                             StringFormat stringFormat = new StringFormat();
                             stringFormat.Alignment = StringAlignment.Center;
-                            canva.Xolst.DrawString(temp, printFont, brush1, spriteRect, stringFormat);
-                            printFont.Dispose(); brush1.Dispose(); rectPen1.Dispose(); brush11.Dispose(); stringFormat.Dispose();
+                            canva.Xolst.DrawString(label, printFont, textBrush, spriteRect, stringFormat);
+                            printFont.Dispose(); textBrush.Dispose(); framePen.Dispose(); plateBrush.Dispose(); stringFormat.Dispose();
                         }
                         else
                         {
                             Font printFont = new Font("MS Sans Serif", 9);
-                            SolidBrush brush1 = new SolidBrush(Color.Black);
+                            SolidBrush textBrush = new SolidBrush(Color.Black);
 
-                            int TBConst_razmerX = (int)canva.Xolst.MeasureString(temp, printFont).Width;
-                            int TBConst_razmerY = (int)canva.Xolst.MeasureString(temp, printFont).Height;
+                            int TBConst_razmerX = (int)canva.Xolst.MeasureString(label, printFont).Width;
+                            int TBConst_razmerY = (int)canva.Xolst.MeasureString(label, printFont).Height;
 
-                            int X1 = point1.ObjectBasePoint.X - (TBConst_razmerX / 2);
-                            int Y1 = point1.ObjectBasePoint.Y + 10;
+                            int X1 = point.ObjectBasePoint.X - (TBConst_razmerX / 2);
+                            int Y1 = point.ObjectBasePoint.Y + 10;
                             int H = TBConst_razmerX;
 
                             RectangleF spriteRect = new RectangleF(X1, Y1, H + 2, TBConst_razmerY + 2);
-                            Pen rectPen1 = new Pen(System.Drawing.Color.DarkRed, 2);
-                            SolidBrush brush11 = new SolidBrush(Color.WhiteSmoke);
+                            Pen framePen = new Pen(System.Drawing.Color.DarkRed, 2);
+                            SolidBrush plateBrush = new SolidBrush(Color.WhiteSmoke);
 
-                            canva.Xolst.FillRectangle(brush11, X1 - 1, Y1 - 1, H + 2, TBConst_razmerY + 1);
-                            canva.Xolst.DrawRectangle(rectPen1, X1 - 1, Y1 - 1, H + 2, TBConst_razmerY + 1);
+                            canva.Xolst.FillRectangle(plateBrush, X1 - 1, Y1 - 1, H + 2, TBConst_razmerY + 1);
+                            canva.Xolst.DrawRectangle(framePen, X1 - 1, Y1 - 1, H + 2, TBConst_razmerY + 1);
 
                             StringFormat stringFormat = new StringFormat();
                             stringFormat.Alignment = StringAlignment.Center;
-                            canva.Xolst.DrawString(temp, printFont, brush1, spriteRect, stringFormat);
-                            printFont.Dispose(); brush1.Dispose(); rectPen1.Dispose(); brush11.Dispose(); stringFormat.Dispose();
+                            canva.Xolst.DrawString(label, printFont, textBrush, spriteRect, stringFormat);
+                            printFont.Dispose(); textBrush.Dispose(); framePen.Dispose(); plateBrush.Dispose(); stringFormat.Dispose();
                         }
                     }
                     brush.Dispose();
@@ -193,8 +193,7 @@ namespace gisOverlay
         /// <returns></returns>
         public bool IsSel(int x, int y)
         {
-            bool temp = false;
-            return temp;
+            return false;
         }
     }
 }

@@ -32,7 +32,7 @@ namespace gisOverlay
         /// <returns></returns>
         public bool IsSel(int x, int y)
         {
-            bool temp = false;
+            bool hit = false;
             SelectedPoint = null;
             try
             {
@@ -41,21 +41,21 @@ namespace gisOverlay
                     // Every point is visited even after a hit, so Selected is cleared on all
                     // misses and, when boxes overlap, SelectedPoint ends as the last matching
                     // point in list order.
-                    foreach (gnRoutePoint point1 in points)
+                    foreach (gnRoutePoint routePoint in points)
                     {
                         // The hit box is a square of half-side MapScale * 2 around each point,
                         // with strict bounds, so a cursor exactly on the edge misses; at MapScale
                         // 3 the cursor must be within 5 pixels on each axis.
-                        if ((x > point1.ObjectBasePoint.X - (canva.MapScale * 2)) && (x < point1.ObjectBasePoint.X + (canva.MapScale * 2)) &&
-                            (y > point1.ObjectBasePoint.Y - (canva.MapScale * 2)) && (y < point1.ObjectBasePoint.Y + (canva.MapScale * 2)))
+                        if ((x > routePoint.ObjectBasePoint.X - (canva.MapScale * 2)) && (x < routePoint.ObjectBasePoint.X + (canva.MapScale * 2)) &&
+                            (y > routePoint.ObjectBasePoint.Y - (canva.MapScale * 2)) && (y < routePoint.ObjectBasePoint.Y + (canva.MapScale * 2)))
                         {
-                            point1.Selected = true;
-                            SelectedPoint = point1;
-                            temp = true;
+                            routePoint.Selected = true;
+                            SelectedPoint = routePoint;
+                            hit = true;
                         }
                         else
                         {
-                            point1.Selected = false;
+                            routePoint.Selected = false;
                         }
                     }
                 }
@@ -67,10 +67,10 @@ namespace gisOverlay
                 {
                     canva.log("gnSelectedRoutePoints.IsSel: " + ex.Message);
                 }
-                temp = false;
+                hit = false;
             }
 
-            if (temp)
+            if (hit)
             {
                 Selected = true;
             }
@@ -78,7 +78,7 @@ namespace gisOverlay
             {
                 Selected = false;
             }
-            return temp;
+            return hit;
         }
 
     }

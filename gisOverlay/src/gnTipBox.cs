@@ -77,12 +77,12 @@ namespace gisOverlay
 
 
                 //рисуем текст
-                SolidBrush brush1 = new SolidBrush(Color.Black);
+                SolidBrush textBrush = new SolidBrush(Color.Black);
                 RectangleF spriteRect = new RectangleF(spriteCoords[0] + 10, spriteCoords[1] + 22, spriteCoords[2], spriteCoords[3]);
                 StringFormat stringFormat = new StringFormat();
-                grap.DrawString(tipText, printFont, brush1, spriteRect, stringFormat);
+                grap.DrawString(tipText, printFont, textBrush, spriteRect, stringFormat);
                 stringFormat.Dispose();
-                brush1.Dispose();
+                textBrush.Dispose();
                 grap.Dispose();
 
             }

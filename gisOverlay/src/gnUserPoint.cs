@@ -42,7 +42,7 @@ namespace gisOverlay
                                 this.canva.Xolst.DrawImage(resImages.fuel, point.X - ((this.canva.MapScale * 5) + 10) / 2, point.Y - ((this.canva.MapScale * 5) + 10) / 2, (this.canva.MapScale * 5) + 10, (this.canva.MapScale * 5) + 10);
 
                                 Font printFont = new Font("MS Sans Serif", 10);
-                                SolidBrush brush1 = new SolidBrush(Color.Black);
+                                SolidBrush textBrush = new SolidBrush(Color.Black);
 
                                 int TBConst_razmerX = (int)this.canva.Xolst.MeasureString(this.text, printFont).Width;
                                 int TBConst_razmerY = (int)this.canva.Xolst.MeasureString(this.text, printFont).Height;
@@ -52,16 +52,16 @@ namespace gisOverlay
                                 int H = TBConst_razmerX;
 
                                 RectangleF spriteRect = new RectangleF(X1, Y1, H + 1, TBConst_razmerY + 1);
-                                Pen rectPen1 = new Pen(System.Drawing.Color.White, 2);
-                                SolidBrush brush11 = new SolidBrush(Color.Aquamarine);
+                                Pen framePen = new Pen(System.Drawing.Color.White, 2);
+                                SolidBrush plateBrush = new SolidBrush(Color.Aquamarine);
 
-                                this.canva.Xolst.FillRectangle(brush11, X1 - 1, Y1, H + 2, TBConst_razmerY + 1);
-                                this.canva.Xolst.DrawRectangle(rectPen1, X1 - 1, Y1, H + 2, TBConst_razmerY + 1);
+                                this.canva.Xolst.FillRectangle(plateBrush, X1 - 1, Y1, H + 2, TBConst_razmerY + 1);
+                                this.canva.Xolst.DrawRectangle(framePen, X1 - 1, Y1, H + 2, TBConst_razmerY + 1);
 
                                 StringFormat stringFormat = new StringFormat();
 
-                                this.canva.Xolst.DrawString(this.text, printFont, brush1, spriteRect, stringFormat);
-                                printFont.Dispose(); brush1.Dispose(); rectPen1.Dispose(); brush11.Dispose(); stringFormat.Dispose();
+                                this.canva.Xolst.DrawString(this.text, printFont, textBrush, spriteRect, stringFormat);
+                                printFont.Dispose(); textBrush.Dispose(); framePen.Dispose(); plateBrush.Dispose(); stringFormat.Dispose();
 
                                 break;
                             }
@@ -70,7 +70,7 @@ namespace gisOverlay
                                 this.canva.Xolst.DrawImage(resImages.znakP_20, point.X - ((this.canva.MapScale * 5) + 10) / 2, point.Y - ((this.canva.MapScale * 5) + 10) / 2, (this.canva.MapScale * 5) + 10, (this.canva.MapScale * 5) + 10);
 
                                 Font printFont = new Font("MS Sans Serif", 10);
-                                SolidBrush brush1 = new SolidBrush(Color.Black);
+                                SolidBrush textBrush = new SolidBrush(Color.Black);
 
                                 int TBConst_razmerX = (int)this.canva.Xolst.MeasureString(this.text, printFont).Width;
                                 int TBConst_razmerY = (int)this.canva.Xolst.MeasureString(this.text, printFont).Height;
@@ -80,16 +80,16 @@ namespace gisOverlay
                                 int H = TBConst_razmerX;
 
                                 RectangleF spriteRect = new RectangleF(X1, Y1, H + 1, TBConst_razmerY + 1);
-                                Pen rectPen1 = new Pen(System.Drawing.Color.White, 2);
-                                SolidBrush brush11 = new SolidBrush(Color.Aquamarine);
+                                Pen framePen = new Pen(System.Drawing.Color.White, 2);
+                                SolidBrush plateBrush = new SolidBrush(Color.Aquamarine);
 
-                                this.canva.Xolst.FillRectangle(brush11, X1 - 1, Y1, H + 2, TBConst_razmerY + 1);
-                                this.canva.Xolst.DrawRectangle(rectPen1, X1 - 1, Y1, H + 2, TBConst_razmerY + 1);
+                                this.canva.Xolst.FillRectangle(plateBrush, X1 - 1, Y1, H + 2, TBConst_razmerY + 1);
+                                this.canva.Xolst.DrawRectangle(framePen, X1 - 1, Y1, H + 2, TBConst_razmerY + 1);
 
                                 StringFormat stringFormat = new StringFormat();
 
-                                this.canva.Xolst.DrawString(this.text, printFont, brush1, spriteRect, stringFormat);
-                                printFont.Dispose(); brush1.Dispose(); rectPen1.Dispose(); brush11.Dispose(); stringFormat.Dispose();
+                                this.canva.Xolst.DrawString(this.text, printFont, textBrush, spriteRect, stringFormat);
+                                printFont.Dispose(); textBrush.Dispose(); framePen.Dispose(); plateBrush.Dispose(); stringFormat.Dispose();
 
 
                                 break;
