@@ -42,9 +42,7 @@ namespace gisOverlay
                 double r0 = e1;
                 // Turns the straight chord into an arc on a sphere of radius r0; for a chord of
                 // 1000 m with r0 near 6.4e6 m the arc is only a tiny bit longer.
-                double a = 2 * r0 * Math.Asin(0.5 * rd / r0);
-
-                return a;
+                return 2 * r0 * Math.Asin(0.5 * rd / r0);
             }
             catch { return 0; }
 
