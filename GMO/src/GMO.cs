@@ -356,9 +356,9 @@ namespace GMO
                 CMap.Name == "Карта Yandex" ||
                 CMap.Name == "Спутниковые снимки Yandex")
             {
-                Point p1 = GMEL.convertPoint(p);
-                GMEL.SetScreenBase(new Point(p1.X - canva.Width / 2, p1.Y - canva.Height / 2));
-                GMOL.SetScreenBase(new Point(p1.X - canva.Width / 2, p1.Y - canva.Height / 2));
+                Point centerPixel = GMEL.convertPoint(p);
+                GMEL.SetScreenBase(new Point(centerPixel.X - canva.Width / 2, centerPixel.Y - canva.Height / 2));
+                GMOL.SetScreenBase(new Point(centerPixel.X - canva.Width / 2, centerPixel.Y - canva.Height / 2));
                 ScreenBaseGeoPoint.setPoint(GMEL.fromScreenX(0), GMEL.fromScreenY(0));
                 FML.Converts();
                 canva.Invalidate();

@@ -24,8 +24,8 @@ namespace GMO
             { 
                 if (value != gm_math.GM_ZoomLevel)
                 {
-                    List<Point> l1 = new List<Point>(0);
-                    GM_ScreenCache.ClearPointsNotIn(ref l1);
+                    List<Point> keptPoints = new List<Point>(0);
+                    GM_ScreenCache.ClearPointsNotIn(ref keptPoints);
                     lock (downloader.files)
                     {
                         foreach (GM_screen_unit su in downloader.files)
@@ -73,9 +73,9 @@ namespace GMO
                                 if ( !su.reOpenImg ) OpenImg( su );
                                 su.exist = true;
                             }
-                            catch ( Exception e1 )
+                            catch ( Exception ex )
                             {
-                                logg.errorr( "FromFile", e1 );
+                                logg.errorr( "FromFile", ex );
                             }
                         }
                     }
@@ -121,9 +121,9 @@ namespace GMO
                                 downloader.Add( su );
                             }
                         }
-                        catch ( Exception e1 )
+                        catch ( Exception ex )
                         {
-                            logg.errorr( "FromFile", e1 );
+                            logg.errorr( "FromFile", ex );
                         }
                     }
 
@@ -140,17 +140,17 @@ namespace GMO
                             int x = p.X / 2;
                             int y = p.Y / 2;
 
-                            Point p1 = new Point( x, y );
-                            string newFile = CurrentMap.getFileString( p1, gm_math.GM_ZoomLevel - 1 );
+                            Point parentTile = new Point( x, y );
+                            string newFile = CurrentMap.getFileString( parentTile, gm_math.GM_ZoomLevel - 1 );
                             if ( File.Exists( newFile ) )
                             {
                                 try
                                 {
                                     Bitmap bmp = new Bitmap( 256, 256 );
                                     FileStream fil = new FileStream( newFile, FileMode.Open );
-                                    Image ima2 = Image.FromStream( fil );
+                                    Image parentImage = Image.FromStream( fil );
 
-                                    Graphics g1 = Graphics.FromImage( bmp );
+                                    Graphics tileGraphics = Graphics.FromImage( bmp );
 
                                     x = p.X % 2;
                                     y = p.Y % 2;
@@ -160,17 +160,17 @@ namespace GMO
 
                                     // The extra pixel on the scaled size covers the seam at tile
                                     // edges.
-                                    g1.DrawImage( ima2, x, y, ( 256 * 2 ) + 1, ( 256 * 2 ) + 1 );
-                                    g1.Dispose();
-                                    ima2.Dispose();
+                                    tileGraphics.DrawImage( parentImage, x, y, ( 256 * 2 ) + 1, ( 256 * 2 ) + 1 );
+                                    tileGraphics.Dispose();
+                                    parentImage.Dispose();
                                     fil.Close();
 
                                     su.img = bmp;
                                     su.Zameshenie = true;
                                 }
-                                catch ( Exception e1 )
+                                catch ( Exception ex )
                                 {
-                                    logg.errorr( "FromFile", e1 );
+                                    logg.errorr( "FromFile", ex );
                                 }
                             }
                         }
@@ -225,20 +225,20 @@ namespace GMO
                         fil.Close();
                     }
                 }
-                catch (Exception e1)
+                catch (Exception ex)
                 {
-                    if (su.reOpenImg) logg.errorr("OpenImgE!1!", e1);
+                    if (su.reOpenImg) logg.errorr("OpenImgE!1!", ex);
                     else
                     {
                         su.reOpenImg = true;
-                        Thread th1 = new Thread(OpenImg) { IsBackground = true };
-                        th1.Start(su);
+                        Thread retryThread = new Thread(OpenImg) { IsBackground = true };
+                        retryThread.Start(su);
                     }
                 }
             }
-            catch (Exception e1)
+            catch (Exception ex)
             {
-                logg.errorr("OpenImg!2!", e1);
+                logg.errorr("OpenImg!2!", ex);
             }
         }
 

@@ -64,23 +64,23 @@ namespace GMO
                     // to the first, so MidPoints[i] lies between points[i-1] and points[i].
                     for (int i = 0; i < points.Count; i++)
                     {
-                        mapObject p0 = null;
+                        mapObject previousPoint = null;
                         if (i == 0)
-                            p0 = points[points.Count - 1];
+                            previousPoint = points[points.Count - 1];
                         else
-                            p0 = points[i - 1];
+                            previousPoint = points[i - 1];
 
                         mapObject MidP = new mapObject();
                         // Integer halving truncates: with X coordinates 10 and 15 the midpoint is
                         // 12.
                         MidP.Location.X =
-                           (points[i].Location.X - p0.Location.X) / 2 + p0.Location.X;
+                           (points[i].Location.X - previousPoint.Location.X) / 2 + previousPoint.Location.X;
                         MidP.Location.Y =
-                            (points[i].Location.Y - p0.Location.Y) / 2 + p0.Location.Y;
+                            (points[i].Location.Y - previousPoint.Location.Y) / 2 + previousPoint.Location.Y;
                         MidP.absLocation.X =
-                           (points[i].absLocation.X - p0.absLocation.X) / 2 + p0.absLocation.X;
+                           (points[i].absLocation.X - previousPoint.absLocation.X) / 2 + previousPoint.absLocation.X;
                         MidP.absLocation.Y =
-                            (points[i].absLocation.Y - p0.absLocation.Y) / 2 + p0.absLocation.Y;
+                            (points[i].absLocation.Y - previousPoint.absLocation.Y) / 2 + previousPoint.absLocation.Y;
                         MidPoints.Add(MidP);
                     }
                     ShowMidPoints(gr, z);
@@ -173,36 +173,36 @@ namespace GMO
             {
                 if (points.Count > 0)
                 {
-                    Pen pen1 = new Pen(Color.Red);
-                    SolidBrush br1 = new SolidBrush(Color.FromArgb(50, Color.Red));
+                    Pen outlinePen = new Pen(Color.Red);
+                    SolidBrush fillBrush = new SolidBrush(Color.FromArgb(50, Color.Red));
 
                     // AlarmInfo is read without a null check; when it is null the exception is
                     // swallowed and no lines or fill are drawn.
                     if (AlarmInfo.FeatureType == fmAlarmFeatureEnum.AF_AllowZone)
                     {
-                        pen1.Color = Color.Green;
-                        br1.Color = Color.FromArgb(50, Color.Green);
+                        outlinePen.Color = Color.Green;
+                        fillBrush.Color = Color.FromArgb(50, Color.Green);
                     }
 
-                    pen1.Width = z * 3;
-                    Point[] P;
+                    outlinePen.Width = z * 3;
+                    Point[] vertices;
                     // A complete zone repeats its first vertex so DrawLines closes the outline;
                     // only a complete zone is filled.
                     if (complete)
-                        P = new Point[points.Count + 1];
+                        vertices = new Point[points.Count + 1];
                     else
-                        P = new Point[points.Count];
+                        vertices = new Point[points.Count];
                     for (int i = 0; i < points.Count; i++)
                     {
-                        P[i] = points[i].Location;
+                        vertices[i] = points[i].Location;
                     }
                     if (complete)
                     {
-                        P[points.Count] = P[0];
-                        gr.FillPolygon(br1, P);
+                        vertices[points.Count] = vertices[0];
+                        gr.FillPolygon(fillBrush, vertices);
                     }
 
-                    gr.DrawLines(pen1, P);
+                    gr.DrawLines(outlinePen, vertices);
                 }
             }
             catch (Exception)
