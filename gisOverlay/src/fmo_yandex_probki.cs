@@ -48,7 +48,7 @@ namespace gisOverlay
                     isFastRender = true;
 
                 Color cc, cNext;
-                Pen p, p1, p2;
+                Pen trafficPen, arrowPen, centrePen;
                 gnBaseObject bp;
                 foreach (fmo_YP_Node node in currentRegion.nodes)
                 {
@@ -74,12 +74,12 @@ namespace gisOverlay
                                 cc = Color.Maroon;
                                 break;
                         }
-                        // Each segment is a 5 px coloured line with a 1 px centre line on top. p1
-                        // adds an arrow head and p2 does not.
-                        p = new Pen(cc, 5);
-                        p1 = new Pen(cNext);
-                        p2 = new Pen(cNext);
-                        p1.EndCap = System.Drawing.Drawing2D.LineCap.ArrowAnchor;
+                        // Each segment is a 5 px coloured line with a 1 px centre line on top.
+                        // arrowPen adds an arrow head and centrePen does not.
+                        trafficPen = new Pen(cc, 5);
+                        arrowPen = new Pen(cNext);
+                        centrePen = new Pen(cNext);
+                        arrowPen.EndCap = System.Drawing.Drawing2D.LineCap.ArrowAnchor;
                         // bp is the start of the next segment. If the first point is off screen,
                         // bp stays null until a point on screen is found. The segment then starts
                         // at the point before it, so the line entering the screen is drawn. After
@@ -111,15 +111,15 @@ namespace gisOverlay
                                     {
 
                                         node.posList[i].ObjectBasePoint = FMO.goOverlayConvertPoint(node.posList[i].Lon, node.posList[i].Lat);
-                                        gr.DrawLine(p, bp.ObjectBasePoint, node.posList[i].ObjectBasePoint);
+                                        gr.DrawLine(trafficPen, bp.ObjectBasePoint, node.posList[i].ObjectBasePoint);
 
                                         // Arrows go on segments over 15 px, where there is room
                                         // for them, and on the last segment to mark the direction
                                         // at the end.
                                         if (isLongLine(bp.ObjectBasePoint, node.posList[i].ObjectBasePoint) || i == node.posList.Count - 1)
-                                            gr.DrawLine(p1, bp.ObjectBasePoint, node.posList[i].ObjectBasePoint);
+                                            gr.DrawLine(arrowPen, bp.ObjectBasePoint, node.posList[i].ObjectBasePoint);
                                         else
-                                            gr.DrawLine(p2, bp.ObjectBasePoint, node.posList[i].ObjectBasePoint);
+                                            gr.DrawLine(centrePen, bp.ObjectBasePoint, node.posList[i].ObjectBasePoint);
 
                                         bp = node.posList[i] as gnBaseObject;
                                     }
@@ -130,18 +130,18 @@ namespace gisOverlay
                                     // point must have been converted in the previous pass or when
                                     // bp was set.
                                     node.posList[i].ObjectBasePoint = gmm.OverlayConvertPointDelegate(node.posList[i].inMapCoord_X, node.posList[i].inMapCoord_Y);
-                                    gr.DrawLine(p, node.posList[i - 1].ObjectBasePoint, node.posList[i].ObjectBasePoint);
+                                    gr.DrawLine(trafficPen, node.posList[i - 1].ObjectBasePoint, node.posList[i].ObjectBasePoint);
                                     if (isLongLine(node.posList[i - 1].ObjectBasePoint, node.posList[i].ObjectBasePoint) || i == node.posList.Count - 1)
-                                        gr.DrawLine(p1, node.posList[i - 1].ObjectBasePoint, node.posList[i].ObjectBasePoint);
+                                        gr.DrawLine(arrowPen, node.posList[i - 1].ObjectBasePoint, node.posList[i].ObjectBasePoint);
                                     else
-                                        gr.DrawLine(p2, node.posList[i - 1].ObjectBasePoint, node.posList[i].ObjectBasePoint);
+                                        gr.DrawLine(centrePen, node.posList[i - 1].ObjectBasePoint, node.posList[i].ObjectBasePoint);
                                 }
 
                             }
                         }
-                        p.Dispose();
-                        p1.Dispose();
-                        p2.Dispose();
+                        trafficPen.Dispose();
+                        arrowPen.Dispose();
+                        centrePen.Dispose();
                     }
 
 

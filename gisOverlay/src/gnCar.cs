@@ -414,7 +414,7 @@ namespace gisOverlay
             {
                 if (this.CarInfo.ShowOnMap)
                 {
-                    String tmp = this.CarInfo.Name;
+                    String carName = this.CarInfo.Name;
                     String NA = "";
                     int naSec = 0;
                     // The time since last contact is only used when it is within 366 days.
@@ -499,7 +499,7 @@ namespace gisOverlay
                         Font drawFont = new Font("MS Sans Serif", 7.0f);
                         SolidBrush drawBrush = new SolidBrush(Color.FromArgb(230, Color.Black));
 
-                        int stringWidth = (int)canva.Xolst.MeasureString(tmp, drawFont).Width;
+                        int stringWidth = (int)canva.Xolst.MeasureString(carName, drawFont).Width;
 
                         int x = ObjectBasePoint.X - stringWidth / 2;
                         int y = ObjectBasePoint.Y + (int)(verticalOffset + horizontalOffset) + 3;
@@ -509,7 +509,7 @@ namespace gisOverlay
                         }
 
                         int w = stringWidth;
-                        int h = (int)canva.Xolst.MeasureString(tmp, drawFont).Height;                                            
+                        int h = (int)canva.Xolst.MeasureString(carName, drawFont).Height;                                            
                         RectangleF rect =  new RectangleF(x, y, w + 1, h + 1);
 
                         Pen p = new Pen(Color.FromArgb(230, Color.Black));
@@ -518,7 +518,7 @@ namespace gisOverlay
                         canva.Xolst.DrawRectangle(p, x - 1, y, w + 2, h + 1);
                         StringFormat sfStringFormat = new StringFormat();
                         sfStringFormat.Alignment = StringAlignment.Center;
-                        canva.Xolst.DrawString(tmp, drawFont, drawBrush, rect, sfStringFormat);
+                        canva.Xolst.DrawString(carName, drawFont, drawBrush, rect, sfStringFormat);
                         drawFont.Dispose(); drawBrush.Dispose(); p.Dispose(); drawBgBrush.Dispose(); sfStringFormat.Dispose();
                     }
                     else
@@ -526,7 +526,7 @@ namespace gisOverlay
                         Font drawFont = new Font("MS Sans Serif", 9.0f);
                         SolidBrush drawBrush = new SolidBrush(Color.FromArgb(230, Color.Black));
 
-                        int stringWidth = (int)canva.Xolst.MeasureString(tmp, drawFont).Width;
+                        int stringWidth = (int)canva.Xolst.MeasureString(carName, drawFont).Width;
 
                         int x = ObjectBasePoint.X - stringWidth / 2;
                         int y = ObjectBasePoint.Y + (int)(verticalOffset + horizontalOffset) + 3;
@@ -536,7 +536,7 @@ namespace gisOverlay
                         }
 
                         int w = stringWidth;
-                        int h = (int)canva.Xolst.MeasureString(tmp, drawFont).Height;                      
+                        int h = (int)canva.Xolst.MeasureString(carName, drawFont).Height;                      
                         RectangleF rect = new RectangleF(x, y, (w + 2), (h + 2));
 
                         Pen p = new Pen(Color.FromArgb(230, Color.Black));
@@ -545,7 +545,7 @@ namespace gisOverlay
                         canva.Xolst.DrawRectangle(p, x - 1, y, w + 2, h + 1);
                         StringFormat sfStringFormat = new StringFormat();
                         sfStringFormat.Alignment = StringAlignment.Center;
-                        canva.Xolst.DrawString(tmp, drawFont, drawBrush, rect, sfStringFormat);
+                        canva.Xolst.DrawString(carName, drawFont, drawBrush, rect, sfStringFormat);
                         drawFont.Dispose(); drawBrush.Dispose(); p.Dispose(); drawBgBrush.Dispose(); sfStringFormat.Dispose();
                     }
                 }

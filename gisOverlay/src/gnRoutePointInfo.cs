@@ -112,7 +112,7 @@ namespace gisOverlay
                 // drawing on the next call.
                 if (tipText == "") return;
 
-                Font font1 = new Font("MS Sans Serif", 8, FontStyle.Regular);
+                Font tipFont = new Font("MS Sans Serif", 8, FontStyle.Regular);
 
 
                 tipText = getString();
@@ -122,21 +122,21 @@ namespace gisOverlay
 
                 SolidBrush brush = new SolidBrush(System.Drawing.Color.Black);
 
-                SizeF size = gr.MeasureString(tipText, font1);
+                SizeF size = gr.MeasureString(tipText, tipFont);
 
                 // Box width is text width plus 5; the box is centred horizontally under the point
                 // and starts 5 px below it.
                 x = (int)size.Width + 5;
 
-                y = (int)gr.MeasureString(tipText, font1).Height;
+                y = (int)gr.MeasureString(tipText, tipFont).Height;
 
 
                 // The text rectangle is offset 2 px inside the background box.
-                RectangleF rect1 = new RectangleF(rp.ObjectBasePoint.X - x / 2 + 2, rp.ObjectBasePoint.Y + 7, x + 4, y + 2);
+                RectangleF textRect = new RectangleF(rp.ObjectBasePoint.X - x / 2 + 2, rp.ObjectBasePoint.Y + 7, x + 4, y + 2);
 
                 Rectangle BackRect = new Rectangle(rp.ObjectBasePoint.X - x / 2, rp.ObjectBasePoint.Y + 5, x + 5, y + 3);
 
-                StringFormat format1 = new StringFormat();
+                StringFormat format = new StringFormat();
 
                 Pen bp = new Pen(Color.FromArgb(220,Color.Black), 1);
 
@@ -147,8 +147,8 @@ namespace gisOverlay
 
                 gr.DrawRectangle(bp, BackRect);
 
-                gr.DrawString(tipText, font1, brush, rect1, format1);
-                font1.Dispose(); brush.Dispose(); format1.Dispose(); bp.Dispose(); sb.Dispose();
+                gr.DrawString(tipText, tipFont, brush, textRect, format);
+                tipFont.Dispose(); brush.Dispose(); format.Dispose(); bp.Dispose(); sb.Dispose();
             }
             catch(Exception)
             { }

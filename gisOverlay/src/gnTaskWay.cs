@@ -111,7 +111,7 @@ namespace gisOverlay
                         i += 1;
                     }
 
-                    Pen p2 = new Pen(System.Drawing.Color.Gray);
+                    Pen linePen = new Pen(System.Drawing.Color.Gray);
 
                     int width = canva.MapScale - 1;
                     if (width <= 0)
@@ -123,14 +123,14 @@ namespace gisOverlay
                     width *= 2;
 
                     // A gray line 2 px wider under the blue one gives a 1 px outline on each side.
-                    p2.Width = width+2;
-                    canva.Xolst.DrawLines(p2, pts);
-                    p2.Dispose();
+                    linePen.Width = width+2;
+                    canva.Xolst.DrawLines(linePen, pts);
+                    linePen.Dispose();
 
-                    p2 = new Pen(System.Drawing.Color.DodgerBlue);
-                    p2.Width = width;
-                    canva.Xolst.DrawLines(p2, pts);
-                    p2.Dispose();
+                    linePen = new Pen(System.Drawing.Color.DodgerBlue);
+                    linePen.Width = width;
+                    canva.Xolst.DrawLines(linePen, pts);
+                    linePen.Dispose();
                 }
             }
             catch (Exception Ex)
