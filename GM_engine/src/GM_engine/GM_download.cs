@@ -95,19 +95,19 @@ namespace GM_engine{
 				// This runs only after the token attempt, so myProxy is already set to the proxy
 				// or to null when the list is fetched.
 				if(!updateList){return;}
-				System.Net.WebClient n = new System.Net.WebClient();
-				n.Proxy=myProxy;
+				System.Net.WebClient client = new System.Net.WebClient();
+				client.Proxy=myProxy;
 				string temp=System.IO.Path.GetTempFileName();
-				n.DownloadFile("http://203.0.113.10/WebServer/refresh.gm",temp);
+				client.DownloadFile("http://203.0.113.10/WebServer/refresh.gm",temp);
 				if(System.IO.File.Exists(temp)){
 					try{
 						// Starting from verList means a file with no "ver" line never counts as
 						// newer.
 						int newver=verList;
-						System.IO.StreamReader r = new System.IO.StreamReader(temp);
-						while(!r.EndOfStream)
+						System.IO.StreamReader reader = new System.IO.StreamReader(temp);
+						while(!reader.EndOfStream)
 						{
-							string line=r.ReadLine();
+							string line=reader.ReadLine();
 							string[] data=line.Split('=');
 							// Any line containing "ver" anywhere overwrites newver, so the last
 							// such line wins; a line without "=" makes data[1] throw and aborts
@@ -117,7 +117,7 @@ namespace GM_engine{
 								newver=int.Parse(data[1]);
 							}
 						}
-						r.Close();
+						reader.Close();
 						if(newver>verList)
 						{
 							// File.Move fails if the target exists, so the old copy is removed
