@@ -262,7 +262,7 @@ namespace GMO
 
 			// BaseMapPoint is the index of the tile that holds the screen base, and fromPoint is
 			// how far the tile's corner lies from the base pixel.
-			this.BaseMapPoint = new Point((int)gm_math.getNumX(this.ScreenBaseMapPoint.X), (int)gm_math.getNumY(this.ScreenBaseMapPoint.Y));
+			this.BaseMapPoint = new Point(gm_math.getNumX(this.ScreenBaseMapPoint.X), gm_math.getNumY(this.ScreenBaseMapPoint.Y));
 			fromPoint.X = this.BaseMapPoint.X * 256 - this.ScreenBaseMapPoint.X;
 			fromPoint.Y = this.BaseMapPoint.Y * 256 - this.ScreenBaseMapPoint.Y;
 		}
@@ -272,7 +272,7 @@ namespace GMO
 			this.ScreenBaseMapPoint.X = gp.X;
 			this.ScreenBaseMapPoint.Y = gp.Y;
 
-			this.BaseMapPoint = new Point((int)gm_math.getNumX(this.ScreenBaseMapPoint.X), (int)gm_math.getNumY(this.ScreenBaseMapPoint.Y));
+			this.BaseMapPoint = new Point(gm_math.getNumX(this.ScreenBaseMapPoint.X), gm_math.getNumY(this.ScreenBaseMapPoint.Y));
 			fromPoint.X = -this.ScreenBaseMapPoint.X + this.BaseMapPoint.X * 256;
 			fromPoint.Y = -this.ScreenBaseMapPoint.Y + this.BaseMapPoint.Y * 256;
 		}

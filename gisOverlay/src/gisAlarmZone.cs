@@ -70,7 +70,7 @@ namespace gisOverlay
 					
 					foreach(gnBaseObject basobj in points)
 					{
-						canva.Xolst.FillRectangle(aBrush ,(int)basobj.ObjectBasePoint.X - height, (int)basobj.ObjectBasePoint.Y - height, 2 * height, 2 * height);
+						canva.Xolst.FillRectangle(aBrush ,basobj.ObjectBasePoint.X - height, basobj.ObjectBasePoint.Y - height, 2 * height, 2 * height);
 					}
 					aBrush.Dispose();
 				}

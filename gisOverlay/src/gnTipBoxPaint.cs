@@ -44,10 +44,10 @@ namespace gisOverlay
             TB_BaseHeight = Height;
             RaspolStrel = 0;
 
-            Coords[0] = (int)TB_BasePoint.X;
-            Coords[1] = (int)TB_BasePoint.Y;
-            Coords[2] = (int)TB_BaseWidth;
-            Coords[3] = (int)TB_BaseHeight;
+            Coords[0] = TB_BasePoint.X;
+            Coords[1] = TB_BasePoint.Y;
+            Coords[2] = TB_BaseWidth;
+            Coords[3] = TB_BaseHeight;
 
             return Coords;
         }

@@ -290,7 +290,7 @@ namespace GM_engine
                     lat = (y - BitmapOrigo()) / (-1 * PixelsPerLonRadian());
                     lat = (2 * Math.Atan(Math.Exp(lat)) - Math.PI / 2) * 180 / Math.PI;
 
-                    G = (double)lat / 57.29577951308232;
+                    G = lat / 57.29577951308232;
                     // Gp starts one radian away so the loop always runs at least once.
                     Gp = G + 1;
                     double exct = 0.0818197;
