@@ -18,68 +18,68 @@ namespace FM_Library
             parkPakets = new List<List<Terminal_Paket>>();
             try
             {
-                bool flag = true;
-                List<Terminal_Paket> list = new List<Terminal_Paket>();
-                List<Terminal_Paket> list2 = new List<Terminal_Paket>();
+                bool inRun = true;
+                List<Terminal_Paket> run = new List<Terminal_Paket>();
+                List<Terminal_Paket> validPakets = new List<Terminal_Paket>();
                 for (int i = 0; i < pakets1.Count; i++)
                 {
                     // Packets with no GPS data or a state other than GPS_valid are dropped before any
-                    // grouping, so the index i in the next loop refers to list2, not pakets1.
+                    // grouping, so the index i in the next loop refers to validPakets, not pakets1.
                     if (pakets1[i].GPSData == null) { }
                     else
                         if (pakets1[i].GPSData.State == GPSstate.GPS_valid) {
-                        list2.Add(pakets1[i]);
+                        validPakets.Add(pakets1[i]);
                     }
                 }
-                for (int i = 0; i < list2.Count; i++)
+                for (int i = 0; i < validPakets.Count; i++)
                 {
-                    if (obj.isMotorOn(list2[i]))
+                    if (obj.isMotorOn(validPakets[i]))
                     {
-                        bool flag2 = list2[i].GPSData.Speed <= obj.correctSpeed;
+                        bool belongsToRun = validPakets[i].GPSData.Speed <= obj.correctSpeed;
                         // When looking for moving runs, a slow packet only counts as stopped if
                         // the next three packets are slow too; a short dip below correctSpeed
                         // stays inside the moving run. The last three packets have no such
                         // lookahead and count as stopped on their own speed.
-                        if (flag2 && !isHolostHod && i < list2.Count - 3)
+                        if (belongsToRun && !isHolostHod && i < validPakets.Count - 3)
                         {
-                            if (list2[i + 1].GPSData.Speed <= obj.correctSpeed && list2[i + 2].GPSData.Speed <= obj.correctSpeed && list2[i + 3].GPSData.Speed <= obj.correctSpeed)
-                                flag2 = true;
+                            if (validPakets[i + 1].GPSData.Speed <= obj.correctSpeed && validPakets[i + 2].GPSData.Speed <= obj.correctSpeed && validPakets[i + 3].GPSData.Speed <= obj.correctSpeed)
+                                belongsToRun = true;
                             else
-                                flag2 = false;
+                                belongsToRun = false;
                         }
-                        // The stopped test is inverted here so that flag2 always means "belongs in
+                        // The stopped test is inverted here so that belongsToRun always means "belongs in
                         // the current run" for both modes.
                         if (!isHolostHod)
-                            flag2 = !flag2;
-                        if (flag2)
+                            belongsToRun = !belongsToRun;
+                        if (belongsToRun)
                         {
-                            list.Add(list2[i]);
-                            flag = true;
+                            run.Add(validPakets[i]);
+                            inRun = true;
                         }
                         else
                         {
                             // Only non-empty runs are stored, so repeated breaks never add empty
                             // lists.
-                            if (list.Count > 0)
+                            if (run.Count > 0)
                             {
-                                parkPakets.Add(list);
-                                list = new List<Terminal_Paket>();
+                                parkPakets.Add(run);
+                                run = new List<Terminal_Paket>();
                             }
-                            flag = false;
+                            inRun = false;
                         }
                     }
                     else
                     {
-                        if (list.Count > 0)
+                        if (run.Count > 0)
                         {
-                            parkPakets.Add(list);
-                            list = new List<Terminal_Paket>();
+                            parkPakets.Add(run);
+                            run = new List<Terminal_Paket>();
                         }
                     }
                 }
                 // The final run is never closed by a break inside the loop, so it is added here.
-                if (list.Count > 0)
-                    parkPakets.Add(list);
+                if (run.Count > 0)
+                    parkPakets.Add(run);
             }
             catch (Exception ex)
             {
@@ -96,14 +96,14 @@ namespace FM_Library
             // Negative parking time is clamped to zero so it never lowers the total.
             if (ParkingMotohours.TotalMinutes < 0)
                 ParkingMotohours = new TimeSpan(0, 0, 0);
-            double num = 0;
+            double normFuel = 0;
             if (pakets.Count < 2)
-                return num;
+                return normFuel;
 
-            double num2 = 0;
-            double num3 = 0;
-            List<Terminal_Paket> list = new List<Terminal_Paket>();
-            List<Terminal_Paket> list2 = new List<Terminal_Paket>();
+            double winterDistance = 0;
+            double summerDistance = 0;
+            List<Terminal_Paket> winterPakets = new List<Terminal_Paket>();
+            List<Terminal_Paket> summerPakets = new List<Terminal_Paket>();
             CountDistanceClass countDistanceClass = new CountDistanceClass();
             try
             {
@@ -114,16 +114,16 @@ namespace FM_Library
                     else
                         if (pakets[i].GPSData.State == GPSstate.GPS_valid)
                     {
-                        // A month counts for list when it is below BeginSummer or above
+                        // A month counts for winterPakets when it is below BeginSummer or above
                         // EndSummer. For example, with BeginSummer 4 and EndSummer 10, months
-                        // below 4 or above 10 go to list and the rest go to list2.
+                        // below 4 or above 10 go to winterPakets and the rest go to summerPakets.
                         if (pakets[i].Time.Month < obj.BeginSummer || pakets[i].Time.Month > obj.EndSummer)
                         {
-                            list.Add(pakets[i]);
+                            winterPakets.Add(pakets[i]);
                         }
                         else
                         {
-                            list2.Add(pakets[i]);
+                            summerPakets.Add(pakets[i]);
                         }
                     }
                 }
@@ -131,21 +131,21 @@ namespace FM_Library
                 DateTime dateTime2 = default(DateTime);
                 // getDistance is taken to return metres, since both results are divided by 1000
                 // before pricing; the two out dates it returns are overwritten and not used.
-                num2 = getDistance(list, out dateTime, out dateTime2, obj, true);
-                num3 = getDistance(list2, out dateTime, out dateTime2, obj, true);
-                // The list distance is priced with WinterFuelCost as the percentage add-on and
-                // the list2 distance with no add-on. Example: SummerFuelCost 10, 200 km,
+                winterDistance = getDistance(winterPakets, out dateTime, out dateTime2, obj, true);
+                summerDistance = getDistance(summerPakets, out dateTime, out dateTime2, obj, true);
+                // The winterPakets distance is priced with WinterFuelCost as the percentage add-on and
+                // the summerPakets distance with no add-on. Example: SummerFuelCost 10, 200 km,
                 // WinterFuelCost 15 gives 0.01*10*200*1.15 = 23.
-                num = getNormFuelObjType(obj, num2 / 1000, obj.WinterFuelCost) + getNormFuelObjType(obj, num3 / 1000, 0);
+                normFuel = getNormFuelObjType(obj, winterDistance / 1000, obj.WinterFuelCost) + getNormFuelObjType(obj, summerDistance / 1000, 0);
                 // Example: 1.5 hours of parking at MotoHoursFuel 2 adds 3.
-                num += ParkingMotohours.TotalHours * obj.MotoHoursFuel;
+                normFuel += ParkingMotohours.TotalHours * obj.MotoHoursFuel;
             }
             catch (Exception ex)
             {
                 fmServer.OnError(ex);
-                num = 0;
+                normFuel = 0;
             }
-            return num;
+            return normFuel;
         }
         /// <summary>
         /// Fuel = SummerFuelCost per 100 distance units, raised by proc percent. Example: cost 12,
@@ -154,47 +154,47 @@ namespace FM_Library
         /// </summary>
         private double getNormFuelObjType(fmObject obj, double dist, double proc)
         {
-            double num = 0;
+            double fuel = 0;
             if (dist == 0)
                 return 0;
 
             switch (obj.Type)
             {
                 case fmObjectTypeEnum.OT_Car:
-                    num = 0.01 * obj.SummerFuelCost * dist * (1 + 0.01 * proc);
+                    fuel = 0.01 * obj.SummerFuelCost * dist * (1 + 0.01 * proc);
                     break;
                 case fmObjectTypeEnum.OT_Bus:
-                    num = 0.01 * obj.SummerFuelCost * dist * (1 + 0.01 * proc);
+                    fuel = 0.01 * obj.SummerFuelCost * dist * (1 + 0.01 * proc);
                     break;
                 case fmObjectTypeEnum.OT_BortTruck:
-                    num = 0.01 * (obj.SummerFuelCost * dist) * (1 + 0.01 * proc);
+                    fuel = 0.01 * (obj.SummerFuelCost * dist) * (1 + 0.01 * proc);
                     break;
                 case fmObjectTypeEnum.OT_TraktorTruck:
-                    num = 0.01 * (obj.SummerFuelCost * dist) * (1 + 0.01 * proc);
+                    fuel = 0.01 * (obj.SummerFuelCost * dist) * (1 + 0.01 * proc);
                     break;
                 case fmObjectTypeEnum.OT_AutoTruck:
-                    num = 0.01 * (obj.SummerFuelCost * dist) * (1 + 0.01 * proc);
+                    fuel = 0.01 * (obj.SummerFuelCost * dist) * (1 + 0.01 * proc);
                     break;
                 case fmObjectTypeEnum.OT_FurgonTruck:
-                    num = 0.01 * (obj.SummerFuelCost * dist) * (1 + 0.01 * proc);
+                    fuel = 0.01 * (obj.SummerFuelCost * dist) * (1 + 0.01 * proc);
                     break;
                 case fmObjectTypeEnum.OT_MedicalTruck:
-                    num = 0.01 * (obj.SummerFuelCost * dist) * (1 + 0.01 * proc);
+                    fuel = 0.01 * (obj.SummerFuelCost * dist) * (1 + 0.01 * proc);
                     break;
                 case fmObjectTypeEnum.OT_EvacuatTruck:
-                    num = 0.01 * (obj.SummerFuelCost * dist) * (1 + 0.01 * proc);
+                    fuel = 0.01 * (obj.SummerFuelCost * dist) * (1 + 0.01 * proc);
                     break;
                 case fmObjectTypeEnum.OT_SpecTruck:
-                    num = 0.01 * (obj.SummerFuelCost * dist) * (1 + 0.01 * proc);
+                    fuel = 0.01 * (obj.SummerFuelCost * dist) * (1 + 0.01 * proc);
                     break;
                 case fmObjectTypeEnum.OT_Ship:
-                    num = 0.01 * (obj.SummerFuelCost * dist) * (1 + 0.01 * proc);
+                    fuel = 0.01 * (obj.SummerFuelCost * dist) * (1 + 0.01 * proc);
                     break;
                 default:
-                    num = 0.01 * (obj.SummerFuelCost * dist) * (1 + 0.01 * proc);
+                    fuel = 0.01 * (obj.SummerFuelCost * dist) * (1 + 0.01 * proc);
                     break;
             }
-            return num;
+            return fuel;
         }
 
         /// <summary>
@@ -206,25 +206,25 @@ namespace FM_Library
         /// </summary>
         public double getFuel(fmObject obj, fmSensor sens, List<Terminal_Paket> pakets, DateTime date, int period, int range_max, int epsilon, bool splitOnDate, out double startFuel, out double stopFuel, fmCounterSensorClass counter2, out fmGraphInfoClass graph, bool needGraph)
         {
-            double num = 0;
+            double fuel = 0;
             startFuel = 0;
             stopFuel = 0;
-            // The caller's needGraph is kept in flag; the parameter itself is then cleared.
-            bool flag = needGraph;
+            // The caller's needGraph is kept in graphWanted; the parameter itself is then cleared.
+            bool graphWanted = needGraph;
             needGraph = false;
             graph = new fmGraphInfoClass();
             graph.distListPoint = new List<fmGraphPointClass>();
             graph.motoListPoint = new List<fmGraphPointClass>();
             if (pakets.Count == 0)
-                return num;
-            int num2 = obj.hasFuelSensor();
+                return fuel;
+            int fuelSensorCount = obj.hasFuelSensor();
             try
             {
-                List<double> list = new List<double>();
+                List<double> levels = new List<double>();
                 List<double> list2 = new List<double>();
-                List<double> list3 = new List<double>();
-                List<DateTime> list4 = new List<DateTime>();
-                List<Terminal_Paket> list5 = new List<Terminal_Paket>();
+                List<double> counter2Values = new List<double>();
+                List<DateTime> levelTimes = new List<DateTime>();
+                List<Terminal_Paket> levelPakets = new List<Terminal_Paket>();
                 Hashtable hashtable = new Hashtable();
                 // After a power loss, the first numPointAfterIgnition readings with power back are
                 // skipped. Losing power again restarts the countdown.
@@ -236,7 +236,7 @@ namespace FM_Library
                         if (pakets[i].IOData == null)
                             continue;
                         // This value is used later as a level: a later drop counts as consumption.
-                        double num3 = ((fmFuelSensor)sens).getCalibrValue(pakets[i].IOData.getAnalogInputValue(sens.SensorId));
+                        double level = ((fmFuelSensor)sens).getCalibrValue(pakets[i].IOData.getAnalogInputValue(sens.SensorId));
                         if (fmUtils.checkSensorOnPower(obj, sens.SensorId, pakets[i]))
                         {
                             if (numPointAfterIgnition == 0)
@@ -244,19 +244,19 @@ namespace FM_Library
                                 // When the object has more than one fuel sensor and summing is
                                 // enabled, the other analog fuel sensors' levels are added into
                                 // this reading, so the total is for all tanks.
-                                if (num2 > 1 && obj.summAnalogFuel)
+                                if (fuelSensorCount > 1 && obj.summAnalogFuel)
                                 {
                                     for (int j = 0; j < obj.Sensors.Count; j++)
                                     {
                                         if (obj.Sensors[j].SensorId != sens.SensorId && obj.Sensors[j].SensorType == fmSensorTypeEnum.ST_Fuel)
                                         {
-                                            num3 += ((fmFuelSensor)obj.Sensors[j]).getCalibrValue(pakets[i].IOData.getAnalogInputValue(obj.Sensors[j].SensorId));
+                                            level += ((fmFuelSensor)obj.Sensors[j]).getCalibrValue(pakets[i].IOData.getAnalogInputValue(obj.Sensors[j].SensorId));
                                         }
                                     }
                                 }
-                                list.Add(num3);
-                                list4.Add(pakets[i].Time);
-                                list5.Add(pakets[i]);
+                                levels.Add(level);
+                                levelTimes.Add(pakets[i].Time);
+                                levelPakets.Add(pakets[i]);
                                 if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.GPS_valid)
                                 {
                                     // Keyed by time, so two valid packets with the same timestamp
@@ -277,14 +277,14 @@ namespace FM_Library
                         // -1 marks a missing reading and the packet is skipped.
                         if (dUTstrelaD == -1)
                             continue;
-                        double num3 = ((fmRS232Sensor)sens).getCalibrValue(dUTstrelaD);
+                        double level = ((fmRS232Sensor)sens).getCalibrValue(dUTstrelaD);
                         if (fmUtils.checkSensorOnPower(obj, sens.SensorId, pakets[i]))
                         {
                             if (numPointAfterIgnition == 0)
                             {
-                                list.Add(num3);
-                                list4.Add(pakets[i].Time);
-                                list5.Add(pakets[i]);
+                                levels.Add(level);
+                                levelTimes.Add(pakets[i].Time);
+                                levelPakets.Add(pakets[i]);
                                 if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.GPS_valid)
                                 {
                                     hashtable[pakets[i].Time] = pakets[i];
@@ -302,12 +302,12 @@ namespace FM_Library
                             if (numPointAfterIgnition == 0)
                             {
                                 double dUTstrelaD = pakets[i].ExtendedData.getDUTstrelaD232(((fmLLSSensor)sens).lls_number);
-                                double num3 = -1;
+                                double level = -1;
 
-                                bool b1 = true;
+                                bool allReported = true;
 
-                                if (dUTstrelaD != -1) num3 = ((fmLLSSensor)sens).getCalibrValue(dUTstrelaD);
-                                else b1 = false;
+                                if (dUTstrelaD != -1) level = ((fmLLSSensor)sens).getCalibrValue(dUTstrelaD);
+                                else allReported = false;
 
                                 // With summLLS on, a reading is kept only if every other LLS
                                 // sensor reported too. One missing sensor drops the whole packet
@@ -319,25 +319,25 @@ namespace FM_Library
                                         if (obj.Sensors[j].SensorId != sens.SensorId && obj.Sensors[j].SensorType == fmSensorTypeEnum.ST_LLS && ((fmLLSSensor)obj.Sensors[j]).realSensorType == fmSensorTypeEnum.ST_LLS)
                                         {
                                             dUTstrelaD = pakets[i].ExtendedData.getDUTstrelaD232(((fmLLSSensor)obj.Sensors[j]).lls_number);
-                                            if (dUTstrelaD != -1) num3 += ((fmLLSSensor)obj.Sensors[j]).getCalibrValue(dUTstrelaD);
+                                            if (dUTstrelaD != -1) level += ((fmLLSSensor)obj.Sensors[j]).getCalibrValue(dUTstrelaD);
                                             else
                                             {
-                                                b1 = false;
+                                                allReported = false;
                                                 break;
                                             }
                                         }
                                     }
                                 }
 
-                                if (!b1) continue;
+                                if (!allReported) continue;
 
                                 // A sum that comes out exactly -1 is dropped as well, the same as
                                 // a missing reading.
-                                if (num3 == -1) continue;
+                                if (level == -1) continue;
 
-                                list.Add(num3);
-                                list4.Add(pakets[i].Time);
-                                list5.Add(pakets[i]);
+                                levels.Add(level);
+                                levelTimes.Add(pakets[i].Time);
+                                levelPakets.Add(pakets[i]);
                                 if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.GPS_valid)
                                 {
                                     hashtable[pakets[i].Time] = pakets[i];
@@ -347,19 +347,19 @@ namespace FM_Library
                         }
                         else numPointAfterIgnition = sens.numPointAfterIgnition;
                     }
-                    // Counter readings get no ignition filtering. list3 is filled alongside list
+                    // Counter readings get no ignition filtering. counter2Values is filled alongside levels
                     // so that the two lists stay index-aligned; it holds 0 when there is no
                     // counter2.
                     if (sens.SensorType == fmSensorTypeEnum.ST_Counter && pakets[i].ExtendedData != null)
                     {
-                        double num3 = ((fmCounterSensorClass)sens).getCalibrValue(pakets[i].ExtendedData.getCounter(sens.getCounterNum()));
-                        list.Add(num3);
-                        list4.Add(pakets[i].Time);
-                        list5.Add(pakets[i]);
-                        double item = 0;
+                        double level = ((fmCounterSensorClass)sens).getCalibrValue(pakets[i].ExtendedData.getCounter(sens.getCounterNum()));
+                        levels.Add(level);
+                        levelTimes.Add(pakets[i].Time);
+                        levelPakets.Add(pakets[i]);
+                        double counter2Value = 0;
                         if (counter2 != null)
-                            item = counter2.getCalibrValue(pakets[i].ExtendedData.getCounter(counter2.getCounterNum()));
-                        list3.Add(item);
+                            counter2Value = counter2.getCalibrValue(pakets[i].ExtendedData.getCounter(counter2.getCounterNum()));
+                        counter2Values.Add(counter2Value);
                         if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.GPS_valid)
                         {
                             hashtable[pakets[i].Time] = pakets[i];
@@ -373,10 +373,10 @@ namespace FM_Library
                             // Zero or negative CAN counter values are treated as absent.
                             if (cAN != null && cAN.FuelCounter > 0)
                             {
-                                double num3 = cAN.FuelCounter;
-                                list.Add(num3);
-                                list4.Add(pakets[i].Time);
-                                list5.Add(pakets[i]);
+                                double level = cAN.FuelCounter;
+                                levels.Add(level);
+                                levelTimes.Add(pakets[i].Time);
+                                levelPakets.Add(pakets[i]);
                                 if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.GPS_valid)
                                 {
                                     hashtable[pakets[i].Time] = pakets[i];
@@ -394,10 +394,10 @@ namespace FM_Library
                                 double cANfuel = cAN.getCANfuel(1);
                                 if (cANfuel > -1)
                                 {
-                                    double num3 = ((fmCANFuelTankSensor)sens).getCalibrValue(cANfuel);
-                                    list.Add(num3);
-                                    list4.Add(pakets[i].Time);
-                                    list5.Add(pakets[i]);
+                                    double level = ((fmCANFuelTankSensor)sens).getCalibrValue(cANfuel);
+                                    levels.Add(level);
+                                    levelTimes.Add(pakets[i].Time);
+                                    levelPakets.Add(pakets[i]);
                                     if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.GPS_valid)
                                     {
                                         hashtable[pakets[i].Time] = pakets[i];
@@ -411,7 +411,7 @@ namespace FM_Library
                 // depend on an exact comparison.
                 startFuel = -1000;
                 stopFuel = 0;
-                int num4 = 0;
+                int startIndex = 0;
                 List<double> list5_filtered;
                 // Smoothing runs in two passes: a speed-limited moving average bounded by
                 // range_max and epsilon, and then a plain moving average over the result. Both
@@ -419,50 +419,50 @@ namespace FM_Library
                 if (sens.SensorType == fmSensorTypeEnum.ST_Fuel && ((fmFuelSensor)sens).UseAntiAliasing)
                 {
                     fmAntiAliasingClass fmAntiAliasingClass = new fmAntiAliasingClass();
-                    fmAntiAliasingClass.getSimpleMovingAverageValueWithSpeed(list, list4, out list5_filtered, sens.AliasWindow, range_max, epsilon, false);
-                    fmAntiAliasingClass.getSimpleMovingAverageValue(list5_filtered, list4, out list5_filtered, sens.AliasWindow, true);
+                    fmAntiAliasingClass.getSimpleMovingAverageValueWithSpeed(levels, levelTimes, out list5_filtered, sens.AliasWindow, range_max, epsilon, false);
+                    fmAntiAliasingClass.getSimpleMovingAverageValue(list5_filtered, levelTimes, out list5_filtered, sens.AliasWindow, true);
                 }
                 else if (sens.SensorType == fmSensorTypeEnum.ST_StrelaD232 && ((fmRS232Sensor)sens).UseAntiAliasing)
                 {
 
                     fmAntiAliasingClass fmAntiAliasingClass = new fmAntiAliasingClass();
-                    fmAntiAliasingClass.getSimpleMovingAverageValueWithSpeed(list, list4, out list5_filtered, sens.AliasWindow, range_max, epsilon, false);
-                    fmAntiAliasingClass.getSimpleMovingAverageValue(list5_filtered, list4, out list5_filtered, sens.AliasWindow, true);
+                    fmAntiAliasingClass.getSimpleMovingAverageValueWithSpeed(levels, levelTimes, out list5_filtered, sens.AliasWindow, range_max, epsilon, false);
+                    fmAntiAliasingClass.getSimpleMovingAverageValue(list5_filtered, levelTimes, out list5_filtered, sens.AliasWindow, true);
                 }
                 else if (sens.SensorType == fmSensorTypeEnum.ST_LLS && ((fmLLSSensor)sens).UseAntiAliasing)
                 {
 
                     fmAntiAliasingClass fmAntiAliasingClass = new fmAntiAliasingClass();
-                    fmAntiAliasingClass.getSimpleMovingAverageValueWithSpeed(list, list4, out list5_filtered, sens.AliasWindow, range_max, epsilon, false);
-                    fmAntiAliasingClass.getSimpleMovingAverageValue(list5_filtered, list4, out list5_filtered, sens.AliasWindow, true);
+                    fmAntiAliasingClass.getSimpleMovingAverageValueWithSpeed(levels, levelTimes, out list5_filtered, sens.AliasWindow, range_max, epsilon, false);
+                    fmAntiAliasingClass.getSimpleMovingAverageValue(list5_filtered, levelTimes, out list5_filtered, sens.AliasWindow, true);
                 }
                 else if (sens.SensorType == fmSensorTypeEnum.ST_CANFuelTank && ((fmCANFuelTankSensor)sens).UseAntiAliasing)
                 {
 
                     fmAntiAliasingClass fmAntiAliasingClass = new fmAntiAliasingClass();
-                    fmAntiAliasingClass.getSimpleMovingAverageValueWithSpeed(list, list4, out list5_filtered, sens.AliasWindow, range_max, epsilon, false);
-                    fmAntiAliasingClass.getSimpleMovingAverageValue(list5_filtered, list4, out list5_filtered, sens.AliasWindow, true);
+                    fmAntiAliasingClass.getSimpleMovingAverageValueWithSpeed(levels, levelTimes, out list5_filtered, sens.AliasWindow, range_max, epsilon, false);
+                    fmAntiAliasingClass.getSimpleMovingAverageValue(list5_filtered, levelTimes, out list5_filtered, sens.AliasWindow, true);
                 }
-                else list5_filtered = list;
+                else list5_filtered = levels;
 
-                num = 0;
+                fuel = 0;
                 // Returns with startFuel still -1000 when nothing was collected.
-                if (list5_filtered.Count == 0) return num;
+                if (list5_filtered.Count == 0) return fuel;
 
                 if (sens.SensorType == fmSensorTypeEnum.ST_Fuel || sens.SensorType == fmSensorTypeEnum.ST_StrelaD232 || sens.SensorType == fmSensorTypeEnum.ST_LLS || sens.SensorType == fmSensorTypeEnum.ST_CANFuel || sens.SensorType == fmSensorTypeEnum.ST_CANFuelTank)
                 {
-                    // list4 is indexed together with list5_filtered, so the smoothing must keep
+                    // levelTimes is indexed together with list5_filtered, so the smoothing must keep
                     // the list length unchanged.
                     for (int i = 0; i < list5_filtered.Count; i++)
                     {
                         if (splitOnDate)
                         {
-                            if (list4[i].Date == date.Date)
+                            if (levelTimes[i].Date == date.Date)
                             {
                                 if (startFuel < -900)
                                 {
                                     startFuel = list5_filtered[i];
-                                    num4 = i;
+                                    startIndex = i;
                                 }
                                 stopFuel = list5_filtered[i];
                             }
@@ -472,14 +472,14 @@ namespace FM_Library
                             if (startFuel < -900)
                             {
                                 startFuel = list5_filtered[i];
-                                num4 = i;
+                                startIndex = i;
                             }
                             stopFuel = list5_filtered[i];
                         }
                     }
                 }
-                double num5 = double.PositiveInfinity;
-                double item2 = 0;
+                double nearestMinutes = double.PositiveInfinity;
+                double nearestLevel = 0;
                 // No reading landed on date, or only zero levels did. Both start and stop are then
                 // set to the reading closest to midnight of date, so that day reports no change in
                 // level.
@@ -487,16 +487,16 @@ namespace FM_Library
                 {
                     for (int i = 0; i < list5_filtered.Count; i++)
                     {
-                        double num6 = Math.Abs((list4[i] - date.Date).TotalMinutes);
-                        if (num5 > num6)
+                        double minutesFromMidnight = Math.Abs((levelTimes[i] - date.Date).TotalMinutes);
+                        if (nearestMinutes > minutesFromMidnight)
                         {
-                            num5 = num6;
-                            item2 = list5_filtered[i];
-                            num4 = i;
+                            nearestMinutes = minutesFromMidnight;
+                            nearestLevel = list5_filtered[i];
+                            startIndex = i;
                         }
                     }
-                    startFuel = item2;
-                    stopFuel = item2;
+                    startFuel = nearestLevel;
+                    stopFuel = nearestLevel;
                 }
                 // This covers the case where no reading was taken when not splitting by date.
                 if (startFuel < -900)
@@ -509,19 +509,19 @@ namespace FM_Library
                     {
                         if (splitOnDate)
                         {
-                            if (list4[i].Date == date.Date && list4[i + 1].Date == date.Date)
+                            if (levelTimes[i].Date == date.Date && levelTimes[i + 1].Date == date.Date)
                             {
-                                double num8 = list5_filtered[i] - list5_filtered[i + 1];
+                                double step = list5_filtered[i] - list5_filtered[i + 1];
                                 // A rise in level, such as a refill, is not subtracted; only drops
                                 // add up.
-                                if (num8 > 0)
-                                    num += num8;
+                                if (step > 0)
+                                    fuel += step;
                                 // A CAN fuel counter goes up as fuel is used, so for it every
                                 // change adds as an absolute amount.
                                 if (sens.SensorType == fmSensorTypeEnum.ST_CANFuel)
                                 {
-                                    if (num8 < 0)
-                                        num += Math.Abs(num8);
+                                    if (step < 0)
+                                        fuel += Math.Abs(step);
                                 }
                             }
                             else
@@ -531,116 +531,116 @@ namespace FM_Library
                         }
                         else
                         {
-                            double num8 = list5_filtered[i] - list5_filtered[i + 1];
-                            if (num8 > 0)
-                                num += num8;
+                            double step = list5_filtered[i] - list5_filtered[i + 1];
+                            if (step > 0)
+                                fuel += step;
                             if (sens.SensorType == fmSensorTypeEnum.ST_CANFuel)
                             {
-                                if (num8 < 0)
-                                    num += Math.Abs(num8);
+                                if (step < 0)
+                                    fuel += Math.Abs(step);
                             }
                         }
                     }
                 }
                 else if (sens.SensorType == fmSensorTypeEnum.ST_Counter)
                 {
-                    double num9 = 0;
-                    double num10 = 0;
+                    double counterTotal = 0;
+                    double counter2Total = 0;
                     for (int i = 0; i < list5_filtered.Count - 1; i++)
                     {
                         if (splitOnDate)
                         {
-                            DateTime t = new DateTime(list4[i].Year, list4[i].Month, list4[i].Day);
-                            DateTime t2 = new DateTime(list4[i + 1].Year, list4[i + 1].Month, list4[i + 1].Day);
+                            DateTime day = new DateTime(levelTimes[i].Year, levelTimes[i].Month, levelTimes[i].Day);
+                            DateTime nextDay = new DateTime(levelTimes[i + 1].Year, levelTimes[i + 1].Month, levelTimes[i + 1].Day);
                             // These days are compared with date as given, unlike the tank branch,
                             // which uses date.Date; a date carrying a time of day matches nothing
                             // here.
-                            if (t == date && t2 == date)
+                            if (day == date && nextDay == date)
                             {
-                                double num8 = list5_filtered[i + 1] - list5_filtered[i];
-                                if (num8 > 0)
-                                    num9 += num8;
-                                else if (num8 < 0 && i + 2 < list5_filtered.Count)
+                                double step = list5_filtered[i + 1] - list5_filtered[i];
+                                if (step > 0)
+                                    counterTotal += step;
+                                else if (step < 0 && i + 2 < list5_filtered.Count)
                                 {
-                                    double num11 = list5_filtered[i + 2];
-                                    if (list5_filtered[i] < num11)
-                                        num9 += num8;
+                                    double afterNext = list5_filtered[i + 2];
+                                    if (list5_filtered[i] < afterNext)
+                                        counterTotal += step;
                                 }
 
-                                num8 = list3[i + 1] - list3[i];
-                                if (num8 > 0)
-                                    num10 += num8;
-                                else if (i + 2 < list3.Count)
+                                step = counter2Values[i + 1] - counter2Values[i];
+                                if (step > 0)
+                                    counter2Total += step;
+                                else if (i + 2 < counter2Values.Count)
                                 {
-                                    double num11 = list3[i + 2];
-                                    if (list3[i] < num11)
-                                        num10 += num8;
+                                    double afterNext = counter2Values[i + 2];
+                                    if (counter2Values[i] < afterNext)
+                                        counter2Total += step;
                                 }
                             }
                         }
                         else
                         {
-                            double num8 = list5_filtered[i + 1] - list5_filtered[i];
-                            if (num8 > 0)
-                                num9 += num8;
+                            double step = list5_filtered[i + 1] - list5_filtered[i];
+                            if (step > 0)
+                                counterTotal += step;
                             else if (i + 2 < list5_filtered.Count)
                             {
-                                double num11 = list5_filtered[i + 2];
-                                if (list5_filtered[i] < num11)
-                                    num9 += num8;
+                                double afterNext = list5_filtered[i + 2];
+                                if (list5_filtered[i] < afterNext)
+                                    counterTotal += step;
                             }
 
-                            num8 = list3[i + 1] - list3[i];
-                            if (num8 > 0)
-                                num10 += num8;
-                            else if (i + 2 < list3.Count)
+                            step = counter2Values[i + 1] - counter2Values[i];
+                            if (step > 0)
+                                counter2Total += step;
+                            else if (i + 2 < counter2Values.Count)
                             {
-                                double num11 = list3[i + 2];
-                                if (list3[i] < num11)
-                                    num10 += num8;
+                                double afterNext = counter2Values[i + 2];
+                                if (counter2Values[i] < afterNext)
+                                    counter2Total += step;
                             }
                         }
                     }
 
                     // With useSub set, subCounter 1 gives the main total minus the counter2 total
                     // and 2 gives the reverse. A value of 0 or less uses the main counter alone.
-                    // Other values leave num at 0.
+                    // Other values leave fuel at 0.
                     if (((fmCounterSensorClass)sens).useSub)
                     {
                         if (((fmCounterSensorClass)sens).subCounter == 1)
                         {
-                            num = num9 - num10;
+                            fuel = counterTotal - counter2Total;
                         }
 
                         if (((fmCounterSensorClass)sens).subCounter == 2)
                         {
-                            num = num10 - num9;
+                            fuel = counter2Total - counterTotal;
                         }
 
                         if (((fmCounterSensorClass)sens).subCounter <= 0)
                         {
-                            num = num9;
+                            fuel = counterTotal;
                         }
                     }
                     else
                     {
-                        num = num9;
+                        fuel = counterTotal;
                     }
                 }
             }
             catch (Exception ex)
             {
                 fmServer.OnError(ex);
-                num = 0;
+                fuel = 0;
             }
             // The graph lists are reset even when no graph is asked for, so a caller never sees
             // nulls.
             graph.distListPoint = new List<fmGraphPointClass>();
             graph.normListPoint = new List<fmGraphPointClass>();
             graph.motoListPoint = new List<fmGraphPointClass>();
-            if (flag)
+            if (graphWanted)
                 getGraphFuel(obj, sens, pakets, date, period, range_max, epsilon, splitOnDate, counter2, out graph);
-            return num;
+            return fuel;
         }
 
         /// <summary>
