@@ -560,7 +560,7 @@ namespace FM_Library
                     {
                         // One transportation can appear once per vehicle row. It is handled once,
                         // from its first vehicle that loads, and any other vehicle is picked up as
-                        // obj2.
+                        // secondObj.
                         if (identifyes.Contains(temp_transp.Rows[j]["id_transp"].ToString()))
                         {
                             continue;
@@ -575,7 +575,7 @@ namespace FM_Library
                         if (!obj.loadObject(ref conn))
                             continue;
                         identifyes.Add(temp_transp.Rows[j]["id_transp"].ToString());
-                        fmObject obj2 = null;
+                        fmObject secondObj = null;
 
                         // This looks for a second vehicle on the same transportation. The first
                         // such row wins, and its loadObject result is not checked.
@@ -584,9 +584,9 @@ namespace FM_Library
                             if (temp_transp.Rows[x]["id_transp"].ToString() == temp_transp.Rows[j]["id_transp"].ToString() &&
                                 temp_transp.Rows[x]["id_object"].ToString() != temp_transp.Rows[j]["id_object"].ToString())
                             {
-                                obj2 = new fmObject();
-                                obj2.Uid = Convert.ToInt64(temp_transp.Rows[x]["id_object"]);
-                                obj2.loadObject(ref conn);
+                                secondObj = new fmObject();
+                                secondObj.Uid = Convert.ToInt64(temp_transp.Rows[x]["id_object"]);
+                                secondObj.loadObject(ref conn);
                                 break;
                             }
                         }
@@ -619,15 +619,15 @@ namespace FM_Library
                             allident = (List<fmDriverReportInfo>)objIdentifyes[obj.Uid];
 
                         List<fmDriverReportInfo> allident2 = new List<fmDriverReportInfo>();
-                        if (obj2 != null)
+                        if (secondObj != null)
                         {
-                            if (!objIdentifyes.ContainsKey(obj2.Uid))
+                            if (!objIdentifyes.ContainsKey(secondObj.Uid))
                             {
-                                allident2 = getDriversReport(obj2, first, second, ref conn, new List<fmDriver>(), userGroupId);
-                                objIdentifyes[obj2.Uid] = allident2;
+                                allident2 = getDriversReport(secondObj, first, second, ref conn, new List<fmDriver>(), userGroupId);
+                                objIdentifyes[secondObj.Uid] = allident2;
                             }
                             else
-                                allident2 = (List<fmDriverReportInfo>)objIdentifyes[obj2.Uid];
+                                allident2 = (List<fmDriverReportInfo>)objIdentifyes[secondObj.Uid];
                         }
 
                         List<fmRouteReportInfo> temp = new List<fmRouteReportInfo>();
@@ -692,7 +692,7 @@ namespace FM_Library
                                 token.idents.Add(ident);
                             }
 
-                            if (obj2 != null)
+                            if (secondObj != null)
                             {
                                 List<fmDriverReportInfo> idents2 = getIdentities(allident2, gettime, gettime2, res.rfid);
 
@@ -702,8 +702,8 @@ namespace FM_Library
                                 {
                                     fmDriverRouteRfidInfo ident = new fmDriverRouteRfidInfo();
                                     ident.address = idents2[x].addr;
-                                    ident.objUid = obj2.Uid;
-                                    ident.objName = obj2.Name;
+                                    ident.objUid = secondObj.Uid;
+                                    ident.objName = secondObj.Name;
                                     ident.time = idents2[x].time;
                                     token.idents.Add(ident);
                                 }
@@ -827,7 +827,7 @@ namespace FM_Library
                                                 // a card read on the other vehicle is preferred for
                                                 // each new check.
                                                 if (token.idents[x].time >= start && token.idents[x].time <= stop
-                                                    && (obj2 == null || lastuid != token.idents[x].objUid))
+                                                    && (secondObj == null || lastuid != token.idents[x].objUid))
                                                 {
                                                     token2.objUid = token.idents[x].objUid;
                                                     token2.objName = token.idents[x].objName;

@@ -139,15 +139,15 @@ namespace FM_Library
                                 continue;
                             }
 
-                            // flag becomes false if this sensor or any summed sensor has no
+                            // allRead becomes false if this sensor or any summed sensor has no
                             // reading. A total that is missing one tank is dropped rather than
                             // stored.
-                            bool flag = true;
+                            bool allRead = true;
                             double zn = fuel_pakets[i].ExtendedData.getDUTstrelaD232(((fmLLSSensor)sens).lls_number);
                             val = -1;
                             if (zn != -1)
                                 val = ((fmLLSSensor)sens).getCalibrValue(zn);
-                            else flag = false;
+                            else allRead = false;
                             if (obj.summLLS) //суммировать 2 дат_чика уровня (on 18.05.2010)
                             {
                                 for (int j = 0; j < obj.Sensors.Count; j++)
@@ -159,7 +159,7 @@ namespace FM_Library
                                         zn = fuel_pakets[i].ExtendedData.getDUTstrelaD232(((fmLLSSensor)obj.Sensors[j]).lls_number);
                                         if (zn == -1)
                                         {   
-                                            flag = false;
+                                            allRead = false;
                                             break;
                                         }
                                         val += ((fmLLSSensor)obj.Sensors[j]).getCalibrValue(zn);
@@ -167,7 +167,7 @@ namespace FM_Library
                                 }
 
                             }
-                            if (!flag) { continue; }
+                            if (!allRead) { continue; }
                             if (val == -1) { continue; }
                         }
                         if (sens.SensorType == fmSensorTypeEnum.ST_LLS && ((fmLLSSensor)sens).realSensorType == fmSensorTypeEnum.ST_TankFuel)
@@ -184,12 +184,12 @@ namespace FM_Library
                                 continue;
                             }
 
-                            bool flag = true;
+                            bool allRead = true;
                             double zn = fuel_pakets[i].ExtendedData.getDUTstrelaD232(((fmLLSSensor)sens).lls_number);
                             val = -1;
                             if (zn != -1)
                                 val = ((fmLLSSensor)sens).getCalibrValue(zn);
-                            else flag = false;
+                            else allRead = false;
                             if (obj.summTankFuel) //суммировать 2 дат_чика уровня (on 18.05.2010)
                             {
                                 for (int j = 0; j < obj.Sensors.Count; j++)
@@ -201,7 +201,7 @@ namespace FM_Library
                                         zn = fuel_pakets[i].ExtendedData.getDUTstrelaD232(((fmLLSSensor)obj.Sensors[j]).lls_number);
                                         if (zn == -1)
                                         {
-                                            flag = false;
+                                            allRead = false;
                                             break;
                                         }
                                         val += ((fmLLSSensor)obj.Sensors[j]).getCalibrValue(zn);
@@ -209,7 +209,7 @@ namespace FM_Library
                                 }
 
                             }
-                            if (!flag) { continue; }
+                            if (!allRead) { continue; }
                             if (val == -1) { continue; }
                         }
                         if (sens.SensorType == fmSensorTypeEnum.ST_CANFuelTank)

@@ -412,7 +412,7 @@ namespace FM_Library
                                 {
                                     double latg = Convert.ToDouble(gpsGroup.Rows[k]["lat"]);
                                     double long2 = Convert.ToDouble(gpsGroup.Rows[k]["lon"]);
-                                    bool flag = false;
+                                    bool arrived = false;
                                     DateTime timeObject = Convert.ToDateTime(gpsGroup.Rows[k]["eventtime"]);
                                     // Relies on newGOut being ordered by time: once a vehicle
                                     // point is more than 5 minutes after the group point, no later
@@ -442,11 +442,11 @@ namespace FM_Library
                                             info.arriveGroup = Convert.ToDateTime(gpsGroup.Rows[k]["eventtime"]);
                                             info.lat = latg;
                                             info.lon = long2;
-                                            flag = true;
+                                            arrived = true;
                                             break;
                                         }
                                     }
-                                    if (flag)
+                                    if (arrived)
                                         break;
                                 }
                                 fmServer.AddToLog("min dist=" + min.ToString());
@@ -527,25 +527,25 @@ namespace FM_Library
                 bool CAN = false;
                 // These flags set the fuel-source priority: a fuel counter excludes every other
                 // source; RS232, CAN or CAN tank fuel excludes analog fuel sensors; CAN fuel
-                // excludes the D232 and LLS sensors. flag6 and flag7 let the first analog or LLS
+                // excludes the D232 and LLS sensors. analogPicked and llsPicked let the first analog or LLS
                 // sensor take over from one picked earlier when summing is on.
-                bool flag2 = obj.hasFuelCounter() > 0, flag3 = obj.hasFuelRS232() > 0, flag4 = obj.hasFuelCAN() > 0,
-                    flag5 = obj.hasFuelTankCAN() > 0, flag6 = false, flag7 = false;
+                bool hasCounter = obj.hasFuelCounter() > 0, hasRS232 = obj.hasFuelRS232() > 0, hasCAN = obj.hasFuelCAN() > 0,
+                    hasTankCAN = obj.hasFuelTankCAN() > 0, analogPicked = false, llsPicked = false;
                 for (int j = 0; j < obj.Sensors.Count; j++)
                 {
                     if (obj.Sensors[j].SensorType == fmSensorTypeEnum.ST_Fuel)
                     {
-                        if (!flag2 && !flag3 && !flag4 && !flag5)
+                        if (!hasCounter && !hasRS232 && !hasCAN && !hasTankCAN)
                         {
                             if (obj.summAnalogFuel)
                             {
                                 // When summing is on, the first analog fuel sensor replaces any
                                 // sensor already picked; otherwise the first picked sensor is
                                 // kept.
-                                if (!flag6)
+                                if (!analogPicked)
                                 {
                                     sensor = (fmSensor)obj.Sensors[j];
-                                    flag6 = true;
+                                    analogPicked = true;
                                 }   
                             }
                             else
@@ -557,21 +557,21 @@ namespace FM_Library
                     }
                     if (obj.Sensors[j].SensorType == fmSensorTypeEnum.ST_StrelaD232)
                     {
-                        if (!flag2 && !flag4)
+                        if (!hasCounter && !hasCAN)
                             if (sensor == null)
                                 sensor = (fmSensor)obj.Sensors[j];
                     }
                     if (obj.Sensors[j].SensorType == fmSensorTypeEnum.ST_LLS)
                         if (((fmLLSSensor)obj.Sensors[j]).realSensorType == fmSensorTypeEnum.ST_LLS)
                         {
-                            if (!flag2 && !flag4)
+                            if (!hasCounter && !hasCAN)
                             {
                                 if (obj.summLLS)
                                 {
-                                    if (!flag7)
+                                    if (!llsPicked)
                                     {
                                         sensor = (fmSensor)obj.Sensors[j];
-                                        flag7 = true;
+                                        llsPicked = true;
                                     }
                                 }
                                 else
@@ -605,7 +605,7 @@ namespace FM_Library
                     }
                     if (obj.Sensors[j].SensorType == fmSensorTypeEnum.ST_CANFuel)
                     {
-                        if (!flag2)
+                        if (!hasCounter)
                         {
                             if (sensor == null) sensor = (fmSensor)obj.Sensors[j];
                             CAN = true;
@@ -672,24 +672,24 @@ namespace FM_Library
                         }
                     }
                     List<fmAlarms> alarms = way.getPostAlarms(pkt, obj, -1);
-                    fmTaskWayReportInfo info2 = new fmTaskWayReportInfo();
-                    info2.taskName = way.name;
-                    info2.taskStart = way.startTime;
-                    info2.taskStop = way.stopTime;
-                    info2.taskUid = way.uid;
-                    info2.objUid = obj.Uid;
-                    info2.dist = getDistance(pkt, out info2.realStart, out info2.realStop, obj, true);
-                    info2.motoHours = getMotoHours(obj, pkt);
+                    fmTaskWayReportInfo taskInfo = new fmTaskWayReportInfo();
+                    taskInfo.taskName = way.name;
+                    taskInfo.taskStart = way.startTime;
+                    taskInfo.taskStop = way.stopTime;
+                    taskInfo.taskUid = way.uid;
+                    taskInfo.objUid = obj.Uid;
+                    taskInfo.dist = getDistance(pkt, out taskInfo.realStart, out taskInfo.realStop, obj, true);
+                    taskInfo.motoHours = getMotoHours(obj, pkt);
                     if (sensor != null)
                     {
                         double motoHoursPosition = 0, motoHoursStart = 0;
                         fmGraphInfoClass graph = new fmGraphInfoClass();
                         if (!fmServer.useNewFuelCount)
-                            info2.fuel = getFuel(obj, sensor, pkt,first, 50, 200, 5, false,
+                            taskInfo.fuel = getFuel(obj, sensor, pkt,first, 50, 200, 5, false,
                                 out motoHoursPosition, out motoHoursStart, counter1,
                                 out graph,false);
                         else
-                            info2.fuel = getFuelNew(obj, sensor, pkt, first, 50, 200, 5, false,
+                            taskInfo.fuel = getFuelNew(obj, sensor, pkt, first, 50, 200, 5, false,
                                 out motoHoursPosition, out motoHoursStart,
                                 counter1, out graph, false,0,ref conn);
                     }
@@ -706,13 +706,13 @@ namespace FM_Library
                         {
                             // A route-leave event that ends after the period start cuts the real
                             // stop back to that event's end; the earliest such event wins.
-                            if ((alarms[j].ZTime > first)&&(info2.realStop>alarms[j].ZTime))
-                                info2.realStop = alarms[j].ZTime;
+                            if ((alarms[j].ZTime > first)&&(taskInfo.realStop>alarms[j].ZTime))
+                                taskInfo.realStop = alarms[j].ZTime;
                         }
                         if (alarms[j].Flag == fmAlarmTypeEnum.AT_WayTaskAlarm)
                         {
-                            info2.numAlarms++;
-                            info2.alarms.Add(alarms[j]);
+                            taskInfo.numAlarms++;
+                            taskInfo.alarms.Add(alarms[j]);
                         }
                         //информация об посещении точки
                         if (alarms[j].Flag == fmAlarmTypeEnum.AT_WayTaskPointInfo)
@@ -740,7 +740,7 @@ namespace FM_Library
                                     {
                                         if (tinfo.numSensors > 0)
                                         {
-                                            info2.visitedPoints.Add(tinfo);
+                                            taskInfo.visitedPoints.Add(tinfo);
                                             goodPoints.Add(pointText);
                                         }
                                         else
@@ -750,7 +750,7 @@ namespace FM_Library
                                         }
                                     }
                                     else
-                                        info2.visitedPoints.Add(tinfo);
+                                        taskInfo.visitedPoints.Add(tinfo);
                                     break;
                                 }
                                 else
@@ -770,7 +770,7 @@ namespace FM_Library
                                             {
                                                 if (tinfo.numSensors > 0)
                                                 {
-                                                    info2.visitedPoints.Add(tinfo);
+                                                    taskInfo.visitedPoints.Add(tinfo);
                                                     goodPoints.Add(pointText);
                                                 }
                                                 else
@@ -780,7 +780,7 @@ namespace FM_Library
                                                 }
                                             }
                                             else
-                                                info2.visitedPoints.Add(tinfo);
+                                                taskInfo.visitedPoints.Add(tinfo);
                                             break;
                                         }
                                     }
@@ -800,18 +800,18 @@ namespace FM_Library
                             continue;
                         fmAlarms alarm = new fmAlarms();
                         alarm.AlarmText = "Не посещена точка " + badPointsName[h];
-                        alarm.ATime = info2.realStop;
+                        alarm.ATime = taskInfo.realStop;
                         alarm.Flag = fmAlarmTypeEnum.AT_WayTaskAlarm;
                         alarm.ObjectId = obj.Uid;
                         alarm.Priority = fmPriorityEnum.P_Serious;
                         alarm.SensorId = way.uid;
-                        alarm.ZTime = info2.realStop;
-                        info2.alarms.Add(alarm);
-                        info2.numAlarms = info2.numAlarms + 1;
+                        alarm.ZTime = taskInfo.realStop;
+                        taskInfo.alarms.Add(alarm);
+                        taskInfo.numAlarms = taskInfo.numAlarms + 1;
                     }
                     //Количество действий c датчиком
-                    info2.numSensorAction = getDopDeviceCountAction(pkt, obj, ref conn);
-                    data.Add(info2);
+                    taskInfo.numSensorAction = getDopDeviceCountAction(pkt, obj, ref conn);
+                    data.Add(taskInfo);
                 }
             }
             catch (Exception E)

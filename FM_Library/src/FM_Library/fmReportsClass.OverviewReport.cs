@@ -20,7 +20,7 @@ namespace FM_Library
             bool alarm = false;
 
             fmPriorityEnum pr = fmPriorityEnum.P_NotConnect;
-            string str = sens.SensorType.ToString();
+            string sensorTypeName = sens.SensorType.ToString();
 
             bool extPwr_on = fmUtils.checkSensorOnPower(obj, sens.SensorId, tp);
             int delta = obj.getDelta;
@@ -343,7 +343,7 @@ namespace FM_Library
             {
                 // Errors are only logged here, so callers cannot tell a failed check from a real
                 // "no alarm".
-                fmServer.AddToLog("Error on " + str + " : " + exp.Message);
+                fmServer.AddToLog("Error on " + sensorTypeName + " : " + exp.Message);
             }
 
             return alarm;

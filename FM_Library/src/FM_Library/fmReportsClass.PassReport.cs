@@ -224,9 +224,9 @@ namespace FM_Library
 
                     //парк
 
-                    MySqlDataAdapter adapter2 = new MySqlDataAdapter(string.Format("select distinct t1.uid from fm_alarmfeature as t1, fm_alarmobject as t2 where t1.name like '%Парк%' and t1.prior=5 and t1.feat_type=1 and t2.objid={0} and t2.alarmfid=t1.uid limit 1", obj.Uid), conn0);
+                    MySqlDataAdapter zoneAdapter = new MySqlDataAdapter(string.Format("select distinct t1.uid from fm_alarmfeature as t1, fm_alarmobject as t2 where t1.name like '%Парк%' and t1.prior=5 and t1.feat_type=1 and t2.objid={0} and t2.alarmfid=t1.uid limit 1", obj.Uid), conn0);
                     DataTable tble = new DataTable();
-                    adapter2.Fill(tble);
+                    zoneAdapter.Fill(tble);
 
                     fmAlarmFeature parkZone = null;
 
@@ -248,9 +248,9 @@ namespace FM_Library
 
                     // Same lookup as for the park, matching geofences whose name contains
                     // "Маршрут".
-                    adapter2 = new MySqlDataAdapter(string.Format("select distinct t1.uid from fm_alarmfeature as t1, fm_alarmobject as t2 where t1.name like '%Маршрут%' and t1.prior=5 and t1.feat_type=1 and t2.objid={0} and t2.alarmfid=t1.uid limit 1", obj.Uid), conn0);
+                    zoneAdapter = new MySqlDataAdapter(string.Format("select distinct t1.uid from fm_alarmfeature as t1, fm_alarmobject as t2 where t1.name like '%Маршрут%' and t1.prior=5 and t1.feat_type=1 and t2.objid={0} and t2.alarmfid=t1.uid limit 1", obj.Uid), conn0);
                     tble = new DataTable();
-                    adapter2.Fill(tble);
+                    zoneAdapter.Fill(tble);
 
                     fmAlarmFeature routeZone = null;
 

@@ -389,8 +389,8 @@ namespace FM_Library
                 // If nothing fell on the report date, start equals stop, so the level part of the
                 // consumption is zero.
                 if (startFuel < -900) startFuel = stopFuel;
-                double diff0 = double.PositiveInfinity;
-                double current0 = 0;
+                double nearestMinutes = double.PositiveInfinity;
+                double nearestLevel = 0;
 
                 // stopFuel == 0 is taken to mean no level was found for the date. The reading
                 // nearest to midnight at the start of that date is then used for both start and
@@ -402,16 +402,16 @@ namespace FM_Library
                     for (int i = 0; i < fuelLevels.Count; i++)
                     {
                         double tmp = Math.Abs((fuelTimes[i] - date.Date).TotalMinutes);
-                        if (diff0 > tmp)
+                        if (nearestMinutes > tmp)
                         {
-                            diff0 = tmp;
-                            current0 = fuelLevels[i];
+                            nearestMinutes = tmp;
+                            nearestLevel = fuelLevels[i];
                             sI = i;
                         }
                     }
 
-                    startFuel = current0;
-                    stopFuel = current0;
+                    startFuel = nearestLevel;
+                    stopFuel = nearestLevel;
                 }
 
                 ///На всякий случай обнуляем, а то чудеса какие-то в этой процедуре творятся, вплоть до -60000 л топлива....

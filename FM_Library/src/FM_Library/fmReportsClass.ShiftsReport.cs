@@ -187,17 +187,17 @@ namespace FM_Library
                             }
                         }
                     }
-                        DateTime dt1, dt2;
-                        // dt1 and dt2 come back as the first and last moving times in the shift.
+                        DateTime firstRunTime, lastRunTime;
+                        // firstRunTime and lastRunTime come back as the first and last moving times in the shift.
                         // The distance is in metres, so it is divided by 1000 below to give km.
-                        double dist = getDistance(ss, firstEnd, out dt1, out dt2, obj, timeZone, ref conn, true);
+                        double dist = getDistance(ss, firstEnd, out firstRunTime, out lastRunTime, obj, timeZone, ref conn, true);
                         fmShiftDaysReportInfo shiftReportInfo = new fmShiftDaysReportInfo();
                         //для ссылок 
                         shiftReportInfo.day = ss.ToLocalTime().AddHours(hT);
                         shiftReportInfo.objUid = obj.Uid;
                         shiftReportInfo.shiftName = sName;
-                        shiftReportInfo.startRunTime = dt1.ToLocalTime().AddHours(hT);
-                        shiftReportInfo.stopRunTime = dt2.ToLocalTime().AddHours(hT);
+                        shiftReportInfo.startRunTime = firstRunTime.ToLocalTime().AddHours(hT);
+                        shiftReportInfo.stopRunTime = lastRunTime.ToLocalTime().AddHours(hT);
                         shiftReportInfo.dist = dist / 1000;
                        
 

@@ -411,16 +411,16 @@ namespace FM_Library
                     {
                        break;
                     }
-                    bool flag = false;
+                    bool visited = false;
                     for (int k = 0; k < taskRes.visitedPoints.Count; k++)
                     {
                         if (taskRes.visitedPoints[k].name == task.pointsList[j].point1.userObject.Name)
                         {
-                            flag = true;
+                            visited = true;
                             res1.Add(taskRes.visitedPoints[k]);
                         }
                     }
-                    if (!flag)
+                    if (!visited)
                     {
                         fmTaskWayPointsInfo pointInf = new fmTaskWayPointsInfo();
                         pointInf.name = task.pointsList[j].point1.userObject.Name;

@@ -72,8 +72,8 @@ namespace FM_Library
 
                     Terminal_Paket tp = new Terminal_Paket();
 
-                    bool result2 = parsePaket((Byte[])dt.Rows[r]["paket"], obj, scrutiny, out tp);
-                    if (!result2)
+                    bool parsed = parsePaket((Byte[])dt.Rows[r]["paket"], obj, scrutiny, out tp);
+                    if (!parsed)
                     {
                         continue;
                     }
