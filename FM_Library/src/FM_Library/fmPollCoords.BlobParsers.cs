@@ -214,17 +214,17 @@ namespace FM_Library
                     conn.Open();
                 }
 
-                MySqlCommand cmd1 = new MySqlCommand(sql, conn);
-                cmd1.Parameters.Add(LOBParameter);
-                cmd1.Parameters.AddWithValue("@eventtime", EventTime);
-                cmd1.Prepare();
+                MySqlCommand insertCmd = new MySqlCommand(sql, conn);
+                insertCmd.Parameters.Add(LOBParameter);
+                insertCmd.Parameters.AddWithValue("@eventtime", EventTime);
+                insertCmd.Prepare();
 
-                cmd1.ExecuteNonQuery();
+                insertCmd.ExecuteNonQuery();
                 // LAST_INSERT_ID is per connection, so it must run on the same connection straight
-                // after the insert. Reusing cmd1 keeps it on that connection. The parameters stay
+                // after the insert. Reusing insertCmd keeps it on that connection. The parameters stay
                 // attached but the new text does not use them.
-                cmd1.CommandText = "select LAST_INSERT_ID()";
-                Int64 lastAddedID = Convert.ToInt64(cmd1.ExecuteScalar());
+                insertCmd.CommandText = "select LAST_INSERT_ID()";
+                Int64 lastAddedID = Convert.ToInt64(insertCmd.ExecuteScalar());
 
                 Int64 newCoordID = lastAddedID;
 
@@ -355,15 +355,15 @@ namespace FM_Library
                     conn.Open();
                 }
 
-                MySqlCommand cmd1 = new MySqlCommand(sql, conn);
-                cmd1.Parameters.Add(LOBParameter);
-                cmd1.Parameters.AddWithValue("@eventtime", EventTime);
-                cmd1.Prepare();
+                MySqlCommand insertCmd = new MySqlCommand(sql, conn);
+                insertCmd.Parameters.Add(LOBParameter);
+                insertCmd.Parameters.AddWithValue("@eventtime", EventTime);
+                insertCmd.Prepare();
 
-                cmd1.ExecuteNonQuery();
+                insertCmd.ExecuteNonQuery();
                 // Runs on the same connection as the insert, so it returns that row's id.
-                cmd1.CommandText = "select LAST_INSERT_ID()";
-                Int64 lastAddedID = Convert.ToInt64(cmd1.ExecuteScalar());
+                insertCmd.CommandText = "select LAST_INSERT_ID()";
+                Int64 lastAddedID = Convert.ToInt64(insertCmd.ExecuteScalar());
 
                 Int64 newCoordID = lastAddedID;
 
@@ -484,15 +484,15 @@ namespace FM_Library
                     conn.Open();
                 }
 
-                MySqlCommand cmd1 = new MySqlCommand(sql, conn);
-                cmd1.Parameters.Add(LOBParameter);
-                cmd1.Parameters.AddWithValue("@eventtime", EventTime);
-                cmd1.Prepare();
+                MySqlCommand insertCmd = new MySqlCommand(sql, conn);
+                insertCmd.Parameters.Add(LOBParameter);
+                insertCmd.Parameters.AddWithValue("@eventtime", EventTime);
+                insertCmd.Prepare();
 
                 // The insert must come before LAST_INSERT_ID on this same connection.
-                cmd1.ExecuteNonQuery();
-                cmd1.CommandText = "select LAST_INSERT_ID()";
-                Int64 lastAddedID = Convert.ToInt64(cmd1.ExecuteScalar());
+                insertCmd.ExecuteNonQuery();
+                insertCmd.CommandText = "select LAST_INSERT_ID()";
+                Int64 lastAddedID = Convert.ToInt64(insertCmd.ExecuteScalar());
 
                 Int64 newCoordID = lastAddedID;
 
@@ -611,15 +611,15 @@ namespace FM_Library
                     conn.Open();
                 }
 
-                MySqlCommand cmd1 = new MySqlCommand(sql, conn);
-                cmd1.Parameters.Add(LOBParameter);
-                cmd1.Parameters.AddWithValue("@eventtime", EventTime);
-                cmd1.Prepare();
+                MySqlCommand insertCmd = new MySqlCommand(sql, conn);
+                insertCmd.Parameters.Add(LOBParameter);
+                insertCmd.Parameters.AddWithValue("@eventtime", EventTime);
+                insertCmd.Prepare();
 
                 // The insert must come before LAST_INSERT_ID on this same connection.
-                cmd1.ExecuteNonQuery();
-                cmd1.CommandText = "select LAST_INSERT_ID()";
-                Int64 lastAddedID = Convert.ToInt64(cmd1.ExecuteScalar());
+                insertCmd.ExecuteNonQuery();
+                insertCmd.CommandText = "select LAST_INSERT_ID()";
+                Int64 lastAddedID = Convert.ToInt64(insertCmd.ExecuteScalar());
 
                 Int64 newCoordID = lastAddedID;
 
@@ -738,14 +738,14 @@ namespace FM_Library
                     conn.Open();
                 }
 
-                MySqlCommand cmd1 = new MySqlCommand(sql, conn);
-                cmd1.Parameters.Add(LOBParameter);
-                cmd1.Parameters.AddWithValue("@eventtime", EventTime);
-                cmd1.Prepare();
+                MySqlCommand insertCmd = new MySqlCommand(sql, conn);
+                insertCmd.Parameters.Add(LOBParameter);
+                insertCmd.Parameters.AddWithValue("@eventtime", EventTime);
+                insertCmd.Prepare();
 
-                cmd1.ExecuteNonQuery();
-                cmd1.CommandText = "select LAST_INSERT_ID()";
-                Int64 lastAddedID = Convert.ToInt64(cmd1.ExecuteScalar());
+                insertCmd.ExecuteNonQuery();
+                insertCmd.CommandText = "select LAST_INSERT_ID()";
+                Int64 lastAddedID = Convert.ToInt64(insertCmd.ExecuteScalar());
 
                 Int64 newCoordID = lastAddedID;
 
@@ -865,15 +865,15 @@ namespace FM_Library
                     conn.Open();
                 }
 
-                MySqlCommand cmd1 = new MySqlCommand(sql, conn);
-                cmd1.Parameters.Add(LOBParameter);
-                cmd1.Parameters.AddWithValue("@eventtime", EventTime);
-                cmd1.Prepare();
+                MySqlCommand insertCmd = new MySqlCommand(sql, conn);
+                insertCmd.Parameters.Add(LOBParameter);
+                insertCmd.Parameters.AddWithValue("@eventtime", EventTime);
+                insertCmd.Prepare();
 
                 // The insert must come before LAST_INSERT_ID on this same connection.
-                cmd1.ExecuteNonQuery();
-                cmd1.CommandText = "select LAST_INSERT_ID()";
-                Int64 lastAddedID = Convert.ToInt64(cmd1.ExecuteScalar());
+                insertCmd.ExecuteNonQuery();
+                insertCmd.CommandText = "select LAST_INSERT_ID()";
+                Int64 lastAddedID = Convert.ToInt64(insertCmd.ExecuteScalar());
 
                 Int64 newCoordID = lastAddedID;
 

@@ -54,9 +54,9 @@ namespace FM_Library
                 }
                 else
                 {
-                    MySqlCommand cmd1 = new MySqlCommand("select eventtime from fm_1c_object where imei=@imei", Connection1C);
-                    cmd1.Parameters.AddWithValue("@imei", imei);
-                    object value = cmd1.ExecuteScalar();
+                    MySqlCommand lastTimeCmd = new MySqlCommand("select eventtime from fm_1c_object where imei=@imei", Connection1C);
+                    lastTimeCmd.Parameters.AddWithValue("@imei", imei);
+                    object value = lastTimeCmd.ExecuteScalar();
                     if (value != null)
                     {
                         DateTime.TryParse(value.ToString(), out coordTime);
@@ -143,33 +143,33 @@ namespace FM_Library
                                 }
                             }
                         }
-                        string val1 = val.ToString("##0.########", new CultureInfo("en-US"));
+                        string valueText = val.ToString("##0.########", new CultureInfo("en-US"));
 
                         digfields += "analog_in_" + i.ToString() + ",";
-                        digvalues += val1 + ",";
-                        digvalues1 += string.Format("analog_in_{0}={1},", i, val1);
+                        digvalues += valueText + ",";
+                        digvalues1 += string.Format("analog_in_{0}={1},", i, valueText);
                     }
 
                     //digit inputs;
                     for (int i = 1; i <= dig_num; i++)
                     {
                         bool val = tp.IOData.getDigitInputValue(i);
-                        string val1 = "1";
-                        if (!val) val1 = "0";
+                        string valueText = "1";
+                        if (!val) valueText = "0";
                         digfields += "dig_in_" + i.ToString() + ",";
-                        digvalues += val1 + ",";
-                        digvalues1 += string.Format("dig_in_{0}={1},", i, val1);
+                        digvalues += valueText + ",";
+                        digvalues1 += string.Format("dig_in_{0}={1},", i, valueText);
                     }
 
                     //digit outputs;
                     for (int i = 1; i <= out_num; i++)
                     {
                         bool val = tp.IOData.getDigitOutputValue(i);
-                        string val1 = "1";
-                        if (!val) val1 = "0";
+                        string valueText = "1";
+                        if (!val) valueText = "0";
                         digfields += "dig_out_" + i.ToString() + ",";
-                        digvalues += val1 + ",";
-                        digvalues1 += string.Format("dig_out_{0}={1},", i, val1);
+                        digvalues += valueText + ",";
+                        digvalues1 += string.Format("dig_out_{0}={1},", i, valueText);
                     }
                 }
 
@@ -359,13 +359,13 @@ namespace FM_Library
                 // runs over the whole statement, including the obj_name and obj_type parameter
                 // placeholders, but not over their bound values.
                 SQL = SQL.Replace(",,", ",");
-                MySqlCommand cmd2 = new MySqlCommand(SQL, this.Connection1C);
-                cmd2.Parameters.AddWithValue("@obj_name", obj_name ?? "");
-                cmd2.Parameters.AddWithValue("@obj_type", obj_type ?? "");
-                cmd2.Parameters.AddWithValue("@imei", imei);
+                MySqlCommand historyCmd = new MySqlCommand(SQL, this.Connection1C);
+                historyCmd.Parameters.AddWithValue("@obj_name", obj_name ?? "");
+                historyCmd.Parameters.AddWithValue("@obj_type", obj_type ?? "");
+                historyCmd.Parameters.AddWithValue("@imei", imei);
                 if (canValue != null)
-                    cmd2.Parameters.AddWithValue("@can", canValue);
-                cmd2.ExecuteNonQuery();
+                    historyCmd.Parameters.AddWithValue("@can", canValue);
+                historyCmd.ExecuteNonQuery();
 
                 // The history row is written for every packet, but the current-state row in
                 // fm_1c_object is only updated when this packet is not older than the last known
@@ -376,13 +376,13 @@ namespace FM_Library
                     return;
 
                 
-                // The update reuses cmd2 so that the @obj_name, @obj_type, @imei and @can
+                // The update reuses historyCmd so that the @obj_name, @obj_type, @imei and @can
                 // parameters bound for the insert are still attached. @imei is only referenced
                 // here, in the where clause.
-                cmd2.CommandText = string.Format("update fm_1c_object set {0}{1}{2}{3} where imei=@imei",
+                historyCmd.CommandText = string.Format("update fm_1c_object set {0}{1}{2}{3} where imei=@imei",
                     gensql3, gpsValues1, digvalues1, exclvalues1).Replace(",,", ",");
-                SQL = cmd2.CommandText;
-                cmd2.ExecuteNonQuery();
+                SQL = historyCmd.CommandText;
+                historyCmd.ExecuteNonQuery();
             }
             catch (Exception ex)
             {
@@ -418,27 +418,27 @@ namespace FM_Library
             {
                 fmFort200 obj = (fmFort200)PollingInfo.getObject(IMEI);
 
-                int num = 1;
-                int num2 = 0;
-                if (tp.PakType == PaketType.PT_current) num2 = 0;
-                if (tp.PakType == PaketType.PT_BlackBox) num2 = 1;
-                int num3 = 3;
-                byte[] array = null;
+                int has_gps = 1;
+                int devicePacketType = 0;
+                if (tp.PakType == PaketType.PT_current) devicePacketType = 0;
+                if (tp.PakType == PaketType.PT_BlackBox) devicePacketType = 1;
+                int bindReason = 3;
+                byte[] pakBytes = null;
 
                 // A packet that cannot be converted is logged and dropped before anything is
                 // written for it.
-                if (!PacketParser.TranZcoding(tp, out array))
+                if (!PacketParser.TranZcoding(tp, out pakBytes))
                 {
                     fmServer.AddToLog("Ошибка конвертации пакета");
                     return;
                 }
 
                 MySqlParameter p = new MySqlParameter("?pak", MySqlDbType.VarBinary);
-                p.Value = array;
+                p.Value = pakBytes;
                 // coordtype is three digits joined as text. For Fort200 this is 1, then 0 for
                 // online or 1 for offline, then 3. An offline packet gives "113".
-                string text = string.Format("{0}{1}{2}", num, num2, num3);
-                string cmdText = string.Format("insert into {0} (paket,eventtime,coordtype,lat,lon) values(@pak,'{1}','{2}',{3},{4})", new object[] { deviceTableName(IMEI), EventTime, text, 0, 0 });
+                string coordTypeFull = string.Format("{0}{1}{2}", has_gps, devicePacketType, bindReason);
+                string cmdText = string.Format("insert into {0} (paket,eventtime,coordtype,lat,lon) values(@pak,'{1}','{2}',{3},{4})", new object[] { deviceTableName(IMEI), EventTime, coordTypeFull, 0, 0 });
 
                 MySqlCommand cmd;
                 try
@@ -462,8 +462,7 @@ namespace FM_Library
                 command.CommandText = "select LAST_INSERT_ID()";
                 // LAST_INSERT_ID runs on the same connection as the insert, so it returns the id
                 // of this packet's row. That id is passed on to the status and sensor updates.
-                long num4 = Convert.ToInt64(command.ExecuteScalar());
-                long lastInserted = num4;
+                long lastInserted = Convert.ToInt64(command.ExecuteScalar());
                 // The 1C copy runs after the device-table insert and before status updates. Its
                 // errors are caught inside insertInto1C.
                 if (Config1C.use1C)
@@ -471,14 +470,14 @@ namespace FM_Library
                     insertInto1C(IMEI, tp, obj.getAnalogCount, obj.getDigitCount, obj.getOutCount, obj.getCounterCount, obj.Uid, obj.Name, "Fort200");
                 }
                 
-                PollingInfo.updateData(tp, lastInserted, IMEI, (fmBindReasonsEnum)num3);
+                PollingInfo.updateData(tp, lastInserted, IMEI, (fmBindReasonsEnum)bindReason);
                 fmPriorityEnum pOld = fmPriorityEnum.P_NotConnect;
                 fmUtils.editTPExtPowerDepence(ref tp, obj);
-                fmObject obj2 = obj;
-                pOld = getSensorsPriority(tp, lastInserted, ref obj2, IMEI, ref conn);
+                fmObject deviceObject = obj;
+                pOld = getSensorsPriority(tp, lastInserted, ref deviceObject, IMEI, ref conn);
                 // getSensorsPriority may replace the object through its ref parameter. The result
                 // is cast back to the device type.
-                obj = (fmFort200)obj2;
+                obj = (fmFort200)deviceObject;
 
 
                 // Fort200 status comes only from the sensor priority. There is no feature check.
@@ -496,38 +495,38 @@ namespace FM_Library
             {
                 fmMorionAT300 obj = (fmMorionAT300)PollingInfo.getObject(IMEI);
 
-                int num2 = 0;
+                int has_gps = 0;
                 // The first digit of coordtype is 1 only when the GPS fix is valid.
                 if (((tp.GPSData != null) && (tp.GPSData.State == GPSstate.GPS_valid)))
                 {
-                    num2 = 1;
+                    has_gps = 1;
                 }
-                else num2 = 0;
+                else has_gps = 0;
 
-                int num = 0;
-                if (tp.PakType == PaketType.PT_current) num = 0;
-                if (tp.PakType == PaketType.PT_BlackBox) num = 1;
+                int devicePacketType = 0;
+                if (tp.PakType == PaketType.PT_current) devicePacketType = 0;
+                if (tp.PakType == PaketType.PT_BlackBox) devicePacketType = 1;
                 // coordBinding may change tp through ref before the coordinates are read. Its
                 // result is both the third coordtype digit and the bind reason.
-                int num3 = (int)coordBinding(ref tp, IMEI, obj);
+                int bindReason = (int)coordBinding(ref tp, IMEI, obj);
                 // A packet without GPS data gets "0". With format "###.########", zero formats as
                 // an empty string, so it is replaced by "0".
                 string Lat = tp.GPSData != null ? tp.GPSData.Latitude.ToString("###.########", new CultureInfo("en-US")) : "0";
                 if (string.IsNullOrEmpty(Lat)) Lat = "0";
                 string Lon = tp.GPSData != null ? tp.GPSData.Longitude.ToString("###.########", new CultureInfo("en-US")) : "0";
                 if (string.IsNullOrEmpty(Lon)) Lon = "0";
-                byte[] array = null;
+                byte[] pakBytes = null;
 
-                if (!PacketParser.TranZcoding(tp, out array))
+                if (!PacketParser.TranZcoding(tp, out pakBytes))
                 {
                     fmServer.AddToLog("Ошибка конвертации пакета");
                     return;
                 }
 
                 MySqlParameter p = new MySqlParameter("?pak", MySqlDbType.VarBinary);
-                p.Value = array;
-                string text = string.Format("{0}{1}{2}", num2, num, num3);
-                string cmdText = string.Format("insert into {0} (paket,eventtime,coordtype,lat,lon) values(@pak,'{1}','{2}',{3},{4})", new object[] { deviceTableName(IMEI), EventTime, text, Lat, Lon });
+                p.Value = pakBytes;
+                string coordTypeFull = string.Format("{0}{1}{2}", has_gps, devicePacketType, bindReason);
+                string cmdText = string.Format("insert into {0} (paket,eventtime,coordtype,lat,lon) values(@pak,'{1}','{2}',{3},{4})", new object[] { deviceTableName(IMEI), EventTime, coordTypeFull, Lat, Lon });
 
                 MySqlCommand cmd;
                 try
@@ -547,19 +546,18 @@ namespace FM_Library
 
                 command.ExecuteNonQuery();
                 command.CommandText = "select LAST_INSERT_ID()";
-                long num4 = Convert.ToInt64(command.ExecuteScalar());
-                long lastInserted = num4;
+                long lastInserted = Convert.ToInt64(command.ExecuteScalar());
                 if (Config1C.use1C)
                 {
                     insertInto1C(IMEI, tp, obj.getAnalogCount, obj.getDigitCount, obj.getOutCount, obj.getCounterCount, obj.Uid, obj.Name, "MorionAT300");
                 }
-                PollingInfo.updateData(tp, lastInserted, IMEI, (fmBindReasonsEnum)num3);
+                PollingInfo.updateData(tp, lastInserted, IMEI, (fmBindReasonsEnum)bindReason);
                 fmPriorityEnum pOld = fmPriorityEnum.P_NotConnect;
 
                 fmUtils.editTPExtPowerDepence(ref tp, obj);
-                fmObject obj2 = obj;
-                pOld = getSensorsPriority(tp, lastInserted, ref obj2, IMEI, ref conn);
-                obj = (fmMorionAT300)obj2;
+                fmObject deviceObject = obj;
+                pOld = getSensorsPriority(tp, lastInserted, ref deviceObject, IMEI, ref conn);
+                obj = (fmMorionAT300)deviceObject;
                 fmPriorityEnum state = checkAllFeatures(ref conn, obj, tp, lastInserted, tp.Time, tp.PakType);
                 // The lower enum value of the sensor priority and the feature-check state is kept
                 // as the status.
@@ -577,29 +575,29 @@ namespace FM_Library
             try
             {
                 fmMorionAT200 obj = (fmMorionAT200)PollingInfo.getObject(IMEI);
-                int num = 1;
-                int num2 = 0;
-                if (tp.PakType == PaketType.PT_current) num2 = 0;
-                if (tp.PakType == PaketType.PT_BlackBox) num2 = 1;
-                int num3 = 3;
+                int has_gps = 1;
+                int devicePacketType = 0;
+                if (tp.PakType == PaketType.PT_current) devicePacketType = 0;
+                if (tp.PakType == PaketType.PT_BlackBox) devicePacketType = 1;
+                int bindReason = 3;
                 // For AT200, coordinates come from the object's stored Lat and Lon, not from the
                 // packet.
                 string Lat = obj.Lat.ToString("###.########", new CultureInfo("en-US"));
                 if (string.IsNullOrEmpty(Lat)) Lat = "0";
                 string Lon = obj.Lon.ToString("###.########", new CultureInfo("en-US"));
                 if (string.IsNullOrEmpty(Lon)) Lon = "0";
-                byte[] array = null;
+                byte[] pakBytes = null;
 
-                if (!PacketParser.TranZcoding(tp, out array))
+                if (!PacketParser.TranZcoding(tp, out pakBytes))
                 {
                     fmServer.AddToLog("Ошибка конвертации пакета");
                     return;
                 }
 
                 MySqlParameter p = new MySqlParameter("?pak", MySqlDbType.VarBinary);
-                p.Value = array;
-                string text = string.Format("{0}{1}{2}", num, num2, num3);
-                string cmdText = string.Format("insert into {0} (paket,eventtime,coordtype,lat,lon) values(@pak,'{1}','{2}',{3},{4})", new object[] { deviceTableName(IMEI), EventTime, text, Lat, Lon });
+                p.Value = pakBytes;
+                string coordTypeFull = string.Format("{0}{1}{2}", has_gps, devicePacketType, bindReason);
+                string cmdText = string.Format("insert into {0} (paket,eventtime,coordtype,lat,lon) values(@pak,'{1}','{2}',{3},{4})", new object[] { deviceTableName(IMEI), EventTime, coordTypeFull, Lat, Lon });
 
                 MySqlCommand cmd;
                 try
@@ -618,19 +616,18 @@ namespace FM_Library
                 command.Prepare();
                 command.ExecuteNonQuery();
                 command.CommandText = "select LAST_INSERT_ID()";
-                long num4 = Convert.ToInt64(command.ExecuteScalar());
-                long lastInserted = num4;
+                long lastInserted = Convert.ToInt64(command.ExecuteScalar());
                 if (Config1C.use1C)
                 {
                     insertInto1C(IMEI, tp, obj.getAnalogCount, obj.getDigitCount, obj.getOutCount, obj.getCounterCount, obj.Uid, obj.Name, "MorionAT200");
                 }
-                PollingInfo.updateData(tp, lastInserted, IMEI, (fmBindReasonsEnum)num3);
+                PollingInfo.updateData(tp, lastInserted, IMEI, (fmBindReasonsEnum)bindReason);
                 fmPriorityEnum pOld = fmPriorityEnum.P_NotConnect;
 
                 fmUtils.editTPExtPowerDepence(ref tp, obj);
-                fmObject obj2 = obj;
-                pOld = getSensorsPriority(tp, lastInserted, ref obj2, IMEI, ref conn);
-                obj = (fmMorionAT200)obj2;
+                fmObject deviceObject = obj;
+                pOld = getSensorsPriority(tp, lastInserted, ref deviceObject, IMEI, ref conn);
+                obj = (fmMorionAT200)deviceObject;
 
                 fmPriorityEnum state = checkAllFeatures(ref conn, obj, tp, lastInserted, tp.Time, tp.PakType);
                 pOld = (fmPriorityEnum)Math.Min((int)state, (int)pOld);

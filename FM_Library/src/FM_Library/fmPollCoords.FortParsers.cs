@@ -59,11 +59,11 @@ namespace FM_Library
             {
                 if (text.Contains("%dig" + i.ToString()))
                 {
-                    bool flag = tp.IOData.getDigitInputValue(i);
+                    bool active = tp.IOData.getDigitInputValue(i);
                     // Inactive and active states are inserted as the fixed Russian words used in
                     // outgoing SMS.
                     string ret = "Неактивен";
-                    if (flag) ret = "Активен";
+                    if (active) ret = "Активен";
                     text = text.Replace("%dig" + i.ToString(), ret);
                 }
                 --i;
@@ -77,9 +77,9 @@ namespace FM_Library
             {
                 if (text.Contains("%out" + i.ToString()))
                 {
-                    bool flag = tp.IOData.getDigitOutputValue(i);
+                    bool active = tp.IOData.getDigitOutputValue(i);
                     string ret = "Неактивен";
-                    if (flag) ret = "Активен";
+                    if (active) ret = "Активен";
                     text = text.Replace("%out" + i.ToString(), ret);
                 }
                 --i;

@@ -85,8 +85,8 @@ namespace FM_Library
 				// continues with the new one.
 				try
 				{
-					MySqlCommand cmd1 = new MySqlCommand("select version()", conn);
-					cmd1.ExecuteNonQuery();
+					MySqlCommand testCmd = new MySqlCommand("select version()", conn);
+					testCmd.ExecuteNonQuery();
 				}
 				catch
 				{
@@ -194,8 +194,8 @@ namespace FM_Library
                 // connection replaces the caller's through ref.
                 try
                 {
-                    MySqlCommand cmd1 = new MySqlCommand("select version()", conn);
-                    cmd1.ExecuteNonQuery();
+                    MySqlCommand testCmd = new MySqlCommand("select version()", conn);
+                    testCmd.ExecuteNonQuery();
                 }
                 catch
                 {
@@ -299,8 +299,8 @@ namespace FM_Library
                      (IMEI ?? string.Empty).Replace("`", "``"));
                 try
                 {
-                    MySqlCommand cmd1 = new MySqlCommand("select version()", conn);
-                    cmd1.ExecuteNonQuery();
+                    MySqlCommand testCmd = new MySqlCommand("select version()", conn);
+                    testCmd.ExecuteNonQuery();
                 }
                 catch
                 {
@@ -412,8 +412,8 @@ namespace FM_Library
                 // an open connection.
                 try
                 {
-                    MySqlCommand cmd1 = new MySqlCommand("select version()", conn);
-                    cmd1.ExecuteNonQuery();
+                    MySqlCommand testCmd = new MySqlCommand("select version()", conn);
+                    testCmd.ExecuteNonQuery();
                 }
                 catch
                 {
@@ -520,8 +520,8 @@ namespace FM_Library
                      (IMEI ?? string.Empty).Replace("`", "``"));
                 try
                 {
-                    MySqlCommand cmd1 = new MySqlCommand("select version()", conn);
-                    cmd1.ExecuteNonQuery();
+                    MySqlCommand testCmd = new MySqlCommand("select version()", conn);
+                    testCmd.ExecuteNonQuery();
                 }
                 catch
                 {
@@ -625,8 +625,8 @@ namespace FM_Library
                      (IMEI ?? string.Empty).Replace("`", "``"));
                 try
                 {
-                    MySqlCommand cmd1 = new MySqlCommand("select version()", conn);
-                    cmd1.ExecuteNonQuery();
+                    MySqlCommand testCmd = new MySqlCommand("select version()", conn);
+                    testCmd.ExecuteNonQuery();
                 }
                 catch
                 {
@@ -751,8 +751,8 @@ namespace FM_Library
                 // through ref.
                 try
                 {
-                    MySqlCommand cmd1 = new MySqlCommand("select version()", conn);
-                    cmd1.ExecuteNonQuery();
+                    MySqlCommand testCmd = new MySqlCommand("select version()", conn);
+                    testCmd.ExecuteNonQuery();
                 }
                 catch
                 {

@@ -82,7 +82,7 @@ namespace FM_Library
                 // reason of 10 or more makes the code four characters long.
                 string TP = String.Format("{0}{1}{2}", havegps, ReportMode, reason);
 
-                string str = String.Format("insert into {0} (paket,eventtime,coordtype,lat,lon,has_gps,has_io) values(@pak,@time,'{1}',{2},{3},{4},{5})",
+                string insertSql = String.Format("insert into {0} (paket,eventtime,coordtype,lat,lon,has_gps,has_io) values(@pak,@time,'{1}',{2},{3},{4},{5})",
                             coordTableName(IMEI), TP, lat, lon, havecoord, haveio);
                 // If the probe query fails, a fresh connection is opened and stored back through
                 // the ref parameter. The caller then keeps using the new connection for the
@@ -98,7 +98,7 @@ namespace FM_Library
                     conn = new MySqlConnection(fmServer.getConnectionString());
                     conn.Open();
                 }
-                MySqlCommand cmd = new MySqlCommand(str, conn);
+                MySqlCommand cmd = new MySqlCommand(insertSql, conn);
                 cmd.Parameters.Add(blob);
                 cmd.Parameters.AddWithValue("@time", EventTime);
                 cmd.Prepare();
@@ -201,7 +201,7 @@ namespace FM_Library
                 // Same three-digit coordtype layout as in the Hiton parser.
                 string TP = String.Format("{0}{1}{2}", havegps, ReportMode, reason);
 
-                string str = String.Format("insert into {0} (paket,eventtime,coordtype,lat,lon,has_gps,has_io) values(@pak,@time,'{1}',{2},{3},{4},{5})",
+                string insertSql = String.Format("insert into {0} (paket,eventtime,coordtype,lat,lon,has_gps,has_io) values(@pak,@time,'{1}',{2},{3},{4},{5})",
                             coordTableName(IMEI), TP, lat, lon, havecoord, haveio);
                 // The probe and reconnect match the Hiton parser, and the same per-connection
                 // LAST_INSERT_ID rule applies.
@@ -216,7 +216,7 @@ namespace FM_Library
                     conn = new MySqlConnection(fmServer.getConnectionString());
                     conn.Open();
                 }
-                MySqlCommand cmd = new MySqlCommand(str, conn);
+                MySqlCommand cmd = new MySqlCommand(insertSql, conn);
                 cmd.Parameters.Add(blob);
                 cmd.Parameters.AddWithValue("@time", EventTime);
                 cmd.Prepare();
@@ -337,7 +337,7 @@ namespace FM_Library
                 // Same three-digit coordtype layout as in the Hiton parser.
                 string TP = String.Format("{0}{1}{2}", havegps, ReportMode, reason);
 
-                string str = String.Format("insert into {0} (paket,eventtime,coordtype,lat,lon,has_gps,has_io) values(@pak,@time,'{1}',{2},{3},{4},{5})",
+                string insertSql = String.Format("insert into {0} (paket,eventtime,coordtype,lat,lon,has_gps,has_io) values(@pak,@time,'{1}',{2},{3},{4},{5})",
                             coordTableName(IMEI), TP, lat, lon, havecoord, haveio);
                 // The probe and reconnect match the Hiton parser, and the same per-connection
                 // LAST_INSERT_ID rule applies.
@@ -352,7 +352,7 @@ namespace FM_Library
                     conn = new MySqlConnection(fmServer.getConnectionString());
                     conn.Open();
                 }
-                MySqlCommand cmd = new MySqlCommand(str, conn);
+                MySqlCommand cmd = new MySqlCommand(insertSql, conn);
                 cmd.Parameters.Add(blob);
                 cmd.Parameters.AddWithValue("@time", EventTime);
                 cmd.Prepare();
@@ -512,7 +512,7 @@ namespace FM_Library
                 // Same three-digit coordtype layout as in the Hiton parser.
                 string TP = String.Format("{0}{1}{2}", havegps, ReportMode, reason);
 
-                string str = String.Format("insert into {0} (paket,eventtime,coordtype,lat,lon,has_gps,has_io) values(@pak,@time,'{1}',{2},{3},{4},{5})",
+                string insertSql = String.Format("insert into {0} (paket,eventtime,coordtype,lat,lon,has_gps,has_io) values(@pak,@time,'{1}',{2},{3},{4},{5})",
                             coordTableName(IMEI), TP, lat, lon, havecoord, haveio);
                 // The probe and reconnect match the Hiton parser, and the same per-connection
                 // LAST_INSERT_ID rule applies.
@@ -527,7 +527,7 @@ namespace FM_Library
                     conn = new MySqlConnection(fmServer.getConnectionString());
                     conn.Open();
                 }
-                MySqlCommand cmd = new MySqlCommand(str, conn);
+                MySqlCommand cmd = new MySqlCommand(insertSql, conn);
                 cmd.Parameters.Add(blob);
                 cmd.Parameters.AddWithValue("@time", EventTime);
                 cmd.Prepare();
@@ -623,7 +623,7 @@ namespace FM_Library
                 // Same three-digit coordtype layout as in the Hiton parser.
                 string TP = String.Format("{0}{1}{2}", havegps, ReportMode, reason);
 
-                string str = String.Format("insert into {0} (paket,eventtime,coordtype,lat,lon,has_gps,has_io) values(@pak,@time,'{1}',{2},{3},{4},{5})",
+                string insertSql = String.Format("insert into {0} (paket,eventtime,coordtype,lat,lon,has_gps,has_io) values(@pak,@time,'{1}',{2},{3},{4},{5})",
                             coordTableName(IMEI), TP, lat, lon, havecoord, haveio);
                 // The probe and reconnect match the Hiton parser, and the same per-connection
                 // LAST_INSERT_ID rule applies.
@@ -638,7 +638,7 @@ namespace FM_Library
                     conn = new MySqlConnection(fmServer.getConnectionString());
                     conn.Open();
                 }
-                MySqlCommand cmd = new MySqlCommand(str, conn);
+                MySqlCommand cmd = new MySqlCommand(insertSql, conn);
                 cmd.Parameters.Add(blob);
                 cmd.Parameters.AddWithValue("@time", EventTime);
                 cmd.Prepare();

@@ -24,7 +24,7 @@ namespace FM_Library
             if (inParsing) return;
             inParsing = true;   // устанавливаем флаг разбора
             if (fmServer.extendedLog) fmServer.AddToLog("in online. period: " + pollTimer.Interval.ToString());         
-            DateTime t11 = DateTime.Now;                                                                  
+            DateTime pollStart = DateTime.Now;                                                                  
             /// останавливаем таймер для того, что бы это событие NetPoll не произошло снова
             /// пока идёт обработка (если обработка превышает интервал опроса)
             pollTimer.Stop();       
@@ -219,7 +219,7 @@ namespace FM_Library
 
                                         if (gr.ClassType == fmObjectClassEnum.OC_RosNavi && OP.Time == new DateTime(2001, 1, 1))
                                             OP.Time = DateTime.UtcNow; 
-                                        string time1 = OP.Time.ToString(fmServer.DateTimeFormat);
+                                        string eventTime = OP.Time.ToString(fmServer.DateTimeFormat);
                                         // CAN-protocol packets are not handled for these terminal
                                         // classes and are skipped, though they are still deleted
                                         // with the batch.
@@ -245,32 +245,32 @@ namespace FM_Library
                                         {
                                             case fmObjectClassEnum.OC_Fort300:
                                                 {
-                                                    parseFort300Coord(OP, time1, gr.IMEI, ref onlineConnection);
+                                                    parseFort300Coord(OP, eventTime, gr.IMEI, ref onlineConnection);
                                                     break;
                                                 }
                                             case fmObjectClassEnum.OC_Fort111:
                                                 {
-                                                    parseFort111Coord(OP, time1, gr.IMEI, ref onlineConnection);
+                                                    parseFort111Coord(OP, eventTime, gr.IMEI, ref onlineConnection);
                                                     break;
                                                 }
                                             case fmObjectClassEnum.OC_WebTerminal:
                                                 {
-                                                    parseWebTerminalCoord(OP, time1, gr.IMEI, ref onlineConnection);
+                                                    parseWebTerminalCoord(OP, eventTime, gr.IMEI, ref onlineConnection);
                                                     break;
                                                 }
                                             case fmObjectClassEnum.OC_Fort200:
                                                 {
-                                                    parseFort200Coord(OP, time1, gr.IMEI, ref onlineConnection);
+                                                    parseFort200Coord(OP, eventTime, gr.IMEI, ref onlineConnection);
                                                     break;
                                                 }
                                             case fmObjectClassEnum.OC_AT300:
                                                 {
-                                                    parseAT300Coord(OP, time1, gr.IMEI, ref onlineConnection);
+                                                    parseAT300Coord(OP, eventTime, gr.IMEI, ref onlineConnection);
                                                     break;
                                                 }
                                             case fmObjectClassEnum.OC_AT200:
                                                 {
-                                                    parseAT200Coord(OP, time1, gr.IMEI, ref onlineConnection);
+                                                    parseAT200Coord(OP, eventTime, gr.IMEI, ref onlineConnection);
                                                     break;
                                                 }
                                             // OC_Fort100 is accepted but nothing is stored for it;
@@ -281,7 +281,7 @@ namespace FM_Library
                                                 }
                                             default:
                                                 {
-                                                    parseOtherCoord(gr.ClassType, OP, time1, gr.IMEI, ref onlineConnection);
+                                                    parseOtherCoord(gr.ClassType, OP, eventTime, gr.IMEI, ref onlineConnection);
                                                     break;
                                                 }
                                         }                                        
@@ -320,7 +320,7 @@ namespace FM_Library
             }
             finally
             {
-                TimeSpan ts = DateTime.Now - t11;
+                TimeSpan ts = DateTime.Now - pollStart;
                 if (dataTransfered) fmServer.AddToLog(string.Format("Общее число точек: {1}. Время обработки: {0}.", ts.ToString(), numPoints));
                 // The next tick is scheduled so ticks start about one pollPeriod apart: with
                 // pollPeriod 1000 ms and a 300 ms run the interval becomes 700 ms.
@@ -347,35 +347,35 @@ namespace FM_Library
         /// <summary>
         /// Packet of a terminal class other than Fort/AT/web terminal: passed to that class's handler.
         /// </summary>
-        private void parseOtherCoord(fmObjectClassEnum classType, Terminal_Paket OP, string time1, string IMEI, ref MySqlConnection conn)
+        private void parseOtherCoord(fmObjectClassEnum classType, Terminal_Paket OP, string EventTime, string IMEI, ref MySqlConnection conn)
         {
             switch (classType)
             {
-                case fmObjectClassEnum.OC_TR102: parseTR102Coord(OP, time1, IMEI, ref conn); break;
-                case fmObjectClassEnum.OC_BM: parseBFCoord(OP, time1, IMEI, ref conn); break;
-                case fmObjectClassEnum.OC_Hiton: parseHitonCoord(OP, time1, IMEI, ref conn); break;
-                case fmObjectClassEnum.OC_TR151: parseTR151Coord(OP, time1, IMEI, ref conn); break;
-                case fmObjectClassEnum.OC_NUC051: parseNUCCoord(OP, time1, IMEI, ref conn); break;
-                case fmObjectClassEnum.OC_Granit: parseGranitCoord(OP, time1, IMEI, ref conn); break;
-                case fmObjectClassEnum.OC_Locarus: parseLocarusCoord(OP, time1, IMEI, ref conn); break;
-                case fmObjectClassEnum.OC_TeltonikaFM4: parseTeltonikaFM4Coord(OP, time1, IMEI, ref conn); break;
-                case fmObjectClassEnum.OC_IntelliTracX8: parseIntelliTracX8Coord(OP, time1, IMEI, ref conn); break;
-                case fmObjectClassEnum.OC_AVL: parseAVLCoord(OP, time1, IMEI, ref conn); break;
-                case fmObjectClassEnum.OC_TR203: parseTR203Coord(OP, time1, IMEI, ref conn); break;
-                case fmObjectClassEnum.OC_NaviTechB2: parseNaviTech2BCoord(OP, time1, IMEI, ref conn); break;
-                case fmObjectClassEnum.OC_TK102: parseTK102Coord(OP, time1, IMEI, ref conn); break;
-                case fmObjectClassEnum.OC_TeltonikaGH12: parseTeltonikaGH12Coord(OP, time1, IMEI, ref conn); break;
-                case fmObjectClassEnum.OC_VT310: parseVT310Coord(OP, time1, IMEI, ref conn); break;
-                case fmObjectClassEnum.OC_AutografV7: parseAutoGrafV7Coord(OP, time1, IMEI, ref conn); break;
-                case fmObjectClassEnum.OC_SkyAndroid: parseSkyAndroidCoord(OP, time1, IMEI, ref conn); break;
-                case fmObjectClassEnum.OC_ASC6: parseASC6Coord(OP, time1, IMEI, ref conn); break;
-                case fmObjectClassEnum.OC_RosNavi: parseRosNaviCoord(OP, time1, IMEI, ref conn); break;
-                case fmObjectClassEnum.OC_PriteZoV7: parsePriteZoV7Coord(OP, time1, IMEI, ref conn); break;
-                case fmObjectClassEnum.OC_Autopeleng: parseAutopelengCoord(OP, time1, IMEI, ref conn); break;
-                case fmObjectClassEnum.OC_IntelliTracA1: parseIntelliTracA1Coord(OP, time1, IMEI, ref conn); break;
-                case fmObjectClassEnum.OC_GalileoSky: parseGalileoSkyCoord(OP, time1, IMEI, ref conn); break;
-                case fmObjectClassEnum.OC_STATT: parseSTATTCoord(OP, time1, IMEI, ref conn); break;
-                case fmObjectClassEnum.OC_MelviNorNeo: parseMelviNorNeoCoord(OP, time1, IMEI, ref conn); break;
+                case fmObjectClassEnum.OC_TR102: parseTR102Coord(OP, EventTime, IMEI, ref conn); break;
+                case fmObjectClassEnum.OC_BM: parseBFCoord(OP, EventTime, IMEI, ref conn); break;
+                case fmObjectClassEnum.OC_Hiton: parseHitonCoord(OP, EventTime, IMEI, ref conn); break;
+                case fmObjectClassEnum.OC_TR151: parseTR151Coord(OP, EventTime, IMEI, ref conn); break;
+                case fmObjectClassEnum.OC_NUC051: parseNUCCoord(OP, EventTime, IMEI, ref conn); break;
+                case fmObjectClassEnum.OC_Granit: parseGranitCoord(OP, EventTime, IMEI, ref conn); break;
+                case fmObjectClassEnum.OC_Locarus: parseLocarusCoord(OP, EventTime, IMEI, ref conn); break;
+                case fmObjectClassEnum.OC_TeltonikaFM4: parseTeltonikaFM4Coord(OP, EventTime, IMEI, ref conn); break;
+                case fmObjectClassEnum.OC_IntelliTracX8: parseIntelliTracX8Coord(OP, EventTime, IMEI, ref conn); break;
+                case fmObjectClassEnum.OC_AVL: parseAVLCoord(OP, EventTime, IMEI, ref conn); break;
+                case fmObjectClassEnum.OC_TR203: parseTR203Coord(OP, EventTime, IMEI, ref conn); break;
+                case fmObjectClassEnum.OC_NaviTechB2: parseNaviTech2BCoord(OP, EventTime, IMEI, ref conn); break;
+                case fmObjectClassEnum.OC_TK102: parseTK102Coord(OP, EventTime, IMEI, ref conn); break;
+                case fmObjectClassEnum.OC_TeltonikaGH12: parseTeltonikaGH12Coord(OP, EventTime, IMEI, ref conn); break;
+                case fmObjectClassEnum.OC_VT310: parseVT310Coord(OP, EventTime, IMEI, ref conn); break;
+                case fmObjectClassEnum.OC_AutografV7: parseAutoGrafV7Coord(OP, EventTime, IMEI, ref conn); break;
+                case fmObjectClassEnum.OC_SkyAndroid: parseSkyAndroidCoord(OP, EventTime, IMEI, ref conn); break;
+                case fmObjectClassEnum.OC_ASC6: parseASC6Coord(OP, EventTime, IMEI, ref conn); break;
+                case fmObjectClassEnum.OC_RosNavi: parseRosNaviCoord(OP, EventTime, IMEI, ref conn); break;
+                case fmObjectClassEnum.OC_PriteZoV7: parsePriteZoV7Coord(OP, EventTime, IMEI, ref conn); break;
+                case fmObjectClassEnum.OC_Autopeleng: parseAutopelengCoord(OP, EventTime, IMEI, ref conn); break;
+                case fmObjectClassEnum.OC_IntelliTracA1: parseIntelliTracA1Coord(OP, EventTime, IMEI, ref conn); break;
+                case fmObjectClassEnum.OC_GalileoSky: parseGalileoSkyCoord(OP, EventTime, IMEI, ref conn); break;
+                case fmObjectClassEnum.OC_STATT: parseSTATTCoord(OP, EventTime, IMEI, ref conn); break;
+                case fmObjectClassEnum.OC_MelviNorNeo: parseMelviNorNeoCoord(OP, EventTime, IMEI, ref conn); break;
             }
         }
 
@@ -386,7 +386,7 @@ namespace FM_Library
         /// <param name="e"></param>
         private void pollTimerBB_Elapsed(object sender, ElapsedEventArgs e)
         {
-            DateTime t11 = DateTime.Now;
+            DateTime pollStart = DateTime.Now;
             /// останавливаем таймер для того, что бы это событие NetPoll не произошло снова
             /// пока идёт обработка (если обработка превышает интервал опроса)
             pollTimerBB.Enabled = false;
@@ -535,7 +535,7 @@ namespace FM_Library
                                             continue;
                                         }
                                         #endregion
-                                        string time1 = OP.Time.ToString(fmServer.DateTimeFormat);
+                                        string eventTime = OP.Time.ToString(fmServer.DateTimeFormat);
                                         if ((OP.ProtocolType == Protocol_Type.Unknown)
                                             && ((gr.ClassType == fmObjectClassEnum.OC_AT200) || (gr.ClassType == fmObjectClassEnum.OC_AT300)
                                                 || (gr.ClassType == fmObjectClassEnum.OC_Fort100) || (gr.ClassType == fmObjectClassEnum.OC_Fort200)
@@ -549,32 +549,32 @@ namespace FM_Library
                                         {
                                             case fmObjectClassEnum.OC_Fort300:
                                                 {
-                                                    parseFort300Coord(OP, time1, gr.IMEI, ref blackConnection);
+                                                    parseFort300Coord(OP, eventTime, gr.IMEI, ref blackConnection);
                                                     break;
                                                 }
                                             case fmObjectClassEnum.OC_Fort111:
                                                 {
-                                                    parseFort111Coord(OP, time1, gr.IMEI, ref blackConnection);
+                                                    parseFort111Coord(OP, eventTime, gr.IMEI, ref blackConnection);
                                                     break;
                                                 }
                                             case fmObjectClassEnum.OC_WebTerminal:
                                                 {
-                                                    parseWebTerminalCoord(OP, time1, gr.IMEI, ref blackConnection);
+                                                    parseWebTerminalCoord(OP, eventTime, gr.IMEI, ref blackConnection);
                                                     break;
                                                 }
                                             case fmObjectClassEnum.OC_Fort200:
                                                 {
-                                                    parseFort200Coord(OP, time1, gr.IMEI, ref blackConnection);
+                                                    parseFort200Coord(OP, eventTime, gr.IMEI, ref blackConnection);
                                                     break;
                                                 }
                                             case fmObjectClassEnum.OC_AT300:
                                                 {
-                                                    parseAT300Coord(OP, time1, gr.IMEI, ref blackConnection);
+                                                    parseAT300Coord(OP, eventTime, gr.IMEI, ref blackConnection);
                                                     break;
                                                 }
                                             case fmObjectClassEnum.OC_AT200:
                                                 {
-                                                    parseAT200Coord(OP, time1, gr.IMEI, ref blackConnection);
+                                                    parseAT200Coord(OP, eventTime, gr.IMEI, ref blackConnection);
                                                     break;
                                                 }
                                             case fmObjectClassEnum.OC_Fort100:
@@ -583,7 +583,7 @@ namespace FM_Library
                                                 }
                                             default:
                                                 {
-                                                    parseOtherCoord(gr.ClassType, OP, time1, gr.IMEI, ref blackConnection);
+                                                    parseOtherCoord(gr.ClassType, OP, eventTime, gr.IMEI, ref blackConnection);
                                                     break;
                                                 }
                                         }
@@ -616,7 +616,7 @@ namespace FM_Library
             }
             finally
             {
-                TimeSpan ts = DateTime.Now - t11;
+                TimeSpan ts = DateTime.Now - pollStart;
                 if (dataTransfered) fmServer.AddToLog(string.Format("Общее число точек Черного ящика: {1}. Время обработки: {0}",
                                     ts.ToString(), numPoints));
                 if (ts.TotalMilliseconds < pollPeriod)  // следующий цикл в истечении разницы между периодом и текущим временем
@@ -689,8 +689,8 @@ namespace FM_Library
                             {
                                 if (tp.IOData != null)
                                 {
-                                    var val2 = tp.IOData.getAnalogInputValue(obj.Sensors[i].SensorId);
-                                    priority = ((fmFuelSensor)obj.Sensors[i]).checkAlarm(ref conn, val2, coordid, tp.Time, tp.PakType, onPower);
+                                    var sensorValue = tp.IOData.getAnalogInputValue(obj.Sensors[i].SensorId);
+                                    priority = ((fmFuelSensor)obj.Sensors[i]).checkAlarm(ref conn, sensorValue, coordid, tp.Time, tp.PakType, onPower);
                                 }
                                 else priority = ((fmFuelSensor)obj.Sensors[i]).LastPriority;
                                 break;
@@ -699,8 +699,8 @@ namespace FM_Library
                             {
                                 if (tp.IOData != null)
                                 {
-                                    double val2 = tp.IOData.getAnalogInputValue(obj.Sensors[i].SensorId);
-                                    priority = ((fmWeightSensor)obj.Sensors[i]).checkAlarm(ref conn, val2, coordid, tp.Time, tp.PakType, onPower);
+                                    double sensorValue = tp.IOData.getAnalogInputValue(obj.Sensors[i].SensorId);
+                                    priority = ((fmWeightSensor)obj.Sensors[i]).checkAlarm(ref conn, sensorValue, coordid, tp.Time, tp.PakType, onPower);
                                 }
                                 else priority = ((fmWeightSensor)obj.Sensors[i]).LastPriority;
                                 break;
@@ -709,9 +709,9 @@ namespace FM_Library
                             {
                                 if (tp.IOData != null)
                                 {
-                                    double val2 = tp.IOData.getAnalogInputValue(obj.Sensors[i].SensorId);
+                                    double sensorValue = tp.IOData.getAnalogInputValue(obj.Sensors[i].SensorId);
                                     priority = ((fmTankFuelSensor)obj.Sensors[i])
-                                        .checkAlarm(ref conn, val2, coordid, tp.Time, tp.PakType, onPower);
+                                        .checkAlarm(ref conn, sensorValue, coordid, tp.Time, tp.PakType, onPower);
                                 }
                                 else priority = ((fmTankFuelSensor)obj.Sensors[i]).LastPriority;
                                 break;
@@ -720,12 +720,12 @@ namespace FM_Library
                             {
                                 if (tp.ExtendedData != null)
                                 {
-                                    double val2 = tp.ExtendedData.getDUTstrelaD232();
+                                    double sensorValue = tp.ExtendedData.getDUTstrelaD232();
                                     // A reading of -1 means no value for this sensor, so the
                                     // previous priority is kept.
-                                    if (val2 == -1) priority = ((fmRS232Sensor)obj.Sensors[i]).LastPriority;
+                                    if (sensorValue == -1) priority = ((fmRS232Sensor)obj.Sensors[i]).LastPriority;
                                     else priority = ((fmRS232Sensor)obj.Sensors[i]).checkAlarm
-                                        (ref conn, val2, coordid, tp.Time, tp.PakType, onPower);
+                                        (ref conn, sensorValue, coordid, tp.Time, tp.PakType, onPower);
                                 }
                                 else priority = ((fmRS232Sensor)obj.Sensors[i]).LastPriority;
                                 break;
@@ -734,11 +734,11 @@ namespace FM_Library
                             {
                                 if (tp.ExtendedData != null)
                                 {
-                                    double val2 = tp.ExtendedData.getDUTstrelaD232(((fmLLSSensor)obj.Sensors[i]).lls_number);
+                                    double sensorValue = tp.ExtendedData.getDUTstrelaD232(((fmLLSSensor)obj.Sensors[i]).lls_number);
                                     // The same -1 convention applies to each LLS channel number.
-                                    if (val2 == -1) priority = ((fmLLSSensor)obj.Sensors[i]).LastPriority;
+                                    if (sensorValue == -1) priority = ((fmLLSSensor)obj.Sensors[i]).LastPriority;
                                     else priority = ((fmLLSSensor)obj.Sensors[i]).checkAlarm
-                                        (ref conn, val2, coordid, tp.Time, tp.PakType, onPower);
+                                        (ref conn, sensorValue, coordid, tp.Time, tp.PakType, onPower);
                                 }
                                 else priority = ((fmLLSSensor)obj.Sensors[i]).LastPriority;
                                 break;
@@ -747,9 +747,9 @@ namespace FM_Library
                             {
                                 if (tp.IOData != null)
                                 {
-                                    double val2 = tp.IOData.getAnalogInputValue(obj.Sensors[i].SensorId);
+                                    double sensorValue = tp.IOData.getAnalogInputValue(obj.Sensors[i].SensorId);
                                     priority = ((fmAnalogSensor)obj.Sensors[i]).checkAlarm
-                                        (ref conn, val2, coordid, tp.Time, tp.PakType, onPower);
+                                        (ref conn, sensorValue, coordid, tp.Time, tp.PakType, onPower);
                                 }
                                 else priority = ((fmAnalogSensor)obj.Sensors[i]).LastPriority;
                                 break;
@@ -758,9 +758,9 @@ namespace FM_Library
                             {
                                 if (tp.IOData != null)
                                 {
-                                    double val2 = tp.IOData.getAnalogInputValue(obj.Sensors[i].SensorId);
+                                    double sensorValue = tp.IOData.getAnalogInputValue(obj.Sensors[i].SensorId);
                                     priority = ((fmTermoSensor)obj.Sensors[i]).checkAlarm
-                                        (ref conn, val2, coordid, tp.Time, tp.PakType, onPower);
+                                        (ref conn, sensorValue, coordid, tp.Time, tp.PakType, onPower);
                                 }
                                 else priority = ((fmTermoSensor)obj.Sensors[i]).LastPriority;
                                 break;
@@ -769,11 +769,11 @@ namespace FM_Library
                             {
                                 if (tp.IOData != null)
                                 {
-                                    double val2 = tp.IOData.getThermoInputValue(obj.Sensors[i].SensorId-56);
+                                    double sensorValue = tp.IOData.getThermoInputValue(obj.Sensors[i].SensorId-56);
                                     // A NaN reading is treated as missing, keeping the previous
                                     // priority.
-                                    if(!double.IsNaN(val2))
-                                        priority = ((fm1WireTermoSensor)obj.Sensors[i]).checkAlarm(ref conn, val2, coordid, tp.Time, tp.PakType, onPower);
+                                    if(!double.IsNaN(sensorValue))
+                                        priority = ((fm1WireTermoSensor)obj.Sensors[i]).checkAlarm(ref conn, sensorValue, coordid, tp.Time, tp.PakType, onPower);
                                     else priority = ((fm1WireTermoSensor)obj.Sensors[i]).LastPriority;
                                 }
                                 else priority = ((fm1WireTermoSensor)obj.Sensors[i]).LastPriority;
@@ -783,9 +783,9 @@ namespace FM_Library
                             {
                                 if (tp.ExtendedData != null)
                                 {
-                                    var val2 = tp.ExtendedData.getCounter(1);
+                                    var sensorValue = tp.ExtendedData.getCounter(1);
                                     priority = ((fmFrequencySensor)obj.Sensors[i]).checkAlarm
-                                        (ref conn, val2, coordid, tp.Time, tp.PakType, onPower);
+                                        (ref conn, sensorValue, coordid, tp.Time, tp.PakType, onPower);
                                 }
                                 else priority = ((fmFrequencySensor)obj.Sensors[i]).LastPriority;
                                 break;
@@ -794,9 +794,9 @@ namespace FM_Library
                             {
                                 if (tp.ExtendedData != null)
                                 {
-                                    double val2 = tp.ExtendedData.getCounter(obj.Sensors[i].getCounterNum());
+                                    double sensorValue = tp.ExtendedData.getCounter(obj.Sensors[i].getCounterNum());
                                     priority = ((fmCounterSensorClass)obj.Sensors[i]).checkAlarm
-                                        (ref conn, val2, coordid, tp.Time, tp.PakType, onPower);
+                                        (ref conn, sensorValue, coordid, tp.Time, tp.PakType, onPower);
                                 }
                                 else priority = ((fmCounterSensorClass)obj.Sensors[i]).LastPriority;
                                 break;
@@ -805,10 +805,10 @@ namespace FM_Library
                             {
                                 if (tp.IOData != null)
                                 {
-                                    double val2 = 0;
-                                    if (tp.IOData.getDigitInputValue(obj.Sensors[i].SensorId - delta)) val2 = 1;
+                                    double sensorValue = 0;
+                                    if (tp.IOData.getDigitInputValue(obj.Sensors[i].SensorId - delta)) sensorValue = 1;
                                     priority = ((fmDigitalSensor)obj.Sensors[i]).checkAlarm(ref conn,
-                                        val2, coordid, tp.Time, tp, onPower, obj.ClassType);
+                                        sensorValue, coordid, tp.Time, tp, onPower, obj.ClassType);
                                 }
                                 else priority = ((fmDigitalSensor)obj.Sensors[i]).LastPriority;
                                 break;
@@ -817,10 +817,10 @@ namespace FM_Library
                             {
                                 if (tp.IOData != null)
                                 {
-                                    double val2 = 0;
-                                    if (tp.IOData.getDigitOutputValue(obj.Sensors[i].SensorId - 35)) val2 = 1;
+                                    double sensorValue = 0;
+                                    if (tp.IOData.getDigitOutputValue(obj.Sensors[i].SensorId - 35)) sensorValue = 1;
                                     priority = ((fmOutputSensor)obj.Sensors[i])
-                                        .checkAlarm(ref conn, val2, coordid, tp.Time, tp, onPower, obj.ClassType);
+                                        .checkAlarm(ref conn, sensorValue, coordid, tp.Time, tp, onPower, obj.ClassType);
                                 }
                                 else priority = ((fmOutputSensor)obj.Sensors[i]).LastPriority;
                                 break;
@@ -833,27 +833,27 @@ namespace FM_Library
                             }
                         case fmSensorTypeEnum.ST_IntPower:
                             {
-                                double val2 = tp.TerminalInfo.IntPower;
+                                double sensorValue = tp.TerminalInfo.IntPower;
                                 // For these classes the internal power value is multiplied by 100
                                 // and truncated, so 3.87 becomes 387 before the alarm check.
                                 if (obj.ClassType == fmObjectClassEnum.OC_TR203 || obj.ClassType == fmObjectClassEnum.OC_RosNavi || obj.ClassType == fmObjectClassEnum.OC_SkyAndroid || obj.ClassType == fmObjectClassEnum.OC_TeltonikaGH12)
                                 {
-                                    val2 = (int)(tp.TerminalInfo.IntPower * 100);
+                                    sensorValue = (int)(tp.TerminalInfo.IntPower * 100);
                                 }
                                 priority = ((fmIntPowerSensor)obj.Sensors[i]).checkAlarm
-                                    (ref conn, val2, coordid, tp.Time, tp.PakType, onPower);
+                                    (ref conn, sensorValue, coordid, tp.Time, tp.PakType, onPower);
                                 break;
                             }
                         case fmSensorTypeEnum.ST_GSM:
                             {
                                 if (tp.GSMData != null)
                                 {
-                                    double val2 = 100;
+                                    double sensorValue = 100;
                                     // The GSM value is 0 for the GSM_none or GSM_unknown states and
                                     // 100 for every other state.
-                                    if (tp.GSMData.State == GSMstate.GSM_none || tp.GSMData.State == GSMstate.GSM_unknown) val2 = 0;
+                                    if (tp.GSMData.State == GSMstate.GSM_none || tp.GSMData.State == GSMstate.GSM_unknown) sensorValue = 0;
                                     priority = ((fmGSMSensor)obj.Sensors[i]).checkAlarm
-                                        (ref conn, val2, coordid, tp.Time, tp.PakType, onPower);
+                                        (ref conn, sensorValue, coordid, tp.Time, tp.PakType, onPower);
                                 }
                                 else priority = ((fmGSMSensor)obj.Sensors[i]).LastPriority;
                                 break;
@@ -862,11 +862,11 @@ namespace FM_Library
                             {
                                 if (tp.GPSData != null)
                                 {
-                                    double val2 = 0;
+                                    double sensorValue = 0;
                                     // GPS is reported as 1 only for a valid fix, otherwise 0.
-                                    if (tp.GPSData.State == GPSstate.GPS_valid) val2 = 1;
+                                    if (tp.GPSData.State == GPSstate.GPS_valid) sensorValue = 1;
                                     priority = ((fmGPSSensor)obj.Sensors[i]).checkAlarm
-                                        (ref conn, val2, coordid, tp.Time, tp.PakType, onPower);
+                                        (ref conn, sensorValue, coordid, tp.Time, tp.PakType, onPower);
                                 }
                                 else priority = ((fmGPSSensor)obj.Sensors[i]).LastPriority;
                                 break;
@@ -881,10 +881,10 @@ namespace FM_Library
                             {
                                 if (tp.IOData != null)
                                 {
-                                    double val2 = 0;
-                                    if (tp.IOData.getDigitInputValue(obj.Sensors[i].SensorId - delta)) val2 = 1;
+                                    double sensorValue = 0;
+                                    if (tp.IOData.getDigitInputValue(obj.Sensors[i].SensorId - delta)) sensorValue = 1;
                                     priority = ((fmMotoSensorClass)obj.Sensors[i])
-                                        .checkAlarm(ref conn, val2, coordid, tp.Time, tp.PakType, onPower);
+                                        .checkAlarm(ref conn, sensorValue, coordid, tp.Time, tp.PakType, onPower);
                                 }
                                 else priority = ((fmMotoSensorClass)obj.Sensors[i]).LastPriority;
                                 break;
@@ -914,8 +914,8 @@ namespace FM_Library
                     // action and a sender callback is set.
                     if (isComp && action != null && sendSMSEvent != null)
                     {
-                        string text = getSMSVals(action.ActionText, tp, obj, ref conn);
-                        sendSMSEvent(action.SMSnumber, text);
+                        string smsText = getSMSVals(action.ActionText, tp, obj, ref conn);
+                        sendSMSEvent(action.SMSnumber, smsText);
                     }
                 }
                 catch (Exception gg)
