@@ -224,9 +224,8 @@ namespace FM_Library
                 // after the insert. Reusing insertCmd keeps it on that connection. The parameters stay
                 // attached but the new text does not use them.
                 insertCmd.CommandText = "select LAST_INSERT_ID()";
-                Int64 lastAddedID = Convert.ToInt64(insertCmd.ExecuteScalar());
 
-                Int64 newCoordID = lastAddedID;
+                Int64 newCoordID = Convert.ToInt64(insertCmd.ExecuteScalar());
 
                 // Заводим событие для 1С
 
@@ -363,9 +362,8 @@ namespace FM_Library
                 insertCmd.ExecuteNonQuery();
                 // Runs on the same connection as the insert, so it returns that row's id.
                 insertCmd.CommandText = "select LAST_INSERT_ID()";
-                Int64 lastAddedID = Convert.ToInt64(insertCmd.ExecuteScalar());
 
-                Int64 newCoordID = lastAddedID;
+                Int64 newCoordID = Convert.ToInt64(insertCmd.ExecuteScalar());
 
                 // Заводим событие для 1С
 
@@ -492,9 +490,8 @@ namespace FM_Library
                 // The insert must come before LAST_INSERT_ID on this same connection.
                 insertCmd.ExecuteNonQuery();
                 insertCmd.CommandText = "select LAST_INSERT_ID()";
-                Int64 lastAddedID = Convert.ToInt64(insertCmd.ExecuteScalar());
 
-                Int64 newCoordID = lastAddedID;
+                Int64 newCoordID = Convert.ToInt64(insertCmd.ExecuteScalar());
 
                 // Заводим событие для 1С
 
@@ -619,9 +616,8 @@ namespace FM_Library
                 // The insert must come before LAST_INSERT_ID on this same connection.
                 insertCmd.ExecuteNonQuery();
                 insertCmd.CommandText = "select LAST_INSERT_ID()";
-                Int64 lastAddedID = Convert.ToInt64(insertCmd.ExecuteScalar());
 
-                Int64 newCoordID = lastAddedID;
+                Int64 newCoordID = Convert.ToInt64(insertCmd.ExecuteScalar());
 
                 // Заводим событие для 1С
 
@@ -745,9 +741,8 @@ namespace FM_Library
 
                 insertCmd.ExecuteNonQuery();
                 insertCmd.CommandText = "select LAST_INSERT_ID()";
-                Int64 lastAddedID = Convert.ToInt64(insertCmd.ExecuteScalar());
 
-                Int64 newCoordID = lastAddedID;
+                Int64 newCoordID = Convert.ToInt64(insertCmd.ExecuteScalar());
 
                 // Заводим событие для 1С
 
@@ -873,9 +868,8 @@ namespace FM_Library
                 // The insert must come before LAST_INSERT_ID on this same connection.
                 insertCmd.ExecuteNonQuery();
                 insertCmd.CommandText = "select LAST_INSERT_ID()";
-                Int64 lastAddedID = Convert.ToInt64(insertCmd.ExecuteScalar());
 
-                Int64 newCoordID = lastAddedID;
+                Int64 newCoordID = Convert.ToInt64(insertCmd.ExecuteScalar());
 
                 // Заводим событие для 1С
 

@@ -115,7 +115,7 @@ namespace FM_Library
                             // without changing the value.
                             for (int cs = 0; cs < obj.Sensors.Count; cs++)
                             {
-                                if (obj.Sensors[cs].SensorId == (int)i)
+                                if (obj.Sensors[cs].SensorId == i)
                                 {
                                     switch (obj.Sensors[cs].SensorType)
                                     {

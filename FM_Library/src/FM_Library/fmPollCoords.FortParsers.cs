@@ -252,10 +252,9 @@ namespace FM_Library
                 // The same command, and so the same connection, is reused. LAST_INSERT_ID is per
                 // connection and returns the id of the row just inserted.
                 mysqlcom.CommandText = "select LAST_INSERT_ID()";
-                long inserid = System.Convert.ToInt64(mysqlcom.ExecuteScalar());
                 // dataID links the stored row to the cached data, the sensor events and the zone
                 // checks that follow.
-                long dataID = inserid;
+                long dataID = System.Convert.ToInt64(mysqlcom.ExecuteScalar());
                 if (fmServer.extendedLog)
                     fmServer.AddToLog("insert point ok");
                 // 1C BEGIN
@@ -377,8 +376,7 @@ namespace FM_Library
                 // This must run on the same connection as the insert so that it returns this row's
                 // id.
                 mysqlcom.CommandText = "select LAST_INSERT_ID()";
-                long inserid = System.Convert.ToInt64(mysqlcom.ExecuteScalar());
-                long dataID = inserid;
+                long dataID = System.Convert.ToInt64(mysqlcom.ExecuteScalar());
                 // 1C BEGIN
                 // выполняем вставку значений в 1С
                 if (Config1C.use1C)
@@ -474,8 +472,7 @@ namespace FM_Library
                 mysqlcom.ExecuteNonQuery();
                 // LAST_INSERT_ID is read on the insert's own connection.
                 mysqlcom.CommandText = "select LAST_INSERT_ID()";
-                long inserid = System.Convert.ToInt64(mysqlcom.ExecuteScalar());
-                long dataID = inserid;
+                long dataID = System.Convert.ToInt64(mysqlcom.ExecuteScalar());
                 // 1C BEGIN
                 // выполняем вставку значений в 1С
                 if (Config1C.use1C)
@@ -573,8 +570,7 @@ namespace FM_Library
                 mysqlcom.ExecuteNonQuery();
                 // This yields the id of the row just inserted on this connection.
                 mysqlcom.CommandText = "select LAST_INSERT_ID()";
-                long inserid = System.Convert.ToInt64(mysqlcom.ExecuteScalar());
-                long dataID = inserid;
+                long dataID = System.Convert.ToInt64(mysqlcom.ExecuteScalar());
                 // 1C BEGIN
                 // выполняем вставку значений в 1С
                 if (Config1C.use1C)
@@ -669,8 +665,7 @@ namespace FM_Library
                 mysqlcom.ExecuteNonQuery();
                 mysqlcom.CommandText = "select LAST_INSERT_ID()";
                 // dataID ties sensor and zone records to this row.
-                long inserid = System.Convert.ToInt64(mysqlcom.ExecuteScalar());
-                long dataID = inserid;
+                long dataID = System.Convert.ToInt64(mysqlcom.ExecuteScalar());
                 // 1C BEGIN
                 // выполняем вставку значений в 1С
                 if (Config1C.use1C)
@@ -770,8 +765,7 @@ namespace FM_Library
                 mysqlcom.ExecuteNonQuery();
                 mysqlcom.CommandText = "select LAST_INSERT_ID()";
                 // The id is read on the same connection as the insert.
-                long inserid = System.Convert.ToInt64(mysqlcom.ExecuteScalar());
-                long dataID = inserid;
+                long dataID = System.Convert.ToInt64(mysqlcom.ExecuteScalar());
                 // 1C BEGIN
                 // выполняем вставку значений в 1С
                 if (Config1C.use1C)

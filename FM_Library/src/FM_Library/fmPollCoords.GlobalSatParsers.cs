@@ -106,8 +106,7 @@ namespace FM_Library
 					// Reusing cmd keeps it on that connection, and the leftover parameters are
 					// ignored.
 					cmd.CommandText = "select LAST_INSERT_ID()";
-                    long rtnCode2 = Convert.ToInt64(cmd.ExecuteScalar());
-				long query_id = rtnCode2;
+				long query_id = Convert.ToInt64(cmd.ExecuteScalar());
 
                     // The 1C export runs after the row exists and before the connection manager is
                     // updated. It uses the channel counts of the object as it is at this point.
@@ -212,8 +211,7 @@ namespace FM_Library
                 int rtnCode = cmd.ExecuteNonQuery();
                 // The id must be read on the same connection right after the insert.
                 cmd.CommandText = "select LAST_INSERT_ID()";
-                long rtnCode2 = Convert.ToInt64(cmd.ExecuteScalar());
-                long query_id = rtnCode2;
+                long query_id = Convert.ToInt64(cmd.ExecuteScalar());
 
                 if (Config1C.use1C)
                 {
@@ -316,10 +314,9 @@ namespace FM_Library
                 cmd.Prepare();
                 int rtnCode = cmd.ExecuteNonQuery();
                 cmd.CommandText = "select LAST_INSERT_ID()";
-                long rtnCode2 = Convert.ToInt64(cmd.ExecuteScalar());
                 // The row id links the stored packet to the connection manager data and to the
                 // sensor and location checks below.
-                long query_id = rtnCode2;
+                long query_id = Convert.ToInt64(cmd.ExecuteScalar());
 
                 if (Config1C.use1C)
                 {
@@ -430,8 +427,7 @@ namespace FM_Library
                 int rtnCode = cmd.ExecuteNonQuery();
                 // LAST_INSERT_ID is read on the insert's own connection.
                 cmd.CommandText = "select LAST_INSERT_ID()";
-                long rtnCode2 = Convert.ToInt64(cmd.ExecuteScalar());
-                long query_id = rtnCode2;
+                long query_id = Convert.ToInt64(cmd.ExecuteScalar());
 
                 if (Config1C.use1C)
                 {
@@ -538,8 +534,7 @@ namespace FM_Library
                 int rtnCode = cmd.ExecuteNonQuery();
                 cmd.CommandText = "select LAST_INSERT_ID()";
                 // The id is read right after the insert on the same connection.
-                long rtnCode2 = Convert.ToInt64(cmd.ExecuteScalar());
-                long query_id = rtnCode2;
+                long query_id = Convert.ToInt64(cmd.ExecuteScalar());
 
                 if (Config1C.use1C)
                 {
@@ -643,8 +638,7 @@ namespace FM_Library
                 int rtnCode = cmd.ExecuteNonQuery();
                 cmd.CommandText = "select LAST_INSERT_ID()";
                 // The id comes from the same connection that did the insert.
-                long rtnCode2 = Convert.ToInt64(cmd.ExecuteScalar());
-                long query_id = rtnCode2;
+                long query_id = Convert.ToInt64(cmd.ExecuteScalar());
 
                 if (Config1C.use1C)
                 {
@@ -769,8 +763,7 @@ namespace FM_Library
                 int rtnCode = cmd.ExecuteNonQuery();
                 cmd.CommandText = "select LAST_INSERT_ID()";
                 // The row id is read on the insert's connection before any other statement runs.
-                long rtnCode2 = Convert.ToInt64(cmd.ExecuteScalar());
-                long query_id = rtnCode2;
+                long query_id = Convert.ToInt64(cmd.ExecuteScalar());
 
                 if (Config1C.use1C)
                 {

@@ -107,8 +107,7 @@ namespace FM_Library
                 
                 //цепляемся за вставленный id
                 cmd.CommandText = "select LAST_INSERT_ID()";
-                long last = Convert.ToInt64(cmd.ExecuteScalar());
-                long PackID = last;
+                long PackID = Convert.ToInt64(cmd.ExecuteScalar());
                 if (Config1C.use1C)
                 {
                     // The 1C export gets the packet before the power adjustment and before the
@@ -222,8 +221,7 @@ namespace FM_Library
                 cmd.Prepare();
                 cmd.ExecuteNonQuery();
                 cmd.CommandText = "select LAST_INSERT_ID()";
-                long last = Convert.ToInt64(cmd.ExecuteScalar());
-                long PackID = last;
+                long PackID = Convert.ToInt64(cmd.ExecuteScalar());
                 if (Config1C.use1C)
                 {
                     insertInto1C(IMEI, tp, inf.getAnalogCount, inf.getDigitCount, inf.getOutCount, inf.getCounterCount, inf.Uid, inf.Name, "NUC-51");
@@ -358,8 +356,7 @@ namespace FM_Library
                 cmd.Prepare();
                 cmd.ExecuteNonQuery();
                 cmd.CommandText = "select LAST_INSERT_ID()";
-                long last = Convert.ToInt64(cmd.ExecuteScalar());
-                long PackID = last;
+                long PackID = Convert.ToInt64(cmd.ExecuteScalar());
                 if (Config1C.use1C)
                 {
                     insertInto1C(IMEI, tp, inf.getAnalogCount, inf.getDigitCount, inf.getOutCount, inf.getCounterCount, inf.Uid, inf.Name, "Autopeleng");
@@ -533,8 +530,7 @@ namespace FM_Library
                 cmd.Prepare();
                 cmd.ExecuteNonQuery();
                 cmd.CommandText = "select LAST_INSERT_ID()";
-                long last = Convert.ToInt64(cmd.ExecuteScalar());
-                long PackID = last;
+                long PackID = Convert.ToInt64(cmd.ExecuteScalar());
                 if (Config1C.use1C)
                 {
                     insertInto1C(IMEI, tp, inf.getAnalogCount, inf.getDigitCount, inf.getOutCount, inf.getCounterCount, inf.Uid, inf.Name, "IntelliTrac-A1");
@@ -644,8 +640,7 @@ namespace FM_Library
                 cmd.Prepare();
                 cmd.ExecuteNonQuery();
                 cmd.CommandText = "select LAST_INSERT_ID()";
-                long last = Convert.ToInt64(cmd.ExecuteScalar());
-                long PackID = last;
+                long PackID = Convert.ToInt64(cmd.ExecuteScalar());
                 if (Config1C.use1C)
                 {
                     insertInto1C(IMEI, tp, inf.getAnalogCount, inf.getDigitCount, inf.getOutCount, inf.getCounterCount, inf.Uid, inf.Name, "SkyAndroid");

@@ -101,8 +101,7 @@ namespace FM_Library
 				// LAST_INSERT_ID is per session, so it must run on the same connection right after
 				// the insert to return this row's id.
 				Insert_comm.CommandText = "select LAST_INSERT_ID()";
-				long fmTime = Convert.ToInt64(Insert_comm.ExecuteScalar());
-				long currentCoordId = fmTime;
+				long currentCoordId = Convert.ToInt64(Insert_comm.ExecuteScalar());
 
 				if (Config1C.use1C)
 				{
@@ -205,8 +204,7 @@ namespace FM_Library
 				Insert_comm.Prepare();
 				Insert_comm.ExecuteNonQuery();
 				Insert_comm.CommandText = "select LAST_INSERT_ID()";
-				long fmTime = Convert.ToInt64(Insert_comm.ExecuteScalar());
-				long currentCoordId = fmTime;
+				long currentCoordId = Convert.ToInt64(Insert_comm.ExecuteScalar());
 
 				if (Config1C.use1C)
 				{
@@ -338,8 +336,7 @@ namespace FM_Library
 				Insert_comm.Prepare();
 				Insert_comm.ExecuteNonQuery();
 				Insert_comm.CommandText = "select LAST_INSERT_ID()";
-				long fmTime = Convert.ToInt64(Insert_comm.ExecuteScalar());
-				long currentCoordId = fmTime;
+				long currentCoordId = Convert.ToInt64(Insert_comm.ExecuteScalar());
 
 				if (Config1C.use1C)
 				{
@@ -441,8 +438,7 @@ namespace FM_Library
 				Insert_comm.Prepare();
 				Insert_comm.ExecuteNonQuery();
 				Insert_comm.CommandText = "select LAST_INSERT_ID()";
-				long fmTime = Convert.ToInt64(Insert_comm.ExecuteScalar());
-				long currentCoordId = fmTime;
+				long currentCoordId = Convert.ToInt64(Insert_comm.ExecuteScalar());
 
 				if (Config1C.use1C)
 				{

@@ -770,9 +770,9 @@ namespace FM_Library
                                 if (end1 < 0)
                                     end1 = 0;
 
-                                if (lastValues.ContainsKey((object)sensors[j].SensorId))
+                                if (lastValues.ContainsKey(sensors[j].SensorId))
                                 {
-                                    double lastEnd = (double)lastValues[(object)sensors[j].SensorId];
+                                    double lastEnd = (double)lastValues[sensors[j].SensorId];
 
                                     if (end1 == 0 && x == 0 && fullFuelCounter == 0)
                                     {
@@ -787,7 +787,7 @@ namespace FM_Library
                                     }
                                 }
 
-                                lastValues[(object)sensors[j].SensorId] = x;
+                                lastValues[sensors[j].SensorId] = x;
 
                                 double minuses = 0;
                                 tic = DateTime.Now;

@@ -205,7 +205,7 @@ namespace FM_Library
                                 // GPS query uses the stored eventtime values.
                                 List<Terminal_Paket> gps_packets = getGPSPackets(obj, locals[0].Time.ToUniversalTime().AddHours(-dt),
                                     locals[locals.Count - 1].Time.ToUniversalTime().AddHours(-dt), ref conn);
-                                summ_dist = (double)getDistance((List<Terminal_Paket>)gps_packets, out StartRunTime, out StopRunTime, obj, true);
+                                summ_dist = getDistance(gps_packets, out StartRunTime, out StopRunTime, obj, true);
                             }
                             // Removing the borrowed packet keeps parking, run time and engine
                             // hours within the day.
