@@ -400,22 +400,22 @@ public class tbo_integr
                                 way.point1.userObject = uo;
                                 order++;   
                             }
-                            string text = r.GetAttribute("До");
-                            text = text.Trim();
+                            string timeWindow = r.GetAttribute("До");
+                            timeWindow = timeWindow.Trim();
                             // Without a "До" value, the visit window defaults to the whole
                             // document day, 00:00 to 23:59 local time, converted to UTC.
                             dt = new DateTime(doc_date.Year, doc_date.Month, doc_date.Day, 0, 0, 0);
                             way.point1.inTime = dt.ToUniversalTime();
                             dt = new DateTime(doc_date.Year, doc_date.Month, doc_date.Day, 23, 59, 0);
                             way.point1.outTime = dt.ToUniversalTime();
-                            if (text != "")
+                            if (timeWindow != "")
                             {
                                 try
                                 {
                                     // "До" is read as "HH:MM-HH:MM". For example, "08:00-10:30"
                                     // gives 08:00 to 10:30 on the document date. Any parse failure
                                     // keeps the whole-day window.
-                                    string[] time_words = text.Split(new char[] { '-' });
+                                    string[] time_words = timeWindow.Split(new char[] { '-' });
                                     string[] from_words = time_words[0].Split(new char[] { ':' });
                                     string[] to_words = time_words[1].Split(new char[] { ':' });
                                     dt = new DateTime(doc_date.Year, doc_date.Month, doc_date.Day, Convert.ToInt32(from_words[0]), Convert.ToInt32(from_words[1]), 0);
@@ -666,19 +666,19 @@ public class tbo_integr
         AddToLog("Число заданий: " + task_list.Count.ToString());
         for(int i=0;i<task_list.Count;i++)
         {
-            string num = task_list[i].name;
-            if (!num.Contains("Задание №"))
+            string taskNumber = task_list[i].name;
+            if (!taskNumber.Contains("Задание №"))
             {
-                AddToLog("Некорректное имя задания: " + num);
+                AddToLog("Некорректное имя задания: " + taskNumber);
                 continue;
             }
             // Names are expected as "Задание №" followed by the number; skipping the first 9
             // characters leaves the number, which also names the output file. A name with the
             // marker later in the string still gets its first 9 characters cut.
-            num = num.Substring(9).Trim();
-            if (!File.Exists(Application.StartupPath + "\\xml_out\\" + num + ".xml"))
+            taskNumber = taskNumber.Substring(9).Trim();
+            if (!File.Exists(Application.StartupPath + "\\xml_out\\" + taskNumber + ".xml"))
             {
-                AddToLog("Не найден файл задания " + Application.StartupPath + "\\xml_out\\" + num + ".xml");
+                AddToLog("Не найден файл задания " + Application.StartupPath + "\\xml_out\\" + taskNumber + ".xml");
                 continue;
             }
             fmTaskWayReportInfo tri=null;
@@ -686,10 +686,10 @@ public class tbo_integr
             // is.
             if (client.getTaskWayReport(login, task_list[i].name, out tri) != null)
             {
-                AddToLog("Ошибка запроса отчета по заданию: " + num);
+                AddToLog("Ошибка запроса отчета по заданию: " + taskNumber);
                 continue;
             }
-            XmlTextReader r = new XmlTextReader(Application.StartupPath + "\\xml_out\\" + num + ".xml");
+            XmlTextReader r = new XmlTextReader(Application.StartupPath + "\\xml_out\\" + taskNumber + ".xml");
             // Application.StartupPath has no trailing separator, so this file is created beside
             // the startup folder with the folder name as a prefix, not inside it.
             XmlTextWriter w = new XmlTextWriter(Application.StartupPath + "temp.xml", Encoding.GetEncoding("windows-1251"));
@@ -838,7 +838,7 @@ public class tbo_integr
             for (int j = 0; j < task_list.Count; j++)
             {
                 if (j != i) continue;
-                bool f = false;
+                bool pointsMoved = false;
                 string task_path = Application.StartupPath + "\\xml_out\\" + task_list[j].name.Substring(9).Trim() + ".xml";
                 for (int i1 = 0; i1 < task_list[j].pointsList.Count; i1++)
                 {
@@ -890,10 +890,10 @@ public class tbo_integr
                         // Clearing the signature and saving the task through updateTaskWay stops
                         // the moved row from being copied again on the next run.
                         task_list[j].pointsList[i1].point1.splitWaySig = "";
-                        f = true;
+                        pointsMoved = true;
                     }
                 }
-                if (f)
+                if (pointsMoved)
                 {
                     client.updateTaskWay(login, task_list[j]);
                 }
@@ -919,8 +919,8 @@ public class tbo_integr
 
             // The rebuilt file replaces the old one only after both readers and the writer are
             // closed, since the old file was open for reading until then.
-            File.Delete(Application.StartupPath + "\\xml_out\\" + num + ".xml");
-            File.Copy(Application.StartupPath + "temp.xml", Application.StartupPath + "\\xml_out\\" + num + ".xml");
+            File.Delete(Application.StartupPath + "\\xml_out\\" + taskNumber + ".xml");
+            File.Copy(Application.StartupPath + "temp.xml", Application.StartupPath + "\\xml_out\\" + taskNumber + ".xml");
             File.Delete(Application.StartupPath + "temp.xml");
         }
         return err_str;

@@ -82,37 +82,37 @@ namespace FM_Library
                         continue;
                     }
 
-                    bool flag = true;
+                    bool keepPoint = true;
 
                     // allPoints is the last point kept; the first parsed point always passes
                     // because there is nothing yet to compare it with.
                     if (allPoints != null)
                     {
                         if ((allPoints.Lat == newPoint.Lat) && (allPoints.Lon == newPoint.Lon))
-                            flag = false;
+                            keepPoint = false;
                     }
 
                     double dist = 0;
 
-                    if ((flag) && (allPoints != null))
+                    if ((keepPoint) && (allPoints != null))
                     {
                         dist = dClass.Distance(allPoints.Lat, allPoints.Lon, newPoint.Lat, newPoint.Lon, 0, 0);
 
                         // Drops points closer than pointDistance to the last kept point, thinning
                         // clusters where the vehicle stood still or crept.
                         if ((dist < pointDistance))
-                            flag = false;
+                            keepPoint = false;
 
                         // The segment test needs a following point, so the final point in the list
                         // skips it and is kept if it passed the distance test.
-                        if ((flag) && (i < info.Count - 1))
+                        if ((keepPoint) && (i < info.Count - 1))
                         {
                             // Distance from this point to the straight line between the last kept
                             // point and the next raw point; a small value means the point lies on
                             // an almost straight run and adds nothing to the shape.
                             dist = FM_Address_math.GetDistToSegment(newPoint.Lon, newPoint.Lat, allPoints.Lon, allPoints.Lat, info[i + 1].Lon, info[i + 1].Lat);
                             if (dist < lineDistance)
-                                flag = false;
+                                keepPoint = false;
 
                         }
 
@@ -121,7 +121,7 @@ namespace FM_Library
                     // то добавляем точку, иначе не добавляем
                     if (forReport)
                     {
-                        if (flag)
+                        if (keepPoint)
                         {
                             dist = 0;
                             int from = i;
@@ -151,24 +151,24 @@ namespace FM_Library
                             catch
                             {
                             }
-                            fmAlarmFeaturePoint point1 = new fmAlarmFeaturePoint();
+                            fmAlarmFeaturePoint windowStartPoint = new fmAlarmFeaturePoint();
 
-                            point1.Lat = info[from].Lat;
-                            point1.Lon = info[from].Lon;
-                            point1.Name = "Точка " + (Points.Count + 1).ToString();
-                            point1.Time = 0;
-                            point1.Uid = Points.Count;
+                            windowStartPoint.Lat = info[from].Lat;
+                            windowStartPoint.Lon = info[from].Lon;
+                            windowStartPoint.Name = "Точка " + (Points.Count + 1).ToString();
+                            windowStartPoint.Time = 0;
+                            windowStartPoint.Uid = Points.Count;
 
                             if (Scrutiny.Razbor(info[from].Packet, out p))
                             {
-                                point1.pointTime = p.Time;
+                                windowStartPoint.pointTime = p.Time;
                                 // Points are only appended in non-decreasing time order; a window
                                 // start earlier than the last added point is dropped so the list
                                 // stays chronological.
-                                if (point1.pointTime >= last)
+                                if (windowStartPoint.pointTime >= last)
                                 {
-                                    Points.Add(point1);
-                                    last = point1.pointTime;
+                                    Points.Add(windowStartPoint);
+                                    last = windowStartPoint.pointTime;
                                     // lastTo only grows, which is what lets the backward walk
                                     // above stop at the previous window's end.
                                     lastTo = Math.Max(lastTo, from);
@@ -176,7 +176,7 @@ namespace FM_Library
                             }
                         }
                     }
-                    if (flag)
+                    if (keepPoint)
                     {
                         // Добавляем точку в список
                         if (!forReport)
@@ -188,7 +188,7 @@ namespace FM_Library
                     }
                     if (forReport)
                     {
-                        if (flag)
+                        if (keepPoint)
                         {
                             dist = 0;
                             int to = i;
@@ -212,29 +212,29 @@ namespace FM_Library
                             catch
                             {
                             }
-                            fmAlarmFeaturePoint point2 = new fmAlarmFeaturePoint();
+                            fmAlarmFeaturePoint windowEndPoint = new fmAlarmFeaturePoint();
 
-                            point2.Lat = info[to].Lat;
-                            point2.Lon = info[to].Lon;
-                            point2.Name = "Точка " + (Points.Count + 1).ToString(); 
-                            point2.Time = 0;
-                            point2.Uid = Points.Count;
+                            windowEndPoint.Lat = info[to].Lat;
+                            windowEndPoint.Lon = info[to].Lon;
+                            windowEndPoint.Name = "Точка " + (Points.Count + 1).ToString(); 
+                            windowEndPoint.Time = 0;
+                            windowEndPoint.Uid = Points.Count;
 
                             if (Scrutiny.Razbor(info[to].Packet, out p))
                             {
-                                point2.pointTime = p.Time;
-                                if (point2.pointTime >= last)
+                                windowEndPoint.pointTime = p.Time;
+                                if (windowEndPoint.pointTime >= last)
                                 {
-                                    Points.Add(point2);
+                                    Points.Add(windowEndPoint);
 
                                     // The forward window end becomes the new reference point, so
                                     // the next candidate is measured against it rather than
                                     // against the point that was kept.
-                                    allPoints = point2;
+                                    allPoints = windowEndPoint;
                                     lastPacket = p;
                                     lastTo = Math.Max(lastTo, to);
 
-                                    last = point2.pointTime;
+                                    last = windowEndPoint.pointTime;
                                 }
                             }
                         }
@@ -498,19 +498,19 @@ namespace FM_Library
                 
 
                 List<long> usersToView = new List<long>();
-                MySqlDataAdapter da2 = new MySqlDataAdapter(
+                MySqlDataAdapter companyUsersAdapter = new MySqlDataAdapter(
                     "select uid from fm_usergroup where company=@COMPANY", cn);
                 // Users in the same company as the caller; a null company name is sent as an empty
                 // string so the parameter is never null.
-                da2.SelectCommand.Parameters.AddWithValue("@COMPANY", CurrentUser.ParentGroup.companyName ?? string.Empty);
+                companyUsersAdapter.SelectCommand.Parameters.AddWithValue("@COMPANY", CurrentUser.ParentGroup.companyName ?? string.Empty);
 
-                System.Data.DataTable dt2 = new System.Data.DataTable();
-                q = da2.SelectCommand.CommandText;
-                da2.Fill(dt2);
+                System.Data.DataTable companyUsersTable = new System.Data.DataTable();
+                q = companyUsersAdapter.SelectCommand.CommandText;
+                companyUsersAdapter.Fill(companyUsersTable);
 
-                for (int i = 0; i < dt2.Rows.Count; i++)
+                for (int i = 0; i < companyUsersTable.Rows.Count; i++)
                 {
-                    usersToView.Add(Convert.ToInt64(dt2.Rows[i]["uid"]));
+                    usersToView.Add(Convert.ToInt64(companyUsersTable.Rows[i]["uid"]));
                 }
 
                 for (int i = 0; i < dt.Rows.Count; i++)
@@ -642,7 +642,7 @@ namespace FM_Library
 
                     if (group.load(loadUserObject, ref cn) == null)
                     {
-                        bool flag = false;
+                        bool isVisible = false;
                         // A shared group is visible only when its owner's company equals the
                         // caller's company; a missing owner row gives an empty company name.
                         if (group.visibleToAll)
@@ -653,17 +653,17 @@ namespace FM_Library
                             if (obb != null)
                                 s = obb.ToString();
                             if (CurrentUser.ParentGroup.companyName == s)
-                                flag = true;
+                                isVisible = true;
                         }
                        
                         // A private group is visible only to its owning user group.
                         if (!group.visibleToAll && group.userGroupUid == CurrentUser.GroupId)
-                            flag = true;
+                            isVisible = true;
                         // Groups with owner 0 are visible to every caller.
                         if (group.userGroupUid == 0)
-                            flag = true;
+                            isVisible = true;
                         
-                        if (flag)
+                        if (isVisible)
                             groups.Add(group);
                     }
                 }
@@ -840,9 +840,7 @@ namespace FM_Library
                     // Поиск координат
                     fmServer.getCoordByAddressStatic(address, nominatim_address, out lat, out lon);
 
-                    UserObjectPointClass point1 =
-                        new UserObjectPointClass(lat, lon, 0);
-                    user.Points.Add(point1);
+                    user.Points.Add(new UserObjectPointClass(lat, lon, 0));
 
                     user.Radius = radius;
 
@@ -1018,10 +1016,10 @@ namespace FM_Library
 
                 if (idd != null)
                 {
-                    fmObject obj1 = new fmObject();
-                    obj1.Uid = Convert.ToInt64(idd);
-                    if (obj1.loadObject(ref cn))
-                        obj = obj1;
+                    fmObject loadedObject = new fmObject();
+                    loadedObject.Uid = Convert.ToInt64(idd);
+                    if (loadedObject.loadObject(ref cn))
+                        obj = loadedObject;
                 }
             }
             catch (Exception ex)
@@ -1086,10 +1084,10 @@ namespace FM_Library
 
                 if (idd != null)
                 {
-                    fmObject obj1 = new fmObject();
-                    obj1.Uid = Convert.ToInt64(idd);
-                    if (obj1.loadObject(ref cn))
-                        obj = obj1;
+                    fmObject loadedObject = new fmObject();
+                    loadedObject.Uid = Convert.ToInt64(idd);
+                    if (loadedObject.loadObject(ref cn))
+                        obj = loadedObject;
                 }
             }
             catch (Exception ex)
