@@ -62,11 +62,11 @@ namespace FM_Library
         {
             // Builds a packet text whose time part is in UTC, formatted as decimal day, month,
             // two-digit year, hour, minute and second without leading zeros.
-            string str = "1D ";
+            string prefix = "1D ";
             DateTime now = DateTime.Now;
             now = now.ToUniversalTime();
-            string str2 = now.ToString("d M yy H m s");
-            return (str + str2 + " 0 0 28 67 0 1 21 12 11 23 A 0 1 6 5 6 0 6 0 6 0 0 0 4 24 12 13 10");
+            string timeText = now.ToString("d M yy H m s");
+            return (prefix + timeText + " 0 0 28 67 0 1 21 12 11 23 A 0 1 6 5 6 0 6 0 6 0 0 0 4 24 12 13 10");
         }
 
         public void OnConnect(IAsyncResult ar)
@@ -88,20 +88,20 @@ namespace FM_Library
         {
             StateObject asyncState = (StateObject) ar.AsyncState;
             Socket workSocket = asyncState.workSocket;
-            int num = workSocket.EndReceive(ar);
+            int bytesRead = workSocket.EndReceive(ar);
             try
             {
-                if (num > 0)
+                if (bytesRead > 0)
                 {
-                    int num2 = num;
-                    int num3 = 0;
-                    int num4 = 0;
+                    int byteCount = bytesRead;
+                    int offset = 0;
+                    int consumed = 0;
                     // Steps through the received bytes in 11-byte records without reading them;
                     // for 25 bytes it runs 3 times.
-                    while (num3 < (num2 - 1))
+                    while (offset < (byteCount - 1))
                     {
-                        num4 += 11;
-                        num3 += 11;
+                        consumed += 11;
+                        offset += 11;
                     }
                     // Receiving is re-armed with the same buffer, so each read overwrites the last
                     // one.
@@ -134,7 +134,7 @@ namespace FM_Library
             try
             {
                 Socket asyncState = (Socket) ar.AsyncState;
-                int num = asyncState.EndSend(ar);
+                int bytesSent = asyncState.EndSend(ar);
             }
             catch (Exception exception)
             {

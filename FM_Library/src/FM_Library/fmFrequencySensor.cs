@@ -459,19 +459,19 @@ namespace FM_Library
                         bool wasLastAlarm_2 = false;
                         dap.SelectCommand.CommandText = String.Format("select * from fm_alarms where uid={0}", prevAlarmId);
 
-                        System.Data.DataTable dt1 = new System.Data.DataTable();
+                        System.Data.DataTable prevAlarmTable = new System.Data.DataTable();
 
-                        dap.Fill(dt1);
+                        dap.Fill(prevAlarmTable);
 
                         dap.SelectCommand.CommandText = String.Format("select * from fm_alarms where uid={0}", nextAlarmId);
-                        System.Data.DataTable dt2 = new System.Data.DataTable();
-                        dap.Fill(dt2);
+                        System.Data.DataTable nextAlarmTable = new System.Data.DataTable();
+                        dap.Fill(nextAlarmTable);
 
 
                         // The reading joins the earlier alarm only when the priority matches and
                         // fm_t{IMEI} has no rows strictly between the two times. A row in that gap
                         // is taken to mean the run was broken.
-                        if ((int)pr == int.Parse(dt1.Rows[0]["priority"].ToString()))
+                        if ((int)pr == int.Parse(prevAlarmTable.Rows[0]["priority"].ToString()))
                         {
 
                             comm1.CommandText = String.Format("select count(uid) from fm_t{0} where eventtime>'{1}' and eventtime<'{2}'",
@@ -487,7 +487,7 @@ namespace FM_Library
                                 // zend is moved to this coordinate only if the earlier alarm was
                                 // already closed, meaning zend is a non-zero number. An open alarm
                                 // stays open.
-                                if ((dt1.Rows[0]["zend"] != null) && (long.TryParse(dt1.Rows[0]["zend"].ToString(), out dVal)))
+                                if ((prevAlarmTable.Rows[0]["zend"] != null) && (long.TryParse(prevAlarmTable.Rows[0]["zend"].ToString(), out dVal)))
                                 {
                                     if (dVal != 0)
                                         closeAlarm(ref conn, CoordId, prevAlarmId);
@@ -500,7 +500,7 @@ namespace FM_Library
                         // Checked independently of the earlier alarm, so one reading can be
                         // appended to both neighbours when it bridges them. The later alarm's
                         // start (aend) is moved back to this coordinate.
-                        if ((int)pr == int.Parse(dt2.Rows[0]["priority"].ToString()))
+                        if ((int)pr == int.Parse(nextAlarmTable.Rows[0]["priority"].ToString()))
                         {
 
                             comm1.CommandText = String.Format("select count(uid) from fm_t{0} where eventtime>'{1}' and eventtime<'{2}'",
@@ -535,12 +535,12 @@ namespace FM_Library
 
                     dap.SelectCommand.CommandText = String.Format("select * from fm_alarms where uid={0}", alarmId);
 
-                    System.Data.DataTable dt1 = new System.Data.DataTable();
+                    System.Data.DataTable prevAlarmTable = new System.Data.DataTable();
 
-                    dap.Fill(dt1);
+                    dap.Fill(prevAlarmTable);
 
 
-                    if ((int)pr == int.Parse(dt1.Rows[0]["priority"].ToString()))
+                    if ((int)pr == int.Parse(prevAlarmTable.Rows[0]["priority"].ToString()))
                     {
 
                         comm1.CommandText = String.Format("select count(uid) from fm_t{0} where eventtime>'{1}' and eventtime<'{2}'",
@@ -554,7 +554,7 @@ namespace FM_Library
                         {
                             continueAlarm(ref conn, CoordId, EvTime, pr, alarmId);
                             long dVal = 0;
-                            if ((dt1.Rows[0]["zend"] != null) && (long.TryParse(dt1.Rows[0]["zend"].ToString(), out dVal)))
+                            if ((prevAlarmTable.Rows[0]["zend"] != null) && (long.TryParse(prevAlarmTable.Rows[0]["zend"].ToString(), out dVal)))
                             {
                                 if (dVal != 0)
                                     closeAlarm(ref conn, CoordId, alarmId);
@@ -578,10 +578,10 @@ namespace FM_Library
 
                     dap.SelectCommand.CommandText = String.Format("select * from fm_alarms where uid={0}", alarmId);
 
-                    System.Data.DataTable dt2 = new System.Data.DataTable();
-                    dap.Fill(dt2);
+                    System.Data.DataTable nextAlarmTable = new System.Data.DataTable();
+                    dap.Fill(nextAlarmTable);
 
-                    if ((int)pr == int.Parse(dt2.Rows[0]["priority"].ToString()))
+                    if ((int)pr == int.Parse(nextAlarmTable.Rows[0]["priority"].ToString()))
                     {
 
                         comm1.CommandText = String.Format("select count(uid) from fm_t{0} where eventtime>'{1}' and eventtime<'{2}'",

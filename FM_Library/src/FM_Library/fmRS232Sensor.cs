@@ -528,8 +528,8 @@ namespace FM_Library
         void continueAlarm(ref MySqlConnection conn, long CoordId, DateTime EvTime, fmPriorityEnum pr, long alarm_id)
         {
             string s = "insert into fm_a{0} (alarmid,coordid,eventtime,sensorid) values({1},{2},'{3}',{4})";
-            string str = string.Format(s, ObjectIMEI, alarm_id, CoordId, EvTime.ToString(fmServer.DateTimeFormat),SensorId);
-            MySqlCommand cmd = new MySqlCommand(str, conn);
+            string query = string.Format(s, ObjectIMEI, alarm_id, CoordId, EvTime.ToString(fmServer.DateTimeFormat),SensorId);
+            MySqlCommand cmd = new MySqlCommand(query, conn);
             if (conn.State == ConnectionState.Closed)
                 conn.Open();
             cmd.ExecuteNonQuery();
@@ -537,8 +537,8 @@ namespace FM_Library
 
         void closeAlarm(ref MySqlConnection conn, long CoordId, long alarm_id)
         {
-            string str = string.Format("update fm_alarms set zend={0} where uid={1}", CoordId, alarm_id);
-            MySqlCommand cmd = new MySqlCommand(str, conn);
+            string query = string.Format("update fm_alarms set zend={0} where uid={1}", CoordId, alarm_id);
+            MySqlCommand cmd = new MySqlCommand(query, conn);
             if (conn.State == ConnectionState.Closed)
                 conn.Open();
             cmd.ExecuteNonQuery();
@@ -551,8 +551,8 @@ namespace FM_Library
         void beginAndCloseAlarm(ref MySqlConnection conn, double Speed, long CoordId, DateTime EvTime, fmPriorityEnum pr)
         {
             string s = "insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid,zend) values ({0},{1},@alarmtext,{2},{3},{4},{5})";
-            string str = string.Format(s, fmObjectId, CoordId, (int)pr, (int)fmAlarmTypeEnum.AT_Sensor, SensorId,CoordId);
-            MySqlCommand cmd = new MySqlCommand(str, conn);
+            string query = string.Format(s, fmObjectId, CoordId, (int)pr, (int)fmAlarmTypeEnum.AT_Sensor, SensorId,CoordId);
+            MySqlCommand cmd = new MySqlCommand(query, conn);
             cmd.Parameters.AddWithValue("@alarmtext", message ?? "");
             if (conn.State == ConnectionState.Closed)
                 conn.Open();
@@ -564,26 +564,26 @@ namespace FM_Library
             long alarm_id = id;
 
             s = "insert into fm_a{0} (alarmid,coordid,eventtime,sensorid) values({1},{2},'{3}',{4})";
-            str = string.Format(s, ObjectIMEI, alarm_id, CoordId, EvTime.ToString(fmServer.DateTimeFormat), SensorId);
-            cmd.CommandText = str;
+            query = string.Format(s, ObjectIMEI, alarm_id, CoordId, EvTime.ToString(fmServer.DateTimeFormat), SensorId);
+            cmd.CommandText = query;
             cmd.ExecuteNonQuery();
         }
 
         void reopenAlarm(ref MySqlConnection conn, double Speed, long ACoordId, object ZCoordId, DateTime EvTime, fmPriorityEnum pr,string alarmText, long old_uid)
         {
-            string str = "";
+            string query = "";
             // A null or DBNull end keeps the new alarm open by leaving zend out of the insert.
             if (ZCoordId != null && ZCoordId != DBNull.Value)
             {
                 string s = "insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid,zend) values ({0},{1},@alarmtext,{2},{3},{4},{5})";
-                str = string.Format(s, fmObjectId, ACoordId, (int)pr, (int)fmAlarmTypeEnum.AT_Sensor, SensorId, ZCoordId);
+                query = string.Format(s, fmObjectId, ACoordId, (int)pr, (int)fmAlarmTypeEnum.AT_Sensor, SensorId, ZCoordId);
             }
             else
             {
                 string s = "insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid) values ({0},{1},@alarmtext,{2},{3},{4})";
-                str = string.Format(s, fmObjectId, ACoordId, (int)pr, (int)fmAlarmTypeEnum.AT_Sensor, SensorId);
+                query = string.Format(s, fmObjectId, ACoordId, (int)pr, (int)fmAlarmTypeEnum.AT_Sensor, SensorId);
             }
-            MySqlCommand cmd = new MySqlCommand(str, conn);
+            MySqlCommand cmd = new MySqlCommand(query, conn);
             cmd.Parameters.AddWithValue("@alarmtext", alarmText ?? "");
             if (conn.State == ConnectionState.Closed)
                 conn.Open();
@@ -604,8 +604,8 @@ namespace FM_Library
         void updateBeginAlarm(ref MySqlConnection conn, long CoordId, long alarm_id)
         {
             string s = "update fm_alarms set aend={0} where uid={1}";
-            string str = string.Format(s, CoordId,alarm_id);
-            MySqlCommand cmd = new MySqlCommand(str, conn);
+            string query = string.Format(s, CoordId,alarm_id);
+            MySqlCommand cmd = new MySqlCommand(query, conn);
             if (conn.State == ConnectionState.Closed)
                 conn.Open();
             cmd.ExecuteNonQuery();

@@ -237,7 +237,7 @@ namespace FM_Library
                 int k = 0;
                 foreach (KeyValuePair<double, double> kvp in this.Calibration)
                 {
-                    string str = "";
+                    string calibrationEntry = "";
                     //формат строки калибровок такой:"Point_Value", остальные надо разделять ";"
                     string pnt = kvp.Key.ToString("###.########", new CultureInfo("en-US"));
                     if(pnt=="")pnt="0";
@@ -246,10 +246,10 @@ namespace FM_Library
 
                     // Result looks like "0_10;12.5_20": point and value joined by "_", pairs
                     // joined by ";".
-                    if (k == 0) str = String.Format("{0}_{1}", pnt,vlu);
-                    else str = String.Format(";{0}_{1}", pnt, vlu);
+                    if (k == 0) calibrationEntry = String.Format("{0}_{1}", pnt,vlu);
+                    else calibrationEntry = String.Format(";{0}_{1}", pnt, vlu);
 
-                    Calbr += str;
+                    Calbr += calibrationEntry;
                     k++;
                 }
 
@@ -288,8 +288,8 @@ namespace FM_Library
                     return e;
                 }
 
-                string str = string.Format("select * from fm_termosensor where uid={0}", this.Uid);
-                MySqlDataAdapter da = new MySqlDataAdapter(str, conn);
+                string query = string.Format("select * from fm_termosensor where uid={0}", this.Uid);
+                MySqlDataAdapter da = new MySqlDataAdapter(query, conn);
                 DataTable rtbl = new DataTable();
                 da.Fill(rtbl);
                 // A sensor without a row in fm_termosensor counts as a load failure.
@@ -354,12 +354,12 @@ namespace FM_Library
                 foreach (KeyValuePair<double, double> kvp in this.Calibration)
                 {
                     // Zero is written as an empty string here; loadSensor reads it back as 0.
-                    string str = "";
+                    string calibrationEntry = "";
                     //формат строки калибровок такой:"Point_Value", остальные надо разделять ";"
-                    if (k == 0) str = String.Format("{0}_{1}", kvp.Key.ToString("###.########", new CultureInfo("en-US")), kvp.Value.ToString("###.########", new CultureInfo("en-US")));
-                    else str = String.Format(";{0}_{1}", kvp.Key.ToString("###.########", new CultureInfo("en-US")), kvp.Value.ToString("###.########", new CultureInfo("en-US")));
+                    if (k == 0) calibrationEntry = String.Format("{0}_{1}", kvp.Key.ToString("###.########", new CultureInfo("en-US")), kvp.Value.ToString("###.########", new CultureInfo("en-US")));
+                    else calibrationEntry = String.Format(";{0}_{1}", kvp.Key.ToString("###.########", new CultureInfo("en-US")), kvp.Value.ToString("###.########", new CultureInfo("en-US")));
 
-                    Calbr += str;
+                    Calbr += calibrationEntry;
                     k++;
                 }
 

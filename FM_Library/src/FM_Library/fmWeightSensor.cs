@@ -185,33 +185,33 @@ namespace FM_Library
                 MySqlCommand command = new MySqlCommand("", conn);
                 command.CommandText = string.Format("create table if not exists fm_weightsensor(uid bigint, calibration text(500), calibrunit varchar(50),useantialias tinyint(1) default '0', index uid_idx(uid)) CHARACTER SET=utf8", new object[0]);
                 command.ExecuteNonQuery();
-                string str2 = "";
-                int num1 = 0;
+                string calibrationText = "";
+                int pairIndex = 0;
                 // Serialized as "key_value;key_value" with en-US culture, so '.' is the decimal
                 // separator and at most 8 fractional digits are kept. Example: {0→0, 1.5→120}
                 // gives "0_0;1.5_120".
                 foreach (KeyValuePair<double, double> pair in this.Calibration)
                 {
-                    string str3 = "";
-                    string str4 = pair.Key.ToString("##0.########", new CultureInfo("en-US"));
-                    string str5 = pair.Value.ToString("##0.########", new CultureInfo("en-US"));
-                    if (num1 == 0)
+                    string calibrationEntry = "";
+                    string keyText = pair.Key.ToString("##0.########", new CultureInfo("en-US"));
+                    string valueText = pair.Value.ToString("##0.########", new CultureInfo("en-US"));
+                    if (pairIndex == 0)
                     {
-                        str3 = string.Format("{0}_{1}", str4, str5);
+                        calibrationEntry = string.Format("{0}_{1}", keyText, valueText);
                     }
                     else
                     {
-                        str3 = string.Format(";{0}_{1}", str4, str5);
+                        calibrationEntry = string.Format(";{0}_{1}", keyText, valueText);
                     }
-                    str2 = str2 + str3;
-                    num1++;
+                    calibrationText = calibrationText + calibrationEntry;
+                    pairIndex++;
                 }
-                int num2 = 0;
+                int antiAliasingValue = 0;
                 if (this.UseAntiAliasing)
                 {
-                    num2 = 1;
+                    antiAliasingValue = 1;
                 }
-                command.CommandText = string.Format("insert into fm_weightsensor (uid,calibration,calibrunit,useantialias) values({0},'{1}',@calibrunit,{2})", new object[] { base.Uid, str2, num2 });
+                command.CommandText = string.Format("insert into fm_weightsensor (uid,calibration,calibrunit,useantialias) values({0},'{1}',@calibrunit,{2})", new object[] { base.Uid, calibrationText, antiAliasingValue });
                 command.Parameters.AddWithValue("@calibrunit", this.CalibrationUnits ?? "");
                 command.ExecuteNonQuery();
             }
@@ -242,24 +242,24 @@ namespace FM_Library
                     extMessage = "Ошибка при загрузке датчика нагрузки на ось";
                     return extMessage;
                 }
-                string str2 = dataTable.Rows[0]["calibration"].ToString();
-                if ((str2 != null) && (str2 != ""))
+                string calibrationText = dataTable.Rows[0]["calibration"].ToString();
+                if ((calibrationText != null) && (calibrationText != ""))
                 {
-                    foreach (string str3 in str2.Split(new char[] { ';' }))
+                    foreach (string calibrationEntry in calibrationText.Split(new char[] { ';' }))
                     {
-                        string[] strArray2 = str3.Split(new char[] { '_' });
+                        string[] entryParts = calibrationEntry.Split(new char[] { '_' });
                         // Empty halves read as 0. Commas become dots so both separators parse.
                         // Entries are added to the existing dictionary, and a duplicate key or a
                         // segment without '_' throws and is returned as the message.
-                        if (strArray2[0] == "")
+                        if (entryParts[0] == "")
                         {
-                            strArray2[0] = "0";
+                            entryParts[0] = "0";
                         }
-                        if (strArray2[1] == "")
+                        if (entryParts[1] == "")
                         {
-                            strArray2[1] = "0";
+                            entryParts[1] = "0";
                         }
-                        this.Calibration.Add(double.Parse(strArray2[0].Replace(',', '.'), CultureInfo.InvariantCulture), double.Parse(strArray2[1].Replace(',', '.'), CultureInfo.InvariantCulture));
+                        this.Calibration.Add(double.Parse(entryParts[0].Replace(',', '.'), CultureInfo.InvariantCulture), double.Parse(entryParts[1].Replace(',', '.'), CultureInfo.InvariantCulture));
                     }
                 }
                 this.CalibrationUnits = dataTable.Rows[0]["calibrunit"].ToString();
@@ -283,28 +283,28 @@ namespace FM_Library
             try
             {
                 // Must keep the same format as saveSensor, because loadSensor parses both.
-                string str2 = "";
-                int num1 = 0;
+                string calibrationText = "";
+                int pairIndex = 0;
                 foreach (KeyValuePair<double, double> pair in this.Calibration)
                 {
-                    string str3 = "";
-                    if (num1 == 0)
+                    string calibrationEntry = "";
+                    if (pairIndex == 0)
                     {
-                        str3 = string.Format("{0}_{1}", pair.Key.ToString("##0.########", new CultureInfo("en-US")), pair.Value.ToString("##0.########", new CultureInfo("en-US")));
+                        calibrationEntry = string.Format("{0}_{1}", pair.Key.ToString("##0.########", new CultureInfo("en-US")), pair.Value.ToString("##0.########", new CultureInfo("en-US")));
                     }
                     else
                     {
-                        str3 = string.Format(";{0}_{1}", pair.Key.ToString("##0.########", new CultureInfo("en-US")), pair.Value.ToString("##0.########", new CultureInfo("en-US")));
+                        calibrationEntry = string.Format(";{0}_{1}", pair.Key.ToString("##0.########", new CultureInfo("en-US")), pair.Value.ToString("##0.########", new CultureInfo("en-US")));
                     }
-                    str2 = str2 + str3;
-                    num1++;
+                    calibrationText = calibrationText + calibrationEntry;
+                    pairIndex++;
                 }
-                int num2 = 0;
+                int antiAliasingValue = 0;
                 if (this.UseAntiAliasing)
                 {
-                    num2 = 1;
+                    antiAliasingValue = 1;
                 }
-                MySqlCommand command = new MySqlCommand(string.Format("update fm_weightsensor set calibration='{1}',calibrunit=@calibrunit,useantialias={2} where uid={0}", new object[] { base.Uid, str2, num2 }), conn);
+                MySqlCommand command = new MySqlCommand(string.Format("update fm_weightsensor set calibration='{1}',calibrunit=@calibrunit,useantialias={2} where uid={0}", new object[] { base.Uid, calibrationText, antiAliasingValue }), conn);
                 command.Parameters.AddWithValue("@calibrunit", this.CalibrationUnits ?? "");
                 command.ExecuteNonQuery();
             }
