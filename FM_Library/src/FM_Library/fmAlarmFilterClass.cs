@@ -70,8 +70,7 @@ namespace FM_Library
             // depend on the machine's regional settings.
             System.IO.StringWriter writer = new System.IO.StringWriter(_builder, System.Globalization.CultureInfo.InvariantCulture);
             serializer.Serialize(writer, this);
-            string str = _builder.ToString();
-            System.IO.File.AppendAllText(file, str);
+            System.IO.File.AppendAllText(file, _builder.ToString());
         }
 
         /// <summary>
@@ -431,18 +430,18 @@ namespace FM_Library
             }
             for (int i = 0; i < alarms.Count; i++)
             {
-                bool flag = false;
+                bool matchesSensor = false;
                 for (int j = 0; j < obj.Sensors.Count; j++)
                 {
                     // An alarm passes when its SensorId matches any selected sensor. Duplicate
                     // sensor entries change nothing.
                     if (alarms[i].SensorId == obj.Sensors[j].SensorId)
                     {
-                        flag = true;
+                        matchesSensor = true;
                         break;
                     }
                 }
-                if(flag)
+                if(matchesSensor)
                     outAlarms.Add(alarms[i]);
             }
         }
@@ -912,7 +911,7 @@ namespace FM_Library
                     return ret;
 
                 DateTime startTime = new DateTime();
-                bool flag = false;
+                bool intervalOpen = false;
                 for (int i = 0; i < pakets.Count; i++)
                 {
                     if (pakets[i].IOData == null)
@@ -928,24 +927,24 @@ namespace FM_Library
                     // Packets without IOData neither open nor close an interval.
                     if (hasMot)
                     {
-                        if (!flag)
+                        if (!intervalOpen)
                         {
-                            flag = true;
+                            intervalOpen = true;
                             startTime = pakets[i].Time;
                         }
                     }
                     else
                     {
-                        if (flag)
+                        if (intervalOpen)
                         {
                             ret += pakets[i].Time - startTime;
-                            flag = false;
+                            intervalOpen = false;
 
                         }
                     }
                 }
                 // An interval still open at the end is closed at the last packet's time.
-                if (flag)
+                if (intervalOpen)
                     ret += pakets[pakets.Count - 1].Time - startTime;
             }
             catch (Exception ex)
@@ -1351,8 +1350,8 @@ namespace FM_Library
             feature.Uid = alarm.SensorId;
             // loadFeature returns null on success. Any other result, or any feature that is not an
             // allow zone, leaves the distance at 0.
-            string str = feature.loadFeature(ref conn);
-            if (str != null)
+            string loadError = feature.loadFeature(ref conn);
+            if (loadError != null)
                 return;
             if (feature.FeatureType != fmAlarmFeatureEnum.AF_AllowZone)
                 return;
@@ -1392,8 +1391,8 @@ namespace FM_Library
             dist = 0;
             fmAlarmFeature feature = new fmAlarmFeature();
             feature.Uid = alarm.SensorId;
-            string str = feature.loadFeature(ref conn);
-            if (str != null)
+            string loadError = feature.loadFeature(ref conn);
+            if (loadError != null)
                 return;
             List<Terminal_Paket> filtr = new List<Terminal_Paket>();
             for (int i = 0; i < pakets.Count - 1; i++)

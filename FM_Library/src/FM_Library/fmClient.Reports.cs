@@ -313,7 +313,7 @@ namespace FM_Library
             List<fmFuelObjectInfo> result = new List<fmFuelObjectInfo>();
 
             string message = "";
-            List<fmObject> obj2 = new List<fmObject>();
+            List<fmObject> loadedObjects = new List<fmObject>();
             MySqlConnection NewConnection = new MySqlConnection(fmServer.getConnectionString());
             NewConnection.Open();
             for (int i = 0; i < objects.Count; i++)
@@ -322,7 +322,7 @@ namespace FM_Library
                 fmObject tmp = new fmObject();
                 tmp.Uid = objects[i].Uid;
                 tmp.loadObject(ref NewConnection);
-                obj2.Add(tmp);
+                loadedObjects.Add(tmp);
             }
             string verbose = string.Format("Получение отчета по топливу. Since {1} to {2}. Objects: {0}", message, first, second);
 
@@ -336,9 +336,9 @@ namespace FM_Library
 
             try
             {
-                for (int i = 0; i < obj2.Count; i++)
+                for (int i = 0; i < loadedObjects.Count; i++)
                 {
-                    result.Add(reporter.getObjectFuelReport(obj2[i], first, second, ref NewConnection, timeZone, CurrentUser.GroupId, needGraph));
+                    result.Add(reporter.getObjectFuelReport(loadedObjects[i], first, second, ref NewConnection, timeZone, CurrentUser.GroupId, needGraph));
                 }
             }
             catch (System.Exception ex)
@@ -445,7 +445,7 @@ namespace FM_Library
             onAction("Получение отчета по пробегу");
 
             string message = "";
-            List<fmObject> obj2 = new List<fmObject>();
+            List<fmObject> loadedObjects = new List<fmObject>();
             MySqlConnection NewConnection = new MySqlConnection(fmServer.getConnectionString());
             NewConnection.Open();
             for (int i = 0; i < objects.Count; i++)
@@ -454,7 +454,7 @@ namespace FM_Library
                 fmObject tmp = new fmObject();
                 tmp.Uid = objects[i].Uid;
                 tmp.loadObject(ref NewConnection);
-                obj2.Add(tmp);
+                loadedObjects.Add(tmp);
             }
             string verbose = string.Format("Получение отчета по пробегу. Since {1} to {2}. Objects: {0}", message, first, second);            
             addToLogAction(string.Format("Начало выполнения: {0}.", verbose));
@@ -468,9 +468,9 @@ namespace FM_Library
 
             try
             {
-                for (int i = 0; i < obj2.Count; i++)
+                for (int i = 0; i < loadedObjects.Count; i++)
                 {
-                    dist[obj2[i].Uid] = reporter.getObjectDistanceReport(obj2[i], first, second, timeZone, period,
+                    dist[loadedObjects[i].Uid] = reporter.getObjectDistanceReport(loadedObjects[i], first, second, timeZone, period,
                         range_max, epsilon, ref NewConnection, needGraph, repType, CurrentUser.GroupId);
                 }
             }
@@ -751,7 +751,7 @@ namespace FM_Library
             onAction("Получение отчета по заправкам и сливам");
             
             string message = "";
-            List<fmObject> obj2 = new List<fmObject>();
+            List<fmObject> loadedObjects = new List<fmObject>();
             MySqlConnection NewConnection = new MySqlConnection(fmServer.getConnectionString());
             NewConnection.Open();
             for (int i = 0; i < objects.Count; i++)
@@ -760,7 +760,7 @@ namespace FM_Library
                 fmObject tmp = new fmObject();
                 tmp.Uid = objects[i].Uid;
                 tmp.loadObject(ref NewConnection);
-                obj2.Add(tmp);
+                loadedObjects.Add(tmp);
             }
             string verbose = string.Format("Получение отчета по заправкам и сливам. Since {1} to {2}. Objects: {0}", message, first, second);
             DateTime start = DateTime.Now;
@@ -775,9 +775,9 @@ namespace FM_Library
 
             try
             {
-                for (int i = 0; i < obj2.Count; i++)
+                for (int i = 0; i < loadedObjects.Count; i++)
                 {                    
-                    dist[obj2[i].Uid] = reporter.getFuelingReport(obj2[i], ref NewConnection, first, second, timeZone, period,
+                    dist[loadedObjects[i].Uid] = reporter.getFuelingReport(loadedObjects[i], ref NewConnection, first, second, timeZone, period,
                         range_max, epsilon, CurrentUser.GroupId);
                 }
             }
@@ -862,7 +862,7 @@ namespace FM_Library
             onAction("Получение отчета по стоянкам");
 
             string message = "";            
-            List<fmObject> obj2 = new List<fmObject>();
+            List<fmObject> loadedObjects = new List<fmObject>();
             MySqlConnection NewConnection = new MySqlConnection(fmServer.getConnectionString());
             NewConnection.Open();
             for (int i = 0; i < objects.Count; i++)
@@ -871,7 +871,7 @@ namespace FM_Library
                 fmObject tmp = new fmObject();
                 tmp.Uid = objects[i].Uid;
                 tmp.loadObject(ref NewConnection);
-                obj2.Add(tmp);
+                loadedObjects.Add(tmp);
             }
             string verbose = string.Format("Получение отчета по стоянкам. Since {1} to {2}. Objects: {0}", message, first, second);
             DateTime start = DateTime.Now;
@@ -886,9 +886,9 @@ namespace FM_Library
 
             try
             {
-                for (int i = 0; i < obj2.Count; i++)
+                for (int i = 0; i < loadedObjects.Count; i++)
                 {
-                    dist[obj2[i].Uid] = reporter.getObjectParkingReport(obj2[i], ref NewConnection, first, second,
+                    dist[loadedObjects[i].Uid] = reporter.getObjectParkingReport(loadedObjects[i], ref NewConnection, first, second,
                         timeZone, true, ref obm, CurrentUser.GroupId);
                 }
             }

@@ -105,13 +105,13 @@ order by s1.name";
 
         public string updateRoute(fmRouteClass route)
         {
-            string str = null;
+            string result = null;
             MySqlConnection con = new MySqlConnection(fmServer.getConnectionString());
             try
             {
                 con.Open();
-                str = route.update();
-                if (str == null)
+                result = route.update();
+                if (result == null)
                     if (OnNeedUpdateRouteEvent != null)
                     {
                         MySqlDataAdapter adapter = new MySqlDataAdapter(
@@ -132,14 +132,14 @@ order by s1.name";
             catch (Exception ex)
             {
                 fmServer.OnError(ex);
-                str = ex.Message;
+                result = ex.Message;
             }
             finally
             {
                 con.Close();
                 con = null;
             }
-            return str;
+            return result;
         }
         public string delRoute(long uid)
         {
@@ -327,16 +327,16 @@ group by uid) as t1,
   as table2
   where table1.uid=table2.uid) as s2
   on s1.uid=s2.uid where (s1.uid ";
-            string str = "";
+            string notPrefix = "";
             if (!free)
             {
-                str = " not ";
+                notPrefix = " not ";
             }
             else
             {
-                str = "";
+                notPrefix = "";
             }
-            query += str +
+            query += notPrefix +
             @" in (select uid from fm_routes where uid not in 
    (select id_route
     from fm_carrierroutes)) ";

@@ -772,30 +772,30 @@ namespace FM_Library
         }
 
         /// <summary>
-        /// Minutes from the plan start to arrival at stop num: the driving plus standing of every
-        /// earlier stop, plus the driving of stop num. Returns 0 when dir is neither 0 nor 1. num
+        /// Minutes from the plan start to arrival at stop stopIndex: the driving plus standing of every
+        /// earlier stop, plus the driving of that stop. Returns 0 when dir is neither 0 nor 1. stopIndex
         /// must be a valid index of the chosen list.
         /// </summary>
-        private int getTimeToPoint(int dir, int num)
+        private int getTimeToPoint(int dir, int stopIndex)
         {
             int ret = 0;
 
             if (dir == 0)
             {
 
-                for (int i = 0; i < num; i++)
+                for (int i = 0; i < stopIndex; i++)
                     ret += stopList[i].driving + stopList[i].timeStanding;
 
-                ret += stopList[num].driving;
+                ret += stopList[stopIndex].driving;
             }
 
             if (dir == 1)
             {
 
-                for (int i = 0; i < num; i++)
+                for (int i = 0; i < stopIndex; i++)
                     ret += backStopList[i].driving + backStopList[i].timeStanding;
 
-                ret += backStopList[num].driving;
+                ret += backStopList[stopIndex].driving;
 
             }
 
@@ -803,19 +803,19 @@ namespace FM_Library
         }
 
         /// <summary>
-        /// Standing minutes at stop num of the given direction. Returns 0 when dir is neither 0 nor
+        /// Standing minutes at stop stopIndex of the given direction. Returns 0 when dir is neither 0 nor
         /// 1.
         /// </summary>
-        private int getPointStopTime(int dir, int num)
+        private int getPointStopTime(int dir, int stopIndex)
         {
             int ret = 0;
             if (dir == 0)
             {
-                ret = stopList[num].timeStanding;
+                ret = stopList[stopIndex].timeStanding;
             }
             if (dir == 1)
             {
-                ret = backStopList[num].timeStanding;
+                ret = backStopList[stopIndex].timeStanding;
             }
             return ret;
 
@@ -833,7 +833,7 @@ namespace FM_Library
         /// </summary>
         private int getCurrentPointNum(double lat, double lon)
         {
-            int num = -1;
+            int pointNum = -1;
             if (wasStarted)
             {
                 if (isDirect == 0)
@@ -844,7 +844,7 @@ namespace FM_Library
                         {
                             if (i >= lastPointNum)
                             {
-                                num = i;
+                                pointNum = i;
                                 break;
                             }
                         }
@@ -858,7 +858,7 @@ namespace FM_Library
                         {
                             if (i >= lastPointNum)
                             {
-                                num = i;
+                                pointNum = i;
                                 break;
                             }
                         }
@@ -869,7 +869,7 @@ namespace FM_Library
             {
                 if (stopList[0].uoc.pointInUserObject(lat, lon))
                 {
-                    num = 0;
+                    pointNum = 0;
                     isDirect = 0;
                 }
                 else
@@ -878,7 +878,7 @@ namespace FM_Library
                     {
                         if (backStopList[0].uoc.pointInUserObject(lat, lon))
                         {
-                            num = 0;
+                            pointNum = 0;
                             isDirect = 1;
                         }
                     }
@@ -886,7 +886,7 @@ namespace FM_Library
             }
             
             
-            return num;
+            return pointNum;
         }
 
 		/// <summary>
@@ -895,7 +895,7 @@ namespace FM_Library
 		/// </summary>
 		private int getPostCurrentPointNum(double lat, double lon,bool _wasStarted, ref int _isDirect, int _lastPointNum)
         {
-            int num = -1;
+            int pointNum = -1;
             if (_wasStarted)
             {
                 if (_isDirect == 0)
@@ -906,7 +906,7 @@ namespace FM_Library
                         {
                             if (i >= _lastPointNum)
                             {
-                                num = i;
+                                pointNum = i;
                                 break;
                             }
                         }
@@ -920,7 +920,7 @@ namespace FM_Library
                         {
                             if (i >= _lastPointNum)
                             {
-                                num = i;
+                                pointNum = i;
                                 break;
                             }
                         }
@@ -931,7 +931,7 @@ namespace FM_Library
             {
                 if (stopList[0].uoc.pointInUserObject(lat, lon))
                 {
-                    num = 0;
+                    pointNum = 0;
 					_isDirect = 0;
                 }
                 else
@@ -940,7 +940,7 @@ namespace FM_Library
                     {
                         if (backStopList[0].uoc.pointInUserObject(lat, lon))
                         {
-                            num = 0;
+                            pointNum = 0;
                             _isDirect = 1;
                         }
                     }
@@ -948,7 +948,7 @@ namespace FM_Library
             }
 
 
-            return num;
+            return pointNum;
         }
 
         /// <summary>
