@@ -310,10 +310,10 @@ namespace FM_Library
             return result;
         }
 
-        private fmAlarms createPostAlarm(fmObject obj, Terminal_Paket start, Terminal_Paket end, int num)
+        private fmAlarms createPostAlarm(fmObject obj, Terminal_Paket start, Terminal_Paket end, int alarmNumber)
         {
             fmAlarms a = new fmAlarms();
-            a.Uid = num;
+            a.Uid = alarmNumber;
             a.AlarmText = alarmText();
             a.ATime = start.Time;
             a.ZTime = end.Time;

@@ -63,29 +63,29 @@ namespace FM_Library
         catch { conn = null; conn = new MySqlConnection((fmServer.getConnectionString())); conn.Open(); }
         
         DataTable dt = new DataTable();
-        DataTable dt1 = new DataTable();
+        DataTable alarmTable = new DataTable();
 
         MySqlDataAdapter conn_da = new MySqlDataAdapter("", conn);
         try {
-          conn_da.SelectCommand.CommandText = String.Format("select * from fm_alarms where uid={0}", Uid); conn_da.Fill(dt1);
+          conn_da.SelectCommand.CommandText = String.Format("select * from fm_alarms where uid={0}", Uid); conn_da.Fill(alarmTable);
         } finally {
           if (conn_da != null) conn_da.Dispose();
         }
-        if (dt1 == null) { fmServer.AddToLog("laod alarm. dt==null"); return ret; }
-        if (dt1.Rows.Count == 0) return ret;
+        if (alarmTable == null) { fmServer.AddToLog("laod alarm. dt==null"); return ret; }
+        if (alarmTable.Rows.Count == 0) return ret;
 
         /*aend,zend,alarmtext,objectid*/
-        if (dt1.Rows[0]["aend"] != null) long.TryParse(dt1.Rows[0]["aend"].ToString(), out AEnd); 
-        if (dt1.Rows[0]["zend"] != null) long.TryParse(dt1.Rows[0]["zend"].ToString(), out ZEnd); 
-        if (dt1.Rows[0]["alarmtext"] != null) AlarmText = dt1.Rows[0]["alarmtext"].ToString();
-        try { Flag = (fmAlarmTypeEnum)int.Parse(dt1.Rows[0]["flag"].ToString()); } catch { }
-        if (dt1.Rows[0]["isfixed"] != null) int.TryParse(dt1.Rows[0]["isfixed"].ToString(), out IsFixed); 
+        if (alarmTable.Rows[0]["aend"] != null) long.TryParse(alarmTable.Rows[0]["aend"].ToString(), out AEnd); 
+        if (alarmTable.Rows[0]["zend"] != null) long.TryParse(alarmTable.Rows[0]["zend"].ToString(), out ZEnd); 
+        if (alarmTable.Rows[0]["alarmtext"] != null) AlarmText = alarmTable.Rows[0]["alarmtext"].ToString();
+        try { Flag = (fmAlarmTypeEnum)int.Parse(alarmTable.Rows[0]["flag"].ToString()); } catch { }
+        if (alarmTable.Rows[0]["isfixed"] != null) int.TryParse(alarmTable.Rows[0]["isfixed"].ToString(), out IsFixed); 
         // A direct cast that needs the column to arrive as a 64-bit integer; any other type throws
         // and the load fails.
-        if (dt1.Rows[0]["objectid"] != null) ObjectId = (long)dt1.Rows[0]["objectid"];
+        if (alarmTable.Rows[0]["objectid"] != null) ObjectId = (long)alarmTable.Rows[0]["objectid"];
       
-        if (dt1.Rows[0]["cerbergrpid"] != null) long.TryParse(dt1.Rows[0]["cerbergrpid"].ToString(), out this.cerberGroupId); 
-        if (dt1.Rows[0]["cerberoprid"] != null && dt1.Rows[0]["cerberoprid"] != DBNull.Value) this.cerberOperatorId = Convert.ToInt64(dt1.Rows[0]["cerberoprid"]);
+        if (alarmTable.Rows[0]["cerbergrpid"] != null) long.TryParse(alarmTable.Rows[0]["cerbergrpid"].ToString(), out this.cerberGroupId); 
+        if (alarmTable.Rows[0]["cerberoprid"] != null && alarmTable.Rows[0]["cerberoprid"] != DBNull.Value) this.cerberOperatorId = Convert.ToInt64(alarmTable.Rows[0]["cerberoprid"]);
 
         // The object is needed for its IMEI, which names the per-object table fm_a<imei> queried
         // below.
@@ -94,9 +94,9 @@ namespace FM_Library
         string imei = obj.IMEI;
 
 
-        if (dt1.Rows[0]["priority"] != null) Priority = (fmPriorityEnum)int.Parse(dt1.Rows[0]["priority"].ToString());
+        if (alarmTable.Rows[0]["priority"] != null) Priority = (fmPriorityEnum)int.Parse(alarmTable.Rows[0]["priority"].ToString());
 
-        long.TryParse(dt1.Rows[0]["sensorid"].ToString(), out SensorId);
+        long.TryParse(alarmTable.Rows[0]["sensorid"].ToString(), out SensorId);
 
         //Get the AlarmStart and Z times
         MySqlCommand conn_comm1;

@@ -2149,16 +2149,16 @@ namespace FM_Library
                     allarm.Uid = long.Parse(table.Rows[i]["uid"].ToString());
                     if (allarm.loadFeature(ref conn) == null)
                     {
-                        bool flag = false;
+                        bool hasSelectedObject = false;
                         foreach (long o in allarm.ObjectsId)
                         {
                             if (Objects.Contains(o))
                             {
-                                flag = true;
+                                hasSelectedObject = true;
                                 break;
                             }
                         }
-                        if (flag)
+                        if (hasSelectedObject)
                             fl.Add(allarm);
                     }
                 }
@@ -2203,16 +2203,16 @@ namespace FM_Library
                     allarm.Uid = long.Parse(table.Rows[i]["uid"].ToString());
                     if (allarm.loadFeature(ref conn) == null)
                     {
-                        bool flag = false;
+                        bool hasSelectedObject = false;
                         foreach (long o in allarm.ObjectsId)
                         {
                             if (Objects.Contains(o))
                             {
-                                flag = true;
+                                hasSelectedObject = true;
                                 break;
                             }
                         }
-                        if (flag)
+                        if (hasSelectedObject)
                             fl.Add(allarm);
                     }
                 }
@@ -2257,16 +2257,16 @@ namespace FM_Library
                     allarm.Uid = long.Parse(table.Rows[i]["uid"].ToString());
                     if (allarm.loadFeature(ref conn) == null)
                     {
-                        bool flag = false;
+                        bool hasSelectedObject = false;
                         foreach (long o in allarm.objectsUids)
                         {
                             if (Objects.Contains(o))
                             {
-                                flag = true;
+                                hasSelectedObject = true;
                                 break;
                             }
                         }
-                        if (flag)
+                        if (hasSelectedObject)
                             fl.Add(allarm);
                     }
                 }

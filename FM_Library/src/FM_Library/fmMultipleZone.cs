@@ -156,16 +156,16 @@ namespace FM_Library
                 UserGroupId = Int64.Parse(dt.Rows[0]["groupid"].ToString());
                 using (MySqlDataAdapter da = new MySqlDataAdapter(string.Format("select objid from fm_multalarmobject where alarmfid={0}", Uid), conn))
                 {
-                    DataTable dt2 = new DataTable();
-                    da.Fill(dt2);
+                    DataTable objectsTable = new DataTable();
+                    da.Fill(objectsTable);
                     objectsUids.Clear();
-                    for (int i = 0; i < dt2.Rows.Count; i++)
+                    for (int i = 0; i < objectsTable.Rows.Count; i++)
                     {
                         try
                         {
                             // A row whose objid does not cast to Int64 is skipped silently and is
                             // not reported.
-                            objectsUids.Add((Int64)dt2.Rows[i]["objid"]);
+                            objectsUids.Add((Int64)objectsTable.Rows[i]["objid"]);
                         }
                         catch { }
                     }
@@ -173,18 +173,18 @@ namespace FM_Library
                 //Загрузим привязку к зонам.
                 using (MySqlDataAdapter da = new MySqlDataAdapter(string.Format("select * from fm_multalarmzones where alarmfid={0}", Uid), conn))
                 {
-                    DataTable dt2 = new DataTable();
-                    da.Fill(dt2);
+                    DataTable zonesTable = new DataTable();
+                    da.Fill(zonesTable);
                     agroZonesItems.Clear();
                     zonesItems.Clear();
-                    for (int i = 0; i < dt2.Rows.Count; i++)
+                    for (int i = 0; i < zonesTable.Rows.Count; i++)
                     {
                         try
                         {
                             // This local shadows the feature's own Uid field inside the loop, so
                             // only the zone gets this value.
-                            Int64 Uid = (Int64)dt2.Rows[i]["zoneid"];
-                            if (dt2.Rows[i]["zonetype"].ToString() == "0")
+                            Int64 Uid = (Int64)zonesTable.Rows[i]["zoneid"];
+                            if (zonesTable.Rows[i]["zonetype"].ToString() == "0")
                             {
                                 fmAlarmFeature item=new fmAlarmFeature ();
                                 item.Uid = Uid;
@@ -193,7 +193,7 @@ namespace FM_Library
                                 if (item.loadFeature(ref conn) == null)
                                     zonesItems.Add(item);
                             }
-                            if (dt2.Rows[i]["zonetype"].ToString() == "1")
+                            if (zonesTable.Rows[i]["zonetype"].ToString() == "1")
                             {
                                 fmAgroZone item=new fmAgroZone ();
                                 item.Uid = Uid;
@@ -641,7 +641,7 @@ namespace FM_Library
         /// <summary>
         /// Формирование тревоги по пакетам начала и конца нарушения.
         /// </summary>
-        private fmAlarms createPostAlarm(fmObject obj, Terminal_Paket startTp, Terminal_Paket endTp, string AlarmText, int num, MySqlConnection conn)
+        private fmAlarms createPostAlarm(fmObject obj, Terminal_Paket startTp, Terminal_Paket endTp, string AlarmText, int alarmNumber, MySqlConnection conn)
         {
             fmAlarms Alarm = new fmAlarms();
             Alarm.AlarmText = AlarmText;
@@ -652,7 +652,7 @@ namespace FM_Library
             Alarm.ObjectId = obj.Uid;
             Alarm.Priority = prior;
             Alarm.SensorId = Uid;
-            Alarm.Uid = num;
+            Alarm.Uid = alarmNumber;
             Alarm.ZTime = endTp.Time;
             try
             {

@@ -100,14 +100,14 @@ namespace FM_Library
                     AddToLog("Зарегистрированы объекты, не разрешенные лицензией. Данные объекты обрабатываться не будут.");
 
                 // кэшируем объекты мониторинга
-                DateTime dt1 = DateTime.Now;
+                DateTime cacheStart = DateTime.Now;
                 AddToLog("Начало кэширования объектов.");
                 // Lets the form repaint and show the log line before the object cache load, which
                 // can be long.
                 Application.DoEvents();
                 allObjectgroups = new fmObjectGroupsGroup();
                 allObjectgroups.loadAllGroups(ref Connection, true, false);
-                AddToLog(string.Format("Кэширование объектов завершено (Время кэширования: {0}).", DateTime.Now - dt1));
+                AddToLog(string.Format("Кэширование объектов завершено (Время кэширования: {0}).", DateTime.Now - cacheStart));
 
                 #region Регистрация каналов
                 // Channels must be registered before this object is marshalled as "Server". A
@@ -812,19 +812,19 @@ namespace FM_Library
                 Stream newStream = request.GetRequestStream();
                 newStream.Write(byte1, 0, byte1.Length);
 
-                string reader;
+                string replyXml;
                 HttpWebResponse httpResponse = (HttpWebResponse)request.GetResponse();
                 using (Stream stream = httpResponse.GetResponseStream())
                 {
                     using (TextReader tr = new StreamReader(stream))
                     {
-                        reader = tr.ReadToEnd();
+                        replyXml = tr.ReadToEnd();
                     }
                 }
 
-                StringReader reader2 = new StringReader(reader);
+                StringReader replyReader = new StringReader(replyXml);
                 System.Xml.Serialization.XmlSerializer serializer2 = new System.Xml.Serialization.XmlSerializer(typeof(fmIngitAddressByCoordReplyInfoClass));
-                fmIngitAddressByCoordReplyInfoClass b = (fmIngitAddressByCoordReplyInfoClass)serializer2.Deserialize(reader2);
+                fmIngitAddressByCoordReplyInfoClass b = (fmIngitAddressByCoordReplyInfoClass)serializer2.Deserialize(replyReader);
                 if (b != null)
                 {
                     address = b.address;
@@ -884,19 +884,19 @@ namespace FM_Library
                     newStream.Write(byte1, 0, byte1.Length);
 
 
-                    string reader;
+                    string replyXml;
                     HttpWebResponse httpResponse = (HttpWebResponse)request.GetResponse();
                     using (Stream stream = httpResponse.GetResponseStream())
                     {
                         using (TextReader tr = new StreamReader(stream))
                         {
-                            reader = tr.ReadToEnd();
+                            replyXml = tr.ReadToEnd();
                         }
                     }
 
-                    StringReader reader2 = new StringReader(reader);
+                    StringReader replyReader = new StringReader(replyXml);
                     System.Xml.Serialization.XmlSerializer serializer2 = new System.Xml.Serialization.XmlSerializer(typeof(fmIngitAddressReplyInfoClass));
-                    fmIngitAddressReplyInfoClass d = (fmIngitAddressReplyInfoClass)serializer2.Deserialize(reader2);
+                    fmIngitAddressReplyInfoClass d = (fmIngitAddressReplyInfoClass)serializer2.Deserialize(replyReader);
                     if (d != null)
                     {
                         lat = d.Lat;

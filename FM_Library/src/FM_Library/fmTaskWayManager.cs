@@ -68,13 +68,13 @@ namespace FM_Library
             try
             {
                 bool firstCycle = false;
-                bool flag=false;
+                bool nothingExpired=false;
                 // After each RemoveAt the scan starts again from index 0, so removing an item
                 // never skips the entry that follows it. The loop ends only after a full pass in
                 // which nothing expired.
                 while (!firstCycle)
                 {
-                    flag = true;
+                    nothingExpired = true;
                     for (int i = 0; i < currentTasks.Count; i++)
                     {
                         if (DateTime.Now.ToUniversalTime() > currentTasks[i].stopTime)
@@ -92,11 +92,11 @@ namespace FM_Library
                                 updateTask(currentTasks[i]);
                             }
                             currentTasks.RemoveAt(i);
-                            flag = false;
+                            nothingExpired = false;
                             break;
                         }
                     }
-                    firstCycle = flag;
+                    firstCycle = nothingExpired;
                 }
             }
             catch (Exception ex)

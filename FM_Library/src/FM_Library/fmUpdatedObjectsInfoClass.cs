@@ -18,21 +18,21 @@ namespace FM_Library
         /// </summary>
         public bool allowToAdd(fmUser user)
         {
-            bool flag = false;
+            bool allowed = false;
             if (this.Object == null)
             {
-                return flag;
+                return allowed;
             }
             try
             {
                 switch (this.ObjectType)
                 {
                     case fmUserActionObjectTypeEnum.OT_Terminal:
-                        flag = this.checkTerminal(user, (fmObject) this.Object);
+                        allowed = this.checkTerminal(user, (fmObject) this.Object);
                         break;
 
                     case fmUserActionObjectTypeEnum.OT_UserObject:
-                        flag = this.checkUserObject(user, (UserObjectClass) this.Object);
+                        allowed = this.checkUserObject(user, (UserObjectClass) this.Object);
                         break;
                 }
             }
@@ -41,26 +41,26 @@ namespace FM_Library
                 // A failed cast or a null group throws here; the error is reported and the user is
                 // simply not notified.
                 fmServer.OnError(exception);
-                flag = false;
+                allowed = false;
             }
-            return flag;
+            return allowed;
         }
 
         private bool checkTerminal(fmUser user, fmObject obj)
         {
-            bool flag = false;
+            bool allowed = false;
             // A terminal is visible only when its group is one of the groups listed in the user's
             // parent group.
             if (user.ParentGroup.GroupsId.Contains(obj.GroupId))
             {
-                flag = true;
+                allowed = true;
             }
-            return flag;
+            return allowed;
         }
 
         private bool checkUserObject(fmUser user, UserObjectClass obj)
         {
-            bool flag = false;
+            bool allowed = false;
             // Objects shared with everyone skip the group check.
             if (obj.VisibleToAll)
             {
@@ -68,9 +68,9 @@ namespace FM_Library
             }
             if (user.ParentGroup.GroupsId.Contains(obj.GroupId))
             {
-                flag = true;
+                allowed = true;
             }
-            return flag;
+            return allowed;
         }
     }
 }
