@@ -660,7 +660,7 @@ namespace FM_Library
 
             string setstr = @"insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid,zend) values ({0},{1},@alarmtext,{2},{3},{4},{5})";
 
-            string query = string.Format(setstr, this.fmObjectId, CoordId, (int)pr, 4, SensorId, CoordId);
+            string query = string.Format(setstr, this.fmObjectId, CoordId, (int)pr, (int)fmAlarmTypeEnum.AT_Sensor, SensorId, CoordId);
 
             MySqlCommand command = new MySqlCommand(query, conn);
             command.Parameters.AddWithValue("@alarmtext", message ?? "");
@@ -695,12 +695,12 @@ namespace FM_Library
             if (ZCoordId != null && ZCoordId != DBNull.Value)
             {
                 string setstr = @"insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid,zend) values ({0},{1},@alarmtext,{2},{3},{4},{5})";
-                query = string.Format(setstr, this.fmObjectId, ACoordId, (int)pr, 4, SensorId, ZCoordId);
+                query = string.Format(setstr, this.fmObjectId, ACoordId, (int)pr, (int)fmAlarmTypeEnum.AT_Sensor, SensorId, ZCoordId);
             }
             else
             {
                 string setstr = @"insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid) values ({0},{1},@alarmtext,{2},{3},{4})";
-                query = string.Format(setstr, this.fmObjectId, ACoordId, (int)pr, 4, SensorId);
+                query = string.Format(setstr, this.fmObjectId, ACoordId, (int)pr, (int)fmAlarmTypeEnum.AT_Sensor, SensorId);
             }
 
 

@@ -1055,7 +1055,7 @@ namespace FM_Library
         {
             // flag 4 marks an alarm written from archived data. Its start and end are the same
             // coordinate, so it is a closed one-point alarm.
-            String query = String.Format("insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid,zend) values ({0},{1},@alarmtext,{2},{3},{4},{5})", fmObjectId, CoordId, (int)pr, 4, SensorId, CoordId);
+            String query = String.Format("insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid,zend) values ({0},{1},@alarmtext,{2},{3},{4},{5})", fmObjectId, CoordId, (int)pr, (int)fmAlarmTypeEnum.AT_Sensor, SensorId, CoordId);
             MySqlCommand command = new MySqlCommand(query, conn);
             command.Parameters.AddWithValue("@alarmtext", this.TextOnAlarm ?? String.Empty);
             if (conn.State == ConnectionState.Closed) conn.Open();
@@ -1078,9 +1078,9 @@ namespace FM_Library
             // A null (or database NULL) end coordinate leaves zend unset, so the copied alarm
             // stays open.
             if (ZCoordId != null && ZCoordId != DBNull.Value)
-                query = String.Format("insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid,zend) values ({0},{1},@alarmtext,{2},{3},{4},{5})", fmObjectId, ACoordId, (int)pr, 4, SensorId, ZCoordId);
+                query = String.Format("insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid,zend) values ({0},{1},@alarmtext,{2},{3},{4},{5})", fmObjectId, ACoordId, (int)pr, (int)fmAlarmTypeEnum.AT_Sensor, SensorId, ZCoordId);
             else
-                query = String.Format("insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid) values ({0},{1},@alarmtext,{2},{3},{4})", fmObjectId, ACoordId, (int)pr, 4, SensorId);
+                query = String.Format("insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid) values ({0},{1},@alarmtext,{2},{3},{4})", fmObjectId, ACoordId, (int)pr, (int)fmAlarmTypeEnum.AT_Sensor, SensorId);
             MySqlCommand command = new MySqlCommand(query, conn);
             command.Parameters.AddWithValue("@alarmtext", alarmText ?? String.Empty);
             if (conn.State == ConnectionState.Closed) conn.Open();

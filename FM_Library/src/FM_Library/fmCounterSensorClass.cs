@@ -750,7 +750,7 @@ namespace FM_Library
             string Sql = string.Format
                       ("insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid,zend)" +
                           " values ({0},{1},@alarmtext,{2},{3},{4},{5})",
-                          fmObjectId, CoordId, (int)pr, 4, SensorId, CoordId);
+                          fmObjectId, CoordId, (int)pr, (int)fmAlarmTypeEnum.AT_Sensor, SensorId, CoordId);
             MySqlCommand Cmd = new MySqlCommand(Sql, conn);
             Cmd.Parameters.AddWithValue("@alarmtext", message ?? "");
 
@@ -786,11 +786,11 @@ namespace FM_Library
             // NULL leaves zend to its column default.
             if (ZCoordId != null && !(ZCoordId is DBNull))
             {
-                Sql = string.Format("insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid,zend) values ({0},{1},@alarmtext,{2},{3},{4},{5})", fmObjectId, ACoordId, (int)pr, 4, SensorId, ZCoordId);
+                Sql = string.Format("insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid,zend) values ({0},{1},@alarmtext,{2},{3},{4},{5})", fmObjectId, ACoordId, (int)pr, (int)fmAlarmTypeEnum.AT_Sensor, SensorId, ZCoordId);
             }
             else
             {
-                Sql = string.Format("insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid) values ({0},{1},@alarmtext,{2},{3},{4})", fmObjectId, ACoordId, (int)pr, 4, SensorId);
+                Sql = string.Format("insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid) values ({0},{1},@alarmtext,{2},{3},{4})", fmObjectId, ACoordId, (int)pr, (int)fmAlarmTypeEnum.AT_Sensor, SensorId);
             }
             MySqlCommand Cmd = new MySqlCommand(Sql, conn);
             Cmd.Parameters.AddWithValue("@alarmtext", alarmText ?? "");

@@ -671,7 +671,7 @@ namespace FM_Library
             string sql = "insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid,zend) values " +
                 "({0},{1},@alarmtext,{2},{3},{4},{5})";
 
-            string query = String.Format(sql, fmObjectId, CoordId, (int)pr, 4, SensorId, CoordId);
+            string query = String.Format(sql, fmObjectId, CoordId, (int)pr, (int)fmAlarmTypeEnum.AT_Sensor, SensorId, CoordId);
 
             MySql.Data.MySqlClient.MySqlCommand comm = new MySql.Data.MySqlClient.MySqlCommand(query, conn);
             comm.Parameters.AddWithValue("@alarmtext", message ?? "");
@@ -711,13 +711,13 @@ namespace FM_Library
             {
                 sql = "insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid,zend) values " +
                     "({0},{1},@alarmtext,{2},{3},{4},{5})";
-                sql = String.Format(sql, fmObjectId, ACoordId, (int)pr, 4, SensorId, ZCoordId);
+                sql = String.Format(sql, fmObjectId, ACoordId, (int)pr, (int)fmAlarmTypeEnum.AT_Sensor, SensorId, ZCoordId);
             }
             else
             {
                 sql = "insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid) values " +
                     "({0},{1},@alarmtext,{2},{3},{4})";
-                sql = String.Format(sql, fmObjectId, ACoordId, (int)pr, 4, SensorId);
+                sql = String.Format(sql, fmObjectId, ACoordId, (int)pr, (int)fmAlarmTypeEnum.AT_Sensor, SensorId);
             }
             MySql.Data.MySqlClient.MySqlCommand comm = new MySql.Data.MySqlClient.MySqlCommand(sql, conn);
             comm.Parameters.AddWithValue("@alarmtext", alarmText ?? "");

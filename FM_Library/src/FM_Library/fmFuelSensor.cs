@@ -666,7 +666,7 @@ namespace FM_Library
             // The alarm opens and closes at the same coordinate: aend and zend are both CoordId,
             // and flag is 4. The alarm text is the message left by the latest checkAlarm call.
             string query = "insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid,zend) values ({0},{1},@alarmtext,{3},{4},{5},{6})";
-            string command = String.Format(query, fmObjectId, CoordId, message, (int)pr, 4, SensorId, CoordId);
+            string command = String.Format(query, fmObjectId, CoordId, message, (int)pr, (int)fmAlarmTypeEnum.AT_Sensor, SensorId, CoordId);
             MySqlCommand comm = new MySqlCommand(command, conn);
             comm.Parameters.AddWithValue("@alarmtext", message ?? "");
             if (conn.State == System.Data.ConnectionState.Closed) conn.Open();
@@ -702,12 +702,12 @@ namespace FM_Library
             if (ZCoordId != null && ZCoordId != DBNull.Value)
             {
                 query = "insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid,zend) values ({0},{1},@alarmtext,{3},{4},{5},{6})";
-                command = String.Format(query, fmObjectId, ACoordId, alarmText, (int)pr, 4, SensorId,ZCoordId);
+                command = String.Format(query, fmObjectId, ACoordId, alarmText, (int)pr, (int)fmAlarmTypeEnum.AT_Sensor, SensorId,ZCoordId);
             }
             else
             {
                 query = "insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid) values ({0},{1},@alarmtext,{3},{4},{5})";
-                command = String.Format(query, fmObjectId, ACoordId, alarmText, (int)pr, 4, SensorId);
+                command = String.Format(query, fmObjectId, ACoordId, alarmText, (int)pr, (int)fmAlarmTypeEnum.AT_Sensor, SensorId);
             }
                 
             MySqlCommand comm = new MySqlCommand(command, conn);

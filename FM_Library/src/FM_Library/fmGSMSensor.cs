@@ -389,7 +389,7 @@ namespace FM_Library
                 message = TextOnAlarm;
 
             String sql = String.Format("insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid,zend) values ({0},{1},@alarmtext,{2},{3},{4},{5})",
-                fmObjectId, CoordId, (int)pr, 4, SensorId, CoordId);
+                fmObjectId, CoordId, (int)pr, (int)fmAlarmTypeEnum.AT_Sensor, SensorId, CoordId);
 
             MySqlCommand cmd = new MySqlCommand(sql, conn);
             cmd.Parameters.AddWithValue("@alarmtext", message ?? "");
@@ -421,12 +421,12 @@ namespace FM_Library
             if (ZCoordId != null && ZCoordId != DBNull.Value)
             {
                 sql = String.Format("insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid,zend) values ({0},{1},@alarmtext,{2},{3},{4},{5})",
-                    fmObjectId, ACoordId, (int)pr, 4, SensorId, ZCoordId);
+                    fmObjectId, ACoordId, (int)pr, (int)fmAlarmTypeEnum.AT_Sensor, SensorId, ZCoordId);
             }
             else
             {
                 sql = String.Format("insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid) values ({0},{1},@alarmtext,{2},{3},{4})",
-                    fmObjectId, ACoordId, (int)pr, 4, SensorId);
+                    fmObjectId, ACoordId, (int)pr, (int)fmAlarmTypeEnum.AT_Sensor, SensorId);
             }
 
             MySqlCommand cmd = new MySqlCommand(sql, conn);
@@ -500,7 +500,7 @@ namespace FM_Library
 
                 //создаем новую тревогу
                 sql = String.Format("insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid) values ({0},{1},@alarmtext,{2},{3},{4})",
-                obj.Uid, coordID, (int)pr, 4, SensorId);
+                obj.Uid, coordID, (int)pr, (int)fmAlarmTypeEnum.AT_Sensor, SensorId);
                 
                 cmd.CommandText = sql;
                 cmd.Parameters.AddWithValue("@alarmtext", alarmMessage ?? "");

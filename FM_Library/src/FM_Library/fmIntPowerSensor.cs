@@ -342,7 +342,7 @@ namespace FM_Library
             //Начинаем и закрываем сразу же
             //Создаем новое событие
             string scmd1 = "insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid,zend) values ({0},{1},@alarmtext,{2},{3},{4},{5})";
-            string scmd = string.Format(scmd1, new object[] { fmObjectId, CoordId, (int)pr, 4, SensorId, CoordId });
+            string scmd = string.Format(scmd1, new object[] { fmObjectId, CoordId, (int)pr, (int)fmAlarmTypeEnum.AT_Sensor, SensorId, CoordId });
 
             MySqlCommand cmd = new MySqlCommand(scmd, conn);
             cmd.Parameters.AddWithValue("@alarmtext", message);
@@ -372,12 +372,12 @@ namespace FM_Library
             if (ZCoordId != null && ZCoordId != DBNull.Value)
             {
                 string scmd1 = "insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid,zend) values ({0},{1},@alarmtext,{2},{3},{4},{5})";
-                scmd = string.Format(scmd1, new object[] { fmObjectId, ACoordId, (int)pr, 4, SensorId, ZCoordId });
+                scmd = string.Format(scmd1, new object[] { fmObjectId, ACoordId, (int)pr, (int)fmAlarmTypeEnum.AT_Sensor, SensorId, ZCoordId });
             }
             else
             {
                 string scmd1 = "insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid) values ({0},{1},@alarmtext,{2},{3},{4})";
-                scmd = string.Format(scmd1, new object[] { fmObjectId, ACoordId, (int)pr, 4, SensorId });
+                scmd = string.Format(scmd1, new object[] { fmObjectId, ACoordId, (int)pr, (int)fmAlarmTypeEnum.AT_Sensor, SensorId });
             }
             MySqlCommand cmd = new MySqlCommand(scmd, conn);
             cmd.Parameters.AddWithValue("@alarmtext", alarmText);

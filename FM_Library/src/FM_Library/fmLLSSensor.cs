@@ -575,7 +575,7 @@ namespace FM_Library
             // aend and zend get the same coordinate, so the alarm is closed from the start. The
             // flag is 4, and the text comes from message, which checkAlarm set.
             string query = "insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid,zend) values ({0},{1},@alarmtext,{3},{4},{5},{6})";
-            string sql = String.Format(query, fmObjectId, CoordId, "", (int)pr, 4, SensorId, CoordId);
+            string sql = String.Format(query, fmObjectId, CoordId, "", (int)pr, (int)fmAlarmTypeEnum.AT_Sensor, SensorId, CoordId);
             MySqlCommand cmd1 = new MySqlCommand(sql, conn);
             cmd1.Parameters.AddWithValue("@alarmtext", message ?? "");
             if (conn.State == ConnectionState.Closed)
@@ -611,12 +611,12 @@ namespace FM_Library
             if (ZCoordId != null && ZCoordId != DBNull.Value)
             {
                 query = "insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid,zend) values ({0},{1},@alarmtext,{3},{4},{5},{6})";
-                query = String.Format(query, fmObjectId, ACoordId, "", (int)pr, 4, SensorId, ZCoordId);
+                query = String.Format(query, fmObjectId, ACoordId, "", (int)pr, (int)fmAlarmTypeEnum.AT_Sensor, SensorId, ZCoordId);
             }
             else
             {
                 query = "insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid) values ({0},{1},@alarmtext,{3},{4},{5})";
-                query = String.Format(query, fmObjectId, ACoordId, "", (int)pr, 4, SensorId);
+                query = String.Format(query, fmObjectId, ACoordId, "", (int)pr, (int)fmAlarmTypeEnum.AT_Sensor, SensorId);
             }
             MySqlCommand cmd1 = new MySqlCommand(query, conn);
             cmd1.Parameters.AddWithValue("@alarmtext", alarmText ?? "");

@@ -500,7 +500,7 @@ namespace FM_Library
                 // The opening coordinate is stored in aend; closeAlarm later writes the closing
                 // one to zend.
                 string sql = string.Format("insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid) values ({0},{1},'{2}',{3},{4},{5})",
-                    obj.Uid, CoordId, "Выход за границы охранного объекта!", (int)pr, 13, Uid);
+                    obj.Uid, CoordId, "Выход за границы охранного объекта!", (int)pr, (int)fmAlarmTypeEnum.AT_MultAlarmZone, Uid);
                 using (MySqlCommand cmd = new MySqlCommand(sql, conn))
                 {
                     cmd.ExecuteNonQuery();

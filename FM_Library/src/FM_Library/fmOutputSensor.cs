@@ -346,7 +346,7 @@ namespace FM_Library
             string query = "insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid,zend) values ({0},{1},@alarmtext,{2},{3},{4},{5})";
             // Flag 4 marks alarms created this way; start and end are both CoordId, so the alarm
             // is already closed.
-            string q = string.Format(query, this.fmObjectId, /*coordid*/ CoordId, (int)pr, 4, SensorId, CoordId);
+            string q = string.Format(query, this.fmObjectId, /*coordid*/ CoordId, (int)pr, (int)fmAlarmTypeEnum.AT_Sensor, SensorId, CoordId);
             MySqlCommand cmd = new MySqlCommand(q, conn);
             cmd.Parameters.AddWithValue("@alarmtext", message ?? "");
             if (conn.State == System.Data.ConnectionState.Closed)
@@ -371,12 +371,12 @@ namespace FM_Library
             if (ZCoordId != null && ZCoordId != DBNull.Value)
             {
                 query = "insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid,zend) values ({0},{1},@alarmtext,{2},{3},{4},{5})";
-                query = string.Format(query, this.fmObjectId, /*coordid*/ ACoordId, (int)pr, 4, SensorId, ZCoordId);
+                query = string.Format(query, this.fmObjectId, /*coordid*/ ACoordId, (int)pr, (int)fmAlarmTypeEnum.AT_Sensor, SensorId, ZCoordId);
             }
             else
             {
                 query = "insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid) values ({0},{1},@alarmtext,{2},{3},{4})";
-                query = string.Format(query, this.fmObjectId, /*coordid*/ ACoordId, (int)pr, 4, SensorId);
+                query = string.Format(query, this.fmObjectId, /*coordid*/ ACoordId, (int)pr, (int)fmAlarmTypeEnum.AT_Sensor, SensorId);
             }
             MySqlCommand cmd = new MySqlCommand(query, conn);
             cmd.Parameters.AddWithValue("@alarmtext", alarmText ?? "");

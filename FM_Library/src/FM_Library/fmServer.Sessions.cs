@@ -381,13 +381,13 @@ namespace FM_Library
                     lastCoordId = (long)id;
                 }
                 cmd1.CommandText = string.Format("insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid) values ({0},{1},@alarmtext,{2},{3},{4})",
-                     Obj.Uid, lastCoordId, 5, 5, Cmd.Uid);
+                     Obj.Uid, lastCoordId, (int)fmPriorityEnum.P_Normal, (int)fmAlarmTypeEnum.AT_Command, Cmd.Uid);
                 if (Cmd.ChannelType == fmCommandChannelEnum.CC_SMS)
                 {
                     fmPriorityEnum pr = fmPriorityEnum.P_Normal;
                     if (!ok) pr = fmPriorityEnum.P_Critical;
                     cmd1.CommandText = string.Format("insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid,zend) values ({0},{1},@alarmtext,{2},{3},{4},{1})",
-                        Obj.Uid, lastCoordId, (int)pr, 5, Cmd.Uid);
+                        Obj.Uid, lastCoordId, (int)pr, (int)fmAlarmTypeEnum.AT_Command, Cmd.Uid);
                 }
                 cmd1.Parameters.AddWithValue("@alarmtext", "Посылка команды " + Cmd.Description);
                 cmd1.ExecuteNonQuery();

@@ -378,7 +378,7 @@ namespace FM_Library
 
             string query = "insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid,zend) " +
                                    " values ({0},{1},@alarmtext,{2},{3},{4},{5})";
-            query = string.Format(query, fmObjectId, CoordId, (int)pr, 4, SensorId,CoordId);
+            query = string.Format(query, fmObjectId, CoordId, (int)pr, (int)fmAlarmTypeEnum.AT_Sensor, SensorId,CoordId);
 
             MySql.Data.MySqlClient.MySqlCommand cmd = new MySql.Data.MySqlClient.MySqlCommand(query, conn);
             cmd.Parameters.AddWithValue("@alarmtext", TextOnAlarm);
@@ -421,13 +421,13 @@ namespace FM_Library
             {
                 query = "insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid,zend) " +
                                    " values ({0},{1},@alarmtext,{2},{3},{4},{5})";
-                query = string.Format(query, fmObjectId, ACoordId, (int)pr, 4, SensorId,zvalue);
+                query = string.Format(query, fmObjectId, ACoordId, (int)pr, (int)fmAlarmTypeEnum.AT_Sensor, SensorId,zvalue);
             }
             else
             {
                 query = "insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid) " +
                         " values ({0},{1},@alarmtext,{2},{3},{4})";
-                query = string.Format(query, fmObjectId, ACoordId, (int)pr, 4, SensorId);
+                query = string.Format(query, fmObjectId, ACoordId, (int)pr, (int)fmAlarmTypeEnum.AT_Sensor, SensorId);
             
             }
 
@@ -544,7 +544,7 @@ namespace FM_Library
            //добавляем в fm_alarms пока без aend
            string query = "insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid) " +
                   " values ({0},{1},@alarmtext,{2},{3},{4})";
-           query = string.Format(query, fmObjectId, CoordId, (int)pr, 4, SensorId);
+           query = string.Format(query, fmObjectId, CoordId, (int)pr, (int)fmAlarmTypeEnum.AT_Sensor, SensorId);
            MySql.Data.MySqlClient.MySqlCommand cmd = new MySql.Data.MySqlClient.MySqlCommand(query, conn);
            cmd.Parameters.AddWithValue("@alarmtext", message);
            cmd.ExecuteNonQuery();

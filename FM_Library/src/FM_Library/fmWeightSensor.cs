@@ -612,7 +612,7 @@ namespace FM_Library
         {
             // aend and zend are both CoordId, so the alarm is created already closed at a single
             // point.
-            string commandText = string.Format("insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid,zend) values ({0},{1},@alarmtext,{2},{3},{4},{5})", new object[] { base.fmObjectId, CoordId, (int)pr, 4, base.SensorId, CoordId});
+            string commandText = string.Format("insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid,zend) values ({0},{1},@alarmtext,{2},{3},{4},{5})", new object[] { base.fmObjectId, CoordId, (int)pr, (int)fmAlarmTypeEnum.AT_Sensor, base.SensorId, CoordId});
             MySqlCommand command = new MySqlCommand(commandText, conn);
             command.Parameters.AddWithValue("@alarmtext", this.message ?? "");
             if (conn.State == ConnectionState.Closed)
@@ -643,11 +643,11 @@ namespace FM_Library
             string commandText = "";
             if (ZCoordId != null && ZCoordId != DBNull.Value)
             {
-                commandText = string.Format("insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid,zend) values ({0},{1},@alarmtext,{2},{3},{4},{5})", new object[] { base.fmObjectId, ACoordId, (int)pr, 4, base.SensorId, ZCoordId});
+                commandText = string.Format("insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid,zend) values ({0},{1},@alarmtext,{2},{3},{4},{5})", new object[] { base.fmObjectId, ACoordId, (int)pr, (int)fmAlarmTypeEnum.AT_Sensor, base.SensorId, ZCoordId});
             }
             else
             {
-                commandText = string.Format("insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid) values ({0},{1},@alarmtext,{2},{3},{4})", new object[] { base.fmObjectId, ACoordId, (int)pr, 4, base.SensorId });
+                commandText = string.Format("insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid) values ({0},{1},@alarmtext,{2},{3},{4})", new object[] { base.fmObjectId, ACoordId, (int)pr, (int)fmAlarmTypeEnum.AT_Sensor, base.SensorId });
             }
             MySqlCommand command = new MySqlCommand(commandText, conn);
             command.Parameters.AddWithValue("@alarmtext", alarmText ?? "");
