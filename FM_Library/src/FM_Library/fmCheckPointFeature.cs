@@ -804,8 +804,7 @@ namespace FM_Library
                     cmd.Parameters.AddWithValue("@alarmtext", al_text ?? "");
                     cmd.ExecuteNonQuery();
                     cmd.CommandText = "select LAST_INSERT_ID()";
-                    long id = Convert.ToInt64(cmd.ExecuteScalar());
-                    long alarmId = id;
+                    long alarmId = Convert.ToInt64(cmd.ExecuteScalar());
                     // Each alarm keeps its list of coordinates in a separate table per device,
                     // named from the object's IMEI.
                     query = "insert into fm_a{0} (alarmid,coordid,eventtime) values({1},{2},'{3}')";
@@ -839,8 +838,7 @@ namespace FM_Library
                     cmd.Parameters.AddWithValue("@alarmtext", al_text ?? "");
                     cmd.ExecuteNonQuery();
                     cmd.CommandText = "select LAST_INSERT_ID()";
-                    long id = Convert.ToInt64(cmd.ExecuteScalar());
-                    long alarmId = id;
+                    long alarmId = Convert.ToInt64(cmd.ExecuteScalar());
                     query = "insert into fm_a{0} (alarmid,coordid,eventtime) values({1},{2},'{3}')";
                     query = string.Format(query, CurrObj.IMEI, alarmId, CoordId, EvTime.ToString(fmServer.DateTimeFormat));
                     cmd.CommandText = query;
@@ -871,8 +869,7 @@ namespace FM_Library
                     cmd.Parameters.AddWithValue("@alarmtext", al_text ?? "");
                     cmd.ExecuteNonQuery();
                     cmd.CommandText = "select LAST_INSERT_ID()";
-                    long id = Convert.ToInt64(cmd.ExecuteScalar());
-                    long alarmId = id;
+                    long alarmId = Convert.ToInt64(cmd.ExecuteScalar());
                     query = "insert into fm_a{0} (alarmid,coordid,eventtime) values({1},{2},'{3}')";
                     query = string.Format(query, CurrObj.IMEI, alarmId, CoordId, EvTime.ToString(fmServer.DateTimeFormat));
                     cmd.CommandText = query;
@@ -943,8 +940,7 @@ namespace FM_Library
                     cmd.Parameters.AddWithValue("@alarmtext", al_text ?? "");
                     cmd.ExecuteNonQuery();
                     cmd.CommandText = "select LAST_INSERT_ID()";
-                    long id = Convert.ToInt64(cmd.ExecuteScalar());
-                    long alarmId = id;
+                    long alarmId = Convert.ToInt64(cmd.ExecuteScalar());
                     query = "insert into fm_a{0} (alarmid,coordid,eventtime) values({1},{2},'{3}')";
                     query = string.Format(query, CurrObj.IMEI, alarmId, CoordId, EvTime.ToString(fmServer.DateTimeFormat));
                     cmd.CommandText = query;
@@ -1165,8 +1161,7 @@ namespace FM_Library
                     cmd.Parameters.AddWithValue("@alarmtext", al_text ?? "");
                     cmd.ExecuteNonQuery();
                     cmd.CommandText = "select LAST_INSERT_ID()";
-                    long id = Convert.ToInt64(cmd.ExecuteScalar());
-                    long alarmId = id;
+                    long alarmId = Convert.ToInt64(cmd.ExecuteScalar());
                     query = "insert into fm_a{0} (alarmid,coordid,eventtime) values({1},{2},'{3}')";
                     query = string.Format(query, CurrObj.IMEI, alarmId, aend, EvTime.ToString(fmServer.DateTimeFormat));
                     cmd.CommandText = query;

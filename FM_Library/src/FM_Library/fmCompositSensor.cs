@@ -1065,9 +1065,7 @@ namespace FM_Library
             // The new alarm uid must be read on this same connection, right after the insert,
             // because LAST_INSERT_ID is per session.
             command.CommandText = "select LAST_INSERT_ID()";
-            long id = Convert.ToInt64(command.ExecuteScalar());
-
-            long alarm_id = id;
+            long alarm_id = Convert.ToInt64(command.ExecuteScalar());
             query = String.Format("insert into fm_a{0} (alarmid,coordid,eventtime,sensorid) values({1},{2},'{3}',{4})", ObjectIMEI, alarm_id, CoordId, EvTime.ToString(fmServer.DateTimeFormat), SensorId);
             command.CommandText = query;
             command.ExecuteNonQuery();
@@ -1088,8 +1086,7 @@ namespace FM_Library
             command.Parameters.Clear();
 
             command.CommandText = "select LAST_INSERT_ID()";
-            long id = Convert.ToInt64(command.ExecuteScalar());
-            long alarm_id = id;
+            long alarm_id = Convert.ToInt64(command.ExecuteScalar());
 
 
             // This moves the point rows of the old alarm after this point to the copy, so the old

@@ -407,9 +407,7 @@ namespace FM_Library
             if (conn.State == System.Data.ConnectionState.Closed) conn.Open();
             mcInsert.ExecuteNonQuery();
             mcInsert.CommandText = "select LAST_INSERT_ID()";
-            long id = Convert.ToInt64(mcInsert.ExecuteScalar());
-
-            long lastUid = id;
+            long lastUid = Convert.ToInt64(mcInsert.ExecuteScalar());
 
             string cmd_text = @"insert into fm_a{0} (alarmid,coordid,eventtime,sensorid) values({1},{2},'{3}',{4})";
             sql_ins = string.Format(cmd_text, ObjectIMEI, lastUid, CoordId, EvTime.ToString(fmServer.DateTimeFormat),
@@ -458,9 +456,7 @@ namespace FM_Library
             if (conn.State == System.Data.ConnectionState.Closed) conn.Open();
             mcInsert.ExecuteNonQuery();
             mcInsert.CommandText = "select LAST_INSERT_ID()";
-            long id = Convert.ToInt64(mcInsert.ExecuteScalar());
-
-            long lastUid = id;
+            long lastUid = Convert.ToInt64(mcInsert.ExecuteScalar());
 
             string cmd_text = @"update fm_a{0} set alarmid={1} where alarmid={2} and eventtime>@evtime";
             mcInsert.CommandText = string.Format(cmd_text, ObjectIMEI, lastUid, old_uid);

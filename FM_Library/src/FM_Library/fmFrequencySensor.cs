@@ -682,8 +682,7 @@ namespace FM_Library
             comm.ExecuteNonQuery();
 
             comm.CommandText = "select LAST_INSERT_ID()";
-            long id = Convert.ToInt64(comm.ExecuteScalar());
-            long alarmId = id;
+            long alarmId = Convert.ToInt64(comm.ExecuteScalar());
 
             sql = "insert into fm_a{0} (alarmid,coordid,eventtime,sensorid) values({1},{2},'{3}',{4})";
 
@@ -728,8 +727,7 @@ namespace FM_Library
             comm.ExecuteNonQuery();
 
             comm.CommandText = "select LAST_INSERT_ID()";
-            long id = Convert.ToInt64(comm.ExecuteScalar());
-            long alarmId = id;
+            long alarmId = Convert.ToInt64(comm.ExecuteScalar());
             comm.CommandText = String.Format("update fm_a{0} set alarmid={1} where alarmid={2} and eventtime>@evtime", ObjectIMEI, alarmId, old_uid);
             comm.Parameters.AddWithValue("@evtime", EvTime);
             comm.ExecuteNonQuery();

@@ -584,8 +584,7 @@ namespace FM_Library
 
             /// Запрашиваем идентификатор вставленной записи
             cmd1.CommandText = "select LAST_INSERT_ID()";
-            long id = Convert.ToInt64(cmd1.ExecuteScalar());
-            long alarm_id = id;
+            long alarm_id = Convert.ToInt64(cmd1.ExecuteScalar());
 
             query = "insert into fm_a{0} (alarmid,coordid,eventtime,sensorid) values({1},{2},'{3}',{4})";
             sql = String.Format(query, ObjectIMEI, alarm_id, CoordId, EvTime.ToString(fmServer.DateTimeFormat), SensorId);
@@ -626,8 +625,7 @@ namespace FM_Library
 
             /// Запрашиваем идентификатор вставленной записи
             cmd1.CommandText = "select LAST_INSERT_ID()";
-            long id = Convert.ToInt64(cmd1.ExecuteScalar());
-            long alarm_id = id;
+            long alarm_id = Convert.ToInt64(cmd1.ExecuteScalar());
             ///Меняем айди закрытой тревоги на открытую в последний раз
             cmd1.CommandText = String.Format("update fm_a{0} set alarmid={1} where alarmid={2} and eventtime>@evtime",ObjectIMEI,alarm_id,old_uid);
             cmd1.Parameters.AddWithValue("@evtime", EvTime);

@@ -559,9 +559,7 @@ namespace FM_Library
             cmd.ExecuteNonQuery();
             cmd.CommandText = "select LAST_INSERT_ID()";
 
-            long id = Convert.ToInt64(cmd.ExecuteScalar());
-
-            long alarm_id = id;
+            long alarm_id = Convert.ToInt64(cmd.ExecuteScalar());
 
             s = "insert into fm_a{0} (alarmid,coordid,eventtime,sensorid) values({1},{2},'{3}',{4})";
             query = string.Format(s, ObjectIMEI, alarm_id, CoordId, EvTime.ToString(fmServer.DateTimeFormat), SensorId);
@@ -590,9 +588,7 @@ namespace FM_Library
             cmd.ExecuteNonQuery();
             cmd.CommandText = "select LAST_INSERT_ID()";
 
-            long id = Convert.ToInt64(cmd.ExecuteScalar());
-
-            long alarm_id = id;
+            long alarm_id = Convert.ToInt64(cmd.ExecuteScalar());
 
             // Moves the points of the old alarm after the split (EvTime) to the new id; points
             // before the split stay with the old alarm, whose end was set at the earlier point.
