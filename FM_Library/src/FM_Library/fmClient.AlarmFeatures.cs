@@ -406,7 +406,7 @@ namespace FM_Library
             MySqlConnection conn = new MySqlConnection(fmServer.getConnectionString());
             try
             {
-                string s1 = string.Format("select uid from fm_alarmfeature where feat_type={0}", (int)FeatureType, CurrentUser.ParentGroup.Uid);
+                string query = string.Format("select uid from fm_alarmfeature where feat_type={0}", (int)FeatureType, CurrentUser.ParentGroup.Uid);
 
                 addExtendLog(string.Format("getAllAlarmFeatures. start open connection"));
                 conn.Open();
@@ -415,7 +415,7 @@ namespace FM_Library
                 DataTable tmptbl = new DataTable();
 
                 addExtendLog(string.Format("getAllAlarmFeatures. start fil da"));
-                using (MySqlDataAdapter da = new MySqlDataAdapter(s1, conn))
+                using (MySqlDataAdapter da = new MySqlDataAdapter(query, conn))
                 {
                     da.Fill(tmptbl);
                 }
@@ -503,11 +503,11 @@ namespace FM_Library
             MySqlConnection conn = new MySqlConnection(fmServer.getConnectionString());
             try
             {
-                string s1 = string.Format("select uid from fm_multalarmfeat");
+                string query = string.Format("select uid from fm_multalarmfeat");
 
                 DataTable tmptbl = new DataTable();
                 conn.Open();
-                using (MySqlDataAdapter da = new MySqlDataAdapter(s1, conn))
+                using (MySqlDataAdapter da = new MySqlDataAdapter(query, conn))
                 {
                     da.Fill(tmptbl);
                 }
@@ -583,11 +583,11 @@ namespace FM_Library
             MySqlConnection conn = new MySqlConnection(fmServer.getConnectionString());
             try
             {
-                string s1 = string.Format("select uid from fm_checkpointfeature");
+                string query = string.Format("select uid from fm_checkpointfeature");
 
                 conn.Open();
                 DataTable tmptbl = new DataTable();
-                using (MySqlDataAdapter da = new MySqlDataAdapter(s1, conn))
+                using (MySqlDataAdapter da = new MySqlDataAdapter(query, conn))
                 {
                     da.Fill(tmptbl);
                 }

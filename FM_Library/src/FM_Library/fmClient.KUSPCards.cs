@@ -445,14 +445,14 @@ namespace FM_Library
                 m_DbConnection.Open();
                 // Builds a comma-separated uid list for the IN clause. Example: 3, 7 and 9 give
                 // "3,7,9".
-                string str = "";
+                string uidList = "";
                 foreach (long uid in uids)
                 {
-                    if (str == "")
-                        str = uid.ToString();
-                    else str += "," + uid.ToString();
+                    if (uidList == "")
+                        uidList = uid.ToString();
+                    else uidList += "," + uid.ToString();
                 }
-                MySqlCommand cmd = new MySqlCommand(string.Format("delete from fm_punknown where uid in({0})", str), m_DbConnection);
+                MySqlCommand cmd = new MySqlCommand(string.Format("delete from fm_punknown where uid in({0})", uidList), m_DbConnection);
                 cmd.ExecuteNonQuery();
             }
             catch (Exception exc)
@@ -784,17 +784,17 @@ namespace FM_Library
             try
             {
                 connection.Open();
-                string str = "";
+                string uidList = "";
                 foreach (long uid in obj_uids)
                 {
-                    if (str == "")
-                        str = uid.ToString();
-                    else str += "," + uid.ToString();
+                    if (uidList == "")
+                        uidList = uid.ToString();
+                    else uidList += "," + uid.ToString();
                 }
 
                 // Finds every checkpoint feature linked to any of the given objects, with each
                 // feature listed once.
-                MySqlDataAdapter adapter = new MySqlDataAdapter(string.Format("select distinct featid from fm_checkpointobjects where objectid in({0})",str), connection);
+                MySqlDataAdapter adapter = new MySqlDataAdapter(string.Format("select distinct featid from fm_checkpointobjects where objectid in({0})",uidList), connection);
                 DataTable featureUids = new DataTable();
 
                 adapter.Fill(featureUids);

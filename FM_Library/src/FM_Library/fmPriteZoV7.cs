@@ -29,15 +29,15 @@ namespace FM_Library
         /// </summary>
         public override string saveObject()
         {
-            string str = null;
+            string extMessage = null;
             // A separate connection is opened here, so these inserts are not part of the base
             // save's work and are not rolled back if they fail.
             MySqlConnection conn = new MySqlConnection(fmServer.getConnectionString());
             try
             {
                 fm1CServerConfiguration configuration;
-                str = base.saveObject();
-                if (string.IsNullOrEmpty(str))
+                extMessage = base.saveObject();
+                if (string.IsNullOrEmpty(extMessage))
                 {
                     conn.Open();
                     MySqlCommand cmd = new MySqlCommand("", conn);
@@ -74,13 +74,13 @@ namespace FM_Library
             catch (Exception exception)
             {
                 fmServer.OnError(exception);
-                str = exception.Message;
+                extMessage = exception.Message;
             }
             finally
             {
                 conn.Close();
             }
-            return str;
+            return extMessage;
         }
 
         /// <summary>
@@ -89,9 +89,9 @@ namespace FM_Library
         /// </summary>
         public override string updateObject(ref MySqlConnection conn)
         {
-            string str = null;
-            str = base.updateObject(ref conn);
-            if (string.IsNullOrEmpty(str))
+            string extMessage = null;
+            extMessage = base.updateObject(ref conn);
+            if (string.IsNullOrEmpty(extMessage))
             {
                 MySqlCommand cmd = new MySqlCommand("", conn);
                 try
@@ -119,10 +119,10 @@ namespace FM_Library
                 catch (Exception exception)
                 {
                     fmServer.OnError(exception);
-                    str = exception.Message;
+                    extMessage = exception.Message;
                 }
             }
-            return str;
+            return extMessage;
         }
 
         public override string deleteObject()

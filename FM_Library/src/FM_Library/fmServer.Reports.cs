@@ -679,7 +679,7 @@ namespace FM_Library
                 DataTable dt;
                 XmlDocument doc;
                 XmlElement root;
-                int num;
+                int trackCount;
                 DateTime start_time;
                 DateTime stop_time;
                 string softver;
@@ -699,7 +699,7 @@ namespace FM_Library
                     doc = new XmlDocument();
                     root = doc.CreateElement("tracks");
                     root.SetAttribute("clid", cfg.clid);
-                    num = 0;
+                    trackCount = 0;
                     start_time = DateTime.Now.AddSeconds(-1 * (interval + 60)).ToUniversalTime();
                     stop_time = DateTime.Now.ToUniversalTime();
                     softver = "2.8";
@@ -742,14 +742,14 @@ namespace FM_Library
                                 track.AppendChild(point);
                             }
                             root.AppendChild(track);
-                            num++;
+                            trackCount++;
                         }
                         catch (Exception ex)
                         {
                             OnError(ex);
                         }
                     }
-                    if (num == 0)
+                    if (trackCount == 0)
                     {
                         return;
                     }
@@ -780,9 +780,9 @@ namespace FM_Library
 
                     using (HttpWebResponse response = (HttpWebResponse)wr.GetResponse())
                     {
-                        using (Stream stream2 = response.GetResponseStream())
+                        using (Stream responseStream = response.GetResponseStream())
                         {
-                            using (TextReader txt = new StreamReader(stream2))
+                            using (TextReader txt = new StreamReader(responseStream))
                             {
                                 res = txt.ReadToEnd();
                             }

@@ -136,12 +136,12 @@ namespace FM_Library
                 { 
                     excelApp.Workbooks.Add(Type.Missing);
                     Excel.Worksheet worksheet = (Excel.Worksheet)excelApp.ActiveSheet;
-                    int num = 0;
+                    int visibleColumnCount = 0;
                     for (int k = 0; k < gridView.Columns.Count; k++)
                     {
-                        if (gridView.Columns[k].Visible) num++;
+                        if (gridView.Columns[k].Visible) visibleColumnCount++;
                     }
-                    object[,] data = new object[gridView.Rows.Count + 1, num];
+                    object[,] data = new object[gridView.Rows.Count + 1, visibleColumnCount];
 
                     int j = 0;
                     for (int k = 0; k < gridView.Columns.Count; k++)
@@ -170,7 +170,7 @@ namespace FM_Library
                     }
 
 
-                    Excel.Range range = worksheet.get_Range(worksheet.Cells[1, 1], worksheet.Cells[gridView.Rows.Count + 1, num]);
+                    Excel.Range range = worksheet.get_Range(worksheet.Cells[1, 1], worksheet.Cells[gridView.Rows.Count + 1, visibleColumnCount]);
                     range.set_Value(Excel.XlRangeValueDataType.xlRangeValueDefault, data);
                     worksheet.Cells.EntireColumn.AutoFit();
                     excelApp.Workbooks[1].Save();
@@ -195,17 +195,17 @@ namespace FM_Library
         {
             try
             {
-                int num = 0;
+                int visibleColumnCount = 0;
                 float tableWidth = 0;
                 int i = 0;
                 
                 for (i = 0; i < gridView.Columns.Count; i++)
                 {
-                    if (gridView.Columns[i].Visible) num++;
+                    if (gridView.Columns[i].Visible) visibleColumnCount++;
                 }
 
                 int m = 0;
-                float[] headerwidths = new float[num];
+                float[] headerwidths = new float[visibleColumnCount];
                 
                 for (i = 0; i < gridView.Columns.Count; i++)
                 {
@@ -249,7 +249,7 @@ namespace FM_Library
                 //Add Caption Note
                 document.Add(Caption);
 
-            iTextSharp.text.pdf.PdfPTable table = new iTextSharp.text.pdf.PdfPTable(num);
+            iTextSharp.text.pdf.PdfPTable table = new iTextSharp.text.pdf.PdfPTable(visibleColumnCount);
             table.DefaultCell.Padding = 3;
 
             if (tableWidth < document.PageSize.Width) table.WidthPercentage = ((tableWidth / document.PageSize.Width) * 100);
@@ -274,7 +274,7 @@ namespace FM_Library
                 }
             }
             table.HeaderRows = 1; 
-            if (num > 5) table.WidthPercentage = 100;
+            if (visibleColumnCount > 5) table.WidthPercentage = 100;
             for (int j = 0; j < gridView.Rows.Count; j++)
             {
                 for (i = 0; i < gridView.Columns.Count; i++)
