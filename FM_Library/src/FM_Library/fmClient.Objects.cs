@@ -816,7 +816,7 @@ namespace FM_Library
                             operatorZone != null && IMEI == "1")
                         {
                             bool pointIntoZone = true;
-                            fmObject tmpObject = AllGroups.getObject((string)IMEIs[i]);
+                            fmObject tmpObject = AllGroups.getObject(IMEIs[i]);
                             if (tmpObject.hasGPS())
                                 pointIntoZone = operatorZone.pointIntoFeature(tmp.Lat, tmp.Lon);
                             else

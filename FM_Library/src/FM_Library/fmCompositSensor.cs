@@ -720,7 +720,7 @@ namespace FM_Library
                         if (tp.IOData != null)
                         {
                             // Digital inputs are indexed by sensor id minus the object's delta.
-                            retVal = tp.IOData.getDigitInputValue(sens.SensorId - (int)delta);
+                            retVal = tp.IOData.getDigitInputValue(sens.SensorId - delta);
                             if (sens.ExtPwrDepend && !power_on)
                                 retVal = false;
                             if (retVal)
@@ -825,7 +825,7 @@ namespace FM_Library
                     case fmSensorTypeEnum.ST_MotorWatch:
                         if (tp.IOData != null)
                         {
-                            retVal = tp.IOData.getDigitInputValue(sens.SensorId - (int)delta);
+                            retVal = tp.IOData.getDigitInputValue(sens.SensorId - delta);
                             if (sens.ExtPwrDepend && !power_on)
                                 retVal = false;
                             if (retVal)

@@ -438,8 +438,7 @@ namespace FM_Library
 
             comm.CommandText = "select LAST_INSERT_ID()";
 
-            Int64 uuid = Convert.ToInt64(comm.ExecuteScalar());
-            long unique_id = (long)uuid;
+            long unique_id = Convert.ToInt64(comm.ExecuteScalar());
 
             string sqlstr = "insert into fm_a{0} (alarmid,coordid,eventtime,sensorid) values({1},{2},'{3}',{4})";
             string s = string.Format(sqlstr, ObjectIMEI, unique_id, CoordId, EvTime.ToString(fmServer.DateTimeFormat), SensorId);
@@ -493,9 +492,7 @@ namespace FM_Library
 
             //получаем использованный идентификатор тревоги
             comm.CommandText = "select LAST_INSERT_ID()";
-            Int64 uuid = Convert.ToInt64(comm.ExecuteScalar());
-
-            long unique_id = (long)uuid;
+            long unique_id = Convert.ToInt64(comm.ExecuteScalar());
 
             // Rows of the old alarm after EvTime get the id of the new alarm.
             comm.CommandText = string.Format("update fm_a{0} set alarmid={1} where alarmid={2} and eventtime>@evtime",
