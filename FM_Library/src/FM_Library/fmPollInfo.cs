@@ -242,16 +242,16 @@ namespace FM_Library
             {
                 if (AlarmFeatures.ContainsKey(IMEIs[i]))
                 {
-                    bool f10 = false;
+                    bool alreadyListed = false;
                     for (j = 0; j < ((List<fmAlarmFeature>)AlarmFeatures[IMEIs[i]]).Count; j++)
                     {
                         if (((List<fmAlarmFeature>)AlarmFeatures[IMEIs[i]])[j].Uid == uid)
                         {
-                            f10 = true;
+                            alreadyListed = true;
                             break;
                         }
                     }
-                    if (!f10)
+                    if (!alreadyListed)
                     {
                         fmAlarmFeature f = new fmAlarmFeature();
                         f.Uid = uid;
@@ -409,16 +409,16 @@ namespace FM_Library
                     {
                         if (MultAlarmFeatures.ContainsKey(IMEIs[i]))
                         {
-                            bool f10 = false;
+                            bool alreadyListed = false;
                             for (j = 0; j < ((List<fmMultipleZone>)MultAlarmFeatures[IMEIs[i]]).Count; j++)
                             {
                                 if (((List<fmMultipleZone>)MultAlarmFeatures[IMEIs[i]])[j].Uid == uid)
                                 {
-                                    f10 = true;
+                                    alreadyListed = true;
                                     break;
                                 }
                             }
-                            if (!f10)
+                            if (!alreadyListed)
                             {
                                 fmMultipleZone f = new fmMultipleZone();
                                 f.Uid = uid;
@@ -517,16 +517,16 @@ namespace FM_Library
             {
                 if (CheckPointFeatures.ContainsKey(IMEIs[i]))
                 {
-                    bool f10 = false;
+                    bool alreadyListed = false;
                     for (j = 0; j < ((List<fmCheckPointFeature>)CheckPointFeatures[IMEIs[i]]).Count; j++)
                     {
                         if (((List<fmCheckPointFeature>)CheckPointFeatures[IMEIs[i]])[j].Uid == uid)
                         {
-                            f10 = true;
+                            alreadyListed = true;
                             break;
                         }
                     }
-                    if (!f10)
+                    if (!alreadyListed)
                     {
                         fmCheckPointFeature f = new fmCheckPointFeature();
                         f.Uid = uid;

@@ -442,8 +442,8 @@ namespace FM_Library
                     }
                     else
                     {
-                        bool tr1 = false;
-                        bool tr2 = false;
+                        bool joinedPrevious = false;
+                        bool joinedNext = false;
 
                         #region неидентичны: смотрим идентифицируются ли
                         da.SelectCommand.CommandText = string.Format("select * from fm_alarms where uid={0}", last_alarm);
@@ -460,7 +460,7 @@ namespace FM_Library
                             comm.CommandText = string.Format("select count(*) from fm_t{0} where eventtime>'{1}' and eventtime<'{2}'", ObjectIMEI, DateTime.Parse(prev_dt.Rows[0]["eventtime"].ToString()).ToString(fmServer.DateTimeFormat), EvTime.ToString(fmServer.DateTimeFormat));
                             Object obj = comm.ExecuteScalar();
                             if (obj != null && !string.IsNullOrEmpty(obj.ToString()) && int.Parse(obj.ToString()) != 0)
-                            { tr1 = false; }
+                            { joinedPrevious = false; }
                             else
                             {
                                 //то переоткрываем всю отцуда
@@ -474,7 +474,7 @@ namespace FM_Library
                                 {
                                     if (last_coord != 0) closeAlarm(ref conn, CoordId, last_alarm);
                                 }
-                                tr1 = true;
+                                joinedPrevious = true;
                             }
                         }
 
@@ -485,17 +485,17 @@ namespace FM_Library
                             comm.CommandText = string.Format("select count(*) from fm_t{0} where eventtime>'{1}' and eventtime<'{2}'", ObjectIMEI, EvTime.ToString(fmServer.DateTimeFormat), DateTime.Parse(cur_dt.Rows[0]["eventtime"].ToString()).ToString(fmServer.DateTimeFormat));
                             Object obj = comm.ExecuteScalar();
                             if (obj != null && !string.IsNullOrEmpty(obj.ToString()) && int.Parse(obj.ToString()) != 0)
-                            { tr2 = false; }
+                            { joinedNext = false; }
                             else
                             {
                                 continueAlarm(ref conn, CoordId, EvTime, pr, cur_alarm);
                                 updateBeginAlarm(ref conn, CoordId, cur_alarm);
-                                tr2 = true;
+                                joinedNext = true;
                             }
                         }
 
                         //если не сметчено с начала, смечиваем тот что получили и закрываем тревогу
-                        if (!tr1 && !tr2)
+                        if (!joinedPrevious && !joinedNext)
                         {
                             beginAndCloseAlarm(ref conn, Speed, CoordId, EvTime, pr);
                         }
@@ -509,7 +509,7 @@ namespace FM_Library
                 else if (cur_dt.Rows.Count == 0 && prev_dt.Rows.Count > 0)
                 {
                     //если приоритет тот же - продолжаем, иначе открываем новую и закрываем
-                    bool tr1 = false;
+                    bool joinedPrevious = false;
                     long last_alarm = long.Parse(prev_dt.Rows[0]["alarmid"].ToString());
                     da.SelectCommand.CommandText = string.Format("select * from fm_alarms where uid={0}", last_alarm);
                     DataTable al = new DataTable();
@@ -520,7 +520,7 @@ namespace FM_Library
                         comm.CommandText = string.Format("select count(*) from fm_t{0} where eventtime>'{1}' and eventtime<'{2}'", ObjectIMEI, DateTime.Parse(prev_dt.Rows[0]["eventtime"].ToString()).ToString(fmServer.DateTimeFormat), EvTime.ToString(fmServer.DateTimeFormat));
                         Object obj = comm.ExecuteScalar();
                         if (obj != null && !string.IsNullOrEmpty(obj.ToString()) && int.Parse(obj.ToString()) != 0)
-                        { tr1 = false; }
+                        { joinedPrevious = false; }
                         else
                         {
                             //если тревога сохраняется - продолжаем ее
@@ -530,11 +530,11 @@ namespace FM_Library
                             {
                                 if (last_coord != 0) closeAlarm(ref conn, CoordId, last_alarm);
                             }
-                            tr1 = true;
+                            joinedPrevious = true;
                         }
                     }
 
-                    if (!tr1)
+                    if (!joinedPrevious)
                     {
                         beginAndCloseAlarm(ref conn, Speed, CoordId, EvTime, pr);
                     }
@@ -543,7 +543,7 @@ namespace FM_Library
                 #region если есть текущая запись и нет предыдущей записи, значит там ничего нету, просто обновляем тревогу
                 else if (cur_dt.Rows.Count > 0 && prev_dt.Rows.Count == 0)
                 {
-                    bool tr1 = false;
+                    bool joinedNext = false;
                     //если приоритет тот же - продолжаем, иначе открываем новую и закрываем
                     long last_alarm=long.Parse(cur_dt.Rows[0]["alarmid"].ToString());
                    
@@ -556,17 +556,17 @@ namespace FM_Library
                         comm.CommandText = string.Format("select count(*) from fm_t{0} where eventtime>'{1}' and eventtime<'{2}'", ObjectIMEI, EvTime.ToString(fmServer.DateTimeFormat), DateTime.Parse(cur_dt.Rows[0]["eventtime"].ToString()).ToString(fmServer.DateTimeFormat));
                         Object obj = comm.ExecuteScalar();
                         if (obj != null && !string.IsNullOrEmpty(obj.ToString()) && int.Parse(obj.ToString()) != 0)
-                        { tr1 = false; }
+                        { joinedNext = false; }
                         else
                         {
                             //если тревога сохраняется - продолжаем ее
                             continueAlarm(ref conn, CoordId, EvTime, pr, last_alarm);
                             updateBeginAlarm(ref conn, CoordId, last_alarm);
-                            tr1 = true;
+                            joinedNext = true;
                         }
                     }
 
-                    if (!tr1)
+                    if (!joinedNext)
                     {
                         beginAndCloseAlarm(ref conn, Speed, CoordId, EvTime, pr);
                     }
