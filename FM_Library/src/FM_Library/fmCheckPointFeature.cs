@@ -326,11 +326,11 @@ namespace FM_Library
             { 
                 long uid= (long)dt.Rows[j]["pointid"];
                 fmCheckPointFeaturePoint point = new fmCheckPointFeaturePoint();
-                UserObjectClass obj = new UserObjectClass();
-                obj.Uid = uid;
-                string ret = obj.load(ref conn);
+                UserObjectClass userObject = new UserObjectClass();
+                userObject.Uid = uid;
+                string ret = userObject.load(ref conn);
                 if (ret != null) { fmServer.OnError(new Exception(ret)); continue; }
-                point.UserPoint = obj;
+                point.UserPoint = userObject;
                 point.MaxTimeInto = TimeSpan.FromMinutes((int)dt.Rows[j]["maxtime"]);
                 point.MinTimeInto = TimeSpan.FromMinutes((int)dt.Rows[j]["mintime"]);
                 point.PointOrder = (int)dt.Rows[j]["pointorder"];
