@@ -1053,7 +1053,7 @@ namespace FM_Library
         }
         private void beginAndCloseAlarm(ref MySqlConnection conn, double Speed, long CoordId, DateTime EvTime, fmPriorityEnum pr)
         {
-            // flag 4 marks an alarm written from archived data. Its start and end are the same
+            // The alarm is stored as a sensor alarm (AT_Sensor). Its start and end are the same
             // coordinate, so it is a closed one-point alarm.
             String query = String.Format("insert into fm_alarms (objectid,aend,alarmtext,priority,flag,sensorid,zend) values ({0},{1},@alarmtext,{2},{3},{4},{5})", fmObjectId, CoordId, (int)pr, (int)fmAlarmTypeEnum.AT_Sensor, SensorId, CoordId);
             MySqlCommand command = new MySqlCommand(query, conn);
