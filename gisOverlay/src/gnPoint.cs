@@ -37,7 +37,7 @@ namespace gisOverlay
                                 {
                                     point = canva.goOverlayConvertPoint(pp.MapLon, pp.MapLat);
 
-                                    if (checked(userobject.Icon != null))
+                                    if (userobject.Icon != null)
                                     {
                                         // The icon is a square of MapScale * 5 + 10 px centred on
                                         // the point; MapScale 2 gives 20 px.
@@ -47,7 +47,7 @@ namespace gisOverlay
                                     {
                                         canva.Xolst.DrawImage(resImages.tochka_gray_10, point.X - (canva.MapScale * 5 + 10) / 2, point.Y - (canva.MapScale * 5 + 10) / 2, canva.MapScale * 5 + 10, canva.MapScale * 5 + 10);
                                     }
-                                    if (checked(userobject.Name != ""))
+                                    if (userobject.Name != "")
                                     {
                                         // Labels are drawn only above MapScale 2.
                                         if (canva.MapScale > 2)
@@ -97,7 +97,7 @@ namespace gisOverlay
                                 {
                                     point = canva.goOverlayConvertPoint(pp.MapLon, pp.MapLat);
 
-                                    if (checked(userobject.Icon != null))
+                                    if (userobject.Icon != null)
                                         canva.Xolst.DrawImage(userobject.Icon.ToBitmap(), point.X - 7, point.Y - 7, 15, 15);
                                     else
                                         canva.Xolst.DrawImage(resImages.tochka_gray_10, point.X - 7, point.Y - 7, 15, 15);
