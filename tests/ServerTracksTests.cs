@@ -143,6 +143,41 @@ public class ServerTracksTests : IClassFixture<ServerTracksFixture>
     }
 
     [Fact]
+    public void AlarmFilterJudgesEachObjectBySensorsOfItsOwn()
+    {
+        // One stored sensor alarm per object; only the second object has a sensor selection.
+        fmObjectGroup g = new fmObjectGroup("Filter", "");
+        fmObjectGroupsGroup groups = new fmObjectGroupsGroup();
+        groups.Groups.Add(g);
+        fmAlarmFilterClass filter = new fmAlarmFilterClass();
+        DateTime t = DateTime.Now.Date.AddHours(12);
+        MySqlConnection c = ServerHost.Open(host.Db);
+        for (int i = 1; i <= 2; i++)
+        {
+            fmObject o = new fmObject { Uid = 990000 + i, IMEI = "filter99000" + i };
+            g.fmObjects.Add(o);
+            new MySqlCommand("drop table if exists fm_a" + o.IMEI, c).ExecuteNonQuery();
+            fmObject.createObjectTables(c, o.IMEI);
+            MySqlCommand cmd = new MySqlCommand("insert into fm_alarms (objectid, aend, zend, isfixed, alarmtext, priority, flag, sensorid) values (@o, 0, 0, 0, 'a', 5, 4, @s)", c);
+            cmd.Parameters.AddWithValue("@o", o.Uid);
+            cmd.Parameters.AddWithValue("@s", i);
+            cmd.ExecuteNonQuery();
+            long alarmId = cmd.LastInsertedId;
+            cmd = new MySqlCommand("insert into fm_a" + o.IMEI + " (alarmid, coordid, eventtime, sensorid) values (@a, 0, @t, @s)", c);
+            cmd.Parameters.AddWithValue("@a", alarmId);
+            cmd.Parameters.AddWithValue("@t", t);
+            cmd.Parameters.AddWithValue("@s", i);
+            cmd.ExecuteNonQuery();
+            filter.Objects.Add(new fmFilterObjectClass { Uid = o.Uid, IMEI = o.IMEI });
+        }
+        filter.Objects[1].Sensors.Add(new fmFilterSensorClass { SensorId = 2 });
+        List<fmAlarms> alarms;
+        filter.fillAlarms(out alarms, filter.Objects, ref c, t.AddMinutes(-1), t.AddMinutes(1), groups, new List<fmAlarmFeature>(), new List<fmCheckPointFeature>());
+        c.Close();
+        Assert.Equal(new long[] { 1, 2 }, alarms.Select(a => a.SensorId));
+    }
+
+    [Fact]
     public void CheckpointRouteMultiZoneAndTaskWayAlarms()
     {
         fmObject van = Create(new fmIntelliTracX8 { Name = "Van X8", IMEI = "1000000802" }, fmObjectClassEnum.OC_IntelliTracX8);

@@ -241,9 +241,8 @@ namespace FM_Library
 
                     if (Object == null)
                         continue;
-                    // tmpAlarms carries over from one object to the next. Sorting and sensor
-                    // filtering therefore run on everything gathered so far, using the current
-                    // object's sensor selection.
+                    // tmpAlarms carries over from one object to the next, so sorting runs on
+                    // everything gathered so far; sensor filtering only judges this object's alarms.
                     tmpAlarms.AddRange(getFeaturesPostAlarm(Object, ref conn, SinceDate, ToDate));
                     tmpAlarms = rep.sortAlarmByTime(tmpAlarms);
                     filterSensors(tmpAlarms, out tmpAlarms, objects[j]);
@@ -430,11 +429,11 @@ namespace FM_Library
             }
             for (int i = 0; i < alarms.Count; i++)
             {
-                bool matchesSensor = false;
+                bool matchesSensor = alarms[i].ObjectId != obj.Uid;
                 for (int j = 0; j < obj.Sensors.Count; j++)
                 {
-                    // An alarm passes when its SensorId matches any selected sensor. Duplicate
-                    // sensor entries change nothing.
+                    // An alarm of another object passes; one of this object passes when its
+                    // SensorId matches any selected sensor. Duplicate sensor entries change nothing.
                     if (alarms[i].SensorId == obj.Sensors[j].SensorId)
                     {
                         matchesSensor = true;
