@@ -82,8 +82,8 @@ namespace FM_Library
                 tcp_clientProvider    = new BinaryClientFormatterSinkProvider();
                 http_clientProvider   = new BinaryClientFormatterSinkProvider();
 
-                tcp_serverProvider.TypeFilterLevel = TypeFilterLevel.Full;
-                http_serverProvider.TypeFilterLevel = TypeFilterLevel.Full;
+                tcp_serverProvider.TypeFilterLevel = TypeFilterLevel.Low;
+                http_serverProvider.TypeFilterLevel = TypeFilterLevel.Low;
 
                 tcp_chan = new TcpChannel(tcp_props, tcp_clientProvider, tcp_serverProvider);
                 http_chan = new HttpChannel(http_props, http_clientProvider, http_serverProvider);
