@@ -21,7 +21,10 @@ namespace ZenlaTor
                 this.toolStripButton7_Click(this, new EventArgs());
                 this.telriNixTimer_Tick(this, new EventArgs());
                 this.telriNixReports.DropDownItems.Clear();
-                for (int i = 0; i < this.reportsToolStripMenuItem.DropDownItems.Count; i++) this.telriNixReports.DropDownItems.Add(this.reportsToolStripMenuItem.DropDownItems[i]);
+                // Adding an item takes it out of the reports menu, so the items are copied out first.
+                ToolStripItem[] reportItems = new ToolStripItem[this.reportsToolStripMenuItem.DropDownItems.Count];
+                this.reportsToolStripMenuItem.DropDownItems.CopyTo(reportItems, 0);
+                this.telriNixReports.DropDownItems.AddRange(reportItems);
 
 
                 this.telriNixMenuButton.DropDownDirection = ToolStripDropDownDirection.AboveRight;
