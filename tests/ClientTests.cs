@@ -135,6 +135,44 @@ public class ClientTests
         }
     }
 
+    /// <summary>
+    /// The altitude problems report of a locator, written to CSV: the report works the window's
+    /// controls and shows its progress window, so it runs on the window's thread (as under .NET, a
+    /// control refuses its handle to other threads) and tells where the file is.
+    /// </summary>
+    [Fact]
+    public void AltitudeProblemsReportRunsOnTheWindowThread()
+    {
+        using (ClientSession s = new ClientSession(Db, (srv, login) =>
+        {
+            fmObjectGroup g = new fmObjectGroup("Пеленгаторы", "");
+            Assert.Null(srv.createObjectGroup(login, ref g));
+            object ap = new fmAutopeleng { Name = "Пеленг 1", IMEI = "1000000801", GroupId = g.Uid };
+            Assert.Null(srv.createObject(login, ref ap, fmObjectClassEnum.OC_Autopeleng));
+        }))
+        {
+            s.Click("altsProblemReportToolStripMenuItem");
+            fmAltProblemsReportForm report = s.Child<fmAltProblemsReportForm>();
+            ClientSession.Get<CheckBox>(report, "useTreeCheckBox").Checked = true;
+            ClientSession.Get<CheckBox>(report, "useDistcheckBox").Checked = false;
+            ClientSession.Get<CheckBox>(report, "csvcheckBox").Checked = true;
+            ClientSession.Get<Button>(report, "checkbutton").PerformClick();
+            System.ComponentModel.BackgroundWorker worker = ClientSession.Get<System.ComponentModel.BackgroundWorker>(report, "backgroundWorker1");
+            Control.CheckForIllegalCrossThreadCalls = true;
+            try
+            {
+                ClientSession.Get<Button>(report, "generateButton").PerformClick();
+                Assert.True(ClientSession.Pump(() => !worker.IsBusy));
+            }
+            finally
+            {
+                Control.CheckForIllegalCrossThreadCalls = false;
+                File.Delete(Path.Combine(Application.StartupPath, "alt.csv"));
+            }
+            Assert.StartsWith("Обработка завершена. Файл: ", Assert.Single(s.Messages));
+        }
+    }
+
     [Fact]
     public void WithNoServerTheWindowStaysDisconnected()
     {

@@ -962,7 +962,9 @@ namespace ZenlaTor
 
         private void backgroundWorker1_DoWork(object sender, DoWorkEventArgs e)
         {
-            processObjects();
+            // processObjects reads and fills the form's controls and shows forms, so it runs on the
+            // form's thread; it keeps the window answering with Application.DoEvents.
+            Invoke(new MethodInvoker(processObjects));
         }
     }
 }
