@@ -89,6 +89,21 @@ public class ClientMapsTests
     }
 
     [Fact]
+    public void Maps_GmoClearingAnAgroZoneRemovesItAndLeavesTheAlarmZoneOfTheSameUid()
+    {
+        using (GMO_Form form = new GMO_Form())
+        {
+            fmAgroZone agro = new fmAgroZone { Uid = 32, Name = "Поле" };
+            form.AddAlarmZone(new fmAlarmFeature { Uid = 32, FeatureType = fmAlarmFeatureEnum.AF_ForbiddenZone });
+            MapsPattern.paintAgroZone(form, agro);
+            Assert.Single(form.AgroZones.AgroZones);
+            MapsPattern.clearAgroZone(form, agro);
+            Assert.Empty(form.AgroZones.AgroZones);
+            Assert.Equal(new List<long> { 32 }, form.GetAlarmZones(fmAlarmFeatureEnum.AF_ForbiddenZone));
+        }
+    }
+
+    [Fact]
     public void Maps_WinGisMapFileKeepsLayersInOrderWithTheirParameters()
     {
         string dir = TempDir();

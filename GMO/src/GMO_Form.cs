@@ -757,6 +757,12 @@ namespace GMO
             Invalidate();
         }
 
+        public void DeleteAgroZone(long uid)
+        {
+            AgroZones.RemoveAgroZone(uid);
+            Invalidate();
+        }
+
         /// <summary>
         /// Shows a route control line (trace); a trace with the same uid is replaced.
         /// </summary>

@@ -187,7 +187,7 @@ namespace ZenlaTor
         {
             try
             {
-                gMO_Form.DeleteAlarmZone(Feature.Uid);
+                gMO_Form.DeleteAgroZone(Feature.Uid);
             }
             catch (Exception error)
             {
