@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
 using FM_Library;
 using LanviNo;
 using Xunit;
@@ -109,6 +112,27 @@ public class FmLibraryDomainTests
     public void DegenerateSegmentGivesTheDistanceToItsPoint()
     {
         Assert.InRange(FM_Address_math.GetDistToSegment(0, 0.01, 0, 0, 0, 0), 1100, 1125);
+    }
+
+    [Fact]
+    public void TestTerminalTakesAReceiveEndedByAConnectionReset()
+    {
+        TcpListener server = new TcpListener(IPAddress.Loopback, 0);
+        server.Start();
+        using (Socket sock = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp))
+        {
+            sock.Connect(server.LocalEndpoint);
+            Socket peer = server.AcceptSocket();
+            atom.StateObject state = new atom.StateObject { workSocket = sock };
+            IAsyncResult ar = sock.BeginReceive(state.buffer, 0, atom.StateObject.BufferSize, SocketFlags.None, null, state);
+            peer.LingerState = new LingerOption(true, 0);
+            peer.Close(); // the peer resets the connection
+            Assert.True(ar.AsyncWaitHandle.WaitOne(5000));
+            server.Stop();
+            // the receive callback, called here instead of on a pool thread
+            typeof(atom).GetMethod("OnRecievedData", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(new atom("127.0.0.1", 1), new object[] { ar });
+        }
     }
 
     [Fact]

@@ -88,9 +88,9 @@ namespace FM_Library
         {
             StateObject asyncState = (StateObject) ar.AsyncState;
             Socket workSocket = asyncState.workSocket;
-            int bytesRead = workSocket.EndReceive(ar);
             try
             {
+                int bytesRead = workSocket.EndReceive(ar);
                 if (bytesRead > 0)
                 {
                     int byteCount = bytesRead;
