@@ -31,10 +31,10 @@ public class ServerTracksTests : IClassFixture<ServerTracksFixture>
         Assert.Equal(fmConnectionStatusEnum.CS_AllOk, srv.connect(ref admin, "Password", Version, "TCP 127.0.0.1:1"));
     }
 
-    /// <summary>IntelliTrac X8 position (ASCII): id, UTC time, lon, lat, speed km/h, course, altitude, satellites, event, inputs, outputs, analog 1, analog 2.</summary>
-    static string Itx8(string id, DateTime utc, double lat, double lon, double an1, double an2)
+    /// <summary>IntelliTrac X8 position (ASCII): id, UTC time, lon, lat, speed km/h, course, altitude, satellites, event (1: black-box record), inputs, outputs, analog 1, analog 2.</summary>
+    static string Itx8(string id, DateTime utc, double lat, double lon, double an1, double an2, int ev = 0)
     {
-        return string.Format(CultureInfo.InvariantCulture, "text:{0},{1:yyyyMMddHHmmss},{2:0.000000},{3:0.000000},40,0,150,8,0,0,0,{4:0.00},{5:0.00}", id, utc, lon, lat, an1, an2);
+        return string.Format(CultureInfo.InvariantCulture, "text:{0},{1:yyyyMMddHHmmss},{2:0.000000},{3:0.000000},40,0,150,8,{6},0,0,{4:0.00},{5:0.00}", id, utc, lon, lat, an1, an2, ev);
     }
 
     static fmAlarmFeature Box(string name, fmAlarmFeatureEnum type, double lat, double lon, double half)
@@ -259,6 +259,31 @@ public class ServerTracksTests : IClassFixture<ServerTracksFixture>
     }
 
     [Fact]
+    public void LiveAnalogAndTemperatureAlarmsRunFromTheFirstHighReadingToTheNormalOne()
+    {
+        // Analog 1 as an analog sensor and analog 2 as a temperature sensor, both alarming at 3-9 V.
+        fmAnalogSensor pressure = new fmAnalogSensor { Name = "Давление", SensorId = 1 };
+        pressure.Priority.addPriority(fmPriorityEnum.P_UnSerious, 9, 3, "Давление высокое");
+        fmTermoSensor termo = new fmTermoSensor { Name = "Котёл", SensorId = 2, Calibration = new Dictionary<double, double>() };
+        termo.Priority.addPriority(fmPriorityEnum.P_UnSerious, 9, 3, "Котёл перегрет");
+        fmObject boiler = Create(new fmIntelliTracX8 { Name = "Boiler X8", IMEI = "1000000804", Sensors = new List<fmSensor> { pressure, termo } }, fmObjectClassEnum.OC_IntelliTracX8);
+
+        DateTime t0 = DateTime.UtcNow.AddMinutes(-10);
+        double[] volts = { 4, 4, 0 };
+        ServerTests.Terminal(host, volts.Select((v, i) => Itx8("1000000804", t0.AddMinutes(i), 55.750 + 0.005 * i, 38.0, v, v)).ToArray());
+        List<fmTrackPoint> pts = WaitPoints(boiler.IMEI, t0.AddMinutes(-1), t0.AddMinutes(3), 3);
+        Assert.Equal(3, pts.Count);
+
+        DataTable alarms = Alarms(boiler.Uid);
+        foreach (string text in new[] { "Давление высокое", "Котёл перегрет" })
+        {
+            DataRow r = Alarm(alarms, fmAlarmTypeEnum.AT_Sensor, text);
+            Assert.Equal(pts[0].Uid + ":" + pts[2].Uid, r["aend"] + ":" + r["zend"]);
+        }
+        Assert.Equal(2, alarms.Rows.Count);
+    }
+
+    [Fact]
     public void LateReadingOfAnotherLevelSplitsTheSensorAlarmAndEachPartKeepsItsPoints()
     {
         // Analog 1 in volts: 3-5 V is a warning, 5-9 V an alarm of a higher level.
@@ -267,11 +292,12 @@ public class ServerTracksTests : IClassFixture<ServerTracksFixture>
         pressure.Priority.addPriority(fmPriorityEnum.P_Serious, 9, 5, "Давление критическое");
         fmObject pump = Create(new fmIntelliTracX8 { Name = "Pump X8", IMEI = "1000000803", Sensors = new List<fmSensor> { pressure } }, fmObjectClassEnum.OC_IntelliTracX8);
 
-        // Warnings at t0 and t2 make one alarm; the higher reading of t1 arrives after them.
+        // Warnings at t0 and t2 make one alarm; the higher reading of t1 arrives after them, as a
+        // black-box record.
         DateTime t0 = DateTime.UtcNow.AddMinutes(-10);
         ServerTests.Terminal(host, Itx8("1000000803", t0, 55.750, 37.9, 4, 0), Itx8("1000000803", t0.AddMinutes(2), 55.760, 37.9, 4, 0));
         WaitPoints(pump.IMEI, t0.AddMinutes(-1), t0.AddMinutes(3), 2);
-        ServerTests.Terminal(host, Itx8("1000000803", t0.AddMinutes(1), 55.755, 37.9, 6, 0));
+        ServerTests.Terminal(host, Itx8("1000000803", t0.AddMinutes(1), 55.755, 37.9, 6, 0, 1));
         List<fmTrackPoint> pts = WaitPoints(pump.IMEI, t0.AddMinutes(-1), t0.AddMinutes(3), 3);
         Assert.Equal(new[] { 55.750, 55.755, 55.760 }, pts.Select(p => Math.Round(p.Lat, 3)));
 

@@ -64,8 +64,8 @@ namespace FM_Library
 
         /// <summary>
         /// Converts the reading, finds its priority and opens, continues or closes the alarm
-        /// record. For any packet type other than BlackBox the decision is handed to
-        /// checkBlackBoxAlarm, which places the reading among stored alarm rows by time.
+        /// record. For a BlackBox packet the decision is handed to checkBlackBoxAlarm, which
+        /// places the reading among stored alarm rows by time.
         /// </summary>
         public fmPriorityEnum checkAlarm(ref MySqlConnection conn, double Value, long CoordId, DateTime EvTime, PaketType pak_type, bool power_on)
         {
@@ -112,8 +112,7 @@ namespace FM_Library
 
                 if (ret != fmPriorityEnum.P_Normal)
                 {
-                    //если при этом тип протокола не BlackBox, то игнорируем флаг BeginOnly и отправляем все интервалы
-                    if (pak_type != PaketType.PT_BlackBox)
+                    if (pak_type == PaketType.PT_BlackBox)
                     {                        
                         // The alarm level is stored here too, because the early return skips the
                         // assignment at the end of the try block.

@@ -109,11 +109,11 @@ namespace FM_Library
                 if (string.IsNullOrEmpty(message))
                     message = TextOnAlarm;
 
-                // Any packet type other than BlackBox goes through the history merge and returns
-                // here, leaving WasSend and LastCoordId untouched.
+                // A BlackBox packet goes through the history merge and returns here, leaving
+                // WasSend and LastCoordId untouched.
                 if (pr != fmPriorityEnum.P_Normal)
                 {
-                    if (pak_type != PaketType.PT_BlackBox)
+                    if (pak_type == PaketType.PT_BlackBox)
                     {
                         checkBlackBoxAlarm(ref conn, ClbrValue, CoordId, EvTime, pr);
                         LastPriority = pr;
