@@ -748,10 +748,9 @@ namespace FM_Library
 
                 if (Config1C.use1C)
                 {
-                    // The device type string passed to 1C here is "Locarus".
                     insertInto1C(IMEI, tp,
                         FM_device.getAnalogCount, FM_device.getDigitCount, FM_device.getOutCount,
-                        FM_device.getCounterCount, FM_device.Uid, FM_device.Name, "Locarus");
+                        FM_device.getCounterCount, FM_device.Uid, FM_device.Name, "IntelliTrac-X8");
                 }
 
                 // END = Заводим событие для 1С
