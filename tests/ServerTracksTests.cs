@@ -259,6 +259,18 @@ public class ServerTracksTests : IClassFixture<ServerTracksFixture>
     }
 
     [Fact]
+    public void TR102PacketWithoutGpsDataIsStored()
+    {
+        // A V3.1 packet with only its time block: no GPS data at all.
+        fmObject van = Create(new fmGlobalSatTR102 { Name = "Van TR102", IMEI = "355689010158431" }, fmObjectClassEnum.OC_TR102);
+        ServerTests.Terminal(host, "DA020B00155D03556890101584311F050E2809A565");
+        long rows = 0;
+        for (int i = 0; i < 40 && rows == 0; i++, Thread.Sleep(400))
+            rows = Convert.ToInt64(ServerTests.Scalar(host.Db, "select count(*) from fm_t" + van.IMEI));
+        Assert.Equal(1L, rows);
+    }
+
+    [Fact]
     public void LiveAnalogAndTemperatureAlarmsRunFromTheFirstHighReadingToTheNormalOne()
     {
         // Analog 1 as an analog sensor and analog 2 as a temperature sensor, both alarming at 3-9 V.

@@ -53,9 +53,9 @@ namespace FM_Library
 				// en-US keeps a dot as the decimal separator whatever the server culture is. With
 				// the "###" pattern an exact zero formats to an empty string, hence the "0"
 				// fallback. For example, 55.75 gives "55.75" and 0.0 gives "".
-				string Lat = tp.GPSData.Latitude.ToString("###.########", new CultureInfo("en-US"));
+				string Lat = tp.GPSData != null ? tp.GPSData.Latitude.ToString("###.########", new CultureInfo("en-US")) : "0";
 				if (string.IsNullOrEmpty(Lat)) Lat = "0";
-				string Lon = tp.GPSData.Longitude.ToString("###.########", new CultureInfo("en-US"));
+				string Lon = tp.GPSData != null ? tp.GPSData.Longitude.ToString("###.########", new CultureInfo("en-US")) : "0";
 				if (string.IsNullOrEmpty(Lon)) Lon = "0";
 
 				// If conversion fails, the method returns before any database write, 1C call or
@@ -170,9 +170,9 @@ namespace FM_Library
 
                 int binding_reason = (int)coordBinding(ref tp, IMEI, fmObject);
 
-                string Lat = tp.GPSData.Latitude.ToString("###.########", new CultureInfo("en-US"));
+                string Lat = tp.GPSData != null ? tp.GPSData.Latitude.ToString("###.########", new CultureInfo("en-US")) : "0";
                 if (string.IsNullOrEmpty(Lat)) Lat = "0";
-                string Lon = tp.GPSData.Longitude.ToString("###.########", new CultureInfo("en-US"));
+                string Lon = tp.GPSData != null ? tp.GPSData.Longitude.ToString("###.########", new CultureInfo("en-US")) : "0";
                 if (string.IsNullOrEmpty(Lon)) Lon = "0";
 
                 byte[] bpak = null;
@@ -275,9 +275,9 @@ namespace FM_Library
                 int binding_reason = (int)coordBinding(ref tp, IMEI, fmObject);
 
                 // Zero formats to an empty string with this pattern, so it is stored as "0".
-                string Lat = tp.GPSData.Latitude.ToString("###.########", new CultureInfo("en-US"));
+                string Lat = tp.GPSData != null ? tp.GPSData.Latitude.ToString("###.########", new CultureInfo("en-US")) : "0";
                 if (string.IsNullOrEmpty(Lat)) Lat = "0";
-                string Lon = tp.GPSData.Longitude.ToString("###.########", new CultureInfo("en-US"));
+                string Lon = tp.GPSData != null ? tp.GPSData.Longitude.ToString("###.########", new CultureInfo("en-US")) : "0";
                 if (string.IsNullOrEmpty(Lon)) Lon = "0";
 
                 byte[] bpak = null;
@@ -494,9 +494,9 @@ namespace FM_Library
                 int binding_reason = (int)coordBinding(ref tp, IMEI, fmObject);
 
                 // Zero prints as an empty string with "###", hence the "0" fallback.
-                string Lat = tp.GPSData.Latitude.ToString("###.########", new CultureInfo("en-US"));
+                string Lat = tp.GPSData != null ? tp.GPSData.Latitude.ToString("###.########", new CultureInfo("en-US")) : "0";
                 if (string.IsNullOrEmpty(Lat)) Lat = "0";
-                string Lon = tp.GPSData.Longitude.ToString("###.########", new CultureInfo("en-US"));
+                string Lon = tp.GPSData != null ? tp.GPSData.Longitude.ToString("###.########", new CultureInfo("en-US")) : "0";
                 if (string.IsNullOrEmpty(Lon)) Lon = "0";
 
                 byte[] bpak = null;
@@ -598,9 +598,9 @@ namespace FM_Library
                 int binding_reason = (int)coordBinding(ref tp, IMEI, fmObject);
 
                 // en-US gives a dot separator. A zero coordinate is stored as "0".
-                string Lat = tp.GPSData.Latitude.ToString("###.########", new CultureInfo("en-US"));
+                string Lat = tp.GPSData != null ? tp.GPSData.Latitude.ToString("###.########", new CultureInfo("en-US")) : "0";
                 if (string.IsNullOrEmpty(Lat)) Lat = "0";
-                string Lon = tp.GPSData.Longitude.ToString("###.########", new CultureInfo("en-US"));
+                string Lon = tp.GPSData != null ? tp.GPSData.Longitude.ToString("###.########", new CultureInfo("en-US")) : "0";
                 if (string.IsNullOrEmpty(Lon)) Lon = "0";
 
                 byte[] bpak = null;
