@@ -5,6 +5,8 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using FM_Library;
+using LanviNo;
+using MySql.Data.MySqlClient;
 using Xunit;
 
 // The reports the client asks the server for (fmServer.get*Report over Remoting), computed by the
@@ -215,6 +217,38 @@ public class ServerReportsComputeTests : IClassFixture<ReportsTrackFixture>
 
         // Work time: a row for each day, then the total.
         Assert.Equal(3, srv.getWorkTimeReport(L, objs, a, b, tz).Count);
+    }
+
+    [Fact]
+    public void CanReportTakesTheDaysCounterReadingsWhenTheRangeEndsHaveNone()
+    {
+        // Counter 1 (sensor 26, 1 pulse is 2 l) reads 100, 110, 120, 120 at 10:00-10:03 of the
+        // track's day, between two packets without counters at 09:59 and 10:04.
+        const string imei = "355689010159991";
+        LanviNo.LanviNo lv = new LanviNo.LanviNo();
+        using (MySqlConnection c = ServerHost.Open(f.Host.Db))
+        {
+            new MySqlCommand(string.Format("create table fm_t{0} like fm_t{1}", imei, ReportsTrackFixture.Imei), c).ExecuteNonQuery();
+            for (int i = -1; i <= 4; i++)
+            {
+                Terminal_Paket p = new Terminal_Paket { ProtocolType = Protocol_Type.Fort_2x, PakType = PaketType.PT_current, TimeSource = Time_Source.TS_Terminal, Time = f.Day.AddHours(10).AddMinutes(i) };
+                p.GPSData = new GPS_Data { Latitude = 55.75, Longitude = 37.6, State = GPSstate.GPS_valid };
+                if (i >= 0 && i < 4) { p.ExtendedData = new Extended_Data(); p.ExtendedData.setCounter(1, Math.Min(100 + 10 * i, 120)); }
+                byte[] stored;
+                Assert.True(lv.TranZcoding(p, out stored));
+                MySqlCommand ins = new MySqlCommand("insert into fm_t" + imei + " (eventtime, lat, lon, coordtype, paket) values (@t, 55.75, 37.6, '100', @p)", c);
+                ins.Parameters.AddWithValue("@t", p.Time);
+                ins.Parameters.AddWithValue("@p", stored);
+                ins.ExecuteNonQuery();
+            }
+        }
+        fmCounterSensorClass counter = new fmCounterSensorClass { Name = "Расходомер", SensorId = 26 };
+        counter.Calibration.Add(50, 100);
+        fmObject meter = new fmObject { IMEI = imei, Sensors = new List<fmSensor> { counter } };
+        MySqlConnection conn = ServerHost.Open(f.Host.Db);
+        CounterDayReportClass day = new fmReportsClass().getObjectCANReport(meter, f.Day, f.Day.AddDays(1).AddSeconds(-1), 0, ref conn).Single();
+        conn.Close();
+        Assert.Equal(new[] { 200d, 240d, 40d }, new[] { day.StartCounter1Value, day.EndCounter1Value, day.Counter1Value });
     }
 
     [Fact]

@@ -495,7 +495,7 @@ namespace FM_Library
                                     // Only the first two counter sensors are used. Their channel
                                     // is SensorId minus 25, so sensor 26 reads channel 1 and 27
                                     // reads channel 2.
-                                    if (glist[0].ExtendedData != null)
+                                    if (listOneDay[0].ExtendedData != null)
                                     {
                                         if (ii==0)
                                         {
@@ -508,7 +508,7 @@ namespace FM_Library
                                             cdr.Counter2Id = sens[ii].SensorId;
                                         }
                                     }
-                                    if (glist[glist.Count-1].ExtendedData != null)
+                                    if (listOneDay[listOneDay.Count - 1].ExtendedData != null)
                                     {
                                         if (ii==0)
                                         {
