@@ -189,6 +189,17 @@ public class ServerReportsComputeTests : IClassFixture<ReportsTrackFixture>
     }
 
     [Fact]
+    public void ActionReportMovesKeepTheEndsOfAStraightRun()
+    {
+        // The points of each drive are thinned by the distance and line tests: driving straight
+        // north, only points at the start and the end of the drive are left, not every fix.
+        List<fmActionReportInfoClass> acts;
+        Assert.Null(srv.getActionReport(L, objs, f.Day, f.Day.AddDays(1).AddSeconds(-1), out acts, 0));
+        Assert.Equal(new[] { "55.1667 55.3167", "55.3167 55.4167" }, acts.Single().actions.Where(x => !x.isParking)
+            .Select(x => string.Join(" ", x.actionPoints.Select(p => p.lat.ToString("0.0000", System.Globalization.CultureInfo.InvariantCulture)).Distinct())));
+    }
+
+    [Fact]
     public void DaysSplitAtMidnightOfTheReportZone()
     {
         // A client at UTC-8:30 asks for two of its days: the track runs 23:30-01:10 its time.

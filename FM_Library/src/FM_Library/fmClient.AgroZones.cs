@@ -74,14 +74,6 @@ namespace FM_Library
                     newPoint.Lat = p.GPSData.Latitude;
                     newPoint.Lon = p.GPSData.Longitude;
 
-                    // Report mode keeps every parsed point unfiltered, so pointDistance and
-                    // lineDistance only take effect when forReport is false.
-                    if (forReport)
-                    {
-                        Points.Add(newPoint);
-                        continue;
-                    }
-
                     bool keepPoint = true;
 
                     // allPoints is the last point kept; the first parsed point always passes
