@@ -358,8 +358,10 @@ public class ServerTests : IClassFixture<ServerHostFixture>
         finally { srv.disconnect(admin); }
     }
 
-    [Fact]
-    public void DataOlderThanClearDaysGoesAt2amAndHostStops()
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void DataOlderThanClearDaysGoesAt2amAndHostStops(bool objectBeforeLacksAlarmTable)
     {
         // The host runs on a clock 20 s before 02:00 of the next day, when startClearDB purges.
         DateTime now = DateTime.Now, clear = now.Date.AddDays(1).AddHours(2);
@@ -372,9 +374,18 @@ public class ServerTests : IClassFixture<ServerHostFixture>
             Assert.Null(s.createObjectGroup(admin, ref g));
             object o = new fmTK102 { Name = "T", IMEI = "359586015829803", GroupId = g.Uid };
             Assert.Null(s.createObject(admin, ref o, fmObjectClassEnum.OC_TK102));
+            // Groups are purged by name, so this object, whose purge fails, comes first.
+            if (objectBeforeLacksAlarmTable)
+            {
+                fmObjectGroup a = new fmObjectGroup("A", "");
+                Assert.Null(s.createObjectGroup(admin, ref a));
+                object broken = new fmTK102 { Name = "B", IMEI = "359586015829804", GroupId = a.Uid };
+                Assert.Null(s.createObject(admin, ref broken, fmObjectClassEnum.OC_TK102));
+            }
             s.disconnect(admin);
             using (MySqlConnection c = ServerHost.Open(h.Db))
             {
+                if (objectBeforeLacksAlarmTable) new MySqlCommand("drop table fm_a359586015829804", c).ExecuteNonQuery();
                 MySqlCommand cmd = new MySqlCommand("insert into fm_t359586015829803 (paket,eventtime,coordtype) values (0x00,@old,'100'),(0x00,@kept,'100')", c);
                 cmd.Parameters.AddWithValue("@old", clear.ToUniversalTime().AddDays(-366));
                 cmd.Parameters.AddWithValue("@kept", clear.ToUniversalTime().AddDays(-364));

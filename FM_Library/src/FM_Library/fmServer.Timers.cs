@@ -877,7 +877,7 @@ namespace FM_Library
                                 newCommand.CommandText = querystr;
                                 newCommand.ExecuteNonQuery();
                             }
-                            catch (OdbcException)
+                            catch (MySqlException)
                             {
                             }
                         }
