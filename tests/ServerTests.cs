@@ -358,6 +358,22 @@ public class ServerTests : IClassFixture<ServerHostFixture>
         finally { srv.disconnect(admin); }
     }
 
+    [Fact]
+    public void SavedShiftLoadsByUid()
+    {
+        MySqlConnection c = ServerHost.Open(host.Db);
+        try
+        {
+            fmShift saved = new fmShift { Name = "Night", fmObjectId = 5, shift_BT = new DateTime(2024, 3, 1, 22, 0, 0), shift_ET = new DateTime(2024, 3, 2, 6, 0, 0) };
+            Assert.Null(saved.insert(ref c));
+            fmShift loaded = new fmShift();
+            Assert.Null(loaded.load(ref c, (int)saved.Uid));
+            Assert.Equal("Night", loaded.Name);
+            Assert.Equal(22, loaded.shift_BT.Hour);
+        }
+        finally { c.Close(); }
+    }
+
     [Theory]
     [InlineData(false)]
     [InlineData(true)]

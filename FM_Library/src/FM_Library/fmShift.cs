@@ -56,10 +56,6 @@ public class fmShift
         return Name;
         }
 
-    /// <summary>
-    /// This query does not select color, so reading it throws and the error path is taken after the
-    /// other fields are set.
-    /// </summary>
     public string load(ref MySql.Data.MySqlClient.MySqlConnection conn, int uid)
         {
         string res = null;
@@ -75,8 +71,6 @@ public class fmShift
             Name = dt.Rows[0]["name"].ToString();
             shift_BT = DateTime.Parse(dt.Rows[0]["shift_BT"].ToString());
             shift_ET = DateTime.Parse(dt.Rows[0]["shift_ET"].ToString());
-            brush = (System.Drawing.Brush)dt.Rows[0]["color"];
-
             }
         catch (Exception ex)
             {
