@@ -47,13 +47,14 @@ public class LanviNoTests
     static readonly DateTime T2008 = new DateTime(2008, 11, 28, 9, 55, 11);
 
     // ---- packet builders for the binary protocols ----
-    static byte[] Bm(bool checksumOk)
+    // latitude as ddmm, then longitude as dddmm with half a minute more
+    static byte[] Bm(bool checksumOk, int lat = 5545, int lon = 3730)
     {
         byte[] d = new byte[47];
         d[0] = 0xAA;
         PutLE(d, 1, Unix(T2008), 4); PutLE(d, 5, Unix(T2008), 4);
-        PutLE(d, 9, 500000, 3); PutLE(d, 12, 3730, 2);      // 37°30.5'
-        PutLE(d, 14, 0, 3); PutLE(d, 17, 5545, 2);           // 55°45'
+        PutLE(d, 9, 0, 3); PutLE(d, 12, lat, 2);             // 55°45'
+        PutLE(d, 14, 500000, 3); PutLE(d, 17, lon, 2);       // 037°30.5'
         d[19] = 10; d[21] = 90; d[22] = (byte)'E'; d[23] = (byte)'N'; d[24] = 3;
         d[33] = 0x05; d[38] = 1; d[39] = 4; d[40] = 31; d[43] = 150;
         d[46] = Xor(d, 46);
@@ -226,6 +227,16 @@ public class LanviNoTests
         Assert.False(lv.Razbor(which == "BM" ? Bm(false) : Nuc(false, false), out tp));
         Assert.NotNull(tp);
         Assert.Null(tp.GPSData);
+    }
+
+    // Rule: BM carries latitude as ddmm first and longitude as dddmm second, so a longitude past 99° keeps its axis.
+    [Fact]
+    public void BM_longitude_east_of_99_degrees_stays_longitude()
+    {
+        Terminal_Paket tp;
+        Assert.True(new LanviNo.LanviNo().Razbor(Bm(true, 4307, 13153), out tp));
+        Assert.Equal(43.116667, tp.GPSData.Latitude, 4);
+        Assert.Equal(131.891667, tp.GPSData.Longitude, 4);
     }
 
     // Rule: BCD fields: the high nibble of the longitude and altitude bytes is their sign.

@@ -56,31 +56,31 @@ namespace LanviNo
                     TerminalPaket.TimeSource = Time_Source.TS_server; 
                     TerminalPaket.GPSData.gps_time = false;
                 }
-                // Longitude degrees and whole minutes are packed as decimal digits in a
-                // little-endian 16-bit value. 3712 gives "3712", which is 37 degrees and 12
+                // Latitude degrees and whole minutes are packed as decimal digits in a
+                // little-endian 16-bit value. 5512 gives "5512", which is 55 degrees and 12
                 // minutes. The padding to 4 digits keeps Substring from throwing on small values.
                 Int32 Temp = data[13] * 256 + data[12];
                 string degMinText = Temp.ToString();
                 while (degMinText.Length < 4) degMinText = '0' + degMinText;
-                TerminalPaket.GPSData.Longitude = Int32.Parse(degMinText.Substring(0, 2));
+                TerminalPaket.GPSData.Latitude = Int32.Parse(degMinText.Substring(0, 2));
                 double minutes = Int32.Parse(degMinText.Substring(2, 2));
                 // Bytes 9..11 are the minute fraction in millionths. For example, 12 +
                 // 500000/1000000 = 12.5 minutes, and 12.5/60 adds 0.2083 degrees.
                 Temp = data[11] * 256 * 256 + data[10] * 256 + data[9];
                 minutes += Temp / 1000000.0;
-                TerminalPaket.GPSData.Longitude += minutes / 60.0;
+                TerminalPaket.GPSData.Latitude += minutes / 60.0;
 
-                // Latitude uses five digits: three for degrees, then two for minutes. So 12345 is
+                // Longitude uses five digits: three for degrees, then two for minutes. So 12345 is
                 // 123 degrees and 45 minutes. It is padded to 5 digits so Substring(3, 2) always
                 // exists. A value of 100000 or more would give six digits and misplace the split.
                 Temp = data[18] * 256 + data[17];
                 degMinText = Temp.ToString();
                 while (degMinText.Length < 5) degMinText = '0' + degMinText;
-                TerminalPaket.GPSData.Latitude = Int32.Parse(degMinText.Substring(0, 3));
+                TerminalPaket.GPSData.Longitude = Int32.Parse(degMinText.Substring(0, 3));
                 minutes = Int32.Parse(degMinText.Substring(3, 2));
                 Temp = data[16] * 256 * 256 + data[15] * 256 + data[14];
                 minutes += Temp / 1000000.0;
-                TerminalPaket.GPSData.Latitude += minutes / 60.0;
+                TerminalPaket.GPSData.Longitude += minutes / 60.0;
 
                 // Byte 19 is speed in knots, converted to km/h at 1.852 km/h per knot. So 10 knots
                 // gives 18.52.
