@@ -216,6 +216,18 @@ public class LanviNoTests
         Assert.Equal(55.755, back.GPSData.Latitude, 4);
     }
 
+    // Rule: a V3 Extended block goes on after an old 20-byte CAN entry at the end that entry declares.
+    [Fact]
+    public void V3_old_CAN_entry_keeps_the_entries_after_it()
+    {
+        byte[] d = Hex("DA 01 02 0027 5A 5F 1F" + " 21 14 3C 10 000000012345 32 1200 000000000000000000" + " 11 01 07 12 01 09 13 01 05");
+        Terminal_Paket tp;
+        Assert.True(new LanviNo.LanviNo().Razbor(d, out tp));
+        Assert.Equal(7, tp.ExtendedData.getCounter(1));
+        Assert.Equal(9, tp.ExtendedData.getCounter(2));
+        Assert.Equal(5, tp.ExtendedData.getCounter(3));
+    }
+
     // Rule: an XOR checksum that does not match rejects the packet (BM: bytes 0..45, NUC-51: 0..64).
     [Theory]
     [InlineData("BM")]

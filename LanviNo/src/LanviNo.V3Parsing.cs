@@ -832,6 +832,10 @@ namespace LanviNo {
                                             }
                                             //Старый CAN_1.0
                                             if (Len == 0x14) {
+                                                // The fields below are read in the 28-byte layout,
+                                                // so the position is put back at the end of the
+                                                // 20 bytes the entry declares.
+                                                int canStart = j;
                                                 Extends_CAN ecan = new Extends_CAN();
                                                 ecan.Extend_Type = ExtendType.ET_CAN;
                                                 ecan.Speed = data[I + j++];
@@ -873,6 +877,7 @@ namespace LanviNo {
                                                 ecan.Probeg = double.Parse(cBuf) / 100;
                                                 ecan.Temp = data[I + j++] - 40;
                                                 TerminalPaket.ExtendedData.Add(ecan);
+                                                j = canStart + Len;
                                             }
                                         } else {
                                             j += Len;
