@@ -228,6 +228,24 @@ public class LanviNoTests
         Assert.Equal(5, tp.ExtendedData.getCounter(3));
     }
 
+    // Rule: a V3.1 frame's valid fix carries its coordinates, so the fix and the sections after it read back.
+    [Fact]
+    public void V3_1_frame_round_trips_a_valid_fix()
+    {
+        var lv = new LanviNo.LanviNo();
+        var tp = new Terminal_Paket { ProtocolType = Protocol_Type.Fort_V3_1, PakType = PaketType.PT_current };
+        tp.GPSData = new GPS_Data { Latitude = 55.755, Longitude = -37.617, Speed = 12, State = GPSstate.GPS_valid };
+        tp.GSMData = new GSM_Data { State = GSMstate.GSM_GPRS };
+        byte[] v31;
+        Assert.True(lv.ConvertToV3_1(tp, out v31));
+        Terminal_Paket back;
+        Assert.True(lv.Razbor(v31, out back));
+        Assert.Equal(55.755, back.GPSData.Latitude, 4);
+        Assert.Equal(-37.617, back.GPSData.Longitude, 4);
+        Assert.Equal(12, back.GPSData.Speed);
+        Assert.Equal(GSMstate.GSM_GPRS, back.GSMData.State);
+    }
+
     // Rule: an XOR checksum that does not match rejects the packet (BM: bytes 0..45, NUC-51: 0..64).
     [Theory]
     [InlineData("BM")]

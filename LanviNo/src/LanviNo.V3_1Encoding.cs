@@ -181,6 +181,16 @@ namespace LanviNo
                     if (TerminalPaket.GPSData.State == GPSstate.GPS_valid)
                     {
                         _data[packetpos++] = 0x42;
+                        // Latitude and longitude as signed ddmm.mmmm floats, then speed, direction
+                        // and altitude as 16-bit values, all in host byte order as the parser reads
+                        // them. Example: 55.75 is sent as 5545.0.
+                        double lat = TerminalPaket.GPSData.Latitude, lon = TerminalPaket.GPSData.Longitude;
+                        BitConverter.GetBytes((float)((int)lat * 100 + (lat - (int)lat) * 60)).CopyTo(_data, packetpos);
+                        BitConverter.GetBytes((float)((int)lon * 100 + (lon - (int)lon) * 60)).CopyTo(_data, packetpos + 4);
+                        BitConverter.GetBytes((UInt16)TerminalPaket.GPSData.Speed).CopyTo(_data, packetpos + 8);
+                        BitConverter.GetBytes((UInt16)TerminalPaket.GPSData.Direction).CopyTo(_data, packetpos + 10);
+                        BitConverter.GetBytes((Int16)TerminalPaket.GPSData.Altitude).CopyTo(_data, packetpos + 12);
+                        packetpos += 14;
                         pacline += 15;
                     }
                     // The time item needs both the gps_time flag and a set terminal time. It is
