@@ -402,6 +402,22 @@ public class LanviNoTests
         throw new Exception("no '" + part + "' line; saw:\n" + string.Join("\n", seen));
     }
 
+    // Listener frames: a disconnect confirms with its own type byte, and an unknown byte is stepped over.
+    [Fact]
+    public void Listener_frames_disconnect_and_resync_after_an_unknown_byte()
+    {
+        var lv = new LanviNo.LanviNo();
+        var events = new List<string>();
+        lv.TerminalConnected += n => events.Add("+" + n);
+        lv.TerminalDisconnected += n => events.Add("-" + n);
+        var client = (GisClient_FortListener)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(GisClient_FortListener));
+        client.listener = new Listener { Scrutiny = lv, IMEIs = new List<long>() };
+        client.RazBor(Hex("FF 0C 0000000000000042 0C"));
+        client.RazBor(Hex("0D 0000000000000042 0D"));
+        Assert.Equal(new[] { "+66", "-66" }, events);
+        Assert.Empty(client.listener.IMEIs);
+    }
+
     [Fact]
     public void L3_packets_and_commands_pass_through_the_listener()
     {

@@ -724,7 +724,7 @@ namespace LanviNo
                                 terminalNumber = 0;
                                 terminalNumber = ((Int64)DiscIMEI[1] << 56) + ((Int64)DiscIMEI[2] << 48) + ((Int64)DiscIMEI[3] << 40) + ((Int64)DiscIMEI[4] << 32) +
                                   ((Int64)DiscIMEI[5] << 24) + ((Int64)DiscIMEI[6] << 16) + ((Int64)DiscIMEI[7] << 8) + DiscIMEI[8];
-                                if (DiscIMEI[9] == 0x0c)
+                                if (DiscIMEI[9] == 0x0D)
                                 {
                                     if (listener.Scrutiny != null)
                                         listener.Scrutiny.goTerminalDisconnected(terminalNumber);
@@ -827,6 +827,7 @@ namespace LanviNo
                             default:
                                 // An unknown byte advances the position by one so that parsing can
                                 // resync on the next recognised type.
+                                inbi = inbi + 1;
                                 inbp = inbp + 1;
                                 break;
                         }
