@@ -24,7 +24,7 @@ What it does, as the server's code expects it:
       '$' num(8) '$' text   send a text command
       3D num(8) 3D 3D       cancel the commands still queued for num
     to the server, at 127.0.0.1:server port (udp_server, 65500):
-      0C num 0C             terminal connected        0D num 0C   terminal disconnected
+      0C num 0C             terminal connected        0D num 0D   terminal disconnected
       3C num 3C             byte command handed to the terminal (a text command gets no such frame:
                             the terminal's text reply below answers it)
       24 00 num 24 len(2) 24 text    text the terminal sent back (len = 12 + text length)
@@ -272,7 +272,7 @@ class Listener:
                 return
             del self.conns[num]
         log("object", num, "disconnected")
-        self.to_server(self.num_frame(0x0D, num, b"\x0C"))
+        self.to_server(self.num_frame(0x0D, num, b"\x0D"))
 
     def deliver(self, num, cmd, handed=True):
         with self.lock:
