@@ -42,7 +42,7 @@ public class GeoServicesFixture : IDisposable
         geo.setYandex(yandex);
         geo.setVisicom(visicom);
         geo.setCloudMade(cloudMade);
-        geo.setOSM("http://127.0.0.1:" + Port + "/nominatim?");
+        geo.setOSM("http://127.0.0.1:" + Port + "/nominatim/");
         return geo;
     }
 
@@ -166,6 +166,15 @@ public class GeoCodingTests : IClassFixture<GeoServicesFixture>
         Assert.Equal(6, r.Accuracy);
         Assert.Equal("Москва, ул. Тверская, 1", r.Place);
         Assert.Equal(55.7545, r.Lat, 6);
+    }
+
+    // A server set by setOSM is asked at its own search and reverse endpoints, as the default one.
+    [Fact]
+    public void CustomNominatimServerAnswersSearchAndReverse()
+    {
+        var geo = svc.NewGeoCoder("", "", "", "");
+        Assert.Equal(55.7572, geo.GetGeoNominatim("Москва, Тверская 1").Lat, 4);
+        Assert.Equal("Москва, ул. Тверская, 1", geo.GetAddressNominatim(37.6135, 55.7573).Place);
     }
 
     [Fact]

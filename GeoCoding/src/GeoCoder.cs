@@ -750,10 +750,10 @@ namespace GeoCoding
                     _CounterNominatimRequests++;
                     wc.Encoding = Encoding.UTF8;
                     string request = "http://nominatim.openstreetmap.org/search?";
-                    // A custom URL replaces the default whole and must end where query parameters
-                    // can follow, e.g. with '?'.
+                    // A custom URL is the server's base address, ending with '/', to which the
+                    // endpoint name and '?' are added, as to the default server's.
                     if (NominatimUrl != "")
-                        request = NominatimUrl;
+                        request = NominatimUrl + "search?";
                     string xml = wc.DownloadString(
                         String.Format("{0}q={1}&format=xml&limit=1&accept-language=ru", 
                         request,
@@ -801,7 +801,7 @@ namespace GeoCoding
 
                     string request = "http://nominatim.openstreetmap.org/reverse?";
                     if (NominatimUrl != "")
-                        request = NominatimUrl;
+                        request = NominatimUrl + "reverse?";
                     string xml = wc.DownloadString(
                         String.Format("{0}format=xml&lon={1}&lat={2}&accept-language=ru&addressdetails=1",
                         request,

@@ -17,8 +17,9 @@ lat;lon;country;city;street_type;street;house):
 It is both a plain web server and an HTTP proxy: requests in absolute-URI form
 ("GET http://maps.google.ru/maps/geo?... HTTP/1.1") are answered by host, so GeoCoder's fixed hosts are
 reached by making 127.0.0.1:PORT the proxy (WebRequest.DefaultWebProxy, app.config <defaultProxy>, or
-http_proxy). Nominatim also answers directly at http://127.0.0.1:PORT/nominatim? (GeoCoder.setOSM): one base
-URL serves search (q=) and reverse (lat=, lon=). Hosts it does not serve get 502; nothing is forwarded.
+http_proxy). Nominatim also answers directly under http://127.0.0.1:PORT/nominatim/ (GeoCoder.setOSM): as
+on its own host, .../search? serves search (q=) and .../reverse? reverse (lat=, lon=). Hosts it does not
+serve get 502; nothing is forwarded.
 Listens on 127.0.0.1 only.
 
 Start:  python3 geoservices.py [--port 8090] [--places places.csv] [--key KEY]
@@ -192,16 +193,16 @@ def visicom(qs):
     return 200, "text/csv", head + row
 
 
-def nominatim(qs):
-    if "q" in qs:
-        a = forward(qs["q"][0])
+def nominatim(path, qs):
+    if not path.endswith("/reverse"):
+        a = forward(qs["q"][0]) if "q" in qs else None
         body = ""
         if a is not None:
             kind = {HOUSE: "house", STREET: "residential", CITY: "city"}[a["level"]]
             body = ("<place place_id='1' osm_type='node' lat='%s' lon='%s' display_name=%s class='place' type='%s'/>"
                     % (fnum(a["lat"]), fnum(a["lon"]), quoteattr(parts(a, ("house", "street", "city", "country"))), kind))
         return "text/xml", ("<?xml version=\"1.0\" encoding=\"UTF-8\" ?>\n<searchresults querystring=%s>%s</searchresults>\n"
-                            % (quoteattr(qs["q"][0]), body))
+                            % (quoteattr(qs.get("q", [""])[0]), body))
     try:
         lat, lon = float(qs["lat"][0]), float(qs["lon"][0])
     except (KeyError, ValueError):
@@ -312,7 +313,7 @@ class Handler(BaseHTTPRequestHandler):
         if host == "open.mapquestapi.com" or (local and path.endswith("/optimizedroute")):
             return 200, "text/xml", mapquest(body)
         if host == "nominatim.openstreetmap.org" or local:
-            return (200,) + nominatim(qs)
+            return (200,) + nominatim(path, qs)
         return 502, "text/plain", "Host %s is not served by this stand-in\n" % host
 
     def handle_one(self):
