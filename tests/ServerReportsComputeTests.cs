@@ -231,6 +231,22 @@ public class ServerReportsComputeTests : IClassFixture<ReportsTrackFixture>
     }
 
     [Fact]
+    public void AlarmFilterReportShowsTheZonesTimesAndTheWholeAlarmsDistance()
+    {
+        // The constructor report of the allowed zone's alarm (08:00-08:36, outside the zone) for a
+        // client at UTC+5: its times in that zone, and all 13 steps driven, up to the alarm's last packet.
+        fmAlarmFilterClass filter = new fmAlarmFilterClass { SinceTime = f.Day, ToTime = f.Day.AddDays(1).AddSeconds(-1) };
+        filter.Objects.Add(new fmFilterObjectClass { Uid = f.Truck.Uid, IMEI = ReportsTrackFixture.Imei, Name = f.Truck.Name });
+        filter.AlarmTypes.Add(fmAlarmTypeEnum.AT_AlarmZone);
+        filter.ReportFields.AddRange(new[] { fmFilterFieldEnum.FF_StartDate, fmFilterFieldEnum.FF_StopDate, fmFilterFieldEnum.FF_Distance });
+        System.Data.DataTable t;
+        Assert.Null(srv.getFilterData(L, filter, 5, 50, 200, 5, out t));
+        System.Data.DataRow row = t.Rows.Cast<System.Data.DataRow>().Single();
+        Assert.Equal(new[] { f.T0.AddHours(5), f.T0.AddMinutes(36).AddHours(5) }, new[] { (DateTime)row["StartDateColumn"], (DateTime)row["StopDateColumn"] });
+        Assert.Equal(Math.Round(13 * 0.6 * 1.8553, 1), Math.Round((double)row["DistanceColumn"], 1));
+    }
+
+    [Fact]
     public void CanReportTakesTheDaysCounterReadingsWhenTheRangeEndsHaveNone()
     {
         // Counter 1 (sensor 26, 1 pulse is 2 l) reads 100, 110, 120, 120 at 10:00-10:03 of the

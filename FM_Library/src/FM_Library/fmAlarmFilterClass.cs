@@ -725,8 +725,8 @@ namespace FM_Library
                     // GPS fluctuations are removed again on the parsed packets before any time,
                     // speed or distance is taken from them.
                     pakets = obj.ExcludeGPSFluctuation(pakets);
-                    row["StartDateColumn"] = pakets[0].Time.ToLocalTime();
-                    row["StopDateColumn"] = pakets[pakets.Count - 1].Time.ToLocalTime();
+                    row["StartDateColumn"] = pakets[0].Time.ToLocalTime().AddHours(h);
+                    row["StopDateColumn"] = pakets[pakets.Count - 1].Time.ToLocalTime().AddHours(h);
                     double maxSpeed = 0;
                     double minSpeed = 0;
                     double avgSpeed = 0;
@@ -834,7 +834,7 @@ namespace FM_Library
             CountDistanceClass dst = new CountDistanceClass();
             try
             {
-                for (int i = 0; i < pakets.Count-1; i++)
+                for (int i = 0; i < pakets.Count; i++)
                 {
                     if (pakets[i].GPSData == null)
                         continue;
@@ -1228,7 +1228,7 @@ namespace FM_Library
             CountDistanceClass dist = new CountDistanceClass();
             List<Terminal_Paket> tmp = new List<Terminal_Paket>();
             
-            for (int i = 0; i < pakets.Count-1; i++)
+            for (int i = 0; i < pakets.Count; i++)
                 if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.GPS_valid)
                         tmp.Add(pakets[i]);
             
@@ -1356,7 +1356,7 @@ namespace FM_Library
                 return;
             CountDistanceClass countCl = new CountDistanceClass();
             List<Terminal_Paket> filtr = new List<Terminal_Paket>();
-            for (int i = 0; i < pakets.Count - 1; i++)
+            for (int i = 0; i < pakets.Count; i++)
                 if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.GPS_valid)
                     filtr.Add(pakets[i]);
 
@@ -1394,7 +1394,7 @@ namespace FM_Library
             if (loadError != null)
                 return;
             List<Terminal_Paket> filtr = new List<Terminal_Paket>();
-            for (int i = 0; i < pakets.Count - 1; i++)
+            for (int i = 0; i < pakets.Count; i++)
                 if (pakets[i].GPSData != null && pakets[i].GPSData.State == GPSstate.GPS_valid)
                     filtr.Add(pakets[i]);
 
