@@ -247,6 +247,17 @@ public class ServerReportsComputeTests : IClassFixture<ReportsTrackFixture>
     }
 
     [Fact]
+    public void DistanceOverDaysKeepsTheLastMoveWhenTheLastDayHasNone()
+    {
+        // The track's day and the next, without packets: moving from 08:12 to 09:20 of the first.
+        MySqlConnection conn = ServerHost.Open(f.Host.Db);
+        DateTime start, stop;
+        new fmReportsClass().getDistance(f.Day, f.Day.AddDays(2).AddSeconds(-1), out start, out stop, f.Truck, 0, ref conn, true);
+        conn.Close();
+        Assert.Equal(new[] { f.T0.AddMinutes(12), f.T0.AddMinutes(80) }, new[] { start, stop });
+    }
+
+    [Fact]
     public void CanReportTakesTheDaysCounterReadingsWhenTheRangeEndsHaveNone()
     {
         // Counter 1 (sensor 26, 1 pulse is 2 l) reads 100, 110, 120, 120 at 10:00-10:03 of the

@@ -589,10 +589,12 @@ namespace FM_Library
                     if (needCorrectGPS) glist = obj.ExcludeGPSFluctuation(glist);
 
                     DateTime st_ = DateTime.MinValue;
-                    // stopTime is overwritten on every pass, so it ends as the stop time of the
-                    // last window. startTime keeps the first window's start that is not MinValue.
-                    distance += getDistance(glist, out st_, out stopTime, obj, true);
+                    DateTime sp_ = DateTime.MinValue;
+                    // stopTime takes the stop time of the last window that has one. startTime
+                    // keeps the first window's start that is not MinValue.
+                    distance += getDistance(glist, out st_, out sp_, obj, true);
                     if (startTime == DateTime.MinValue) startTime = st_;
+                    if (sp_ != DateTime.MinValue) stopTime = sp_;
 
                     qTimeStart = qTimeStart.AddDays(1);
                     qTimeEnd = qTimeEnd.AddDays(1);
