@@ -290,6 +290,23 @@ public class ServerReportsComputeTests : IClassFixture<ReportsTrackFixture>
     }
 
     [Fact]
+    public void DaysAlarmsReportAFailedQuery()
+    {
+        // The day's alarm list while fm_alarms cannot be read: the host logs the error instead of
+        // passing the empty list on as a day without alarms.
+        Func<int> failed = () => { lock (f.Host.Output) return f.Host.Output.Count(l => l.Contains("ERROR") && l.Contains("fm_alarms")); };
+        int before = failed();
+        using (MySqlConnection c = ServerHost.Open(f.Host.Db))
+        {
+            new MySqlCommand("rename table fm_alarms to fm_alarms_away", c).ExecuteNonQuery();
+            try { Assert.Empty(srv.getDaysAlarms(L, DateTime.UtcNow.AddHours(-3))); }
+            finally { new MySqlCommand("rename table fm_alarms_away to fm_alarms", c).ExecuteNonQuery(); }
+        }
+        for (int i = 0; i < 25 && failed() == before; i++) Thread.Sleep(200);
+        Assert.Equal(before + 1, failed());
+    }
+
+    [Fact]
     public void GroupActionsReportSkipsObjectsWithoutAlarmSensors()
     {
         // An object with no alarm (cerber) sensors has nothing to report; it used to end the report

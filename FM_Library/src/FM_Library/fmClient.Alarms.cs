@@ -244,8 +244,8 @@ namespace FM_Library
     /// <param name="Time">Время начала</param>
     public List<fmAlarms> getDaysAlarms( DateTime Time )
     {
-      // Any failure inside is swallowed, so this returns whatever was gathered, possibly an empty
-      // list.
+      // A failed connection or query is reported through OnError, and this returns whatever was
+      // gathered, possibly an empty list.
       List<fmAlarms> retVal = new List<fmAlarms>();
       CanDisconnect = false;
 
@@ -321,7 +321,10 @@ namespace FM_Library
         CanDisconnect = true;
         dt = null;
       }
-      catch { }
+      catch ( Exception e )
+      {
+        fmServer.OnError(e);
+      }
       finally
       {
         connection.Close();
