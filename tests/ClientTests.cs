@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using FM_Library;
+using LanviNo;
 using MySql.Data.MySqlClient;
 using Xunit;
 using client::ZenlaTor;
@@ -135,6 +136,14 @@ public class ClientTests
         }
     }
 
+    static void SeedLocator(fmServer srv, string login)
+    {
+        fmObjectGroup g = new fmObjectGroup("Пеленгаторы", "");
+        Assert.Null(srv.createObjectGroup(login, ref g));
+        object ap = new fmAutopeleng { Name = "Пеленг 1", IMEI = "1000000801", GroupId = g.Uid };
+        Assert.Null(srv.createObject(login, ref ap, fmObjectClassEnum.OC_Autopeleng));
+    }
+
     /// <summary>
     /// The altitude problems report of a locator, written to CSV: the report works the window's
     /// controls and shows its progress window, so it runs on the window's thread (as under .NET, a
@@ -143,13 +152,7 @@ public class ClientTests
     [Fact]
     public void AltitudeProblemsReportRunsOnTheWindowThread()
     {
-        using (ClientSession s = new ClientSession(Db, (srv, login) =>
-        {
-            fmObjectGroup g = new fmObjectGroup("Пеленгаторы", "");
-            Assert.Null(srv.createObjectGroup(login, ref g));
-            object ap = new fmAutopeleng { Name = "Пеленг 1", IMEI = "1000000801", GroupId = g.Uid };
-            Assert.Null(srv.createObject(login, ref ap, fmObjectClassEnum.OC_Autopeleng));
-        }))
+        using (ClientSession s = new ClientSession(Db, SeedLocator))
         {
             s.Click("altsProblemReportToolStripMenuItem");
             fmAltProblemsReportForm report = s.Child<fmAltProblemsReportForm>();
@@ -170,6 +173,56 @@ public class ClientTests
                 File.Delete(Path.Combine(Application.StartupPath, "alt.csv"));
             }
             Assert.StartsWith("Обработка завершена. Файл: ", Assert.Single(s.Messages));
+        }
+    }
+
+    /// <summary>
+    /// The altitude problems report of a locator in the report window, with tracks and graphs on
+    /// and no map window open: the locator, ticked in the tree and also listed by its IMEI, gets
+    /// one month row, and its run of altitudes gets its graph row without a track picture.
+    /// </summary>
+    [Fact]
+    public void AltitudeProblemsReportTakesAnObjectOnceAndGraphsItWithoutAMap()
+    {
+        using (ClientSession s = new ClientSession(Db, SeedLocator))
+        {
+            fmObject locator = (fmObject)s.Form.ObjectsTreeView.Nodes[0].Nodes[0].Tag;
+            // 30 fixes a minute apart, 15 at 100 m and 15 at 1000 m: every one is 450 m off the
+            // average, so they make one run.
+            DateTime t0 = DateTime.UtcNow.AddMinutes(-40);
+            t0 = t0.AddTicks(-(t0.Ticks % TimeSpan.TicksPerSecond));
+            LanviNo.LanviNo lv = new LanviNo.LanviNo();
+            string cs = "SERVER=127.0.0.1;UID=fm;PASSWORD=fm;Port=3306;CharSet=utf8;DATABASE=" + Db;
+            for (int i = 0; i < 30; i++)
+            {
+                Terminal_Paket p = new Terminal_Paket { ProtocolType = Protocol_Type.Fort_2x, PakType = PaketType.PT_current, TimeSource = Time_Source.TS_Terminal, Time = t0.AddMinutes(i) };
+                p.GPSData = new GPS_Data { Latitude = 55.75, Longitude = 37.6, Altitude = i < 15 ? 100 : 1000, TrackedSatellites = 8, State = GPSstate.GPS_valid };
+                byte[] stored;
+                Assert.True(lv.TranZcoding(p, out stored));
+                Sql(cs, "insert into fm_t" + locator.IMEI + " (eventtime, paket) values (@p0, @p1)", p.Time, stored);
+            }
+            s.Form.SinceDate.Value = s.Form.SinceTime.Value = t0.ToLocalTime().AddMinutes(-1);
+            s.Form.ToDate.Value = s.Form.ToTime.Value = DateTime.Now;
+            MainForm.companyPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "company.name");
+            MainForm.logoPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "logo.jpg");
+
+            s.Click("altsProblemReportToolStripMenuItem");
+            fmAltProblemsReportForm report = s.Child<fmAltProblemsReportForm>();
+            ClientSession.Get<CheckBox>(report, "useTreeCheckBox").Checked = true;
+            ClientSession.Get<Button>(report, "checkbutton").PerformClick();
+            ClientSession.Get<CheckBox>(report, "useListcheckBox").Checked = true;
+            ClientSession.Get<RichTextBox>(report, "imeisTichTextBox").Text = locator.IMEI;
+            ClientSession.Get<CheckBox>(report, "useDistcheckBox").Checked = false;
+            ClientSession.Get<CheckBox>(report, "trackCheckBox").Checked = true;
+            System.ComponentModel.BackgroundWorker worker = ClientSession.Get<System.ComponentModel.BackgroundWorker>(report, "backgroundWorker1");
+            ClientSession.Get<Button>(report, "generateButton").PerformClick();
+            Assert.True(ClientSession.Pump(() => !worker.IsBusy));
+
+            Assert.Empty(s.Messages);
+            Assert.Single(ClientSession.Get<System.Data.DataTable>(report, "dataTable").Rows);
+            System.Data.DataRow graph = Assert.Single(ClientSession.Get<System.Data.DataTable>(report, "graphTable").Rows.Cast<System.Data.DataRow>());
+            Assert.Equal(DBNull.Value, graph["graphImgColumn"]);
+            Assert.IsAssignableFrom<System.Drawing.Image>(graph["graphGraphicColumn"]);
         }
     }
 

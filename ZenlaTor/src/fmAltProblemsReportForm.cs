@@ -333,14 +333,14 @@ namespace ZenlaTor
                             objects.Add((fmObject)ObjectsTreeView.Nodes[i].Nodes[j].Tag);
                         }
             }
-            // Objects from the list are added without removing ones already taken from the tree,
-            // so an object chosen both ways is processed twice.
+            // Objects from the list are added unless already taken from the tree or an earlier
+            // line: the report has one row per object and month.
             if (useListcheckBox.Checked)
             {
                 for (int i = 0; i < imeisTichTextBox.Lines.Length; i++)
                 {
                     fmObject obj = Groups.getObject(imeisTichTextBox.Lines[i]);
-                    if (obj == null)
+                    if (obj == null || objects.Exists(o => o.Uid == obj.Uid))
                         continue;
                     if (obj.ClassType != fmObjectClassEnum.OC_Autopeleng)
                     {
@@ -368,7 +368,9 @@ namespace ZenlaTor
 
                 }
 
-                // The first open map window of either kind is used for route snapshots.
+                // The first open map window of either kind is used for route snapshots. With none
+                // open, the report has graphs but no track pictures.
+                f = null;
                 for (int fi = 0; fi < mainForm.MdiChildren.Length; fi++)
                 {
                     if (mainForm.MdiChildren[fi].GetType() == typeof(GMForm))
@@ -782,7 +784,8 @@ namespace ZenlaTor
                         gRow[graphNameColumn] = st.ToString() + " - " + ed.ToString() + " (Точек: " + alarms[j].pkts.Count.ToString() + ")";
                         // The route window is widened by two minutes on each side so the track
                         // shows its approach and exit.
-                        gRow[graphImgColumn] = getRoute(obj, st.AddMinutes(-2), ed.AddMinutes(2));
+                        if (f != null)
+                            gRow[graphImgColumn] = getRoute(obj, st.AddMinutes(-2), ed.AddMinutes(2));
 
 
 
