@@ -895,9 +895,11 @@ namespace ZenlaTor
             Application.DoEvents();
             MapsPattern.GetMapPrintImage(f, routeNm);
 
-            Image img = Image.FromFile(routeNm);
-
-            img = resizeImage(img);
+            // The file image is disposed once scaled, so the per-object file is free for the next
+            // snapshot.
+            Image image = Image.FromFile(routeNm);
+            Image img = resizeImage(image);
+            image.Dispose();
 
             System.Threading.Thread.Sleep(300);
             MapsPattern.ClearTrace(f, obj.Uid);
