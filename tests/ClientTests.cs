@@ -145,6 +145,31 @@ public class ClientTests
     }
 
     /// <summary>
+    /// The refresh timer's work (RefreshObjectsInfo: the fetch on a worker thread, then
+    /// RefreshObjectsInfo2) reads the open events of the event grid on the window's thread, where
+    /// the grid is changed.
+    /// </summary>
+    [Fact]
+    public void RefreshReadsTheEventGridOnTheWindowThread()
+    {
+        using (ClientSession s = new ClientSession(Db, Seed))
+        {
+            MainForm form = s.Form;
+            DataGridView events = Field<DataGridView>(form, "EventDataGridView");
+            // An event with no end yet: its empty end cell is asked of the grid when read.
+            events.Rows[events.Rows.Add()].Cells["UidColumn"].Value = 1L;
+            System.Collections.Generic.List<int> readers = new System.Collections.Generic.List<int>();
+            events.CellValueNeeded += (o, e) => { lock (readers) readers.Add(Thread.CurrentThread.ManagedThreadId); };
+
+            Call(form, "RefreshObjectsInfo");
+            Assert.True(ClientSession.Pump(() => Field<bool>(form, "UpdateInfoFinished")));
+            lock (readers)
+                Assert.All(readers, id => Assert.Equal(Thread.CurrentThread.ManagedThreadId, id));
+            Assert.NotEmpty(readers);
+        }
+    }
+
+    /// <summary>
     /// The altitude problems report of a locator, written to CSV: the report works the window's
     /// controls and shows its progress window, so it runs on the window's thread (as under .NET, a
     /// control refuses its handle to other threads) and tells where the file is.

@@ -620,8 +620,9 @@ namespace ZenlaTor
 
         /// <summary>
         /// Runs on a worker thread. Sends the uids of events that are still open (no end value)
-        /// and, in Cerber mode, Cerber events with no operator or alarm group, each uid only once.
-        /// On any failure it returns an empty info object instead of throwing.
+        /// and, in Cerber mode, Cerber events with no operator or alarm group, each uid only once;
+        /// the event grids are read on the UI thread. On any failure it returns an empty info
+        /// object instead of throwing.
         /// </summary>
         fmUpdateInfoToClientClass TestMethod(List<string> imeis)
         {
@@ -630,20 +631,24 @@ namespace ZenlaTor
             {
                 List<long> uids = new List<long>();
 
-                for (int i = 0; i < EventDataGridView.Rows.Count; i++)
+                // The grids are changed on the UI thread, so they are read there.
+                Invoke(new MethodInvoker(delegate
                 {
-                    if (EventDataGridView.Rows[i].Cells[ZEndColumn.Index].Value == null)
-                        uids.Add((long)EventDataGridView.Rows[i].Cells[UidColumn.Index].Value);
-                }
-                if (isCerber)
-                {
-                    for (int i = 0; i < EventCerberDataGridView.Rows.Count; i++)
+                    for (int i = 0; i < EventDataGridView.Rows.Count; i++)
                     {
-                        if (EventCerberDataGridView.Rows[i].Cells[cerberOperatorColumn.Index].Value == null|| EventCerberDataGridView.Rows[i].Cells[cerberAlarmGroupColumn.Index].Value == null)
-                            if(!uids.Contains((long)EventCerberDataGridView.Rows[i].Cells[cerberUidColumn.Index].Value))
-                            uids.Add((long)EventCerberDataGridView.Rows[i].Cells[cerberUidColumn.Index].Value);
+                        if (EventDataGridView.Rows[i].Cells[ZEndColumn.Index].Value == null)
+                            uids.Add((long)EventDataGridView.Rows[i].Cells[UidColumn.Index].Value);
                     }
-                }
+                    if (isCerber)
+                    {
+                        for (int i = 0; i < EventCerberDataGridView.Rows.Count; i++)
+                        {
+                            if (EventCerberDataGridView.Rows[i].Cells[cerberOperatorColumn.Index].Value == null|| EventCerberDataGridView.Rows[i].Cells[cerberAlarmGroupColumn.Index].Value == null)
+                                if(!uids.Contains((long)EventCerberDataGridView.Rows[i].Cells[cerberUidColumn.Index].Value))
+                                uids.Add((long)EventCerberDataGridView.Rows[i].Cells[cerberUidColumn.Index].Value);
+                        }
+                    }
+                }));
                
                 DateTime t1 = DateTime.Now;
                 oLastInfo = client.getLastInfo(Login, uids);
