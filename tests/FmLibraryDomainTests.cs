@@ -136,6 +136,24 @@ public class FmLibraryDomainTests
     }
 
     [Fact]
+    public void TestTerminalSendsAPacketGivenWhileItIsStillConnecting()
+    {
+        TcpListener server = new TcpListener(IPAddress.Loopback, 0);
+        server.Start();
+        atom term = new atom("127.0.0.1", ((IPEndPoint)server.LocalEndpoint).Port);
+        term.SendPaket("1D 02 FF");
+        using (Socket peer = server.AcceptSocket())
+        {
+            peer.ReceiveTimeout = 5000;
+            byte[] buf = new byte[16];
+            Assert.Equal(3, peer.Receive(buf));
+            Assert.Equal(new byte[] { 0x1D, 0x02, 0xFF }, new[] { buf[0], buf[1], buf[2] });
+        }
+        term.Close();
+        server.Stop();
+    }
+
+    [Fact]
     public void SlowSmallMovesAreSnappedToThePreviousFixButFastOnesAreNot()
     {
         fmObject obj = new fmObject();

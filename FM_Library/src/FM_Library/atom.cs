@@ -13,6 +13,7 @@ namespace FM_Library
     {
         private byte[] pwd = new byte[8];
         private Socket m_sock = null;
+        private IAsyncResult connecting = null;
         private string servIP;
         private int serverPort;
 
@@ -37,7 +38,7 @@ namespace FM_Library
                 IPEndPoint remoteEP = new IPEndPoint(IPAddress.Parse(serverIP), port);
                 this.m_sock.Blocking = false;
                 AsyncCallback callback = new AsyncCallback(this.OnConnect);
-                this.m_sock.BeginConnect(remoteEP, callback, this.m_sock);
+                this.connecting = this.m_sock.BeginConnect(remoteEP, callback, this.m_sock);
             }
             catch
             {
@@ -143,18 +144,20 @@ namespace FM_Library
         }
 
         /// <summary>
-        /// If there is no connected socket, a new connect is started, but sending goes ahead right
-        /// away and may happen before that connect completes.
+        /// A connect still in progress is waited for; if there is then no connected socket, a new
+        /// connect is started and waited for, so sending happens only after it completes.
         /// </summary>
         public void SendPaket(string data)
         {
+            if (this.connecting != null) this.connecting.AsyncWaitHandle.WaitOne();
             if ((this.m_sock == null) || ((this.m_sock != null) && !this.m_sock.Connected))
             {
                 this.m_sock = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                 IPEndPoint remoteEP = new IPEndPoint(IPAddress.Parse(this.servIP), this.serverPort);
                 this.m_sock.Blocking = false;
                 AsyncCallback callback = new AsyncCallback(this.OnConnect);
-                this.m_sock.BeginConnect(remoteEP, callback, this.m_sock);
+                this.connecting = this.m_sock.BeginConnect(remoteEP, callback, this.m_sock);
+                this.connecting.AsyncWaitHandle.WaitOne();
             }
             Socket m_sock = this.m_sock;
             lock (m_sock)
