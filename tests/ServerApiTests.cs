@@ -542,6 +542,15 @@ public class ServerApiTests
         Assert.Equal("Склад 1а", all.Single(x => x.Uid == u.Uid).Name);
         Assert.Null(S.deleteUserObject(L, loaded));
         Assert.Equal("Не определен", S.getAddress(L, 55.7002, 37.5002));
+        // an address given to a place is stored, answers for its point and outlives an update
+        UserObjectClass w = Place("Склад 2", 55.7101, 37.5101);
+        w.Address = "Складская, 2";
+        Assert.Null(S.createUserObject(L, ref w));
+        Assert.Equal("Складская, 2", S.getAddress(L, 55.7102, 37.5102));
+        Assert.Null(S.updateUserObject(L, w));
+        Assert.Null(S.getAllUserObjects(L, out all, true));
+        Assert.Equal("Складская, 2", all.Single(x => x.Uid == w.Uid).Address);
+        Assert.Null(S.deleteUserObject(L, w));
     }
 
     [Fact]

@@ -88,9 +88,8 @@ namespace FM_Library
                 MySqlParameter param = new MySqlParameter("?ico",MySqlDbType.VarBinary);
 
                 FM_Address adr = new FM_Address();
-                // Address is always reset to empty here, so any address set by the caller is never
-                // stored.
-                this.Address ="";
+                // A null address is stored as empty; an address set by the caller is kept.
+                if (this.Address == null) this.Address ="";
 
                 param.Value = IconBytes;
                 //настроим параметры и выполним
@@ -256,7 +255,7 @@ namespace FM_Library
                 param.Value = IconBytes;
 
                 FM_Address adr = new FM_Address();
-                this.Address = "";
+                if (this.Address == null) this.Address = "";
 
 
                 // The placeholders must match the argument positions: Uid is {5} and GroupId is
