@@ -413,7 +413,7 @@ namespace FM_Library
         {
             try
             {
-                // The one-second tick lets the handler catch the exact 03:00:00 moment.
+                // The one-second tick lets the handler catch the first tick at or after 03:00:00.
                 benzoTimer = new System.Timers.Timer(1000);
                 benzoTimer.Elapsed += new ElapsedEventHandler(this.benzoTimer_Elapsed);
                 benzoTimer.Start();
@@ -423,17 +423,21 @@ namespace FM_Library
                 OnError(ex);
             }
         }
+        // Time of the previous benzo tick.
+        private DateTime benzoLastTick = DateTime.Now;
         private void benzoTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
             benzoTimer.Stop();
             try
             {
                 DateTime curr = DateTime.Now;
-                // Milliseconds are dropped, so the equality test matches during the whole second
-                // 03:00:00.
+                // Milliseconds are dropped. The restarted timer drifts and a tick can skip the
+                // second 03:00:00, so the job runs on the first tick at or past 03:00:00.
                 curr = new DateTime(curr.Year, curr.Month, curr.Day, curr.Hour, curr.Minute, curr.Second);
                 DateTime needtime = new DateTime(curr.Year, curr.Month, curr.Day, 3, 0, 0);
-                if (curr != needtime) return;
+                DateTime last = benzoLastTick;
+                benzoLastTick = curr;
+                if (last >= needtime || curr < needtime) return;
                 // The fuel data window is yesterday from 00:00:00 to 23:59:59 local time,
                 // converted to UTC.
                 DateTime begin = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day).AddDays(-1).ToUniversalTime();
