@@ -204,6 +204,31 @@ public class ClientFormsTests
     }
 
     [Fact]
+    public void CounterGraphSplitsCountTheLastReading()
+    {
+        // A counter reading 0, 10, 30 within one minute: the first row of each split holds the whole rise of 30,
+        // in the client's screen and in the server's headless copy, and the client's chart keeps every row.
+        DateTime t = new DateTime(2024, 3, 1, 10, 0, 0);
+        List<DateTime> x = new List<DateTime> { t, t.AddSeconds(20), t.AddSeconds(40) };
+        List<double> y = new List<double> { 0, 10, 30 };
+        System.Reflection.BindingFlags any = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+        fmServer none = null;
+        foreach (string split in new[] { "minutesSplit", "hoursSplit", "daySplit" })
+            using (fmNewCounterReportForm f = new fmNewCounterReportForm(new fmObjectGroupsGroup(), ref none, null))
+            using (global::ZenlaTor.fmNewCounterReportForm headless = new global::ZenlaTor.fmNewCounterReportForm())
+            {
+                typeof(fmNewCounterReportForm).GetMethod(split, any).Invoke(f, new object[] { 7L, null, x, y, y, y, y });
+                headless.GetType().GetMethod(split, any).Invoke(headless, new object[] { 7L, null, x, y, y });
+                DataTable graph = ClientSession.Get<DataTable>(f, "graphTable");
+                Assert.Equal("30", graph.Rows[0]["YColumn"]);
+                Assert.Equal("30", ClientSession.Get<DataTable>(headless, "graphTable").Rows[0]["YColumn"]);
+                object[] points = { 7L, true, null, null, null, null, null };
+                typeof(fmNewCounterReportForm).GetMethod("getGraphPoints", any).Invoke(f, points);
+                Assert.Equal(graph.Rows.Count, ((List<object>)points[2]).Count);
+            }
+    }
+
+    [Fact]
     public void SensorHistoryShowsTheRightAxisOfASingleLowCurve()
     {
         // A door switch reading 0 and 1, the only curve, is drawn against the right-hand axis (values up to 5): it must show.

@@ -773,14 +773,13 @@ namespace ZenlaTor
             List<double> curY3 = new List<double>();
             List<double> curY4 = new List<double>();
 
-            // The loop ends at Count-2, so the reading at index Count-1 is never bucketed. With
-            // fewer than two readings the loop does not run and no rows are written.
-            for (int i = 0; i < x_data.Count-1; i++)
+            // Every reading is bucketed; a single reading gives one row with no rise.
+            for (int i = 0; i < x_data.Count; i++)
             {
                 DateTime tp = new DateTime(x_data[i].Year, x_data[i].Month, x_data[i].Day, x_data[i].Hour, x_data[i].Minute, 0);
-                // The reading at Count-2 always forces a flush, so the last open bucket is written
+                // The last reading always forces a flush, so the last open bucket is written
                 // even when its time key has not changed.
-                if (curDateTime == tp && i != x_data.Count - 2)
+                if (curDateTime == tp && i != x_data.Count - 1)
                 {
                     curDate.Add(x_data[i]);
                     curY1.Add(y1[i]);
@@ -797,7 +796,7 @@ namespace ZenlaTor
                     // On the final flush the current reading joins the bucket before the deltas
                     // are summed. On any other flush it instead starts the next bucket, further
                     // down.
-                    if (i == x_data.Count - 2)
+                    if (i == x_data.Count - 1)
                     {
                         curDate.Add(x_data[i]);
                         curY1.Add(y1[i]);
@@ -838,7 +837,7 @@ namespace ZenlaTor
                     double avgDay3 = 0;
                     double avgDay4 = 0;
 
-                    if (i != x_data.Count - 2)
+                    if (i != x_data.Count - 1)
                     {
                         TimeSpan diff = (x_data[i] - curDate[curDate.Count - 1]);
                         double avgVal1 = nextValue1 - value1;
@@ -959,10 +958,10 @@ namespace ZenlaTor
             double firstY2 = 0;
             double firstY3 = 0;
             double firstY4 = 0;
-            for (int i = 0; i < x_data.Count-1; i++)
+            for (int i = 0; i < x_data.Count; i++)
             {
                 DateTime tp = new DateTime(x_data[i].Year, x_data[i].Month, x_data[i].Day, x_data[i].Hour, 0, 0);
-                if (curDateTime == tp && i != x_data.Count-2)
+                if (curDateTime == tp && i != x_data.Count-1)
                 {
                     curDate.Add(x_data[i]);
                     curY1.Add(y1[i]);
@@ -976,7 +975,7 @@ namespace ZenlaTor
                     double count2 = 0;
                     double count3 = 0;
                     double count4 = 0;
-                    if (i == x_data.Count - 2)
+                    if (i == x_data.Count - 1)
                     {
                         curDate.Add(x_data[i]);
                         curY1.Add(y1[i]);
@@ -1014,7 +1013,7 @@ namespace ZenlaTor
                     double avgDay3 = 0;
                     double avgDay4 = 0;
 
-                    if (i != x_data.Count-2)
+                    if (i != x_data.Count-1)
                     {
                         // The gap runs from the last reading of the old hour to the first reading
                         // of the new one. The rate below is per hour.
@@ -1146,11 +1145,11 @@ namespace ZenlaTor
             double firstY2 = 0;
             double firstY3 = 0;
             double firstY4 = 0;
-            for (int i = 0; i < x_data.Count-1; i++)
+            for (int i = 0; i < x_data.Count; i++)
             {
                 DateTime tp = new DateTime(x_data[i].Year, x_data[i].Month, x_data[i].Day, 0, 0, 0);
                 
-                if (curDateTime == tp && i != x_data.Count-2)
+                if (curDateTime == tp && i != x_data.Count-1)
                 {
                     curDate.Add(x_data[i]);
                     curY1.Add(y1[i]);
@@ -1164,7 +1163,7 @@ namespace ZenlaTor
                     double count2 = 0;
                     double count3 = 0;
                     double count4 = 0;
-                    if (i == x_data.Count - 2)
+                    if (i == x_data.Count - 1)
                     {
                         curDate.Add(x_data[i]);
                         curY1.Add(y1[i]);
@@ -1201,7 +1200,7 @@ namespace ZenlaTor
                     double avgDay3 = 0;
                     double avgDay4 = 0;
 
-                    if (i != x_data.Count - 2)
+                    if (i != x_data.Count - 1)
                     {
                         // The gap between the two readings that straddle midnight, measured in
                         // days. Example: 23:00 to 01:00 gives 1/12 day.
@@ -1317,9 +1316,7 @@ namespace ZenlaTor
             double value2 = 0;
             double value3 = 0;
             double value4 = 0;
-            // Stops one short of Rows.Count, so the last row of the whole table is never read,
-            // whichever object it belongs to.
-            for (int i = 0; i < graphTable.Rows.Count - 1; i++)
+            for (int i = 0; i < graphTable.Rows.Count; i++)
             {
                 try
                 {

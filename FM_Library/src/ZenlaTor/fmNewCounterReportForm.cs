@@ -447,15 +447,14 @@ namespace ZenlaTor
             List<double> part1_list = new List<double>();
             List<double> part2_list = new List<double>();
 
-            // The loop stops one short of the end, so the last element of x_data is never read.
-            // Element Count-2 always closes the final bucket.
-            for (int i = 0; i < x_data.Count - 1; i++)
+            // Every reading is read. The last one always closes the final bucket.
+            for (int i = 0; i < x_data.Count; i++)
             {
                 
                 DateTime readingBucket = new DateTime(x_data[i].Year, x_data[i].Month, x_data[i].Day, x_data[i].Hour, x_data[i].Minute, 0);
-                // The second-to-last reading is forced into the else branch. This makes sure the
+                // The last reading is forced into the else branch. This makes sure the
                 // open bucket is written out even when it never crosses a boundary.
-                if ((currentValue == readingBucket) && (i != x_data.Count - 2))
+                if ((currentValue == readingBucket) && (i != x_data.Count - 1))
                 {
                     value_list.Add(x_data[i]);
                     part1_list.Add(y1[i]);
@@ -465,7 +464,7 @@ namespace ZenlaTor
                 {
                     double current_val1 = 0;
                     double current_val2 = 0;
-                    if (i == x_data.Count - 2)
+                    if (i == x_data.Count - 1)
                     {
                         value_list.Add(x_data[i]);
                         part1_list.Add(y1[i]);
@@ -493,7 +492,7 @@ namespace ZenlaTor
 
                     // The rate and the carry are worked out only at a real boundary. On the
                     // closing reading both sobs parts stay 0, because no next bucket follows.
-                    if (i != x_data.Count - 2)
+                    if (i != x_data.Count - 1)
                     {
                         TimeSpan gap = x_data[i] - value_list[value_list.Count-1];
                         double gain1 = currVal - last;
@@ -586,11 +585,11 @@ namespace ZenlaTor
             double prev_val = 0;
             double prev_val2 = 0;
 
-            for (int i = 0; i < x_data.Count - 1; i++)
+            for (int i = 0; i < x_data.Count; i++)
             {
 
                 DateTime readingBucket = new DateTime(x_data[i].Year, x_data[i].Month, x_data[i].Day, x_data[i].Hour, 0, 0);
-                if ((currentValue == readingBucket) && (i != x_data.Count - 2))
+                if ((currentValue == readingBucket) && (i != x_data.Count - 1))
                 {
                     value_list.Add(x_data[i]);
                     part1_list.Add(y1[i]);
@@ -600,7 +599,7 @@ namespace ZenlaTor
                 {
                     double current_val1 = 0;
                     double current_val2 = 0;
-                    if (i == x_data.Count - 2)
+                    if (i == x_data.Count - 1)
                     {
                         value_list.Add(x_data[i]);
                         part1_list.Add(y1[i]);
@@ -622,7 +621,7 @@ namespace ZenlaTor
                     double rate1 = 0;
                     double rate2 = 0;
 
-                    if (i != x_data.Count - 2)
+                    if (i != x_data.Count - 1)
                     {
                         TimeSpan gap = x_data[i] - value_list[value_list.Count - 1];
                         double gain1 = currVal - last;
@@ -717,11 +716,11 @@ namespace ZenlaTor
             double prev_val = 0;
             double prev_val2 = 0;
 
-            for (int i = 0; i < x_data.Count - 1; i++)
+            for (int i = 0; i < x_data.Count; i++)
             {
 
                 DateTime readingBucket = new DateTime(x_data[i].Year, x_data[i].Month, x_data[i].Day, 0, 0, 0);
-                if ((currentValue == readingBucket) && (i != x_data.Count - 2))
+                if ((currentValue == readingBucket) && (i != x_data.Count - 1))
                 {
                     value_list.Add(x_data[i]);
                     part1_list.Add(y1[i]);
@@ -732,7 +731,7 @@ namespace ZenlaTor
                 {
                     double current_val1 = 0;
                     double current_val2 = 0;
-                    if (i == x_data.Count - 2)
+                    if (i == x_data.Count - 1)
                     {
                         value_list.Add(x_data[i]);
                         part1_list.Add(y1[i]);
@@ -754,7 +753,7 @@ namespace ZenlaTor
                     double rate1 = 0;
                     double rate2 = 0;
 
-                    if (i != x_data.Count - 2)
+                    if (i != x_data.Count - 1)
                     {
                         TimeSpan gap = x_data[i] - value_list[value_list.Count - 1];
                         double gain1 = currVal - last;
