@@ -165,6 +165,14 @@ public class ClientReportsTests
                 ClientSession.Get<Button>(motoForm, "CreateButton").PerformClick();
                 DataGridView moto = ClientSession.Get<DataGridView>(motoForm, "dataGridView1");
                 Assert.Equal(new object[] { "МАЗ 501", TimeSpan.FromMinutes(20) }, moto.Rows.Cast<DataGridViewRow>().Select(r => new[] { r.Cells["ObjectColumn"].Value, r.Cells["MotoHoursColumn"].Value }).Single());
+
+                // The truck's days: 30 legs of 556 m, and the average speed over the time it ran.
+                fmObject kamaz = s.Field<fmObjectGroupsGroup>("AllGroups").Groups.SelectMany(g => g.fmObjects).Single(o => o.Name == "КАМАЗ 101");
+                List<DistanceDayReportClass> days = s.Form.getObjectMotoReport(kamaz, t0.AddMinutes(-5), DateTime.UtcNow, TimeZoneInfo.Local.GetUtcOffset(t0).TotalHours, 0);
+                DistanceDayReportClass day = days.Single(d => d.RunTime > TimeSpan.Zero);
+                Assert.Equal(16.7, Math.Round(day.Distance / 1000, 1));
+                Assert.Equal(day.Distance / 1000 / day.RunTime.TotalHours, day.AvgSpeed, 6);
+
                 Assert.Empty(s.Messages);
             }
             finally { Directory.Delete(dir, true); }

@@ -400,6 +400,8 @@ namespace ZenlaTor
                                 crossedPakets.Add(pakets[i + 1]);
                                 isadd = true;
                             }
+                            if (crossedPakets.Count > 1)
+                                countedDist = reports.getDistance(crossedPakets, out startRunTime, out stopRunTime, obj, true);
 
                             #region проверка прошедших пакетов на корректность
                             try
