@@ -5,6 +5,7 @@ using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using FM_Library;
 using PerpetuumSoft.Reporting.View;
@@ -102,6 +103,13 @@ public class ClientReportsTests
             Assert.Null(srv.createObject(login, ref tanker, fmObjectClassEnum.OC_TeltonikaFM4));
             fmDriver driver = new fmDriver { fio = "Петров П.П.", phone = "", rfid = Card };
             Assert.Null(srv.createDriver(login, ref driver));
+            // Two places of 300 m on the truck's way north.
+            foreach (string[] p in new[] { new[] { "Склад", "55.760" }, new[] { "Рынок", "55.850" } })
+            {
+                UserObjectClass u = new UserObjectClass { Name = p[0], Radius = 300, VisibleToAll = true };
+                u.Points.Add(new UserObjectPointClass(double.Parse(p[1], CultureInfo.InvariantCulture), 37.6, 0));
+                Assert.Null(srv.createUserObject(login, ref u));
+            }
         }))
         {
             try
@@ -173,6 +181,20 @@ public class ClientReportsTests
                 Assert.Equal(16.7, Math.Round(day.Distance / 1000, 1));
                 Assert.Equal(day.Distance / 1000 / day.RunTime.TotalHours, day.AvgSpeed, 6);
 
+                // User objects: the visits to the ticked place; ticking another place and creating again shows its visits
+                // (the first report hides the panel with the Create button, so the button's handler is called).
+                s.Click("userObjReportToolStripMenuItem");
+                fmNewUserObjectsReportForm placesForm = s.Child<fmNewUserObjectsReportForm>();
+                Tick(placesForm, "КАМАЗ 101");
+                Func<string, string[]> visits = place =>
+                {
+                    foreach (TreeNode n in ClientSession.Get<TreeView>(placesForm, "userObjTreeView").Nodes.Cast<TreeNode>().SelectMany(g => g.Nodes.Cast<TreeNode>()))
+                        n.Checked = n.Text == place;
+                    typeof(fmNewUserObjectsReportForm).GetMethod("CreateButton_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(placesForm, new object[] { null, EventArgs.Empty });
+                    return ClientSession.Get<System.Data.DataTable>(placesForm, "nObjectsTable").Rows.Cast<System.Data.DataRow>().Select(r => (string)r["nObjectNameColumn"]).ToArray();
+                };
+                Assert.Equal(new[] { "Склад (Число посещений: 1)" }, visits("Склад"));
+                Assert.Equal(new[] { "Рынок (Число посещений: 1)" }, visits("Рынок"));
                 Assert.Empty(s.Messages);
             }
             finally { Directory.Delete(dir, true); }

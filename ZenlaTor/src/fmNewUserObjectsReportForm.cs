@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using FM_Library;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Threading;
 using PerpetuumSoft.Reporting.DOM;
@@ -44,6 +45,7 @@ namespace ZenlaTor
         public DateTime PrevToDate = new DateTime();
         private List<fmUserObjectReportInfo> data1 = new List<fmUserObjectReportInfo>();
         List<fmObject> prev_obj = new List<fmObject>();
+        List<UserObjectClass> prev_userObjs = new List<UserObjectClass>();
         Hashtable pointsActionTotal = new Hashtable();
         Hashtable pointsArriveTotal = new Hashtable();
         Hashtable pointsTimeTotal= new Hashtable();
@@ -219,10 +221,11 @@ namespace ZenlaTor
                 DateTime toTime = mainForm.getToTime();
                 if (obj1.Count == 0) return;
                 if (userObjs1.Count == 0) return;
-                // A fresh server request is made only when the period or the set of ticked
-                // vehicles differs from the last one. Changing only the ticked user objects reuses
-                // data1 and goes straight to no fetch at all.
-                if (PrevSinceDate != sinceTime || PrevToDate != toTime || !equalsObjectsList(obj1, prev_obj))
+                // A fresh server request is made only when the period, the set of ticked
+                // vehicles or the set of ticked user objects differs from the last one. Otherwise
+                // the report is rebuilt from data1 without a fetch.
+                if (PrevSinceDate != sinceTime || PrevToDate != toTime || !equalsObjectsList(obj1, prev_obj)
+                    || !userObjs1.Select(u => u.Uid).SequenceEqual(prev_userObjs.Select(u => u.Uid)))
                 {
                     WaitForm w = new WaitForm();
                     w.Show(this);
@@ -256,6 +259,7 @@ namespace ZenlaTor
                         // prev_obj holds a copy of obj1, so later changes to obj1 do not change
                         // prev_obj.
                         prev_obj = new List<fmObject>(obj1);
+                        prev_userObjs = new List<UserObjectClass>(userObjs1);
                         panel1.Visible = false;
                         generateReport(data1, obj1, userObjs1);
                     }
@@ -276,6 +280,7 @@ namespace ZenlaTor
                         w.Close();
                     }
                 }
+                else generateReport(data1, obj1, userObjs1);
             }
             catch (Exception oe)
             {
